@@ -1,0 +1,11 @@
+using System;
+
+namespace BRIROTO.StdDrive.DSI
+{
+    [Serializable]
+    internal class DsiDataLanguageData
+    {
+        public byte[] LanguageData;
+        public Version DataVersion;
+    }
+}

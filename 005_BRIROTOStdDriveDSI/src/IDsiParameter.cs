@@ -1,0 +1,70 @@
+using System;
+
+using BRIROTO.DataModel;
+using BRIROTO.BasicObjects;
+
+namespace BRIROTO.StdDrive.DSI
+{
+  /// <summary>
+  /// Kinds of parameter value; numbering starts at 1, so 0 is not a valid type.
+  /// </summary>
+  public enum DsiParameterType : uint
+  {
+    UnsignedShort = 1,
+    SignedShort = 2,
+    ValueEnum = 3,
+    BitEnum = 4, 
+    Boolean = 5
+  }
+
+  /// <summary>
+  /// Flags, so further options can be combined with PreserveConnectedComm.
+  /// </summary>
+  [Flags]
+  public enum DsiNodeOptions
+  {
+    PreserveConnectedComm = 0x0001      // (Connected comm port, connecting through Master, 
+                                        // Connecting at different baud, Connecting to HIM module
+  }
+
+  public interface IDsiSetPoint : IDsiParameters
+  {
+    /// <summary>
+    /// Returns a bool on whether the request was taken; the result arrives through the callback.
+    /// </summary>
+    bool TrySetSelectedPreset(byte presetIndex, object userToken, MessagePriority priority, Response<uint> SetSelectedPresetCallback);
+  }
+
+  public interface IDsiParameterItem :
+    IDsiParameters,
+    IDescriptor
+  {
+    IDsiParameters Owner { get; }
+    /// <summary>
+    /// Each Try call returns whether the request was queued; its outcome comes only through the
+    /// callback.
+    /// </summary>
+    bool TryReadInternalValue(object userToken, MessagePriority priority, Response<DsiInternalValue> readInternalValueCallback);
+    bool TryWriteInternalValue(DsiInternalValue value, object userToken, MessagePriority priority, Response<DsiInternalValue> writeInternalValueCallback);
+    bool TryReadScaledValue(object userToken, MessagePriority priority, Response<DsiScaledValue> readScaledValueCallback);
+    bool TryWriteScaledValue(DsiScaledValue value, object userToken, MessagePriority priority, Response<DsiScaledValue> writeScaledValueCallback);
+    bool TrySetBankMemberActive(object userToken, MessagePriority priority, Response setBankMemberActiveCallback);
+    bool TrySetSelectedPreset(object userToken, MessagePriority priority, Response setSelectedPresetCallback);
+    bool BeginEstablishMasterLinks(object userToken, MessagePriority priority, Response establishMasterLinksCallback);
+  }
+
+  /// <summary>
+  /// A diagnostic item reached through IDsiDiagnostics, with both internal and scaled values.
+  /// </summary>
+  public interface IDsiDiagnosticItem : IDsiParameterItem
+  {
+    IDsiDiagnostics Owner { get; }
+    IDsiDiagnosticValue<DsiInternalValue> InternalValue { get; }
+    IDsiDiagnosticValue<DsiScaledValue> ScaledValue { get; }
+  }
+
+  public interface IDsiDiagnosticValue<TValue> : IDsiParameterValue<TValue>
+  {
+    IDsiDiagnosticItem ParameterItem { get; }
+  }
+}

@@ -1,0 +1,16 @@
+namespace BRIROTO.StdDrive.DSI.Router
+{
+    /// <summary>
+    /// Parameters is zero, so an unset selection means addresses come from parameters.
+    /// </summary>
+    public enum DHCPSelection
+    {
+        Parameters = 0,
+
+        BootP,
+
+        DHCP
+    } // end enum DHCPSelection
+
+
+}

@@ -1,0 +1,14 @@
+using TORLELIX.SLE.Interfaces;
+using TORLELIX.SLE.ViewModel.Util;
+
+namespace TORLELIX.SLE.ViewModel
+{
+    public class MuteFunctionBlockVmV7 : MuteFunctionBlockVM
+    {
+        public MuteFunctionBlockVmV7(ToolboxItemData data, int instanceID, VMBase parent)
+            : base(data, instanceID, parent)
+        {
+            Alias = EditorVM.GenerateUniqueFBAlias(toolboxItem_.DefaultAliasPrefix);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BRIROTO.GUI.Utilities
+{
+	/// <summary>
+	/// Plain enum with default values, Up being 0 through Right being 3.
+	/// </summary>
+	public enum FlipDirection
+	{
+		Up, Down, Left, Right
+	};
+}

@@ -1,0 +1,17 @@
+namespace BRIROTO.GUI.Utilities
+{
+	public enum FlipType
+	{
+		/// <summary>
+		/// The 0x10 bit tells the Go values apart from the Flip values; the low bits choose the
+		/// side.
+		/// </summary>
+		FlipToOtherSide = 0x00,
+		FlipToSideA = 0x01,
+		FlipToSideB = 0x02,
+		GoToOtherSide = 0x10,
+		GoToSideA = 0x11,
+		GoToSideB = 0x12,
+		GoToCurrentSide = 0x13
+	}
+}

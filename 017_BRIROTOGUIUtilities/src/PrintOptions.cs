@@ -1,0 +1,15 @@
+using System;
+
+namespace BRIROTO.GUI.Utilities
+{
+	[Flags]
+	public enum PrintOptions : uint
+	{
+		/// <summary>
+		/// Flags that can be combined, for example Checked | Visible is 0x5.
+		/// </summary>
+		Checked = 0x1,
+		CallForUpload = 0x2,
+		Visible = 0x4,
+	}
+}

@@ -1,0 +1,12 @@
+using BRIROTO.GUI;
+
+namespace BRIROTO.ActionButton
+{
+    /// <summary>
+    /// Exposes the module port a control currently works on.
+    /// </summary>
+    public interface IModuleControl
+    {
+        IBaseUserControl.ModulePort CurrentModulePort { get; set; }
+    }
+}

@@ -1,0 +1,190 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
+{
+    /// <summary>
+    /// Controller Operating Modes
+    /// </summary>
+    public enum ControllerMode
+    {
+        /// <summary>
+        /// Controller in unknown state
+        /// </summary>
+        Unknown,
+
+        /// <summary>
+        /// Controller is in Run Mode
+        /// </summary>
+        Run,
+
+        /// <summary>
+        /// Controller is in Program Mode
+        /// </summary>
+        Program
+    }
+
+    /// <summary>
+    /// Reason controller state is changing
+    /// </summary>
+    public enum ControllerStateChangeHint
+    {
+        /// <summary>
+        /// Controller state is unchanged
+        /// </summary>
+        NoChange = 0x0000,
+
+        /// <summary>
+        /// Controller operation mode has changed
+        /// </summary>
+        ModeChanged = 0x0001,
+
+        /// <summary>
+        /// Controller protection state has changed
+        /// </summary>
+        ProtectionChanged = 0x0002,
+
+        /// <summary>
+        /// Controller operation mode and protection state have changed
+        /// </summary>
+        ModeAndProtectionChanged = 0x0003,
+
+        /// <summary>
+        /// Controller action hint has changed
+        /// </summary>
+        UserActionChanged = 0x0004
+    }
+
+    /// <summary>
+    /// Actions taken by the user for online operations (e.g. Download, Upload)
+    /// </summary>
+    public enum UserAction
+    {
+        /// <summary>
+        /// User has no configuration to controller operation
+        /// </summary>
+        Idle = 0, // This is the default value
+
+        /// <summary>
+        /// User has execute Download
+        /// </summary>
+        Download = 1,
+
+        /// <summary>
+        /// User has executed Upload
+        /// </summary>
+        Upload = 2,
+
+        /// <summary>
+        /// User has executed Incremental Build
+        /// </summary>
+        Build = 3, // For the primary target device
+
+        /// <summary>
+        /// User has entered debug mode (local and remote)
+        /// </summary>
+        Debug = 4,
+
+        /// <summary>
+        /// User is performing a combined on-line edit and debug operation
+        /// </summary>
+        OnlineChange = 5
+    }
+
+    /// <summary>
+    /// Operating mode
+    /// </summary>
+    public enum SoftModeChange
+    {
+        /// <summary>
+        /// Mode has not changed
+        /// </summary>
+        NoChange,
+
+        /// <summary>
+        /// Controller is in Program mode
+        /// </summary>
+        Program,
+
+        /// <summary>
+        /// Controller is in Run mode
+        /// </summary>
+        Run
+    }
+
+    /// <summary>
+    /// Status of controller
+    /// </summary>
+    public enum OperatingState
+    {
+        /// <summary>
+        /// Controller is operational
+        /// </summary>
+        OK,
+
+        /// <summary>
+        /// Controller is faulted
+        /// </summary>
+        Faulted,
+
+        /// <summary>
+        /// Controller is in download
+        /// </summary>
+        Download
+    }
+
+    /// <summary>
+    /// Mechanical switch position of controller
+    /// </summary>
+    public enum MechSwitchPosition
+    {
+        /// <summary>
+        /// Controller is in Program mode
+        /// </summary>
+        Program,
+
+        /// <summary>
+        /// Controller is in Run mode
+        /// </summary>
+        Run,
+
+        /// <summary>
+        /// Controller is in Remote mode
+        /// </summary>
+        Remote
+    }
+
+    /// <summary>
+    /// Indicates the focus configuration being build / compiled
+    /// </summary>
+    public enum ConfigSolutionsTarget
+    {
+        /// <summary>
+        /// Normal "Online" project
+        /// </summary>
+        Online,
+
+        /// <summary>
+        /// Simulation project being built / compiled
+        /// </summary>
+        Simulation
+    }
+
+    /// <summary>
+    /// Download commands
+    /// </summary>
+    public enum DownloadOption
+    {
+        /// <summary>
+        /// The device is empty and can be downloaded
+        /// </summary>
+        EMPTY,
+
+        /// <summary>
+        /// It has ZalveLia application in the device
+        /// </summary>
+        ZALVELIA,
+
+        /// <summary>
+        /// It has ladder program in the device
+        /// </summary>
+        LOGICAL_VALUE
+    }
+}

@@ -1,0 +1,40 @@
+using TORLELIX.SLE.Globalization;
+using TORLELIX.SLE.Interfaces;
+
+namespace TORLELIX.SLE.SafetyLogicValidator
+{
+    /// <summary>
+    /// Adds a check of the block alias name for V7 models.
+    /// </summary>
+    public class SOFInstanceValidatorV7 : SOFInstanceValidator
+    {
+        /// <summary>
+        /// check if the alias of the Function Instance is valid
+        /// </summary>
+        protected override void ValidateAlias(string fbCategory, byte instanceID)
+        {
+            // A non-V7 model throws, because aliases only exist on V7 models.
+            ISafetyLogicEditorModelV7 v7Model = this.SafetyConfigDataModel as ISafetyLogicEditorModelV7;
+            if (v7Model == null)
+            {
+                Logger.Error("The SLE model should inherit from ISafetyLogicEditorModelV7");
+                throw new System.ArgumentNullException("The SLE model should inherit from ISafetyLogicEditorModelV7");
+            }
+
+            //get current alias
+            string alias = v7Model.FBAliasConfig.GetSOFAlias(instanceID);
+
+            //validat the alias and return the error message.
+            string errorMsg;
+            // errorMsg gives the reason and is embedded in the caption as the third argument.
+            bool isValid = FunctionBlockAliasValidator.Validate(alias, out errorMsg);
+            
+            if (!isValid)
+            {
+                string errMsg = string.Format(SafetyLogicEditorValidatorRes.SOFInvalidNameCaption,
+                                          FBInstanceValidatorBase.GetDisplayedInstanceID(instanceID), fbCategory, errorMsg);
+                AddError(GetRowIndex(instanceID), SOFColumn, errMsg);
+            }
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using BRIROTO.BasicObjects;
+using System;
+using System.Collections.Generic;
+
+namespace BRIROTO.GUI.IBaseUserControl
+{
+    /// <summary>
+    /// The values are numbered explicitly, so they must not be renumbered.
+    /// </summary>
+    public enum UdcHostAppType
+    {
+        Undefined = 0,
+        DriveExplorer = 1,
+        DriveTools = 2,
+        AddOnProfile = 3,
+        /// <summary>
+        /// Marked obsolete as an error, so any use of NewApp does not compile.
+        /// </summary>
+        [Obsolete("This is a reserved item in the Wizards", true)]
+        [System.ComponentModel.Browsable(false)]
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        NewApp = 4,
+        CCW = 5
+    };
+
+    /// <summary>
+    /// Each member is a single bit so several can be combined; new members need an unused bit.
+    /// </summary>
+    [Flags]
+    public enum UDCHostSupportBits : ulong
+    {
+        HostManagesMainView = 0x00000001,
+        HostManagesActionView = 0x00000002,
+        HostManagesHelp = 0x00000004,
+        HostSupportsControlBar = 0x00000008,
+        AllowDeleteConnectedCommModule = 0x00000010,
+        AllowShowConnectButton = 0x00000020,
+        ShowBatchViewsAsModal = 0x00000040,
+        DisableRevisionSelection = 0x00000080,
+        HideUserText = 0x00000100,
+        ForceReadOnly = 0x00000200,
+        HideCompareToFile = 0x00000400,
+        ElectronicKeyingForPeripherals = 0x00000800,
+        UseSummaryUpload = 0x00001000,
+        HostManagesIO = 0x00002000,
+        HideActionBarHelp = 0x00004000,
+        ADCSupported = 0x00008000,
+        TryGetPreferredDatabases = 0x00010000,
+        DisableAddPeripheral = 0x00020000,
+        PendingChangesLost = 0x00040000,
+        ForceClearFaultsReadOnly = 0x00080000,
+        HideUniversalActionBar = 0x00100000
+    };
+
+    public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);
+
+    public interface IUDCHost
+    {
+        UDCHostSupportBits SupportBits { get; }
+        bool HostManagesMainView { get; } // true if HostManagesMainView bit is on
+        bool HostManagesActionView { get; }// true if HostManagesActionView bit is on
+        bool HostManagesHelp { get; } // true if HostManagesHelp bit is on
+        IHostNodeInfo NodeInfo { get; } // may return null
+        bool CanDelete();
+        void DeleteItem();
+        /// <summary>
+        /// Returns the window id to keep for later calls, or 0 when no view was opened.
+        /// </summary>
+        int CreateActionView(int nViewID, int nViewGroupID, Type typeOfUserControl, ModulePort currentModulePort, String strDeviceName);
+
+        int UpdateActionViewModulePort(int nViewID, ModulePort currentModulePort);	//multi-port needs to call this if views are open when a user switches ports
+        int UpdateActionViewDeviceName(int nViewID, String strDeviceName);
+        /// <summary>
+        /// Returns 0 on success, 1 when closing fails, and the id itself when it was already
+        /// closed.
+        /// </summary>
+        int CloseActionView(int nViewID); // Close an action view.
+        void SetHelpContext(String helpContext);
+        void DisplayHelpTopic(string helpContext);
+        void ToggleReconnectionScreen(TaskEventArgs e, string dialogTitle);
+        ResultInfo CloseAllActionViews(int nViewGroupID, bool deleting); // view group 0 is all, will force user control closing
+
+        event UDCHostHandler OnDeviceDeleting;
+        event UDCHostHandler OnMainWindowClosing;
+    }
+
+    public interface IUDCHost2 : IUDCHost
+    {
+        /// <summary>
+        /// Returns true if SupportBits.AllowDeleteConnectedCommModule is set
+        /// </summary>
+        bool GetAllowDeleteConnectedCommModule();
+        /// <summary>
+        /// Returns true if SupportBits.AllowShowConnectButton is set
+        /// </summary>
+        bool GetAllowShowConnectButton();
+        /// <summary>
+        /// Same as the base method, with the choice of a modal or modeless window added.
+        /// </summary>
+        int CreateActionView(int nViewID, int nViewGroupID, Type typeOfUserControl, ModulePort currentModulePort, String strDeviceName, bool modal);
+
+        event EventHandler OnHostReadOnlyStatusChanged;
+        // Used by ElectronicKeying class to determine valid keying IDs for peripherals attached to port, should return empty if port doesn't support valid keying IDs
+        SortedList<int, String> GetKeyingIDs(int portNumber);
+        // Return the current keying ID configured for port, return 0 if not configured
+        int GetCurrentKeyingID(int portNumber);
+        // Set the current keying ID, context of the value (IPIM, Drive, ModuleCard) is indicated by the portNumber
+        bool SetCurrentKeyingID(int portNumber, int value);
+        string DatalinkConfigLocation { get; }
+        bool GetPortADCSupported(int portNumber);
+        bool GetPortADCEnabled(int portNumber);
+        bool GetPortADCShutdownParentOnFault(int portNumber);
+
+        /// <summary>
+        /// portNumer Ip# EtherNet# or AuxCommPort
+        /// </summary>
+        void SetPortADC(int portNumber, bool bDrivesADCEnabled, bool bShutdownParentOnFault);
+        void CommitADC();
+
+        event EventHandler OnADCEnabledChanged;
+    }
+
+
+
+}

@@ -1,0 +1,20 @@
+namespace BRIROTO.GUI.MainPage.IMainPage
+{
+    /// <summary>
+    /// The device page is supposed to perform these commands.
+    /// </summary>
+    public enum GeneralCommandTypes
+    {
+        /// <summary>
+        /// General page commands the host forwards through ExecuteCommand and checks with
+        /// QueryCommand.
+        /// </summary>
+        Connect,
+        Disconnect,
+        Upload,
+        Download,
+        Import,
+        Export,
+        Print,
+    }
+}

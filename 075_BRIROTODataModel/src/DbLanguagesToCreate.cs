@@ -1,0 +1,9 @@
+namespace BRIROTO.DataModel
+{
+    public enum DbLanguagesToCreate
+    {
+        Current,
+        Software,
+        All,
+    }
+}

@@ -1,0 +1,27 @@
+namespace BRIROTO.DataModel
+{
+    public enum ForceReloadOptions
+    {
+        None,
+
+        /// <summary>
+        /// Reload custom data from disk
+        /// </summary>
+        Custom,
+
+        /// <summary>
+        /// Reload all data from disk
+        /// </summary>
+        All,
+
+        /// <summary>
+        /// Reload as if doing an upload from scratch
+        /// </summary>
+        UploadPrep,
+
+        /// <summary>
+        /// Reload as a download from scratch
+        /// </summary>
+        DownloadPrep
+    }
+}

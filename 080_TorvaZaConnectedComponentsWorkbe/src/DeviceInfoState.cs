@@ -1,0 +1,17 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
+{
+  /// <summary>
+  /// Progress of reading device information. The members are ordered, with upload and read each
+  /// running from started to ended before DataReady.
+  /// </summary>
+  public enum DeviceInfoState
+  {
+    Uninitalized,
+    Initialized,
+    UploadStarted,
+    UploadEnded,
+    ReadStarted,
+    ReadEnded,
+    DataReady
+  }
+}

@@ -1,0 +1,44 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
+{
+    using ZalveLia.Acf.SolutionTree;
+
+    /// <summary>
+    /// The enum value is equal to Zalvelia VA bitfield for RMC max size
+    /// </summary>
+    public enum RMCReserveSpaceSize
+    {
+        /// <summary>
+        /// About 50 lines of RLL
+        /// </summary>
+        small,
+        /// <summary>
+        /// About 250 lines of RLL
+        /// </summary>
+        medium,
+        
+        /// <summary>
+        /// About 1000 lines of RLL
+        /// </summary>
+        large
+    }
+
+    /// <summary>
+    /// Indicate RMC status
+    /// </summary>
+    public enum RmdMode
+    {
+        /// <summary>
+        /// The values work as flags. InTestEdit (0x3) includes the InRmd bit (0x1), so a test for
+        /// InRmd also matches InTestEdit.
+        /// </summary>
+        None,
+
+        InRmd = 0x1,
+        InTestEdit = 0x3
+    }
+
+    public enum RmdEventTypes
+    {
+        ModeChanged
+    }
+}

@@ -1,0 +1,47 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
+{
+    public class UPModule : IUPModule
+    {
+        public string Name
+        {
+            get;
+            set;
+        }
+
+        public int VendorID
+        {
+            get;
+            set;
+        }
+
+        public int ProductType
+        {
+            get;
+            set;
+        }
+
+        public int ProductCode
+        {
+            get;
+            set;
+        }
+
+        public int ModuleRev
+        {
+            get;
+            set;
+        }
+
+        public int PhysicalID
+        {
+            get;
+            set;
+        }
+
+        public MajorMinorRevision FWOSRevision
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
+{
+    /// <summary>
+    /// Represents the error code when integrating the CCW with isargraf
+    /// </summary>
+    public enum ZalveLia_RESULT
+    {
+        /// <summary>
+        /// NOOP is separate from SUCCESS so callers can tell when nothing needed to be changed.
+        /// </summary>
+        SUCCESS, NOOP, FAIL, ERROR   
+    }
+}

@@ -1,0 +1,15 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
+{
+    /// <summary>
+    /// Represents zalvelia variable Read Write Access type            
+    /// </summary>
+    public enum ZalveLia_VariableReadWriteAccess
+    {
+        /// <summary>
+        /// These are bit flags: ReadWrite is Read combined with Write.
+        /// </summary>
+        Read = 0x01,
+        Write = 0x02,
+        ReadWrite = 0x03,
+    }
+}

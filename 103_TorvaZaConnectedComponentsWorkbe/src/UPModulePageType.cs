@@ -1,0 +1,11 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
+{
+    /// <summary>
+    /// This is stored as ushort. All is zero, and General is 0x1.
+    /// </summary>
+    public enum UPModulePageType : ushort
+    {
+        All = 0,
+        General = 0x1
+    }
+}

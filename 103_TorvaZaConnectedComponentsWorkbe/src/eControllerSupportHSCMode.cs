@@ -1,0 +1,12 @@
+namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
+{
+    /// <summary>
+    /// Level of HSC support offered by a controller
+    /// </summary>
+    public enum eControllerSupportHSCMode
+    {
+        NotSupport = 0,
+        IdentificationOnly = 1,
+        FBAndIdentification = 2,
+    }
+}

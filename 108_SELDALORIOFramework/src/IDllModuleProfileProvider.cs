@@ -1,0 +1,21 @@
+using SELDALOR.IOFramework;
+using SELDALOR.MSP.ModuleProfileLoader.Base.Interface.XmlData;
+
+namespace SELDALOR.IOFramework
+{
+    /// <summary>
+    /// provides .Net Assembly Module Definition attribute
+    /// </summary>
+    public interface IDllModuleProfileProvider : IModuleProfileProvider
+    {
+        /// <summary>
+        /// assembly name
+        /// </summary>
+        string AssemblyFullName { get; }
+
+        /// <summary>
+        /// config page loader
+        /// </summary>
+        string ConfigPageMgrClassName { get; }
+    }
+}

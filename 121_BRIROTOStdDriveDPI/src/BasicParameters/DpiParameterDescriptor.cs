@@ -1,0 +1,65 @@
+using System;
+
+namespace BRIROTO.StdDrive.DPI.BasicParameters
+{
+    /// <summary>
+    /// Bit field as read from the device. Several fields span more than one bit and must be masked
+    /// and shifted, not tested as single flags.
+    /// </summary>
+    [Flags]
+    public enum DpiParameterDescriptor : uint
+    {
+        /// <summary>
+        /// Bits 0-2 hold the base data type, 0 to 7. Bits 16-18 extend it.
+        /// </summary>
+        DataTypeBit1            = 0x0001,   // Written first, Each bit within any (valid) pair
+        DataTypeBit2            = 0x0002,
+        DataTypeBit3            = 0x0004,
+        SignType                = 0x0008,   // 1 = signed  0 = unsigned data-type
+
+        Hidden                  = 0x0010,   // 1 = do not show on HIM
+        NotALinkSink            = 0x0020,   // 1 = parameter cannot accept datalink input
+        NotRecallable           = 0x0040,   // 1 = not a saved parameter, diagnostic only parameter.
+        Enum                    = 0x0080,   // 1 = Param uses enums, 0 = Param doesn't use enums
+
+        Writable                = 0x0100,   // 1 = Parameter can be changed by user
+        NotWritableWhenEnabled  = 0x0200,   // 1 = Not writable while enabled
+        Instance                = 0x0400,   // 1 = Param is a dynamic control/status instance (don't use upper bits)
+        UsesBitEnumMask         = 0x0800,   // 1 = Enum text also has bit weights for bitmask
+
+        /// <summary>
+        /// Bits 12-15 hold the decimal places, 0 to 15: (d &gt;&gt; 12) &amp; 0xF. For example
+        /// 0x2000 gives 2.
+        /// </summary>
+        DecimalPlaceBit0        = 0x1000,   // Decimal position indicator(14)
+        DecimalPlaceBit1        = 0x2000,
+        DecimalPlaceBit2        = 0x4000,
+        DecimalPlaceBit3        = 0x8000,
+
+        /// <summary>
+        /// The extended type bits 16-18 continue the type field. Bit 20 has no name in this enum.
+        /// </summary>
+        ExtendedDataTypeBit4    = 0x010000, // Extended data type (12)
+        ExtendedDataTypeBit5    = 0x020000,
+        ExtendedDataTypeBit6    = 0x040000,// Byte[3:1] in DPI.
+        ParameterExists         = 0x080000, // If true, the parameter exists.
+        FormulaLink             = 0x200000, // WORD[3:2]
+        /// <summary>
+        /// Access level spans bits 22-24, a value from 0 to 7.
+        /// </summary>
+        AccessLevelBit1         = 0x400000,
+
+        AccessLevelBit2         = 0x800000, // Access level indicates minimum access level required to read or write this parameter
+        AccessLevelBit3         = 0x1000000, // If it doesn't exist, it's standard access level.
+
+        WritableEnums           = 0x2000000,// Enums have WritableEnum descriptors, which has a mask of which items are writable
+
+        NotALinkSource          = 0x4000000,// Allowed to be an enum writable bit value
+        EnhancedBitEnum         = 0x8000000,// RSNetWorx uses WritableBitEnums field for R/W bits (read only, read/write)
+        EnhancedEnum       = 0x10000000,// Only valid if this param does have enums.
+
+        UsesDpiLimitsObject     = 0x20000000,// Uses DPI Limits object if true.
+        ExtendedDescriptor      = 0x40000000,// WORD[3:1] is valid if set
+        AlwaysUploadAndDownload = 0x80000000,// For the 753, this is only used for upload/download  
+    }
+}

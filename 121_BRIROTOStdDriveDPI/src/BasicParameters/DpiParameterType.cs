@@ -1,0 +1,19 @@
+namespace BRIROTO.StdDrive.DPI.BasicParameters
+{
+    /// <summary>
+    /// Numeric data type codes. Invalid (0) marks an unknown or unset type.
+    /// </summary>
+    public enum DpiParameterType
+    {
+        Invalid = 0,
+        Bool_8 = 1,
+        Bool_16 = 2,
+        Bool_32 = 3,
+        Byte = 4,
+        Int16 = 5,
+        Int32 = 6,
+        Char = 7,
+        Single = 8
+    }
+    
+}

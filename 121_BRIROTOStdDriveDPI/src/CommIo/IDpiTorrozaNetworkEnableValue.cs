@@ -1,0 +1,14 @@
+using BRIROTO.BasicObjects;
+using BRIROTO.StdDrive.DPI.Parameters;
+
+namespace BRIROTO.StdDrive.DPI.CommIo
+{
+    /// <summary>
+    /// One enable flag set, read and written as the same DpiTorrozaIoEnable type.
+    /// </summary>
+    public interface IDpiTorrozaNetworkEnableValue : IReadableValue<DpiTorrozaIoEnable>, IWritableValue<DpiTorrozaIoEnable>
+    {
+        IDpiTorrozaCommIoEnable Owner { get; }
+        IDpiParameterInstanceEnum Parameter { get; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace BRIROTO.StdDrive.DPI.Time
+{
+    /// <summary>
+    /// Clock status bits; synchronisation and low battery are reported independently.
+    /// </summary>
+    [FlagsAttribute]
+    public enum DpiClockStatusOptions
+    {
+        IsSynchronized = 0x0001, 
+        BatteryLow = 0x0002
+    }
+}

@@ -1,0 +1,13 @@
+namespace BRIROTO.StdDrive.DPI.Time
+{
+    /// <summary>
+    /// Timer kinds; the value 2 is left undefined.
+    /// </summary>
+    public enum DpiTimerType : ushort
+    {
+        ElapsedTime  = 0,
+        RealTimeClock = 1,
+        SystemTime = 3,
+        Unknown = 4
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
+using JALROTIX.CommonLibrary.Designtime.ComponentModel;
+using JALROTIX.PVcCommonLibrary;
+using JALROTIX.PVcCommonLibrary.Designtime;
+using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
+using JALROTIX.PVcCommonLibrary.VEObjLib;
+
+namespace JALROTIX.PanelDeviceLibrary.MetaObjects
+{
+    /// <summary>
+    /// Design time FreeForm meta object class.
+    /// </summary>
+    public class MOFreeForm : Line
+    {
+        #region private data members
+
+        /// <summary>
+        /// The name of the tag whose state will control graphics visibility.
+        /// </summary>
+        private string m_VisibilityTag = string.Empty;
+
+        #endregion
+
+        #region constructor
+
+        /// <summary>
+        /// Class constructor
+        /// </summary>
+        /// <param name="device">The hosting AXControl.</param>
+        public MOFreeForm(UserControl device)
+            : base(device)
+        {
+        }
+
+        #endregion
+
+        #region public properties
+
+        /// <summary>
+        /// Get or set the tag whose state will control VisibilityTag visibility.
+        /// </summary>
+        [RuntimeProperty(Name = "Visible..snk")]
+        [DisplayNameEx(typeof(PVcPanelDeviceLibStrRes), "VisibilityTag")]
+        [CategoryEx(typeof(PVcPanelDeviceLibStrRes), "Connections")]
+        [TypeConverter(typeof(TagConverter))]
+        public string VisibilityTag
+        {
+            // Starts as string.Empty rather than null.
+            get { return m_VisibilityTag; }
+            // The tag name gets no check. The free form inherits from Line, so it has line
+            // properties only and no fill properties.
+            set
+            {
+                //Only if the input parameter is differnt from 
+                //the corresponding variable, a raise event will be fired. 
+                if (!SetValue(ref m_VisibilityTag, value, "VisibilityTag"))
+                    throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);
+            }
+        }
+
+
+        #endregion
+
+        #region public methods
+
+        /// <summary>
+        /// Get the meta object component name.
+        /// </summary>
+        /// <returns>The meta object component name.</returns>
+        public override String GetComponentName()
+        {
+            // The component name comes from the string resources, not from the class name.
+            return PVcPanelDeviceLibStrRes.MOFreeForm;
+        }
+
+        #endregion
+    }
+}
