@@ -4,6 +4,8 @@ using System.Text;
 using SELDALOR.MSP.PackageToolBase;
 using SELDALOR.MSP.Globalization;
 using System.IO;
+using System.IO.Packaging;
+using System.Xml.Linq;
 using SELDALOR.Logger;
 
 namespace SELDALOR.MSP.PackageInstallMgr
@@ -20,6 +22,7 @@ namespace SELDALOR.MSP.PackageInstallMgr
 
         private const string MMSP_FILES = "*.mmsp";
         private const string MMSP_SUFFIX = ".mmsp";
+        private const string CONFIG_FILE_NAME = "PackagingConfig.xml";
 
         private string mmspPackageDir;
 
@@ -51,7 +54,7 @@ namespace SELDALOR.MSP.PackageInstallMgr
         {
             try
             {
-                string targetPath = Path.Combine(this.MMSPPackageDir, Path.GetFileName(pkgPath));
+                string targetPath = Path.Combine(this.MMSPPackageDir, this.GetBackupFileName(pkgPath));
                 // The package already lives in the backup folder, so copying it onto itself is
                 // skipped.
                 if (string.Equals(targetPath, pkgPath))
@@ -124,10 +127,9 @@ namespace SELDALOR.MSP.PackageInstallMgr
             strAppDataDirectory = registerSystem.GetLocalMachinekeyValue(SysRegistrySubKey, APP_DATAFOLDER);
             if (strAppDataDirectory == null)
             {
-                string.Format(string.Format(MSPPackageInstallMgr.ERROR_READ_REGISTERKEY_FAILED, APP_DATAFOLDER));
+                throw new MSPPackageException(string.Format(MSPPackageInstallMgr.ERROR_READ_REGISTERKEY_FAILED, APP_DATAFOLDER));
             }
 
-            // If the registry value is missing, a null reaches Path.Combine here.
             string mmspPackageDir = Path.Combine((string)strAppDataDirectory, MSP_Packages);
             if (!Directory.Exists(mmspPackageDir))
             {
@@ -143,6 +145,20 @@ namespace SELDALOR.MSP.PackageInstallMgr
             // Attributes is replaced outright, so the folder ends up with Hidden as its only
             // attribute.
             packageD.Attributes = FileAttributes.Hidden;
+        }
+
+        /// <summary>
+        /// The backup is named after the identity in the package's PackagingConfig.xml, the name
+        /// Remove looks for.
+        /// </summary>
+        private string GetBackupFileName(string pkgPath)
+        {
+            using (Package package = Package.Open(pkgPath, FileMode.Open, FileAccess.Read))
+            {
+                PackagePart part = package.GetPart(new Uri("/" + CONFIG_FILE_NAME, UriKind.Relative));
+                XElement identifier = XDocument.Load(part.GetStream()).Root.Element("Identifier");
+                return this.FormatPackageName((string)identifier.Element("Vendor"), (string)identifier.Element("PackageName"), (string)identifier.Element("Version"));
+            }
         }
 
         /// <summary>

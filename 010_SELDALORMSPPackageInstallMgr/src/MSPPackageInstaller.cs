@@ -374,9 +374,8 @@ namespace SELDALOR.MSP.PackageInstallMgr
             ShowProgressAction(MSPPackageInstallMgr.INFO_PROCESS_CLEAN_BACKUP_PACKAGE);
 
             GetPkgHelpInstaller().CleanBackup(TargetPackageDir, TargetPkgHelpInfoList);
-            // This call passes SrcPackageId, while the matching Restore call receives
-            // TargetPackageId.
-            GetUserManualInstaller().ClearBackupCopies(SrcPackageId);
+            // The backups were made under TargetPackageId, as the matching Restore call reads them.
+            GetUserManualInstaller().ClearBackupCopies(TargetPackageId);
             GetPkgFileMgr().CleanBackupPackage(TargetPackageId);
         }
 

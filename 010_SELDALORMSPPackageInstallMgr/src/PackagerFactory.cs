@@ -3,14 +3,14 @@ namespace SELDALOR.MSP.PackageInstallMgr
     public static class PackagerFactory
     {
         /// <summary>
-        /// Both are created once per process and shared by every caller.
+        /// The uninstaller is created once per process and shared; each install gets its own
+        /// installer, so no package inherits the state of the one before it.
         /// </summary>
-        private static IPackageInstaller installer = new MSPPackageInstaller();
         private static IPackageUninstaller uninstaller = new MSPPackageUninstaller();
 
         public static IPackageInstaller GetInstaller()
         {
-            return installer;
+            return new MSPPackageInstaller();
         }
 
         public static IPackageUninstaller GetUninstaller()

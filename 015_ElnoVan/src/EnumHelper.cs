@@ -13,7 +13,7 @@ namespace ElnoVan
 		/// Matches a member name while ignoring case; numeric text never matches, unlike
 		/// Enum.TryParse.
 		/// </summary>
-		public static bool TryParseValueEnum<T>(string valueToParse, out T theEnum)where T : struct
+		public static bool TryParseValueEnum<T>(this string valueToParse, out T theEnum)where T : struct
 		{
 			#region Loop all values...
 

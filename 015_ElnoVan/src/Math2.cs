@@ -338,14 +338,14 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHex( string s, out byte result )
+        public static bool TryParseHex( this string s, out byte result )
         {
             // HexNumber accepts no 0x prefix and no sign, but allows surrounding whitespace. Text
             // wider than the type fails.
             return byte.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
-        public static bool TryParseHex( string s, out sbyte result )
+        public static bool TryParseHex( this string s, out sbyte result )
         {
             // For signed types a full-width pattern parses as two's complement: "FF" gives -1,
             // matching ToHexString.
@@ -353,40 +353,40 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHex( string s, out ushort result )
+        public static bool TryParseHex( this string s, out ushort result )
         {
             return ushort.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
-        public static bool TryParseHex( string s, out short result )
+        public static bool TryParseHex( this string s, out short result )
         {
             return short.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
 
-        public static bool TryParseHex( string s, out uint result )
+        public static bool TryParseHex( this string s, out uint result )
         {
             return uint.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
-        public static bool TryParseHex( string s, out int result )
+        public static bool TryParseHex( this string s, out int result )
         {
             return int.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
 
-        public static bool TryParseHex( string s, out ulong result )
+        public static bool TryParseHex( this string s, out ulong result )
         {
             return ulong.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
-        public static bool TryParseHex( string s, out long result )
+        public static bool TryParseHex( this string s, out long result )
         {
             return long.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out result );
         }
 
 
-        public static bool TryParseHex( string s, out float result )
+        public static bool TryParseHex( this string s, out float result )
         {
             uint bits;
             if ( !uint.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out bits ) )
@@ -400,7 +400,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHex( string s, out double result )
+        public static bool TryParseHex( this string s, out double result )
         {
             ulong bits;
             if ( !ulong.TryParse( s, NumberStyles.HexNumber, Globalization.InvariantCulture, out bits ) )
@@ -574,7 +574,7 @@ namespace ElnoVan
         /// Empty entries are skipped, so "" and ",," give an empty list and true. If any item
         /// fails, the result is false and the list keeps the items parsed before it.
         /// </summary>
-        public static bool TryParseHexList( string s, out List<byte> values )
+        public static bool TryParseHexList( this string s, out List<byte> values )
         {
             values = new List<byte>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -589,7 +589,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHexList( string s, out List<sbyte> values )
+        public static bool TryParseHexList( this string s, out List<sbyte> values )
         {
             values = new List<sbyte>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -605,7 +605,7 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHexList( string s, out List<ushort> values )
+        public static bool TryParseHexList( this string s, out List<ushort> values )
         {
             values = new List<ushort>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -620,7 +620,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHexList( string s, out List<short> values )
+        public static bool TryParseHexList( this string s, out List<short> values )
         {
             values = new List<short>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -636,7 +636,7 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHexList( string s, out List<uint> values )
+        public static bool TryParseHexList( this string s, out List<uint> values )
         {
             values = new List<uint>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -651,7 +651,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHexList( string s, out List<int> values )
+        public static bool TryParseHexList( this string s, out List<int> values )
         {
             values = new List<int>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -667,7 +667,7 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHexList( string s, out List<ulong> values )
+        public static bool TryParseHexList( this string s, out List<ulong> values )
         {
             values = new List<ulong>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -682,7 +682,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHexList( string s, out List<long> values )
+        public static bool TryParseHexList( this string s, out List<long> values )
         {
             values = new List<long>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -698,7 +698,7 @@ namespace ElnoVan
         }
 
 
-        public static bool TryParseHexList( string s, out List<float> values )
+        public static bool TryParseHexList( this string s, out List<float> values )
         {
             values = new List<float>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )
@@ -713,7 +713,7 @@ namespace ElnoVan
             return true;
         }
 
-        public static bool TryParseHexList( string s, out List<double> values )
+        public static bool TryParseHexList( this string s, out List<double> values )
         {
             values = new List<double>();
             foreach ( string item in s.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries ) )

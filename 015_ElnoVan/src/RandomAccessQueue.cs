@@ -291,6 +291,23 @@ namespace ElnoVan
         }
 
         /// <summary>
+        /// Gets the index of the first item equal to the given one, or -1.
+        /// </summary>
+        public int IndexOf(T item)
+        {
+            EqualityComparer<T> comparer = EqualityComparer<T>.Default;
+            lock (m_lockObject)
+            {
+                for (int i = 0; i < m_count; i++)
+                {
+                    if (comparer.Equals(this[i], item))
+                        return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// Copies the items in the sequence to the given array.
         /// </summary>
         /// <param name="array">The array to copy to.</param>

@@ -6,8 +6,8 @@ namespace SELDALOR.MSP.PackageToolBase
     public class MSPRegisterSystem : IMSPRegisterSystem
     {
         /// <summary>
-        /// Returns null for blank arguments or a missing key. A missing value gives the default 0
-        /// as an int, which callers' "is string" checks reject. The opened key is not disposed.
+        /// Returns null for blank arguments, a missing key or a missing value. The opened key is not
+        /// disposed.
         /// </summary>
         public object GetLocalMachinekeyValue(string subKey, string keyName)
         {
@@ -22,7 +22,7 @@ namespace SELDALOR.MSP.PackageToolBase
                 return null;
             }
 
-            return key.GetValue(keyName, 0);
+            return key.GetValue(keyName);
         }
     }
 }

@@ -3,6 +3,22 @@ using System.Collections.Generic;
 
 namespace SELDALOR.MSP.UserManualInstallMgr
 {
+        #region IConfigurationFileParser interface
+        /// <summary>
+        /// interface for parsing user manual configure file.
+        /// </summary>
+        public interface IUserManualConfgFileParser
+        {
+                bool HasTitle(string title, string culture);
+
+                int GetNodeIndex(PackageUserManualFileInfoCollection manualInfo);
+
+                bool ConfigurationFileExist();
+
+                string ConfigFileName { get; }
+        }
+        #endregion
+
         #region IUserManualWriter
 
         /// <summary>
@@ -12,7 +28,7 @@ namespace SELDALOR.MSP.UserManualInstallMgr
         {
                 /// <summary>
                 /// Adds one manual with all its language entries as the last catalog entry; returns
-                /// false on load failure, a null collection or an Unknown type.
+                /// false on load failure, a null collection or an Invalid type.
                 /// </summary>
                 bool AppendNewManual(PackageUserManualFileInfoCollection newUserManual, ModuleType type);
 

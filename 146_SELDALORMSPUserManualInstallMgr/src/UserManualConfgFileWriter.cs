@@ -37,10 +37,10 @@ namespace SELDALOR.MSP.UserManualInstallMgr
             if (!this.LoadConfigFile())
             {
                 // The file is loaded before the arguments are checked, so a load failure is
-                // reported even for a null collection or an Unknown type.
+                // reported even for a null collection or an Invalid type.
                 return false;
             }
-            if (newUserManual == null || type == ModuleType.Unknown)
+            if (newUserManual == null || type == ModuleType.Invalid)
             {
                 return false;
             }

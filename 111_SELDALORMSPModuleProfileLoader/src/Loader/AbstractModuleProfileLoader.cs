@@ -5,7 +5,6 @@ using SELDALOR.MSP.ModuleProfileLoader.Parser;
 using System;
 using SELDALOR.Logger;
 using SELDALOR.MSP.ModuleProfileLoader.Base;
-using SELDALOR.MSP.ModuleProfileLoader.LeftoverDependencies;
 
 namespace SELDALOR.MSP.ModuleProfileLoader.Loader
 {
