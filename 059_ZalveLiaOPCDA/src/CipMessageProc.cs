@@ -338,7 +338,8 @@ namespace ZalveLia.OPC.DA
     IsaStorageCleanup                      =  73,
     IsaUseSecondaryIP                      =  74,
 
-    IsaWriteRedundancy                     =  75
+    IsaWriteRedundancy                     =  75,
+    IsaConnect                             =  76
   }
   
   /// <summary>
@@ -375,7 +376,8 @@ namespace ZalveLia.OPC.DA
     Single    = 00, //IEC
     Array     = 01, //IXL
     Structure = 02, //IXL
-    NotDefined= 03
+    NotDefined= 03,
+    Basic     = Single
   }
 
   public struct ArrayRange
@@ -425,7 +427,17 @@ namespace ZalveLia.OPC.DA
     IsaUlint      =  13,     /* 8 bytes */
     IsaDate       =  14,     /* 8 bytes */
     IsaLreal      =  15,     /* 8 bytes */
-    IsaLword      =  16      /* 8 bytes */
+    IsaLword      =  16,     /* 8 bytes */
+    // names of the newer code for the same types
+    IsaNone            = IsaUnknown,
+    BOOL               = IsaBool,
+    ISA_BOOLEAN_SIMPLE = IsaBool,
+    DINT               = IsaDint,
+    INT                = IsaInt,
+    ISA_FLOAT32_SIMPLE = IsaReal,
+    ISA_UINT32_SIMPLE  = IsaUdint,
+    DIRTY16            = IsaUint,    /* 16-bit dirty pointer */
+    DIRTY32            = IsaUdint    /* 32-bit dirty pointer */
   }
 
   enum IsaSfcBreakpointType : byte
@@ -584,7 +596,8 @@ namespace ZalveLia.OPC.DA
     /// </summary>
     KILLED        = 0,
     RUNNING       = 1,
-    IDLE          = 2
+    IDLE          = 2,
+    STOPPED_BY_REQUEST = 3
   }
 
   /// <summary>
@@ -679,7 +692,15 @@ namespace ZalveLia.OPC.DA
     /// <summary>
     /// Len is used only by string variables.
     /// </summary>
-    Len=9 // for string only.
+    Len=9, // for string only.
+    // names used by the loader for the same field positions
+    POUNb = POUReference,
+    IsaVarVa = VariableAdress,
+    IxlVarType = Type,
+    MemoryRegion = Memory,
+    Line = Access,
+    PageNb = Bind,
+    IsaVarSize = Len
   }
   
   public enum IsaProTypeField
@@ -692,7 +713,10 @@ namespace ZalveLia.OPC.DA
     Type=2,
     ArrayNbElements=3,
     ArrayIXLType=4,
-    ArrayNbDimension=5
+    ArrayNbDimension=5,
+    IsaSize = Size,
+    IsaVariableIXLSimpleType = Type,
+    IsaArrayData = ArrayNbElements
   }
 
   public enum IsaProFieldOfComplex
@@ -702,6 +726,9 @@ namespace ZalveLia.OPC.DA
     /// </summary>
     TypeRef=0,
     Offset=1,
-    StringSize=2
+    StringSize=2,
+    IndexProType = TypeRef,
+    VAOffset = Offset,
+    FieldStringSize = StringSize
   }
 }

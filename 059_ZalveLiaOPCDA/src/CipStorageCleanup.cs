@@ -9,7 +9,7 @@ namespace ZalveLia.OPC.DA
   /// Storage cleanup request. It is a fire-and-forget message, since ReadBodyFromNet reads nothing
   /// back.
   /// </summary>
-  class CipStorageCleanup : EtcpMessageProc
+  class CipStorageCleanup : CipMessageProc
   {
     private const byte ISA_RQ_CMG_CLEANUP  = 90;
     private byte reservedByte;

@@ -189,7 +189,7 @@ namespace ZalveLia.OPC.DA
         System.Diagnostics.Process thisProc = System.Diagnostics.Process.GetCurrentProcess();
         string exePath = thisProc.MainModule.FileName;
         // Strips the file name, leaving the executable's directory without a trailing backslash.
-        exePath = exePath.Remove(exePath.LastIndexOf('\\'));
+        exePath = exePath.Remove(exePath.LastIndexOfAny(new char[] { '\\', System.IO.Path.DirectorySeparatorChar }));
         string iniFile = exePath + @"\Registry.ini";
         System.IO.FileInfo fileReg = new System.IO.FileInfo(iniFile);
         if (fileReg.Exists)
@@ -219,7 +219,7 @@ namespace ZalveLia.OPC.DA
         }
 
         // Initialize the server logger settings
-        IsaOpcServer.InitializeLogger();
+        IsaOpcServer.InitializeLogger(subKeyString);
 
         try
         {

@@ -3908,6 +3908,7 @@ namespace ZalveLia.OPC.DA
                 connectionStr += ";Persist Security Info=False;Jet OLEDB:Database Password=";
                 connectionStr += mdb_password_string;
 
+                if (Type.GetType("Mono.Runtime") != null) throw new PlatformNotSupportedException("No Jet OLE DB provider on Mono"); // its OleDbConnection throws even when finalized
                 OleDbConnection oleDBConnect = new OleDbConnection(connectionStr);
                 // The config name is passed as a positional parameter. OLE DB binds '?'
                 // placeholders by position, not by the "@name" label.
@@ -3973,6 +3974,7 @@ namespace ZalveLia.OPC.DA
                 connectionStr += ";Persist Security Info=False;Jet OLEDB:Database Password=";
                 connectionStr += mdb_password_string;
 
+                if (Type.GetType("Mono.Runtime") != null) throw new PlatformNotSupportedException("No Jet OLE DB provider on Mono"); // its OleDbConnection throws even when finalized
                 OleDbConnection oleDBConnect = new OleDbConnection(connectionStr);
                 {
                     string odbCommand = "SELECT Target.ByteOrder FROM Target WHERE Target.Name = ?";
@@ -4037,6 +4039,7 @@ namespace ZalveLia.OPC.DA
                 connectionStr += ";Persist Security Info=False;Jet OLEDB:Database Password=";
                 connectionStr += mdb_password_string;
 
+                if (Type.GetType("Mono.Runtime") != null) throw new PlatformNotSupportedException("No Jet OLE DB provider on Mono"); // its OleDbConnection throws even when finalized
                 OleDbConnection oleDBConnect = new OleDbConnection(connectionStr);
                 {
 					string odbCommand = "SELECT Target.Model FROM Target WHERE Target.Name = ?";
@@ -4101,6 +4104,7 @@ namespace ZalveLia.OPC.DA
                 connectionStr += ";Persist Security Info=False;Jet OLEDB:Database Password=";
                 connectionStr += mdb_password_string;
 
+                if (Type.GetType("Mono.Runtime") != null) throw new PlatformNotSupportedException("No Jet OLE DB provider on Mono"); // its OleDbConnection throws even when finalized
                 OleDbConnection oleDBConnect = new OleDbConnection(connectionStr);
                 {
 					// The numbers 3 and 5 are codes of the project database that select system

@@ -4,7 +4,6 @@ using System.Collections;
 using log4net;
 using log4net.Config;
 using Softing.OPCToolbox;
-using Softing.OPCToolbox.Client;
 using ZalveLia.OPC.Globalization;
 
 namespace ZalveLia.OPC.DA
@@ -76,6 +75,8 @@ namespace ZalveLia.OPC.DA
             this.lockExpirationTime = new TimeSpan(0, 0, 0, 0, 100);
 
             this.myReadRequestCache = new ReadRequestCache();
+
+            systemVariableCache = myReadRequestCache;
 
             this.myCommThread = new IsaComCipResThread(resName, resNum, this.myOutReadRequestQueue, inputListOfOthersRequest, this.myReadRequestCache, this.clientCycleTime, rdcc, targetIsBigEndian, this.myCmgThread, theParams);
             // The comm thread is attached to the shared list before registration, so that shutdown

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using TBN35;
 using System.Threading;
 
 namespace ZalveLia.OPC.DA

@@ -1,7 +1,6 @@
 using Softing.OPCToolbox.Server;
 using System;
 using Softing.OPCToolbox;
-using Softing.OPCToolbox.OPC;
 
 namespace ZalveLia.OPC.DA
 {
@@ -675,7 +674,7 @@ namespace ZalveLia.OPC.DA
 
                             // The argument 2 is passed to the hot restart check unchanged, and the
                             // check is only sent after the resource has been put into frozen mode.
-                            if (hotCheck.SendHotRestartCheck(myRsiStream, netRd, (ushort)2, resourceNumber, sysChan) == false)
+                            if (hotCheck.SendHotRestartCheck(myRsiStream, netRd, (byte)2, resourceNumber, sysChan) == false)
                             {
                                 commError = true;
                                 Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +

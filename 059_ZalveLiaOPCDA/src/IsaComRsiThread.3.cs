@@ -1,6 +1,5 @@
 using System;
 using Softing.OPCToolbox;
-using Softing.OPCToolbox.Client;
 using OPCToolbox = Softing.OPCToolbox;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using ZalveLia.OPCCE.Internals;
 using System.Collections;
 using System.IO;
 using Softing.OPCToolbox;

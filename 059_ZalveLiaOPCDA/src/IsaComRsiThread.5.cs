@@ -6,14 +6,9 @@ using System.Net.Sockets;
 using System.IO;
 
 using Softing.OPCToolbox;
-using Softing.OPCToolbox.Client;
-using Softing.OPCToolbox.OTB;
-using Softing.OPCToolbox.OTB.DA;
-using Softing.OPCToolbox.OTB.Classic;
 
 using log4net;
 
-using ZalveLia.ALLEVOServer.Globalization;
 
 namespace ZalveLia.OPC.DA
 {

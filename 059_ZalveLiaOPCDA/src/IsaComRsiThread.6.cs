@@ -4,7 +4,6 @@ using System.IO.Ports;
 using System.IO;
 using System.Net.Sockets;
 using System.Collections;
-using ZalveLia.AddressSpace;
 using Softing.OPCToolbox;
 using ZalveLia.OPC.DA;
 using ZalveLiaDaAddressSpaceElement = ZalveLia.OPC.DA.ZalveLiaDaAddressSpaceElement;

@@ -14,9 +14,6 @@ using System.Diagnostics;
 using log4net;
 
 using Softing.OPCToolbox;
-using Zalvelia.Utility;
-using ZalveLia.RAIXLExecutableInfo;
-using ZalveLia.OPC.CommonResource;
 #endregion
 
 namespace ZalveLia.OPC.DA

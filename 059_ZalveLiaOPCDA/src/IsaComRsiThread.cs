@@ -4,10 +4,8 @@ using System.Net.Sockets;
 using System.Diagnostics;
 
 using Softing.OPCToolbox;
-using Softing.OPCToolbox.OPCTypes;
 using System.IO.Ports;
 using System.Windows.Forms;
-using ZalveLia.ALLEVO;
 using System.Runtime.InteropServices;
 using System.Text;
 

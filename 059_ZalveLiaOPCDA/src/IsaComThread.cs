@@ -46,6 +46,53 @@ namespace ZalveLia.OPC.DA
         protected const uint ISA_RDCC_NEW_DATA_TYPES = 10; // v5.3 -> OPC UA Data Access
         protected const uint ISA_RDCC_SFC_CHILD_GSTART = 11; // v5.4 -> Extended GSTART-GRST (AdHoc)
 
+        protected const long TICKS_PER_MILLI_SECOND = TimeSpan.TicksPerMillisecond;
+        protected const byte EtcpAnswerCode = EtcpMessageProc.EtcpAnswerCode;
+
+        /// <summary>
+        /// The read cache of a read manager, where the answers of the system variables it reads are kept.
+        /// </summary>
+        protected ReadRequestCache systemVariableCache;
+
+        /// <summary>
+        /// The custom CIP driver of the thread.
+        /// </summary>
+        protected IDeviceConnect IDeviceConnect = new IDeviceConnect();
+
+        /// <summary>
+        /// Gives the last value read of the system variable at VA, converted to the caller's type; false while no good
+        /// value has been read.
+        /// </summary>
+        protected bool AskSystemVariableValue<T>(uint va, ref T value, ref Softing.OPCToolbox.EnumQuality quality)
+        {
+            return TakeSystemVariable(systemVariableCache == null ? null : systemVariableCache[va], ref value, ref quality);
+        }
+
+        /// <summary>
+        /// The same for a dual-key cache (resource, VA).
+        /// </summary>
+        protected bool AskSystemVariableValue<T>(ushort resNumber, uint va, ref T value, ref Softing.OPCToolbox.EnumQuality quality)
+        {
+            string key = resNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                va.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return TakeSystemVariable(systemVariableCache == null ? null : systemVariableCache[key], ref value, ref quality);
+        }
+
+        private static bool TakeSystemVariable<T>(ReadWriteRequest answer, ref T value, ref Softing.OPCToolbox.EnumQuality quality)
+        {
+            if (answer == null || answer.Value == null)
+            {
+                return false;
+            }
+            quality = answer.Quality;
+            if ((answer.Quality & Softing.OPCToolbox.EnumQuality.GOOD) != Softing.OPCToolbox.EnumQuality.GOOD)
+            {
+                return false;
+            }
+            value = (T)Convert.ChangeType(answer.Value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            return true;
+        }
+
         #region "Constructor + initialize"
         protected IsaComThread()
         {

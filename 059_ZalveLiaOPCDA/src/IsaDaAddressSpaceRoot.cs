@@ -220,9 +220,9 @@ namespace ZalveLia.OPC.DA
               newElement.IsaVarVaOffsetIndirect = element.IsaVarVaOffsetIndirect;
               newElement.IsaBlockVa = element.IsaBlockVa;
 
-              newElement.ItemId = anElementID.Substring (anElementID.LastIndexOf (".") + 1);
+              newElement.Name = anElementID.Substring (anElementID.LastIndexOf (".") + 1);
 
-              newElement.Name = anElementID;
+              newElement.ItemId = anElementID;
               // Cached under the copy's UserData so later queries find it directly.
               m_elements.Add (newElement.UserData, newElement);
             }

@@ -94,6 +94,8 @@ namespace ZalveLia.OPC.DA
 
       myReadRequestCache = new ReadRequestCache();
 
+      systemVariableCache = myReadRequestCache;
+
       myCommThread
             = new IsaComResThread(resName, resNum, myOutReadRequestQueue,
                                   inputListOfOthersRequest, myReadRequestCache,

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using TBN35;
 
 namespace ZalveLia.OPC.DA
 {

@@ -29,6 +29,14 @@ namespace ZalveLia.OPC.DA
             IsaTransactionType = EtcpRequestCode.IsaNoRequest;
         }
 
+        /// <summary>
+        /// The element of the request as the ZalveLia element it always is.
+        /// </summary>
+        public new ZalveLiaDaAddressSpaceElement AddressSpaceElement
+        {
+            get { return (ZalveLiaDaAddressSpaceElement)base.AddressSpaceElement; }
+        }
+
         internal virtual EtcpRequestCode IsaTransactionType
         {
             get;

@@ -99,6 +99,7 @@ namespace ZalveLia.OPC.DA
 				
 			// create cache
 			myReadRequestCache= new ReadRequestCache();
+			systemVariableCache = myReadRequestCache;
 			
 			// cycle time initial value is 100 ms 
 			resourceInProject= resInProject;

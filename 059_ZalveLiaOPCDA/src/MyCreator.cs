@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using Softing.OPCToolbox;
 using Softing.OPCToolbox.Server;
 using System.Diagnostics;
-using GALVETO;
-using A11.RA.GALVETO.CIP;
-using A11.RA.GALVETO.ETCP;
 
 namespace ZalveLia.OPC.DA
 {
@@ -473,7 +470,7 @@ namespace ZalveLia.OPC.DA
 						if(ReadVarQueueItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
 							Form1.OPCLog.Error("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " not cleaned before exiting");
-							((IsaComIxdThread)TheRSIResManagerThreadList[CloseThreadIndex]).KillThread();
+							((IsaComThread)TheRSIResManagerThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{

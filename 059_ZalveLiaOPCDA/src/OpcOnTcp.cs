@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.IO.Ports;
 using System.IO;
 using System.Net.Sockets;
-using SELDALOR.PipeClient;
 using System.Threading;
 using log4net;
 using ZalveLia.OPC.Globalization;

@@ -14,6 +14,7 @@ namespace ZalveLia.OPC.DA
         public const byte RSI_HEADER_SIZE_WO_CHECKSUM = 14;
         public const byte RSI_HEADER_SIZE = 16;
         public const byte RSI_HEADER_CHECKSUM_SIZE = 2;
+        public const uint BITSIZE = RSI_HEADER_SIZE;
 
         private const byte ISA_RC_SUCCESS = 10;
         private const byte ISA_RC_SYSRE = 137;
