@@ -69,7 +69,7 @@ namespace BRIROTO.StdDrive.DSI
         /// Faults are keyed by fault number, so two faults with the same number cannot coexist in
         /// this view.
         /// </summary>
-        ReadOnlyDictionary<ushort, IDsiFault> Faults { get; }
+        ElnoVan.ReadOnlyDictionary<ushort, IDsiFault> Faults { get; }
 
         IDsiFaultService FaultService { get; }
     }
@@ -332,7 +332,7 @@ namespace BRIROTO.StdDrive.DSI
 
         IDsiDownloadNode DownloadNode { get; }
 
-        ReadOnlyDictionary<byte, Module> Ports { get; }
+        ElnoVan.ReadOnlyDictionary<byte, Module> Ports { get; }
 
         event EventHandler<PortsChanged> PortsChanged;
 
@@ -413,7 +413,7 @@ namespace BRIROTO.StdDrive.DSI
 
     public interface IDsiParameterEnumItem : IDsiParameterItem
     {
-        ReadOnlyDictionary<byte, String> EnumValues { get; }
+        ElnoVan.ReadOnlyDictionary<byte, String> EnumValues { get; }
         ReadOnlyCollection<KeyValuePair<byte, String>> EnumList { get; }
     }
 

@@ -11,7 +11,7 @@ namespace BRIROTO.StdDrive.DSI
   using DataModel.Storage;
   using DataModel.UseComm;
   using DataModel.V1Files;
-  using Utilities;
+  using ElnoVan;
 
   #endregion
 

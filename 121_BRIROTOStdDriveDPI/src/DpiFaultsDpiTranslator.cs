@@ -301,20 +301,20 @@ namespace BRIROTO.StdDrive.DPI
 
             // Exactly 16 bytes are decoded; GetString does not trim, so any padding bytes stay in
             // FaultText.
-            responseData.FaultText = Utilities.OtherEncoding.WestEurope.GetString( response.ResponseData, index + 4, 16 );
+            responseData.FaultText = ElnoVan.OtherEncoding.WestEurope.GetString( response.ResponseData, index + 4, 16 );
             responseData.FaultTimeStamp = DpiTime.InterpretTimeStamp( response.ResponseData, index + 20 );
 
             index += 32;
 
             // is there fault data to follow?
             bool onlyFirstInstance = ( response.UserToken as TranslatorToken ).SupportsOnlyFirstInstance;
-            Utilities.ReadOnlyDictionary<ushort, DpiParameterDescriptor> dataList = ( response.UserToken as TranslatorToken ).DataList;
+            ElnoVan.ReadOnlyDictionary<ushort, DpiParameterDescriptor> dataList = ( response.UserToken as TranslatorToken ).DataList;
             SortedList<ushort, DpiParameterData> responseDataList = new SortedList<ushort, DpiParameterData>();
             // When only the first instance carries parameter data, later instances return an empty
             // FaultData and no bytes past the header are read.
             if( onlyFirstInstance && ( responseData.FaultInstance > 1 ) )
             {
-                responseData.FaultData = new Utilities.ReadOnlySortedList<ushort, DpiParameterData>( responseDataList );
+                responseData.FaultData = new ElnoVan.ReadOnlySortedList<ushort, DpiParameterData>( responseDataList );
                 return new ResponseMessage<DpiFaultReadFullAllInfo>( userToken, responseData, response.ReceiveTimeStamp );
             }
             // With no data list, FaultData is an empty list.
@@ -336,7 +336,7 @@ namespace BRIROTO.StdDrive.DPI
                 }
             }
 
-            responseData.FaultData = new Utilities.ReadOnlySortedList<ushort, DpiParameterData>( responseDataList );
+            responseData.FaultData = new ElnoVan.ReadOnlySortedList<ushort, DpiParameterData>( responseDataList );
             return new ResponseMessage<DpiFaultReadFullAllInfo>( userToken, responseData, response.ReceiveTimeStamp );
         }
 

@@ -9,6 +9,7 @@ using BRIROTO.BasicObjects;
 using BRIROTO.DataModel;
 using BRIROTO.GUI.Utilities;
 using ElnoVan;
+using Timer = System.Windows.Forms.Timer;
 
 namespace BRIROTO.GUI.ParameterList {
 	public class BasicParameterDataGridView : DataGridView {

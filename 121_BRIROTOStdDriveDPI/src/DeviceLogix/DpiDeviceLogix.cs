@@ -530,7 +530,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
       /// <summary>
       /// Notifies the Editor when it's being turned off or on
       /// </summary>
-      private Utilities.WeakEvent<DeviceLogixOpenEventArgs> m_editorOpenEvent = new Utilities.WeakEvent<DeviceLogixOpenEventArgs>();
+      private ElnoVan.WeakEvent<DeviceLogixOpenEventArgs> m_editorOpenEvent = new ElnoVan.WeakEvent<DeviceLogixOpenEventArgs>();
       public event EventHandler<DeviceLogixOpenEventArgs> EditorOpenChanged
       {
          [DebuggerStepThrough]

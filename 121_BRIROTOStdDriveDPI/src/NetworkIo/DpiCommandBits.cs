@@ -144,7 +144,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         /// <param name="callback">a callback which will be run when the write is completed</param>
         public void BeginWriteLastWritten(MessagePriority priority, object userToken, Response callback)
         {
-            m_cmdRef.BeginWriteLastWritten(priority, new Utilities.ValuePair<object, Response>(userToken, callback), WriteLastWrittenHandler);
+            m_cmdRef.BeginWriteLastWritten(priority, new ElnoVan.ValuePair<object, Response>(userToken, callback), WriteLastWrittenHandler);
         }
 
         private void WriteLastWrittenHandler(ResponseMessage response)
@@ -153,7 +153,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             ResponseMessage<KindredData<CommandReference>> cmdRefResponse = (ResponseMessage<KindredData<CommandReference>>)response;
             // This cast relies on BeginWriteLastWritten passing a ValuePair of user token and
             // callback.
-            Utilities.ValuePair<object, Response> uData = (Utilities.ValuePair<object, Response>)response.UserToken;
+            ElnoVan.ValuePair<object, Response> uData = (ElnoVan.ValuePair<object, Response>)response.UserToken;
             KindredData<uint> data = GetFullData(cmdRefResponse.ResponseData.Value_Data.Command.Value, cmdRefResponse.ReceiveTimeStamp);
             uData.Value2.Invoke(new ResponseMessage<KindredData<uint>>(uData.Value1, cmdRefResponse.ResultInfo, data, cmdRefResponse.ReceiveTimeStamp));
         }
@@ -181,7 +181,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             // the full value. For example, 0x00010005 shows the bits of 5 but keeps 65541 as its
             // number.
             return new KindredData<uint>(timestamp, command, 
-                (m_owner.IsSI ?  Utilities.Math2.ToBitString(command) : Utilities.Math2.ToBitString((ushort)command)),
+                (m_owner.IsSI ?  ElnoVan.Math2.ToBitString(command) : ElnoVan.Math2.ToBitString((ushort)command)),
                 (double)command, (decimal)command);
         }
     }

@@ -29,7 +29,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
             // The timer starts stopped. It holds only a weak reference to this object, so it does
             // not keep the control object alive.
-            m_timer = new Utilities.Timer(
+            m_timer = new ElnoVan.Timer(
                 new EventHandler<TimerEventArgs>(TimerCallback),
                 new WeakReference(this),
                 ThreadInvoker.InfiniteTimeout,

@@ -93,7 +93,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                 {
                     Port = port,
                     OriginalPort =  port,
-                    ID = new Utilities.ValuePair<DpiId,DpiSiId>(deviceDef.DpiId, deviceDef.DpiSiId),
+                    ID = new ElnoVan.ValuePair<DpiId,DpiSiId>(deviceDef.DpiId, deviceDef.DpiSiId),
                     CopyDataFromOriginal = true,
                     Description =  description,
                     OwnerPort = -1,
@@ -429,7 +429,7 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// </summary>
         public override int GetHashCode()
         {
-            return Utilities.IntHashAlgorithm.GetHashCode(new object[] { Status, Feedback });
+            return ElnoVan.IntHashAlgorithm.GetHashCode(new object[] { Status, Feedback });
         }
         public override bool Equals(object obj)
         {

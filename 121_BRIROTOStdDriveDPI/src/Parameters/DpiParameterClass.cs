@@ -63,7 +63,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             this.Parameters = new ReadOnlySortedList<ushort, IDpiParameterInstance>(this.m_Parameters);
             this.m_Parameters2RO = new ReadOnlySortedList<ushort, IDpiBasicParameterItem>(this.m_Parameters2);
             this.m_UploadLinks = new DpiUploadLinksValue(this);
-            this.ParameterLinks = new ReadOnlyDictionary<ushort, ReadOnlyCollection<ushort>>(this.m_ParameterLinks2);
+            this.ParameterLinks = new ElnoVan.ReadOnlyDictionary<ushort, ReadOnlyCollection<ushort>>(this.m_ParameterLinks2);
             this.m_password = new DpiWriteProtectPasswordValue(this);
         }
 
@@ -360,7 +360,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 Dictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>> parametersForParRef = new Dictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>>();
                 // The read-only wrapper is created over the dictionary before it is filled; it
                 // views the same dictionary, so the entries added below are visible through it.
-                this.ParametersForParInstance = new ReadOnlyDictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>>(parametersForParRef);
+                this.ParametersForParInstance = new ElnoVan.ReadOnlyDictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>>(parametersForParRef);
 
                 foreach (KeyValuePair<ushort, SortedList<ushort, DpiParRefUse>> use in parameterUses)
                 {
@@ -417,7 +417,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             {
                 m_updates = new DirectUpdate();
                 m_updates.CallbackData = BRIROTO.DataModel.CallbackData.CheckIfCallbackIsNull;
-                m_updates.Update += new EventHandler<Utilities.EventArgs<DirectUpdateInfo>>(Rating_Update);
+                m_updates.Update += new EventHandler<ElnoVan.EventArgs<DirectUpdateInfo>>(Rating_Update);
                 m_updates.Items.Add(m_ratingTable.RatingCode);
                 m_updates.Items.Add(m_ratingTable.ActiveRatingOptions);
                 UpdateForRating(false, DateTime.MinValue);
@@ -592,7 +592,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
             // Always set, even when empty, so SaveDefinitionData can enumerate IndirectLists
             // without a null check.
-            this.IndirectLists = new ReadOnlyDictionary<DpiIndirectTypeSpecificInstances, ReadOnlyCollection<ushort>>(lists);
+            this.IndirectLists = new ElnoVan.ReadOnlyDictionary<DpiIndirectTypeSpecificInstances, ReadOnlyCollection<ushort>>(lists);
 
             return ResultInfo.GetSuccessResult();
         }
@@ -846,7 +846,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             get { return IsVirtualDevice || this.m_hasIndirects; }
         }
 
-        public ReadOnlyDictionary<DpiIndirectTypeSpecificInstances, ReadOnlyCollection<ushort>> IndirectLists { get; private set; }
+        public ElnoVan.ReadOnlyDictionary<DpiIndirectTypeSpecificInstances, ReadOnlyCollection<ushort>> IndirectLists { get; private set; }
 
         public string DisabledText { get; private set; }
 
@@ -860,8 +860,8 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
         public IDpiUploadLinksValue UploadLinks { get { return m_UploadLinks; } }
 
-        public ReadOnlyDictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>> ParametersForParInstance { get; private set; }
-        public ReadOnlyDictionary<ushort, ReadOnlyCollection<ushort>> ParameterLinks { get; private set; }
+        public ElnoVan.ReadOnlyDictionary<ushort, ReadOnlySortedList<ushort, DpiParRefUse>> ParametersForParInstance { get; private set; }
+        public ElnoVan.ReadOnlyDictionary<ushort, ReadOnlyCollection<ushort>> ParameterLinks { get; private set; }
 
         internal IDpiDiagnosticClass m_Diagnostics;
 
@@ -1763,7 +1763,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
         }
 
-        private void Rating_Update(object sender, Utilities.EventArgs<DirectUpdateInfo> e)
+        private void Rating_Update(object sender, ElnoVan.EventArgs<DirectUpdateInfo> e)
         {
             UpdateForRating(false, System.DateTime.UtcNow);
         }

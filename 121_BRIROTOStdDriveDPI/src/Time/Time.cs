@@ -136,7 +136,7 @@ namespace BRIROTO.StdDrive.DPI.Time
         /// </summary>
         public override int GetHashCode()
         {
-            return Utilities.IntHashAlgorithm.GetHashCode(
+            return ElnoVan.IntHashAlgorithm.GetHashCode(
                 this.StandardBias,
                 this.StandardDayOfWeek,
                 this.StandardHour,

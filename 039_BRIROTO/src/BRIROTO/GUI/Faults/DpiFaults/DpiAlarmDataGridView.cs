@@ -16,6 +16,7 @@ using BRIROTO.StdDrive.DPI.Time;
 using BRIROTO.GUI.InfoControls.DpiInfoControls;
 
 using ElnoVan;
+using Timer = System.Windows.Forms.Timer;
 
 namespace BRIROTO.GUI.Faults.DpiFaults
 {
