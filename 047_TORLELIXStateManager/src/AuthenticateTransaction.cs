@@ -5,7 +5,6 @@ using System.Reflection;
 using TORLELIX.Vsx.Globalization;
 using TORLELIX.CommonDialog;
 using TORLELIX.ModelInterface.Comms;
-using TORLELIX.ModelInterface.FileObject;
 using TORLELIX.Logger;
 using TORLELIX.ServicesProvider;
 using TORLELIX.CommonDialog.PasswordDialogs;

@@ -6,6 +6,7 @@ using System.Windows;
 using TORLELIX.CommonDialog;
 using TORLELIX.Logger;
 using TORLELIX.ModelInterface;
+using SELDALOR.TransactionManager;
 using TORLELIX.ModelInterface.Comms;
 using TORLELIX.ModelInterface.Common;
 using TORLELIX.ServicesProvider;

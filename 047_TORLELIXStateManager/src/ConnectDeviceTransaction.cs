@@ -81,6 +81,8 @@ namespace TORLELIX.StateManager
             if (Manager.Session.ConnectToDevice())
             {
                 Succeeded = Manager.ChangeState();
+                // The connected state goes on with the identity check.
+                Manager.ChangeOperation(StateMachineVerbs.Step);
             }
         }
 

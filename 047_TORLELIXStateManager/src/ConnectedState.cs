@@ -1,3 +1,4 @@
+using SELDALOR.TransactionManager;
 using TORLELIX.ModelInterface.Comms;
 
 namespace TORLELIX.StateManager

@@ -1,6 +1,7 @@
 using System.Windows;
 using TORLELIX.Logger;
 using TORLELIX.Vsx.Globalization;
+using SELDALOR.TransactionManager;
 using TORLELIX.ModelInterface.Comms;
 
 namespace TORLELIX.StateManager

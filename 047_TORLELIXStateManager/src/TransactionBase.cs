@@ -3,6 +3,7 @@ using System.Reflection;
 using TORLELIX.Logger;
 using TORLELIX.Vsx.Globalization;
 using TORLELIX.CommonDialog;
+using SELDALOR.TransactionManager;
 using TORLELIX.ModelInterface.Comms;
 
 namespace TORLELIX.StateManager

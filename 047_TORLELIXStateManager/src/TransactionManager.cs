@@ -1,5 +1,6 @@
 using System.Reflection;
 using TORLELIX.Logger;
+using SELDALOR.TransactionManager;
 using TORLELIX.ModelInterface.Comms;
 
 namespace TORLELIX.StateManager

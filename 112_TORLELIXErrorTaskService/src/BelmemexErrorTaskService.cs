@@ -75,11 +75,11 @@ namespace TORLELIX.ErrorTaskService
           }
           else
           {
-              var tasks = new List<Microsoft.VisualStudio.Shell.Task>();
+              var tasks = new List<Microsoft.VisualStudio.Shell.TaskListItem>();
 
               foreach (var item in ErrorTaskProvider.Tasks)
               {
-                  var task = item as Microsoft.VisualStudio.Shell.Task;
+                  var task = item as Microsoft.VisualStudio.Shell.TaskListItem;
 
                   if (task == null)
                   {

@@ -58,6 +58,13 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// Added last so the values of the earlier members stay unchanged.
         /// </summary>
-        OneNO
+        OneNO,
+
+        // Names of the muting override inputs: one input or a pair.
+        OneInput = OneNC,
+        SingleInput = OneNC,
+        MomentarySingleDC = OneNC,
+        DoubleInput = TwoNC,
+        PairedDC = TwoNC
     }
 }

@@ -13,6 +13,9 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// Indicates automatic.
         /// </summary>
-        Automatic
+        Automatic,
+        ManualReset = Manual,
+        AutoReset = Automatic,
+        Ram = Automatic
     }
 }

@@ -18,7 +18,14 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// Represents data type from a LLA passthrough block instance.
         /// </summary>
-        LLAPassThrough = 12
+        LLAPassThrough = 12,
+
+        // The pin sources as the model and view models name them: an SMF output (no index), a
+        // function block output (no index) and an LLA pass-through (with index).
+        LFFunctionBlockOutput = SMF,
+        MonitoredSafetyFunction = LLA,
+        SOF = LLA,
+        LLB = LLAPassThrough
     }
 
     /// <summary>

@@ -88,7 +88,15 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// Function category: standard signal.
         /// </summary>
-        StandardSignal = 17
+        StandardSignal = 17,
+
+        Mute = Muting,
+        StandardInput = StandardSignal,
+
+        /// <summary>
+        /// Function category: muting override.
+        /// </summary>
+        Override = 18
     }
 
     /// <summary>
@@ -109,7 +117,25 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// Indicate the pin is multi functional -> can be both input and output.
         /// </summary>
-        Multi_Functional
+        Multi_Functional,
+
+        // Other names used for the same pin types.
+        InputPin = Input,
+        OutputPin = Output,
+        Standard = Input,
+        Multifunction = Multi_Functional,
+        MultiFuncIO = Multi_Functional,
+        MultiPurpose = Multi_Functional,
+
+        /// <summary>
+        /// A muting input.
+        /// </summary>
+        Muting = 3,
+
+        /// <summary>
+        /// A cross-loop terminal.
+        /// </summary>
+        Cross = 4
     }
 
     /// <summary>
@@ -130,7 +156,20 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// A pin is in normal state.
         /// </summary>
-        Default
+        Default,
+
+        /// <summary>
+        /// A pin whose state is not known yet, or that cannot be used.
+        /// </summary>
+        Unknown,
+        Disabled,
+
+        /// <summary>
+        /// Monitoring states shown in a pin's name.
+        /// </summary>
+        S0,
+        S1,
+        S2
     }
 
     /// <summary>
@@ -145,6 +184,25 @@ namespace TORLELIX.SLE.Interfaces
         Embedded,
         Plugin_1,
         Plugin_2,
-        Modbus
+        Modbus,
+        // Names the view models use: the embedded terminals, the plug-in in slot 0 and in slot 1,
+        // and the Modbus inputs of the communication (GuardLogic) plug-in.
+        OnboardIO = Embedded,
+        PlugIn1 = Plugin_1,
+        Plugin0 = Plugin_1,
+        ExtensionIO1 = Plugin_1,
+        SafetyPlugin1 = Plugin_1,
+        HostPlugin = Plugin_1,
+        PlugIn2 = Plugin_2,
+        Plugin1 = Plugin_2,
+        ExtensionIO2 = Plugin_2,
+        SafetyPlugin2 = Plugin_2,
+        SafetyPlugin = Plugin_2,
+        GuardLogicPlugin = Modbus,
+
+        /// <summary>
+        /// A terminal with no source (not connected).
+        /// </summary>
+        None = 0xFF
     }
 }

@@ -6,13 +6,16 @@ namespace TORLELIX.SLE.Interfaces
         /// Enabled has the value 0, which is the default of the enum.
         /// </summary>
         Enabled = 0,
-        Disabled
+        Disabled,
+        // Override by DC inputs is the enabled override.
+        DCOverride = Enabled
     }
 
     public enum FunctionBlockType
     {
         Muting,
-        Override
+        Override,
+        SMF
     }
 
     public enum MuteType
@@ -25,7 +28,9 @@ namespace TORLELIX.SLE.Interfaces
     public enum OFFDelayRetriggerableMode
     {
         Enabled,
-        Disabled
+        Disabled,
+        Retriggerable = Enabled,
+        NotRetriggerable = Disabled
     }
 
     /// <summary>
@@ -36,6 +41,10 @@ namespace TORLELIX.SLE.Interfaces
         Seconds,
         Minutes,
         Hours,
-        Days
+        Days,
+        Second = Seconds,
+        Minute = Minutes,
+        Hour = Hours,
+        Day = Days
     }
 }
