@@ -20,7 +20,6 @@ using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcSecurityManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcSystemInfo;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
-using JALROTIX.PVcBridgePackage.Interfaces.PVcTrendManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;
 using JALROTIX.PVcGlobalDataService.Interfaces;

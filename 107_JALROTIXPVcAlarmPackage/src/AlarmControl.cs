@@ -17,7 +17,6 @@ using JALROTIX.PVcPrjOrgPackage.Interfaces;
 using JALROTIX.PVcGlobalDataService.Interfaces;
 
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PVcCommonLibrary.Designtime.HMIObj;
 using JALROTIX.CommonLibrary.Designtime.DataGridView;
 
 using JALROTIX.PVcAlarmPackage.VM;
@@ -585,9 +584,9 @@ namespace JALROTIX.PVcAlarmPackage
 			List<string> tagNameList = null;
 			if (pvcTagManager != null)
 			{
-				// GetAllTagNames fills the list passed by ref. The list starts as null and is only
+				// GetAllTagNames fills the list passed as out. The list starts as null and is only
 				// read after the call.
-				pvcTagManager.GetAllTagNames(ref tagNameList);
+				pvcTagManager.GetAllTagNames(out tagNameList);
 				cb.Items.AddRange(tagNameList.ToArray());
 			}
 		}
@@ -643,7 +642,7 @@ namespace JALROTIX.PVcAlarmPackage
 				if (f != null)
 				{
 					Object p;
-					int hr = f.GetProperty((int)__VSFPROPID.VSFPROPID_ExtensionObject, out p);
+					int hr = f.GetProperty((int)__VSFPROPID.VSFPROPID_DocView, out p);
 					if (!ErrorHandler.Failed(hr))
 					{
 						AlarmToolWindow tw = p as AlarmToolWindow;

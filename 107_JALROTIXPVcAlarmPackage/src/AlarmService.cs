@@ -6,7 +6,7 @@ using Microsoft.Win32;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using JALROTIX.CommonLibrary.Runtime.AlarmManager;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcReportViewerLibrary;
 
 namespace JALROTIX.PVcAlarmPackage

@@ -10,17 +10,6 @@ namespace JALROTIX.PVcAlarmPackage
     #region Alarm Package Interface
 
     /// <summary>
-    /// Contract used by other packages to open or close the alarm editor and to pull alarm data for
-    /// the project report.
-    /// </summary>
-    public interface IAlarmService
-    {
-        void OpenAlarmEditor();
-        void CloseAlarmEditor();
-        void GetAlarmReportData(out List<AlarmGlobalData> globalData, out List<AlarmReportData> alarms);
-    }
-
-    /// <summary>
     /// Empty marker type used only as the service key for IAlarmService.
     /// </summary>
     public interface SAlarmService

@@ -3,9 +3,9 @@ namespace JALROTIX.PVcAlarmPackage
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.Shell;
     using Microsoft.VisualStudio.Shell.Interop;
-    using PVcBridgePackage.Interfaces;
+    using JALROTIX.PVcBridgePackage.Interfaces;
     using PVcCommonLibrary.Designtime.TypeConverters;
-    using PVcValidationUIPackage.Interfaces;
+    using JALROTIX.PVcValidationUIPackage.Interfaces;
     using PVcPrjOrgPackage.Interfaces;
     using PVcReportViewerLibrary;
     using JALROTIX.PVcAlarmPackage.VM;
@@ -59,7 +59,7 @@ namespace JALROTIX.PVcAlarmPackage
                 uint id = 0;
                 // The organizer fills in hier and id. If hier stays null, TrackNodeSelection does
                 // nothing and the editor still opens.
-                tla.GetNodeHierarchy(PVcNodeHierarchy.PVcImSolution, ref hier, ref id);
+                tla.GetNodeHierarchy(PVcNodeHierarchy.PVcImSolution, out hier, out id);
                 window.TrackNodeSelection(hier, id);
             }
         }

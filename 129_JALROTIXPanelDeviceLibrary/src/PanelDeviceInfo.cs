@@ -1,7 +1,4 @@
-using JALROTIX.CommonLibrary.UI.SerialObjects;
-using JALROTIX.LoggingFramework;
 using JALROTIX.PanelDeviceLibrary.Designtime;
-using JALROTIX.PanelDeviceLibrary.Designtime.Controls;
 using System;
 using System.Windows.Forms;
 using System.Runtime.Serialization;

@@ -1,6 +1,5 @@
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.CommonLibrary.Runtime.ApplicationManager;
-using JALROTIX.CommonLibrary.Designtime.Helpers;
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.CommonLibrary.Designtime.Helpers;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace JALROTIX.PVcPrjOrgPackage.Interfaces

@@ -4,7 +4,6 @@ using System.Drawing;
 using JALROTIX.CommonLibrary.Runtime.SystemInfo;
 using JALROTIX.CommonLibrary.Runtime.ApplicationManager;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.CommonLibrary.Designtime.Helpers;
 
 namespace JALROTIX.PVcPrjOrgPackage.Interfaces
 {

@@ -9,7 +9,7 @@ namespace JALROTIX.CommonLibrary.Designtime
     /// <summary>
     /// A custom grid with write/read to XML functionality for persisting column settings.
     /// </summary>
-    public class PVcDataGridView : DataGridView
+    public class PVcDataGridView : System.Windows.Forms.DataGridView
     {
         /// <summary>
         /// Two files share one layout: ColData.xml holds the user's saved widths and

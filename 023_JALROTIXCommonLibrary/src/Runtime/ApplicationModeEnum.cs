@@ -50,5 +50,6 @@ namespace JALROTIX.CommonLibrary.Runtime
         /// Application stopping running in APPLICATION_MODE_TEST
         /// </summary>
         APPLICATION_MODE_STOPPING_TEST_MODE = 9,
+        DESIGN = APPLICATION_MODE_EDIT,
     }
 }

@@ -25,5 +25,9 @@ namespace JALROTIX.CommonLibrary.Runtime
         /// Application is unloaded with error
         /// </summary>
         APPLICATION_STATUS_UNLOADED_EX = 4,
+        READY = APPLICATION_STATUS_LOADED,
+        AppOpen = APPLICATION_STATUS_LOADED,
+        AppExclusive = APPLICATION_STATUS_LOADING,
+        UNLOAD = APPLICATION_STATUS_UNLOADING,
     }
 }

@@ -43,5 +43,12 @@ namespace JALROTIX.CommonLibrary.Runtime
         /// unsigned int	
         /// </summary>
         MvVT_UI4 = 19,
+        Byte = MvVT_I1,
+        Int16 = MvVT_I2,
+        Int32 = MvVT_I4,
+        Unsigned8 = MvVT_UI1,
+        Unsigned16 = MvVT_UI2,
+        Unsigned32 = MvVT_UI4,
+        Real = MvVT_R4,
     }
 }

@@ -6,17 +6,13 @@ namespace JALROTIX.PVcBridgePackage.Services
     using System.Linq;
     using System.Text;
     using System.Timers;
-    using global::PVcBridgePackage.Interfaces;
+    using JALROTIX.PVcBridgePackage.Interfaces;
     using Microsoft.VisualStudio.Shell.Interop;
-    using JALROTIX.CommonLibrary.Designtime.Communication;
-    using JALROTIX.CommonLibrary.Designtime.Enumerations;
     using JALROTIX.CommonLibrary.Runtime;
     using JALROTIX.CommonLibrary.Runtime.RecipeManager;
-    using JALROTIX.PVcBridgePackage.Interfaces;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
-    using JALROTIX.GlobalDataService.Interfaces.ElementLibrary;
     using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
     using JALROTIX.PanelDeviceLibrary.MetaObjects;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcRecipeManager;
@@ -24,46 +20,16 @@ namespace JALROTIX.PVcBridgePackage.Services
     using JALROTIX.PVcBridgePackage.Interfaces.PVcSystemInfo;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
-    using JALROTIX.CommonLibrary.DataTypes;
     using Newtonsoft.Json.Linq;
-    using JALROTIX.PrjOrgPackage.Interfaces;
     using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-    using JALROTIX.CommonLibrary.Designtime.IEC61131Runtime;
     using JALROTIX.CommonLibrary.Designtime.Events;
     using JALROTIX.CommonLibrary.Runtime.TagManager;
-    using JALROTIX.CommonLibrary.Designtime.Common;
 
     /// <summary>Implements various Panel Views CE services.</summary>
     ///
     /// <remarks>This implementation is local. All communications with Designer are local.</remarks>
     public partial class PVcBridgeServices : IPVcAlarmManager, IPVcCommunicationManager, IPVcLocaleManager, IPVcRecipeManager, IPVcScreenManager, IPVcPanelDevices, IPVcApplicationManager, IPVcEventPublisher, SPVcBridgeServices, IPVcSecurityManager, IPVcSettingsManager, IPVcSystemInfo, IPVcTagManager
     {
-        // Local constants.
-        private const string REQ_POST = "POST";
-        /// <summary>
-        /// Each command string pairs with a JSON parameter array and is always sent with the POST
-        /// request type; GetProperty takes a nested list of property names, Add and Enum take two
-        /// nulls, Remove takes a single false.
-        /// </summary>
-        private const string CMD_GETPROPERTY = @"Cmd=GetProperty";
-        private const string CMD_ADD = @"Cmd=Add";
-        private const string CMD_ENUM = @"Cmd=Enum";
-        private const string CMD_REMOVE = @"Cmd=Remove";
-
-        /// <summary>Application id.</summary>
-        private int m_AppId;
-
-        /// <summary>Stores locale events publisher.</summary>
-        private PVcLocaleManagerEventPublisher m_PVcLocaleManagerEventPublisher;
-
-        /// <summary>Stores service provider.</summary>
-        private IServiceProvider m_ServiceProvider;
-
-        /// <summary>Stores reference to local comm service.</summary>
-        private IPVcLocalServices m_LocalSvc;
-
-        /// <summary>Cached application language.</summary>
-        private EnumLanguage m_AppLanguage;
 
         #region PVcLocaleManager functions
 

@@ -7,7 +7,6 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
 //Data
-using PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
@@ -17,21 +16,11 @@ using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcRecipeManager;
-using PVcGlobalDataService.Interfaces;
 using JALROTIX.PanelDeviceLibrary.Designtime;
 using JALROTIX.PanelDeviceLibrary.MetaObjects;
 using JALROTIX.CommonLibrary.Designtime;
 using JALROTIX.CommonLibrary.Runtime;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.BridgeResponse;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.Recipe;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.ApplicationManager;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.SystemInfo;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.ScreenAPI;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.PanelDevices;
-using JALROTIX.PVcCommonLibrary.Designtime.Security.Model;
-using JALROTIX.PVcCommonLibrary.Designtime.Structures.SettingsAPI;
 using Newtonsoft.Json.Linq;
-using TELVEVIO.PVRC.MainProg;
 
 namespace JALROTIX.PVcBridgePackage.Services
 {

@@ -12,12 +12,9 @@ namespace JALROTIX.PVcBridgePackage.Services
     using Microsoft.VisualStudio.Shell;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using global::PVcBridgePackage.Interfaces;
-    using JALROTIX.CommonLibrary.Runtime;
-    using JALROTIX.PanelDeviceLibrary.ComputerCombinationLibrary;
-    using JALROTIX.PanelDeviceLibrary.MetaObjects;
-    using JALROTIX.PVcBridge.Runtime;
     using JALROTIX.PVcBridgePackage.Interfaces;
+    using JALROTIX.CommonLibrary.Runtime;
+    using JALROTIX.PanelDeviceLibrary.MetaObjects;
     using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;

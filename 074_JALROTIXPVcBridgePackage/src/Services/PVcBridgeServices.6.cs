@@ -4,18 +4,13 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using JALROTIX.ServiceProviderLibrary;
 
 
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
-using Microsoft.VisualStudio.Modeling.Integration;
 using System.ComponentModel.Design.Serialization;
 
 
-using JALROTIX.CommonLibrary.Runtime.BridgeManager;
-using JALROTIX.CommonLibrary.Runtime.BridgeManager.ScreenManager;
-using JALROTIX.CommonLibrary.Runtime.BridgeManager.ApplicationManager;
 using JALROTIX.CommonLibrary.Runtime.ApplicationManager;
 using JALROTIX.CommonLibrary.Runtime.SystemInfo;
 using JALROTIX.CommonLibrary.Designtime.Events;
@@ -29,24 +24,18 @@ using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using PVcLocalServices = JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 
-using TELVEVIO.Diagnostics;
-using global::PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 
 using System.Globalization;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using JALROTIX.PVcBridgePackage.Interfaces;
 
 
-using JALROTIX.CommonLibrary.Runtime.ApplicationLib.CLogicLib;
-using JALROTIX.CommonLibrary.Runtime.LogicElements.CustomIQ;
-using JALROTIX.CommonLibrary.Runtime.LogicElements.CustomIQ.Elements;
 using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
 
 
-using JALROTIX.CommonLibrary.Designtime.Resources.PVcFactoryAutomationLibrary.StructuredText;
 using JALROTIX.CommonLibrary.Runtime;
 
 using System.Diagnostics;

@@ -7,11 +7,9 @@ using System.IO;
 using System.Diagnostics;
 using System.Reflection;
 
-using global::PVcBridgePackage.Interfaces;
-using JALROTIX.CommonLibrary.Designtime.Events;
 using JALROTIX.PVcBridgePackage.Interfaces;
+using JALROTIX.CommonLibrary.Designtime.Events;
 
-using JALROTIX.PVcCommonLibrary.Designtime.Conversions;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
 using Newtonsoft.Json;

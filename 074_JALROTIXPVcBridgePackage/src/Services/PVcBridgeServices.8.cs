@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Reflection;
 using System.Globalization;
-using PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
@@ -300,7 +299,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 }
             }
 
-            private void GetPropInfoByRuntimePropName(System.Type rtType, string rtPropName, out PropertyInfo propInfo)
+            private bool GetPropInfoByRuntimePropName(System.Type rtType, string rtPropName, out PropertyInfo propInfo)
             {
                 // Stays null when no property carries a matching runtime name.
                 propInfo = null;
@@ -320,11 +319,12 @@ namespace JALROTIX.PVcBridgePackage.Services
                         if (theAttrs[0].Name == rtPropName)
                         {
                             propInfo = pi;
-                            return;
+                            return true;
                         }
                     }
 
                 }
+                return false;
             }
 
             private void SetApplicationInvalid()

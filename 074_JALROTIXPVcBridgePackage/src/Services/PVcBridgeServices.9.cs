@@ -4,13 +4,11 @@ namespace JALROTIX.PVcBridgePackage.Services
     using System.Collections.Generic;
     using System.Globalization;
     using System.Text;
-    using global::PVcBridgePackage.Interfaces;
+    using JALROTIX.PVcBridgePackage.Interfaces;
     using JALROTIX.CommonLibrary.Designtime.ComponentModel;
     using JALROTIX.CommonLibrary.Runtime.SecurityManager;
     using JALROTIX.CommonLibrary.Runtime.TagManager;
     using JALROTIX.CommonLibrary.Runtime;
-    using JALROTIX.CommonLibrary.Runtime.IODriverManager;
-    using JALROTIX.PVcBridgePackage.Interfaces;
     using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;

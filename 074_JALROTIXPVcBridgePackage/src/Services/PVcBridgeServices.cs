@@ -5,42 +5,18 @@ using System.Text;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
-using PVcBridgePackage;
-using PVcBridgePackage.Interfaces;
 
 using JALROTIX.CommonLibrary.Designtime;
-using JALROTIX.CommonLibrary.Designtime.Global;
-using JALROTIX.CommonLibrary.Designtime.Utils;
 using JALROTIX.CommonLibrary.Runtime;
 using JALROTIX.CommonLibrary.Runtime.AlarmManager;
-using JALROTIX.CommonLibrary.Runtime.CoreDatamodel;
 using JALROTIX.CommonLibrary.Runtime.LocaleManager;
-using JALROTIX.CommonLibrary.Runtime.ScreenManager;
-using JALROTIX.CommonLibrary.Sphere.RecipeManager;
-using JALROTIX.CommonLibrary.Sphere.TagManager;
-using JALROTIX.CommonLibrary.Sphere.SecurityManager;
-using JALROTIX.CommonLibrary.Sphere.SystemInfo;
-using JALROTIX.CommonLibrary.Sphere.PVcDataModelMgmt;
-using JALROTIX.CommonLibrary.Sphere.PVcPrjOrgMgmt;
-using JALROTIX.CommonLibrary.Runtime.DriverManager;
 using JALROTIX.CommonLibrary.Designtime.Events;
 using Newtonsoft.Json.Linq;
 
-using JALROTIX.PVcGlobalDataModel;
-using JALROTIX.PVcGlobalDataModel.Designtime;
-using JALROTIX.PVcGlobalDataModel.Designtime.Utils;
-using JALROTIX.PVcGlobalDataModel.Designtime.Serialization;
-using JALROTIX.PVcGlobalDataModel.Designtime.Serialization.Json;
-using JALROTIX.PVcGlobalDataModel.Designtime.Serialization.Json.Bridge;
-using JALROTIX.PVcGlobalDataModel.Designtime.Serialization.Json.Bridge.Device;
 
 
-using JALROTIX.PVcCommonLibrary.Designtime.Utils;
-using JALROTIX.PVcCommonLibrary.Designtime.Global;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
-using JALROTIX.Localizer;
-using JALROTIX.PVcBridgePackage.Utils;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using JALROTIX.PVcBridgePackage.Interfaces.PanelDevices;
 using JALROTIX.PVcBridgePackage.Interfaces;
@@ -51,7 +27,6 @@ using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcSecurityManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcSystemInfo;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
-using JALROTIX.PVcBridgePackage.Settings.Interface.Designtime;
 
 using System.Globalization;
 using System.Runtime.CompilerServices;

@@ -3,7 +3,7 @@ namespace JALROTIX.PVcAlarmPackage.VM
     using JALROTIX.CommonLibrary.Runtime.AlarmManager;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using global::PVcBridgePackage.Interfaces;
+    using JALROTIX.PVcBridgePackage.Interfaces;
     using Microsoft.VisualStudio.Shell;
     using System;
 

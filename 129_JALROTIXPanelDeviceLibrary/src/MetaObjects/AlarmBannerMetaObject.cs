@@ -2,13 +2,10 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.PVcCommonLibrary.Runtime;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PVcCommonLibrary.Designtime.FaceplatePanelScreen;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
-using JALROTIX.PVcCommonLibrary.Designtime.ValueTypes;
-using JALROTIX.PanelDeviceLibrary.Controls.PmlControl;
 using System.ComponentModel;
 
 

@@ -6,7 +6,9 @@ using JALROTIX.PanelDeviceLibrary.Designtime;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
+using Enumerations = JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

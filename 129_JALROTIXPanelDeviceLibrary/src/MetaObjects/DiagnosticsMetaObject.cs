@@ -5,12 +5,9 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PVcCommonLibrary.Designtime.FaceplatePanelScreen;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
-using JALROTIX.PVcCommonLibrary.Designtime.ValueTypes;
-using JALROTIX.PVcCommonLibrary.Runtime;
-using JALROTIX.PanelDeviceLibrary.Controls.PmlControl;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

@@ -2,20 +2,14 @@ using System;
 using System.Windows.Forms;
 
 using JALROTIX.PVcCommonLibrary.Designtime;
-using JALROTIX.PVcCommonLibrary.Designtime.Services;
-using JALROTIX.PVcCommonLibrary.Designtime.Services.Interfaces;
 using JALROTIX.PVcGlobalDataService.Interfaces;
-using JALROTIX.PVcGlobalDataService.ServiceControler;
 
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 using System.ComponentModel;
-using JALROTIX.PanelDeviceLibrary.Designtime.PVcDevicesDataService;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
-using JALROTIX.PVcCommonLibrary.Designtime.Services.Support;
 using System.Collections.Generic;
 using System.Windows;
-using JALROTIX.CommonLibrary.Designtime.ComponentModel.Support;
 
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects

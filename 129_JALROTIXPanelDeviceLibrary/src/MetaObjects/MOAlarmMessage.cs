@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.PVcCommonLibrary.Designtime.DataTypes;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime;
 using System.Drawing.Design;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.PVcCommonLibrary.Designtime.DataTypes;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime;
 

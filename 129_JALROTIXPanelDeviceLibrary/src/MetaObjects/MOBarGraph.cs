@@ -7,17 +7,12 @@ using System.Drawing.Design;
 using System.Reflection;
 using System.Resources;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.CommonLibrary.Interfaces;
 using JALROTIX.CommonLibrary.Runtime;
-using JALROTIX.CommonLibrary.Runtime.Conversion;
-using JALROTIX.CommonLibrary.Designtime.Interfaces;
-using JALROTIX.CommonLibrary.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
-using EL = JALROTIX.PVcCommonLibrary.Runtime.EventLogger;
-using SC = JALROTIX.PVcCommonLibrary.Runtime.StringConverter;
 using JALROTIX.PVcCommonLibrary;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects

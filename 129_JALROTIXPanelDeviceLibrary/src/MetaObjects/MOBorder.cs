@@ -3,6 +3,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
     using JALROTIX.CommonLibrary.Designtime.ComponentModel;
     using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
     using JALROTIX.PVcCommonLibrary.Designtime;
+    using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
     using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
     using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
     using System;

@@ -41,15 +41,15 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
         {
             get
             {
-                return base.m_AbsHeight;
+                return base.m_Height;
             }
             set
             {
                 // The whole rectangle is validated using the stored position and width with the
                 // new height. A height that would push the object out of bounds throws before
                 // anything is stored.
-                this.ValidatePositionAndSize(base.m_AbsPosX, base.m_AbsPosY, base.m_AbsWidth, value);
-                if (!this.SetValue<int>(ref base.m_AbsHeight, value, "AbsHeight"))
+                this.ValidatePositionAndSize(base.m_X, base.m_Y, base.m_Width, value);
+                if (!this.SetValue<int>(ref base.m_Height, value, "AbsHeight"))
                 {
                     throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);
                 }
@@ -67,13 +67,13 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
         {
             get
             {
-                return base.m_AbsWidth;
+                return base.m_Width;
             }
             set
             {
                 // Same check as for height, but with the new width and the stored height.
-                this.ValidatePositionAndSize(base.m_AbsPosX, base.m_AbsPosY, value, base.m_AbsHeight);
-                if (!this.SetValue<int>(ref base.m_AbsWidth, value, "AbsWidth"))
+                this.ValidatePositionAndSize(base.m_X, base.m_Y, value, base.m_Height);
+                if (!this.SetValue<int>(ref base.m_Width, value, "AbsWidth"))
                 {
                     throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);
                 }

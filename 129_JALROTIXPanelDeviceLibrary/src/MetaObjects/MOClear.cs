@@ -5,6 +5,7 @@ using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using System.Drawing.Design;
 using System.ComponentModel;
 using JALROTIX.PanelDeviceLibrary.Designtime;
+using ImageEditor = JALROTIX.PanelDeviceLibrary.Designtime.ImageEditor;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.MetaObject.PVBehavior.Designtime;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime;
-using JALROTIX.PVcCommonLibrary.Designtime.DataTypes;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 

@@ -6,7 +6,6 @@ using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary;
 using JALROTIX.PVcCommonLibrary.Designtime;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PVcCommonLibrary.VEObjLib;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

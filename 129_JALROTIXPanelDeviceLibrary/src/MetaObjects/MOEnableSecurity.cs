@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using JALROTIX.PVcCommonLibrary.Designtime;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.PVcCommonLibrary.Designtime.DataTypes;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

@@ -11,7 +11,6 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
     using JALROTIX.PVcCommonLibrary.Designtime;
     using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
     using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
-    using JALROTIX.PVcCommonLibrary.Runtime.Enumerations;
 
     /// <summary>
     /// Design-time property model for a list indicator device. Each setter passes the new value

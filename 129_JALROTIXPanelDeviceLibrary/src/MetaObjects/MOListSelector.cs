@@ -8,11 +8,7 @@ using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PanelDeviceLibrary.Designtime.PropertyGridVE;
-using JALROTIX.PVcCommonLibrary.EnumsHtoD;
-using JALROTIX.PVcCommonLibrary.EnumDeviceManager;
 
-using DeviceManager = JALROTIX.PVcCommonLibrary.EnumDeviceManager;
 
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects

@@ -4,11 +4,9 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
     using System.Drawing.Drawing2D;
     using System.Windows.Forms;
     using System.ComponentModel;
-    using JALROTIX.PanelDeviceLibrary.History;
     using JALROTIX.PanelDeviceLibrary.Designtime;
     using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
     using JALROTIX.PVcCommonLibrary.Designtime;
-    using JALROTIX.PVcCommonLibrary.Runtime.Enumerations;
     using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
     using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
     using JALROTIX.CommonLibrary.Designtime.ComponentModel;

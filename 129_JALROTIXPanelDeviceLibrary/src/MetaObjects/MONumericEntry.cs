@@ -5,6 +5,7 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 

@@ -1,9 +1,4 @@
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
-using JALROTIX.CommonLibrary.Designtime.TypeConverters;
-using JALROTIX.BasicRes.Log;
-using JALROTIX.CommonLibrary.UI.AspectValue;
-using JALROTIX.CommonLibrary.UI.ColorUtils;
-using JALROTIX.BasicRes.Types;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
 using System.Runtime.Remoting.Messaging;

@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Drawing;
 using System.Linq;
 using JALROTIX.PVcGlobalDataService.Interfaces;
-using JALROTIX.PanelDeviceLibrary.Properties;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

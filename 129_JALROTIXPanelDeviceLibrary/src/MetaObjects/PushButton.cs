@@ -6,6 +6,7 @@ using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using System.Drawing.Design;
 using System.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using System.Windows.Forms;
 using JALROTIX.PanelDeviceLibrary.Designtime;
 

@@ -2,6 +2,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {
     using JALROTIX.CommonLibrary.Designtime.ComponentModel;
     using JALROTIX.PVcCommonLibrary.Designtime;
+    using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
     using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
     using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
     using System;

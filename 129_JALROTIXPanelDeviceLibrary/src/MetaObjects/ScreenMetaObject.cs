@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects

@@ -9,9 +9,8 @@ using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
-using JALROTIX.PVcCommonLibrary.EnumsHtoD;
-using JALROTIX.PVcCommonLibrary.EnumDeviceManager;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

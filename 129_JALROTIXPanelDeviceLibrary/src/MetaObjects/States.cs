@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using JALROTIX.PanelDeviceLibrary.Designtime;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using Enumerations = JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
 

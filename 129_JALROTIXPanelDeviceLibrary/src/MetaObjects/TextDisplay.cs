@@ -4,6 +4,7 @@ using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using ColorEditor = JALROTIX.PVcCommonLibrary.Designtime.ColorEditor;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters;

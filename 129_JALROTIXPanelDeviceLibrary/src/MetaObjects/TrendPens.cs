@@ -6,6 +6,7 @@ using System.Drawing.Design;
 using JALROTIX.PanelDeviceLibrary.Designtime;
 using JALROTIX.CommonLibrary.Designtime.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime;
+using Enumerations = JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
 namespace JALROTIX.PanelDeviceLibrary.MetaObjects
 {

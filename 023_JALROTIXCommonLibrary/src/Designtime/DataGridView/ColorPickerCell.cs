@@ -276,7 +276,7 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             colorBoxRect.Y = CellRect.Y + 1;
             // The swatch is inset 3 pixels on each side horizontally but only 1 pixel from the top
             // and 5 from the bottom, so the selection button fits beneath.
-            colorBoxRect.Size = new Size(CellRect.Width - 6, CellRect.Height - 6);
+            colorBoxRect.Size = new System.Drawing.Size(CellRect.Width - 6, CellRect.Height - 6);
         }
 
         /// <summary>

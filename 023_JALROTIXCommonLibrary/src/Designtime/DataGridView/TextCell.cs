@@ -325,7 +325,7 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
                                 List<string> tagList = new List<string> ();
 
                                 if(m_GlobalDataServiceCell != null)
-                                    m_GlobalDataServiceCell.GetTagList(ref tagList);
+                                    m_GlobalDataServiceCell.GetTagList(out tagList);
 
                                 JALROTIX.PVcCommonLibrary.Designtime.VariableTextDialog dlg = new  JALROTIX.PVcCommonLibrary.Designtime.VariableTextDialog(Line, tagList);
                                 // A read-only column still opens the dialog, but the dialog is

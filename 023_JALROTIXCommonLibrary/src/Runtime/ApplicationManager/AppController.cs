@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using JALROTIX.PVcGlobalDataService.Interfaces;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.CommonLibrary.Designtime.ApplicationManager;
 using JALROTIX.CommonLibrary.Designtime;
 
 namespace JALROTIX.CommonLibrary.Runtime.ApplicationManager

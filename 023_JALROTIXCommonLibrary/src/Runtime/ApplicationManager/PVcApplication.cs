@@ -17,6 +17,9 @@ namespace JALROTIX.CommonLibrary.Runtime.ApplicationManager
     /// </summary>
     public class PVcApplication : INotifyPropertyChanged
     {
+        /// <summary>Longest application or screen name the terminal takes.</summary>
+        public const int MaxAppNameLength = 50;
+
         private IPVcGlobalDataService m_dataSvc;
         /// <summary>
         /// Shared by every instance and overwritten by each constructor call, so all temp paths

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using JALROTIX.PVcCommonLibrary.CentralRepository;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 
 namespace JALROTIX.CommonLibrary.Runtime.SystemInfo

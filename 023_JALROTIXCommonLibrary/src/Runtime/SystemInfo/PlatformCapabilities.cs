@@ -9,7 +9,11 @@ namespace JALROTIX.CommonLibrary.Runtime.SystemInfo
     {
         Portrait,
 
-        Landscape
+        Landscape,
+
+        POR_PORTRAIT = Portrait,
+
+        POR_LANDSCAPE = Landscape
     }
 
     /// <summary>

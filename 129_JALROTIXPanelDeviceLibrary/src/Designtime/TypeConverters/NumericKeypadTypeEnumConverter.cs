@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using JALROTIX.PVcCommonLibrary.Designtime.GlobalLib.Attributes;
 using System.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.TypeConverters;
 

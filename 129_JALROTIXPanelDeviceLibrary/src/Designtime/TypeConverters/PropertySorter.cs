@@ -67,3 +67,30 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters
         }
     }
 }
+
+namespace JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters
+{
+    /// <summary>
+    /// A property name with its order; sorts by order, then by name.
+    /// </summary>
+    public class PropertyOrderPair : IComparable
+    {
+        public PropertyOrderPair(string name, int order)
+        {
+            Name = name;
+            Order = order;
+        }
+
+        public string Name { get; private set; }
+
+        public int Order { get; private set; }
+
+        public int CompareTo(object obj)
+        {
+            PropertyOrderPair other = (PropertyOrderPair)obj;
+            if (Order != other.Order)
+                return Order.CompareTo(other.Order);
+            return string.Compare(Name, other.Name, StringComparison.Ordinal);
+        }
+    }
+}

@@ -578,6 +578,11 @@ namespace JALROTIX.PVcCommonLibrary.Designtime
 		/// Color equality also compares name and known-colour state, not only ARGB, so a named
 		/// colour may find no match; with no match the index does not change.
 		/// </summary>
+		internal static bool InPalette(Color color)
+		{
+			return System.Array.Exists(m_FullEntries, c => c.ToArgb() == color.ToArgb()) || System.Array.Exists(m_ShortEntries, c => c.ToArgb() == color.ToArgb());
+		}
+
 		public void SetSelectedColor(Color color)
 		{
 			for (int i = 0; i < m_Entries.Length; i++)

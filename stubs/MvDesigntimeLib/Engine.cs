@@ -1,0 +1,334 @@
+// Stand-in for the operator-panel runtime engine (MvRTE) behind MvDesigntimeLib. It keeps the
+// applications in memory as a tree of objects (applications, screens, panel devices, tag manager,
+// ...) addressed by paths such as /Applications/1/Screens/2/PanelDevices/3, and answers the
+// bridge's commands (Add, Insert, Enum, Remove, GetProperty, SetProperty, GetPropertyBlock,
+// Block, MoveSubElement, sessions, Save) from that tree in the JSON shapes the bridge reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace MvDesigntimeLib
+{
+    public class Node
+    {
+        public int Id;
+        public string Type;
+        public Dictionary<string, JToken> Props = new Dictionary<string, JToken>();
+        public List<Node> Items = new List<Node>();
+        public Dictionary<string, Node> Named = new Dictionary<string, Node>();
+    }
+
+    public class Engine
+    {
+        public static readonly Engine Instance = new Engine();
+
+        private readonly object m_Lock = new object();
+        private readonly Node m_Root = new Node { Type = "Root" };
+        private readonly HashSet<string> m_Sessions = new HashSet<string>();
+        private int m_NextId = 1;
+
+        // Defaults of the objects the engine creates, by the collection they are added to.
+        private static readonly Dictionary<string, string> s_Defaults = new Dictionary<string, string>
+        {
+            { "Applications", "{'ApplicationName':'','PlatformType':'','AppEngineMode':0,'AppStatus':0,'Modified':false,'Valid':false,'PreviouslySaved':false}" },
+            { "Screens", "{'Name':'','ScreenNum':0,'AbsX':0,'AbsY':0,'AbsWidth':640,'AbsHeight':480,'BackColor':0}" },
+            { "PanelDevices", "{'Name':'','AbsX':0,'AbsY':0,'AbsWidth':100,'AbsHeight':40}" },
+            { "ExternalTags", "{'Alias':'','Description':'','type':2,'MaxValue':0,'MinValue':0,'DeviceName':'','ValueSource':'','AccessType':0,'UpdateRate':0,'EnableLinearScaling':false,'Scalor.Input_1':0,'Scalor.Input_2':0,'Scalor.Output_1':0,'Scalor.Output_2':0}" },
+            { "MemoryTags", "{'Alias':'','Description':'','type':2,'MaxValue':0,'MinValue':0,'Retentive':false,'InitialValue':0,'AccessType':0}" },
+        };
+
+        // Prefix of the unique name an object gets when it is added without one.
+        private static readonly Dictionary<string, string[]> s_Naming = new Dictionary<string, string[]>
+        {
+            { "Applications", new[] { "ApplicationName", "Application" } },
+            { "Screens", new[] { "Name", "Screen" } },
+            { "PanelDevices", new[] { "Name", "Device" } },
+            { "ExternalTags", new[] { "Alias", "Tag" } },
+            { "MemoryTags", new[] { "Alias", "MemoryTag" } },
+        };
+
+        public string Process(string path, string qry, string request)
+        {
+            lock (m_Lock)
+            {
+                try
+                {
+                    return Dispatch(path ?? string.Empty, ParseQuery(qry), string.IsNullOrEmpty(request) ? null : JToken.Parse(request));
+                }
+                catch (Exception ex)
+                {
+                    return Error(ex.Message);
+                }
+            }
+        }
+
+        private static Dictionary<string, string> ParseQuery(string qry)
+        {
+            var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string part in (qry ?? string.Empty).Split('&'))
+            {
+                int eq = part.IndexOf('=');
+                if (eq > 0)
+                    result[part.Substring(0, eq)] = Uri.UnescapeDataString(part.Substring(eq + 1));
+            }
+            return result;
+        }
+
+        private static string Error(string message)
+        {
+            return new JObject(new JProperty("error", message)).ToString(Formatting.None);
+        }
+
+        private static string Ok()
+        {
+            return "{\"result\":0}";
+        }
+
+        private string Dispatch(string path, Dictionary<string, string> q, JToken req)
+        {
+            string cmd;
+            q.TryGetValue("Cmd", out cmd);
+            switch (cmd)
+            {
+                case "RequestSessionKey":
+                    string key = Guid.NewGuid().ToString("N");
+                    m_Sessions.Add(key);
+                    return new JObject(new JProperty("sessionKey", key)).ToString(Formatting.None);
+                case "EndSession":
+                    string endKey;
+                    q.TryGetValue("key", out endKey);
+                    return new JObject(new JProperty("sessionEndStatus", endKey != null && m_Sessions.Remove(endKey) ? "ended" : "unknown")).ToString(Formatting.None);
+                case "MetaObjects":
+                    return "{\"metaObjects\":[]}";
+                case "Shutdown":
+                    return Ok();
+                case "Add":
+                case "Insert":
+                    return Add(Resolve(path, true), path, req);
+                case "Enum":
+                    return Enum(Resolve(path, true));
+                case "Remove":
+                    return Remove(path, req);
+                case "GetProperty":
+                    return GetProperty(Resolve(path, true), req);
+                case "SetProperty":
+                    return SetProperty(Resolve(path, true), req);
+                case "GetPropertyBlock":
+                    return GetPropertyBlock(Resolve(path, true), req);
+                case "MoveSubElement":
+                    return Move(Resolve(path, true), req);
+                case "Block":
+                    return Block(path, q, req);
+                default:
+                    return Error("unknown command " + cmd);
+            }
+        }
+
+        /// <summary>Walks the path: a number picks an item by id, a name a sub-object.</summary>
+        private Node Resolve(string path, bool create)
+        {
+            Node node = m_Root;
+            foreach (string seg in path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int id;
+                Node next;
+                if (int.TryParse(seg, out id))
+                    next = node.Items.FirstOrDefault(n => n.Id == id);
+                else if (!node.Named.TryGetValue(seg, out next) && create)
+                    node.Named[seg] = next = new Node { Type = seg };
+                if (next == null)
+                    throw new InvalidOperationException("no object at " + path);
+                node = next;
+            }
+            return node;
+        }
+
+        private static string CollectionName(string path)
+        {
+            string[] segs = path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            return segs.Length > 0 ? segs[segs.Length - 1] : string.Empty;
+        }
+
+        private string Add(Node collection, string path, JToken req)
+        {
+            string coll = CollectionName(path);
+            var node = new Node { Id = m_NextId++, Type = (string)req[0] };
+            if (string.IsNullOrEmpty(node.Type))
+                node.Type = coll.TrimEnd('s');
+            string defaults;
+            if (s_Defaults.TryGetValue(coll, out defaults))
+                foreach (var p in JObject.Parse(defaults).Properties())
+                    node.Props[p.Name] = p.Value.DeepClone();
+            SetValues(node, req.Count() > 1 ? req[1] as JArray : null, req.Count() > 2 ? req[2] as JArray : null);
+            if (node.Props.ContainsKey("LCID"))
+            {
+                // Locale preferences are keyed by their locale id.
+                node.Id = (int)node.Props["LCID"];
+                if (collection.Items.Any(i => i.Id == node.Id))
+                    return Error("locale " + node.Id + " exists");
+            }
+            string[] naming;
+            if (s_Naming.TryGetValue(coll, out naming) && string.IsNullOrEmpty((string)node.Props[naming[0]]))
+            {
+                int n = collection.Items.Count + 1;
+                while (collection.Items.Any(i => (string)i.Props[naming[0]] == naming[1] + n))
+                    n++;
+                node.Props[naming[0]] = naming[1] + n;
+            }
+            if (coll == "Screens" && (int)node.Props["ScreenNum"] == 0)
+                node.Props["ScreenNum"] = Enumerable.Range(1, collection.Items.Count + 1).First(n => !collection.Items.Any(i => (int)i.Props["ScreenNum"] == n));
+            collection.Items.Add(node);
+            MarkModified(path);
+            return Devices(new[] { node });
+        }
+
+        private static string Devices(IEnumerable<Node> nodes)
+        {
+            var arr = new JArray(nodes.Select(n => new JObject(new JProperty("devId", n.Id), new JProperty("devType", n.Type))));
+            return new JObject(new JProperty("devices", arr)).ToString(Formatting.None);
+        }
+
+        private string Enum(Node collection)
+        {
+            return Devices(collection.Items);
+        }
+
+        private string Remove(string path, JToken req)
+        {
+            string[] segs = path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            int id = int.Parse(segs[segs.Length - 1]);
+            Node parent = Resolve(string.Join("/", segs.Take(segs.Length - 1)), false);
+            if (parent.Items.RemoveAll(n => n.Id == id) == 0)
+                return Error("no object at " + path);
+            MarkModified(path);
+            return Ok();
+        }
+
+        private static JToken Value(Node node, string name)
+        {
+            JToken value;
+            if (node.Props.TryGetValue(name, out value))
+                return value.DeepClone();
+            if (name == "Count")
+                return node.Items.Count;
+            return JValue.CreateNull();
+        }
+
+        private string GetProperty(Node node, JToken req)
+        {
+            JArray names = (JArray)req[0];
+            var vals = new JArray(names.Select(n => Value(node, (string)n)));
+            return new JObject(new JProperty("propvals", vals)).ToString(Formatting.None);
+        }
+
+        private static void SetValues(Node node, JArray names, JArray values)
+        {
+            if (names == null || values == null)
+                return;
+            for (int i = 0; i < names.Count && i < values.Count; i++)
+                node.Props[(string)names[i]] = values[i].DeepClone();
+        }
+
+        private string SetProperty(Node node, JToken req)
+        {
+            JArray names = (JArray)req[0];
+            JArray values = (JArray)req[1];
+            int save = names.Select(n => (string)n).ToList().IndexOf("Save");
+            if (save >= 0)
+            {
+                string file = (string)values[save];
+                if (!string.IsNullOrEmpty(file))
+                    File.WriteAllText(file, ToJson(node).ToString(Formatting.Indented));
+                node.Props["Modified"] = false;
+                node.Props["PreviouslySaved"] = true;
+                return Ok();
+            }
+            SetValues(node, names, values);
+            if (!names.Any(n => (string)n == "Modified"))
+                node.Props["Modified"] = true;
+            return Ok();
+        }
+
+        private string GetPropertyBlock(Node collection, JToken req)
+        {
+            var ids = ((JArray)req[0]).Select(t => (int)t);
+            var names = ((JArray)req[1]).Select(t => (string)t).ToList();
+            var block = new JArray(ids.Select(id =>
+            {
+                Node n = collection.Items.First(i => i.Id == id);
+                return new JArray(names.Select(name => Value(n, name)));
+            }));
+            return new JObject(new JProperty("valBlock", block)).ToString(Formatting.None);
+        }
+
+        private string Move(Node collection, JToken req)
+        {
+            // [[ids to move], referenceId]: the moved items go right after the reference item.
+            var ids = ((JArray)req[0]).Select(t => (int)t).ToList();
+            var moved = collection.Items.Where(n => ids.Contains(n.Id)).ToList();
+            collection.Items.RemoveAll(n => ids.Contains(n.Id));
+            int refIndex = req.Count() > 1 && req[1].Type == JTokenType.Integer ? collection.Items.FindIndex(n => n.Id == (int)req[1]) : -1;
+            collection.Items.InsertRange(refIndex + 1, moved);
+            return Ok();
+        }
+
+        private string Block(string path, Dictionary<string, string> q, JToken req)
+        {
+            // [{"params":[],"blockRequests":[{"subElem":id,"cmdData":request}, ...]}]: one
+            // command of the given type for each sub-element of the collection at path.
+            string type;
+            q.TryGetValue("Type", out type);
+            var answers = new JArray();
+            foreach (JToken item in (JArray)req[0]["blockRequests"])
+            {
+                string itemPath = path + "/" + (string)item["subElem"];
+                JToken itemReq = item["cmdData"];
+                string answer;
+                switch (type)
+                {
+                    case "Add": answer = Add(Resolve(path, true), path, itemReq); break;
+                    case "Remove": answer = Remove(itemPath, itemReq); break;
+                    case "SetProperty": answer = SetProperty(Resolve(itemPath, false), itemReq); break;
+                    case "GetProperty": answer = GetProperty(Resolve(itemPath, false), itemReq); break;
+                    case "GetObject": answer = ToJson(Resolve(itemPath, false)).ToString(Formatting.None); break;
+                    case "SetObject": FromJson(Resolve(itemPath, false), (JObject)itemReq[0]); answer = Ok(); break;
+                    default: return Error("unknown block type " + type);
+                }
+                answers.Add(JObject.Parse(answer));
+            }
+            return new JObject(new JProperty("blockResponses", answers)).ToString(Formatting.None);
+        }
+
+        private void MarkModified(string path)
+        {
+            string[] segs = path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            int id;
+            if (segs.Length > 1 && segs[0] == "Applications" && int.TryParse(segs[1], out id))
+            {
+                Node app = m_Root.Named["Applications"].Items.FirstOrDefault(n => n.Id == id);
+                if (app != null)
+                    app.Props["Modified"] = true;
+            }
+        }
+
+        private static JObject ToJson(Node node)
+        {
+            return new JObject(
+                new JProperty("id", node.Id),
+                new JProperty("type", node.Type),
+                new JProperty("props", new JObject(node.Props.Select(p => new JProperty(p.Key, p.Value)))),
+                new JProperty("items", new JArray(node.Items.Select(ToJson))),
+                new JProperty("named", new JObject(node.Named.Select(p => new JProperty(p.Key, ToJson(p.Value))))));
+        }
+
+        private void FromJson(Node node, JObject json)
+        {
+            JObject props = (JObject)(json["props"] ?? json);
+            foreach (var p in props.Properties())
+                node.Props[p.Name] = p.Value.DeepClone();
+        }
+    }
+}
