@@ -1,7 +1,6 @@
-using Logger = SELDALOR.Logger.ICCWLogger;
-
 namespace SELDALOR.RunModeDownload
 {
+    using Logger = SELDALOR.Logger.ICCWLogger;
     /// <summary>
     /// Null-tolerant wrappers over the logger. Every method does nothing when the logger is null,
     /// so callers may pass a logger that was never created without guarding each log call.

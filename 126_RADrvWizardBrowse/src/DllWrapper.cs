@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using RADrvWizardControls;
 using System.Security;            // Required for attributes that grant permissions
 using System.Security.Permissions;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using ZalveLia.Acf.Control.Iec61131.Aam;
 using CcwUtilityLibrary;
-using TorvaZa.ConnectedComponentsWorkbench.Logger;
+using SELDALOR.Logger;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;

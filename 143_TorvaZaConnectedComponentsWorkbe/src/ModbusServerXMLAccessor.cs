@@ -10,7 +10,7 @@ using System.Xml.Linq;
 using TorvaZa.ConnectedComponentsWorkbench;
 using TorvaZa.ConnectedComponentsWorkbench.BridgedObjects;
 using TorvaZa.ConnectedComponentsWorkbench.Controller;
-using TorvaZa.ConnectedComponentsWorkbench.Logger;
+using SELDALOR.Logger;
 using TorvaZa.ConnectedComponentsWorkbench.Model;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using ZalveLia.Acf; // For AcfElement related objects

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
-using TorvaZa.ConnectedComponentsWorkbench.Logger;
+using SELDALOR.Logger;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DLGRCP;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;

@@ -1,8 +1,8 @@
 using System.Reflection;
-using Logger = SELDALOR.Logger.CCWLogger;
 
 namespace SELDALOR.RunModeDownload.StateMachine.Transactions
 {
+    using Logger = SELDALOR.Logger.CCWLogger;
     //
     // Summary:
     //     IdleTransaction is idle, it just resets the state machine to the idle state.

@@ -1,3 +1,4 @@
+using CCWLogger = SELDALOR.Logger;
 using System;
 using System.Windows.Forms;
 using TorvaZa.ConnectedComponentsWorkbench.CommsUtility;

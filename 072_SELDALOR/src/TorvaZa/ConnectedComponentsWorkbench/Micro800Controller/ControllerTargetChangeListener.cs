@@ -1,3 +1,4 @@
+using CCWLogger = SELDALOR.Logger;
 using System;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;

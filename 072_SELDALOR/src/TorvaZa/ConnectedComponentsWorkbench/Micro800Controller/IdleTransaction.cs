@@ -1,3 +1,4 @@
+using CCWLogger = SELDALOR.Logger;
 using System.Windows.Forms;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller

@@ -1,3 +1,4 @@
+using CCWLogger = SELDALOR.Logger;
 using System.Windows.Forms;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800ControllerModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
+using log4net.Repository.Hierarchy;
+using SELDALOR.Logger;
+using TORLELIX.Logger;
+using Xunit;
+
+namespace Logger.Tests
+{
+    public class LoggerTests
+    {
+        private readonly MemoryAppender appender_ = new MemoryAppender();
+
+        public LoggerTests()
+        {
+            Hierarchy repository = (Hierarchy)LogManager.GetRepository(typeof(CCWLogger).Assembly);
+            repository.ResetConfiguration();
+            BasicConfigurator.Configure(repository, appender_);
+            repository.Root.Level = Level.Debug;
+        }
+
+        private LoggingEvent[] Events()
+        {
+            return appender_.GetEvents();
+        }
+
+        [Fact]
+        public void CCWLoggerWritesEachCallAtItsLevelUnderTheCallersName()
+        {
+            ICCWLogger logger = CCWLogger.GetLogger(typeof(LoggerTests));
+            logger.DebugFormat("read {0} bytes", 12);
+            logger.Info("connected");
+            logger.WarnFormat("retry {0}", 2);
+            logger.Error("failed");
+            logger.FatalFormat("{0} lost", "link");
+
+            LoggingEvent[] events = Events();
+            Assert.Equal(new[] { Level.Debug, Level.Info, Level.Warn, Level.Error, Level.Fatal }, events.Select(e => e.Level));
+            Assert.Equal(new[] { "read 12 bytes", "connected", "retry 2", "failed", "link lost" }, events.Select(e => e.RenderedMessage));
+            Assert.All(events, e => Assert.Equal(typeof(LoggerTests).FullName, e.LoggerName));
+        }
+
+        [Fact]
+        public void CCWLoggerKeepsBelowThresholdQuietAndPassesTheException()
+        {
+            ((Hierarchy)LogManager.GetRepository(typeof(CCWLogger).Assembly)).Root.Level = Level.Warn;
+            CCWLogger logger = CCWLogger.GetLogger(typeof(LoggerTests));
+            Exception failure = new InvalidOperationException("pipe closed");
+
+            Assert.False(logger.IsInfoEnabled);
+            Assert.True(logger.IsErrorEnabled);
+            logger.Debug("hidden");
+            logger.Info("hidden");
+            logger.Error("send failed", failure);
+
+            LoggingEvent only = Assert.Single(Events());
+            Assert.Equal(Level.Error, only.Level);
+            Assert.Same(failure, only.ExceptionObject);
+        }
+
+        [Fact]
+        public void DebugIfAppKeyWritesOnlyWhenTheSettingIsSet()
+        {
+            CCWLogger ccw = CCWLogger.GetLogger(typeof(LoggerTests));
+            BELMEMEXLogger belmemex = BELMEMEXLogger.GetLogger(typeof(LoggerTests));
+
+            ccw.DebugIfAppKey("ccw traced", "PacketTrace");
+            ccw.DebugIfAppKey("ccw untraced", "NoSuchSetting");
+            belmemex.DebugIfAppKey("belmemex traced", "PacketTrace");
+            belmemex.DebugIfAppKey("belmemex untraced", "NoSuchSetting");
+
+            Assert.Equal(new[] { "ccw traced", "belmemex traced" }, Events().Select(e => e.RenderedMessage));
+            Assert.All(Events(), e => Assert.Equal(Level.Debug, e.Level));
+        }
+
+        [Fact]
+        public void BELMEMEXLoggerWritesEachCallAtItsLevel()
+        {
+            BELMEMEXLogger logger = BELMEMEXLogger.GetLogger(typeof(LoggerTests));
+            Exception failure = new TimeoutException();
+            logger.DebugFormat("{0}/{1}", 1, 2);
+            logger.InfoFormat("state {0}", "Idle");
+            logger.Error("download failed", failure);
+
+            LoggingEvent[] events = Events();
+            Assert.Equal(new[] { Level.Debug, Level.Info, Level.Error }, events.Select(e => e.Level));
+            Assert.Equal(new[] { "1/2", "state Idle", "download failed" }, events.Select(e => e.RenderedMessage));
+            Assert.Same(failure, events[2].ExceptionObject);
+        }
+    }
+}
