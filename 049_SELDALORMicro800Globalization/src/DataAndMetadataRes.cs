@@ -8,7 +8,7 @@ namespace SELDALOR.Micro800.Globalization {
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCode()]
-    public class DataAndMetadataRes {
+    public partial class DataAndMetadataRes {
         
         /// <summary>
         /// Created lazily on first use of ResourceManager. Stays null until then, so other code in

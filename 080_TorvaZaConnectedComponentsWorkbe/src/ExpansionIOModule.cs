@@ -70,7 +70,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
             ModuleRev = moduleRev;
             NumInputChan = numInputChan;
             NumOutputChan = numOutputChan;
-            Type = (productType == 7) ? eExpansionIOAnalogDigital.AnalogExpansionIO : eExpansionIOAnalogDigital.DigitalExpansionIO;
+            Type = (productType == 7) ? eExpansionIOAnalogDigital.analog : eExpansionIOAnalogDigital.digital;
             NumOfConfigWord = numOfConfigWord;
             ConfData = confData;
         }

@@ -1,6 +1,5 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
 {
-    using ZalveLia.Acf.SolutionTree;
 
     /// <summary>
     /// The enum value is equal to Zalvelia VA bitfield for RMC max size

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
-using TorvaZa.ConnectedComponentsWorkbench.ControllerUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
-using ZalveLia.Acf.Control.Iec61131.Aam;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Control.Aam;
 using Microsoft.VisualStudio.Shell;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase

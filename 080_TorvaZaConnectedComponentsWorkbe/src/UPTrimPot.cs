@@ -1,5 +1,4 @@
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
-using TorvaZa.ConnectedComponentsWorkbench.ControllerUtilities;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
 {

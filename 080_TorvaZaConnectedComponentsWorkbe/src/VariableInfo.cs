@@ -1,10 +1,7 @@
 using System;
 using ZalveLia.Acf.Control;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
-using TorvaZa.ConnectedComponentsWorkbench.ControllerUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
-using ZalveLia.Acf.Control.Aam;
-using ZalveLia.Acf.Control.Iec61131.Aam;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
 {

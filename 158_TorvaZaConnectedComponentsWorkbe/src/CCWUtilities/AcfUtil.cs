@@ -10,7 +10,6 @@ using ZalveLia.Acf.Control;
 using ZalveLia.Acf;
 using ZalveLia.ZalveLia5.Control;
 using ZalveLia.ZalveLia5.Internal.Control;
-using ZalveLia.ZalveLia5.Internal.DeviceManagement;
 using ZalveLia.CCW.RMD.Vsx;
 using ZalveLia.Acf.VsxBase.Shell;
 

@@ -9,7 +9,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 	using Microsoft.VisualStudio.Shell.Interop;
 	using Microsoft.Win32;
 	using SELDALOR.Core.Globalization;
-	using ElnoVan;
 
 	/// <summary>
 	/// Provides helper methods that serves to show project in MRU menu

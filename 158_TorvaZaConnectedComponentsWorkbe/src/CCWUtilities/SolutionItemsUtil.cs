@@ -7,39 +7,24 @@ using System.Windows.Forms;
 
 using EnvDTE80;
 using EnvDTE;
-using SolutionTree = ZalveLia.Acf.SolutionTree.Aam;
 
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
 using ZalveLia.Acf;
-using ZalveLia.Acf.Aam;
 using ZalveLia.Acf.DebugEngine;
 using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Control.Aam;
 using ZalveLia.Acf.Control.Iec61131;
-using ZalveLia.Acf.Control.Iec61131.Aam;
 using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.Acf.Core.Compiling.Messaging;
-using ZalveLia.Acf.DeviceLibrary;
 using ZalveLia.Acf.DeviceManagement;
-using ZalveLia.Acf.DeviceManagement.Aam;
-using ZalveLia.Acf.Display.Aam;
 
-using ZalveLia.Acf.MonitorEditorCore.Aam;
-using ZalveLia.Acf.Validators;
-using ZalveLia.Acf.Persistence;
-using ZalveLia.Acf.Persistence.Aam;
 
-using ScatteredXmlPersistenceEngine = ZalveLia.Acf.Persistence.Aam.ScatteredXmlPersistence.ScatteredXmlPersistenceEngine;
 
-using ZalveLia.Acf.Repository.Aam;
 using ZalveLia.Acf.VsxBase;
 using ZalveLia.ZalveLia5.Control.Iec61131;
 using CCW = TorvaZa.ConnectedComponentsWorkbench;
 
-using ToolExInterface = TorvaZa.ConnectedComponentsWorkbench.CCWHelpProvider.ToolExInterface;
 using SELDALOR.ShellInterop;
 using SELDALOR.Core.Globalization;
 using SELDALOR.Logger;

@@ -127,7 +127,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Utilities
                 // The content is rewound so the whole stream is written; the entry is placed at
                 // the archive root.
                 newContent.Seek(0, SeekOrigin.Begin);
-                zip.UpdateEntry(entryFile, string.Empty, newContent);
+                zip.UpdateEntry(entryFile, newContent);
                 zip.Save();
             }
         }

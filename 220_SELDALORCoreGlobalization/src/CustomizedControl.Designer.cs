@@ -1,0 +1,42 @@
+namespace SELDALOR.Core.Globalization {
+    /// <summary>
+    /// Strongly typed access to the strings embedded under the base name "SELDALOR.Core.Globalization.CustomizedControl".
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCode()]
+    public class CustomizedControl {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal CustomizedControl() {
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("SELDALOR.Core.Globalization.CustomizedControl", typeof(CustomizedControl).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string NumericControlValidRangeMessage {
+            get {
+                return ResourceManager.GetString("NumericControlValidRangeMessage", resourceCulture);
+            }
+        }
+    }
+}

@@ -1,0 +1,169 @@
+// Stand-in for the ZalveLia workbench solution model and shell helpers (namespaces ZalveLia.Acf.Core.Authoring,
+// .VsxBase.Hierarchy, .VsxBase.Shell, .VsxBase.Utility, .DebugEngine, .DeviceManagement): solution, projects,
+// documents, tree selection and debugger/online state, kept in memory. The real framework is a host that can't
+// be had.
+namespace ZalveLia.Acf.Core.Authoring
+{
+    using System.Collections.Generic;
+    using ZalveLia.Acf;
+
+    public interface IAcfDocument
+    {
+        string Moniker { get; }
+
+        bool IsDirty { get; }
+    }
+
+    public interface IAcfCamProject : IAcfElement
+    {
+        IAcfDocument Document { get; }
+
+        object OnlineSessionManager { get; }
+    }
+
+    public interface IAcfProject
+    {
+        IAcfCamProject CamProject { get; }
+    }
+
+    public interface IAcfSolution
+    {
+        string FullName { get; }
+
+        IList<IAcfProject> Projects { get; }
+    }
+
+    public interface IAcfTreeNode
+    {
+        IAcfTreeNode Parent { get; }
+
+        IAcfSelection Selection { get; }
+    }
+
+    public interface IAcfSelection
+    {
+        object Project { get; }
+
+        IAcfTreeNode Node { get; }
+    }
+
+    /// <summary>A solution file with its projects.</summary>
+    public class AcfSolution : IAcfSolution
+    {
+        public AcfSolution(string fullName)
+        {
+            FullName = fullName;
+            Projects = new List<IAcfProject>();
+        }
+
+        public string FullName { get; private set; }
+
+        public IList<IAcfProject> Projects { get; private set; }
+    }
+
+    /// <summary>A project of the solution, wrapping the controller project (its configurations).</summary>
+    public class AcfProject : IAcfProject
+    {
+        public AcfProject(IAcfCamProject camProject)
+        {
+            CamProject = camProject;
+        }
+
+        public IAcfCamProject CamProject { get; private set; }
+    }
+
+    /// <summary>A controller project stored in one document; it holds configurations.</summary>
+    public class AcfCamProject : AcfElement, IAcfCamProject, IAcfDocument
+    {
+        public AcfCamProject(string name, string moniker) : base(name)
+        {
+            Moniker = moniker;
+            OnlineSessionManager = new ZalveLia.Acf.DeviceManagement.AcfOnlineSessionManager();
+        }
+
+        public string Moniker { get; private set; }
+
+        public bool IsDirty { get; set; }
+
+        public IAcfDocument Document
+        {
+            get { return this; }
+        }
+
+        public object OnlineSessionManager { get; private set; }
+    }
+}
+
+namespace ZalveLia.Acf.DeviceManagement
+{
+    /// <summary>Online session of a project; set while a download runs.</summary>
+    public class AcfOnlineSessionManager
+    {
+        public bool IsDownloading { get; set; }
+    }
+}
+
+namespace ZalveLia.Acf.DebugEngine
+{
+    public enum AcfDBGMODE
+    {
+        DBGMODE_Design,
+        DBGMODE_Break,
+        DBGMODE_Run
+    }
+}
+
+namespace ZalveLia.Acf.VsxBase.Utility
+{
+    using ZalveLia.Acf.DebugEngine;
+
+    /// <summary>Follows the workbench debugger; design mode until a debug session starts.</summary>
+    public class DebuggerListener
+    {
+        private static readonly DebuggerListener instance = new DebuggerListener();
+
+        public static DebuggerListener Instance
+        {
+            get { return instance; }
+        }
+
+        public AcfDBGMODE DebugMode { get; set; }
+    }
+}
+
+namespace ZalveLia.Acf.VsxBase.Shell
+{
+    using System.Collections.Generic;
+    using ZalveLia.Acf.Core.Authoring;
+
+    /// <summary>The nodes selected in the solution tree, and the same grouped by project.</summary>
+    public class AcfMultiSelection
+    {
+        public AcfMultiSelection()
+        {
+            NewHierarchy = new List<IAcfSelection>();
+            SelectionByProject = new Dictionary<IAcfCamProject, IList<IAcfSelection>>();
+        }
+
+        public IList<IAcfSelection> NewHierarchy { get; private set; }
+
+        public IDictionary<IAcfCamProject, IList<IAcfSelection>> SelectionByProject { get; private set; }
+    }
+}
+
+namespace ZalveLia.Acf.VsxBase.Hierarchy
+{
+    using ZalveLia.Acf.VsxBase.Shell;
+
+    /// <summary>Follows the solution tree's selection.</summary>
+    public static class SelectionNodeListener
+    {
+        private static AcfMultiSelection currentSelection = new AcfMultiSelection();
+
+        public static AcfMultiSelection CurrentSelection
+        {
+            get { return currentSelection; }
+            set { currentSelection = value; }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
+using Xunit;
+
+namespace Workbench.Tests
+{
+    // Help topics (156) come from the topics XML of SELDALOR.Core.Globalization.HelpRes, then from run-time additions.
+    public class HelpTopicTests
+    {
+        [Fact]
+        public void Topic_is_found_from_its_key_in_the_topics_xml_before_added_topics()
+        {
+            var provider = HelpTopicProvider.Instance;
+
+            Assert.Equal("CCW.device_details", provider.GetTopic("DeviceDetails"));
+            Assert.False(provider.AddHelpTopic("DeviceDetails", "other"));
+            Assert.Equal("CCW.device_details", provider.GetTopic("DeviceDetails"));
+            Assert.Null(provider.GetTopic("Unknown.Page"));
+            Assert.Equal("def", provider.GetTopicOrDefault("Unknown.Page", "def"));
+
+            Assert.True(provider.AddHelpTopic("Added.Page", "CCW.added"));
+            Assert.False(provider.AddHelpTopic("Added.Page", "CCW.again"));
+            Assert.Equal("CCW.added", provider.GetTopicOrDefault("Added.Page", "def"));
+        }
+    }
+}
