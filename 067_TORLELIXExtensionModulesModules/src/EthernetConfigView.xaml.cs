@@ -37,4 +37,15 @@ namespace TORLELIX.ExtensionModules.Modules
         }
 
     }
+
+    /// <summary>
+    /// Interaction logic for EthernetConfigView.xaml
+    /// </summary>
+    public partial class EthernetConfigView : UserControl
+    {
+        public EthernetConfigView()
+        {
+            InitializeComponent();
+        }
+    }
 }

@@ -125,7 +125,8 @@ namespace TORLELIX.ModelInterface.Common
     public enum FeatureMatrix
     {
         AliasSupport,
-        NameLabelParamConfig
+        NameLabelParamConfig,
+        EthernetSupport
     }
 
     /// <summary>

@@ -44,13 +44,46 @@ namespace TORLELIX.ModuleExtensionInterface
     }
 
     /// <summary>
+    /// Who made a module, what it is and its firmware.
+    /// </summary>
+    public class ModuleIdentity
+    {
+        public ModuleIdentity(string vendor, string catalogNumber, string firmwareRevision)
+        {
+            Vendor = vendor;
+            CatalogNumber = catalogNumber;
+            FirmwareRevision = firmwareRevision;
+        }
+
+        public string Vendor { get; private set; }
+
+        public string CatalogNumber { get; private set; }
+
+        public string FirmwareRevision { get; private set; }
+    }
+
+    /// <summary>
     /// A plug-in module in a slot.
     /// </summary>
     public interface IModule
     {
         ModuleIOInfo ModuleIOInfo { get; }
 
+        ModuleIdentity Identity { get; }
+
         bool IsEthernetModule();
+    }
+
+    /// <summary>
+    /// An Ethernet plug-in module and its IP settings.
+    /// </summary>
+    public interface IEthernetModule : IModule
+    {
+        string IPAddress { get; set; }
+
+        string SubnetMask { get; set; }
+
+        string Gateway { get; set; }
     }
 
     public class PluginEventArgs : EventArgs
@@ -92,6 +125,23 @@ namespace TORLELIX.ModuleExtensionInterface
         public static bool IsEthernetModule(IModule module)
         {
             return module != null && module.IsEthernetModule();
+        }
+    }
+
+    public static class FeatureMatrixHelper
+    {
+        /// <summary>
+        /// Whether the active device supports Ethernet plug-ins; false when no device is registered.
+        /// </summary>
+        public static bool IsEthernetFeatureSupported
+        {
+            get
+            {
+                var dataManager = TORLELIX.ServicesProvider.BelmemexServicesProvider.Instance.GetServiceProvider(
+                    typeof(TORLELIX.ModelInterface.IDeviceDataManager)) as TORLELIX.ModelInterface.IDeviceDataManager;
+                return dataManager != null && dataManager.ActiveDeviceMetaData != null
+                    && dataManager.ActiveDeviceMetaData.IsFeatureSupported(TORLELIX.ModelInterface.Common.FeatureMatrix.EthernetSupport);
+            }
         }
     }
 }

@@ -1,7 +1,5 @@
 namespace TORLELIX.DeviceDetailsView.Helpers
 {
-    using TORLELIX.ModelInterface.Model;
-    using TORLELIX.ModelInterface.Mask;
 
     /// <summary>
     /// Mask kinds with fixed numeric values from 0 to 6; keep these values unchanged if they are
