@@ -92,7 +92,85 @@ namespace SELDALOR.ShellInterop
         /// </summary>
         private const int COMMUNICATION_TIMEOUT_MAX = 15000;
 
+        /// <summary>
+        /// Last folders of the datalog, recipe and Modbus map file dialogs
+        /// </summary>
+        private const string CCWDatalogFolderLocation = "CCWDatalogFolder";
+        private const string CCWRecipeFolderLocation = "CCWRecipeFolder";
+        private const string CCWModbusFolderLocation = "CCWModbusFolder";
+
         #endregion
+
+        /// <summary>
+        /// Layout of uploaded datalog files: NESTED keeps the controller's year\month\day\group
+        /// folders, FLAT puts every file in one folder.
+        /// </summary>
+        public enum DatalogHierarchyStructurePreference
+        {
+            NESTED,
+            FLAT
+        }
+
+        /// <summary>
+        /// Gets the datalog folder hierarchy preference as a value: the stored text is the
+        /// "preserve hierarchy" text for NESTED, any other text is FLAT.
+        /// </summary>
+        public static DatalogHierarchyStructurePreference DatalogFolderHierarchyStructure
+        {
+            get
+            {
+                return DatalogFolderHierarchy == PreferencesDialogResources.PreferencesHierarchyPreserve
+                    ? DatalogHierarchyStructurePreference.NESTED
+                    : DatalogHierarchyStructurePreference.FLAT;
+            }
+        }
+
+        /// <summary>
+        /// Gets/sets the last folder of the datalog file dialogs (default: the datalog folder)
+        /// </summary>
+        public static string CCWDatalogFolderPath
+        {
+            get { return GetFolder(CCWDatalogFolderLocation) ?? DatalogFolderPath; }
+            set { SetFolder(CCWDatalogFolderLocation, value); }
+        }
+
+        /// <summary>
+        /// Gets/sets the last folder of the recipe file dialogs (default: the recipe folder)
+        /// </summary>
+        public static string CCWRecipeFolderPath
+        {
+            get { return GetFolder(CCWRecipeFolderLocation) ?? RecipeFolderPath; }
+            set { SetFolder(CCWRecipeFolderLocation, value); }
+        }
+
+        /// <summary>
+        /// Gets/sets the last folder of the Modbus map file dialogs (default: the default open folder)
+        /// </summary>
+        public static string CCWModbusFolderPath
+        {
+            get { return GetFolder(CCWModbusFolderLocation) ?? DefaultOpenFolder; }
+            set { SetFolder(CCWModbusFolderLocation, value); }
+        }
+
+        private static string GetFolder(string name)
+        {
+            using (RegistryKey key = VSRegistry.RegistryRoot(__VsLocalRegistryType.RegType_UserSettings))
+            {
+                string retValue = key == null ? null : key.GetValue(name) as string;
+                return String.IsNullOrEmpty(retValue) ? null : retValue;
+            }
+        }
+
+        private static void SetFolder(string name, string value)
+        {
+            using (RegistryKey key = VSRegistry.RegistryRoot(__VsLocalRegistryType.RegType_UserSettings, true))
+            {
+                if (key != null)
+                {
+                    key.SetValue(name, value);
+                }
+            }
+        }
 
         /// <summary>
         /// Gets default open folder

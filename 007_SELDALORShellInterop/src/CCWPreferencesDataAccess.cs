@@ -151,5 +151,26 @@ namespace SELDALOR.ShellInterop
                 }
             }
         }
+        /// <summary>
+        /// Show the device graphics in the device configuration header
+        /// </summary>
+        public static bool ShowDeviceGraphics
+        {
+            get
+            {
+                using (CCWPreferencesDialog dlg = CCWPreferencesDialogUtility.GetPreferencesDialog())
+                {
+                    return dlg.ShowDeviceGraphics;
+                }
+            }
+            set
+            {
+                using (CCWPreferencesDialog dlg = CCWPreferencesDialogUtility.GetPreferencesDialog())
+                {
+                    dlg.ShowDeviceGraphics = value;
+                    dlg.SaveSettingsToStorage();
+                }
+            }
+        }
     }
 }

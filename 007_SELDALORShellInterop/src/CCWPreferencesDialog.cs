@@ -345,6 +345,7 @@ namespace SELDALOR.ShellInterop
             CipSymbolicGlobalVariables = true;
             CipSymbolicIOVariables = true;
             ShowQuickStart = true;
+            ShowDeviceGraphics = true;
         }
 
         #region PreferencesWindow
@@ -408,6 +409,16 @@ namespace SELDALOR.ShellInterop
             set;
         }
 
+
+        /// <summary>
+        /// Device graphics shown in the device configuration header; set from that header.
+        /// </summary>
+        [Browsable(false)]
+        public bool ShowDeviceGraphics
+        {
+            get;
+            set;
+        }
         
         /// <summary>
         /// UI for custom window.

@@ -16,7 +16,7 @@ namespace TELVEVIO.Protocol.CIP
 
         public int Status { get; set; }
 
-        public uint ErrorCode { get; set; }
+        public long ErrorCode { get; set; }
 
         public uint AdditionalStatus { get; set; }
 

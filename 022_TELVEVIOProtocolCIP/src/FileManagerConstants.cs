@@ -7,6 +7,16 @@ namespace TELVEVIO.Protocol.CIP
     /// </summary>
     public static class FileManagerConstants
     {
+        /// <summary>
+        /// Class of the file manager object (the CIP File Object class)
+        /// </summary>
+        public const uint FileManagerClass = 0x37;
+
+        /// <summary>
+        /// Passed in the attribute place of SendMessage: no attribute (ushort.MaxValue), so the path
+        /// is the class and instance 1 only.
+        /// </summary>
+        public const uint FileManagerInstance = 0xFFFF;
 
         #region IXXX_CONSTANTS
         /// <summary>

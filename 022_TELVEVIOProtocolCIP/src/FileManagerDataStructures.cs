@@ -4,6 +4,7 @@ using System.Text;
 
 namespace TELVEVIO.Protocol.CIP
 {
+#if CIPRESPONSE_COPY // a second copy of CIPResponse; the one built is src/CIPResponse.cs (Status starts at -1)
     /// <summary>
     /// Class that hold the implementation Response
     /// The implementation need pass the CIPTransport.SendMessage
@@ -54,6 +55,8 @@ namespace TELVEVIO.Protocol.CIP
         {
         }
     }
+
+#endif
 
     /// <summary>
     /// This class is used to manupulate a bytes steam buffer.

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using SdCardUtility;
 using SdCardUtilityToolBase;
+using SELDALOR.DeviceManager.Utilities;
 using System.IO;
 
 namespace SdCardUtility
