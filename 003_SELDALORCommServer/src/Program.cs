@@ -50,6 +50,10 @@ namespace SELDALOR.CommServer
 
         [DllImport("user32.dll", SetLastError = true)]
         static extern uint GetWindowThreadProcessId(IntPtr hWnd, out Int32 lpdwProcessId);
+
+        // The console calls above exist on Windows only; elsewhere the process keeps the console
+        // it was started from.
+        static readonly bool HasWin32Console = Environment.OSVersion.Platform == PlatformID.Win32NT;
         #endregion
 
         #region Log
@@ -128,7 +132,7 @@ namespace SELDALOR.CommServer
         {
             int processid = 0;
             bool isForeground = false;
-            IntPtr windows = GetForegroundWindow();
+            IntPtr windows = HasWin32Console ? GetForegroundWindow() : IntPtr.Zero;
             if (windows != IntPtr.Zero)
             {
                 GetWindowThreadProcessId(windows, out processid);
@@ -204,6 +208,7 @@ namespace SELDALOR.CommServer
                 if (processHandle != null)
                 {
                     processHandle.Set();
+                    processHandle.Close();
                     return true;
                 }
             }
@@ -226,7 +231,7 @@ namespace SELDALOR.CommServer
 
         public static void Service_Console()
         {
-            AllocConsole();
+            if (HasWin32Console) AllocConsole();
 
             Console.WriteLine("Startup CCW Communication Server...");
             Console.WriteLine("------------------------------------------\n");
@@ -249,7 +254,7 @@ namespace SELDALOR.CommServer
             Console.WriteLine("\n------------------------------------------");
             Console.WriteLine("CCW Communication Server shutdown!\n\n\n\n");
 
-            FreeConsole();
+            if (HasWin32Console) FreeConsole();
         }
 
         public static void Service_Headerless()
@@ -284,6 +289,7 @@ namespace SELDALOR.CommServer
                 // later runs can edit it.
                 if (!fileInfo.Exists)
                 {
+                    fileInfo.Directory.Create();
                     string logConfig = StaticResource.Log4netConfigFile;
                     StreamWriter writer = File.CreateText(configFile);
                     writer.Write(logConfig);

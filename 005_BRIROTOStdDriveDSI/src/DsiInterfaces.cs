@@ -16,7 +16,6 @@ using BRIROTO.Utilities.Codeplugs;
 using System.Drawing;
 using BRIROTO.Cip.Basic;
 using BRIROTO.GUI.Utilities;
-using BRIROTO.StdDrive.DSI.BasicObjects;
 using BRIROTO.StdDrive.DSI.Offline;
 
 namespace BRIROTO.StdDrive.DSI

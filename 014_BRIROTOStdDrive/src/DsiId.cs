@@ -25,7 +25,7 @@ namespace BRIROTO.StdDrive
       /// Constructor should not be public
       /// </summary>
       private DsiId() :
-         base(RaStandardDriveEnumType.DSI, Math2.Version0, RaStdDrvBrandCode.RaPeripheral, 0, 0)
+         base(RaStandardDriveEnumType.DSI, Math2.Version0, default(RaStdDrvBrandCode), 0, 0)
       { }
 
       //=================================================================================================================
@@ -43,9 +43,9 @@ namespace BRIROTO.StdDrive
              idParts[6].HeaderChar != 'm')
             throw new System.ArgumentException("Invalid parts");
 
-         // The S part must be the X2XDSI drive type; other drive types with the same header layout
+         // The S part must be the DSI drive type; other drive types with the same header layout
          // are refused here.
-         if (idParts[1].Number != (uint)RaStandardDriveType.X2XDSI)
+         if (idParts[1].Number != (uint)RaStandardDriveEnumType.DSI)
             throw new System.ArgumentException("Not DSI ID");
 
          // The Version is built from M then m, so M=3, m=12 gives 3.12; numbers above int.MaxValue
@@ -170,14 +170,14 @@ namespace BRIROTO.StdDrive
       public static bool TryGetBrand(IDatabaseSearcher topLevel,
                                       RaStdDrvBrandCode brand, out IDatabaseSearcher brandLevel)
       {
-         // Descends T=PERIPHERAL, then S=X2XDSI, then the brand; the out variable is reused for
+         // Descends T=RaStandardDrive, then S=DSI, then the brand; the out variable is reused for
          // each step and set to null on any miss.
-         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('T', (uint)RaStandardSystemType.PERIPHERAL), out brandLevel))
+         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('T', (uint)ModuleIdType.RaStandardDrive), out brandLevel))
          {
             brandLevel = null;
             return false;
          }
-         if (!brandLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('S', (uint)RaStandardDriveType.X2XDSI), out brandLevel))
+         if (!brandLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('S', (uint)RaStandardDriveEnumType.DSI), out brandLevel))
          {
             brandLevel = null;
             return false;
@@ -194,9 +194,9 @@ namespace BRIROTO.StdDrive
          List<IDatabaseSearcher> list = new List<IDatabaseSearcher>();
          // Returns an empty list when the peripheral or DSI levels are absent; only sublevels
          // headed 'B' are kept.
-         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('T', (uint)RaStandardSystemType.PERIPHERAL), out topLevel))
+         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('T', (uint)ModuleIdType.RaStandardDrive), out topLevel))
             return list;
-         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('S', (uint)RaStandardDriveType.X2XDSI), out topLevel))
+         if (!topLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('S', (uint)RaStandardDriveEnumType.DSI), out topLevel))
             return list;
 
          foreach (IDatabaseSearcher subLevel in topLevel.SubLevels.Values)

@@ -107,7 +107,7 @@ namespace BRIROTO.StdDrive
         /// <param name="configCode">The configuration code.</param>
         protected RaStdDriveId(RaStandardDriveEnumType type, Version version,
             RaStdDrvBrandCode brandCode, uint familyCode, uint configCode)
-            : base(ModuleIdType.StandardDrive, version)
+            : base(ModuleIdType.RaStandardDrive, version)
         {
             // This overload leaves CustomCode at 0, the default meaning no customer-specific code;
             // use the other overload to set one.
@@ -132,7 +132,7 @@ namespace BRIROTO.StdDrive
         protected RaStdDriveId(RaStandardDriveEnumType type, Version version,
             RaStdDrvBrandCode brandCode, uint familyCode, uint configCode, 
             uint customCode)
-            : base(ModuleIdType.StandardDrive, version)
+            : base(ModuleIdType.RaStandardDrive, version)
         {
             // Every field is assigned in both constructors, and all property setters are private,
             // so an ID does not change after construction.

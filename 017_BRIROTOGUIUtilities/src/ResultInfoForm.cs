@@ -64,7 +64,7 @@ namespace BRIROTO.GUI.Utilities
             if (retryAbortTask.IsNotNull())
             {
                 ProgressItem pi = new ProgressItem(retryAbortTask);
-                elementHost1.Child = pi;
+                SetHostChild(pi);
                 retryAbortTask.StartStop += new EventHandler<TaskEventArgs>(retryAbortTask_StartStop);
                 // Apply the task's last event right away. A task that has already started shows
                 // its progress, and one that has already ended closes the dialog before it is
@@ -81,7 +81,7 @@ namespace BRIROTO.GUI.Utilities
             if (retryAbortTask.IsNotNull())
             {
                 ProgressItem pi = new ProgressItem(retryAbortTask);
-                elementHost1.Child = pi;
+                SetHostChild(pi);
                 retryAbortTask.StartStop += new EventHandler<TaskEventArgs>(retryAbortTask_StartStop);
                 RetryAbortError_GUI(retryAbortTask.LastEvent);
             }
@@ -600,7 +600,7 @@ namespace BRIROTO.GUI.Utilities
             this.buttonCancel = new System.Windows.Forms.Button();
             this.messageTable = new System.Windows.Forms.TableLayoutPanel();
             this.ResultRichTextBox = new BRIROTO.GUI.Utilities.ExRichTextBox();
-            this.elementHost1 = new System.Windows.Forms.Integration.ElementHost();
+            this.elementHost1 = CreateElementHost();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.overallTable.SuspendLayout();
             this.buttonTable.SuspendLayout();
@@ -730,7 +730,6 @@ namespace BRIROTO.GUI.Utilities
             // 
             resources.ApplyResources(this.elementHost1, "elementHost1");
             this.elementHost1.Name = "elementHost1";
-            this.elementHost1.Child = null;
             // 
             // ResultInfoForm
             // 
@@ -771,6 +770,33 @@ namespace BRIROTO.GUI.Utilities
         private Button buttonCancel;
         private TableLayoutPanel messageTable;
         private TableLayoutPanel buttonTable;
-        private System.Windows.Forms.Integration.ElementHost elementHost1;
+        private Control elementHost1;
+
+        /// <summary>
+        /// The host of the WPF progress item. Where WPF interop is missing (Mono) an empty panel
+        /// takes its place, so the form still opens.
+        /// </summary>
+        private static Control CreateElementHost()
+        {
+            try
+            {
+                return NewElementHost();
+            }
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
+            {
+                return new Panel();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Control NewElementHost()
+        {
+            return new System.Windows.Forms.Integration.ElementHost();
+        }
+
+        private void SetHostChild(ProgressItem item)
+        {
+            ((System.Windows.Forms.Integration.ElementHost)elementHost1).Child = item;
+        }
     }
 }

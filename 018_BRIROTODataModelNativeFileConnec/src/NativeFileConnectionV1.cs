@@ -28,9 +28,9 @@ namespace BRIROTO.DataModel.NativeFileConnection
                 // This builds a filter string joining both extensions with ";*". For example, ".a"
                 // and ".b" give ".a;*.b", which assumes the caller prefixes the first "*".
                 StringBuilder sb = new StringBuilder(42);
-                sb.Append(NativeFileSave.NativeExtension);
+                sb.Append(NativeFileSave.NativeFileExtension);
                 sb.Append(";*");
-                sb.Append(NativeFileSaveCompress.NativeCompressExtension);
+                sb.Append(NativeFileSaveV2.NativeFileExtensionV2);
 
                 return sb.ToString();
             }
@@ -61,11 +61,11 @@ namespace BRIROTO.DataModel.NativeFileConnection
                 // The extension comparison is exact and case-sensitive, and it includes the
                 // leading dot. A file whose extension matches neither constant gets the
                 // unknown-extension error, and no stream is opened for it.
-                if (fileInfo.Extension == NativeFileSave.NativeExtension)
+                if (fileInfo.Extension == NativeFileSave.NativeFileExtension)
                 {
                     m_fileConn = new NativeV1Conn();
                 }
-                else if (fileInfo.Extension == NativeFileSaveCompress.NativeCompressExtension)
+                else if (fileInfo.Extension == NativeFileSaveV2.NativeFileExtensionV2)
                 {
                     m_fileConn = new NativeV2Conn();
                 }

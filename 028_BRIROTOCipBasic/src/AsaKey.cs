@@ -69,7 +69,7 @@ namespace BRIROTO.Cip.Basic
             {
                 // Fixed-width hex, four digits for each ushort and two for each byte, so every key
                 // gives 16 characters; 0x0001, 0x000C, 0x0036, 3, 2 gives "0001000C00360302".
-                return string.Format("{0:X4}{1:X4}{2:X2}{3:X2}{4:X2}", m_Vendor, m_ProductType, m_ProductCode, m_MajorRev, m_MinorRev);
+                return string.Format("{0:X4}{1:X4}{2:X4}{3:X2}{4:X2}", m_Vendor, m_ProductType, m_ProductCode, m_MajorRev, m_MinorRev);
             }
         }
 

@@ -43,7 +43,7 @@ namespace BRIROTO.DataModel
                     {
                         My.Resources.Resources.Disconnected_Cause1,
                         My.Resources.Resources.Disconnected_Cause2
-                    });
+                    }, null);
         }
         public static ResultInfoErrorText OfflineUploadError()
         {

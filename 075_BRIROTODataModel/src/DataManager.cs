@@ -7,8 +7,6 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 using ElnoVan;
-using EventArgs = ElnoVan.EventArgs;
-using AttributeDictionary = ElnoVan.ReadOnlySortedList<BRIROTO.DataModel.AttributeKey, BRIROTO.BasicObjects.KindredData>;
 using en = ElnoVan.XmlParsing.Entities;
 
 namespace BRIROTO.DataModel

@@ -4,7 +4,6 @@ using BRIROTO.DataModel.DirectUpdates;
 using BRIROTO.BasicObjects;
 using ElnoVan;
 using log4net;
-using EventArgs = ElnoVan.EventArgs;
 
 namespace BRIROTO.DataModel
 {

@@ -22,6 +22,13 @@ namespace BRIROTO.DataModel
         /// <summary>
         /// Reload as a download from scratch
         /// </summary>
-        DownloadPrep
+        DownloadPrep,
+
+        /// <summary>
+        /// Other names callers use for UploadPrep, None and All
+        /// </summary>
+        ForceRecreate = UploadPrep,
+        DoNotForce = None,
+        ForceComplete = All
     }
 }

@@ -404,6 +404,10 @@ namespace BRIROTO.DataModel
         /// Values 0x2 and 0x10 are ignored by the MelvizaNodeStoreSection overload of LoadConfigData.
         /// </summary>
         LoadCompatibleModulesData = 0x10, // only has meaning in LoadConfigData(ModuleId)
+        /// <summary>Other names callers use: the node's own store, the module stores, or both.</summary>
+        InitialStoreOnly = LoadNodeConfiguration,
+        SecondaryStoreOnly = LoadModuleDataConfiguration,
+        AllConfigData = LoadNodeConfiguration | LoadModuleDataConfiguration,
     }
 
     /// <summary>
@@ -425,6 +429,8 @@ namespace BRIROTO.DataModel
         /// Same effect as passing true to the obsolete SaveConfigData(bool) overload.
         /// </summary>
         SaveModuleDataInfo = 0x2,
+        /// <summary>Other name callers use for SaveModuleDataInfo.</summary>
+        AllConfigDataForSave = SaveModuleDataInfo,
     }
 
     /// <summary>This enum is to describe how and when we reinitialized a nodet at some stage of its life.</summary>
@@ -448,6 +454,27 @@ namespace BRIROTO.DataModel
         /// the device, but could possibly create the device if that goes well, based on
         /// ManageConnection data.</summary>
         Self = 0x4,
+        /// <summary>Definition data: the device database, its XML and defaults, with no device or file.</summary>
+        Definition = 0x8,
+
+        /// <summary>Other names callers use for the sources above.</summary>
+        Nothing = None, NoInit = None, NoSource = None, NotInitialized = None, NoneFrom = None,
+        CannotInitialize = None, Undefined = None, NoInitialization = None, FromNothing = None,
+        NotImplemented = None,
+        MelvizaFile = SavedObject, SavedData = SavedObject, Saved = SavedObject, SavedInitData = SavedObject,
+        File = SavedObject, FromFile = SavedObject, FileOrCopy = SavedObject, LocalCache = SavedObject,
+        OfflineParameterValue = SavedObject,
+        OnlineConnection = Connection, Online = Connection, Communications = Connection, Comm = Connection,
+        FromConnection = Connection, FromCommunication = Connection, DeviceComm = Connection,
+        Driver = Connection, Translator = Connection, OnlineDevice = Connection,
+        Device = Self, FromDevice = Self, InitFromDevice = Self, Drive = Self, Node = Self, Module = Self,
+        UsedDeviceObject = Self, DeviceAlreadyInitialized = Self, Verified = Self, FromNow = Self,
+        FromInit = Self, UploadCln = Self,
+        DefinitionData = Definition, Database = Definition, SavedDatabase = Definition,
+        CachedDatabase = Definition, ProductFile = Definition, FromDefinitionFile = Definition,
+        FromDefinitionData = Definition, DefinitionsTool = Definition, Default = Definition, Xml = Definition,
+        DsiXml = Definition, MetadataFromXml = Definition, XmlVersionCheck = Definition, Config = Definition,
+        Lang = Definition, AddIn = Definition, DeviceFile = Definition, AppCodeFile = Definition,
     }
 
     /// <summary>
@@ -508,6 +535,11 @@ namespace BRIROTO.DataModel
         Disposed = 0x4,
         /// <summary>Obsolete name</summary>
         Incomplete = Disposed,
+        /// <summary>Other names callers use for the states above.</summary>
+        None = Unstarted,
+        Full = Succeeded, Fully = Succeeded, FullInit = Succeeded, FullyInitialized = Succeeded,
+        FinalInitialized = Succeeded, Initialized = Succeeded, Maximum = Succeeded,
+        Secondhand = Incomplete,
     }
 
     /// <summary>Options when getting the status of updating data</summary>
@@ -541,6 +573,8 @@ namespace BRIROTO.DataModel
         /// The update was not done, which is neither success nor failure.
         /// </summary>
         Skipped = 0x2,
+        /// <summary>Other name callers use for Fail.</summary>
+        Failure = Fail,
     }
 
     /// <summary>Type of node, for generic identification code, when type info is unknown.</summary>
@@ -580,7 +614,14 @@ namespace BRIROTO.DataModel
         /// <summary>
         /// The reconnect did not finish, so the node keeps its previous state.
         /// </summary>
-        ReconnectAborted
+        ReconnectAborted,
+        /// <summary>Other names callers use for the types above.</summary>
+        SameDevice = ExactMatch,
+        Identical = ExactMatch,
+        Compatible = ExactMatch,
+        NewSameType = ModuleChanged,
+        DifferentType = Incompatible,
+        NotCompatible = Incompatible,
     }
 
     /// <summary>
@@ -612,5 +653,8 @@ namespace BRIROTO.DataModel
         Open,
         /// <summary>Value was resolved to a specific valid representative object.</summary>
         Closed,
+        /// <summary>Names the connection status uses: a usable connection is Open, a broken one Closed.</summary>
+        Good = Open,
+        Error = Closed,
     }
 }

@@ -208,7 +208,6 @@ namespace BRIROTO.DataModel
                     switch (Node.Connection.Status.Status)
                     {
                         case StatusConnection.Unknown:
-                        case StatusConnection.Canceled:
                             result = ResultInfo.GetCanceledResult();
                             finished = true;
                             break;

@@ -513,7 +513,7 @@ namespace BRIROTO.DataModel
       using (PackageManager packageManager = PackageManager.GetPackage(databaseStream, FileMode.Open, FileAccess.Read, string.Empty, false))
       {
         ModuleStoreSectionV2 storeSection = new ModuleStoreSectionV2(string.Empty, packageManager,
-          g => new MelvizaBasicModuleDataStore());
+          (Guid g) => new MelvizaBasicModuleDataStore());
         moduleId = storeSection.HeaderStore.Store.ModuleID;
 
         // When no database exists, the incoming package is copied verbatim as the new database. It
@@ -538,7 +538,7 @@ namespace BRIROTO.DataModel
         using (packageManagerExisting)
         {
           ModuleStoreSectionV2 storeSectionExisting = new ModuleStoreSectionV2(string.Empty, packageManagerExisting,
-          g => new MelvizaBasicModuleDataStore());
+          (Guid g) => new MelvizaBasicModuleDataStore());
           // Merges or replaces the incoming data into the existing package before it is saved.
           storeSectionExisting.LoadData(storeSection, merge);
 
@@ -562,7 +562,7 @@ namespace BRIROTO.DataModel
       using (PackageManager savingPackage = DatabasesV2.GetModuleDbPackage(ModuleID, !merge))
       {
         ModuleStoreSectionV2 newStore = new ModuleStoreSectionV2(string.Empty, savingPackage,
-          g => new MelvizaBasicModuleDataStore());
+          (Guid g) => new MelvizaBasicModuleDataStore());
         newStore.LoadData(storeSection, this, merge);
         savingPackage.Save();
       }

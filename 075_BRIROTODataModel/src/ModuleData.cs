@@ -173,7 +173,7 @@ namespace BRIROTO.DataModel
 					myTask = new ProgressTask( null, null );
 				// Without a valid connection the derived Initialize is never called, even when
 				// saved data exists.
-				if( this.Connection.IsValidConnection() )
+				if( Translator.IsValidConnection( this.Connection ) )
 					readyResult = this.Initialize( loadObject, this.XmlData, myTask, fromWhere, out funcInitFrom );
 				else
 				{
@@ -236,11 +236,11 @@ namespace BRIROTO.DataModel
 			Version initializedTo = Math2.Version0;
 			if( result.IsSuccess )
 			{
-				if( didInitFrom.IsBitSet( InitializeFrom.SavedObject ) )
+				if( didInitFrom.IsBitSetUInt32( InitializeFrom.SavedObject ) )
 					initializedTo = loadDataVersion;
-				if( didInitFrom.IsBitSet( InitializeFrom.Connection ) && this.Translator.IsNotNull() )
+				if( didInitFrom.IsBitSetUInt32( InitializeFrom.Connection ) && this.Translator.IsNotNull() )
 					initializedTo = Math2.Max( initializedTo, this.Translator.DataSourceVersion );
-				if( didInitFrom.IsBitSet( InitializeFrom.Self ) )
+				if( didInitFrom.IsBitSetUInt32( InitializeFrom.Self ) )
 					initializedTo = Math2.Max( initializedTo, this.ObjectVersion );
 
 				initializedTo = Math2.Min( initializedTo, this.ObjectVersion );
@@ -312,7 +312,7 @@ namespace BRIROTO.DataModel
 		public void PushConfigDataToBaseCache( LoadConfigOptions options )
 		{
 			// With no base cache, the push runs only when compatible modules data is requested.
-			if( this.BaseCache.IsNull() && !options.IsBitSet( LoadConfigOptions.LoadCompatibleModulesData ) )
+			if( this.BaseCache.IsNull() && !options.IsBitSetUInt32( LoadConfigOptions.LoadCompatibleModulesData ) )
 				return;
 			this.InternalPushDataToBaseCache( options );
 		}//PushConfiguration
@@ -389,7 +389,7 @@ namespace BRIROTO.DataModel
 		{
 			IDefinitionModuleData theObj = this as IDefinitionModuleData;
 			if( theObj.IsNull() || this.InitResult.InitializedTo == Math2.Version0
-				|| !this.InitResult.DidInitializeFrom.IsBitSet( InitializeFrom.Connection ) )
+				|| !this.InitResult.DidInitializeFrom.IsBitSetUInt32( InitializeFrom.Connection ) )
 				return;
 
 			DbCacheDataId dataId = new DbCacheDataId() { Guid = this.DataGuid, ModuleId = this.Owner.ModuleID };

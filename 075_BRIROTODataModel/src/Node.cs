@@ -1724,7 +1724,7 @@ namespace BRIROTO.DataModel
 		{
 			// Only a reconnect to the same device lets the upload go on. Any other result is
 			// answered with a device-changed error.
-			if (e.ReconnectedType != NodeReconnected.SameNode)
+			if (e.ReconnectedType != ReconnectType.ExactMatch)
 			{
 				string header = My.Resources.Resources.DeviceChanged_Header;
 				string message = My.Resources.Resources.DeviceChanged_UploadMessage;

@@ -10,6 +10,7 @@ using System.Xml;
 
 using BRIROTO.BasicObjects;
 using BRIROTO.DataModel.ConfigXml;
+using TypeInfo = BRIROTO.DataModel.ConfigXml.TypeInfo;
 using BRIROTO.DataModel;
 using ElnoVan;
 
@@ -220,7 +221,7 @@ namespace BRIROTO.DataModel
                 return false;
             }
             gID = Guid.Empty;
-            return Math2.TryParseGuid(xmlAtt.Value, ref gID);
+            return Math2.TryParseGuid(xmlAtt.Value, out gID);
         }
 
         #endregion XML Path Methods

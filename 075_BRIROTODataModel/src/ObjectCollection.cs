@@ -25,7 +25,7 @@ namespace BRIROTO.DataModel
         /// </summary>
         private object lockObject = new object();
         internal NodeCacheable Owner { get; set; }
-        private ProgressTask m_defaultTask = new ProgressTask();
+        private ProgressTask m_defaultTask = new ProgressTask(null, null);
         /// <summary>
         /// Bumped on each add or rearrange so that running enumerators can detect the change and
         /// throw; Remove and Clear leave it unchanged.

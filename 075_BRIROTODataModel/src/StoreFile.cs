@@ -348,7 +348,7 @@ namespace BRIROTO.DataModel
             m_data = new Dictionary<Guid, ModuleDataStoreFile>();
             if(StorePackage.IsNotNull())
             {
-                lock (StorePackage._2_Lock)
+                lock (StorePackage.Lock)
                 {
                     var dir = this.StorePackage.GetDirectory(this.SubFolder);
                     if (dir.IsNotNull())

@@ -12,7 +12,7 @@ namespace BRIROTO.DataModel
    /// Event args used when data has been gathered from a source for the TimedUpdates
    /// </summary>
    [DebuggerStepThrough]
-   public class TimedUpdateEventArgs : EventArgs
+   public partial class TimedUpdateEventArgs : EventArgs
    {
       /// <summary>
       /// Accessor for the updates that are going to go to the client

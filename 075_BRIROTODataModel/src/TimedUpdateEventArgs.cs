@@ -9,30 +9,19 @@ namespace BRIROTO.DataModel
     /// <summary>
     /// Carries one callback's values; the list is copied when the args are built.
     /// </summary>
-    public class TimedUpdateEventArgs : EventArgs
+    public partial class TimedUpdateEventArgs
     {
-        /// <summary>
-        /// Initializes a new instance of the TimedUpdateEventArgs class.
-        /// </summary>
-        public TimedUpdateEventArgs(IEnumerable<TimedUpdateInfo> updates, DateTime intervalStart)
-        {
-            IntervalStart = intervalStart;
-            // A copy is taken so later changes to the source sequence do not change this event.
-            m_values = new List<TimedUpdateInfo>(updates);
-        }
-
         /// <summary>
         /// Gets the current value for an IReadableValue as has been updated by this TimedUpdate instance.
         /// </summary>
         public TimedUpdateInfo GetCurrentValue(IReadableValue readableValue)
         {
-            foreach(var val in m_values)
+            foreach(var val in CurrentUpdates)
             {
-                // Compared by reference; when nothing matches, a default TimedUpdateInfo with a
-                // null Source and null Data is returned.
-                if (val.Source == readableValue) return val;
+                // Compared by reference; null when nothing matches.
+                if (val.DataSource == readableValue) return val;
             }
-            return default(TimedUpdateInfo);
+            return null;
         }
 
         /// <summary>
@@ -40,19 +29,12 @@ namespace BRIROTO.DataModel
         /// </summary>
         public TimedUpdateInfo GetCurrentValue(IChangingValue changingValue)
         {
-            foreach(var val in m_values)
+            foreach(var val in CurrentUpdates)
             {
-                if (val.Source == changingValue) return val;
+                if (val.DataSource == changingValue) return val;
             }
-            return default(TimedUpdateInfo);
+            return null;
         }
-
-        readonly List<TimedUpdateInfo> m_values;
-
-        /// <summary>
-        /// Gets the start of the time interval for these values.
-        /// </summary>
-        public DateTime IntervalStart { get; private set; }
 
         /// <summary>
         /// Gets a list of timed updates for values that have been updated (delta from last update.)
@@ -61,8 +43,7 @@ namespace BRIROTO.DataModel
         {
             get
             {
-                // Returned as the list itself, so a caller could cast it back and change it.
-                return m_values;
+                return CurrentUpdates;
             }
         }
     }

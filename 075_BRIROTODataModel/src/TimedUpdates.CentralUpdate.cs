@@ -188,9 +188,9 @@ namespace BRIROTO.DataModel
 
             // Priority Based Queues
             uint m_updatePauseCount_5;
-            Queue<ReadUpdateInfo>[] m_toUpdate_5 = new Queue<ReadUpdateInfo>[3];
+            Queue<ReadUpdateInfo>[] m_toUpdate_5 = new Queue<ReadUpdateInfo>[4];
 
-            Dictionary<IReadableValue, ReadUpdateInfo>[] m_readPending_5 = new Dictionary<IReadableValue, ReadUpdateInfo>[3];
+            Dictionary<IReadableValue, ReadUpdateInfo>[] m_readPending_5 = new Dictionary<IReadableValue, ReadUpdateInfo>[4];
 
             internal ConnectionInfo(IConnection connection)
             {
@@ -205,10 +205,12 @@ namespace BRIROTO.DataModel
                 m_readPending_5[(int)MessagePriority.Low] = new Dictionary<IReadableValue, ReadUpdateInfo>(RefEqualityComparer<IReadableValue>.Instance);
                 m_readPending_5[(int)MessagePriority.Normal] = new Dictionary<IReadableValue, ReadUpdateInfo>(RefEqualityComparer<IReadableValue>.Instance);
                 m_readPending_5[(int)MessagePriority.High] = new Dictionary<IReadableValue, ReadUpdateInfo>(RefEqualityComparer<IReadableValue>.Instance);
+                m_readPending_5[(int)MessagePriority.Critical] = new Dictionary<IReadableValue, ReadUpdateInfo>(RefEqualityComparer<IReadableValue>.Instance);
 
                 m_toUpdate_5[(int)MessagePriority.Low] = new Queue<ReadUpdateInfo>();
                 m_toUpdate_5[(int)MessagePriority.Normal] = new Queue<ReadUpdateInfo>();
                 m_toUpdate_5[(int)MessagePriority.High] = new Queue<ReadUpdateInfo>();
+                m_toUpdate_5[(int)MessagePriority.Critical] = new Queue<ReadUpdateInfo>();
 
                 TimeSpan watchdogTime = connection.MessageTimeout;
                 // The watchdog period is the message timeout held between 5 s and 2 min.

@@ -55,8 +55,8 @@ namespace BRIROTO.DataModel
                   return true;
 
                // Only ITrendable sources supply their own DataUsage to the comparison; all others
-               // compare with DataUsage.Default.
-               DataUsage usage = DataUsage.Default;
+               // compare with the default DataUsage.
+               DataUsage usage = default(DataUsage);
                if (UpdateValue_2 is ITrendable)
                   usage = (UpdateValue_2 as ITrendable).DataUsage;
 

@@ -66,10 +66,10 @@ namespace BRIROTO.Comm.Message
             // append the originating message, if provided
             if (!object.ReferenceEquals(originalMessage, null))
             {
-                // The OriginalMessage resource text is used as part of the format string, so it
-                // should refer to {2} for the message text.
-                errorText = string.Format(CultureInfo.InvariantCulture, "{0}{1}" + Resources.OriginalMessage,
-                    errorText, Environment.NewLine, originalMessage.ToString());
+                // The OriginalMessage resource text refers to {0} for the message text, as for DPI
+                // and PCCC.
+                errorText = errorText + Environment.NewLine + string.Format(CultureInfo.InvariantCulture, Resources.OriginalMessage,
+                    originalMessage.ToString());
             }
 
             return errorText;

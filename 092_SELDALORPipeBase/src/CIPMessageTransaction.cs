@@ -8,6 +8,7 @@ using System.Configuration;
 using BRIROTO.Comm;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm.Message;
+using BRIROTO.Comm.FenleRo;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 
 namespace SELDALOR.PipeBase
@@ -292,11 +293,11 @@ namespace SELDALOR.PipeBase
             // Attribute ushort.MaxValue selects a path without an attribute segment.
             if (cipObjParameters.Attribute == ushort.MaxValue)
             {
-                message.IOI = CipMessage.CreateIoi(cipObjParameters.ClassCode, cipObjParameters.Instance);
+                message.IOI = CipMessage.CreateIoi(cipObjParameters.ClassCode, cipObjParameters.Instance, true);
             }
             else
             {
-                message.IOI = CipMessage.CreateIoi(cipObjParameters.ClassCode, cipObjParameters.Instance, cipObjParameters.Attribute);
+                message.IOI = CipMessage.CreateIoi(cipObjParameters.ClassCode, cipObjParameters.Instance, cipObjParameters.Attribute, true);
             }
 
             message.ServiceNumber = cipObjParameters.ServiceCode;

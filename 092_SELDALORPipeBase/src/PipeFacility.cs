@@ -16,7 +16,7 @@ namespace SELDALOR.PipeBase
     public enum MessageType
     {
         INFO,
-        WARNING,
+        WARN,
         ERROR
     }
 }

@@ -14,6 +14,7 @@ using TORLELIX.Utility;
 using BRIROTO.Comm;
 using BRIROTO.Comm.Message;
 using BRIROTO.BasicObjects;
+using BRIROTO.Comm.FenleRo;
 using TORLELIX.ModelInterface.Common;
 
 namespace TORLELIX.Communication

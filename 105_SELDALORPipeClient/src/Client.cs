@@ -10,7 +10,6 @@ using SELDALOR.PipeBase;
 using SELDALOR.PipeServer;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm;
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLStandard;
 
 
 namespace SELDALOR.PipeClient

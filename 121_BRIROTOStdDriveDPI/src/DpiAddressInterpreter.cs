@@ -3,7 +3,6 @@ using BRIROTO.StdDrive;
 using TELVEVIO.UTIL.MISC;
 using BRIROTO.DataModel.GUI;
 using BRIROTO.DataModel.Property;
-using static TELVEVIO.UTIL.MISC.Utilities;
 
 namespace BRIROTO.StdDrive.DPI
 {

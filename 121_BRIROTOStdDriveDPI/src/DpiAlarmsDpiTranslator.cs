@@ -141,7 +141,7 @@ namespace BRIROTO.StdDrive.DPI
       int offset = 0;
       // The -1 passes no fixed length to the base check. Any length check on the parameter list is
       // left to the loop below.
-      BRIROTO.BasicObjects.ResponseMessage<Dictionary<ushort, ushort>> readResult = InterpretBaseDpi<Dictionary<ushort, ushort>>(response, null, -1, out offset);
+      BRIROTO.BasicObjects.ResponseMessage<Dictionary<ushort, ushort>> readResult = InterpretBaseDpi<Dictionary<ushort, ushort>>(response, null, -1, ref offset);
       BRIROTO.BasicObjects.ResultInfo resultInfo = readResult.ResultInfo;
       if (resultInfo.IsSuccess == false)
       {
@@ -248,7 +248,7 @@ namespace BRIROTO.StdDrive.DPI
     private BRIROTO.BasicObjects.ResponseMessage<DpiAlarmReadFullAllInfo> InterpretReadFullAllInfo(BRIROTO.BasicObjects.OnlineResponseMessage response, object userToken)
     {
       int offset = 0;
-      BRIROTO.BasicObjects.ResponseMessage<DpiAlarmReadFullAllInfo> readResult = InterpretBaseDpi<DpiAlarmReadFullAllInfo>(response, null, -1, out offset);
+      BRIROTO.BasicObjects.ResponseMessage<DpiAlarmReadFullAllInfo> readResult = InterpretBaseDpi<DpiAlarmReadFullAllInfo>(response, null, -1, ref offset);
       BRIROTO.BasicObjects.ResultInfo resultInfo = readResult.ResultInfo;
       if (resultInfo.IsSuccess == false)
       {

@@ -466,7 +466,7 @@ namespace BRIROTO.StdDrive.DPI {
     /// <param name="response">The response.</param>
     /// <param name="userToken">The user token.</param>
     /// <returns>The response message.</returns>
-    protected ResponseMessage<UInt32> InterpretUInt32Read(OnlineResponseMessage response, object userToken) {
+    protected ResponseMessage<UInt32> InterpretUInt32Read(OnlineResponseMessage response, object userToken = null) {
       int startIndex = 0;
       ResponseMessage<UInt32> ret = InterpretBaseDpi<UInt32>(response, userToken, 4, ref startIndex);
       if (ret.ResultInfo.IsSuccess) {
@@ -481,7 +481,7 @@ namespace BRIROTO.StdDrive.DPI {
     /// <param name="response">The response.</param>
     /// <param name="userToken">The user token.</param>
     /// <returns>The response message.</returns>
-    protected ResponseMessage<UInt16> InterpretUInt16Read(OnlineResponseMessage response, object userToken) {
+    protected ResponseMessage<UInt16> InterpretUInt16Read(OnlineResponseMessage response, object userToken = null) {
       int startIndex = 0;
       ResponseMessage<UInt16> ret = InterpretBaseDpi<UInt16>(response, userToken, 2, ref startIndex);
       if (ret.ResultInfo.IsSuccess) {
@@ -496,7 +496,7 @@ namespace BRIROTO.StdDrive.DPI {
     /// <param name="response">The response.</param>
     /// <param name="userToken">The user token.</param>
     /// <returns>The response message.</returns>
-    protected ResponseMessage<Byte> InterpretByteRead(OnlineResponseMessage response, object userToken) {
+    protected ResponseMessage<Byte> InterpretByteRead(OnlineResponseMessage response, object userToken = null) {
       int startIndex = 0;
       ResponseMessage<Byte> ret = InterpretBaseDpi<Byte>(response, userToken, 1, ref startIndex);
       if (ret.ResultInfo.IsSuccess) {
@@ -666,7 +666,7 @@ namespace BRIROTO.StdDrive.DPI {
     /// <param name="response">The response.</param>
     /// <param name="userToken">The user token.</param>
     /// <returns>The response message to handle the write back.</returns>
-    protected ResponseMessage<TRet> InterpretBasicWrite<TRet>(OnlineResponseMessage response, object userToken) {
+    protected ResponseMessage<TRet> InterpretBasicWrite<TRet>(OnlineResponseMessage response, object userToken = null) {
       int i = 0;
       // A write carries no data back, so the expected data size is 0.
       ResponseMessage<TRet> ret = InterpretBaseDpi<TRet>(response, userToken, 0, ref i);

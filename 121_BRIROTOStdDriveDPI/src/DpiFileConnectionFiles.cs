@@ -133,6 +133,7 @@ namespace BRIROTO.StdDrive.DPI
     [System.Flags]
     public enum DpiProductSupportOptions : ulong
     {
+        None = 0,
         /// <summary>
         /// 64-bit mask; bit 27 is unassigned.
         /// </summary>
@@ -212,6 +213,7 @@ namespace BRIROTO.StdDrive.DPI
     [System.Flags]
     public enum DpiProductExtendedSupportOptions :ulong
     {
+        None = 0,
         /// <summary>
         /// Bits 13 and 31 and most high bits are unassigned; a device value may still contain them.
         /// </summary>

@@ -127,7 +127,7 @@ namespace BRIROTO.StdDrive.DPI
             int index = 0;
             // An expected length of -1 leaves the length unchecked here, so the explicit check
             // below guards the two-byte read.
-            ResponseMessage<short> basic = InterpretBaseDpi<short>(response, null, -1, out index);
+            ResponseMessage<short> basic = InterpretBaseDpi<short>(response, null, -1, ref index);
             ResultInfo resultInfo = basic.ResultInfo;
             if (!resultInfo.IsSuccess)
             {
@@ -204,7 +204,7 @@ namespace BRIROTO.StdDrive.DPI
             // A plain full record is 12 bytes: a 2-byte parameter number, a 2-byte scaling factor
             // and 8 bytes of text. The base call is given 12 so that a shorter reply fails before
             // any of the reads below.
-            ResponseMessage<DpiProcessDisplayFullAllInfo> rMsg = InterpretBaseDpi<DpiProcessDisplayFullAllInfo>(response, userToken, 12, out index);
+            ResponseMessage<DpiProcessDisplayFullAllInfo> rMsg = InterpretBaseDpi<DpiProcessDisplayFullAllInfo>(response, userToken, 12, ref index);
             if (rMsg.ResultInfo.IsSuccess)
             {
                 byte[] bytes = response.ResponseData;
@@ -475,7 +475,7 @@ namespace BRIROTO.StdDrive.DPI
         {
             int index = 0;
             DpiProcessDisplayFullAllInfo displayData = new DpiProcessDisplayFullAllInfo();
-            ResponseMessage<DpiProcessDisplayFullAllInfo> rMsg = InterpretBaseDpi<DpiProcessDisplayFullAllInfo>(response, userToken, 12, out index);
+            ResponseMessage<DpiProcessDisplayFullAllInfo> rMsg = InterpretBaseDpi<DpiProcessDisplayFullAllInfo>(response, userToken, 12, ref index);
             if (rMsg.ResultInfo.IsSuccess)
             {
                 byte[] bytes = response.ResponseData;

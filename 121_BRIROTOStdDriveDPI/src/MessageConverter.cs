@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ElnoVan;
+using BRIROTO.Comm.Message;
 namespace BRIROTO.StdDrive.DPI
 {
     using Comm.Message;

@@ -9,6 +9,7 @@ namespace BRIROTO.StdDrive.DPI
     using System.Security.AccessControl;
     using BRIROTO.StdDrive.DPI.BasicParameters;
     using BRIROTO.StdDrive.DPI.Parameters;
+    using BRIROTO.BasicObjects;
 
     public class StorageVersionInfo
     {

@@ -451,7 +451,7 @@ namespace BRIROTO.DeviceLogix
         {
             // A null entry means the plugin was already dropped, so there is nothing to release.
             if (plugin.IsNull()) return; // Guards against m_PluginsToRelease trying to release it and then said plugin is released during thread termination
-            Marshal.ReleaseComObject(plugin);
+            ReleaseComObject(plugin);
         }
 
         // *** Upload DLX Capabilities
@@ -618,7 +618,7 @@ namespace BRIROTO.DeviceLogix
             {
                 if (!ReferenceEquals(istream, null))
                 {
-                    Marshal.ReleaseComObject(istream);
+                    ReleaseComObject(istream);
                 }
             }
             return true;
@@ -716,7 +716,7 @@ namespace BRIROTO.DeviceLogix
                 {
                     if (!ReferenceEquals(istream, null))
                     {
-                        Marshal.ReleaseComObject(istream);
+                        ReleaseComObject(istream);
                     }
                 }
                 vp.Response = new ResponseMessage<byte[]>(responseData, DateTime.UtcNow);
@@ -727,7 +727,7 @@ namespace BRIROTO.DeviceLogix
                 // cleared, so the next call builds a new one.
                 Plugins[vp.Key].ClientInfo.ProgressDialog.Hide();
                 Plugins[vp.Key].Plugin.UnloadEditor();
-                Marshal.ReleaseComObject(Plugins[vp.Key].Plugin);
+                ReleaseComObject(Plugins[vp.Key].Plugin);
                 Plugins[vp.Key].Plugin = null;
                 vp.Response = new ResponseMessage<byte[]>(new ExceptionResult(e));
             }
@@ -983,7 +983,7 @@ namespace BRIROTO.DeviceLogix
             {
                 if (!ReferenceEquals(sourceStream, null))
                 {
-                    Marshal.ReleaseComObject(sourceStream);
+                    ReleaseComObject(sourceStream);
                 }
             }
             return ResultInfo.GetSuccessResult();
@@ -1032,11 +1032,11 @@ namespace BRIROTO.DeviceLogix
             {
                 if (!ReferenceEquals(sourceStream, null))
                 {
-                    Marshal.ReleaseComObject(sourceStream);
+                    ReleaseComObject(sourceStream);
                 }
                 if (!ReferenceEquals(destinationStream, null))
                 {
-                    Marshal.ReleaseComObject(destinationStream);
+                    ReleaseComObject(destinationStream);
                 }
             }
             return ResultInfo.GetSuccessResult();
@@ -1150,8 +1150,53 @@ namespace BRIROTO.DeviceLogix
         }
 
         [SecurityCritical]
-        [DllImport("ole32.dll", CharSet = CharSet.Auto, SetLastError = false, ExactSpelling = true)]
-        public static extern int CreateStreamOnHGlobal(IntPtr hGlobal, bool fDeleteOnRelease, ref IMfcStream istream);
+        [DllImport("ole32.dll", EntryPoint = "CreateStreamOnHGlobal", CharSet = CharSet.Auto, SetLastError = false, ExactSpelling = true)]
+        private static extern int CreateStreamOnHGlobalOle32(IntPtr hGlobal, bool fDeleteOnRelease, ref IMfcStream istream);
+
+        /// <summary>
+        /// ole32's stream on memory; where ole32 is missing (Mono on Linux) a managed memory stream.
+        /// </summary>
+        public static int CreateStreamOnHGlobal(IntPtr hGlobal, bool fDeleteOnRelease, ref IMfcStream istream)
+        {
+            try
+            {
+                return CreateStreamOnHGlobalOle32(hGlobal, fDeleteOnRelease, ref istream);
+            }
+            catch (DllNotFoundException)
+            {
+                istream = new MemoryMfcStream();
+                return (int)HResult.S_OK;
+            }
+        }
+
+        /// <summary>
+        /// The editor's COM class; where COM activation finds nothing, the editor's stand-in
+        /// assembly (LongTermDeviceLogixPlugIn) is loaded by name.
+        /// </summary>
+        private static Type GetEditorType()
+        {
+            Type editorType = null;
+            try
+            {
+                editorType = Type.GetTypeFromProgID("LongTermDeviceLogixPlugIn.DLXPlugIn.1", false);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono has no unmanaged activation.
+            }
+            return editorType ?? Type.GetType("LongTermDeviceLogixPlugIn.DLXPlugIn, LongTermDeviceLogixPlugIn", true);
+        }
+
+        /// <summary>
+        /// Releases a COM object; a managed stream or editor needs no release.
+        /// </summary>
+        private static void ReleaseComObject(object o)
+        {
+            if (Marshal.IsComObject(o))
+            {
+                Marshal.ReleaseComObject(o);
+            }
+        }
 
         [SuppressMessage("Microsoft.Design", "CA1031: DoNotCatchGeneralExceptionTypes")] 
         private ResultInfo CreateOnlineEditorInstance(Guid key)
@@ -1175,13 +1220,13 @@ namespace BRIROTO.DeviceLogix
                     {
                         Plugins[key].Plugin.SetOnlineMode(1, Plugins[key].ClientInfo.CommAccess);
                         Plugins[key].Plugin.SaveUnverifiedDataHandling(UnverifiedDataHandling.UNVERIFIED_DATA_NO_UNLOAD);
-                        Plugins[key].Plugin.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.READWRITE_POLICY_ALLOW_WRITES : READWRITE_POLICY.READWRITE_POLICY_READ_ONLY);
+                        Plugins[key].Plugin.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.POLICY_READWRITE : READWRITE_POLICY.POLICY_READONLY);
                         return ResultInfo.GetSuccessResult();
                     }
 
-                    // Passing true makes a missing COM registration throw. The catch below turns
-                    // that exception into an ExceptionResult.
-                    Type classFactoryType = Type.GetTypeFromProgID("LongTermDeviceLogixPlugIn.DLXPlugIn.1", true);
+                    // A type found nowhere throws. The catch below turns that exception into an
+                    // ExceptionResult.
+                    Type classFactoryType = GetEditorType();
                     ret = Activator.CreateInstance(classFactoryType) as IDlxPlugIn;
                     Plugins[key].Plugin = ret;
                 }
@@ -1190,7 +1235,7 @@ namespace BRIROTO.DeviceLogix
                 ret.ClientInsureConfigurationInSynch(0);
                 ret.SaveUnverifiedDataHandling(UnverifiedDataHandling.UNVERIFIED_DATA_NO_UNLOAD);
                 ret.SetCommAndNetworkOverride(1); // 1 = Multiple maintainers
-                ret.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.READWRITE_POLICY_ALLOW_WRITES : READWRITE_POLICY.READWRITE_POLICY_READ_ONLY);
+                ret.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.POLICY_READWRITE : READWRITE_POLICY.POLICY_READONLY);
                 ret.DisableControlsOnReadOnly(1);
 
                 // Register for the IXACommEvent_Send interface
@@ -1214,7 +1259,7 @@ namespace BRIROTO.DeviceLogix
                 // scratch instead of reusing it.
                 if (Plugins[key].Plugin.IsNotNull())
                 {
-                    Marshal.ReleaseComObject(Plugins[key].Plugin);
+                    ReleaseComObject(Plugins[key].Plugin);
                     Plugins[key].Plugin = null;
                 }
                 return new ExceptionResult(e);
@@ -1236,7 +1281,7 @@ namespace BRIROTO.DeviceLogix
                         // instead of kept unloaded.
                         Plugins[key].Plugin.SetOnlineMode(0, null); // off line needs the null
                         Plugins[key].Plugin.SaveUnverifiedDataHandling(UnverifiedDataHandling.UNVERIFIED_DATA_SAVE);
-                        Plugins[key].Plugin.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.READWRITE_POLICY_ALLOW_WRITES : READWRITE_POLICY.READWRITE_POLICY_READ_ONLY);
+                        Plugins[key].Plugin.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.POLICY_READWRITE : READWRITE_POLICY.POLICY_READONLY);
                         return ResultInfo.GetSuccessResult();
                     }
                     // If DeviceLogix Capabilities have not been loaded yet, then
@@ -1250,7 +1295,7 @@ namespace BRIROTO.DeviceLogix
 
                     // The rest of the logic here is like the online case
 
-                    Type classFactoryType = Type.GetTypeFromProgID("LongTermDeviceLogixPlugIn.DLXPlugIn.1", true);
+                    Type classFactoryType = GetEditorType();
                     ret = Activator.CreateInstance(classFactoryType) as IDlxPlugIn;
                     Plugins[key].Plugin = ret;
                 }
@@ -1259,7 +1304,7 @@ namespace BRIROTO.DeviceLogix
                 ret.ClientInsureConfigurationInSynch(0);
                 ret.SaveUnverifiedDataHandling(UnverifiedDataHandling.UNVERIFIED_DATA_SAVE);
                 ret.SetCommAndNetworkOverride(1);
-                ret.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.READWRITE_POLICY_ALLOW_WRITES : READWRITE_POLICY.READWRITE_POLICY_READ_ONLY);
+                ret.SetReadWriteMode(Plugins[key].ClientInfo.AllowWrites ? READWRITE_POLICY.POLICY_READWRITE : READWRITE_POLICY.POLICY_READONLY);
                 ret.DisableControlsOnReadOnly(1);
                 // Offline mode takes no communication access, so null is passed, as in the reuse
                 // branch.
@@ -1273,7 +1318,7 @@ namespace BRIROTO.DeviceLogix
                 if (logger.IsErrorEnabled) logger.Error("Exception during CreateOfflineEditorInstance", e);
                 if (Plugins[key].Plugin.IsNotNull())
                 {
-                    Marshal.ReleaseComObject(Plugins[key].Plugin);
+                    ReleaseComObject(Plugins[key].Plugin);
                     Plugins[key].Plugin = null;
                 }
                 return new ExceptionResult(e);
@@ -1323,7 +1368,7 @@ namespace BRIROTO.DeviceLogix
                 {
                     if (pair.Value.Plugin.IsNotNull())
                     {
-                        Marshal.ReleaseComObject(pair.Value.Plugin);
+                        ReleaseComObject(pair.Value.Plugin);
                         pair.Value.Plugin = null;
                     }
                 }

@@ -18,7 +18,7 @@ namespace BRIROTO.BasicObjects
             OwnerConnection = connection;
             // Starts as Closed with timestamp DateTime.MinValue, which OpeningRead treats as
             // "never read" and answers with a fresh read.
-            LastRead = new KindredData<StatusConnection>(DateTime.MinValue, StatusConnection.Closed, StatusConnection.Closed.ToString(), 0);
+            LastRead = new KindredData<StatusConnection>(DateTime.MinValue, StatusConnection.Closed, StatusConnection.Closed.ToString(), 0m);
             m_helper = new ConnectionStatusHelper(this);
         }
 
@@ -38,7 +38,7 @@ namespace BRIROTO.BasicObjects
             var telephone = LastRead.Value_Data != StatusConnection.Established;
             // The value 1 is written as a fixed number rather than
             // (decimal)StatusConnection.Established.
-            LastRead = new KindredData<StatusConnection>(time, StatusConnection.Established, StatusConnection.Established.ToString(), 1);
+            LastRead = new KindredData<StatusConnection>(time, StatusConnection.Established, StatusConnection.Established.ToString(), 1m);
             if (telephone)
             {
                 m_helper.SynchronousRead(MessagePriority.Normal);

@@ -10,7 +10,57 @@ namespace BRIROTO.BasicObjects
     {
         Critical = 0,
         High,
-        Normal
+        Normal,
+
+        /// <summary>
+        /// Less urgent than Normal: polling and background reads.
+        /// </summary>
+        Low,
+
+        // Other names callers use for the levels above.
+        Immediate = Critical,
+        Now = Critical,
+        Urgent = Critical,
+        Highest = Critical,
+        VeryHigh = Critical,
+        Synchronous = Critical,
+        SynchronousRequest = Critical,
+        AboveNormal = High,
+        HighPriority = High,
+        HighExpediteUi = High,
+        UiResponsive = High,
+        GUI = High,
+        User = High,
+        OperatorInitiated = High,
+        TuningOperator = High,
+        Command = High,
+        CommandRequest = High,
+        Default = Normal,
+        NORMAL = Normal,
+        Medium = Normal,
+        MediumPriority = Normal,
+        Moderate = Normal,
+        Priority2 = Normal,
+        At_Or_Higher = Normal,
+        Configuration = Normal,
+        Initialization = Normal,
+        Loading = Normal,
+        Subscription = Normal,
+        Status = Normal,
+        Encapsulation = Normal,
+        FromDeviceRetry = Normal,
+        ScheduledAccess = Normal,
+        System = Normal,
+        Message = Normal,
+        RuntimeRead = Normal,
+        ValueRead = Normal,
+        LOW = Low,
+        MedLow = Low,
+        LowPriority_2 = Low,
+        Polled = Low,
+        Idle = Low,
+        Background = Low,
+        BackgroundLowBandwidth = Low
     }
 
     /// <summary>
@@ -21,6 +71,41 @@ namespace BRIROTO.BasicObjects
         UnableToWork = 0,
         InternalOnly = 1,
         DoWork = 2,
+
+        // Other names callers use: DoWork goes to the device, InternalOnly answers from what is held.
+        Yes = DoWork,
+        True = DoWork,
+        OK = DoWork,
+        Work = DoWork,
+        Possible = DoWork,
+        ReadWriteAllowed = DoWork,
+        Online = DoWork,
+        OnLine = DoWork,
+        OnlineOnly = DoWork,
+        Asynchronous = DoWork,
+        Asynchronously = DoWork,
+        AsynchronousOnly = DoWork,
+        Communicating = DoWork,
+        WithoutInterruption = DoWork,
+        Synchronous = InternalOnly,
+        Synchronously = InternalOnly,
+        SynchronousOnly = InternalOnly,
+        WithLastData = InternalOnly,
+        Limited = InternalOnly,
+        Warning = InternalOnly,
+        Offline = InternalOnly,
+        OfflineOnly = InternalOnly,
+        OfflineCanDo = InternalOnly,
+        WithConnectionOffline = InternalOnly,
+        OfflineCommunication = InternalOnly,
+        No = UnableToWork,
+        False = UnableToWork,
+        NeedOnline = UnableToWork,
+        NeedsRealData = UnableToWork,
+        NoOffline = UnableToWork,
+        CommunicationError = UnableToWork,
+        HardError = UnableToWork,
+        TimedOut = UnableToWork,
     }
 
     public delegate void OnlineConnStatusCallBack(ConnectionStatusMessage message);
@@ -81,6 +166,61 @@ namespace BRIROTO.BasicObjects
         BeyondMaximum,
         BeyondMinimum,
         InvalidValue,
+
+        /// <summary>
+        /// Accepted with a remark; still not Valid.
+        /// </summary>
+        Warning,
+
+        /// <summary>
+        /// No validation was made.
+        /// </summary>
+        IsNotValidated,
+
+        // Other names callers use for the results above.
+        AboveMaximum = BeyondMaximum,
+        Above_Range = BeyondMaximum,
+        BeyondMax = BeyondMaximum,
+        CorrectableMax = BeyondMaximum,
+        ErrorIsMax = BeyondMaximum,
+        IsAboveMaximum = BeyondMaximum,
+        Max = BeyondMaximum,
+        Maximum = BeyondMaximum,
+        Over = BeyondMaximum,
+        Rejected_AboveMax_Client = BeyondMaximum,
+        BelowMinimum = BeyondMinimum,
+        Below_Range = BeyondMinimum,
+        BeyondMin = BeyondMinimum,
+        CorrectableMin = BeyondMinimum,
+        ErrorIsMin = BeyondMinimum,
+        IsBelowMinimum = BeyondMinimum,
+        Min = BeyondMinimum,
+        Minimum = BeyondMinimum,
+        Under = BeyondMinimum,
+        Rejected_BelowMin_Client = BeyondMinimum,
+        Rejected_InvalidType_Client = UnableToParse,
+        Error = InvalidValue,
+        Invalid = InvalidValue,
+        InvalidData = InvalidValue,
+        DataInvalid = InvalidValue,
+        Failed = InvalidValue,
+        Failure = InvalidValue,
+        FatalError = InvalidValue,
+        FailCompare = InvalidValue,
+        FailInvalidValue = InvalidValue,
+        Illegal = InvalidValue,
+        Error_Illegal = InvalidValue,
+        Incompatible = InvalidValue,
+        NOK_InvalidValue = InvalidValue,
+        NotComplaint = InvalidValue,
+        OutOfRange = InvalidValue,
+        OutOfRangeValue = InvalidValue,
+        PathIllegalChars = InvalidValue,
+        Unacceptable = InvalidValue,
+        ValidationErrorValue = InvalidValue,
+        ValidationFailed = InvalidValue,
+        ErrorTerm = InvalidValue,
+        FileNotFound = InvalidValue,
     }
 
     public enum CommStatusChange

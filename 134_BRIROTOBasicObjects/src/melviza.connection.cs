@@ -76,6 +76,24 @@ namespace BRIROTO.BasicObjects
         /// <summary>
         /// The creation method was unable to connection in the requested time.
         /// </summary>
-        ClosedByTimeout
+        ClosedByTimeout,
+
+        // Other names callers use for the states above.
+        Open = Established,
+        ClosedSuccessfully = ClosedManually,
+        ClosedByApplication = ClosedManually,
+        Error = ClosedWithError,
+        FailedToOpen = CreationFailed,
+        TimedOut = ClosedByTimeout,
+
+        /// <summary>
+        /// No connection was made.
+        /// </summary>
+        Disconnected,
+
+        /// <summary>
+        /// The status could not be obtained.
+        /// </summary>
+        Failure
     };
 }

@@ -20,6 +20,25 @@ namespace BRIROTO.BasicObjects
         Closed,
         Established,
         Lost,
-        Disposed
+        Disposed,
+
+        // Other names callers use for the states above.
+        Online = Established,
+        Connected = Established,
+        CommunicationsConnected = Established,
+        Normal = Established,
+        Success = Established,
+        Working = Established,
+        Offline = Closed,
+        OfflineNoData = Closed,
+        Disconnected = Closed,
+        Disconnecting = Closed,
+        NotConnected = Closed,
+        NoConnection = Closed,
+        Canceled = Closed,
+        Unknown = Closed,
+        Error = Lost,
+        NotCommunicating = Lost,
+        FullyDisposed = Disposed
     }
 }

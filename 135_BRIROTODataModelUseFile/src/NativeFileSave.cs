@@ -186,7 +186,7 @@ namespace BRIROTO.DataModel.UseFile {
 					return result;
 				}
 
-				Utilities.MidStream streamFromPosition = new Utilities.MidStream(fileStream);
+				ElnoVan.MidStream streamFromPosition = new ElnoVan.MidStream(fileStream);
 				ResponseMessage<INode> nodeString = DataModel.NativeSaving.Load(streamFromPosition, loadFile);
 				if (nodeString.ResultInfo.IsSuccess) {
 					return nodeString;

@@ -159,7 +159,7 @@ namespace BRIROTO.DataModel.ConfigXml
             }
             if (mainPageData.IsNull())
             {
-                return new ResponseMessage<object>( null, DateTime.UtcNow);
+                return new ResponseMessage<object>( (object)null, DateTime.UtcNow);
             }
 
             return new TypeInfo(mainPageData.CacheableObject).GetObject();

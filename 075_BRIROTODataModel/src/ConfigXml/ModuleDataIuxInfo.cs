@@ -69,7 +69,7 @@ namespace BRIROTO.DataModel.ConfigXml
                 }
                 // Parsing stops at the first failing child, so a partial ModuleDataIuxInfo is
                 // never returned.
-                if (resultInfo.IsFailure)
+                if (resultInfo.IsSuccess == false)
                     return new ResponseMessage<ModuleDataIuxInfo>(resultInfo);
             }
             return new ResponseMessage<ModuleDataIuxInfo>(parseData, DateTime.UtcNow);
@@ -89,7 +89,7 @@ namespace BRIROTO.DataModel.ConfigXml
             //get module info
             Guid objectGuid;
             ResponseMessage<SortedList<Version, CacheableObjectData>> response = ParseModuleData(xmlNode, out objectGuid);
-            if (response.ResultInfo.IsFailure)
+            if (response.ResultInfo.IsSuccess == false)
                 return response.ResultInfo;
 
             //save the info
@@ -140,7 +140,7 @@ namespace BRIROTO.DataModel.ConfigXml
                 }
                 // The same Version instance is reused for every revision and filled through ref,
                 // so the parse must fully overwrite it each time.
-                if (!Math2.TryParseVersion(xmlAttrib.Value, ref ver))
+                if (!Math2.TryParseVersion(xmlAttrib.Value, out ver))
                 {
                     if (ObjectCatalog.logger.IsErrorEnabled)
                         ObjectCatalog.logger.Error("Version of Revision is invalid");
@@ -149,7 +149,7 @@ namespace BRIROTO.DataModel.ConfigXml
 
                 //get the object type for that revision
                 ResponseMessage<Type> typeResult = new TypeInfo(node).GetStoredType();
-                if (typeResult.ResultInfo.IsFailure)
+                if (typeResult.ResultInfo.IsSuccess == false)
                     return new ResponseMessage<SortedList<Version, CacheableObjectData>>(typeResult);
 
                 //save the parsed data
@@ -205,7 +205,7 @@ namespace BRIROTO.DataModel.ConfigXml
             // Object and connection IDs together form the translator key, so one object may have a
             // translator for each connection.
             ResponseMessage<SortedList<Version, CacheableObjectData>> response = ParseTranslator(xmlNode, out objectGuid, out connectionGuid);
-            if (response.ResultInfo.IsFailure)
+            if (response.ResultInfo.IsSuccess == false)
                 return response.ResultInfo;
 
             //save the info

@@ -57,7 +57,7 @@ namespace BRIROTO.DataModel.ConfigXml
             ResponseMessage<ConfigFileData> pluginData = ConfigFileData.GetConfigFileData(allData.DirectoryPath.GetXmlPath(m_strNodePrefix));
             // A failed read still returns an object, carrying the failure in ParseResult, so the
             // level's error stays visible to callers.
-            if (pluginData.ResultInfo.IsFailure)
+            if (pluginData.ResultInfo.IsSuccess == false)
                 return new NodeFileData(allData) { ParseResult = pluginData.ResultInfo };
             // Null here means no node file at this level; callers must tell this apart from a
             // failure.
@@ -68,7 +68,7 @@ namespace BRIROTO.DataModel.ConfigXml
             ResponseMessage<NodeFileData> parseData = TryParse(pluginData.ResponseData, allData);
             // A parse failure is kept the same way, and callers read ParseResult instead of a
             // null.
-            if (parseData.ResultInfo.IsFailure)
+            if (parseData.ResultInfo.IsSuccess == false)
                 return new NodeFileData(allData) { ParseResult = parseData.ResultInfo };
 
             return parseData.ResponseData;
@@ -91,7 +91,7 @@ namespace BRIROTO.DataModel.ConfigXml
 
             //get the full level info
             ResultInfo resultInfo = parsedData.TryParse(fileData.XmlNode, NodeIuxInfo.TryParse);
-            if (resultInfo.IsFailure)
+            if (resultInfo.IsSuccess == false)
                 return new ResponseMessage<NodeFileData>(resultInfo);
 
             //Update owner/parent information
@@ -190,7 +190,7 @@ namespace BRIROTO.DataModel.ConfigXml
         {
             //get all data stored for that id
             ResponseMessage<List<NodeIuxInfo>> allData = GetAllTypeInfo(id);
-            if (allData.ResultInfo.IsFailure)
+            if (allData.ResultInfo.IsSuccess == false)
                 return new ResponseMessage<NodeIuxInfo>(allData.ResultInfo);
             List<NodeIuxInfo> nodeData = allData.ResponseData;
 

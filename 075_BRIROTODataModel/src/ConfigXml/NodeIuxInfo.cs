@@ -65,7 +65,7 @@ namespace BRIROTO.DataModel.ConfigXml
                             ResponseMessage<object> objectResult = new TypeInfo(Node.CacheableObject).GetObject();
                             // A failed creation is recorded on the owner, not thrown, and
                             // m_staticNode stays null, so the next read tries again.
-                            if (objectResult.ResultInfo.IsFailure)
+                            if (objectResult.ResultInfo.IsSuccess == false)
                                 Owner.ParseResult = objectResult.ResultInfo;
                             m_staticNode = objectResult.ResponseData as Node;
                             if (m_staticNode.IsNotNull())
@@ -129,7 +129,7 @@ namespace BRIROTO.DataModel.ConfigXml
                         resultInfo = parseData.TryParseTranslator(childNode);
                         break;
                 }
-                if (resultInfo.IsFailure)
+                if (resultInfo.IsSuccess == false)
                     return new ResponseMessage<NodeIuxInfo>(resultInfo);
             }
             return new ResponseMessage<NodeIuxInfo>(parseData, DateTime.UtcNow);
@@ -150,7 +150,7 @@ namespace BRIROTO.DataModel.ConfigXml
             ResponseMessage<Type> typeResult = new TypeInfo(xmlNode).GetStoredType();
             // A later Node element overwrites an earlier one, so only the last one in the element
             // is kept.
-            if (typeResult.ResultInfo.IsFailure)
+            if (typeResult.ResultInfo.IsSuccess == false)
                 return typeResult.ResultInfo;
 
             //save the parsed data
@@ -168,7 +168,7 @@ namespace BRIROTO.DataModel.ConfigXml
             //get translator info
             Guid connectionID;
             ResponseMessage<CacheableObjectData> response = ParseNodeTranslator(xmlNode, out connectionID);
-            if (response.ResultInfo.IsFailure)
+            if (response.ResultInfo.IsSuccess == false)
                 return response.ResultInfo;
 
             // Guid.Empty is refused as a translator connection key.
@@ -199,7 +199,7 @@ namespace BRIROTO.DataModel.ConfigXml
 
             //get the object type for that revision
             ResponseMessage<Type> typeResult = new TypeInfo(xmlNode).GetStoredType();
-            if (typeResult.ResultInfo.IsFailure)
+            if (typeResult.ResultInfo.IsSuccess == false)
                 return new ResponseMessage<CacheableObjectData>(typeResult);
 
             return new ResponseMessage<CacheableObjectData>(new CacheableObjectData(typeResult.ResponseData, xmlNode), DateTime.MinValue);

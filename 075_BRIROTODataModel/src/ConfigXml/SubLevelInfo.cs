@@ -65,7 +65,7 @@ namespace BRIROTO.DataModel.ConfigXml
 
             //create a range object from the string
             ResponseMessage<IdPartRange> subLevelInfo = IdPartRange.TryParse(subPartAttrib.Value);
-            if (subLevelInfo.ResultInfo.IsFailure)
+            if (subLevelInfo.ResultInfo.IsSuccess == false)
                 return new ResponseMessage<SubLevelInfo<T>>(subLevelInfo);
 
             //create the sub-level info
@@ -77,7 +77,7 @@ namespace BRIROTO.DataModel.ConfigXml
             //parse the data
             ResponseMessage<T> parsedData = parseData(xmlNode);
             // A failure in the data parser is passed on, and no half-built sub-level is returned.
-            if (parsedData.ResultInfo.IsFailure)
+            if (parsedData.ResultInfo.IsSuccess == false)
                 return new ResponseMessage<SubLevelInfo<T>>(parsedData);
 
             //save the data

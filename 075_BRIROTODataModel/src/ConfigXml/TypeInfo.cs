@@ -278,9 +278,12 @@ namespace BRIROTO.DataModel.ConfigXml
             string loc = assembly.Location;
             // This prefix test is case-sensitive and culture-sensitive. Any assembly outside the
             // install folder and the GAC cannot be saved and throws here.
-            if (loc.StartsWith(ObjectCatalog.CommonProgramPath))
+            // The full path of the folder is the same text on Windows; under Mono it maps the
+            // backslash of an empty CommonProgramFiles to the root.
+            string commonProgramPath = Path.GetFullPath(ObjectCatalog.CommonProgramPath);
+            if (loc.StartsWith(commonProgramPath))
             {
-                return loc.Substring(ObjectCatalog.CommonProgramPath.Length);
+                return loc.Substring(commonProgramPath.Length);
             }
 
             throw new ArgumentException("object to save is from an assembly that is outside of the installed directory and GAC");

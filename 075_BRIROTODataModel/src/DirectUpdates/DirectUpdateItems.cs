@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BRIROTO.BasicObjects;
 using System.Collections;
+using ElnoVan;
 
 namespace BRIROTO.DataModel.DirectUpdates
 {

@@ -282,7 +282,7 @@ namespace BRIROTO.DataModel.Package
                 {
                     // Walks down as far as the path matches. On a miss it stops, and level is left
                     // at the deepest match or changed by TryGetValue.
-                    if (!level.SubLevels.TryGetValue(v, ref level))
+                    if (!level.SubLevels.TryGetValue(v, out level))
                         break;
                 }
 

@@ -273,7 +273,7 @@ namespace BRIROTO.DataModel.Package
                         module.Add(null);
                     foreach(var file in subdir.Value.Files)
                         using(var fileReader = StorePackage.ReadStream(file.Value.FullName))
-                        using(var subPackage = (StorePackage) PackageManager.GetPackage(fileReader, FileMode.Open, FileAccess.Read, file.Value.FullName))
+                        using(var subPackage = PackageManager.GetPackage(fileReader, FileMode.Open, FileAccess.Read, file.Value.FullName, false))
                         {
                             var module1 = new ModuleStoreSectionV2(string.Empty, subPackage, md =>
                                 {
@@ -358,14 +358,14 @@ namespace BRIROTO.DataModel.Package
                     package.SetLength(0);
                     var mpath = string.Format("{0}/ModuleConfig/Module_{1}/", SubFolder, Math2.ToHexString(i));
                     var module = store.Modules[i];
-                    var fileName = DatabasesV2.DatabaseName(module.Header.ModuleID.AllIdParts);
+                    var fileName = DatabasesV2.DatabaseName(module.Header.ModuleID.AllIdParts, false);
                     var corModule = store.Modules[i].GetCorrespondingModule(node);
 
-                    using(var subPackage = (StorePackage) PackageManager.GetPackage(package, FileMode.Create, FileAccess.Write, fileName))
+                    using(var subPackage = PackageManager.GetPackage(package, FileMode.Create, FileAccess.Write, fileName, false))
                     {
                         // The passed factory is only used when reading existing parts; here the
                         // new sub-package is filled in from the live module.
-                        var subStore = new ModuleStoreSectionV2(string.Empty, subPackage, guid => new MelvizaBasicModuleDataStore());
+                        var subStore = new ModuleStoreSectionV2(string.Empty, subPackage, (Guid guid) => new MelvizaBasicModuleDataStore());
                         subStore.LoadData(module, corModule, false);
                         subPackage.Save();
                     }
@@ -382,7 +382,7 @@ namespace BRIROTO.DataModel.Package
             for(var m = 0; m < modules.Count; m++)
             {
                 var path = string.Format("{0}/DatabaseData/Database_{1}", SubFolder, Math2.ToHexString(m));
-                var filename = DatabasesV2.DatabaseName(modules[m].AllIdParts);
+                var filename = DatabasesV2.DatabaseName(modules[m].AllIdParts, false);
                 using(var definitionStream = Module.GetDatabaseDataAsStream(modules[m]))
                     if(definitionStream.IsNotNull())
                         StorePackage.WriteStream(path + "/" + filename + ".iudx", definitionStream);

@@ -6,14 +6,14 @@ using System.IO;
 namespace BRIROTO.DataModel.Package
 {
     using Storage;
-    using Utilities;
+    using ElnoVan;
     using ConfigXml;
     using GUI.Utilities;
  
     /// <summary>
     /// A dictionary that works directly with a StorePackage. Does not cache.
     /// </summary>
-    internal class StorePackageDict : IModuleStoreSectionDict
+    internal class StorePackageDict : IModuleStoreSectionDict, IEnumerable<ModuleDataStoreFileV2>
     {
         /// <summary>
         /// Keys are the GUIDs found in the package folder or written through this instance. A null
@@ -39,9 +39,9 @@ namespace BRIROTO.DataModel.Package
             //If there is a storePackage, read the existing guids.
             if (m_storePackage.IsNotNull())
             {
-                // The folder listing is read while holding the package's _2_Lock, so it is
+                // The folder listing is read while holding the package's Lock, so it is
                 // consistent with any code that changes files under the same lock.
-                lock (m_storePackage._2_Lock)
+                lock (m_storePackage.Lock)
                 {
                     PackageDir dir = m_storePackage.GetDirectory(m_subFolder);
                     if (dir.IsNotNull())
@@ -51,7 +51,7 @@ namespace BRIROTO.DataModel.Package
                             // Only files whose name without extension parses as a GUID become
                             // keys; other files are skipped. Two files with the same GUID but
                             // different extensions make Add throw.
-                            if (Math2.TryParseGuid(Path.GetFileNameWithoutExtension(file.Name), ref guid))
+                            if (Math2.TryParseGuid(Path.GetFileNameWithoutExtension(file.Name), out guid))
                                 m_data.Add(guid, null);
                         }
                 }

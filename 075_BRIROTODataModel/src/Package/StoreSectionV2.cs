@@ -146,7 +146,7 @@ namespace BRIROTO.DataModel.Package
             if (!mergeData)
                 ModuleData.Clear();
 
-            foreach (var file in inputStore.ModuleData)
+            foreach (var file in (System.Collections.Generic.IEnumerable<ModuleDataStoreFileV2>)inputStore.ModuleData)
             {
                 MelvizaModuleDataStore tstStore;
                 if (!mergeData || !ModuleData.TryGetValue(file.ModuleDataStore.DataGuid, out tstStore) ||

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace BRIROTO.DataModel.Storage
 {
-    using Utilities;
+    using ElnoVan;
     /// <summary>
     /// Section whose header must be an MelvizaModuleDataStore. Module data is held in a ModuleSectDict,
     /// loaded lazily when a back source is given.

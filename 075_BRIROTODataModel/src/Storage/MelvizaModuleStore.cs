@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace BRIROTO.DataModel.Storage
 {
-    using Utilities;
+    using ElnoVan;
     public sealed class MelvizaModuleStore : MelvizaStore
     {
         public List<int> NodePath { get { return m_nodePath; } }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace BRIROTO.DataModel.Storage
 {
-    using Utilities;
+    using ElnoVan;
 
     public sealed class MelvizaModuleStoreSection : MelvizaStoreSection
     {

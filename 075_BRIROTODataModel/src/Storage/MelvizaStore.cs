@@ -68,7 +68,7 @@ namespace BRIROTO.DataModel.Storage
                 SaveData(xmlWriter);
                 retVal = IntHashAlgorithm.GetHashCode(ms.ToArray());
             }
-            return new object[] { ModuleID, SavedVersion }.GetHashCode(retVal);
+            return IntHashAlgorithm.GetHashCode(new object[] { ModuleID, SavedVersion }, retVal);
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace BRIROTO.DataModel.Storage
         /// </summary>
         public override int GetHashCode()
         {
-            return new object[] { DataGuid }.GetHashCode(base.GetHashCode());
+            return IntHashAlgorithm.GetHashCode(new object[] { DataGuid }, base.GetHashCode());
         }
 
         /// <summary>

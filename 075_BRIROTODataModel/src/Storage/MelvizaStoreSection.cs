@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 
 namespace BRIROTO.DataModel.Storage
 {
-    using Utilities;
+    using ElnoVan;
 
     public abstract class MelvizaStoreSection : IEquatable<MelvizaStoreSection>
     {

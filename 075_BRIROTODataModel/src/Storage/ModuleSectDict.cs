@@ -4,7 +4,7 @@ using System.Collections;
 
 namespace BRIROTO.DataModel.Storage
 {
-    using Utilities;
+    using ElnoVan;
     /// <summary>
     /// A dictionary that works on the sections.
     /// </summary>

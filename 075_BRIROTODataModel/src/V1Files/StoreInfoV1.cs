@@ -5,12 +5,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
+using JetBrains.Annotations;
 using BRIROTO.BasicObjects;
 using BRIROTO.DataModel.ConfigXml;
 using BRIROTO.DataModel.Package;
 using BRIROTO.DataModel.Package.Db;
 using BRIROTO.DataModel.Storage;
-using BRIROTO.DataModel.TempNode;
+using static BRIROTO.DataModel.TempNode;
 using ElnoVan;
 
 #endregion Using Directives
@@ -128,7 +129,7 @@ namespace BRIROTO.DataModel.V1Files
             new UnknownId(id.AllIdParts);
 
             var savedData = VersionedSavingData<Guid>.Load(customStream);
-            using (var aNode = new TempNode.TempNode())
+            using (var aNode = new TempNode())
             {
                 var res = Module.Create(id, aNode);
 
@@ -192,7 +193,7 @@ namespace BRIROTO.DataModel.V1Files
 
             var savedData = LoadDefinitionData(definitionStream);
             var unknownId = new UnknownId(id.AllIdParts);
-            using (var aNode = new TempNode.TempNode())
+            using (var aNode = new TempNode())
             {
                 var res = Module.Create(id, aNode);
 

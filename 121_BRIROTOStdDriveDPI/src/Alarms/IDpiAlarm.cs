@@ -104,9 +104,9 @@ namespace BRIROTO.StdDrive.DPI.Alarms
         /// Carries the module's alarm data list and instance rule alongside the caller's token and
         /// callback into the translator's callback.
         /// </summary>
-        public UpdateTokenWAlarmDataList(object userToken, Response<KindredData<DpiAlarmReadFullAllInfo>> callback, ReadOnlyDictionary<UInt16, MELVIZA.StdDrive.DPI.BasicParameters.DpiParameterType> dataList, Boolean supportsOnlyFirstInstance) : base(userToken, callback) { SupportsOnlyFirstInstance = supportsOnlyFirstInstance; DataList = dataList; }
+        public UpdateTokenWAlarmDataList(object userToken, Response<KindredData<DpiAlarmReadFullAllInfo>> callback, ReadOnlyDictionary<UInt16, BRIROTO.StdDrive.DPI.BasicParameters.DpiParameterType> dataList, Boolean supportsOnlyFirstInstance) : base(userToken, callback) { SupportsOnlyFirstInstance = supportsOnlyFirstInstance; DataList = dataList; }
         public Boolean SupportsOnlyFirstInstance { get; private set; }
-        public ReadOnlyDictionary<UInt16, MELVIZA.StdDrive.DPI.BasicParameters.DpiParameterType> DataList { get; private set; }
+        public ReadOnlyDictionary<UInt16, BRIROTO.StdDrive.DPI.BasicParameters.DpiParameterType> DataList { get; private set; }
     }
 
 
@@ -139,7 +139,7 @@ namespace BRIROTO.StdDrive.DPI.Alarms
         /// <summary>
         /// The additional parameter data as sent by the device
         /// </summary>
-        public ReadOnlyDictionary<UInt16, MELVIZA.StdDrive.DPI.BasicParameters.DpiParameterData> AlarmData { get; internal set; }
+        public ReadOnlyDictionary<UInt16, BRIROTO.StdDrive.DPI.BasicParameters.DpiParameterData> AlarmData { get; internal set; }
 
         /// <summary>
         /// AlarmInstance is left out of both the hash and Equals, so the same alarm read from two

@@ -167,8 +167,8 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         {
             return value.ToString();
         }
-        protected override double Value_Real { get { return IsSigned ? Value.Data : unchecked((uint)Value.Data); } }
-        protected override decimal Value_Integer
+        public override double Value_Real { get { return IsSigned ? Value.Data : unchecked((uint)Value.Data); } }
+        public override decimal Value_Integer
         {
             get
             {

@@ -76,8 +76,8 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         {
             return value.ToString();
         }
-        protected override double Value_Real { get { return Value; } }
-        protected override decimal Value_Integer { get { return Value; } }
+        public override double Value_Real { get { return Value; } }
+        public override decimal Value_Integer { get { return Value; } }
         /// <summary>
         /// Bit array and integer results are negated because the comparison runs from the other
         /// value's side.

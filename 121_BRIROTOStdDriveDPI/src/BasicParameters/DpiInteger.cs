@@ -337,7 +337,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
          return value.ToString();
       }
 
-      protected override double Value_Real
+      public override double Value_Real
       {
          get
          {
@@ -345,7 +345,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
          }
       }
 
-      protected override decimal Value_Integer
+      public override decimal Value_Integer
       {
          get
          {

@@ -113,13 +113,13 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters {
 			get { return Value_Real; }
 		}
 
-		protected abstract double Value_Real { get; }
+		public abstract double Value_Real { get; }
 
 		decimal IKindredHelper.Value_Integer {
 			get { return Value_Integer; }
 		}
 
-		protected abstract decimal Value_Integer { get; }
+		public abstract decimal Value_Integer { get; }
 
 		#endregion
 
@@ -140,6 +140,15 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters {
 			// The uint is turned into bytes in the machine's byte order, which is little-endian on
 			// the .NET Framework's Windows platforms, so the low byte comes first.
 			return Create(BitConverter.GetBytes(data), 0, descriptor);
+		}
+
+		// A diagnostic item's descriptor keeps its type, sign and decimal bits where a parameter's does.
+		public static DpiParameterData Create(uint data, Diagnostics.DpiDiagnosticDescriptor descriptor) {
+			return Create(data, (DpiParameterDescriptor)descriptor);
+		}
+
+		public static DpiParameterData Create(byte[] data, int startIndex, Diagnostics.DpiDiagnosticDescriptor descriptor) {
+			return Create(data, startIndex, (DpiParameterDescriptor)descriptor);
 		}
 
 		public static DpiParameterData Create(byte[] data, int startIndex, DpiParameterDescriptor descriptor) {

@@ -9,6 +9,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
     [Flags]
     public enum DpiParameterDescriptor : uint
     {
+        None = 0,
         /// <summary>
         /// Bits 0-2 hold the base data type, 0 to 7. Bits 16-18 extend it.
         /// </summary>

@@ -8,6 +8,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
     [Flags]
     public enum DpiParameterExtendedDescriptor : uint
     {
+        None = 0,
         /// <summary>
         /// Bit 0 selects indirect mode. Bits 1-15 then mark the indirect kind.
         /// </summary>

@@ -23,6 +23,19 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters {
 
 
 
+		// A diagnostic item's descriptors keep these bits where a parameter's do.
+		public static byte GetDecimalPlaces(this Diagnostics.DpiDiagnosticDescriptor descriptor) {
+			return ((DpiParameterDescriptor)descriptor).GetDecimalPlaces();
+		}
+
+		public static DpiParameterType ParameterType(this Diagnostics.DpiDiagnosticDescriptor descriptor) {
+			return ((DpiParameterDescriptor)descriptor).ParameterType();
+		}
+
+		public static byte GetFPMaxDecimals(this Diagnostics.DpiDiagnosticExtendedDescriptor descriptor) {
+			return ((DpiParameterExtendedDescriptor)descriptor).GetFPMaxDecimals();
+		}
+
 		public static byte GetFPMaxDecimals(this DpiParameterExtendedDescriptor descriptor) {
 			// Maximum floating-point decimals are bits 16–19 of the extended descriptor.
 			return (byte)(((uint)descriptor & 0x0F0000u) >> 16);

@@ -33,18 +33,6 @@ using BRIROTO.Cip.Basic;
 
 namespace BRIROTO.StdDrive.DPI.CommIo
 {
-    /// <summary>
-    /// Cyclic I/O description for a DPI module: tag lists in each direction, a fault action that
-    /// must exist, and optional custom XML.
-    /// </summary>
-    interface IDpiCommIoClass : IDpiModuleData
-    {
-        IList<DpiCommIoTag> GetToControllerTags();
-        IList<DpiCommIoTag> GetFromControllerTags();
-        IDpiCommIoFaultAction FaultAction { get; }
-        XmlNode CustomXmlTag { get; set; }
-    }
-
     abstract class DpiCommIoClass : DpiModuleData, IDpiCommIoClass
     {
         internal const string IDpiCommIoClassGuid = "B274191D-3CFB-4D89-BF92-73643047F2A9";

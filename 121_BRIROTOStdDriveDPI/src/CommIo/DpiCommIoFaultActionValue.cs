@@ -12,7 +12,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
     /// Presents a drive enum parameter as a typed fault-action value; reads, writes and parses all
     /// go through the parameter's internal or scaled value.
     /// </summary>
-    internal class DpiCommIoFaultActionValue : IDpiCommIoFaultActionValue
+    internal class DpiCommIoFaultActionValue : IDpiCommIoFaultActionValue, IUpdatable
     {
         #region Data Members
 

@@ -16,7 +16,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
     /// <summary>
     /// An instance of a SI DPI communications object.  There can be more than one in a module instance.
     /// </summary>
-    internal class DpiSiControllerIoSizeValue : IDpiSiControllerIoSizeValue
+    internal class DpiSiControllerIoSizeValue : IDpiSiControllerIoSizeValue, IUpdatable
     {
         /// <summary>
         /// Owning datalink set; its Owner is cast to DataManager to raise data-read events, so it

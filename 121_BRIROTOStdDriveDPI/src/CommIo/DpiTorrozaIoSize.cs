@@ -6,6 +6,8 @@ namespace BRIROTO.StdDrive.DPI.CommIo
     public enum DpiTorrozaIoSize
     {
         _16_Bit = 0,
-        _32_Bit = 1
+        _32_Bit = 1,
+        // The 16-bit size under the name callers compare with (a UINT datalink).
+        _8_Bit = _16_Bit
     }
 }

@@ -48,14 +48,6 @@ namespace BRIROTO.StdDrive.DPI.CommIo
         IList<DpiCommIoTag> GetToControllerTags();
         IList<DpiCommIoTag> GetFromControllerTags();
 
-        /// <summary>
-        /// SaveConfigData, LoadConfigData and GetNewConfigObj all work with ModuleDataStoreFile, so
-        /// one saved object can be loaded back.
-        /// </summary>
-        ModuleDataStoreFile SaveConfigData();
-        void LoadConfigData(ModuleDataStoreFile loadObject, LoadConfigOptions options);
-        ModuleDataStoreFile GetNewConfigObj();
-
         XmlNode CustomXmlTag
         {
             get;

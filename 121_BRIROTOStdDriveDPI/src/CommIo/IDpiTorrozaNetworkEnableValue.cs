@@ -8,7 +8,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
     /// </summary>
     public interface IDpiTorrozaNetworkEnableValue : IReadableValue<DpiTorrozaIoEnable>, IWritableValue<DpiTorrozaIoEnable>
     {
-        IDpiTorrozaCommIoEnable Owner { get; }
+        IDpiCommIoTorrozaClass Owner { get; }
         IDpiParameterInstanceEnum Parameter { get; }
     }
 }

@@ -33,6 +33,7 @@ namespace BRIROTO.StdDrive.DPI.Config
     [Flags]
     public enum DpiConfigClassDescriptor : UInt32
     {
+        None = 0,
         StopBeforeDownloading = 0x1,
         SupportsFastDownload = 0x2,
         CompliesWv2_02 = 0x4,
@@ -52,6 +53,7 @@ namespace BRIROTO.StdDrive.DPI.Config
     [Flags]
     public enum DpiConfigInstanceDescriptor : UInt32
     {
+        None = 0,
         StorageInstance = 0x1
     }
 
@@ -65,7 +67,8 @@ namespace BRIROTO.StdDrive.DPI.Config
         VirtualData = 2,
         DualPort = 3,
         NodeLoad = 4,
-        NodeAllInstances = 5
+        NodeAllInstances = 5,
+        None = Unknown
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ using System.Xml;
 using BRIROTO.StdDrive.DPI.Properties;
 
 namespace BRIROTO.StdDrive.DPI.Config {
-	internal class DpiConfigClass : DpiModuleData, IDpiConfigClass {
+	internal class DpiConfigClass : DpiModuleData, IDpiConfigClass, IDpiLoadModuleData {
 		/// <summary>
 		/// GUID for the configuration object.
 		/// </summary>

@@ -297,6 +297,13 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
             return CompareData;
         }
 
+        protected override ResultInfo InitializeDpi(MelvizaModuleDataStore loadObject, System.Xml.XmlNode loadNode, ProgressTask progressTask, InitializeFrom canInitializeFrom, out InitializeFrom didInitializeFrom)
+        {
+            // The basic datalinks read no definition of their own: the derived kinds fill the links.
+            didInitializeFrom = default(InitializeFrom);
+            return ResultInfo.GetSuccessResult();
+        }
+
         protected override CacheableObject CloneWithoutData()
         {
             // Gives an empty instance of the same type; the caller fills the data.

@@ -417,7 +417,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
     /// <summary>
     /// If this number supported..
     /// </summary>
-    bool IsSupported { get; }
+    bool IsSupported { get; set; }
   }
   /// <summary>
   /// Interface for the support bits value item.

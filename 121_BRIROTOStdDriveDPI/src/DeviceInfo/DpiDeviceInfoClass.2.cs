@@ -28,7 +28,7 @@ using BRIROTO.StdDrive.DPI.RatingTable;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-    internal class DpiDeviceInfoClass : ModuleData, IDpiDeviceInfoClass
+    internal partial class DpiDeviceInfoClass : ModuleData, IDpiDeviceInfoClass, IDpiLoadModuleData
     {
         internal static ILog logger = LogManager.GetLogger(typeof(DpiDeviceInfoClass));
 

@@ -5,15 +5,6 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-  /// <summary>
-  /// Besides the value itself, callers may set support directly, so IsSupported is writable here
-  /// unlike the other device-info values.
-  /// </summary>
-  interface IDpiNvsCrcValue : IChangingValue<uint>
-  {
-    bool IsSupported { get; set; }
-  }
-
   /// <summary>Hold or define the NvsCrc (NonVolatileStorage CRC or ChecKSum) when the device is communicating NvsCrc.</summary>
   /// <display_name>Settings Checksum (NvsCrc)</display_name>
   /// <description>This number is the signature number for the current NvsCrc. Generally a NvsCrc is needed when needed when writing or reading the device because the device could've change. So, to prevent a write or read to a wrong device, the NvsCrc is important. The CRC value is a combination of all the unigue configurations.</description>

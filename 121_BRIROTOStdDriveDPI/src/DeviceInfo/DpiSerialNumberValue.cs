@@ -5,9 +5,6 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-  interface IDpiSerialNumberValue : IChangingValue<uint>
-  {
-  }
 
   /// <summary>Holds or defines the device serial number.</summary>
   /// <display_name>Device Serial Number</display_name>

@@ -5,9 +5,6 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-  interface IDpiStatusTextValue : IChangingValue<string>
-  {
-  }
 
   /// <summary>Hold or define the status text.</summary>
   /// <display_name>Device Status Text</display_name>

@@ -5,9 +5,6 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-  interface IDpiSupportBitsValue : IChangingValue<DpiProductSupportOptions>
-  {
-  }
 
   /// <summary>Hold or define the ProductSupportOptions.</summary>
   /// <display_name>Support Bits</display_name>

@@ -5,9 +5,6 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-  interface IDpiTechSupportTextValue : IChangingValue<string>
-  {
-  }
 
   /// <summary>Hold or define the first tech support text line.</summary>
   /// <display_name>Tech Support Text Line 1</display_name>

@@ -154,6 +154,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
   [FlagsAttribute]
   public enum DpiDiagnosticExtendedDescriptor : uint
   {
+    None = 0,
     /// <summary>
     /// Bit signifying the maximum digits of precision supported by this physical point.
     /// </summary>

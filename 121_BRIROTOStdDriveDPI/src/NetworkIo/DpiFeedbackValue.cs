@@ -11,7 +11,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 	/// Read-only mirror of one feedback value; cyclic data arrives through SetLastRead, and every
 	/// direct read or write is refused with a canceled result.
 	/// </summary>
-	internal class DpiFeedbackValue : IDpiFeedbackValue
+	internal class DpiFeedbackValue : IDpiFeedbackValue, IDpiBasicParameterValue, IDpiBasicParameterOnOffInfo<DpiParameterData>
 	{
 		private DpiFeedback m_owner;
 		private bool m_isInternal;

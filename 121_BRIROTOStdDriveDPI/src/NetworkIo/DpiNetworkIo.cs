@@ -82,6 +82,11 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 // If several RunStatusMask nodes parse, the last one wins.
                 foreach (XmlNode node in loadNode.ChildNodes)
                 {
+                    if (node.Name == "SpeedReference")
+                    {
+                        // Written as for the host I/O: the parameter, and the value it takes for each port.
+                        SpeedReference = new DpiSpeedReference(node);
+                    }
                     if (node.Name == "RunStatusMask")
                     {
                         uint val;
@@ -247,6 +252,8 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 			[DebuggerStepThrough]
 			get { return m_siRefFdbkDef; }
 		}
+
+		public IDpiSpeedReference SpeedReference { get; private set; }
 
 		public IDpiControlBar ControlBar
 		{

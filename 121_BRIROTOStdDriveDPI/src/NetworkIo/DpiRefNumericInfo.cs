@@ -4,7 +4,7 @@ using BRIROTO.StdDrive.DPI.BasicParameters;
 namespace BRIROTO.StdDrive.DPI.NetworkIo
 {
   // ---------- ---------- ---------- ---------- ---------- ----------
-  internal class DpiRefNumericInfo: IDpiRefNumericInfo
+  internal class DpiRefNumericInfo: IDpiRefNumericInfo, IDpiBasicParameterOnOffInfo<DpiParameterData>
   {
     // ---------- ---------- ---------- ---------- ---------- ----------
     private DpiReference m_owner;

@@ -14,7 +14,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
     /// node's command reference. When m_isInternal is true, values are in internal units and are
     /// sent unchanged. Otherwise they are user values and are unscaled before sending.
     /// </summary>
-    internal class DpiReferenceValue : IDpiReferenceValue
+    internal class DpiReferenceValue : IDpiReferenceValue, IDpiBasicParameterValue
     {
         DpiReference m_owner;
         DpiCommandReferenceValue m_cmdRef;

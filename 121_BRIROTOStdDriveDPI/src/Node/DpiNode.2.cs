@@ -763,6 +763,14 @@ namespace BRIROTO.StdDrive.DPI.Node
             return false;
         }
 
+        public bool SupportedId( ModuleId id )
+        {
+            // An id is supported when it lies in the primary module set of the node definition.
+            var dpiId = id as DpiId;
+
+            return !ReferenceEquals( dpiId, null ) && m_dpiNodeXml.PrimaryModules.IsIdInRange( dpiId );
+        }
+
         public override ModuleId GetProperId( ModuleId id )
         {
             var idParts = id.AllIdParts;

@@ -7,6 +7,7 @@ using BRIROTO.Comm;
 using BRIROTO.Comm.Message;
 using BRIROTO.DataModel;
 using BRIROTO.StdDrive.DPI.BasicParameters;
+using BRIROTO.StdDrive.DPI.PeripheralPorts;
 using ElnoVan;
 using BRIROTO.Cip;
 using BRIROTO.Cip.Basic;

@@ -107,7 +107,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             internal set;
         }
 
-        BRIROTO.BasicObjects.KindredData MELVIZA.BasicObjects.IChangingValue.LastRead
+        BRIROTO.BasicObjects.KindredData BRIROTO.BasicObjects.IChangingValue.LastRead
         {
             [System.Diagnostics.DebuggerStepThrough]
             get

@@ -79,7 +79,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         /// International devices use a separate request; both paths pass the caller's token and
         /// callback wrapped so ReadCallback can restore them.
         /// </summary>
-        protected override void AsyncRead(BRIROTO.BasicObjects.MessagePriority priority, object userToken, MELVIZA.BasicObjects.Response<KindredData<DpiOnlineFull>> callback)
+        protected override void AsyncRead(BRIROTO.BasicObjects.MessagePriority priority, object userToken, BRIROTO.BasicObjects.Response<KindredData<DpiOnlineFull>> callback)
         {
             if (m_owner.InternalOwner.IsInternational)
             {

@@ -23,7 +23,7 @@ using BRIROTO.GUI.Utilities;
 namespace BRIROTO.StdDrive.DPI.Parameters
 {
     internal class DpiParameterClass
-        : DpiLangModuleData, IDpiParameterClass
+        : DpiLangModuleData, IDpiParameterClass, IDpiLoadModuleData
         , IDpiExtraConfigLoadModuleData
     {
         #region implementation

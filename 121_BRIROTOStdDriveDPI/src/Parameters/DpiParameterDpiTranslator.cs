@@ -342,7 +342,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // match it or the reply is rejected.
                 int count = Math.Min(numberDatalinks - i, 16);
 
-                ResultInfo result = InterpretBaseDpi<int>(response, userToken, count, out index).ResultInfo;
+                ResultInfo result = InterpretBaseDpi<int>(response, userToken, count, ref index).ResultInfo;
                 if (!result.IsSuccess)
                 {
                     clientCallback(new ResponseMessage<List<ushort>>(userToken, result));
@@ -430,7 +430,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             DpiOfflineFull offlineFull = new DpiOfflineFull();
             // The offline full reply is a fixed 68-byte record; the offsets below are its field
             // positions.
-            ResponseMessage<DpiOfflineFull> responseFinal = InterpretBaseDpi<DpiOfflineFull>(response, userToken, 68, out startIndex);
+            ResponseMessage<DpiOfflineFull> responseFinal = InterpretBaseDpi<DpiOfflineFull>(response, userToken, 68, ref startIndex);
             if (responseFinal.ResultInfo.IsSuccess)
             {
                 byte[] rspBytes = response.ResponseData;
@@ -491,7 +491,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             int startIndex = 0;
             DpiOnlineFull onlineFull = new DpiOnlineFull();
             // The online full reply is a fixed 56-byte record decoded field by field in order.
-            ResponseMessage<DpiOnlineFull> responseFinal = InterpretBaseDpi<DpiOnlineFull>(response, userToken, 56, out startIndex);
+            ResponseMessage<DpiOnlineFull> responseFinal = InterpretBaseDpi<DpiOnlineFull>(response, userToken, 56, ref startIndex);
             if (responseFinal.ResultInfo.IsSuccess)
             {
                 byte[] rspBytes = response.ResponseData;
@@ -565,7 +565,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         {
             int startIndex = 0;
             ResponseMessage<DpiParameterData> finalResponse
-                = InterpretBaseDpi<DpiParameterData>(response, userToken, descriptor.GetDataSize(), out startIndex);
+                = InterpretBaseDpi<DpiParameterData>(response, userToken, descriptor.GetDataSize(), ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 finalResponse.ResponseData =
@@ -666,7 +666,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         {
             int startIndex = 0;
             // The reply must be exactly three bytes; only the low two form the link value.
-            ResponseMessage<UInt16> finalResponse = InterpretBaseDpi<UInt16>(response, userToken, 3, out startIndex);
+            ResponseMessage<UInt16> finalResponse = InterpretBaseDpi<UInt16>(response, userToken, 3, ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 finalResponse.ResponseData = BitConverter.ToUInt16(response.ResponseData, startIndex);
@@ -748,7 +748,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         private ResponseMessage<LinkDefault> InterpretReadDpiLinkDefault(OnlineResponseMessage response, Object userToken)
         {
             int startIndex = 0;
-            ResponseMessage<LinkDefault> finalResponse = InterpretBaseDpi<LinkDefault>(response, userToken, 6, out startIndex);
+            ResponseMessage<LinkDefault> finalResponse = InterpretBaseDpi<LinkDefault>(response, userToken, 6, ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 finalResponse.ResponseData = new LinkDefault
@@ -778,7 +778,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             InternationalParmText intnlOfflineTxt = new InternationalParmText();
             // Passing -1 turns off the fixed-length check because names and units are
             // variable-length strings.
-            ResponseMessage<InternationalParmText> finalResponse = InterpretBaseDpi<InternationalParmText>(response, userToken, -1, out startIndex);
+            ResponseMessage<InternationalParmText> finalResponse = InterpretBaseDpi<InternationalParmText>(response, userToken, -1, ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 byte[] rspBytes = response.ResponseData;
@@ -841,7 +841,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         {
             int startIndex = 0;
             DpiOnlineFull onlineFull = new DpiOnlineFull();
-            ResponseMessage<DpiOnlineFull> finalResponse = InterpretBaseDpi<DpiOnlineFull>(response, userToken, -1, out startIndex);
+            ResponseMessage<DpiOnlineFull> finalResponse = InterpretBaseDpi<DpiOnlineFull>(response, userToken, -1, ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 byte[] rspBytes = response.ResponseData;
@@ -1195,7 +1195,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 listIndex = messageSentIndex;
                 int startIndex = 0;
                 DpiOfflineFull offlineFull = new DpiOfflineFull();
-                ResponseMessage<DpiOfflineFull> finalResponse = m_owner.InterpretBaseDpi<DpiOfflineFull>(response, null, -1, out startIndex);
+                ResponseMessage<DpiOfflineFull> finalResponse = m_owner.InterpretBaseDpi<DpiOfflineFull>(response, null, -1, ref startIndex);
                 if (finalResponse.ResultInfo.IsSuccess)
                 {
                     byte[] rspBytes = response.ResponseData;
@@ -1271,7 +1271,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         private ResponseMessage<uint> InterpretReadBitEnumMask(OnlineResponseMessage response, Object userToken)
         {
             int startIndex = 0;
-            ResponseMessage<uint> finalResponse = InterpretBaseDpi<uint>(response, userToken, 4, out startIndex);
+            ResponseMessage<uint> finalResponse = InterpretBaseDpi<uint>(response, userToken, 4, ref startIndex);
             if (finalResponse.ResultInfo.IsSuccess)
             {
                 finalResponse.ResponseData = BitConverter.ToUInt32(response.ResponseData, startIndex);
@@ -1340,7 +1340,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // the sent message rather than arrival order; value minimumValue goes to slot 0.
                 byte index = ((DpiMessage)(response.OriginalMessage)).AttributeNumber;
                 listIndex = index - m_minValue;
-                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, 12, out startIndex).ResultInfo;
+                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, 12, ref startIndex).ResultInfo;
                 if (!result.IsSuccess)
                 {
                     return new ResponseMessage<KeyValuePair<byte, string>>(result);
@@ -1490,7 +1490,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // - 96, 48) = 4.
                 int count = Math.Min(m_numParameters - (listIndex * parsPerRsp), parsPerRsp);
 
-                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, count, out startIndex).ResultInfo;
+                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, count, ref startIndex).ResultInfo;
                 if (!result.IsSuccess)
                 {
                     return new ResponseMessage<ushort[]>(result);

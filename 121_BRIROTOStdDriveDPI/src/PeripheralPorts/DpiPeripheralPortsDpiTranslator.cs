@@ -11,6 +11,9 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 {
     internal class DpiPeripheralPortsDpiTranslator : DpiCommTranslator, IDpiPeripheralPortsTranslator
     {
+        // The peripheral port objects are read from the host of the drive assembly, port 0.
+        private const byte Assembly = 0;
+
         // ReadAvailablePeripheralPorts
         public ResponseMessage<PortBitFlags> ReadAvailablePeripheralPorts()
         {

@@ -137,6 +137,9 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
   [Flags]
   public enum PortBitFlags : ushort
   {
+    None = 0,
+    // Every port bit, the host and ports 1 to 14.
+    SetAllPorts = 0x7FFF,
     /// <summary>
     /// Host is bit 0 and port N is bit N, so port p maps to 1 &lt;&lt; p. For example, Port05 = 1
     /// &lt;&lt; 5 = 0x0020 and Port14 = 1 &lt;&lt; 14 = 0x4000. Only bits 0 to 14 are named, so bit
@@ -165,6 +168,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
   [Flags]
   public enum PortMaskFlags : ushort
   {
+    None = 0,
     /// <summary>
     /// Bits 0 to 14 match PortBitFlags value for value, so a port set can be cast between the two
     /// enums without remapping. Keep both layouts in step if either changes.

@@ -14,6 +14,11 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
   public interface IDpiPeripheralPortsTranslator
   {
     /// <summary>
+    /// The version of the source the translator reads (its Translator's DataSourceVersion).
+    /// </summary>
+    System.Version DataSourceVersion { get; }
+
+    /// <summary>
     /// Read a list of ports that the DPI host can communicate with. (synchronous version)
     /// </summary>
     /// <returns>The synchronous response of a list of available port IDs</returns>

@@ -12,10 +12,6 @@ using System.Xml;
 
 namespace BRIROTO.StdDrive.DPI.PortVerification
 {
-	internal interface IDpiDeviceConflictBits : IReadableValue<ConflictBits>
-	{
-	}
-
 	internal class DpiDeviceConflictBits : BasicReadableValue<ConflictBits>, IDpiDeviceConflictBits
 	{
 
@@ -66,11 +62,6 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
 
 	}
 
-
-	internal interface IDpiDeviceInformation : IReadableValue<DpiPortVerifDeviceInfo>
-	{
-		ushort Instance { get; }
-	}
 
 	internal class DpiDeviceInformation : BasicReadableValue<DpiPortVerifDeviceInfo>, IDpiDeviceInformation
 	{
@@ -123,10 +114,6 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
 			ReadHandled(newResponse, updateToken.Callback);
 		}
 
-	}
-
-	internal interface IDpiPortAcceptCommand : IWritableValue<PortBitFlags>
-	{
 	}
 
 	internal class DpiPortAcceptCommand : BasicWritableValue<PortBitFlags>, IDpiPortAcceptCommand
@@ -217,15 +204,6 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
 	}
 
 
-
-	internal interface IDpiPortVerification : IDpiModuleData,
-       IDefinitionModuleData
-	{
-		/// <summary>
-		/// The <see cref="IDpiDeviceInformation"/>/s this Port Verification object owns.
-		/// </summary>
-		ReadOnlyCollection<IDpiDeviceInformation> Instances { get; }
-	}
 
 	internal class DpiPortVerification : DpiModuleData, IDpiPortVerification
 	{

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices; // Guid
 using System.Collections.Generic;
 using System.Collections.ObjectModel; // ReadOnlyCollection
 using BRIROTO.BasicObjects;
+using BRIROTO.DataModel;
 
 namespace BRIROTO.StdDrive.DPI.PortVerification
 {
@@ -12,7 +13,7 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
   /// Provides the access to the port verification in DPI.
   /// </summary>
   [Guid("C9FFD24F-4433-428D-B5D7-374892424ADA")]
-  public interface IDpiPortVerification
+  public interface IDpiPortVerification : IDpiModuleData, IDefinitionModuleData
   {
     /// <summary>
     /// Gets if the port verification is supported for this class.

@@ -3,6 +3,7 @@ using BRIROTO.DataModel;
 using BRIROTO.BasicObjects;
 using BRIROTO.StdDrive.DPI.PeripheralPorts;
 using ElnoVan;
+using BRIROTO.Comm.Message;
 
 namespace BRIROTO.StdDrive.DPI.PortVerification
 {
@@ -10,7 +11,7 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
     /// Reads and writes the port verification object (class 0x30) on a peripheral port, addressed
     /// by port number and whether the port is virtual.
     /// </summary>
-    interface IDpiPortVerificationTranslator
+    public interface IDpiPortVerificationTranslator
     {
         ResponseMessage<ushort> ReadMaxInstNumber(byte portNumber, bool virtualPort);
         void ReadDeviceConflictBits(byte portNumber, bool virtualPort, object userToken, MessagePriority priority, Response<ConflictBits> clientCallback);

@@ -17,7 +17,7 @@ namespace BRIROTO.StdDrive.DPI.ProcessDisplay
     /// <summary>
     /// Process Display access object
     /// </summary>
-    internal class DpiProcessDisplay : DpiModuleData, IDpiProcessDisplay
+    internal class DpiProcessDisplay : DpiModuleData, IDpiProcessDisplay, IDpiLoadModuleData
     {
         internal const string IDpiProcessDisplayGuid = "6385917D-9B57-4cd9-A44B-F1D56C77562A";
 

@@ -60,6 +60,12 @@ namespace BRIROTO.StdDrive.DPI.Properties {
             }
         }
         
+        internal static string NotConnected {
+            get {
+                return ResourceManager.GetString("NotConnected", resourceCulture);
+            }
+        }
+        
         internal static string ArrangePortsOnline_Message {
             get {
                 return ResourceManager.GetString("ArrangePortsOnline_Message", resourceCulture);

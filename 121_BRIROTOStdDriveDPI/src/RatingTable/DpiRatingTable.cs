@@ -23,7 +23,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
   /// Holds the active rating of one drive: rating code, options, catalog number, rating text and
   /// descriptive text, backed by the drive's rating table XML.
   /// </summary>
-  public class DpiRatingTable : DpiLangModuleData, IDpiRatingTable
+  public class DpiRatingTable : DpiLangModuleData, IDpiRatingTable, IDpiLoadModuleData
   {
     /// <summary>The module unique ID</summary>
     internal const string IDpiRatingTableGuid = "E7DDE3AC-5A80-4da9-8A9F-5F991F0B81B9";

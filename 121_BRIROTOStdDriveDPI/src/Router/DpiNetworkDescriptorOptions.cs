@@ -9,6 +9,7 @@ namespace BRIROTO.StdDrive.DPI.Router
 	[FlagsAttribute]
 	public enum DpiNetworkDescriptorOptions : ulong
 	{
+        None = 0,
         NodeAddressWritable    = 0x00000001,
         EtherNetIPSupported    = 0x00000002,
         DHCPEnableSupported    = 0x00000004,

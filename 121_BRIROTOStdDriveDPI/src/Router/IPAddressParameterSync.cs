@@ -98,7 +98,7 @@ namespace BRIROTO.StdDrive.DPI.Router
         /// Writes all four bytes as text and returns a single combined result. If a sync is already
         /// running, this call is canceled.
         /// </summary>
-        public ResultInfo SynchronizeParametersWithObject(BRIROTO.StdDrive.DPI.DpiIPv4Address address)
+        public ResultInfo SynchronizeParametersWithObject(BRIROTO.StdDrive.DPI.Router.DpiIPv4Address address)
         {
             if (Interlocked.Exchange(ref synchronizing, 1) == 1)
             {

@@ -49,7 +49,7 @@ namespace BRIROTO.StdDrive.DPI.Router
             this.m_callback(address);
         }
 
-        public ResultInfo SynchronizeParametersWithObject(BRIROTO.StdDrive.DPI.SingleByteAddress address)
+        public ResultInfo SynchronizeParametersWithObject(BRIROTO.StdDrive.DPI.Router.SingleByteAddress address)
         {
             this.synchronizing = true;
             List<ResultInfo> results = new List<ResultInfo>();

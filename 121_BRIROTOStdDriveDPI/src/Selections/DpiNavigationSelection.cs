@@ -331,6 +331,14 @@ namespace BRIROTO.StdDrive.DPI.Selections
     /// </summary>
     internal class DpiSelectionsDefinitionData : ModuleDataStoreFile
     {
+        // The selections definition holds no data of its own: nothing to write or read.
+        protected override void SaveData(System.Xml.XmlWriter writer)
+        {
+        }
+
+        protected override void LoadData(XmlReaderEx reader)
+        {
+        }
     }
 
     #endregion

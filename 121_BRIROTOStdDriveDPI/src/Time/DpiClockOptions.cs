@@ -8,6 +8,7 @@ namespace BRIROTO.StdDrive.DPI.Time
     [FlagsAttribute]
     public enum DpiClockOptions
     {
+        NoOptions = 0,
         Slave_Capable = 0x0001, Master_Capable = 0x0002
     }
 }

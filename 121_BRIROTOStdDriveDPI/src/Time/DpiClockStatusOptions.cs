@@ -8,6 +8,7 @@ namespace BRIROTO.StdDrive.DPI.Time
     [FlagsAttribute]
     public enum DpiClockStatusOptions
     {
+        NoStatus = 0,
         IsSynchronized = 0x0001, 
         BatteryLow = 0x0002
     }

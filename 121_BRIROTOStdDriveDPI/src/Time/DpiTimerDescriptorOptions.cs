@@ -13,6 +13,7 @@ namespace BRIROTO.StdDrive.DPI.Time
         Valid_Data            = 0x0001,
         RealTimeClock         = 0x0002, 
         Valid_SystemTimeData  = 0x0004,
-        SystemTimeClock       = 0x0008
+        SystemTimeClock       = 0x0008,
+        SystemTimer           = SystemTimeClock
     }
 }

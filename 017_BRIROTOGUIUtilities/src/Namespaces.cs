@@ -1,0 +1,4 @@
+// Namespaces that files of this part import and that hold no type of their own.
+namespace ElnoVan.Logging
+{
+}

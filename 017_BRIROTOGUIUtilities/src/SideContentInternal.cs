@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace BRIROTO.GUI.Utilities.Flipper
+{
+    /// <summary>
+    /// Content of one side of a flipper.
+    /// </summary>
+    public class SideContentInternal : ContentControl
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using BRIROTO.BasicObjects;
+using BRIROTO.Cip.Basic;
+using ElnoVan;
+using Xunit;
+
+namespace DriveBase.Tests
+{
+    public class CipAndLongTaskTests
+    {
+        [Fact]
+        public void AsaKeyFormatsAndCompares()
+        {
+            var key = new AsaKey(0x0001, 0x000C, 0x0036, 3, 2);
+            Assert.Equal("0001000C00360302", key.String);
+            Assert.True(key == new AsaKey(0x0001, 0x000C, 0x0036, 3, 2));
+            Assert.True(key.CompareTo(new AsaKey(0x0001, 0x000C, 0x0037, 3, 2)) < 0);
+        }
+
+        [Fact]
+        public void TryTaskRetriesWhenTheHandlerAsksForIt()
+        {
+            var data = new LongTaskData("token");
+            int attempts = 0;
+            data.ErrorOccurred += (s, e) => { if (attempts < 3) e.Value.ErrorReply.Reply = new RetryResult(); };
+            ResponseMessage response = data.TryTask(() => new ResponseMessage(null,
+                ++attempts < 3 ? new ResultInfo(new ResultInfoErrorText("Busy", "Try again")) : ResultInfo.GetSuccessResult(), DateTime.UtcNow));
+            Assert.True(response.ResultInfo.IsSuccess);
+            Assert.Equal(3, attempts);
+            Assert.Equal("token", response.UserToken);
+
+            var failing = new LongTaskData("token");
+            var result = failing.TryTask(() => new ResponseMessage(null, new ResultInfo(new ResultInfoErrorText("Busy", "No")), DateTime.UtcNow));
+            Assert.False(result.ResultInfo.IsSuccess);
+            Assert.IsType<NonResult>(result.ResultInfo);
+        }
+    }
+}
