@@ -14,20 +14,16 @@ using EnvDTE80;
 using ZalveLia.Acf;
 using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Iec61131;
-using ZalveLia.Acf.Control.Imperative;
 using ZalveLia.Acf.Core.Authoring;
 using ZalveLia.Acf.Core.Rights;
 using ZalveLia.Acf.ProjectType.Concrete;
-using ZalveLia.Acf.ProjectType.TreeNodes;
 using ZalveLia.Acf.Vsx;
 using ZalveLia.CCW.RMD.Vsx;
 using ZalveLia.Customization.CCW;
 using ZalveLia.DataUploadDownload;
-using ZalveLia.DataUploadDownload.Data;
 using ZalveLia.ZalveLia5.Control;
 using ZalveLia.ZalveLia5.Control.Iec61131;
 using ZalveLia.ZalveLia5.DeviceManagement;
-using ZalveLia.ZalveLia5.Internal.DeviceManagement;
 using ZalveLia.ZalveLia5.Workbench.LCDDisplay.Aam;
 using ZalveLia.Workbench.Aam.Dictionary;
 using ZalveLia.Workbench.Internal.LogicalValues;
@@ -319,7 +315,7 @@ namespace SELDALOR.CCWShellUtilities
                 var h = tn.Hierarchy;
 
                 // Now mimic a selection (originating with Solution Explorer) to get the Micro800 Device tree to select its root node
-                SelectionContainer selectionContainer = new SelectionContainer();
+                Microsoft.VisualStudio.Shell.SelectionContainer selectionContainer = new Microsoft.VisualStudio.Shell.SelectionContainer();
                 ArrayList objects = new ArrayList();
                 objects.Add(tn.GetPropertyObject());
                 selectionContainer.SelectedObjects = objects;
@@ -443,7 +439,7 @@ namespace SELDALOR.CCWShellUtilities
 
 
             IVsUIShell dock = (IVsUIShell)Package.GetGlobalService(typeof(SVsUIShell));
-            Guid g = new Guid(EnvDTE.Constants.vsWindowKindErrorList);
+            Guid g = new Guid(EnvDTE80.WindowKinds.vsWindowKindErrorList);
             IVsWindowFrame frame;
             dock.FindToolWindow(0x00080000u, ref g, out frame);
             if (frame != null)
@@ -1725,7 +1721,7 @@ namespace SELDALOR.CCWShellUtilities
 
                     if (var != null)
                     {
-                        accessRights = var.AccessRights;
+                        accessRights = (ZalveLia_VariableReadWriteAccess)var.AccessRights;
                     }
                     else
                     {

@@ -1,7 +1,7 @@
 namespace SELDALOR.CCWShellUtilities
 {
    using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-   using TorvaZa.ConnectedComponentsWorkbench.Micro800.Globalization;
+   using SELDALOR.Micro800.Globalization;
    using ZalveLia.Acf.Core.Authoring;
    using ZalveLia.Acf.Control;
    using System;

@@ -1,6 +1,6 @@
 namespace SELDALOR.CCWShellUtilities
 {
-   using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.ACFSolutionTree;
+   using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
    using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
    using ZalveLia.Acf;
    using ZalveLia.Acf.Control;
@@ -9,8 +9,6 @@ namespace SELDALOR.CCWShellUtilities
    using ZalveLia.ZalveLia5;
    using ZalveLia.ZalveLia5.Control;
    using ZalveLia.ZalveLia5.Control.Iec61131;
-   using ZalveLia.Workbench.Internal.Symbols;
-   using ZalveLia.DataUploadDownload.IEC;
    using SELDALOR.Logger;
    using EnvDTE;
    using System;
@@ -153,7 +151,7 @@ namespace SELDALOR.CCWShellUtilities
       /// <returns>The va resolver error.</returns>
       public VAResolverErrorFlag VAResolverBegin()
       {
-         VAResolverErrorFlag va_resolver_init_error = VAResolverErrorFlag.VA_RESOLVER_NOERROR;
+         VAResolverErrorFlag va_resolver_init_error = VAResolverErrorFlag.NO_ERROR;
          string projectPathToUse = Micro800ProjectPath;
          // With no project path the file check is skipped, and the resolver is still built with a
          // null path.
@@ -161,7 +159,7 @@ namespace SELDALOR.CCWShellUtilities
          {
             if (!SymbolTableExist(projectPathToUse))
             {
-               return VAResolverErrorFlag.VA_RESOLVER_NO_SYMBOLTABLE_FILE;
+               return VAResolverErrorFlag.SYMBOL_TABLE_NOT_FOUND;
             }
          }
 
@@ -176,7 +174,7 @@ namespace SELDALOR.CCWShellUtilities
             }
             else
             {
-               return VAResolverErrorFlag.VA_RESOLVER_FAILED;
+               return VAResolverErrorFlag.RESOURCE_NOT_FOUND;
             }
          }
          return va_resolver_init_error;
@@ -194,7 +192,7 @@ namespace SELDALOR.CCWShellUtilities
          // returnVa unchanged.
          if (vaResolver == null)
          {
-            return VAResolverErrorFlag.VA_RESOLVER_FAILED;
+            return VAResolverErrorFlag.CANNOT_GET_HANDLE;
          }
          return vaResolver.GetVA(variableName, ref returnVa);
       }

@@ -28,6 +28,23 @@ namespace SELDALOR.CCWShellUtilities
 
         #endregion
         #region Public Interfaces 
+        public VAResolver(string projectFullPath, ZalveLia.Acf.Control.IAcfResource resource, out VAResolverErrorFlag error)
+        {
+            error = VAResolverErrorFlag.NO_ERROR;
+            this.prjHandle = new SafePrjHandle(HabProInvoke.hplcOpen(projectFullPath + "\\" + PROJECTDB));
+            this.resHandle = new SafeResHandle(HabProInvoke.hplcGetFirstRes(this.prjHandle.Handle));
+            HabProInvoke.str_AsPlcRD description = new HabProInvoke.str_AsPlcRD();
+            while (HabProInvoke.asGetResDescription(this.resHandle.Handle, ref description))
+            {
+                if (String.Equals(description.szResourceName, resource.Name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
+                this.resHandle = new SafeResHandle(HabProInvoke.hplcGetNextRes(this.resHandle.Handle));
+            }
+            error = VAResolverErrorFlag.CANNOT_GET_RESOURCE_FROM_HABPRO;
+        }
+
         public void Dispose()
         {
             this.Dispose(true);
@@ -62,7 +79,7 @@ namespace SELDALOR.CCWShellUtilities
 
         internal VAResolverErrorFlag GetVA(string variableName, ref uint returnVa)
         {
-            VAResolverErrorFlag RetCode = VAResolverErrorFlag.OK;
+            VAResolverErrorFlag RetCode = VAResolverErrorFlag.NO_ERROR;
             HabProInvoke.str_HabPlcVD VaDescription = new HabProInvoke.str_HabPlcVD();
 
             // Assumes resHandle was already opened; a null handle throws here.
@@ -70,7 +87,7 @@ namespace SELDALOR.CCWShellUtilities
 
             if (!Vresult)
             {
-                RetCode = VAResolverErrorFlag.VAUploadFailed;
+                RetCode = VAResolverErrorFlag.UNRESOLVED_VARIABLE_ADDRESS;
             }
 
             // The address is copied even when the lookup fails, so callers must check the returned

@@ -3,9 +3,7 @@ using System.Windows;
 using TORLELIX.SLE.Interfaces;
 using TORLELIX.ModelInterface;
 using TORLELIX.ModelInterface.Common;
-using TORLELIX.SLE.Commands;
 using TORLELIX.SLE.Model;
-using TORLELIX.SLE.ViewModel.Util;
 using TORLELIX.SLE.Globalization;
 using TORLELIX.Logger;
 

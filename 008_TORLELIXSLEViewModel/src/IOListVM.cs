@@ -6,7 +6,6 @@ using TORLELIX.Logger;
 using TORLELIX.ModelInterface;
 using TORLELIX.ModelInterface.Common;
 using TORLELIX.ModuleExtensionInterface;
-using TORLELIX.ModuleExtensionInterface.Extentsions;
 using TORLELIX.SLE.Globalization;
 using TORLELIX.SLE.Interfaces;
 using TORLELIX.ServicesProvider;

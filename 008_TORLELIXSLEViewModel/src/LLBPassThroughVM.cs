@@ -1,5 +1,4 @@
 using TORLELIX.SLE.Interfaces;
-using TORLELIX.SLE.ViewModel.Util;
 using TORLELIX.ServicesProvider;
 
 namespace TORLELIX.SLE.ViewModel

@@ -1,4 +1,3 @@
-using TORLELIX.ModelInterface.SafetyLogic;
 using TORLELIX.SLE.Globalization;
 using TORLELIX.SLE.Interfaces;
 using TORLELIX.Utility;

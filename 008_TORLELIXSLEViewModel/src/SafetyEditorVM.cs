@@ -100,7 +100,7 @@ namespace TORLELIX.SLE.ViewModel
 
         private void OnlineSession_DeviceStateChanged(object sender, StateChangedEventArgs eventArgs)
         {
-            if (eventArgs.CurrentState.CurrentMode == SystemStatusValueConsts.DeviceModes.Config)
+            if (eventArgs.CurrentState.GetCIPDataType(SystemStatusFullNames.DeviceMode).Value == ((int)SystemStatusValueConsts.DeviceModes.Config).ToString())
             {
                 SLEOnlineMonitoring.ClearSafetyEditorState();
             }
@@ -1737,7 +1737,7 @@ namespace TORLELIX.SLE.ViewModel
 
                 // A reset block counts as configured when the SOF instance is among those decoded
                 // from its Param1 and Param2.
-                var syncSofForLla = FWMatrixHelper.ConvertLLAParamsToSMFList(configVM.Param1, configVM.Param2);
+                var syncSofForLla = FWMatrixHelper.ConvertResetParamsToSOFList(configVM.Param1, configVM.Param2);
                 if (syncSofForLla.Contains((byte)sofInstanceId))
                 {
                     configuredFB = smfVM;

@@ -21,7 +21,10 @@ namespace BRIROTO.StdDrive
         Reliance = 2,
         VTAC = 3,
         OEMAX = 4,
-        SprecherAndSchuh = 5
+        SprecherAndSchuh = 5,
+        // Other names callers use: no brand asked for, and the maker's own brand.
+        DontCareBrand = 0,
+        Fenlevio = AB
     }
 
     public enum RaStandardDriveEnumType : uint
@@ -38,7 +41,13 @@ namespace BRIROTO.StdDrive
         Unspecified = 0,
         Real = 1,
         Virtual = 2,
-        Dual = 3
+        Dual = 3,
+        // Other names callers use.
+        None = Unspecified,
+        Full = Real,
+        Primary = Real,
+        SiCompatible = Virtual,
+        Both = Dual
     }
 
     [Flags]
@@ -107,7 +116,16 @@ namespace BRIROTO.StdDrive
         /// <summary>
         /// Has no NeutralCulture attribute, so it is absent from both LCID maps.
         /// </summary>
-        NextAvailable_Invalid = 255
+        NextAvailable_Invalid = 255,
+        // Other names callers use: English, and no language chosen or known.
+        enUS = English,
+        LanguageCode_Normal = English,
+        Undefined = NextAvailable_Invalid,
+        Unknown = NextAvailable_Invalid,
+        Unspecified = NextAvailable_Invalid,
+        NotInitialized = NextAvailable_Invalid,
+        LanguageCode_NotSelected = NextAvailable_Invalid,
+        DefaultValue = NextAvailable_Invalid
     }
 
     #endregion

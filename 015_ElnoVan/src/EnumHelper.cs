@@ -92,6 +92,14 @@ namespace ElnoVan
 		}
 
 		/// <summary>
+		/// True when value and bit share any set bit, whatever the width of the enum.
+		/// </summary>
+		public static bool IsBitSet(this Enum value, Enum bit)
+		{
+			return value.IsBitSetUInt64(bit);
+		}
+
+		/// <summary>
 		/// Checks whether two enumeration values are exactly equal.
 		/// </summary>
 		/// <param name="toCheck">Enum value to check</param>

@@ -16,6 +16,7 @@ namespace BRIROTO.GUI.Utilities
 		Retry = 0x1000,
 		Continue = 0x10000,
 		Ignore = 0x100000,
-		Cancel = 0x1000000
+		Cancel = 0x1000000,
+		AbortIgnore = Abort | Ignore
 	}
 }

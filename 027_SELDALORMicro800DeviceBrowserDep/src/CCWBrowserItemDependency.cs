@@ -57,7 +57,7 @@ namespace SELDALOR.Micro800DeviceBrowserDependency
             {
                 // If the connection fails, selection is refused and the status message and image
                 // stay empty and null.
-                if (ucmmConnection.IsConnected)
+                if (ucmmConnection != null && ucmmConnection.IsConnected)
                 {
                     ResponseMessage<byte[]> ruleRevMessage = CommsUcmmIXLObjectMessaging.GetUcmmIxlRevisionValue(ucmmConnection);
 
@@ -86,12 +86,12 @@ namespace SELDALOR.Micro800DeviceBrowserDependency
                                     IXLConfigStandard.KeyedState state = (IXLConfigStandard.KeyedState)((ushort)responseValue);
                                     switch (state)
                                     {
-                                        case IXLConfigStandard.KeyedState.Idle:
+                                        case IXLConfigStandard.KeyedState.Idle_Unprotected:
                                             string idle = ControllerStatusRes.ControllerHasNoPassword;
                                             statusMsg = string.Format(ControllerStatusRes.BrowserDependencyIdleUnprotected, deviceName, assignedName, idle);
                                             statusImage = PresentationAndUIRes.info_16x16;
                                             break;
-                                        case IXLConfigStandard.KeyedState.Active:
+                                        case IXLConfigStandard.KeyedState.Active_Unprotected:
                                             // The owner string starts at byte 4 as a 16-bit
                                             // character count followed by UTF-16 text.
                                             string ownerDesc = ParseString2(ruleReadSXMessage.ResponseData, 4, "OwnerIDString");
@@ -106,7 +106,7 @@ namespace SELDALOR.Micro800DeviceBrowserDependency
                                             // protected.
                                             isSelectAllowed = false;
                                             break;
-                                        case IXLConfigStandard.KeyedState.IdleKeyed:
+                                        case IXLConfigStandard.KeyedState.Idle_Protected:
                                             string mode = ControllerStatusRes.ControllerIsPasswordProtected;
                                             statusMsg = string.Format(ControllerStatusRes.BrowserDependencyIdleProtected, deviceName, assignedName
                                                 , mode);
@@ -114,7 +114,7 @@ namespace SELDALOR.Micro800DeviceBrowserDependency
                                             // still allows selection.
                                             statusImage = PresentationAndUIRes.Lock;
                                             break;
-                                        case IXLConfigStandard.KeyedState.ActiveKeyed:
+                                        case IXLConfigStandard.KeyedState.Active_Verified:
                                             string ownerDesc2 = ParseString2(ruleReadSXMessage.ResponseData, 4, "OwnerIDString");
                                             OwnerID owner2 = OwnerID.CreateFromXML(ownerDesc2);
                                             string locked2 = ControllerStatusRes.ControllerLockedByUser;

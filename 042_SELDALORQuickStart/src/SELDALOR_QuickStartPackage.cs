@@ -215,7 +215,7 @@ namespace SELDALOR.QuickStart
 						ErrorHandler.ThrowOnFailure(shellService.UnadviseShellPropertyChanges(this.shellCookie));
 					}
 					// The cookie is cleared after unadvising, so this start-up block runs once.
-					this.shellCookie = (uint)ShellConstants.VSCOOKIE_NIL;
+					this.shellCookie = VSConstants.VSCOOKIE_NIL;
 				}
 			}
 			return VSConstants.S_OK;

@@ -1450,9 +1450,9 @@ namespace SELDALOR.Micro800.Globalization {
             }
         }
 
-        public static string Lock {
+        public static System.Drawing.Bitmap Lock {
             get {
-                return ResourceManager.GetString("Lock", resourceCulture);
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("Lock", resourceCulture)));
             }
         }
 

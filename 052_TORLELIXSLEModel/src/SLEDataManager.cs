@@ -48,6 +48,8 @@ namespace TORLELIX.SLE.Model
 
         public event EventHandler<EventArgs> SafetyConfigUploaded;
 
+        public SleMetaData SleMetaData { get; } = new SleMetaData(ConstDefines.EmbeddedOutputTerminalStartIndex);
+
         private SafetyEditorWorkspace ActiveWorkspace
         {
             get { return activeDeviceId_ == null ? null : GetSafetyEditorWorkspace(activeDeviceId_) as SafetyEditorWorkspace; }

@@ -523,6 +523,7 @@ namespace SELDALOR.UI.Framework
       #region Members
 
       private const float penWidth = 1f;
+      private Color backGroundColor;
 
       private IdentifiedValue value;
 

@@ -5,5 +5,6 @@ namespace BRIROTO.DataModel
         Current,
         Software,
         All,
+        Normal = Current,
     }
 }

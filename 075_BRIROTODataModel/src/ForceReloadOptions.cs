@@ -29,6 +29,8 @@ namespace BRIROTO.DataModel
         /// </summary>
         ForceRecreate = UploadPrep,
         DoNotForce = None,
-        ForceComplete = All
+        ForceComplete = All,
+        ForceDatabaseReload = All,
+        ForceDatabaseRecreate = UploadPrep
     }
 }

@@ -408,6 +408,24 @@ namespace BRIROTO.DataModel
         InitialStoreOnly = LoadNodeConfiguration,
         SecondaryStoreOnly = LoadModuleDataConfiguration,
         AllConfigData = LoadNodeConfiguration | LoadModuleDataConfiguration,
+        /// <summary>Keep the module's internal (non-saved) data while loading.</summary>
+        LeaveInternal = 0x20,
+        /// <summary>Keep user text that the loaded data does not hold instead of blanking it.</summary>
+        ClearMissingInfo = 0x40,
+        /// <summary>Do not reset values missing from the loaded data to their defaults.</summary>
+        NoResetToDefaults = 0x80,
+        /// <summary>The loaded data holds only part of the module.</summary>
+        PartialOnly = 0x100,
+        /// <summary>The data comes from a download file.</summary>
+        DownloadFile = 0x200,
+        /// <summary>The data comes from the hardware, and change events are raised.</summary>
+        HardwareWEvent = 0x400,
+        /// <summary>Do not fill missing data from the defaults.</summary>
+        NoDefaultData = 0x800,
+        /// <summary>Load only the data that the cache can hold.</summary>
+        OnlyCacheCanData = 0x1000,
+        /// <summary>The data is pushed for an alias of the module.</summary>
+        Alias = 0x2000,
     }
 
     /// <summary>
@@ -533,6 +551,8 @@ namespace BRIROTO.DataModel
         Succeeded = 0x3,
         /// <summary>Has been disposed.</summary>
         Disposed = 0x4,
+        /// <summary>Other name callers use for Succeeded.</summary>
+        All = Succeeded,
         /// <summary>Obsolete name</summary>
         Incomplete = Disposed,
         /// <summary>Other names callers use for the states above.</summary>

@@ -6,6 +6,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
   public enum CompileStatus
   {
     UpToDate,
-    NotUpToDate    
+    NotUpToDate, Good
   }
 }

@@ -9,6 +9,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     Micro800,
     PVc,
     UDC,
-    BELMEMEX
+    BELMEMEX, Invalid, Micro800Device, PVPlusDevice, UDCDevice, BELMEMEXDevice
   }
 }

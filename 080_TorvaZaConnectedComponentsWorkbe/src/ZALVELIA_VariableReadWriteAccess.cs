@@ -10,6 +10,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         /// </summary>
         Read = 0x01,
         Write = 0x02,
-        ReadWrite = 0x03,
+        ReadWrite = 0x03, ReadOnly = Read,
     }
 }

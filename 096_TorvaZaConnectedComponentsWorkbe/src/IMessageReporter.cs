@@ -25,7 +25,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <summary>
         /// Predefined key word for Simple text
         /// </summary>
-        Text
+        Text, Verbose, ZALVELIAMessage
     }
 
     /// <summary>

@@ -30,6 +30,14 @@ namespace BRIROTO.DataModel.UseComm
         /// One-shot per instance: a second call throws. Blocks until every message has produced a
         /// callback, then returns all results in slot order along with the first error, if any.
         /// </summary>
+        /// <summary>
+        /// For callers holding the owner's connection as an IConnection; it must be a CommConnection.
+        /// </summary>
+        protected ResponseMessage<List<TData>> ReadData(IConnection connection, ICollection<OnlineMessage> messages, ProgressTask progressTask)
+        {
+            return ReadData((CommConnection)connection, messages, progressTask);
+        }
+
         protected ResponseMessage<List<TData>> ReadData(CommConnection connection, ICollection<OnlineMessage> messages, ProgressTask progressTask)
         {
             lock (this)

@@ -85,7 +85,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
                 up.UISupport = xEl.GetAttributeValue("UISupport", "0");
                 // ProductType is read from the element in InitUPModuleBase, so the base call must
                 // stay ahead of this line; product type 10 selects Analog.
-                up.Type = up.ProductType == 10 ? eUPIOAnalogDigital.Analog : eUPIOAnalogDigital.Digital;
+                up.Type = up.ProductType == 10 ? eUPIOAnalogDigital.analog : eUPIOAnalogDigital.digital;
 
                 // The element must have a DefConfData attribute; if it is absent, .Value throws a
                 // null reference.

@@ -6,6 +6,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
     public enum UPModulePageType : ushort
     {
         All = 0,
-        General = 0x1
+        General = 0x1,
+        GeneralTDBUPB = 0x2,
+        DigitalIOUPB = 0x3
     }
 }

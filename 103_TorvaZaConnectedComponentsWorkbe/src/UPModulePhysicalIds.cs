@@ -24,5 +24,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         Digital_2080_OW4I = 0xC5,
         Communication_2080_SERIAL_ISOL = 0x20,
         Communication_2080_DNET20 = 0x22,
+        /// <summary>
+        /// 1762/1764 modules with their own tree page (UPTDBPageCreatorMetadata).
+        /// </summary>
+        MOD_1762_IF4XOW2 = 0x80,
+        MOD_1762_IF2OW2 = 0x81,
+        MOD_1762_OW4 = 0x82,
+        MOD_1762_OF4 = 0x83,
+        MOD_1762_IF2OF2 = 0x84,
+        MOD_1762_OB16 = 0x85,
+        MOD_1762_OA8 = 0x86,
+        MOD_1764_IQ16OW4 = 0x87,
+        MOD_1764_IQ24OW4 = 0x88,
+        MOD_1764_IQ28OW8 = 0x89,
+        MOD_1764_IQ32 = 0x8A,
+        MOD_1764_IQ24 = 0x8B,
+        MOD_1764_IQ24QW2 = 0x8C,
+        MOD_1764_OW4 = 0x8D,
+        MOD_1764_OW16 = 0x8E,
+        MOD_1764_OW8I = 0x8F,
     }
 }

@@ -373,7 +373,7 @@ namespace BRIROTO.StdDrive.DPI
     public BRIROTO.BasicObjects.ResponseMessage<string> ReadIntnlAlarmText(byte portNumber, bool virtualPort, ushort instance, BRIROTO.BasicObjects.MessagePriority priority)
     {
       BRIROTO.BasicObjects.OnlineResponseMessage response = base.SendSynchronous(MessageReadIntnlAlarmText(portNumber, virtualPort, instance, priority));
-      return InterpretStringNRead(response);
+      return InterpretStringNRead(response, null);
     }
 
     public void ReadIntnlAlarmText(byte portNumber, bool virtualPort, ushort instance, object userToken, BRIROTO.BasicObjects.MessagePriority priority, BRIROTO.BasicObjects.Response<string> clientCallback)

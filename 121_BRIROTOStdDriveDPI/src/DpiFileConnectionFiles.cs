@@ -165,6 +165,7 @@ namespace BRIROTO.StdDrive.DPI
         FamilyCodeListAttribute = 0x1000000,   // bit 24 
         LanguageCode_ReadOnly = 0x2000000,   // bit 25 
         TechSupportLine_1_2 = 0x4000000,   // bit 26 
+        FlashObjComponent = 0x8000000,   // bit 27 
         DeviceIsPeripheral = 0x10000000,  // bit 28 
         Parm_Access_PasswordAttr = 0x20000000,  // bit 29 
         Parm_Max_PasswordValue = 0x40000000,  // bit 30 
@@ -206,6 +207,9 @@ namespace BRIROTO.StdDrive.DPI
         UserSet_PeripheralInst = 0x2000000000000000, // bit 61 
         ParmProcessError = 0x4000000000000000, // bit 62 
         PeriphSelParmList = 0x8000000000000000, // bit 63 
+        // Other names callers use for the time object bits.
+        TimeBasedAttributesSupported = TimeObj,
+        UnitConversionObject = TimeObjSupportsRTC,
     }
     /// <summary>
     /// This enum is used to define the extended product support option bits used by the device.

@@ -83,7 +83,7 @@ namespace BRIROTO.StdDrive.DPI
 
         private void WriteHandler(ResponseMessage<DpiTimeService> response)
         {
-            ValuePair<object, Response<KindredData<DpiTimeService>>> realToken = response.UserToken as ValuePair<object, Response<KindredData<DpiTimeService>>>;
+            ValuePair<object, Response<KindredData<DpiTimeService>>> realToken = (ValuePair<object, Response<KindredData<DpiTimeService>>>)response.UserToken;
             ResponseMessage<KindredData<DpiTimeService>> realResponse = new ResponseMessage<KindredData<DpiTimeService>>(response);
             realResponse.UserToken = realToken.Value1;
             // Response data is set only on success; a failed response still goes to WriteHandled

@@ -377,7 +377,7 @@ namespace BRIROTO.StdDrive.DPI
                 return new ResponseMessage<DpiTimeZoneData>(userToken, resultInfo);
             }
 
-            if (response.ResponseData.Length < 14 + startingIndex)
+            if (response.ResponseData.Length < 16 + startingIndex)
             {
                 resultInfo = new ResultInfo(new ResultInfoErrorText(Resources.ResponseTooSmall_Header,
                     Resources.ResponseTooSmall_Message));

@@ -202,7 +202,7 @@ namespace BRIROTO.StdDrive.DPI
             dpiMessage = null;
 
             if (
-                !message.TryParseIoiToCia(true, ref ioiOffset, ref classNumber, ref instanceNumber, ref attributeNumber)
+                !message.TryParseIoiToCia(true, ref ioiOffset, out classNumber, out instanceNumber, out attributeNumber)
                 || !attributeNumber.HasValue
                 || !instanceNumber.HasValue
                 )

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TORLELIX.SLE.ViewModel;
 using System.Windows.Threading;
-using TORLELIX.SLE.ModelInterface;
 using TORLELIX.Vsx.Globalization;
 
 namespace TORLELIX.SLE.View

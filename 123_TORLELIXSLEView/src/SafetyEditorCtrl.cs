@@ -989,7 +989,7 @@ namespace TORLELIX.SLE.View
             var fbVM = EditorVM.CreateFunctionBlockVm(data, HighlightedTarget.InstanceIndex);
 
             // The binding blocks and their connecting lines share this group ID.
-            fbVM.GroupID = UniqueIDGenerator.GenerateId();
+            fbVM.GroupID = UniqueIDGenerator.GenerateId().ToString();
 
             var fbCtrl = new FunctionBlockCtrl(fbVM, this);
             fbCtrl.Icon = LoadBitmap(data.FunctionIcon);

@@ -136,7 +136,7 @@ namespace TORLELIX.SLE.View
             FunctionBlockVM fb = vm_.VMParent as FunctionBlockVM;
             if ((ctrl != null) && (fb != null))
             {
-                bool isSelectedFB = (fb.Type == TORLELIX.SLE.Interfaces.Constants.FunctionBlockType.SMF);
+                bool isSelectedFB = (fb.Type == (byte)TORLELIX.SLE.Interfaces.FunctionBlockType.SMF);
                 (vm_ as SMFParamsConfigVM).IOVM.UpdateItemStatusForTestSource(ctrl.SelectorType, ctrl.ioComboBox.SelectedItem as EmbeddedTerminalItemVM, isSelectedFB);
             }
         }

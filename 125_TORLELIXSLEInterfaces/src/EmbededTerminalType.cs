@@ -3,7 +3,7 @@ namespace TORLELIX.SLE.Interfaces
     /// <summary>
     /// Supported kinds of embedded input types in 19.02 software.
     /// </summary>
-    public enum EmbededTerminalType : byte
+    public enum EmbededTerminalType : int
     {
         /// <summary>
         /// Represents terminals that are not configured.
@@ -40,6 +40,29 @@ namespace TORLELIX.SLE.Interfaces
         /// <summary>
         /// The value 0x60 is not defined in this enum.
         /// </summary>
-        OSSDWithoutTestPulse = 0x70
+        OSSDWithoutTestPulse = 0x70,
+
+        // Names the editor uses. Inputs: the three input kinds that an SMF pin maps to, and the
+        // bits that mark a safety input. Outputs: the test-pulse bits and the three test sources.
+        NotUsed = NotConfigured,
+        COM0 = InputNC,
+        COM1 = InputNO,
+        COM2 = InputSingleWire,
+        EStop = InputNC,
+        SafetyStop = InputNO,
+        Fixed = InputNC,
+        Test1 = TestOutputA,
+        Test12 = TestOutputB,
+        Test1234 = TestOutputC,
+        TestSourceA = TestOutputA,
+        TestSourceB = TestOutputB,
+        TestSourceC = TestOutputC,
+        MAT = SingleWireSafetyOutput,
+        EmbeddedMutingLamp = OSSDWithoutTestPulse,
+        EmbeddedMutingSignalLamp = OSSDWithTestpulse,
+        /// <summary>
+        /// The user's "None" choice; it never reaches the params, which are one byte.
+        /// </summary>
+        NONE = 0x100
     }
 }

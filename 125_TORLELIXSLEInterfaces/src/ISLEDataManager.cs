@@ -20,6 +20,8 @@ namespace TORLELIX.SLE.Interfaces
 
         ISafetyLogicEditorModelBase ActiveModel { get; }
 
+        SleMetaData SleMetaData { get; }
+
         /// <summary>
         /// Editor view model associated with the editor with the selected device.
         /// </summary>

@@ -14,6 +14,14 @@ namespace TORLELIX.SLE.Interfaces
         Plugin1 = 0x08,
         Plugin2 = 0x010,
         Modbus = 0x020,
-        All = 0x7F
+        All = 0x7F,
+        // Names the editor uses: T is the single wire input of a pin; COM0-2 the embedded input,
+        // multi-function and output terminals; NonControl the terminals without safety control.
+        T = SingleWireSafety,
+        Sensor = NC | NO | SingleWireSafety,
+        COM0 = 0x80,
+        COM1 = 0x100,
+        COM2 = 0x200,
+        NonControl = 0x400
     }
 }

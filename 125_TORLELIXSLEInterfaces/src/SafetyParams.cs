@@ -95,6 +95,26 @@ namespace TORLELIX.SLE.Interfaces
         {
             return CloneInto(new SMFParams());
         }
+
+        /// <summary>
+        /// Writes the terminal ids of the input pins: pin 1 to Param4, pin 2 to Param3 and so on
+        /// downward; an unconnected pin (null) writes 0.
+        /// </summary>
+        public void SetInputTerminals(byte?[] terminals)
+        {
+            for (int pin = 0; pin < terminals.Length; pin++)
+            {
+                values_[ParametersCount - 1 - pin] = terminals[pin] ?? 0;
+            }
+        }
+
+        /// <summary>
+        /// Sets the terminal ids of the first pinCount input pins back to 0.
+        /// </summary>
+        public void ClearInputTerminals(int pinCount)
+        {
+            SetInputTerminals(new byte?[pinCount]);
+        }
     }
 
     public class LLBParams : SixParamsType

@@ -27,7 +27,12 @@ namespace TORLELIX.SLE.Interfaces
 
         public string Category { get { return Definition.CategoryName; } }
 
-        public byte FunctionType { get { return Definition.FirmwareType; } }
+        /// <summary>
+        /// The firmware type of the definition, unless a loaded configuration sets the one it holds.
+        /// </summary>
+        public byte FunctionType { get { return functionType_ ?? Definition.FirmwareType; } set { functionType_ = value; } }
+
+        private byte? functionType_;
 
         public Bitmap FunctionIcon { get { return Definition.FunctionIcon; } }
 

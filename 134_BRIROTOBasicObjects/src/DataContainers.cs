@@ -235,6 +235,14 @@ namespace BRIROTO.BasicObjects
             Value_Data = value_Data;
         }
 
+        /// <summary>
+        /// An integer given as the last value is the integer form, as with the decimal overload.
+        /// </summary>
+        public KindredData(DateTime utcTimeStamp, TData value_Data, string value_String, long Value_Integer)
+            : this(utcTimeStamp, value_Data, value_String, (decimal)Value_Integer)
+        {
+        }
+
         public KindredData(DateTime utcTimeStamp, TData value_Data, string value_String, double Value_Real, decimal Value_Integer)
             : base (utcTimeStamp, value_String, Value_Real, Value_Integer)
         {

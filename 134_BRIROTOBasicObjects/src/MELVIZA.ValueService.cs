@@ -31,6 +31,7 @@ namespace BRIROTO.BasicObjects
         UiResponsive = High,
         GUI = High,
         User = High,
+        UserInitiatedIO = High,
         OperatorInitiated = High,
         TuningOperator = High,
         Command = High,

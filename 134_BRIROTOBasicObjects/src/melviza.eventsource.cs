@@ -18,6 +18,19 @@ namespace BRIROTO.BasicObjects
         OnlyTrendable,
         IntegerGraph,
         RealGraph,
+
+        // Names the callers use for the same four forms.
+        Trendable = OnlyTrendable, Changing = OnlyTrendable, Chart = OnlyTrendable, Graphable = OnlyTrendable,
+        Status = OnlyTrendable, Monitoring = OnlyTrendable, Read = OnlyTrendable, Display = OnlyTrendable,
+        Event = OnlyTrendable, Runtime = OnlyTrendable,
+        Integer = IntegerGraph, Binary = IntegerGraph, AsDecimal = IntegerGraph, NumberTrend = IntegerGraph,
+        Both = IntegerGraph,
+        Real = RealGraph, Floating = RealGraph, UseScaledData = RealGraph,
+        Config = NotTrendable, Configuration = NotTrendable, ConfigurableOrReadable = NotTrendable,
+        Writing = NotTrendable, Info = NotTrendable, Document = NotTrendable, SaveToFile = NotTrendable,
+        SaveLogFooter = NotTrendable, IoOnly = NotTrendable, InSystem = NotTrendable, Global = NotTrendable,
+        ReadOnly = NotTrendable, Virtual = NotTrendable, System = NotTrendable, TransmitOption = NotTrendable,
+        AllDrives = NotTrendable, ProductType = NotTrendable,
     }
 
     /// <summary>

@@ -60,6 +60,15 @@ namespace BRIROTO.DataModel
         /// Unknown
         /// </summary>
         Unknown,
+
+        // Other names callers use.
+        Default = Source,
+        Basic = Source,
+        CompareSource = Source,
+        CompareTarget = Target,
+        Title = SourceHeader,
+        TargetTitle = TargetHeader,
+        Difference = Target,
     }
 
     /// <summary>

@@ -67,7 +67,20 @@ namespace TORLELIX.ModelInterface
 
         int SlotCount { get; }
 
+        /// <summary>
+        /// The plug-in slots, in slot order.
+        /// </summary>
+        IList<ISlotMetaData> Slots { get; }
+
         bool IsFeatureSupported(FeatureMatrix feature);
+    }
+
+    /// <summary>
+    /// A plug-in slot: where its terminals start in the device's terminal numbering.
+    /// </summary>
+    public interface ISlotMetaData
+    {
+        int InputStartIndex { get; }
     }
 
     /// <summary>

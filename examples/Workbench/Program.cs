@@ -9,6 +9,7 @@ using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Iec61131;
 using ZalveLia.Acf.Core.Rights;
 using ZalveLia.ZalveLia5.Control;
+using ZalveLia.ZalveLia5.Control.Iec61131;
 
 class Program
 {

@@ -100,10 +100,25 @@ namespace BelmemexRelaySimulator
 
         public int SlotCount { get { return 2; } }
 
+        public IList<ISlotMetaData> Slots
+        {
+            get { return new ISlotMetaData[] { new SlotMetaData(19), new SlotMetaData(35) }; }
+        }
+
         public bool IsFeatureSupported(FeatureMatrix feature)
         {
             return true;
         }
+    }
+
+    public class SlotMetaData : ISlotMetaData
+    {
+        public SlotMetaData(int inputStartIndex)
+        {
+            InputStartIndex = inputStartIndex;
+        }
+
+        public int InputStartIndex { get; private set; }
     }
 
     public class DeviceDataManager : IDeviceDataManager

@@ -42,13 +42,9 @@ namespace SafetyEditor.Tests
             model.IOConfig.SetTerminalParam(new IOParams((byte)EmbededTerminalType.InputNC, 0), 1);
             model.IOConfig.SetTerminalParam(new IOParams((byte)EmbededTerminalType.TestOutputA, 0), 12);
 
-            model.AppConfigPart1.SetSMFParams(new SMFParams
-            {
-                Type = 2,
-                Param0 = FWMatrixHelper.ConvertTestSourcesToSMFParam0(12, 0, 0),
-                Param3 = 2,
-                Param4 = 1
-            }, 0);
+            SMFParams estop = new SMFParams { Type = 2, Param0 = FWMatrixHelper.ConvertTestSourcesToSMFParam0(12, 0, 0) };
+            estop.SetInputTerminals(new byte?[] { 1, 2 });
+            model.AppConfigPart1.SetSMFParams(estop, 0);
             model.ExtraData.SetSmfExtraParams(new SMFExtraParams(2, (byte)PulseTestingType.Reset), 0);
 
             byte p0, p1, p2;

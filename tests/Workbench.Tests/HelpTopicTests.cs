@@ -21,5 +21,28 @@ namespace Workbench.Tests
             Assert.False(provider.AddHelpTopic("Added.Page", "CCW.again"));
             Assert.Equal("CCW.added", provider.GetTopicOrDefault("Added.Page", "def"));
         }
+
+        [Fact]
+        public void Keyword_and_help_requests_go_to_the_callbacks_the_host_registers()
+        {
+            var provider = CCWHelpContextProvider.Instance;
+            string keyword = null, shown = null;
+            provider.SetKeyword("before.registration");
+            provider.SetHelpContextCallBack = k => keyword = k;
+            provider.DisplayHelpCallBack = k => shown = k;
+            try
+            {
+                provider.SetKeyword(HelpTopicProvider.Instance.GetTopic("DeviceDetails"));
+                provider.DisplayHelp("CCW.added");
+            }
+            finally
+            {
+                provider.SetHelpContextCallBack = null;
+                provider.DisplayHelpCallBack = null;
+            }
+
+            Assert.Equal("CCW.device_details", keyword);
+            Assert.Equal("CCW.added", shown);
+        }
     }
 }

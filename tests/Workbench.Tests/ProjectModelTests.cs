@@ -5,6 +5,7 @@ using ZalveLia.Acf;
 using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Iec61131;
 using ZalveLia.ZalveLia5.Control;
+using ZalveLia.ZalveLia5.Control.Iec61131;
 
 namespace Workbench.Tests
 {

@@ -62,5 +62,10 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         UsesDpiLimitsObject     = 0x20000000,// Uses DPI Limits object if true.
         ExtendedDescriptor      = 0x40000000,// WORD[3:1] is valid if set
         AlwaysUploadAndDownload = 0x80000000,// For the 753, this is only used for upload/download  
+
+        // Other names callers use for the data-type bits (the type code is bits 0-2 and 16-17).
+        DataTypeBit0 = DataTypeBit1,
+        DataTypeBit4 = ExtendedDataTypeBit4,
+        DataTypeBit5 = ExtendedDataTypeBit5,
     }
 }

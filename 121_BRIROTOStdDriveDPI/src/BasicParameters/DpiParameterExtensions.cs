@@ -32,6 +32,14 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters {
 			return ((DpiParameterDescriptor)descriptor).ParameterType();
 		}
 
+		public static DpiParameterType ParameterType(this PeripheralPorts.ReferenceDescriptorFlags descriptor) {
+			return ((DpiParameterDescriptor)descriptor).ParameterType();
+		}
+
+		public static DpiParameterType ParameterType(this PeripheralPorts.FeedbackDescriptorFlags descriptor) {
+			return ((DpiParameterDescriptor)descriptor).ParameterType();
+		}
+
 		public static byte GetFPMaxDecimals(this Diagnostics.DpiDiagnosticExtendedDescriptor descriptor) {
 			return ((DpiParameterExtendedDescriptor)descriptor).GetFPMaxDecimals();
 		}

@@ -77,7 +77,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
 
           // The port number is narrowed to a byte before widening, so only the low 8 bits are used
           // as the node address.
-          var response = Translator.ReadMessageFragmentSize(Port: this.Port.Number, IsVirtual: IsVirtualDevice, NodeAddress: (ushort)(byte)portNumber, priority: MessagePriority.Low);
+          var response = Translator.ReadMessageFragmentSize(this.Port.Number, IsVirtualDevice, (ushort)(byte)portNumber, MessagePriority.Low);
           if (!response.ResultInfo.IsSuccess)
           {
             // Should fail or not?  I think we should fail - because config sync alerts and device header (both using messaging)
@@ -116,7 +116,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
       // The node address is taken from the current connected port at send time. A negative port
       // becomes 255 when cast.
       Byte port = (byte)((DpiNode)Node).ConnectedPortNumber;
-      var response = this.Translator.WriteFullCipMessage(Port: this.Port.Number, IsVirtual: IsVirtualDevice, NodeAddress: port, FragmentSizeForConnection: this.m_fragmentSizeForConnection, fullMessage: fullMessage, priority: priority);
+      var response = this.Translator.WriteFullCipMessage(this.Port.Number, IsVirtualDevice, port, this.m_fragmentSizeForConnection, fullMessage, priority: priority);
       if (callback != null)
       {
         // The token is attached before the callback so the caller can match the response to its

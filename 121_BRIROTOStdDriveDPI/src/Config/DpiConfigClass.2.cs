@@ -40,6 +40,8 @@ namespace BRIROTO.StdDrive.DPI.Config
         OrderDependantBlocks = 0x8,
         SupportsEmbeddedCip = 0x10,
         SupportsConfigCommand = 0x20,
+        /// <summary>Set until the device has given its descriptor.</summary>
+        Unsupported = 0x80000000,
     }
 
     /// <summary>
@@ -54,7 +56,9 @@ namespace BRIROTO.StdDrive.DPI.Config
     public enum DpiConfigInstanceDescriptor : UInt32
     {
         None = 0,
-        StorageInstance = 0x1
+        StorageInstance = 0x1,
+        /// <summary>Set until the device has given its descriptor.</summary>
+        Unsupported = 0x80000000
     }
 
     /// <summary>

@@ -288,7 +288,7 @@ namespace BRIROTO.StdDrive.DPI.Config {
 			lock (m_instances) {
 				// error to not be in the instance count list at all
 				if (count == 0 && IsSupported) {
-					return new ResponseMessage<ushort>(null, new ResultInfo(new ResultInfoErrorText(String.Format(Resources.ZeroCfgInstances_Header, Port.Number))), (ushort)m_instances.Count);
+					return new ResponseMessage<ushort>(null, new ResultInfo(new ResultInfoErrorText(String.Format(Resources.ZeroCfgInstances_Header, Port.Number), "")), (ushort)m_instances.Count, DateTime.UtcNow);
 				}
 
 				// copy the instances to see what existed before
@@ -316,13 +316,13 @@ namespace BRIROTO.StdDrive.DPI.Config {
 						}
 						// On failure the list keeps only the instances added so far, so it can be
 						// shorter than count.
-						if (!result.IsSuccess) { return new ResponseMessage<ushort>(null, result, i); }
+						if (!result.IsSuccess) { return new ResponseMessage<ushort>(null, result, i, DateTime.UtcNow); }
 
 						m_instances.Add(instance);
 					}
 				}
 			}
-			return new ResponseMessage<ushort>(count);
+			return new ResponseMessage<ushort>(count, DateTime.UtcNow);
 		}
 
 		public ResultInfo SetDataFromUpload(bool resetToDefaultByDefault, DpiConfigParsedData data) {

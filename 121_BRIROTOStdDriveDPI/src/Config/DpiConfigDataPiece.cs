@@ -108,7 +108,7 @@ namespace BRIROTO.StdDrive.DPI.Config
 			if (message.ServiceData != null)
 				Data = new ReadOnlyCollection<byte>(new List<byte>(message.ServiceData));
 
-			Location = message;
+			Location = (DpiConfigId)message;
 		}
 
 		/////////////////////////////////////////////////////////////////////////////

@@ -535,7 +535,7 @@ namespace BRIROTO.StdDrive.DPI.Config
 
         public ResultInfo ApplyToPort(Boolean isVirtual, DpiConfigParsedData parsed)
         {
-            DpiId idOfModule = isVirtual ? m_owner.Port.Virtual.ModuleID : m_owner.Port.Real.ModuleID;
+            DpiId idOfModule = (DpiId)(isVirtual ? m_owner.Port.Virtual.ModuleID : m_owner.Port.Real.ModuleID);
 
             ResponseMessage<DpiId> res = parsed.GetId();
             if (!res.ResultInfo.IsSuccess)

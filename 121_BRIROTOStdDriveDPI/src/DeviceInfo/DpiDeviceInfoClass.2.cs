@@ -33,6 +33,8 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
         internal static ILog logger = LogManager.GetLogger(typeof(DpiDeviceInfoClass));
 
         internal const string IDpiDeviceInfoGuid = "e8bbf14d-f7d3-4bdf-8a80-6099ef6f550b";
+        /// <summary>A tech support line is a SHORT_STRING: one length byte.</summary>
+        internal const int TECH_SUPPORT_TEXT_LENGTH_MAX = 255;
 
         DpiSupportBitsValue m_supportBits;
         DpiExtendedSupportBitsValue m_extSupportBits;

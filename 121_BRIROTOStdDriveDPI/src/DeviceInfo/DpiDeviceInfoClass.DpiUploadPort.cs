@@ -123,6 +123,26 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
 
       #region Private Members
 
+      /// <summary>
+      /// A refused read raises a data-read event with no data and posts the refusal to the
+      /// callback, so listeners and the caller both learn of it.
+      /// </summary>
+      private CanWorkResult TestRead(object userToken, Response callback)
+      {
+        CanWorkResult result = CanRead();
+        if (!result.IsSuccess)
+        {
+          m_owner.FireDataRead(new DataChangingInfo(new DataChangingDatum(null, this, result)));
+
+          if (callback != null)
+          {
+            ThreadInvoker.BeginInvoke(callback, new ResponseMessage(userToken, result, DateTime.UtcNow));
+          }
+        }
+
+        return result;
+      }
+
       private DpiDeviceInfoClass m_owner;
 
       /// <summary>

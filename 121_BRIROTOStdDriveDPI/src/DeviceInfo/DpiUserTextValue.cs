@@ -228,11 +228,11 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
         {
             if (m_isUnicode)
             {
-                return DpiDeviceInfoDpiTranslator.MessageIntrntnlUserText(m_owner.Port.Number,
+                return (DpiConfigId)DpiDeviceInfoDpiTranslator.MessageIntrntnlUserText(m_owner.Port.Number,
                     m_owner.IsVirtualDevice, MessagePriority.Normal);
             }
 
-            return DpiDeviceInfoDpiTranslator.MessageUserText(m_owner.Port.Number,
+            return (DpiConfigId)DpiDeviceInfoDpiTranslator.MessageUserText(m_owner.Port.Number,
                 m_owner.IsVirtualDevice, MessagePriority.Normal);
         }
 

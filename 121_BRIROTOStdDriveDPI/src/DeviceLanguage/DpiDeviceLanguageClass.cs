@@ -208,7 +208,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
                 {
                     return result;
                 }
-                taskData.ProgressTask.UpdateCompletion(1.0 * i / calls.Count);
+                taskData.ProgressTask.UpdateCompletion(1.0 * i / calls.Count, taskData.ProgressTask.CurrentTask);
             }
 
             return ResultInfo.GetSuccessResult();

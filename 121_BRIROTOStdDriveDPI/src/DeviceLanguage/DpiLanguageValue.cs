@@ -352,7 +352,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
 
       public DpiConfigId GetConfigId()
       {
-         return DpiDeviceLanguageDpiTranslator.MessageLanguageCode(m_owner.Port.Number, m_owner.IsVirtualDevice);
+         return (DpiConfigId)DpiDeviceLanguageDpiTranslator.MessageLanguageCode(m_owner.Port.Number, m_owner.IsVirtualDevice, MessagePriority.Low);
       }
 
       public DpiConfigDataPiece GetConfigPart(DpiConfigParsedData requiredData, bool includeDefaultData)

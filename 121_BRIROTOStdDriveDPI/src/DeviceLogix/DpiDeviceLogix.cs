@@ -671,7 +671,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
 
             foreach (DpiMessage msg in cipMsgs)
             {
-               var configDataPiece = new DpiConfigDataPiece(msg,
+               var configDataPiece = new DpiConfigDataPiece((DpiConfigId)msg,
                                                             msg.ServiceData,
                                                             string.Format(BRIROTO.StdDrive.DPI.Properties.Resources.DownloadingDeviceLogixProgram, index.ToString()),
                                                             string.Format(BRIROTO.StdDrive.DPI.Properties.Resources.CantWriteDeviceLogixProgram_Header, index.ToString()));
@@ -987,7 +987,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
             return compareData;
          }
 
-         ModuleDataTable changeItemTable = new ModuleDataTable(BRIROTO.StdDrive.DPI.Properties.Resources.DeviceLogix);
+         ModuleDataTable changeItemTable = new ModuleDataTable(BRIROTO.StdDrive.DPI.Properties.Resources.DeviceLogix, CompareTableType.Default);
          changeItemTable.Columns.Add(BRIROTO.StdDrive.DPI.Properties.Resources.Category);
          changeItemTable.Columns.Add(BRIROTO.StdDrive.DPI.Properties.Resources.CompareResult);
 
@@ -1040,7 +1040,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
 
          bool hasTarget = !object.ReferenceEquals(target, null);
 
-         ModuleDataTable changeItemTable = new ModuleDataTable(BRIROTO.StdDrive.DPI.Properties.Resources.DeviceLogix);
+         ModuleDataTable changeItemTable = new ModuleDataTable(BRIROTO.StdDrive.DPI.Properties.Resources.DeviceLogix, CompareTableType.Difference);
          changeItemTable.Columns.Add(BRIROTO.StdDrive.DPI.Properties.Resources.Category);
          changeItemTable.Columns.Add(BRIROTO.StdDrive.DPI.Properties.Resources.CompareResult);
 

@@ -14,6 +14,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
     /// Descriptor is not used flag.
     /// </summary>
     NotUsed = 0x00000010,
+    /// <summary>Other name callers use for NotUsed.</summary>
+    NotAvailable = NotUsed,
     /// <summary>
     /// Descriptor is not used flag.
     /// </summary>

@@ -9,6 +9,7 @@ using BRIROTO.DataModel.Storage;
 using BRIROTO.DataModel.UseComm;
 using BRIROTO.StdDrive.DPI.Properties;
 using ElnoVan;
+using BRIROTO.DataModel;
 
 namespace BRIROTO.StdDrive.DPI.Diagnostics
 {
@@ -316,7 +317,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Invalid,
                     new ResultInfoErrorText(Resources.IllegalValue_Header,
                         string.Format(Resources.BitStringHasBadActiveBit_Message, 
-                        new DpiBitArray(BitConverter.GetBytes(bitsToChange), 0, Descriptor).ToString()))));
+                        new DpiBitArray(BitConverter.GetBytes(bitsToChange), 0, (DpiParameterDescriptor)Descriptor).ToString()))));
             }
             return new ValidateResponse<DpiParameterData>(value);
         }
@@ -361,7 +362,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Invalid,
                     new ResultInfoErrorText(Resources.IllegalValue_Header,
                         string.Format(Resources.BitStringHasBadActiveBit_Message,
-                        new DpiBitArray(BitConverter.GetBytes(bitsToChange), 0, Descriptor).ToString()))));
+                        new DpiBitArray(BitConverter.GetBytes(bitsToChange), 0, (DpiParameterDescriptor)Descriptor).ToString()))));
             }
 
             // Even after the checks pass, the value must still unscale cleanly, and any failure

@@ -219,7 +219,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                         ));
                     // The same variable receives the scaled result; if scaling fails, the scaled
                     // item keeps its old value while the internal one is updated.
-                    StatusInfo tempStatus = m_owner.TryConvertInternalToScaled(intData, true, out intData);
+                    ResultInfo tempStatus = m_owner.TryConvertInternalToScaled(intData, true, out intData);
                     if (tempStatus.IsSuccess)
                         {
                         m_owner.m_ScaledMinimum.LastRead = intData;

@@ -388,6 +388,25 @@ namespace BRIROTO.StdDrive.DPI.DisplayLanguage
             return driveLanguage;
         }
 
+        /// <summary>
+        /// Reads the language back from a file name made by GetFileName ("L_9.dlf" gives 9); a
+        /// leading folder is ignored.
+        /// </summary>
+        private static bool TryParseFileName(string file, out StdDrvLanguage language)
+        {
+            language = (StdDrvLanguage)255;
+            string name = file.Substring(file.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            byte value;
+            if (name.Length > 6 && name.StartsWith("L_", StringComparison.Ordinal)
+                && name.EndsWith(".dlf", StringComparison.OrdinalIgnoreCase)
+                && byte.TryParse(name.Substring(2, name.Length - 6), NumberStyles.None, CultureInfo.InvariantCulture, out value))
+            {
+                language = (StdDrvLanguage)value;
+                return true;
+            }
+            return false;
+        }
+
         [System.Diagnostics.DebuggerStepThrough]
         private string GetFileName(StdDrvLanguage language)
         {

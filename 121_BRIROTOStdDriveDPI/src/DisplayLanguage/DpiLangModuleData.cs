@@ -157,6 +157,37 @@ namespace BRIROTO.StdDrive.DPI.DisplayLanguage
                 return this.DisplayLangInit;
             }
         }
+
+        /// <summary>Converts this module's language data for saving, with the language it is in.</summary>
+        internal ResultInfo SaveLang(out MelvizaModuleDataStore langData, out StdDrvLanguage language)
+        {
+            lock (m_lockObj)
+            {
+                language = this.DisplayLanguage;
+                try { return this.SaveLanguage(out langData); }
+                catch (Exception ex)
+                {
+                    langData = null;
+                    language = StdDrvLanguage.Unknown;
+                    return new ExceptionResult(ex);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The language data saved for this module in the file of the drive's language (null when
+        /// there is none), and that language.
+        /// </summary>
+        private void GetDriveLangLanguageData(out MelvizaModuleDataStore langObject, out StdDrvLanguage language)
+        {
+            langObject = null;
+            language = this.DeviceLanguage.Language.LastRead.Value_Data;
+            DpiDisplayLanguage displayLanguage;
+            if (base.Owner.Data_TryGetValue(out displayLanguage))
+            {
+                displayLanguage.TryGetInitDriveLang(this, out langObject);
+            }
+        }
         #endregion
     }
 }

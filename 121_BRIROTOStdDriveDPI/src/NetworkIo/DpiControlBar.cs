@@ -52,7 +52,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 commandWrite = (uint)((commandWrite & ~buttonPressed.LogicCommandMask) | buttonPressed.PressedFalseCommand);
             }
             
-            return m_owner.CommandBits.SynchronousWrite(commandWrite);
+            return m_owner.CommandBits.SynchronousWrite(commandWrite, MessagePriority.User);
         }
 
         public ResponseMessage SetCommandButtonReleased(IStdDrvControlBarButtonInfo buttonReleased)
@@ -60,7 +60,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             uint commandWrite = Owner.CommandBits.LastWritten.Value_Data;
             commandWrite = (uint)((commandWrite & ~buttonReleased.LogicCommandMask) | buttonReleased.ReleasedCommand);
 
-            return m_owner.CommandBits.SynchronousWrite(commandWrite);
+            return m_owner.CommandBits.SynchronousWrite(commandWrite, MessagePriority.User);
         }
 
         public void BeginRead(MessagePriority priority, object userToken, Response<KindredData<IStdDrvControlBarInfo>> callback)

@@ -75,7 +75,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
       // The error message has no response data, so LastRead is left untouched on this path.
       if (!found)
       {
-        readMessage = new ResponseMessage<KindredData<ReferenceAndFeedbackInformation>>(userToken, new ResultInfo(new ResultInfoErrorText(Resources.CantReadReferenceAndFeedbackInformation_Header, string.Empty, new String[] { Resources.NoRefFdbk_Cause2 })), null, DateTime.UtcNow);
+        readMessage = new ResponseMessage<KindredData<ReferenceAndFeedbackInformation>>(userToken, new ResultInfo(new ResultInfoErrorText(Resources.CantReadReferenceAndFeedbackInformation_Header, string.Empty, new String[] { Resources.NoRefFdbk_Cause2 }, null)), null, DateTime.UtcNow);
       }
       // A synchronous read returns its own message, so the caller's token is stamped onto it here.
       readMessage.UserToken = userToken;

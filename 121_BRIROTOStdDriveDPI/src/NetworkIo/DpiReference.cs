@@ -112,7 +112,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 unscaledValue = null;
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
         }
 
@@ -141,7 +141,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 scaledValue = null;
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
         }
 
@@ -180,7 +180,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             {
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
 
             return ResultInfo.GetSuccessResult();
@@ -217,7 +217,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             {
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
 
             return ResultInfo.GetSuccessResult();
@@ -262,7 +262,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             {
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
 
             return ResultInfo.GetSuccessResult();
@@ -351,7 +351,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
         }
 
@@ -504,7 +504,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
         }
 
@@ -553,7 +553,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 internalData = null;
                 return new ResultInfo(new ResultInfoErrorText(Properties.Resources.NoRefFdbk_Header,
                     Properties.Resources.NoRefFdbk_Message,
-                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }));
+                    new string[] { Properties.Resources.NoRefFdbk_Cause1, Properties.Resources.NoRefFdbk_Cause2 }, null));
             }
         }
 

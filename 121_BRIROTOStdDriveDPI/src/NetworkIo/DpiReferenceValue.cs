@@ -720,7 +720,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             // unread limits.
             if( m_owner.MaximumInternalData.LastRead.UtcTimeStamp == System.DateTime.MinValue )
                 return new ValidateResponse<DpiParameterData>( new ValidateResultInfo( ValidateResult.Invalid, new ResultInfoErrorText( Resources.NoRefFdbk_Header, 
-                    Resources.NoRefFdbk_Message, new string[] { Resources.NoRefFdbk_Cause1, Resources.NoRefFdbk_Cause2 } ) ) );
+                    Resources.NoRefFdbk_Message, new string[] { Resources.NoRefFdbk_Cause1, Resources.NoRefFdbk_Cause2 }, null ) ) );
             // Both limits are inclusive. Only values strictly below the minimum or strictly above
             // the maximum are rejected.
             if( value < m_owner.MinimumInternalData.LastRead )
@@ -738,7 +738,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         {
             if( m_owner.MaximumScaledData.LastRead.UtcTimeStamp == System.DateTime.MinValue )
                 return new ValidateResponse<DpiParameterData>( new ValidateResultInfo( ValidateResult.Invalid, new ResultInfoErrorText( Resources.NoRefFdbk_Header,
-                    Resources.NoRefFdbk_Message, new string[] { Resources.NoRefFdbk_Cause1, Resources.NoRefFdbk_Cause2 } ) ) );
+                    Resources.NoRefFdbk_Message, new string[] { Resources.NoRefFdbk_Cause1, Resources.NoRefFdbk_Cause2 }, null ) ) );
             if( value < m_owner.MinimumScaledData.LastRead )
                 return new ValidateResponse<DpiParameterData>( new ValidateResultInfo( ValidateResult.BeyondMinimum, new ResultInfoErrorText( Resources.PastRangeNumber_Header, String.Format( Resources.BeyondMin, value.ToString(), m_owner.MinimumScaledData.LastRead.Value_String ) ) ) );
             if( value > m_owner.MaximumScaledData.LastRead )

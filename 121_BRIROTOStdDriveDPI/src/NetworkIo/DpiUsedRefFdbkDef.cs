@@ -23,7 +23,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
       // successful UpdateForReadDone.
       m_owner= owner;
       // Null Initialize
-      LastReadData= new KindredData<object>(DateTime.MinValue, null);
+      LastReadData= new KindredData<object>(DateTime.MinValue, (object)null);
     }
 
     // ---------- ---------- ---------- ---------- ---------- ----------

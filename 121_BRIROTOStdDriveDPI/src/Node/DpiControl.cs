@@ -54,7 +54,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                 return;
             }
 
-            owner.m_owner.CommandReference.BeginWriteLastWritten();
+            owner.m_owner.CommandReference.BeginWriteLastWritten(MessagePriority.User, null, null);
         }
 
         #region IDpiControl Members
@@ -176,7 +176,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     IDpiNetworkIo network;
                     if (this.Owner.Ports.TryGetValue(0, out port) == true && port.Real.Data_TryGetValue<IDpiNetworkIo>(out network))
                     {
-                        response.ResultInfo = network.RefFdbkDefinition.SynchronousRead().ResultInfo;
+                        response.ResultInfo = network.RefFdbkDefinition.SynchronousRead(MessagePriority.User).ResultInfo;
                         if (response.ResultInfo.IsSuccess == false)
                         {
                             return response;
@@ -207,14 +207,14 @@ namespace BRIROTO.StdDrive.DPI.Node
                     Controlling = true;
                     try
                     {
-                        response = (m_owner.CommandReference as DpiCommandReferenceValue).SynchronousWrite(new CommandReference(0, reference));
+                        response = (m_owner.CommandReference as DpiCommandReferenceValue).SynchronousWrite(new CommandReference(0, reference), MessagePriority.User);
                         if (response.ResultInfo.IsSuccess == false)
                         {
                             Controlling = false;
                             return response;
                         }
 
-                        m_owner.CommandReference.BeginWriteLastWritten();
+                        m_owner.CommandReference.BeginWriteLastWritten(MessagePriority.User, null, null);
 
                         // The first tick is immediate, then the period is three fifths of the
                         // timeout, so the value is rewritten well before the drive times out. For

@@ -120,7 +120,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     return new ResponseMessage<INode>(new ResultInfo(new ResultInfoErrorText()));
                 }
 
-                databaseFiles = DpiId.GetAllDatabasesInConfig(configSearcher, null, RealId, true);
+                databaseFiles = DpiId.GetAllDatabasesInConfig(configSearcher, null, RealId, true, DpiIdType.None);
             }
             else
             {
@@ -130,7 +130,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     return new ResponseMessage<INode>(new ResultInfo(new ResultInfoErrorText()));
                 }
 
-                databaseFiles = DpiId.GetAllDatabasesInCustom(customSearcher, null, RealId, true);
+                databaseFiles = DpiId.GetAllDatabasesInCustom(customSearcher, null, RealId, true, DpiIdType.None);
             }
 
             if (databaseFiles.Count == 0)

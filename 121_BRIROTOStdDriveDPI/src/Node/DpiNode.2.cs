@@ -2584,11 +2584,11 @@ namespace BRIROTO.StdDrive.DPI.Node
                     {
                         if( !port.Real.RefEquals( null ) )
                         {
-                            port.Real.ResetConfigDataFromBaseCache();
+                            port.Real.ResetConfigDataFromBaseCache(LoadConfigOptions.None);
                         }
                         if( !port.Virtual.RefEquals( null ) )
                         {
-                            port.Virtual.ResetConfigDataFromBaseCache();
+                            port.Virtual.ResetConfigDataFromBaseCache(LoadConfigOptions.None);
                         }
                         retVal.Add( port.Number );
                     }

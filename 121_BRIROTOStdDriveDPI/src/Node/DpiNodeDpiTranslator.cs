@@ -28,13 +28,19 @@ namespace BRIROTO.StdDrive.DPI.Node
 
         #endregion
 
+        /// <summary>True when the translator has a connection and it is connected.</summary>
+        private bool IsConnected
+        {
+            get { return Connection != null && Connection.IsConnected; }
+        }
+
         /// <summary>
         /// send a MessageProductType command and handle the response message
         /// </summary>
         public ResponseMessage<UInt16> GetProductType()
         {
             var message = new CipMessage
-                { IOI = CipMessage.CreateIoi (1, 1, 2, classIdIsDevNetObjectId: true)
+                { IOI = CipMessage.CreateIoi (1, 1, 2, true)
                 , ServiceNumber = UcmmProtocol.Cip.CipEnums.GetAttributeSingle
                 };
             // The call blocks until the reply arrives.
@@ -208,7 +214,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     version = new Version (response.ResponseData[dataPosition], response.ResponseData[dataPosition + 1]);
                 }
 
-                response = SendSynchronous (MessageSupportBits (port, virtualPort));
+                response = SendSynchronous (MessageSupportBits (port, virtualPort, MessagePriority.High));
                 dataPosition = 0;
                 info = InterpretBaseDpi<Int32> (response, null, 8, ref dataPosition).ResultInfo;
 
@@ -270,10 +276,10 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// </summary>
         public ResponseMessage<List<Byte>> GetRealPorts()
         {
-            var message = new PcccMessage() as Message;
+            var message = new PcccMessage() as OnlineMessage;
             ((PcccMessage)message).MakeTypedReadNFileMessage ("N42:8", 1);
             var returnMessage = new ResponseMessage<List<Byte>> ();
-            var device = Connection as DataModel.UseComm.Connection;
+            var device = Connection as BRIROTO.Comm.CommConnection;
             var response = SendSynchronous (message);
 
             if (!response.ResultInfo.IsSuccess)
@@ -346,7 +352,7 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// </summary>
         public ResponseMessage<DpiProductSupportOptions> GetSupportBits(byte port, bool virtualPort)
         {
-            var response = SendSynchronous (MessageSupportBits (port, virtualPort));
+            var response = SendSynchronous (MessageSupportBits (port, virtualPort, MessagePriority.High));
 
             int dataPosition = 0;
             // The 8 passed here matches the UInt64 support-bit mask read on success. On failure
@@ -365,7 +371,7 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// </summary>
         public ResponseMessage<DpiProductExtendedSupportOptions> GetExtendedSupportBits(byte port, bool virtualPort)
         {
-            var response = SendSynchronous (MessageExtendedSupportBits (port, virtualPort));
+            var response = SendSynchronous (MessageExtendedSupportBits (port, virtualPort, MessagePriority.High));
 
             int dataPosition = 0;
             // The 8 passed here matches the UInt64 read below.
@@ -435,10 +441,10 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// </summary>
         public ResponseMessage<int> GetConnectedPort()
         {
-            var message = new PcccMessage() as Message;
+            var message = new PcccMessage() as OnlineMessage;
             ((PcccMessage)message).MakeTypedReadNFileMessage ("N42:7", 1);
             var returnMessage = new ResponseMessage<int> ();
-            var device = Connection as DataModel.UseComm.Connection;
+            var device = Connection as BRIROTO.Comm.CommConnection;
             var response = SendSynchronous (message);
 
             // A failed or short reply (under 6 bytes) is passed on wrapped, and the port is not

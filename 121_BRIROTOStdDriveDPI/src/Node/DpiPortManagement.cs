@@ -901,7 +901,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 						if (!this.m_dpiNodeXml.CanBePeripheralModule(((RaStdDriveId)cfg.Value1).FamilyCode, ((RaStdDriveId)cfg.Value1).ConfigCode, out groupName))
 							continue;
 
-						if (DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible, ref result))
+						if (DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible, out result))
 						{
 							// A non-zero version on Value2 means the first match already fits. A
 							// zero version means no fixed match, so every database in the config
@@ -949,7 +949,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 						}
 						else
 						{
-							if (!DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.Full, ref result))
+							if (!DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.Full, out result))
 								continue;
 
 							// This is a pass through config, look for largest Rev
@@ -982,7 +982,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 							DpiExactDevice ready = new DpiExactDevice(nodeForSearch, result.Value1, result.Value2, this.m_dpiNodeXml);
 							var test = ready.CreateMe();
 							IDpiDeviceInfoClass devInfoClass;
-							if (!test.IsSuccess || !test.ResponseData.DefaultModule.Data_TryGetValue(out devInfoClass) || devInfoClass.ExtendedSupportBits.ConstantOptions.IsBitSetUInt64(DpiProductExtendedSupportOptions.VirtualObjects) || DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible, ref result))
+							if (!test.ResultInfo.IsSuccess || !test.ResponseData.DefaultModule.Data_TryGetValue(out devInfoClass) || devInfoClass.ExtendedSupportBits.ConstantOptions.IsBitSetUInt64(DpiProductExtendedSupportOptions.VirtualObjects) || DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible, out result))
 							{
 								/*do nothing */
 							}
@@ -998,7 +998,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 				}
 				else
 				{
-					if(DpiId.TryGetFirstDatabaseInCustom(family.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, family.Value1, true, DpiIdType.Full, ref result))
+					if(DpiId.TryGetFirstDatabaseInCustom(family.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, family.Value1, true, DpiIdType.Full, out result))
                     {
 						toAdd = new DeviceImageInfo();
 						toAdd.ID = result;

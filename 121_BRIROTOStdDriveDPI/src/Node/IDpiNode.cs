@@ -23,6 +23,9 @@ namespace BRIROTO.StdDrive.DPI.Node
     [Guid("7D1A9516-8E15-4D56-A16F-82C8815060D1")]
     public interface IDpiNode : INode
     {
+        /// <summary>The port the connection enters the node through; -1 when not known.</summary>
+        int ConnectedPortNumber { get; }
+
         #region Cache
         /// <summary>
         /// Gets the child cache.

@@ -94,6 +94,20 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         UndefinedType11 = 65524,
         UndefinedType12 = 65523,
         UndefinedType13 = 65522,
+        MasterProducedListViaConfig = 65521,
+        MasterProducedListLinked = 65520,
+        ProducedListLinksViaConfig = 65519,
+        ProducedListLinksLinked = 65518,
+        MasterConsumedListViaConfig = 65517,
+        MasterConsumedListLinked = 65516,
+        ConsumedListLinksViaConfig = 65515,
+        ConsumedListLinksLinked = 65514,
+        MasterProducedListMinimums = 65513,
+        ProducedListMinimums = 65512,
+        MasterConsumedListMaximums = 65511,
+        ConsumedListMaximums = 65510,
+        AttributeIndirectLists = 65509,
+        FullyCustomizedIndirectLists = 65508,
     }
 
     /// <summary><para>The top level interface for the parameters of one Dpi Drive Node (device).</para>

@@ -14,6 +14,7 @@ using log4net;
 using System.Collections.ObjectModel;
 using BRIROTO.StdDrive.DPI.Properties;
 using System.Diagnostics;
+using ElnoVan;
 
 namespace BRIROTO.StdDrive.DPI.Parameters
 {

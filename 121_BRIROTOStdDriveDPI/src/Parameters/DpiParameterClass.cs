@@ -92,7 +92,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         protected override ResultInfo InitializeDpi(MelvizaModuleDataStore dbObject, MelvizaModuleDataStore langObject, XmlNode loadNode, ProgressTask progressTask, InitializeFrom dbCanInitFrom, InitializeFrom langCanInitFrom, out InitializeFrom didInitializeFrom)
         {
             didInitializeFrom = InitializeFrom.Nothing;
-            IList<ProgressTask> tasks = progressTask.CreateSubTasks(3, 10);
+            IList<ProgressTask> tasks = progressTask.CreateSubTasks(new uint[] { 3, 10 });
             int i;
 
             InitInformation initInfo = new InitInformation()
@@ -676,7 +676,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                             //If we have value data, set it.
                             if (data.Value.HasValue)
                             {
-                                result = par.SetValue_2(data.Value.Value, fromFile.UtcTimeStamp);
+                                result = par.SetValue_2(data.Value.Value, fromFile.UtcTimeStamp, null);
                                 // Recorded before the result check, so the parameter is already
                                 // excluded from the default reset when the exception is thrown.
                                 nonDefaultValues.Add(par.Number);
@@ -769,7 +769,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                         // treats its current value as the default, or when the default points back
                         // at this parameter itself, since reloading could not restore it from the
                         // default in those cases.
-                        if (value != par.TraceCurrentOfflineValue(par.m_InternalDefault).GetUIntToWrite()
+                        if (value != par.TraceCurrentOfflineValue(par.m_InternalDefault, true).GetUIntToWrite()
                                 || par.ExtendedDescriptor.IsBitSetUInt32(DpiParameterExtendedDescriptor.CurrentValueIsDefault)
                                 || par.DefaultInternalData.ParameterInstance == par.Number)
                         {
@@ -1434,7 +1434,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                             {
                                 return response.ResultInfo;
                             }
-                            ResultInfo result = par.SetValue_2(response.ResponseData.GetUIntToWrite(), data.UtcTimeStamp);
+                            ResultInfo result = par.SetValue_2(response.ResponseData.GetUIntToWrite(), data.UtcTimeStamp, null);
                             // Added before the result check; on failure the method returns at once
                             // so the set is not used.
                             changedValues.Add(par.Number);

@@ -13,6 +13,21 @@ namespace BRIROTO.StdDrive.DPI.Parameters
     {
         internal DpiParameterInstanceInt(DpiParameterClass owner, ushort parNumber) : base(owner, parNumber) { }
 
+        /// <summary>
+        /// The four scale factors as last read, taken under one lock so a conversion never mixes
+        /// factors from two different reads.
+        /// </summary>
+        private void GetScales(out ushort baseScale, out ushort multiplier, out ushort divisor, out short offset)
+        {
+            lock (LockObject_2)
+            {
+                baseScale = m_Base.LastRead.Value_Data;
+                multiplier = m_Multiplier.LastRead.Value_Data;
+                divisor = m_Divisor.LastRead.Value_Data;
+                offset = m_Offset.LastRead.Value_Data;
+            }
+        }
+
         #region Printed String Methods
 
         public override string GetInternalPrintedValue(decimal value)

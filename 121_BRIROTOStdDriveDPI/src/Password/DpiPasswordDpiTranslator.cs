@@ -203,7 +203,7 @@ namespace BRIROTO.StdDrive.DPI.Password
             OnlineResponseMessage message = SendSynchronous(
                 MessageReadAccessLevelText(portNumber, virtualPort, instance, MessagePriority.MedLow));
             // Non-Unicode level text is read as a fixed 16-character string.
-            return InterpretStringRead(message, 16);
+            return InterpretStringRead(message, 16, null);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace BRIROTO.StdDrive.DPI.Password
                 MessageReadIntnlLevelText(portNumber, virtualPort, instance, MessagePriority.MedLow));
             // The internal text has its length carried in the reply, unlike the fixed 16-character
             // access level text.
-            return InterpretStringNRead(message);
+            return InterpretStringNRead(message, null);
         }
 
         /// <summary>

@@ -126,7 +126,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
         public DpiConfigId GetConfigId()
         {
-            return DpiPeripheralPortsDpiTranslator.MessageReadAccessLevel(m_owner.PortInstance,MessagePriority.LOW);
+            return (DpiConfigId)DpiPeripheralPortsDpiTranslator.MessageReadAccessLevel(m_owner.PortInstance,MessagePriority.LOW);
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 		public ResponseMessage<string> ReadActiveRatingText(byte portNumber, bool virtualPort, MessagePriority priority)
 		{
 			OnlineResponseMessage response = SendSynchronous(MessageReadActiveRatingText(portNumber, virtualPort, priority));
-			return InterpretStringNRead(response);
+			return InterpretStringNRead(response, null);
 		}
 
 		public void ReadActiveRatingText(byte portNumber, bool virtualPort, object userToken, MessagePriority priority,
@@ -211,7 +211,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 		{
 			OnlineResponseMessage response =
 				SendSynchronous(MessageReadActiveCatalogNumberText(portNumber, virtualPort, priority));
-			return InterpretStringNRead(response);
+			return InterpretStringNRead(response, null);
 		}
 
 		public void ReadActiveCatalogNumberText(byte portNumber, bool virtualPort, object userToken,
@@ -243,7 +243,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 		{
 			OnlineResponseMessage response =
 				SendSynchronous(MessageReadActiveDescriptiveText(portNumber, virtualPort, priority));
-			return InterpretStringNRead(response);
+			return InterpretStringNRead(response, null);
 		}
 
 		public void ReadActiveDescriptiveText(byte portNumber, bool virtualPort, object userToken, MessagePriority priority,
@@ -276,7 +276,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 		{
 			OnlineResponseMessage response =
 				SendSynchronous(MessageReadOptionTextLow(portNumber, virtualPort, bitIndex, priority));
-			return InterpretStringNRead(response);
+			return InterpretStringNRead(response, null);
 		}
 
 		public void ReadOptionTextLow(byte portNumber, bool virtualPort, ushort bitIndex, object userToken,
@@ -312,7 +312,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 		{
 			OnlineResponseMessage response =
 				SendSynchronous(MessageReadOptionTextHigh(portNumber, virtualPort, bitIndex, priority));
-			return InterpretStringNRead(response);
+			return InterpretStringNRead(response, null);
 		}
 
 		public void ReadOptionTextHigh(byte portNumber, bool virtualPort, ushort bitIndex, object userToken,

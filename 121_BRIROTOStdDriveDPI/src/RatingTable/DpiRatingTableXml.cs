@@ -628,7 +628,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
             // Inverse of the parameter-to-rating mapping: bits 1-2 shift down to a value of 0-3.
             // Example: option 0x07 gives 2 & ... (0x07 & 0x06) >> 1 = 3.
             byte newBits = (byte)((ratingOptionValue.Value_Data & 0x06) >> 1);
-            return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create(newBits, m_parameter.Descriptor)).ResultInfo;
+            return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create(newBits, m_parameter.Descriptor), MessagePriority.User).ResultInfo;
          }
          finally {
             m_synchronizing = false;
@@ -706,7 +706,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
             // The voltage class parameter takes only bit 0 of the rating option, so it is always 0
             // or 1.
             byte newBits = (byte)(ratingOptionValue.Value_Data & 0x01);
-            return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create(newBits, m_parameter.Descriptor)).ResultInfo;
+            return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create(newBits, m_parameter.Descriptor), MessagePriority.User).ResultInfo;
          }
          finally {
             m_synchronizing = false;

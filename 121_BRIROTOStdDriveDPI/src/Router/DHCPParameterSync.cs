@@ -107,7 +107,7 @@ namespace BRIROTO.StdDrive.DPI.Router
                 // The flag is not reset if SynchronousWrite throws, and a stuck flag would then
                 // block all later update notifications.
                 synchronizing = true;
-                res = m_dhcp.ScaledValue.SynchronousWrite(val.ToString()).ResultInfo;
+                res = m_dhcp.ScaledValue.SynchronousWrite(val.ToString(), MessagePriority.User).ResultInfo;
                 synchronizing = false;
             }
             return res;
@@ -118,7 +118,7 @@ namespace BRIROTO.StdDrive.DPI.Router
             // A failed read leaves the selection unchanged with no callback; the same value
             // mapping as the update handler follows.
             ResponseMessage<KindredData<DpiParameterData>> response 
-                = m_dhcp.InternalValue.SynchronousRead();
+                = m_dhcp.InternalValue.SynchronousRead(MessagePriority.User);
             if (!response.ResultInfo.IsSuccess)
             {
                 return;

@@ -78,7 +78,7 @@ namespace BRIROTO.StdDrive.DPI.Router
                         str = reader.ReadElementContentAsString();
                         // Parsed as a 64-bit value, then cast to the options enum, which matches
                         // how SaveData writes it out.
-                        if (!Math2.TryParseHex(str, ref value))
+                        if (!Math2.TryParseHex(str, out value))
                             throw new Exception("Unable to parse Size of Network Node Address from DB: " + str);
                         NetworkDescriptor = (DpiNetworkDescriptorOptions)value;
                         break;

@@ -14,6 +14,9 @@ namespace BRIROTO.StdDrive.DPI.Router
 	public interface IDpiRouter 
 		: IDpiModuleData, IModuleData, IEventSource
 	{
+		/// <summary>Raises the data-read event for one value of the router.</summary>
+		void FireDataRead(DataChangingDatum datum);
+
 		/// <summary>
 		/// Each value object below reads and writes its own field and reports changes independently
 		/// of the others.

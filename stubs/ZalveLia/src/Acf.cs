@@ -54,5 +54,13 @@ namespace ZalveLia.Acf
             var e = element as AcfElement;
             return e == null ? Enumerable.Empty<T>() : e.Items<T>().ToList();
         }
+
+        /// <summary>The element's name qualified by the names of its parents, separated by dots.</summary>
+        public static string QualifiedName(this IAcfElement element)
+        {
+            var e = element as AcfElement;
+            var parent = e == null ? null : e.Parent as IAcfElement;
+            return parent == null ? element.Name : parent.QualifiedName() + "." + element.Name;
+        }
     }
 }

@@ -4,6 +4,7 @@
 // be had.
 namespace ZalveLia.Acf.Core.Authoring
 {
+    using System;
     using System.Collections.Generic;
     using ZalveLia.Acf;
 
@@ -23,7 +24,11 @@ namespace ZalveLia.Acf.Core.Authoring
 
     public interface IAcfProject
     {
+        string Name { get; }
+
         IAcfCamProject CamProject { get; }
+
+        IAcfTreeNode FindTreeNode(object element);
     }
 
     public interface IAcfSolution
@@ -38,6 +43,22 @@ namespace ZalveLia.Acf.Core.Authoring
         IAcfTreeNode Parent { get; }
 
         IAcfSelection Selection { get; }
+
+        IList<IAcfTreeNode> Nodes { get; }
+
+        string UniqueId { get; }
+
+        string Caption { get; }
+
+        IAcfTreeNodeFactory GetFactory(Guid nodeType);
+
+        IAcfTreeNodeType NodeType { get; }
+
+        string Path { get; }
+
+        uint ItemId { get; }
+
+        object Hierarchy { get; }
     }
 
     public interface IAcfSelection
@@ -45,6 +66,8 @@ namespace ZalveLia.Acf.Core.Authoring
         object Project { get; }
 
         IAcfTreeNode Node { get; }
+
+        IAcfCamProject CamProject { get; }
     }
 
     /// <summary>A solution file with its projects.</summary>
@@ -59,17 +82,39 @@ namespace ZalveLia.Acf.Core.Authoring
         public string FullName { get; private set; }
 
         public IList<IAcfProject> Projects { get; private set; }
+
+        /// <summary>The shell's project that holds the element; the shell's projects are not here.</summary>
+        public EnvDTE.Project FindProject(IAcfElement element)
+        {
+            return null;
+        }
     }
 
-    /// <summary>A project of the solution, wrapping the controller project (its configurations).</summary>
+    /// <summary>A project of the solution, wrapping the controller project (its configurations), with its tree.</summary>
     public class AcfProject : IAcfProject
     {
+        private readonly AcfTreeNode rootNode;
+
         public AcfProject(IAcfCamProject camProject)
         {
             CamProject = camProject;
+            rootNode = new AcfTreeNode();
+            rootNode.Name = camProject.Name;
+            rootNode.Attach(this, null, camProject);
         }
 
         public IAcfCamProject CamProject { get; private set; }
+
+        public string Name
+        {
+            get { return CamProject.Name; }
+        }
+
+        /// <summary>The tree node that shows the element (the project node for the controller project), or null.</summary>
+        public IAcfTreeNode FindTreeNode(object element)
+        {
+            return rootNode.Find(element);
+        }
     }
 
     /// <summary>A controller project stored in one document; it holds configurations.</summary>

@@ -4,43 +4,89 @@
 namespace ZalveLia.Acf.Control
 {
     using System.Collections.Generic;
+    using System.Linq;
     using ZalveLia.Acf;
 
     public enum AcfStandardDataType
     {
         Bool, Sint, Int, Dint, Lint, Usint, Uint, Udint, Ulint, Real, Lreal, Byte, Word, Dword, Lword, String,
-        Time, Date, Array, Structure, UserDefined
+        Time, Date, Array, Structure, UserDefined,
+        BOOL = Bool, SINT = Sint, INT = Int, DINT = Dint, LINT = Lint, USINT = Usint, UINT = Uint, UDINT = Udint,
+        ULINT = Ulint, REAL = Real, LREAL = Lreal, BYTE = Byte, WORD = Word, DWORD = Dword, LWORD = Lword,
+        TIME = Time, DATE = Date
     }
 
     public enum AcfVariableKind
     {
-        Internal, Input, Output, System
+        Internal, Input, Output, System, Global, Variable
+    }
+
+    public enum AcfReadWriteAccess
+    {
+        ReadOnly = 1, WriteOnly = 2, ReadWrite = ReadOnly | WriteOnly
+    }
+
+    public enum AcfElementStatus
+    {
+        Ok, MissingReferenceError
     }
 
     public interface IAcfDataType : IAcfElement
     {
         AcfStandardDataType StandardDataType { get; }
+
+        bool IsComplexType { get; }
+
+        int MemoryLength { get; }
     }
 
     public interface IAcfField : IAcfElement
     {
+        int Index { get; }
+
+        IAcfDataType DataType { get; }
     }
 
     public interface IAcfFieldCollectionProvider
     {
-        IEnumerable<IAcfField> Fields { get; }
+        IAcfCollection<IAcfField> Fields { get; }
+    }
+
+    public interface IAcfDataTypeCollectionProvider
+    {
+        IAcfCollection<IAcfDataType> DataTypes { get; }
     }
 
     public interface IAcfVariable : IAcfElement
     {
-        IAcfDataType DataType { get; }
+        new string Name { get; set; }
+
+        IAcfDataType DataType { get; set; }
 
         object Parent { get; }
+
+        string FullName { get; }
+
+        string Comment { get; set; }
+
+        AcfVariableKind Kind { get; set; }
+
+        AcfReadWriteAccess AccessRights { get; set; }
+
+        AcfElementStatus Status { get; }
+
+        IAcfValue InitialValue { get; }
+
+        IAcfDirectVariable Channel { get; }
+
+        IAcfValidator Validator { get; }
     }
 
     public interface IAcfVariableCollectionProvider
     {
-        IEnumerable<IAcfVariable> Variables { get; }
+        IAcfCollection<IAcfVariable> Variables { get; }
+
+        IAcfVariable CreateVariable();
     }
 
     public interface IAcfPou : IAcfElement
@@ -54,41 +100,68 @@ namespace ZalveLia.Acf.Control
 
     public interface IAcfResource : IAcfElement
     {
+        string FullName { get; }
     }
 
     /// <summary>A data type; a structure or array holds its members as fields.</summary>
     public class AcfDataType : AcfElement, IAcfDataType, IAcfFieldCollectionProvider
     {
-        public AcfDataType(string name, AcfStandardDataType standardDataType) : base(name)
+        public AcfDataType(string name, AcfStandardDataType standardDataType, int memoryLength = 0) : base(name)
         {
             StandardDataType = standardDataType;
+            MemoryLength = memoryLength;
         }
 
         public AcfStandardDataType StandardDataType { get; private set; }
 
-        public IEnumerable<IAcfField> Fields
+        public int MemoryLength { get; private set; }
+
+        public bool IsComplexType
         {
-            get { return this.GetCollectionsItems<IAcfField>(); }
+            get { return StandardDataType == AcfStandardDataType.Array || StandardDataType == AcfStandardDataType.Structure || StandardDataType == AcfStandardDataType.UserDefined; }
+        }
+
+        public IAcfCollection<IAcfField> Fields
+        {
+            get { return new AcfCollection<IAcfField>(this); }
         }
     }
 
     public class AcfField : AcfElement, IAcfField
     {
-        public AcfField(string name) : base(name)
+        public AcfField(string name, IAcfDataType dataType = null) : base(name)
         {
+            DataType = dataType;
+        }
+
+        public IAcfDataType DataType { get; private set; }
+
+        /// <summary>The position of the field in its data type.</summary>
+        public int Index
+        {
+            get
+            {
+                var owner = Parent as IAcfElement;
+                return owner == null ? 0 : owner.GetCollectionsItems<IAcfField>().ToList().IndexOf(this);
+            }
         }
     }
 
     /// <summary>A POU with its local variables.</summary>
-    public class AcfPou : AcfElement, IAcfPou, IAcfVariableCollectionProvider
+    public class AcfPou : AcfElement, IAcfPou, IAcfVariableCollectionProvider, IAcfNamedPart
     {
         public AcfPou(string name) : base(name)
         {
         }
 
-        public IEnumerable<IAcfVariable> Variables
+        public IAcfCollection<IAcfVariable> Variables
         {
-            get { return this.GetCollectionsItems<IAcfVariable>(); }
+            get { return new AcfCollection<IAcfVariable>(this); }
+        }
+
+        public IAcfVariable CreateVariable()
+        {
+            return new ZalveLia.ZalveLia5.Control.Isa5VariableProxy(null, null, AcfVariableKind.Variable);
         }
     }
 }
@@ -99,12 +172,34 @@ namespace ZalveLia.Acf.Control.Iec61131
 
     public interface IAcfConfiguration : IAcfElement
     {
+        object Parent { get; }
+
+        object Document { get; }
+    }
+
+    public interface IAcfConfigurationCollectionProvider
+    {
+        IAcfCollection<IAcfConfiguration> Configurations { get; }
     }
 
     public class AcfConfiguration : AcfElement, IAcfConfiguration
     {
         public AcfConfiguration(string name) : base(name)
         {
+        }
+
+        /// <summary>The project document that holds the configuration (the nearest parent that is a document).</summary>
+        public object Document
+        {
+            get
+            {
+                object parent = Parent;
+                while (parent is AcfElement && !(parent is ZalveLia.Acf.Core.Authoring.IAcfDocument))
+                {
+                    parent = ((AcfElement)parent).Parent;
+                }
+                return parent;
+            }
         }
     }
 }
@@ -116,22 +211,94 @@ namespace ZalveLia.ZalveLia5.Control
     using ZalveLia.Acf.Control;
 
     /// <summary>A variable of a resource, a POU or (as a member) of another variable.</summary>
-    public class Isa5VariableProxy : AcfElement, IAcfVariable
+    public class Isa5VariableProxy : AcfElement, IIsa5Variable, IAcfAttributes
     {
+        private readonly HashSet<int> userAddressFlags = new HashSet<int>();
+        private IAcfDataType dataType;
+        private IAcfValue initialValue;
+
         public Isa5VariableProxy(string name, IAcfDataType dataType, AcfVariableKind kind = AcfVariableKind.Internal)
             : base(name)
         {
             DataType = dataType;
             Kind = kind;
+            AccessRights = AcfReadWriteAccess.ReadWrite;
         }
 
-        public IAcfDataType DataType { get; private set; }
+        public IAcfDataType DataType
+        {
+            get { return dataType; }
+            set { dataType = value; initialValue = null; }
+        }
 
-        public AcfVariableKind Kind { get; private set; }
+        public AcfVariableKind Kind { get; set; }
+
+        public string Comment { get; set; }
+
+        public string Alias { get; set; }
+
+        public string UserAddress { get; set; }
+
+        public AcfReadWriteAccess AccessRights { get; set; }
+
+        public int Attributes { get; set; }
+
+        /// <summary>The I/O channel the variable is wired to, or null.</summary>
+        public IAcfDirectVariable Channel { get; set; }
+
+        public IAcfValidator Validator
+        {
+            get { return AcfVariableValidator.Instance; }
+        }
+
+        /// <summary>A reference is missing while the variable has no data type.</summary>
+        public AcfElementStatus Status
+        {
+            get { return DataType == null ? AcfElementStatus.MissingReferenceError : AcfElementStatus.Ok; }
+        }
+
+        /// <summary>The name qualified by its parents, e.g. RES.MAIN.std.</summary>
+        public string FullName
+        {
+            get
+            {
+                var parent = Parent as IAcfElement;
+                return parent == null ? Name : parent.QualifiedName() + "." + Name;
+            }
+        }
+
+        /// <summary>The initial value: one value per field for a complex type, a single value otherwise.</summary>
+        public IAcfValue InitialValue
+        {
+            get { return initialValue ?? (initialValue = AcfValue.For(DataType)); }
+        }
+
+        public bool GetUserAddressFlag(int flag)
+        {
+            return userAddressFlags.Contains(flag);
+        }
+
+        public void SetUserAddressFlag(int flag, bool value)
+        {
+            if (value) userAddressFlags.Add(flag); else userAddressFlags.Remove(flag);
+        }
+    }
+}
+
+namespace ZalveLia.ZalveLia5.Control.Iec61131
+{
+    using System.Collections.Generic;
+    using ZalveLia.Acf;
+    using ZalveLia.Acf.Control;
+
+    /// <summary>The controller project: its file and its data types.</summary>
+    public interface IIsa5Library : IAcfDataTypeCollectionProvider
+    {
+        string Moniker { get; }
     }
 
     /// <summary>A resource of a configuration: its global variables and its POUs.</summary>
-    public class Isa5Resource : AcfElement, IAcfResource, IAcfPouCollectionProvider, IAcfVariableCollectionProvider
+    public class Isa5Resource : AcfElement, IIsa5Resource, IAcfPouCollectionProvider, IAcfSymbolicElement
     {
         public Isa5Resource(string name) : base(name)
         {
@@ -142,17 +309,30 @@ namespace ZalveLia.ZalveLia5.Control
             get { return this.GetCollectionsItems<IAcfPou>(); }
         }
 
-        public IEnumerable<IAcfVariable> Variables
+        public IAcfCollection<IAcfVariable> Variables
         {
-            get { return this.GetCollectionsItems<IAcfVariable>(); }
+            get { return new AcfCollection<IAcfVariable>(this); }
         }
-    }
-}
 
-namespace ZalveLia.ZalveLia5.Control.Iec61131
-{
-    public interface IIsa5Library
-    {
+        public IAcfVariable CreateVariable()
+        {
+            return new ZalveLia.ZalveLia5.Control.Isa5VariableProxy(null, null, AcfVariableKind.Global);
+        }
+
+        public string FullName
+        {
+            get { return this.QualifiedName(); }
+        }
+
+        /// <summary>No compiler runs in the stand-in, so the resource is never compiled and never up to date.</summary>
+        public bool IsCompilationUpToDate()
+        {
+            return false;
+        }
+
+        public bool CodeOptimizationEnabled { get; set; }
+
+        public bool TargetSupportsOptimizedTicCode { get; set; }
     }
 }
 

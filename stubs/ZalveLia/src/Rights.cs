@@ -68,6 +68,9 @@ namespace ZalveLia.Acf.Core.Rights
 
         /// <summary>The access every local matrix holding the feature allows together.</summary>
         AcfFeaturePermissionAccess AllowedPermissionAccess { get; }
+
+        /// <summary>The access the component that asked for the permission grants to this one feature.</summary>
+        AcfFeaturePermissionAccess FeaturePermissionAccess { get; set; }
     }
 
     public interface IAcfIdFactory
@@ -165,11 +168,11 @@ namespace ZalveLia.Acf.Core.Rights
         internal AcfFeaturePermissionAccess Allowed(IAcfId id)
         {
             var holders = locals.Values.Where(l => l.ContainsKey(id)).ToList();
-            if (holders.Count == 0 || holders.Any(l => (l.FeaturePermissionAccess & AcfFeaturePermissionAccess.Denied) != 0))
+            if (holders.Count == 0 || holders.Any(l => (l.AccessOf(id) & AcfFeaturePermissionAccess.Denied) != 0))
             {
                 return AcfFeaturePermissionAccess.NoAccess;
             }
-            return holders.Aggregate((AcfFeaturePermissionAccess)(-1), (access, l) => access & l.FeaturePermissionAccess);
+            return holders.Aggregate((AcfFeaturePermissionAccess)(-1), (access, l) => access & l.AccessOf(id));
         }
     }
 
@@ -177,6 +180,7 @@ namespace ZalveLia.Acf.Core.Rights
     {
         private readonly AcfGlobalFeatureMatrix global;
         private readonly List<IAcfId> keys = new List<IAcfId>();
+        private readonly Dictionary<IAcfId, AcfFeaturePermissionAccess> featureAccess = new Dictionary<IAcfId, AcfFeaturePermissionAccess>();
 
         internal AcfLocalFeatureMatrix(AcfGlobalFeatureMatrix global)
         {
@@ -218,21 +222,51 @@ namespace ZalveLia.Acf.Core.Rights
             {
                 keys.Add(id);
             }
-            return new AcfFeaturePermission(id, global.Allowed(id));
+            return new AcfFeaturePermission(id, global.Allowed(id), this);
+        }
+
+        /// <summary>The access this component grants to the feature: its own setting, else the component's.</summary>
+        internal AcfFeaturePermissionAccess AccessOf(IAcfId id)
+        {
+            AcfFeaturePermissionAccess access;
+            return featureAccess.TryGetValue(id, out access) ? access : FeaturePermissionAccess;
+        }
+
+        internal void SetAccess(IAcfId id, AcfFeaturePermissionAccess access)
+        {
+            featureAccess[id] = access;
         }
     }
 
     internal class AcfFeaturePermission : IAcfFeaturePermission
     {
-        internal AcfFeaturePermission(IAcfId id, AcfFeaturePermissionAccess allowed)
+        private readonly AcfLocalFeatureMatrix owner;
+        private AcfFeaturePermissionAccess access;
+
+        internal AcfFeaturePermission(IAcfId id, AcfFeaturePermissionAccess allowed, AcfLocalFeatureMatrix owner = null)
         {
             Id = id;
             AllowedPermissionAccess = allowed;
+            this.owner = owner;
+            access = owner == null ? allowed : owner.AccessOf(id);
         }
 
         public IAcfId Id { get; private set; }
 
         public AcfFeaturePermissionAccess AllowedPermissionAccess { get; private set; }
+
+        public AcfFeaturePermissionAccess FeaturePermissionAccess
+        {
+            get { return access; }
+            set
+            {
+                access = value;
+                if (owner != null)
+                {
+                    owner.SetAccess(Id, value);
+                }
+            }
+        }
     }
 }
 

@@ -9,7 +9,6 @@ using Microsoft.VisualStudio.Shell.Interop;
 using ZalveLia.Acf;
 using ZalveLia.Acf.Core.Authoring;
 using Microsoft.VisualStudio;
-using ZalveLia.Acf.Control.Iec61131.Aam;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
 {

@@ -1,0 +1,250 @@
+// Stand-in for the ZalveLia workbench solution tree (namespaces ZalveLia.Acf.Core.Authoring, ZalveLia.Acf.ProjectType):
+// tree nodes under a project, node types that create them, and the factory that adds a child of a registered type.
+// The real framework is a host that can't be had.
+namespace ZalveLia.Acf.Core.Authoring
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using System.Runtime.InteropServices;
+    using ZalveLia.Acf.ProjectType;
+
+    /// <summary>A kind of tree node, known by its GUID.</summary>
+    public interface IAcfTreeNodeType
+    {
+        Guid Guid { get; }
+    }
+
+    /// <summary>Adds children of one node type under one node.</summary>
+    public interface IAcfTreeNodeFactory
+    {
+        IAcfTreeNode AddChildNode(IAcfTreeNode insertAfter, object tag);
+    }
+
+    /// <summary>What a tree node shows: its project, the element it stands for and the data it was created with.</summary>
+    public class AcfSelection : IAcfSelection
+    {
+        public object Project { get; internal set; }
+
+        public IAcfTreeNode Node { get; internal set; }
+
+        public IAcfCamProject CamProject
+        {
+            get { return Project is IAcfProject ? ((IAcfProject)Project).CamProject : null; }
+        }
+
+        public object Element { get; internal set; }
+
+        public object Tag { get; set; }
+    }
+
+    /// <summary>A node of the solution tree.</summary>
+    public class AcfTreeNode : IAcfTreeNode
+    {
+        private readonly List<IAcfTreeNode> nodes = new List<IAcfTreeNode>();
+        private readonly AcfSelection selection = new AcfSelection();
+        private static uint lastItemId;
+        private string uniqueId;
+        private object creationTag;
+
+        public AcfTreeNode()
+        {
+            selection.Node = this;
+            ItemId = ++lastItemId;
+        }
+
+        /// <summary>The node's id in the solution hierarchy.</summary>
+        public uint ItemId { get; private set; }
+
+        /// <summary>The shell's hierarchy that shows the node; none in the stand-in.</summary>
+        public object Hierarchy { get; set; }
+
+        /// <summary>The type that created the node; null for a project node.</summary>
+        public IAcfTreeNodeType NodeType { get; private set; }
+
+        /// <summary>The captions from the project node down to this node, separated by backslashes.</summary>
+        public string Path
+        {
+            get { return Parent == null ? Caption : Parent.Path + "\\" + Caption; }
+        }
+
+        /// <summary>The object the property window shows for the node: what the node stands for.</summary>
+        public virtual object GetPropertyObject()
+        {
+            return selection.Element;
+        }
+
+        public string Name { get; set; }
+
+        public virtual string Caption
+        {
+            get { return Name; }
+        }
+
+        public virtual string UniqueId
+        {
+            get { return uniqueId; }
+        }
+
+        public void SetUniqueID(string id)
+        {
+            uniqueId = id;
+        }
+
+        public IAcfTreeNode Parent { get; private set; }
+
+        public IAcfSelection Selection
+        {
+            get { return selection; }
+        }
+
+        public IList<IAcfTreeNode> Nodes
+        {
+            get { return nodes; }
+        }
+
+        /// <summary>The factory for children of the registered node type whose style or class GUID is nodeType; null if none is registered.</summary>
+        public IAcfTreeNodeFactory GetFactory(Guid nodeType)
+        {
+            AcfTreeNodeType type = AcfTreeNodeType.Find(nodeType);
+            return type == null ? null : new Factory(this, type);
+        }
+
+        /// <summary>Called once the node is in the tree; hands the creation data on as the selection's tag.</summary>
+        public virtual void PostInit()
+        {
+            selection.Tag = creationTag;
+        }
+
+        internal void Attach(object project, AcfTreeNode parent, object tag)
+        {
+            Parent = parent;
+            selection.Project = project;
+            selection.Element = tag;
+            creationTag = tag;
+        }
+
+        internal IAcfTreeNode Find(object element)
+        {
+            if (ReferenceEquals(selection.Element, element))
+            {
+                return this;
+            }
+            foreach (AcfTreeNode child in nodes.OfType<AcfTreeNode>())
+            {
+                IAcfTreeNode found = child.Find(element);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private class Factory : IAcfTreeNodeFactory
+        {
+            private readonly AcfTreeNode parent;
+            private readonly AcfTreeNodeType type;
+
+            public Factory(AcfTreeNode parent, AcfTreeNodeType type)
+            {
+                this.parent = parent;
+                this.type = type;
+            }
+
+            public IAcfTreeNode AddChildNode(IAcfTreeNode insertAfter, object tag)
+            {
+                AcfTreeNode node = type.CreateAcfTreeNode();
+                if (node == null)
+                {
+                    return null;
+                }
+                node.Attach(parent.selection.Project, parent, tag);
+                node.NodeType = type;
+                int index = insertAfter == null ? parent.nodes.Count : parent.nodes.IndexOf(insertAfter) + 1;
+                parent.nodes.Insert(index, node);
+                node.PostInit();
+                return node;
+            }
+        }
+    }
+
+    /// <summary>A kind of tree node: creates its nodes. Registered on a package with [AcfTreeNodeType].</summary>
+    public abstract class AcfTreeNodeType : IAcfTreeNodeType
+    {
+        public Guid Guid
+        {
+            get { return StyleDefault; }
+        }
+
+        public abstract AcfTreeNode CreateAcfTreeNode();
+
+        public virtual Guid StyleDefault
+        {
+            get { return GetType().GUID; }
+        }
+
+        /// <summary>The node type that a loaded package registers under the GUID, as the host finds it.</summary>
+        internal static AcfTreeNodeType Find(Guid nodeType)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                foreach (AcfTreeNodeTypeAttribute registration in SafeTypes(assembly).SelectMany(t => t.GetCustomAttributes(typeof(AcfTreeNodeTypeAttribute), false)))
+                {
+                    AcfTreeNodeType type = (AcfTreeNodeType)Activator.CreateInstance(registration.NodeType);
+                    if (registration.NodeType.GUID == nodeType || type.StyleDefault == nodeType)
+                    {
+                        return type;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static IEnumerable<Type> SafeTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+    }
+}
+
+namespace ZalveLia.Acf.ProjectType
+{
+    using System;
+
+    /// <summary>Registers a tree node type of a project type on a package.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class AcfTreeNodeTypeAttribute : Attribute
+    {
+        public AcfTreeNodeTypeAttribute(Type nodeType)
+        {
+            NodeType = nodeType;
+        }
+
+        public Type NodeType { get; private set; }
+
+        public Type AcfCamProjectType { get; set; }
+    }
+}
+
+namespace ZalveLia.Acf.VsxBase.Utility
+{
+    using System;
+
+    /// <summary>The workbench's message box; the shell that shows it is not here, so the text goes to the console.</summary>
+    public static class VSMessageBox
+    {
+        public static void Show(string message)
+        {
+            Console.WriteLine(message);
+        }
+    }
+}
