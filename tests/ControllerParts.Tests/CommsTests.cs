@@ -34,8 +34,8 @@ namespace ControllerParts.Tests
             Assert.True(vendor.ResultInfo.IsSuccess);
             Assert.Equal(1234, BitConverter.ToUInt16(vendor.ResponseData, 0));
 
-            // A device without the IXL configuration object answers with an error, not a revision.
-            Assert.False(CommsUcmmIXLObjectMessaging.GetUcmmIxlRevisionValue(connection).ResultInfo.IsSuccess);
+            // A device without the IXL configuration object (class 848) answers with an error.
+            Assert.False(CommsUcmmIXLObjectMessaging.GetUcmmSingleAttribute(connection, 848, 1, 3).ResultInfo.IsSuccess);
             utility.CloseUcmmconnection();
         }
 
@@ -46,12 +46,13 @@ namespace ControllerParts.Tests
         }
 
         [Fact]
-        public void ControllerWithoutIxlObjectOrConnectionIsRefused()
+        public void ControllerThatCannotBeReachedIsRefused()
         {
+            // The reachable path goes on to read the IXL revision with the communication timeout of
+            // the Visual Studio user settings (AppRegUtils), which needs the shell host.
             var dependency = new CCWBrowserItemDependency();
             string message;
             Image image;
-            Assert.False(dependency.DeviceSelectionMessage("Micro850", "PLC", FenleRoFolder.DevicePath, out message, out image));
             Assert.False(dependency.DeviceSelectionMessage("Micro850", "PLC", @"AB_ETH-1\127.0.0.99", out message, out image));
             Assert.Equal(string.Empty, message);
             Assert.Null(image);

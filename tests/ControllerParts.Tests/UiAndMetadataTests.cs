@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using SELDALOR.UI.Framework;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using Xunit;
@@ -8,15 +9,24 @@ namespace ControllerParts.Tests
     public class UiAndMetadataTests
     {
         [Fact]
-        public void IntegerBoxKeepsValuesWithinItsType()
+        public void GroupBoxExpandsAndCollapses()
         {
-            using (var box = new IntegerBox())
+            // The UI Automation providers (IntegerBox, DataGridCtrl) need UIAutomationProvider, which
+            // Mono does not ship; the group box needs only its resources.
+            using (var form = new Form())
             {
-                box.ValueType = typeof(byte);
-                box.Value = 200;
-                Assert.Equal(200m, box.Value);
-                Assert.Throws<ArgumentOutOfRangeException>(() => box.Value = 300);
-                Assert.Equal(200m, box.Value);
+                var box = new ExpandableGroupBox { Text = "Ports" };
+                form.Controls.Add(box);
+                form.Show();
+                Application.DoEvents();
+                Assert.False(box.IsExpanded);
+                Assert.False(box.Content.Visible);
+
+                box.IsExpanded = true;
+                Assert.True(box.Content.Visible);
+                box.IsExpanded = false;
+                Assert.False(box.Content.Visible);
+                form.Close();
             }
         }
 
