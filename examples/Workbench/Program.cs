@@ -1,5 +1,6 @@
 // Plays the workbench host for the controller-side libraries: builds a project in the workbench stand-in,
-// names its variables through AcfUtil, reads a help topic by its key and parses catalog attributes.
+// names its variables through AcfUtil, reads a help topic by its key and parses catalog attributes; prints the
+// product version, an IXL password packet and a change relayed by the event listener.
 using System;
 using System.Xml.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
@@ -33,5 +34,25 @@ class Program
 
         var module = XElement.Parse("<Module Slot=\"2\" ProductCode=\"0x1F\" />");
         Console.WriteLine("Slot {0}, product code {1}", module.GetAttributeValue("Slot", "0"), module.GetAttributeValue("ProductCode", "0"));
+
+        Console.WriteLine("Product version: {0}", SELDALOR.ProductVersion.CCWProductVersion.GetVersion());
+        Console.WriteLine("Password packet: {0}", BitConverter.ToString(SELDALOR.IXL.IXLPacketBuilder.CheckPasswordPacket(1, new byte[] { 1, 2, 3, 4 })));
+
+        var listener = SELDALOR.EventListener.EventListener.Instance;
+        var owner = new Notifier();
+        listener.PropertyChanged += (s, e) => Console.WriteLine("Relayed change: {0}", e.PropertyName);
+        listener.Register(owner);
+        owner.Raise("IsOnline");
+        listener.Unregister(owner);
+    }
+}
+
+class Notifier : System.ComponentModel.INotifyPropertyChanged
+{
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+    public void Raise(string name)
+    {
+        PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
     }
 }
