@@ -20,7 +20,7 @@ namespace BRIROTO.StdDrive.DSI
 {
 	#region DsiReferenceInternalValue
 
-	internal class DsiReferenceInternalValue : IDsiReferenceValue<DsiInternalValue>
+	internal class DsiReferenceInternalValue : IDsiReferenceValue<DsiInternalValue>, IDsiParameterValue<DsiInternalValue>
 	{
 		#region Fields
 
@@ -405,7 +405,7 @@ namespace BRIROTO.StdDrive.DSI
 
 	#region DsiReferenceScaledValue
 
-	internal class DsiReferenceScaledValue : IDsiReferenceValue<DsiScaledValue>
+	internal class DsiReferenceScaledValue : IDsiReferenceValue<DsiScaledValue>, IDsiParameterValue<DsiScaledValue>
 	{
 		#region Fields
 

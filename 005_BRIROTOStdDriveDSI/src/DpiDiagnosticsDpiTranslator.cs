@@ -99,7 +99,7 @@ namespace BRIROTO.StdDrive.DSI
             // little-endian bytes are read as a ushort.
             int respStart = 0;
             ResponseMessage<ushort> result =
-                InterpretBaseDpi(response, userToken, 1, ref respStart);
+                InterpretBaseDpi<ushort>(response, userToken, 1, ref respStart);
             if (result.ResultInfo.IsSuccess)
             {
                 // diagnostic 0 may only be 1 byte - added fix to INV_PAR_NO
@@ -238,7 +238,7 @@ namespace BRIROTO.StdDrive.DSI
         {
             int respStart = 0;
             ResponseMessage<ushort> result =
-                InterpretBaseDpi(response, userToken, 40, ref respStart);
+                InterpretBaseDpi<ushort>(response, userToken, 40, ref respStart);
             var retVal = new DpiOfflineFull();
             if (!result.ResultInfo.IsSuccess)
             {

@@ -40,7 +40,7 @@ namespace BRIROTO.StdDrive.DSI
 			try
 			{
 				//look at Support Bits saved on power up.
-				ResponseMessage<KindredData<DsiSupportBits>> res = UpdateValue.OpeningRead(Owner.SupportBits);
+				ResponseMessage<KindredData<DsiSupportBits>> res = UpdateValue.OpeningRead(Owner.SupportBits, MessagePriority.Normal);
 				if (!res.ResultInfo.IsSuccess)
 				{
 					Supported = false;

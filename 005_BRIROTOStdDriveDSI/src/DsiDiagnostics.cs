@@ -142,7 +142,7 @@ namespace BRIROTO.StdDrive.DSI
             // This is zero when the module was initialized to Version0, because it will then not
             // be loaded from the configuration stream.
             [DebuggerStepThrough]
-            get { return (InitResult.InitializedTo == Math2.Version0) ? 0 : 100; }
+            get { return (InitResult.InitializedTo == Math2.Version0) ? 0u : 100u; }
         }
         #endregion
 

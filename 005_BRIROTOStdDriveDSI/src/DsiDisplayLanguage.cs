@@ -23,7 +23,7 @@ using ElnoVan;
 namespace BRIROTO.StdDrive.DSI
 {
     [SuppressMessage("ReSharper", "SuspiciousTypeConversion.Global")]
-    internal partial class DsiDisplayLanguage : DsiModuleData, IDsiDisplayLanguage, IModuleDataCustomDefV1
+    internal partial class DsiDisplayLanguage : DsiModuleData, IDsiDisplayLanguage, IModuleDataCustomDefV1, ICustomDefModuleData
     {
         internal const string IDsiDisplayLanguageGuid = "6114e665-3bdc-4c0c-b0dc-d6cb5115b81f";
         private static readonly ILog logger = LogManager.GetLogger(typeof(DsiDisplayLanguage));
@@ -227,6 +227,38 @@ namespace BRIROTO.StdDrive.DSI
                     m_guiLangPackage = null;
                     m_guiLang = StdDrvLanguage.None;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Reads the language back from a file name made by GetFileName ("L_9.dlf" gives 9); a
+        /// leading folder is ignored.
+        /// </summary>
+        private static bool TryParseFileName(string file, out StdDrvLanguage language)
+        {
+            language = StdDrvLanguage.None;
+            string name = file.Substring(file.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            byte value;
+            if (name.Length > 6 && name.StartsWith("L_", StringComparison.Ordinal)
+                && name.EndsWith(".dlf", StringComparison.OrdinalIgnoreCase)
+                && byte.TryParse(name.Substring(2, name.Length - 6), NumberStyles.None, CultureInfo.InvariantCulture, out value))
+            {
+                language = (StdDrvLanguage)value;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The drive language and a part's data stored in it, if any.
+        /// </summary>
+        internal void GetDriveLangData(DsiLangModuleData part, out MelvizaModuleDataStore langObject, out StdDrvLanguage language)
+        {
+            language = m_driveLang;
+            langObject = null;
+            if (m_driveLangPackage.IsNotNull())
+            {
+                m_driveLangPackage.ModuleData.TryGetValue(part.DataGuid, out langObject);
             }
         }
 

@@ -23,7 +23,7 @@ namespace BRIROTO.StdDrive.DSI
                             var dashIdx = data.IndexOf('-');
                             if (dashIdx < 0) throw new XmlException("Language text is missing '-' to separate # from Enum: " + data);
                             byte val = 0;
-                            if (!Math2.TryParseHex(data.Substring(0, dashIdx), ref val)) throw new XmlException("Unable to parse # part of language: " + data);
+                            if (!Math2.TryParseHex(data.Substring(0, dashIdx), out val)) throw new XmlException("Unable to parse # part of language: " + data);
 
                             Language = (StdDrvLanguage) val;
                             break;

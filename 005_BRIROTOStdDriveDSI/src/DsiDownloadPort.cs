@@ -148,7 +148,7 @@ namespace BRIROTO.StdDrive.DSI
     /// <summary>
     /// See <see cref="IDownloadPort.Connection"/>
     /// </summary>
-    public IConnection Connection { get { return EventSource.Node.Connection; } }
+    public IConnection Connection { get { return EventSource.Connection; } }
 
     /// <summary>
     /// See <see cref="IDownloadPort.EventSource"/>

@@ -27,7 +27,7 @@ namespace BRIROTO.StdDrive.DSI
     /// Only smartlines support the UDT var, the other devices support International UDT vars.
     /// Serial Number, number of components, and component model numbers are also present.
     /// </summary>
-    internal class DsiDpiExtensions : DsiModuleData, IDsiDpiExtensions
+    internal class DsiDpiExtensions : DsiModuleData, IDsiDpiExtensions, IDsiConfigModuleData
     {
         /// <summary>
         /// Identifies this module data type; the default constructor passes it to the base, so
@@ -309,7 +309,7 @@ namespace BRIROTO.StdDrive.DSI
                             });
                             // Completion is set before returning; the finally block sets it again,
                             // which keeps it at 100% if TryTask throws.
-                            taskData.ProgressTask.UpdateCompletion(1.0d);
+                            taskData.ProgressTask.UpdateCompletion(1.0d, String.Empty);
                             return uploadResponse;
                         }
                     }
@@ -320,7 +320,7 @@ namespace BRIROTO.StdDrive.DSI
                         {
                             return m_userText.SynchronousRead(MessagePriority.User);
                         });
-                        taskData.ProgressTask.UpdateCompletion(1.0d);
+                        taskData.ProgressTask.UpdateCompletion(1.0d, String.Empty);
                         return uploadResponse;
                     }
                 }
@@ -329,7 +329,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 // Guarantees the progress task finishes on every path, including exceptions and
                 // the skipped branches.
-                taskData.ProgressTask.UpdateCompletion(1.0d);
+                taskData.ProgressTask.UpdateCompletion(1.0d, String.Empty);
             }
             return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
@@ -372,7 +372,7 @@ namespace BRIROTO.StdDrive.DSI
             }
             finally
             {
-                taskData.ProgressTask.UpdateCompletion(1.0d);
+                taskData.ProgressTask.UpdateCompletion(1.0d, String.Empty);
             }
             return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }

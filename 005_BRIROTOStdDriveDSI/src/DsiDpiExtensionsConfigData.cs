@@ -164,7 +164,7 @@ namespace BRIROTO.StdDrive.DSI
         public void Load(DpiConfigParsedData data, List<CipMessage> cipMessages)
         {
             //default, will try with udef next
-            List<DpiConfigDataPiece> udefPieces = data.GetAllDataPieces(DsiDpiExtensionsDpiTranslator.GetUserDefinableTextMessage(0, MessagePriority.Loading));
+            List<DpiConfigDataPiece> udefPieces = data.GetAllDataPieces((DpiConfigId)DsiDpiExtensionsDpiTranslator.GetUserDefinableTextMessage(0, MessagePriority.Loading));
             this.UserText = string.Empty;
             int index;
             if (udefPieces.Count > 0)
@@ -177,18 +177,18 @@ namespace BRIROTO.StdDrive.DSI
             else
             {
                 // Port 0 is used only to build a matching message for the lookup.
-                udefPieces = data.GetAllDataPieces(DsiDpiExtensionsDpiTranslator.GetInternationalUserDefinableTextMessage(0, MessagePriority.Loading));
+                udefPieces = data.GetAllDataPieces((DpiConfigId)DsiDpiExtensionsDpiTranslator.GetInternationalUserDefinableTextMessage(0, MessagePriority.Loading));
                 if (udefPieces.Count > 0 && udefPieces[0].Data.IsNotNull())
                 {
                     index = 0;
-                    DpiMessage.TryGetStringN(udefPieces[0].Data.ToArray(), ref index, ref this.UserText);
+                    DpiMessage.TryGetStringN(udefPieces[0].Data.ToArray(), ref index, out this.UserText);
                     this.UserText = this.UserText.TrimNullWhite();
                 }
             }
 
             //nvs crc
             DpiConfigDataPiece nvsCRCMessageData;
-            if (data.TryGetDataPiece(DsiDeviceInfoDpiTranslator.GetNVSCRCMessage(0, MessagePriority.Loading), out nvsCRCMessageData))
+            if (data.TryGetDataPiece((DpiConfigId)DsiDeviceInfoDpiTranslator.GetNVSCRCMessage(0, MessagePriority.Loading), out nvsCRCMessageData))
             {
                 // Reads the first four bytes of the stored piece as the CRC.
                 this.NvsCRC = BitConverter.ToUInt32(nvsCRCMessageData.Data.ToArray(), 0);

@@ -81,8 +81,7 @@ namespace BRIROTO.StdDrive.DSI
 			// short. Any other type is logged and treated as unsigned short, so parsing continues.
 			switch(type)
 			{
-				case DpiParameterType.Int:
-				case DpiParameterType.RelFreq:
+				case DpiParameterType.Int16:
 					if(desc.IsBitSetUInt32(DpiParameterDescriptor.AttributeIsSigned))
 						dsiType = DsiParameterType.SignedShort;
 					else
@@ -148,8 +147,7 @@ namespace BRIROTO.StdDrive.DSI
 			type = desc.ParameterType();
 			switch (type)
 			{
-				case DpiParameterType.Int:
-				case DpiParameterType.RelFreq:
+				case DpiParameterType.Int16:
 					if (desc.IsBitSetUInt32(DpiParameterDescriptor.AttributeIsSigned))
 						dsiType = DsiParameterType.SignedShort;
 					else

@@ -220,7 +220,7 @@ namespace BRIROTO.StdDrive.DSI
 
         private void ReadCallback(ResponseMessage<DsiFaultData> response)
         {
-            if (response.ResultInfo.IsNotSuccess)
+            if (!response.ResultInfo.IsSuccess)
             {
                 // Update size of fault buffer in case it goes from 8 to 0,
                 // it won't tell us.

@@ -269,7 +269,7 @@ namespace BRIROTO.StdDrive.DSI
 
             // A record must hold at least 32 bytes past readStart. The code uses 2 bytes at offset
             // 0 and 16 text bytes at offset 4, so 4 + 16 = 20 of them.
-            if (interpreted.ResultInfo.IsNotSuccess
+            if (!interpreted.ResultInfo.IsSuccess
                 || (readStart + 32) > response.ResponseData.Length)
             {
                 return new ResponseMessage<DsiFaultData>(userToken, interpreted.ResultInfo);
@@ -299,7 +299,7 @@ namespace BRIROTO.StdDrive.DSI
 
                 var unicodeResponse = SendSynchronous(request);
                 var actualTextResp = InterpretStringNRead(unicodeResponse, userToken);
-                if (actualTextResp.ResultInfo.IsNotSuccess)
+                if (!actualTextResp.ResultInfo.IsSuccess)
                 {
                     return new ResponseMessage<DsiFaultData>(userToken, actualTextResp.ResultInfo);
                 }

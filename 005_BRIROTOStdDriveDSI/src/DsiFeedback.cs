@@ -303,12 +303,12 @@ namespace BRIROTO.StdDrive.DSI
             string sVal;
             switch (format)
             {
-                case DpiParStrFormat.Dec:
+                case DpiParStrFormat.Decimal:
                     return this.GetFullInternalData(internalValue, DateTime.UtcNow);
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     sVal = ((ushort)internalValue.Value).ToHexString();
                     break;
-                case DpiParStrFormat.Bin:
+                case DpiParStrFormat.Binary:
 
                     sVal = ((ushort)internalValue.Value).ToBitString();
 
@@ -334,7 +334,7 @@ namespace BRIROTO.StdDrive.DSI
             double internalValue;
             switch (format)
             {
-                case DpiParStrFormat.Dec:
+                case DpiParStrFormat.Decimal:
 
                     //first try to parse it as an integer. If that fails, parse it as a double. 
                     if (!int.TryParse(internalString, out signedValue))
@@ -354,7 +354,7 @@ namespace BRIROTO.StdDrive.DSI
                     }
 
                     break;
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     try
                     {
                         // Parsing into long lets values above int range reach the range check
@@ -368,7 +368,7 @@ namespace BRIROTO.StdDrive.DSI
                         return new ResultInfo(CommonStrings.NotANumberError(internalString));
                     }
                     break;
-                case DpiParStrFormat.Bin:
+                case DpiParStrFormat.Binary:
 
                     try
                     {

@@ -9,7 +9,7 @@ namespace BRIROTO.StdDrive.DSI
     /// Read-only raw view of the feedback; its value changes only through SetLastRead, and direct
     /// reads and writes are not supported.
     /// </summary>
-    internal class DsiFeedbackInternalValue : IDsiFeedbackValue<DsiInternalValue>
+    internal class DsiFeedbackInternalValue : IDsiFeedbackValue<DsiInternalValue>, IDsiParameterValue<DsiInternalValue>
     {
         DsiFeedback m_owner;
 

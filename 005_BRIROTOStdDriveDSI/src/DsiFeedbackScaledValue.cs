@@ -7,7 +7,7 @@ namespace BRIROTO.StdDrive.DSI
     /// Read-only scaled view of the feedback; its value changes only through SetLastRead, and
     /// direct reads and writes are not supported.
     /// </summary>
-    internal class DsiFeedbackScaledValue : IDsiFeedbackValue<DsiScaledValue>
+    internal class DsiFeedbackScaledValue : IDsiFeedbackValue<DsiScaledValue>, IDsiParameterValue<DsiScaledValue>
     {
         DsiFeedback m_owner;
         public DsiFeedbackScaledValue(DsiFeedback owner)

@@ -14,7 +14,7 @@ using ElnoVan;
 
 namespace BRIROTO.StdDrive.DSI
 {
-	internal class DsiFileGroups : DsiLangModuleData, IDsiFileGroups
+	internal class DsiFileGroups : DsiLangModuleData, IDsiFileGroups, IDsiConfigModuleData
 	{
 		private static readonly ILog logger = LogManager.GetLogger(typeof(DsiFileGroups));
 
@@ -299,7 +299,7 @@ namespace BRIROTO.StdDrive.DSI
 					{
 						if (vGroup.Descriptor.IsBitSetUInt08(BRIROTO.StdDrive.DPI.FileGroups.DpiFileGroupDescriptor.ConfigurableGroup))
 						{
-							ret += vGroup.Count + 1;
+							ret += (uint)vGroup.Count + 1;
 						}
 					}
 				}
@@ -326,7 +326,7 @@ namespace BRIROTO.StdDrive.DSI
 					{
 						if (vGroup.Descriptor.IsBitSetUInt08(BRIROTO.StdDrive.DPI.FileGroups.DpiFileGroupDescriptor.ConfigurableGroup))
 						{
-							lstGroupSteps.Add(vGroup.Count + 1);
+							lstGroupSteps.Add((uint)vGroup.Count + 1);
 							lstGroups.Add(vGroup);
 						}
 					}
@@ -360,7 +360,7 @@ namespace BRIROTO.StdDrive.DSI
 					{
 						if (vGroup.Descriptor.IsBitSetUInt08(BRIROTO.StdDrive.DPI.FileGroups.DpiFileGroupDescriptor.ConfigurableGroup))
 						{
-							lstGroupSteps.Add(vGroup.Count + 1);
+							lstGroupSteps.Add((uint)vGroup.Count + 1);
 							lstGroups.Add(vGroup);
 						}
 					}

@@ -63,7 +63,7 @@ namespace BRIROTO.StdDrive.DSI
                     // A missing Descriptor is allowed and gives 0; a present but unparsable one
                     // stops the whole load.
                     if (fileDescriptorStr.IsNotNull() &&
-                        !Math2.TryParseHex(fileDescriptorStr, ref fileDescriptorInt))
+                        !Math2.TryParseHex(fileDescriptorStr, out fileDescriptorInt))
                     {
                         throw new Exception("Unable to parse descriptor: " + fileDescriptorStr);
                     }
@@ -101,7 +101,7 @@ namespace BRIROTO.StdDrive.DSI
                     groupDescriptorInt = 0x00;
                     groupDescriptorStr = reader.GetAttribute(XmlDescriptor);
                     if (groupDescriptorStr.IsNotNull() &&
-                        !Math2.TryParseHex(groupDescriptorStr, ref groupDescriptorInt))
+                        !Math2.TryParseHex(groupDescriptorStr, out groupDescriptorInt))
                     {
                         throw new Exception("Unable to parse descriptor: " + groupDescriptorStr);
                     }

@@ -432,7 +432,7 @@ namespace BRIROTO.StdDrive.DSI {
 
     private ResponseMessage<ushort> InterpretFileGroupInfo(OnlineResponseMessage response, object userToken) {
       int index = 0;
-      ResponseMessage<ushort> result = InterpretBaseDpi<ushort>(response, userToken, 1, out index);
+      ResponseMessage<ushort> result = InterpretBaseDpi<ushort>(response, userToken, 1, ref index);
       if (result.ResultInfo.IsSuccess) {
         // Some replies carry a single byte rather than a ushort; then that one byte is widened
         // instead of reading past the end of the data.
@@ -451,7 +451,7 @@ namespace BRIROTO.StdDrive.DSI {
       int index = 0;
       // Passes -1 as the expected length, and the client token is dropped here and attached only
       // to the returned response.
-      ResultInfo resultInfo = InterpretBaseDpi<int>(response, null, -1, out index).ResultInfo;
+      ResultInfo resultInfo = InterpretBaseDpi<int>(response, null, -1, ref index).ResultInfo;
       if (!resultInfo.IsSuccess) {
         DpiResultInfo dpiResultInfo = resultInfo as DpiResultInfo;
         // An attribute that was never set is reported as an empty name rather than an error, so a

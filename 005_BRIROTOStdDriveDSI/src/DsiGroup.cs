@@ -130,7 +130,7 @@ namespace BRIROTO.StdDrive.DSI
             if (languageData.IsNotNull() &&
                 definitionData.Descriptor.HasBit(DpiFileGroupDescriptor.HasDefaultableName) &&
                 initInfo.LanguageData.SavedVersion < DsiModuleData.Version2_PF520 &&
-                owner.Owner.FileGroupsTranslator.DataSourceVersion >= DsiModuleData.Version2_PF520)
+                ((IModuleData)owner.Owner).Translator.DataSourceVersion >= DsiModuleData.Version2_PF520)
             {
                 tryReadLanguage = true;
             }

@@ -630,4 +630,25 @@ namespace BRIROTO.StdDrive.DSI
         void BeginRead(LongTaskData taskData, DsiUploadDataOptions options, Response callback);
         ResponseMessage SynchronousRead(LongTaskData taskData, DsiUploadDataOptions options);
     }
+
+    /// <summary>
+    /// Compares DSI drive data; DsiCompare is its implementation.
+    /// </summary>
+    public interface IDsiCompare
+    {
+    }
+
+    /// <summary>
+    /// Saves a DSI node's parameters to a CSV file (through IFileSaving on DsiSaveCsv).
+    /// </summary>
+    public interface IDsiSaveCsv : IModuleData
+    {
+    }
+
+    /// <summary>
+    /// A diagnostic item whose value is an enumeration (value or bit enum).
+    /// </summary>
+    public interface IDsiDiagnosticEnumItem : IDsiDiagnosticItem, IDsiParameterEnumItem
+    {
+    }
 }

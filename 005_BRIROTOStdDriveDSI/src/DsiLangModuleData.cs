@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BRIROTO.DataModel;
 using BRIROTO.BasicObjects;
 using ElnoVan;
@@ -89,6 +90,31 @@ namespace BRIROTO.StdDrive.DSI
 
         #region Save
 		protected abstract ResultInfo SaveLanguage(out MelvizaModuleDataStore saveObject);
+
+		/// <summary>
+		/// Saves this part's language data and tells which language it is in.
+		/// </summary>
+		internal ResultInfo SaveLang(out MelvizaModuleDataStore saveObject, out StdDrvLanguage language)
+		{
+			language = DisplayLanguage;
+			return SaveLanguage(out saveObject);
+		}
+
+		/// <summary>
+		/// The stored language data of this part in the drive's language, from the module's
+		/// display language (null when it holds none).
+		/// </summary>
+		private void GetDriveLangLanguageData(out MelvizaModuleDataStore langObject, out StdDrvLanguage language)
+		{
+			langObject = null;
+			language = StdDrvLanguage.None;
+			List<DsiDisplayLanguage> displayLanguages;
+			Owner.Data_GetAllOfInterface(out displayLanguages);
+			if (displayLanguages.Count > 0)
+			{
+				displayLanguages[0].GetDriveLangData(this, out langObject, out language);
+			}
+		}
         #endregion
 
         #region Language

@@ -499,7 +499,7 @@ namespace BRIROTO.StdDrive.DSI {
             if (moduleConfig.IsNotNull()) {
                 foreach (var item in moduleConfig) {
                     if (this.Ports.TryGetValue(item.Key, out oldModuleSelf))
-                        oldModuleSelf.LoadConfigData(item.Value);
+                        oldModuleSelf.LoadConfigData(item.Value, LoadConfigOptions.None);
                 }
             }
 
@@ -864,7 +864,7 @@ namespace BRIROTO.StdDrive.DSI {
                     throw new ArgumentException("ID of PrimaryModule must have proper brand code: " + this.DsiXmlLimiting.Brand, "loadObject");
             }
             try {
-                NodeInfo thisNodeInfo = NodeInfo.Create(this).ResponseData;
+                NodeInfo thisNodeInfo = NodeInfo.Create(this, null).ResponseData;
                 Dictionary<byte, Module> oldPorts = new Dictionary<byte, Module>(this.Ports);
 
                 Module oldModToSet;
@@ -911,7 +911,7 @@ namespace BRIROTO.StdDrive.DSI {
 
                 thisNodeInfo.DeleteRemainder();
                 this.UpdatePorts();
-                this.InitAllModules(new ProgressTask());
+                this.InitAllModules(new ProgressTask(null, null));
 
                 // With PreserveConnectedComm while offline, the connected module is moved to the
                 // port whose module is compatible with the previously connected ID. If no match
@@ -1142,7 +1142,7 @@ namespace BRIROTO.StdDrive.DSI {
                     portsReset.Add(port.Key);
                 }
                 else if ((this.BaseCache as DsiNode).Ports.TryGetValue(port.Key, out baseModule) && this.AreModulesCompatible(port.Value, baseModule) && baseModule.ChildCache == null) {
-                    port.Value.LoadConfigData(baseModule.SaveConfigData());
+                    port.Value.LoadConfigData(baseModule.SaveConfigData(SaveConfigOptions.None), LoadConfigOptions.None);
                     portsReset.Add(port.Key);
                 }
             }
@@ -1282,7 +1282,7 @@ namespace BRIROTO.StdDrive.DSI {
                     // langsToCreate can never contain the current language
                     if (newLang == curLang) continue;
 
-                    rReturn = devLang.Language.SynchronousWrite(newLang).ResultInfo;
+                    rReturn = devLang.Language.SynchronousWrite(newLang, MessagePriority.Normal).ResultInfo;
                     if (!rReturn.IsSuccess) break;
 
                     // Each language pass must re-arm the wait handle before the reset, or the
@@ -1328,7 +1328,7 @@ namespace BRIROTO.StdDrive.DSI {
                     // The last sub task is the extra 5% share added after the per-language
                     // entries. Its index is tasks.Count - 1, not langsToCreate.Count.
                     m_DbCreateTask = new LongTaskData(tasks[tasks.Count - 1], taskData);
-                    devLang.Language.SynchronousWrite(curLang); // Just ignore failures as we can't do anything about it anyway at this point
+                    devLang.Language.SynchronousWrite(curLang, MessagePriority.Normal); // Just ignore failures as we can't do anything about it anyway at this point
                     IDsiFaults fltData;
                     if (this.PrimaryModule.Data_TryGetValue(out fltData)) {
                         dbCreateFinished.Reset();

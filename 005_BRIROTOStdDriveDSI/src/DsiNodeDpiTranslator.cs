@@ -33,7 +33,7 @@ namespace BRIROTO.StdDrive.DSI
         {
             try
             {
-                IOnlineTransport connection = Connection;
+                IConnection connection = Connection;
                 RaStdDrvProcessorTypes processorType;
                 OnlineResponseMessage response = SendSynchronous(ProcessorTypeMessage());
                 if (!response.ResultInfo.IsSuccess ||
@@ -88,7 +88,7 @@ namespace BRIROTO.StdDrive.DSI
         /// </summary>
         public ResponseMessage<ModuleId> GetID(byte port)
         {
-            IOnlineTransport connection = Connection;
+            IConnection connection = Connection;
             try
             {
                 OnlineResponseMessage response = SendSynchronous(BrandCodeMessage(port));
@@ -220,7 +220,7 @@ namespace BRIROTO.StdDrive.DSI
             message.MakeTypedReadNFileMessage("N42:8", 1);
             ResponseMessage<List<byte>> ret = new ResponseMessage<List<byte>>();
 
-            IOnlineTransport connection = Connection;
+            IConnection connection = Connection;
             OnlineResponseMessage response = SendSynchronous(message);
             if (!response.ResultInfo.IsSuccess)
             {
@@ -260,7 +260,7 @@ namespace BRIROTO.StdDrive.DSI
             message.MakeTypedReadNFileMessage("N42:7", 1);
             ResponseMessage<int> ret = new ResponseMessage<int>();
 
-            IOnlineTransport connection = Connection;
+            IConnection connection = Connection;
             OnlineResponseMessage response = SendSynchronous(message);
             // A failed or short reply is passed through as the result of the response.
             if (!response.ResultInfo.IsSuccess || response.ResponseData.Length < 6)

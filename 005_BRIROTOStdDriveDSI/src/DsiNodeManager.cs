@@ -81,11 +81,11 @@ namespace BRIROTO.StdDrive.DSI
                         dataString = reader.ReadElementContentAsString();
                         // Values are stored as hex text, matching Math2.ToHexString in SaveData; a
                         // bad value aborts the whole load.
-                        if (!Math2.TryParseHex(dataString, ref PrimaryPort)) throw (new Exception("Unable to parse primary port from file: " + dataString));
+                        if (!Math2.TryParseHex(dataString, out PrimaryPort)) throw (new Exception("Unable to parse primary port from file: " + dataString));
                         break;
                     case XmlConnectedPort:
                         dataString = reader.ReadElementContentAsString();
-                        if (!Math2.TryParseHex(dataString, ref ConnectedPort)) throw (new Exception("Unable to parse connected port from file: " + dataString));
+                        if (!Math2.TryParseHex(dataString, out ConnectedPort)) throw (new Exception("Unable to parse connected port from file: " + dataString));
                         break;
                     default:
                         break;
@@ -107,9 +107,9 @@ namespace BRIROTO.StdDrive.DSI
                 if (reader.Name == XmlPortX)
                 {
                     if (!reader.MoveToAttribute(XmlPortNum)) throw (new Exception("Port # doesn't exist in list of ports"));
-                    if (!Math2.TryParseHex(reader.Value, ref portNum)) throw (new Exception("Unable to parse port # from file: " + reader.Value));
+                    if (!Math2.TryParseHex(reader.Value, out portNum)) throw (new Exception("Unable to parse port # from file: " + reader.Value));
                     if (!reader.MoveToAttribute(XmlRealIndex)) throw (new Exception("Real Port Index doesn't exist in list of ports"));
-                    if (!Math2.TryParseHex(reader.Value, ref realPort)) throw (new Exception("Unable to parse real port index from file: " + reader.Value));
+                    if (!Math2.TryParseHex(reader.Value, out realPort)) throw (new Exception("Unable to parse real port index from file: " + reader.Value));
                     RealPorts[portNum] = realPort;
                 }
             }

@@ -80,7 +80,7 @@ namespace BRIROTO.StdDrive.DSI
 			{
 				m_owner.UpdateStaticForOnlineFull(response.ResponseData, response.ReceiveTimeStamp);
 				m_owner.ReadHandler(new ResponseMessage<ushort>(new DsiParameterItem.ReadToken(),
-					response.ResultInfo, response.ResponseData.Value, response.ReceiveTimeStamp));
+					response.ResultInfo, (ushort)response.ResponseData.Value, response.ReceiveTimeStamp));
 				fullResult = GetFullData(response.ResponseData, response.ReceiveTimeStamp);
 			}
 			m_owner.InternalOwner.FireDataRead(new DataChangingDatum(fullResult, this, response.ResultInfo));

@@ -262,12 +262,12 @@ namespace BRIROTO.StdDrive.DSI
             {
                 case DpiParStrFormat.Decimal:
                     return GetFullInternalData(internalValue, DateTime.UtcNow);
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     string valueStr = Math2.ToHexString((ushort)internalValue.Value);
                     // The hex text is kept as the display string, while the numeric fields keep
                     // the raw value.
                     return new KindredData<DsiInternalValue>(DateTime.UtcNow, new DsiInternalValue(internalValue.Value, Descriptor.ParameterType), valueStr, internalValue.Value, (decimal)internalValue.Value);
-                case DpiParStrFormat.Bits:
+                case DpiParStrFormat.Binary:
                     string valueBin = Math2.ToBitString((ushort)internalValue.Value);
                     // The space after the eighth character splits the bit string into a high and a
                     // low byte. Insert at index 8 throws if the string is shorter than eight
@@ -318,7 +318,7 @@ namespace BRIROTO.StdDrive.DSI
                         value = parseInt;
                     }
                     break;
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     try
                     {
                         if (Descriptor.ParameterType == DsiParameterType.SignedShort)
@@ -352,7 +352,7 @@ namespace BRIROTO.StdDrive.DSI
                             };
                     }
                     break;
-                case DpiParStrFormat.Bits:
+                case DpiParStrFormat.Binary:
                     try
                     {
                         // The grouping spaces are stripped so text produced by the Bits format can

@@ -157,7 +157,7 @@ namespace BRIROTO.StdDrive.DSI
 						throw new Exception("No Value for Enumeration");
 					}
 					// Values above 255 or non-hex text abort the load.
-					if (!Math2.TryParseHex(reader.Value, ref key))
+					if (!Math2.TryParseHex(reader.Value, out key))
 					{
 						throw new Exception("Enumeration Key in DB isn't a byte: " + reader.Value);
 					}

@@ -27,7 +27,7 @@ namespace BRIROTO.StdDrive.DSI
     /// Initialization Process:
     /// XmlNode --> InitializeDsi --> LoadParameters --> CreateItem --> DsiParameterItem.Create
     /// </remarks>
-    internal class DsiParameters : DsiLangModuleData, IDsiParameters
+    internal class DsiParameters : DsiLangModuleData, IDsiParameters, IDsiConfigModuleData
     {
         #region Constants, Readonly, and Static Elements
         /// <summary>
@@ -339,7 +339,7 @@ namespace BRIROTO.StdDrive.DSI
                     string.Format(CultureInfo.CurrentCulture, DownloadingPar(), par.Number));
 
                 ResponseMessage writeResult = taskData.TryTask(() =>
-                    par.InternalValue.SynchronousWrite(par.InternalValue.LastRead.Value_Data));
+                    par.InternalValue.SynchronousWrite(par.InternalValue.LastRead.Value_Data, MessagePriority.Normal));
 
                 // Check for error
                 if (!writeResult.ResultInfo.IsSuccess)
@@ -640,8 +640,7 @@ namespace BRIROTO.StdDrive.DSI
                                                                           string.Format(CultureInfo.CurrentCulture,
                                                                                         Properties.Resources.
                                                                                             NoLangData_Solution1,
-                                                                                        ((IDsiModuleData) this).
-                                                                                            DisplayLanguage,
+                                                                                        this.DisplayLanguage,
                                                                                         DeviceInfo.DeviceDescription)
                                                                       }));
                 }
@@ -682,7 +681,7 @@ namespace BRIROTO.StdDrive.DSI
             // A null progress task is replaced with a throwaway one, so the loop below can call it
             // without checks.
             if (progressTask == null)
-                progressTask = new ProgressTask();
+                progressTask = new ProgressTask(null, null);
 
             var canRead = this.CanRead();
             if (!canRead.IsSuccess)

@@ -424,8 +424,8 @@ namespace BRIROTO.StdDrive.DSI
             // ReSharper disable RedundantCaseLabel
             switch(parameter.nDataType)
             {
-                case DtlsDataType.Bit:
-                case DtlsDataType.Byte:
+                case DtlsDataType.BOOL_8:
+                case DtlsDataType.BYTE:
                     if (parameter.bBitEnumerated)
                     {
                         dataType = DsiParameterType.BitEnum;
@@ -435,8 +435,8 @@ namespace BRIROTO.StdDrive.DSI
                         dataType = DsiParameterType.Boolean;
                     }
                     break;
-                case DtlsDataType.Word:
-                case DtlsDataType.Dword:
+                case DtlsDataType.WORD:
+                case DtlsDataType.BOOL_16:
                     if (parameter.bEnumerated)
                     {
                         dataType = DsiParameterType.ValueEnum;
@@ -452,7 +452,7 @@ namespace BRIROTO.StdDrive.DSI
                     break;
                 // A DWord parameter is still described as a 16-bit short, so values wider than 16
                 // bits lose their high bits; a warning is logged.
-                case DtlsDataType.DWord:
+                case DtlsDataType.DWORD:
                     if (logger.IsWarnEnabled)
                     {
                         logger.Warn("DSI Parameter is DWORD: " + parameter.strParameterName);
@@ -472,7 +472,7 @@ namespace BRIROTO.StdDrive.DSI
                     break;
                 // A 32-bit Boolean is described the same way as a byte-sized one and is logged as
                 // a warning.
-                case DtlsDataType.Word32:
+                case DtlsDataType.BOOL_32:
                     if (logger.IsWarnEnabled)
                     {
                         logger.Warn("DSI Parameter is BOOL 32: " + parameter.strParameterName);
@@ -486,23 +486,23 @@ namespace BRIROTO.StdDrive.DSI
                         dataType = DsiParameterType.Boolean;
                     }
                     break;
-                case DtlsDataType.Revision:
+                case DtlsDataType.REVISION:
                     result = new ResultInfo(new ResultInfoErrorText(Resources.ParameterInvalid_Header,
                                                                     string.Format(Resources.ParameterInvalid_Message2, parameter.nParameterNumber, "REVISION")));
                     return null;
-                case DtlsDataType.RaStdDrvString:
+                case DtlsDataType.TCHAR:
                     result = new ResultInfo(new ResultInfoErrorText(Resources.ParameterInvalid_Header,
                                                                     string.Format(Resources.ParameterInvalid_Message2, parameter.nParameterNumber, "TCHAR")));
                     return null;
-                case DtlsDataType.Real:
+                case DtlsDataType.REAL:
                     result = new ResultInfo(new ResultInfoErrorText(Resources.ParameterInvalid_Header,
                                                                     string.Format(Resources.ParameterInvalid_Message2, parameter.nParameterNumber, "REAL")));
                     return null;
-                case DtlsDataType.String:
+                case DtlsDataType.STRING:
                     result = new ResultInfo(new ResultInfoErrorText(Resources.ParameterInvalid_Header,
                                                                     string.Format(Resources.ParameterInvalid_Message2, parameter.nParameterNumber, "STRING")));
                     return null;
-                case DtlsDataType.None:
+                case DtlsDataType.UNKNOWN:
                 default:
                     result = new ResultInfo(new ResultInfoErrorText(Resources.ParameterInvalid_Header,
                                                                     string.Format(Resources.ParameterInvalid_Message2, parameter.nParameterNumber, "UNKNOWN")));

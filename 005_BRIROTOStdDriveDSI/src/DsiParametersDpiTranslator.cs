@@ -300,8 +300,7 @@ namespace BRIROTO.StdDrive.DSI
                         type = DsiParameterType.Boolean;
                     }
                     break;
-                case DpiParameterType.UnsignedInteger16:
-                case DpiParameterType.SignedInteger16:
+                case DpiParameterType.Int16:
                     // The value-enumerated flag is checked before the signed flag, so a signed
                     // enumerated parameter is reported as ValueEnum.
                     if (dpiFullData.DpiDescriptor.IsBitSetUInt32(DpiParameterDescriptor.ValueEnumerated))
@@ -412,7 +411,7 @@ namespace BRIROTO.StdDrive.DSI
                     }
 
                     string str = string.Empty;
-                    if (DpiMessage.TryGetStringN(response.ResponseData, ref respIdx, ref str))
+                    if (DpiMessage.TryGetStringN(response.ResponseData, ref respIdx, out str))
                     {
                         str = str.ReplaceBadCharacters();
                         results.Add(new KeyValuePair<byte, string>((byte)i, str));
@@ -591,12 +590,12 @@ namespace BRIROTO.StdDrive.DSI
             string str = string.Empty;
             // If a string cannot be read, the name or units stay as the DpiOfflineFull initial
             // value and the result still counts as a success.
-            if (DpiMessage.TryGetStringN(responseData, ref index, ref str))
+            if (DpiMessage.TryGetStringN(responseData, ref index, out str))
             {
                 offlineFull.ParameterName = str.ReplaceBadCharacters();
             }
             str = string.Empty;
-            if (DpiMessage.TryGetStringN(responseData, ref index, ref str))
+            if (DpiMessage.TryGetStringN(responseData, ref index, out str))
             {
                 offlineFull.Units = str.ReplaceBadCharacters();
             }

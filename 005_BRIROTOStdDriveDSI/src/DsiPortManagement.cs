@@ -503,7 +503,7 @@ namespace BRIROTO.StdDrive.DSI
       Version oneVersion = null;
       foreach (IDatabaseSearcher config in DsiId.GetAllConfigs(familySearcher))
       {
-        if (DsiId.TryGetBestVersion(config, ref oneSearcher, ref oneVersion) && oneVersion > best.Version)
+        if (DsiId.TryGetBestVersion(config, out oneSearcher, out oneVersion) && oneVersion > best.Version)
         {
           // oneSearcher and oneVersion are passed by reference across configurations. Only the
           // version returned for this call is compared.
@@ -521,7 +521,7 @@ namespace BRIROTO.StdDrive.DSI
       Version oneVersion = null;
       foreach (IDatabaseSearcher config in DsiId.GetAllConfigs(familySearcher))
       {
-        if (!DsiId.TryGetBestVersion(config, ref oneSearcher, ref oneVersion))
+        if (!DsiId.TryGetBestVersion(config, out oneSearcher, out oneVersion))
         {
           continue;
         }

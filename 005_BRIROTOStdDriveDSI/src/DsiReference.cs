@@ -61,7 +61,7 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
         ResultInfo convertedResult;
         // Each raw value is re-typed with the descriptor's parameter type, which is why Descriptor
         // has to be set above.
-        KindredData<BRIROTO.StdDrive.DPI.DsiInternalValue> internalMinimumData = GetFullInternalData(new DsiInternalValue(data.ReferenceMinimum, Descriptor.ParameterType), DateTime.MinValue);
+        KindredData<DsiInternalValue> internalMinimumData = GetFullInternalData(new DsiInternalValue(data.ReferenceMinimum, Descriptor.ParameterType), DateTime.MinValue);
 
         convertedResult = TryConvertInternalToScaled(internalMinimumData, out KindredData<DsiScaledValue> scaledMinimumData);
         if (convertedResult.IsSuccess == false)
@@ -240,12 +240,12 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
             return new KindredData<DsiScaledValue>(utcTime, value, scaledValue.ToString(), scaledValue, (decimal)(long)scaledValue);
             }
 
-        public KindredData<BRIROTO.StdDrive.DPI.DsiInternalValue> MinimumInternalData { get; private set; }
-        public KindredData<BRIROTO.StdDrive.DPI.DsiInternalValue> MaximumInternalData { get; private set; }
-        public KindredData<BRIROTO.StdDrive.DPI.DsiInternalValue> DefaultInternalData { get; private set; }
-        public KindredData<BRIROTO.StdDrive.DPI.DsiScaledValue> MinimumScaledData { get; private set; }
-        public KindredData<BRIROTO.StdDrive.DPI.DsiScaledValue> MaximumScaledData { get; private set; }
-        public KindredData<BRIROTO.StdDrive.DPI.DsiScaledValue> DefaultScaledData { get; private set; }
+        public KindredData<DsiInternalValue> MinimumInternalData { get; private set; }
+        public KindredData<DsiInternalValue> MaximumInternalData { get; private set; }
+        public KindredData<DsiInternalValue> DefaultInternalData { get; private set; }
+        public KindredData<DsiScaledValue> MinimumScaledData { get; private set; }
+        public KindredData<DsiScaledValue> MaximumScaledData { get; private set; }
+        public KindredData<DsiScaledValue> DefaultScaledData { get; private set; }
 
 
         IDsiParameterValue<DsiInternalValue> IDsiParameterItem.InternalValue
@@ -314,12 +314,12 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                 case DpiParStrFormat.Decimal:
                     return GetFullInternalData(internalValue, DateTime.UtcNow);
 
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     // Hex and Bit text is built from the raw 16-bit word. Decimal text comes from
                     // the full-data helper instead.
                     strData = Math2.ToHexString((ushort)internalValue.Value);
                     break;
-                case DpiParStrFormat.Bit:
+                case DpiParStrFormat.Binary:
                     strData = Math2.ToBitString((ushort)internalValue.Value);
                     // A space goes after the eighth digit to split the high and low byte, so
                     // "0000000100000010" becomes "00000001 00000010".
@@ -353,7 +353,7 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                         return new ResultInfo(CommonStrings.NotANumberError(internalString));
                         }
                     break;
-                case DpiParStrFormat.Hex:
+                case DpiParStrFormat.Hexadecimal:
                     try
                         {
                         // Parsing through Int64 lets text longer than 16 bits get as far as the
@@ -367,7 +367,7 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                         return new ResultInfo(CommonStrings.NotANumberError(internalString));
                         }
                     break;
-                case DpiParStrFormat.Bit:
+                case DpiParStrFormat.Binary:
                     try
                         {
                         // Spaces are removed so that the grouped Bit text produced above parses

@@ -140,7 +140,7 @@ namespace BRIROTO.StdDrive.DSI
     /// <summary>
     /// See <see cref="IReadableValue.Connection"/>
     /// </summary>
-    public IConnection Connection { get { return EventSource.Node.Connection; } }
+    public IConnection Connection { get { return EventSource.Connection; } }
     
     #endregion
 

@@ -44,6 +44,7 @@ namespace BRIROTO.StdDrive.DSI
     None = 0,
     ClearFaults = 1,
     ClearFaultQueue = 2,
-    ResetDevice = 3
+    ResetDevice = 3,
+    Undefined = None
   }
 }

@@ -35,24 +35,6 @@ namespace BRIROTO.StdDrive.DSI
     bool TrySetSelectedPreset(byte presetIndex, object userToken, MessagePriority priority, Response<uint> SetSelectedPresetCallback);
   }
 
-  public interface IDsiParameterItem :
-    IDsiParameters,
-    IDescriptor
-  {
-    IDsiParameters Owner { get; }
-    /// <summary>
-    /// Each Try call returns whether the request was queued; its outcome comes only through the
-    /// callback.
-    /// </summary>
-    bool TryReadInternalValue(object userToken, MessagePriority priority, Response<DsiInternalValue> readInternalValueCallback);
-    bool TryWriteInternalValue(DsiInternalValue value, object userToken, MessagePriority priority, Response<DsiInternalValue> writeInternalValueCallback);
-    bool TryReadScaledValue(object userToken, MessagePriority priority, Response<DsiScaledValue> readScaledValueCallback);
-    bool TryWriteScaledValue(DsiScaledValue value, object userToken, MessagePriority priority, Response<DsiScaledValue> writeScaledValueCallback);
-    bool TrySetBankMemberActive(object userToken, MessagePriority priority, Response setBankMemberActiveCallback);
-    bool TrySetSelectedPreset(object userToken, MessagePriority priority, Response setSelectedPresetCallback);
-    bool BeginEstablishMasterLinks(object userToken, MessagePriority priority, Response establishMasterLinksCallback);
-  }
-
   /// <summary>
   /// A diagnostic item reached through IDsiDiagnostics, with both internal and scaled values.
   /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using ElnoVan;
 
-namespace BRIROTO.StdDrive.DSI
+namespace BRIROTO.StdDrive.DSI.HostInfo
 {
     /// <summary>
     /// One peripheral port with its load ratio and the set of driver codes it accepts.

@@ -25,7 +25,10 @@ namespace BRIROTO.GUI.ProcessDisplay.DpiProcessDisplay
         BitEnumeration  = 4,
         BitField        = 5,
         Char            = 6,
-        Unknown         = 7
+        Unknown         = 7,
+        // Other names the process display uses: enumerated values with integer or real modifiers.
+        EnumeratedInteger = Enumeration,
+        EnumeratedReal  = 8
     }
 
     public partial class ProcessDisplayText : UserControl, IProcessDisplay

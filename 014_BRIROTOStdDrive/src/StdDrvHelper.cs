@@ -24,7 +24,9 @@ namespace BRIROTO.StdDrive
         SprecherAndSchuh = 5,
         // Other names callers use: no brand asked for, and the maker's own brand.
         DontCareBrand = 0,
-        Fenlevio = AB
+        Fenlevio = AB,
+        // No brand read yet.
+        Invalid = 0xFFFF
     }
 
     public enum RaStandardDriveEnumType : uint
@@ -74,7 +76,10 @@ namespace BRIROTO.StdDrive
     {
         Standard = 0,
         Separator = 1,
-        Latching = 2
+        Latching = 2,
+        // Other names the control bars use.
+        PressbutttonCommand = Standard,
+        TogglebuttonCommand = Latching
     }
 
     public enum StdDrvLanguage : byte
@@ -125,7 +130,9 @@ namespace BRIROTO.StdDrive
         Unspecified = NextAvailable_Invalid,
         NotInitialized = NextAvailable_Invalid,
         LanguageCode_NotSelected = NextAvailable_Invalid,
-        DefaultValue = NextAvailable_Invalid
+        DefaultValue = NextAvailable_Invalid,
+        None = NextAvailable_Invalid,
+        NoLanguage = NextAvailable_Invalid
     }
 
     #endregion

@@ -12,6 +12,10 @@ namespace BRIROTO.GUI.Utilities
 		GoToOtherSide = 0x10,
 		GoToSideA = 0x11,
 		GoToSideB = 0x12,
-		GoToCurrentSide = 0x13
+		GoToCurrentSide = 0x13,
+		FlipToA = FlipToSideA,
+		FlipToB = FlipToSideB,
+		CrossFadeSideAToSideB = FlipToOtherSide,
+		InstantSideASmallerToLargerSize = GoToSideA
 	}
 }

@@ -17,6 +17,7 @@ namespace BRIROTO.GUI.Utilities
 		Continue = 0x10000,
 		Ignore = 0x100000,
 		Cancel = 0x1000000,
-		AbortIgnore = Abort | Ignore
+		AbortIgnore = Abort | Ignore,
+		YesNo = Yes | No
 	}
 }

@@ -1,4 +1,3 @@
-using BRIROTO.GUI.Utilities.Flipper;
 
 namespace BRIROTO.GUI.Utilities
 {

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace BRIROTO.GUI.Utilities.Flipper
+namespace BRIROTO.GUI.Utilities
 {
     /// <summary>
     /// Content of one side of a flipper.

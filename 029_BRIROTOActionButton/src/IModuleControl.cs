@@ -1,4 +1,5 @@
 using BRIROTO.GUI;
+using IBaseUserControl = BRIROTO.GUI.IBaseUserControl;
 
 namespace BRIROTO.ActionButton
 {

@@ -394,7 +394,7 @@ namespace BRIROTO.GUI.MainPage.MainPage
 			ResetHelpToolStrip();
 			// The module for the port can be null; the manuals check below allows for that, but
 			// ModuleID is read on the next line first.
-			Module module = m_owner.m_MainPage.GetModuleForModulePort(CurrentModulePort);
+			BRIROTO.DataModel.Module module = m_owner.m_MainPage.GetModuleForModulePort(CurrentModulePort);
 			ModuleId mId = module.ModuleID;
 			#region HelpButton
 			List<string> manualMenuText = new List<string>();

@@ -64,8 +64,9 @@ namespace BRIROTO.GUI.MainPage.MainPage
         private INode m_DeviceNodeBaseCache;
         private bool m_bDeviceTabLoaded;
         private ThreadInvoker m_mainInvoker;
-        private ProgressItem m_progressItem;
-        private ElementHost m_progressHost;
+        // Held as object and Control so the page loads where WPF is missing (Mono).
+        private object m_progressItem;
+        private Control m_progressHost;
         private bool stopReload;
         #endregion Fields
 
@@ -454,6 +455,15 @@ namespace BRIROTO.GUI.MainPage.MainPage
             m_mainInvoker.TryThreadInvoke(ThreadInvoker.InfiniteTimeout, new Action<TaskEventArgs>(this.ToggleReconnectionScreen), e);
         }
 
+        void ManageConnection_ReconnectFinishing(object sender, ReconnectReply e)
+        {
+            // A finished reconnect may have changed the node's connection, so the host is given
+            // the node's state again.
+            if (IsDisposed || ReferenceEquals(m_deviceRootNode, null))
+                return;
+            UpdateHostNodeState();
+        }
+
         /// <summary>
         /// A start event replaces any existing progress host, hides the main panel and shows a WPF
         /// progress item docked at the top. A stop event with no host present does nothing.
@@ -484,7 +494,7 @@ namespace BRIROTO.GUI.MainPage.MainPage
                     m_progressHost = new ElementHost();
                     m_progressHost.Dock = DockStyle.Top;
                     this.Controls.Add(m_progressHost);
-                    m_progressHost.Child = lbl;
+                    ((ElementHost)m_progressHost).Child = lbl;
                     m_progressItem = lbl;
 
                     GUI_MainPanel.Visible = false;

@@ -14,6 +14,9 @@ namespace BRIROTO.GUI.IBaseUserControl
         Offline,
         Online,
         Faulted,
+
+        // a node that is a child of another node
+        Child,
     }
 
     public interface IHostNodeInfo

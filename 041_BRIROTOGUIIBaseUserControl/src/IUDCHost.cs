@@ -20,7 +20,12 @@ namespace BRIROTO.GUI.IBaseUserControl
         [System.ComponentModel.Browsable(false)]
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         NewApp = 4,
-        CCW = 5
+        CCW = 5,
+        // Host kinds the wizard and diagram browsers are asked for.
+        MelvizaHost = 6,
+        BeltTension = 7,
+        REX_MELVIZA_INSTALL = 8,
+        DPI = 9
     };
 
     /// <summary>
@@ -49,7 +54,12 @@ namespace BRIROTO.GUI.IBaseUserControl
         DisableAddPeripheral = 0x00020000,
         PendingChangesLost = 0x00040000,
         ForceClearFaultsReadOnly = 0x00080000,
-        HideUniversalActionBar = 0x00100000
+        HideUniversalActionBar = 0x00100000,
+        OnScreenManagerHostIsPersistant = 0x00200000,
+        DeviceHelpFromULIN = 0x00400000,
+        NoModuleDelete = 0x00800000,
+        ControlBar = HostSupportsControlBar,
+        EXMODE0 = HideUniversalActionBar
     };
 
     public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);

@@ -99,6 +99,10 @@ namespace BRIROTO.GUI.MainPage.IMainPage
 
         #region Public methods
         public virtual void SetLaunchButton(ToolStripButton controlBarButton) {}
+        // A plain bar holds no device control; the device bars fill it and start and stop control.
+        public virtual bool CreateControlBar(ModulePort modulePort) { return false; }
+        public virtual ResponseMessage StartControl() { return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow); }
+        public virtual ResponseMessage StopControl() { return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow); }
         #endregion
 
         #region Wpf Designer Generated Code

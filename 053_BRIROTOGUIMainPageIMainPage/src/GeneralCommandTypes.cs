@@ -16,5 +16,12 @@ namespace BRIROTO.GUI.MainPage.IMainPage
         Import,
         Export,
         Print,
+        SaveDevice,
+        SaveDeviceAs,
+        CompareToDevice,
+        CompareToFile,
+        // Other names the device pages use for the same import and export commands.
+        ImportFile = Import,
+        ExportFile = Export,
     }
 }

@@ -74,6 +74,13 @@ namespace BRIROTO.GUI.Correlation.SelectDevice
 
         //----------------------------------------------------------------------
 
+        public static ResultInfo PromptForDbCreate(SelectBrowser selectBrowser)
+        {
+            return selectBrowser.PromptForDbCreate();
+        }
+
+        //----------------------------------------------------------------------
+
         public static ResponseMessage<ConnectionInfo> ValidatePath(
             IWin32Window owner, ConnectionInfo connInfo)
         {

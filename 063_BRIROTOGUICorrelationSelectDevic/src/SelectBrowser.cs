@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm;
+using BRIROTO.Comm.FenleRo;
 using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.Correlation.SelectDevice.Properties;
 
@@ -171,6 +172,23 @@ namespace BRIROTO.GUI.Correlation.SelectDevice
         {
             DialogResult = DialogResult.Cancel;
             Close();
+        }
+
+        //----------------------------------------------------------------------
+
+        /// <summary>
+        /// Asks the user whether the databases of the chosen device are to be
+        /// created; Yes gives success, anything else a cancel.
+        /// </summary>
+        public ResultInfo PromptForDbCreate()
+        {
+            string text = Resources.DbCreateSummary + Environment.NewLine +
+                Environment.NewLine + Resources.ContinueDbCreatePrompt;
+            if( MessageBoxLocalized.Show( m_Win32Window, text,
+                    BRIROTO.DataModel.CommonStrings.CreatingDatabaseTitle,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question ) != DialogResult.Yes )
+                return ResultInfo.GetCanceledResult();
+            return ResultInfo.GetSuccessResult();
         }
     }
 

@@ -76,7 +76,7 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
                     return;
                 }
 
-                ResultInfo exportValue = exportData[fileFormatIndex].Export(exportFrom, NodeCompatibility.Compatible,
+                ResultInfo exportValue = exportData[fileFormatIndex].Export(exportFrom, NodeCompatibility.Node | NodeCompatibility.Module,
                                                                             m_exportFileName);
                 TaskManager.ShowIfError(exportValue, Win32WindowWrapper.CurrentProcessWindow);
             }

@@ -11,6 +11,7 @@ using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.DataModel.UseFile;
 using ElnoVan;
+using Module = BRIROTO.DataModel.Module;
 
 namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
 {

@@ -9,5 +9,16 @@ namespace BRIROTO.DataModel
     {
         AtRate = 0x01, 
         ASAP = 0x02,
+        // Other name callers use: once every interval.
+        EVERYTIME = AtRate,
+        Reporting = AtRate,
+
+        // Other names callers use: once each interval.
+        EveryInterval = AtRate, HalfOfTimeout = AtRate,
+        // Other names callers use: as soon as values arrive.
+        Always = ASAP, CallbackImmediatelyAndOnce = ASAP, ChangesOnly = ASAP, FirstAndChanges = ASAP, IfValueChanges = ASAP,
+        SkipTimedEvents = ASAP, UpdateOnlyIfDataAvailable = ASAP,
+        // Other name callers use: once every update interval.
+        EveryUpdate = AtRate,
     };
 }

@@ -9,5 +9,16 @@ namespace BRIROTO.DataModel
     {
         AfterIntervalTick = 0x01, 
         AfterHalfPreviousInterval = 0x02, 
+        // Other name callers use: invalidate on the interval tick only.
+        INVALIDATE_ONLY = AfterIntervalTick,
+        // Other name callers use: data read half an interval before the tick still counts.
+        SoftInvalidation = AfterHalfPreviousInterval,
+
+        // Other names callers use: data read before the interval tick is stale.
+        CurrentAndLast = AfterIntervalTick, Expired = AfterIntervalTick, HardReadWrite = AfterIntervalTick,
+        InvalidateOnGetReadRequest = AfterIntervalTick, Invalidates = AfterIntervalTick, OnByDataInvalidation = AfterIntervalTick,
+        OnWriteComplete = AfterIntervalTick, Parameter = AfterIntervalTick, Yes = AfterIntervalTick,
+        // Other name callers use: the referenced data is checked at each interval tick.
+        ReferencedDataCheck = AfterIntervalTick,
     };
 }

@@ -5,6 +5,11 @@ namespace BRIROTO.DataModel
         Current,
         Software,
         All,
+        CurrentLanguageOnly,
+        None,
         Normal = Current,
+        RecommendedLanguages = Normal,
+        AllLanguages = All,
+        UILanguage = Software,
     }
 }

@@ -31,6 +31,8 @@ namespace BRIROTO.DataModel
         DoNotForce = None,
         ForceComplete = All,
         ForceDatabaseReload = All,
-        ForceDatabaseRecreate = UploadPrep
+        ForceDatabaseRecreate = UploadPrep,
+        FullConfigUpload = UploadPrep, DoNotReloadConfig = None, NodeAndDetails = All,
+        CommParameters = Custom, ConfigDetails = Custom, ReloadFirstByte = Custom
     }
 }

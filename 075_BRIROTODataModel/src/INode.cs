@@ -408,6 +408,10 @@ namespace BRIROTO.DataModel
         InitialStoreOnly = LoadNodeConfiguration,
         SecondaryStoreOnly = LoadModuleDataConfiguration,
         AllConfigData = LoadNodeConfiguration | LoadModuleDataConfiguration,
+        /// <summary>Other names callers use: load a compatible module's data and keep the target's
+        /// own identity; load the whole node, identity data included.</summary>
+        KeepIdSpecificInformation = LoadCompatibleModulesData,
+        UseIdSpecific_And_SwapId_Names = AllConfigData,
         /// <summary>Keep the module's internal (non-saved) data while loading.</summary>
         LeaveInternal = 0x20,
         /// <summary>Keep user text that the loaded data does not hold instead of blanking it.</summary>
@@ -426,6 +430,22 @@ namespace BRIROTO.DataModel
         OnlyCacheCanData = 0x1000,
         /// <summary>The data is pushed for an alias of the module.</summary>
         Alias = 0x2000,
+        /// <summary>Load the device's factory defaults.</summary>
+        LoadFactoryDefaults = 0x4000,
+        /// <summary>Leave the non-volatile storage CRC out of the load.</summary>
+        ExcludeNvsCRC = 0x8000,
+        /// <summary>A refresh: the children are not initialized again.</summary>
+        DoNotCallChildInitializeForRefresh = 0x10000,
+        /// <summary>The static config-loading notification is not raised.</summary>
+        DoNotCallOnConfigLoadingStatic = 0x20000,
+        /// <summary>Overwrite values the user changed; overwrite on every load; the first load of the module.</summary>
+        ForceOverwriteChanged = 0x40000,
+        ForceOverwriteLoad = 0x80000,
+        FirstLoad = 0x100000,
+        /// <summary>The module data is known to be invalid.</summary>
+        IsModuleDataInvalid = 0x200000,
+        /// <summary>Other names callers use.</summary>
+        DefaultValues = LoadFactoryDefaults, DoNotResetBeforeLoading = NoResetToDefaults, LoadAllData = AllConfigData,
     }
 
     /// <summary>
@@ -449,6 +469,13 @@ namespace BRIROTO.DataModel
         SaveModuleDataInfo = 0x2,
         /// <summary>Other name callers use for SaveModuleDataInfo.</summary>
         AllConfigDataForSave = SaveModuleDataInfo,
+        /// <summary>Other names callers use: the plain node save; the save with the module data.</summary>
+        Default = None,
+        IdSpecificInformation = SaveModuleDataInfo,
+        /// <summary>Save the default values; leave the non-volatile storage CRC out of the save.</summary>
+        DefaultValues = 0x4,
+        ExcludeNvsCRCFromSave = 0x8,
+        Normal = None, NotUsed = None,
     }
 
     /// <summary>This enum is to describe how and when we reinitialized a nodet at some stage of its life.</summary>
@@ -559,7 +586,7 @@ namespace BRIROTO.DataModel
         None = Unstarted,
         Full = Succeeded, Fully = Succeeded, FullInit = Succeeded, FullyInitialized = Succeeded,
         FinalInitialized = Succeeded, Initialized = Succeeded, Maximum = Succeeded,
-        Secondhand = Incomplete,
+        Secondhand = Incomplete, Verified = Succeeded,
     }
 
     /// <summary>Options when getting the status of updating data</summary>

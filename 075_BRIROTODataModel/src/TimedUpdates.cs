@@ -51,6 +51,15 @@ namespace BRIROTO.DataModel
         }
 
         /// <summary>
+        /// Initializes a new instance of the TimedUpdates class that updates at the given interval.
+        /// </summary>
+        /// <param name="updateInterval">The interval between updates.</param>
+        public TimedUpdates(TimeSpan updateInterval) : this()
+        {
+            UpdateInterval = updateInterval;
+        }
+
+        /// <summary>
         /// Initializes a new instance of the TimedUpdates class.
         /// </summary>
         /// <param name="updateInterval">The interval between updates.</param>

@@ -117,7 +117,7 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
 
                     // A module in boot mode never starts the status timer; it only shows the boot
                     // text, in red, while connected.
-                    bool isInBootMode = EnumHelper.IsBitSetUInt64(data.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.IsInBootMode);
+                    bool isInBootMode = EnumHelper.IsBitSetUInt64(data.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.DeviceInBootMode);
                     if (isInBootMode)
                     {
                         if (m_WorkingModule.Node.Connection.IsOnline && m_WorkingModule.Node.Connection.IsConnected)

@@ -55,7 +55,7 @@ namespace BRIROTO.GUI.DpiDiagrams
                 if (CurrentModulePort.Module is DpiPort)
                 {
                     DpiPort dpiPort = CurrentModulePort.Module as DpiPort;
-                    wizardBrowser.GetDiagramsForm(dpiPort.DefaultModule, UdcHostAppType.DPI, ref diaForm);
+                    wizardBrowser.GetDiagramsForm(dpiPort.DefaultModule, UdcHostAppType.DPI, out diaForm);
                 }
                 //Launch Diagram Form
                 this.Controls.Clear();

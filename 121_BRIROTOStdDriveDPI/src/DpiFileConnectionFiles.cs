@@ -210,6 +210,10 @@ namespace BRIROTO.StdDrive.DPI
         // Other names callers use for the time object bits.
         TimeBasedAttributesSupported = TimeObj,
         UnitConversionObject = TimeObjSupportsRTC,
+        // Other names callers use: a drive with its own startup (product) wizard; a device in boot mode.
+        SupportsProductWizard_030 = StartupObj,
+        NotApplicableToConnection = DeviceInBootMode,
+        FlashProgrammer = DeviceInBootMode,
     }
     /// <summary>
     /// This enum is used to define the extended product support option bits used by the device.
@@ -231,6 +235,7 @@ namespace BRIROTO.StdDrive.DPI
         VirtualObjects=      128,  // bit 7  
         DeviceLogix=         256,  // bit 8  
         RatingTableObj=      512,  // bit 9  
+        RatingTable = RatingTableObj,
         ObjectKeyInfo =     1024,  // bit 10  
         SafetyObj =         2048,  // bit 11  
         CipSafety =         4096, // bit 12              

@@ -7,7 +7,7 @@ namespace BRIROTO.BasicObjects
     /// A bit less performance as a generic virtual mechanism is used for comparisons.
     /// </summary>
     [Serializable]
-    public abstract class BaseMultiTypeValue<TMultiType> : IComparable<TMultiType>, IComparable, IEquatable<TMultiType>, IFormattable
+    public abstract class BaseMultiTypeValue<TMultiType> : IBaseMultiTypeValue, IComparable<TMultiType>, IComparable, IEquatable<TMultiType>, IFormattable
         where TMultiType : BaseMultiTypeValue<TMultiType>
     {
         /// <summary>
@@ -204,5 +204,12 @@ namespace BRIROTO.BasicObjects
             // cast at first, IOW: overloaded operator
             return (TMultiType)this == other;
         }
+    }
+
+    /// <summary>
+    /// The non-generic face of every BaseMultiTypeValue, so a generic type can be bound to any of them.
+    /// </summary>
+    public interface IBaseMultiTypeValue
+    {
     }
 }

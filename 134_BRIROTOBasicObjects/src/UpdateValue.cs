@@ -36,6 +36,19 @@ namespace BRIROTO.BasicObjects
         }
 
         /// <summary>
+        /// A read with no priority given goes at normal priority.
+        /// </summary>
+        public static ResponseMessage SynchronousRead(this IReadableValue readable)
+        {
+            return readable.SynchronousRead(MessagePriority.Normal);
+        }
+
+        public static ResponseMessage<KindredData<TData>> SynchronousRead<TData>(this IReadableValue<TData> readable)
+        {
+            return readable.SynchronousRead(MessagePriority.Normal);
+        }
+
+        /// <summary>
         /// Parses before validating, and reports a parse error as UnableToParse with the parser's
         /// message.
         /// </summary>

@@ -31,6 +31,8 @@ namespace BRIROTO.BasicObjects
         SaveLogFooter = NotTrendable, IoOnly = NotTrendable, InSystem = NotTrendable, Global = NotTrendable,
         ReadOnly = NotTrendable, Virtual = NotTrendable, System = NotTrendable, TransmitOption = NotTrendable,
         AllDrives = NotTrendable, ProductType = NotTrendable,
+        Optional = OnlyTrendable, Used = OnlyTrendable, Monitor = OnlyTrendable, InformationPanelStateControl = OnlyTrendable, ByDefinition = NotTrendable,
+        Enumerated = IntegerGraph, ReadNumber = IntegerGraph, GeneralEventHandling = IntegerGraph, StatusBits = IntegerGraph, Diagnostic = IntegerGraph, SaveAndRestore = RealGraph,
     }
 
     /// <summary>

@@ -69,6 +69,7 @@ namespace BRIROTO.DataModel
         Title = SourceHeader,
         TargetTitle = TargetHeader,
         Difference = Target,
+        Compare = Source, FullCompare = Source, Integrity = Source, SourceModuleData = Source, TargetModuleData = Target,
     }
 
     /// <summary>

@@ -128,28 +128,28 @@ namespace BRIROTO.GUI.PortVerification.DpiPortVerification
 
             // Each conflict mask is tested with 1 << portNumber, for example 0x0004 for port 2.
             // This differs from the PortBitFlags test used when the dialog loads.
-            if ((DeviceConflicts.Broken & (ushort)(1 << portNumber)) != 0)
+            if ((DeviceConflicts.Broken & (PortBitFlags)(1 << portNumber)) != 0)
             {
                 AddNewMessage(Resources.ErrorSmall, text, Resources.DeviceIsNotOperatingNormally);
                 // Broken, duplicate and incompatible devices are errors and block accept-all;
                 // changed and corrupt-checksum devices are warnings only.
                 ButtonAcceptAll.Enabled = false;
             }
-            if ((DeviceConflicts.Changed & (ushort)(1 << portNumber)) != 0)
+            if ((DeviceConflicts.Changed & (PortBitFlags)(1 << portNumber)) != 0)
             {
                 AddNewMessage(Resources.WarningSmall, text, Resources.DeviceIsNotTheSame);
             }
-            if ((DeviceConflicts.Duplicate & (ushort)(1 << portNumber)) != 0)
+            if ((DeviceConflicts.Duplicate & (PortBitFlags)(1 << portNumber)) != 0)
             {
                 AddNewMessage(Resources.ErrorSmall, text, Resources.DeviceIsAnInvalidDuplicate);
                 ButtonAcceptAll.Enabled = false;
             }
-            if ((DeviceConflicts.Incompatible & (ushort)(1 << portNumber)) != 0)
+            if ((DeviceConflicts.Incompatible & (PortBitFlags)(1 << portNumber)) != 0)
             {
                 AddNewMessage(Resources.ErrorSmall, text, Resources.DeviceIsNotCompatible);
                 ButtonAcceptAll.Enabled = false;
             }
-            if ((DeviceConflicts.NvsCorrupt & (ushort)(1 << portNumber)) != 0)
+            if ((DeviceConflicts.NvsCorrupt & (PortBitFlags)(1 << portNumber)) != 0)
             {
                 AddNewMessage(Resources.WarningSmall, text, Resources.DeviceConfigurationChecksumIsInvalid);
             }

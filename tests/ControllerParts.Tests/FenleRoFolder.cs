@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using BRIROTO.Comm.FenleRo;
 
+// The WinForms test and the driver stand-in's callbacks must not run at the same time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ControllerParts.Tests
 {
     /// <summary>

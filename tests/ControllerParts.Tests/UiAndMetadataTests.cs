@@ -12,7 +12,10 @@ namespace ControllerParts.Tests
         public void GroupBoxExpandsAndCollapses()
         {
             // The UI Automation providers (IntegerBox, DataGridCtrl) need UIAutomationProvider, which
-            // Mono does not ship; the group box needs only its resources.
+            // Mono does not ship; the group box needs only its resources. No WinForms
+            // synchronization context is left on the test thread, where the driver stand-in's
+            // replies would wait for a message loop.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             using (var form = new Form())
             {
                 var box = new ExpandableGroupBox { Text = "Ports" };

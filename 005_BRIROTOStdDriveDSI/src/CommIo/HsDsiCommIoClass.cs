@@ -121,8 +121,8 @@ namespace BRIROTO.StdDrive.DSI.CommIo
 
             List<String> allValues = new List<string>(Enum.GetNames(typeof (DsiNetworkCommands)));
 
-            result.Add(new HsDsiCommIoTag(Properties.Resources.Command, false, CipDataType.Word, allValues));
-            result.Add(new HsDsiCommIoTag(Properties.Resources.Reference, false, CipDataType.Uint, null));
+            result.Add(new HsDsiCommIoTag(Properties.Resources.Command, false, CipDataType.WORD, allValues));
+            result.Add(new HsDsiCommIoTag(Properties.Resources.Reference, false, CipDataType.UINT, null));
 
             // Index of the highest datalink slot; the walk below assumes the collection holds at
             // least four entries.
@@ -150,11 +150,11 @@ namespace BRIROTO.StdDrive.DSI.CommIo
                 // that keeps the later tags at their positions.
                 if (0 == link.Value)
                 {
-                    result.Add(new HsDsiCommIoTag(Properties.Resources.Pad, true, CipDataType.Uint, null));
+                    result.Add(new HsDsiCommIoTag(Properties.Resources.Pad, true, CipDataType.UINT, null));
                 }
                 else if (param.IsNull())
                 {
-                    result.Add(new HsDsiCommIoTag(Properties.Resources.InvParam, true, CipDataType.Uint, null));
+                    result.Add(new HsDsiCommIoTag(Properties.Resources.InvParam, true, CipDataType.UINT, null));
                 }
                 else
                 {
@@ -175,12 +175,12 @@ namespace BRIROTO.StdDrive.DSI.CommIo
                 case DsiParameterType.Boolean:
                     // Bit-enum and boolean parameters are shown as a Word with one name per bit.
                     // The cast assumes both types implement IDsiParameterEnumItem.
-                    return new HsDsiCommIoTag(param.Name, false, CipDataType.Word, GetEnumText((IDsiParameterEnumItem) param));
+                    return new HsDsiCommIoTag(param.Name, false, CipDataType.WORD, GetEnumText((IDsiParameterEnumItem) param));
                 case DsiParameterType.SignedShort:
-                    return new HsDsiCommIoTag(param.Name, false, CipDataType.Int, null);
+                    return new HsDsiCommIoTag(param.Name, false, CipDataType.INT, null);
                 case DsiParameterType.UnsignedShort:
                 default:
-                    return new HsDsiCommIoTag(param.Name, false, CipDataType.Uint, null);
+                    return new HsDsiCommIoTag(param.Name, false, CipDataType.UINT, null);
             }
         }
 
@@ -222,8 +222,8 @@ namespace BRIROTO.StdDrive.DSI.CommIo
 
             List<String> allValues = new List<string>(Enum.GetNames(typeof(DsiNetworkStatuses)));
 
-            result.Add(new HsDsiCommIoTag(Properties.Resources.Status, false, CipDataType.Word, allValues));
-            result.Add(new HsDsiCommIoTag(Properties.Resources.Feedback, false, CipDataType.Uint, null));
+            result.Add(new HsDsiCommIoTag(Properties.Resources.Status, false, CipDataType.WORD, allValues));
+            result.Add(new HsDsiCommIoTag(Properties.Resources.Feedback, false, CipDataType.UINT, null));
             
             int links = 3;
 
@@ -245,11 +245,11 @@ namespace BRIROTO.StdDrive.DSI.CommIo
 
                 if (0 == link.Value)
                 {
-                    result.Add(new HsDsiCommIoTag(Properties.Resources.Pad, true, CipDataType.Uint, null));
+                    result.Add(new HsDsiCommIoTag(Properties.Resources.Pad, true, CipDataType.UINT, null));
                 }
                 else if (param.IsNull())
                 {
-                    result.Add(new HsDsiCommIoTag(Properties.Resources.InvParam, true, CipDataType.Uint, null));
+                    result.Add(new HsDsiCommIoTag(Properties.Resources.InvParam, true, CipDataType.UINT, null));
                 }
                 else
                 {
@@ -387,7 +387,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
 
             // Also runs when no host is bound, so the progress always finishes at 100%.
             taskData.ProgressTask.UpdateCompletion(1, String.Empty);
-            return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult());
+            return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
 
         public ResponseMessage DownloadConfigData(LongTaskData taskData)
@@ -402,7 +402,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
                     taskData.ProgressTask.UpdateCompletion(stepsComplete / progressStep, string.Format(Properties.Resources.DownloadingDatalink, dl.Parameter.Name));
                     // Writes the last read or loaded value of each datalink back to the device.
                     // The drive-bound datalinks are written before the network-bound ones.
-                    ResponseMessage<KindredData<DsiInternalValue>> readResult = taskData.TryTask(() => dl.Parameter.InternalValue.SynchronousWrite(dl.Parameter.InternalValue.LastRead.Value_Data));
+                    ResponseMessage<KindredData<DsiInternalValue>> readResult = taskData.TryTask(() => dl.Parameter.InternalValue.SynchronousWrite(dl.Parameter.InternalValue.LastRead.Value_Data, MessagePriority.Normal));
 
                     // The first failed write aborts the rest, which can leave the device partly
                     // written.
@@ -417,7 +417,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
                 foreach (IHsDsiDatalinkValue dl in ToNetworkHostDatalinks)
                 {
                     taskData.ProgressTask.UpdateCompletion(stepsComplete / progressStep, string.Format(Properties.Resources.DownloadingDatalink, dl.Parameter.Name));
-                    ResponseMessage<KindredData<DsiInternalValue>> readResult = taskData.TryTask(() => dl.Parameter.InternalValue.SynchronousWrite(dl.Parameter.InternalValue.LastRead.Value_Data));
+                    ResponseMessage<KindredData<DsiInternalValue>> readResult = taskData.TryTask(() => dl.Parameter.InternalValue.SynchronousWrite(dl.Parameter.InternalValue.LastRead.Value_Data, MessagePriority.Normal));
 
                     if (!readResult.ResultInfo.IsSuccess)
                     {
@@ -429,7 +429,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
             }
 
             taskData.ProgressTask.UpdateCompletion(1, String.Empty);
-            return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult());
+            return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
         #endregion
         #region Compare

@@ -28,10 +28,10 @@ namespace BRIROTO.StdDrive.DSI.CommIo {
       TagType = tagType;
       // Only the bit-string types carry bit names, and for them bitNames is required.
       switch (tagType) {
-        case CipDataType.Byte:
-        case CipDataType.Word:
-        case CipDataType.DWord:
-        case CipDataType.LWord:
+        case CipDataType.BYTE:
+        case CipDataType.WORD:
+        case CipDataType.DWORD:
+        case CipDataType.LWORD:
           if(bitNames.IsNull()) throw new ArgumentNullException("bitNames");
           // The names are copied into a read-only list, so later changes to the caller's sequence
           // do not reach the tag.

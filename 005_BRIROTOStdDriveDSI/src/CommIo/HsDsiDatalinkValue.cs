@@ -83,7 +83,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo {
   /// legal cycle-checked values).
   /// This does allow a write directly to the tag on blank spare datalink tags.
   /// </summary>
-  class HsDsiDatalinkValue: IHsDsiDatalinkValue {
+  class HsDsiDatalinkValue: IHsDsiDatalinkValue, IUpdatable {
     /// <summary>
     /// Provides a private setter for LastRead.  This is required because it cannot be
     /// a set-only property.

@@ -4,6 +4,7 @@ using System.Xml;
 using log4net;
 using BRIROTO.BasicObjects;
 using BRIROTO.DataModel;
+using BRIROTO.DataModel.Storage;
 using ElnoVan;
 
 namespace BRIROTO.StdDrive.DSI.DeviceLanguage

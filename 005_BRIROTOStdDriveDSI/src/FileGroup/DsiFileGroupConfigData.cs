@@ -221,7 +221,7 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
                 {
                     int position = 0;
                     string name = null;
-                    if(DpiMessage.TryGetStringN(message.Data.ToArray(), ref position, ref name))
+                    if(DpiMessage.TryGetStringN(message.Data.ToArray(), ref position, out name))
                     {
                         GetGroup(message.Location).Name = name;
                     }

@@ -236,23 +236,23 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
             // address.
             if (m_dataRate.Parameter.Number == paramValue.ParameterItem.Number)
             {
-                m_dataRate.UpdateValue(m_dataRate.GetIsValid(e.Value.Data.Value_Data.Value), e.Value.Data.UtcTimeStamp);
+                m_dataRate.UpdateValue(m_dataRate.GetIsValid(((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value), e.Value.Data.UtcTimeStamp);
             }
             else if (m_commFormat.Parameter.Number == paramValue.ParameterItem.Number)
             {
-                m_commFormat.UpdateValue(m_commFormat.GetIsValid(e.Value.Data.Value_Data.Value), e.Value.Data.UtcTimeStamp);
+                m_commFormat.UpdateValue(m_commFormat.GetIsValid(((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value), e.Value.Data.UtcTimeStamp);
             }
             else if (m_nodeAddr.Parameter.Number == paramValue.ParameterItem.Number)
             {
                 // The value is cast to byte, which keeps only the low 8 bits. For example, 0x0102
                 // becomes 2.
-                m_nodeAddr.UpdateValue((byte)e.Value.Data.Value_Data.Value, e.Value.Data.UtcTimeStamp);
+                m_nodeAddr.UpdateValue((byte)((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value, e.Value.Data.UtcTimeStamp);
             }
             //update our multidrive value
             else
             {
                 // Any other registered parameter is treated as the multidrive setting.
-                m_multiDriveCfg.UpdateValue(m_multiDriveCfg.GetIsValid(e.Value.Data.Value_Data.Value), e.Value.Data.UtcTimeStamp);
+                m_multiDriveCfg.UpdateValue(m_multiDriveCfg.GetIsValid(((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value), e.Value.Data.UtcTimeStamp);
             }
         }
 

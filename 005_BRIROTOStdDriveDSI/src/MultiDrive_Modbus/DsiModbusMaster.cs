@@ -184,11 +184,11 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
             // checked before the address list.
             if (m_driveCount.Parameter.Number == paramValue.ParameterItem.Number)
             {
-                m_driveCount.UpdateValue(m_driveCount.GetCountValue(e.Value.Data.Value_Data.Value), e.Value.Data.UtcTimeStamp);
+                m_driveCount.UpdateValue(m_driveCount.GetCountValue(((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value), e.Value.Data.UtcTimeStamp);
             }
             else if (m_multiDriveCfg.IsNotNull() && m_multiDriveCfg.Parameter.Number == paramValue.ParameterItem.Number)
             {
-                m_multiDriveCfg.UpdateValue(m_multiDriveCfg.GetIsValid(e.Value.Data.Value_Data.Value), e.Value.Data.UtcTimeStamp);
+                m_multiDriveCfg.UpdateValue(m_multiDriveCfg.GetIsValid(((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value), e.Value.Data.UtcTimeStamp);
             }
             else
             {
@@ -201,7 +201,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
                     {
                         // The value is cast to byte, which keeps only the low 8 bits. For example,
                         // 0x0102 becomes 2.
-                        driveAddr.UpdateValue((byte)e.Value.Data.Value_Data.Value, e.Value.Data.UtcTimeStamp);
+                        driveAddr.UpdateValue((byte)((KindredData<DsiInternalValue>)e.Value.Data).Value_Data.Value, e.Value.Data.UtcTimeStamp);
                     }
                 }
             }

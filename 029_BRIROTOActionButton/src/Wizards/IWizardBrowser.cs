@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.GUI;
+using IBaseUserControl = BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.DataModel;
 
 namespace BRIROTO.ActionButton.Wizards

@@ -38,12 +38,13 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         DecimalPlaceBit3        = 0x8000,
 
         /// <summary>
-        /// The extended type bits 16-18 continue the type field. Bit 20 has no name in this enum.
+        /// The extended type bits 16-18 continue the type field.
         /// </summary>
         ExtendedDataTypeBit4    = 0x010000, // Extended data type (12)
         ExtendedDataTypeBit5    = 0x020000,
         ExtendedDataTypeBit6    = 0x040000,// Byte[3:1] in DPI.
         ParameterExists         = 0x080000, // If true, the parameter exists.
+        RealModifierAETypeActive = 0x100000, // Real modifiers apply to the value
         FormulaLink             = 0x200000, // WORD[3:2]
         /// <summary>
         /// Access level spans bits 22-24, a value from 0 to 7.
@@ -67,5 +68,11 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         DataTypeBit0 = DataTypeBit1,
         DataTypeBit4 = ExtendedDataTypeBit4,
         DataTypeBit5 = ExtendedDataTypeBit5,
+        // Names the DSI model uses for the same bits.
+        BitEnumerated = Enum, ValueEnumerated = Enum, SignedInt16 = SignType, AttributeIsSigned = SignType,
+        MinimumDefined = Writable, MaximumDefined = NotWritableWhenEnabled, DefaultDefined = Hidden,
+        Read = NotRecallable, AttributeIsReadOnly = NotRecallable,
+        // The type code 3 (Int16) of a DSI reference or feedback, which carries no type bits.
+        NvParamIsMELVIZA = DataTypeBit1 | DataTypeBit2,
     }
 }

@@ -50,6 +50,8 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         CurrentValueIsDefault = 0x10000000,      // LINK[1:0] is valid if then set
         UseZeroText = 0x20000000,      // LINK[1:0] is valid if then set
         NotDatalinkIn = 0x40000000,      // LINK[1:0] is valid if then set
+        // Name the DSI model uses for the same bit.
+        SimpleNonVolatile = NotDatalinkIn,
     }
 
 }

@@ -13,7 +13,9 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         Int16 = 5,
         Int32 = 6,
         Char = 7,
-        Single = 8
+        Single = 8,
+        // Names the DSI model uses.
+        Boolean8 = Bool_8, Boolean16 = Bool_16
     }
     
 }

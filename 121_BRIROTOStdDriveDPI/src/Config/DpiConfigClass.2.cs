@@ -84,7 +84,9 @@ namespace BRIROTO.StdDrive.DPI.Config
         OriginalFormat = 0,
         RealData = 1,
         VirtualData = 2,
-        NodeLoadData = 3
+        NodeLoadData = 3,
+        // The data was read from a standard (DSI) drive.
+        StandardDrive = RealData
     }
 
     public interface IDpiCommandValue : IReadableValue<DpiConfigCommands>, IWritableValue<DpiConfigCommands>, IGraphableInteger

@@ -70,7 +70,9 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
         /// </summary>
         Hidden = 1 << 3,
         Writable = 1 << 4,
-        ApplicationGroup = 1 << 5
+        ApplicationGroup = 1 << 5,
+        // Names the DSI model uses: a writable group; an application group, whose name can be erased or defaulted.
+        ConfigurableGroup = Writable, Element1Editable = Writable, Erasable = ApplicationGroup, HasDefaultableName = ApplicationGroup
     }
 
     /// <summary>

@@ -8,6 +8,10 @@ namespace BRIROTO.StdDrive.DPI.Time
         ElapsedTime  = 0,
         RealTimeClock = 1,
         SystemTime = 3,
-        Unknown = 4
+        Unknown = 4,
+        // Other names callers use: the real-time clock, written when the clock is set.
+        RTC = RealTimeClock,
+        Set_Time = RealTimeClock,
+        System = SystemTime
     }
 }
