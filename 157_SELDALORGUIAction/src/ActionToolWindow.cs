@@ -14,7 +14,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
-using SELDALOR.HelpProvider;
+using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
 using BRIROTO.BasicObjects;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.GUI.Utilities;

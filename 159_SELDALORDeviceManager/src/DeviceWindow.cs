@@ -20,7 +20,7 @@ using BRIROTO.GUI.MainPage.IMainPage;
 using SELDALOR.GUI.Action;
 using EnvDTE;
 using ElnoVan;
-using SELDALOR.HelpProvider;
+using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
 using BRIROTO.DataModel;
 using log4net;
 using ZalveLia.Acf.Aam;
