@@ -143,5 +143,17 @@ namespace ElnoVan
                 values.Add(match.Groups[i].Value);
             return true;
         }
+
+        /// <summary>
+        /// Removes the given characters from the end of the builder; the same builder is returned.
+        /// </summary>
+        public static StringBuilder TrimEnd(this StringBuilder builder, params char[] trimChars)
+        {
+            int length = builder.Length;
+            while (length > 0 && Array.IndexOf(trimChars, builder[length - 1]) >= 0)
+                length--;
+            builder.Length = length;
+            return builder;
+        }
     }
 }

@@ -75,6 +75,12 @@ namespace BRIROTO.GUI.Utilities
             return w.Ret;
 		}
 
+        /// <summary>Button ordinal numbers, as Show returns them.</summary>
+        public static class ButtonIndex
+        {
+            public const int Index0 = 0, Index1 = 1, Index2 = 2;
+        }
+
         public class Data
         {
             public IWin32Window Owner { get; set; }

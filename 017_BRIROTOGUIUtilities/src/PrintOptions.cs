@@ -11,5 +11,8 @@ namespace BRIROTO.GUI.Utilities
 		Checked = 0x1,
 		CallForUpload = 0x2,
 		Visible = 0x4,
+		// Other names callers use: Selected is the checked (preselected) state; TagValid marks a task whose Tag is set.
+		Selected = Checked,
+		TagValid = 0x8,
 	}
 }

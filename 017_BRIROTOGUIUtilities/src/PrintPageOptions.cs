@@ -6,6 +6,7 @@ namespace BRIROTO.GUI.Utilities
 	public enum PrintPageOptions
 	{
 		NoHeader = 0,
-		AppendHeader = 1
+		AppendHeader = 1,
+		None = NoHeader
 	}
 }

@@ -152,7 +152,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
          selections.ShowDialog();
 
          // Closing the window without a choice imports nothing.
-         if (selections.SelectChoice == SelectChoice.EntireDevice)
+         if (selections.SelectChoice == SelectChoice.EntireNode)
          {
             ImportEntireNode(host as IUDCHost2);
          }

@@ -58,6 +58,7 @@ namespace BRIROTO.GUI.IBaseUserControl
         OnScreenManagerHostIsPersistant = 0x00200000,
         DeviceHelpFromULIN = 0x00400000,
         NoModuleDelete = 0x00800000,
+        NoAutomaticNodeChange = 0x01000000,
         ControlBar = HostSupportsControlBar,
         EXMODE0 = HideUniversalActionBar
     };

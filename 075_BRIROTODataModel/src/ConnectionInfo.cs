@@ -113,6 +113,11 @@ namespace BRIROTO.DataModel
             };
         }
 
+        public ResponseMessage<INode> CreateNode(LongTaskData taskData)
+        {
+            return CreateNode(taskData, null);
+        }
+
         public ResponseMessage<INode> CreateNode(LongTaskData taskData, Node baseCache)
         {
             return CreateNode(taskData, baseCache, ForceReloadOptions.None);

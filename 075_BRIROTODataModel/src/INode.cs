@@ -446,6 +446,11 @@ namespace BRIROTO.DataModel
         IsModuleDataInvalid = 0x200000,
         /// <summary>Other names callers use.</summary>
         DefaultValues = LoadFactoryDefaults, DoNotResetBeforeLoading = NoResetToDefaults, LoadAllData = AllConfigData,
+        /// <summary>Other names callers use: the module data, the node structure, both.</summary>
+        ConfigData = LoadModuleDataConfiguration, ConfigNodes = LoadNodeConfiguration, DoEverything = AllConfigData,
+        /// <summary>Load only the version stamps; load only the module ids.</summary>
+        VerStamp = 0x400000,
+        ModuleId = 0x800000,
     }
 
     /// <summary>
@@ -476,6 +481,7 @@ namespace BRIROTO.DataModel
         DefaultValues = 0x4,
         ExcludeNvsCRCFromSave = 0x8,
         Normal = None, NotUsed = None,
+        ConfigData = SaveModuleDataInfo,
     }
 
     /// <summary>This enum is to describe how and when we reinitialized a nodet at some stage of its life.</summary>

@@ -9,7 +9,8 @@ namespace BRIROTO.GUI.Compare
     {
         Source,
         Target,
-        Both
+        Both,
+        Connect = Source,
     }
 
 }

@@ -19,6 +19,7 @@ namespace BRIROTO.GUI.Compare
         Communications,
         DeviceLogix,
         CustomGroup,
+        Process = ProcessDisplay,
     }
 
 
@@ -26,7 +27,10 @@ namespace BRIROTO.GUI.Compare
     {
         Online,
         Offline,
-        Dne
+        Dne,
+        Connected = Online,
+        NotConnected = Offline,
+        Unknown = Dne,
     }
 
     /// <summary>
@@ -40,6 +44,10 @@ namespace BRIROTO.GUI.Compare
         Default = 0x01,
         Online = 0x02,
         File = 0x04,
+        ToDefault = Default,
+        ToOnline = Online,
+        ToFile = File,
+        Unknown = None,
     }
 
     public enum CompareMode
@@ -47,6 +55,8 @@ namespace BRIROTO.GUI.Compare
         None,
         AllPorts,
         ThisPort,
+        EntireDevice = AllPorts,
+        ThisPortOnly = ThisPort,
     }
 
     public struct CompareOptions

@@ -213,6 +213,55 @@ namespace BRIROTO.GUI.Compare.DpiScreens
 
         #endregion
 
+        #region Upload
+
+        /// <summary>
+        /// Uploads the source node (the port or, for allPorts, every port) and the target node, if any,
+        /// so the results window compares current data.
+        /// </summary>
+        /// <param name="sourcePort">Port to compare.</param>
+        /// <param name="targetNode">Node to compare to; null when comparing to defaults.</param>
+        /// <param name="topWindow">Parent window of the task dialog.</param>
+        /// <param name="allPorts">Upload every port rather than only the source port.</param>
+        /// <returns>The first failed result, else success.</returns>
+        ResultInfo UploadSourceAndTarget(DpiPort sourcePort, IDpiNode targetNode, IWin32Window topWindow, bool allPorts)
+        {
+            TaskManager taskManager = new TaskManager(topWindow, LongTaskOptions.DPITask, CommonStrings.UploadingTitle);
+            tasks = new List<Task>();
+            tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, sourcePort.Node, allPorts ? (byte?)null : sourcePort.Number, null, null, sourcePort.Node.ToString()));
+            if (!object.ReferenceEquals(targetNode, null))
+                tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, targetNode, allPorts ? (byte?)null : sourcePort.Number, null, null, targetNode.ToString()));
+
+            List<ResponseMessage> responses = new List<ResponseMessage>();
+            foreach (Task task in tasks)
+            {
+                task.StartStop += task_StartStop;
+                ResponseMessage response = task.Run();
+                responses.Add(response);
+                if (!response.ResultInfo.IsSuccess)
+                    break;
+            }
+
+            foreach (ResultInfo result in responses.ConvertAll(extractResultInfo))
+            {
+                if (!result.IsSuccess)
+                    return result;
+            }
+            return responses[responses.Count - 1].ResultInfo;
+        }
+
+        /// <summary>
+        /// Uploads a node: one port, or every port when port is null.
+        /// </summary>
+        ResponseMessage UploadNode(LongTaskData data, IDpiNode node, byte? port)
+        {
+            if (port.HasValue && node.Ports.ContainsKey(port.Value))
+                return node.UploadNode.SynchronousRead(data, DpiUploadOptions.None, MessagePriority.Normal, new byte[] { port.Value });
+            return node.UploadNode.SynchronousRead(data, DpiUploadOptions.None, MessagePriority.Normal);
+        }
+
+        #endregion
+
         #region Get compare records
 
         /// <summary>

@@ -543,5 +543,14 @@ namespace BRIROTO.GUI.Compare.DpiScreens
             // Focus returns to the owning window when the dialog closes.
             this.FocusOnParent();
         }
+
+        /// <summary>
+        /// Gives the focus back to the owning window.
+        /// </summary>
+        private void FocusOnParent()
+        {
+            if (!object.ReferenceEquals(this.Owner, null))
+                this.Owner.Activate();
+        }
     }
 }

@@ -426,7 +426,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DpiIOCompare));
-            this.dpiSourceTargetControl1 = new BRIROTO.GUI.Compare.DpiScreens.HeaderedSourceTargetControl();
+            this.dpiSourceTargetControl1 = new BRIROTO.GUI.Compare.HeaderedSourceTargetControl();
             this.SuspendLayout();
             // 
             // dpiSourceTargetControl1

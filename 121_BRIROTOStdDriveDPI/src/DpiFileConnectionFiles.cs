@@ -36,6 +36,8 @@ namespace BRIROTO.StdDrive.DPI
         /// called multiple times in order to finish downloading all data to the device.
         /// </summary>
         Piecemeal = 1u << 0,
+        /// <summary>Check the device for errors after the data is loaded.</summary>
+        ErrorCheckLoad = 1u << 1,
     }
     /// <summary>
     /// Options to use when performing an upload.
@@ -64,6 +66,8 @@ namespace BRIROTO.StdDrive.DPI
         /// Extends an upload to data outside the configuration set.
         /// </summary>
         IncludeNonConfig = 1u << 2,
+        /// <summary>Check the device for errors after the data is read.</summary>
+        ErrorCheckLoad = 1u << 3,
     }
     /// <summary>
     /// Options to use when performing a upload.
@@ -214,6 +218,9 @@ namespace BRIROTO.StdDrive.DPI
         SupportsProductWizard_030 = StartupObj,
         NotApplicableToConnection = DeviceInBootMode,
         FlashProgrammer = DeviceInBootMode,
+        BootMode = DeviceInBootMode,
+        // A device in boot mode has no DPI objects to compare.
+        NotDpiSupport = DeviceInBootMode,
     }
     /// <summary>
     /// This enum is used to define the extended product support option bits used by the device.
@@ -239,6 +246,7 @@ namespace BRIROTO.StdDrive.DPI
         ObjectKeyInfo =     1024,  // bit 10  
         SafetyObj =         2048,  // bit 11  
         CipSafety =         4096, // bit 12              
+        DoesRevisionMatter = 0x2000, // bit 13
         UnhiddenParameterList = 0x4000,//bit 14 
         PortVerificationObj = 0x8000, // bit 15
         AdcParameters = 0x10000, // bit 16
@@ -280,6 +288,15 @@ namespace BRIROTO.StdDrive.DPI
         Missing = 1u << 29,
         Type = 1u << 30,
         UnknownDpi = 1u << 31,
+        /// <summary>Module ids of the virtual halves differ, so an extra displacement may be needed (compatible).</summary>
+        VirtualModuleIdsDontMatch = 1u << 4,
+        /// <summary>No boot mode program for the node; no entry for the port; blocked by the online connection.</summary>
+        BootModeProgramMissing = 1u << 24,
+        PortNotSupported = 1u << 25,
+        Comm = 1u << 26,
+        /// <summary>Other names callers use.</summary>
+        ProjectPortWithoutDevice = Missing, OnlineBootMode = BootMode, HardwareTypeMismatch = Type, DeviceTypeMismatch = UnknownDpi,
+        HostTypeMismatch = HostType, FamilyTextMismatch = Rating, VersionMismatch = Revision, HostVersionMismatch = HostRevision,
     }
     
 }

@@ -70,6 +70,12 @@ namespace BRIROTO.DataModel
         TargetTitle = TargetHeader,
         Difference = Target,
         Compare = Source, FullCompare = Source, Integrity = Source, SourceModuleData = Source, TargetModuleData = Target,
+        // Parameter tables of a DPI compare: the parameter table itself and the kinds of other parameter tables.
+        Parameter = Source,
+        HostConfigParameter = Unknown + 1,
+        Function,
+        ProgramParameter,
+        ProgramMessageParameter,
     }
 
     /// <summary>

@@ -74,5 +74,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         Read = NotRecallable, AttributeIsReadOnly = NotRecallable,
         // The type code 3 (Int16) of a DSI reference or feedback, which carries no type bits.
         NvParamIsMELVIZA = DataTypeBit1 | DataTypeBit2,
+        // The DPI link editor's name: no link may take its value from this parameter.
+        NotMemorySynchronized = NotALinkSource,
     }
 }

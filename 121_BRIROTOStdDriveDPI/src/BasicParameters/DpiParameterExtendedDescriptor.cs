@@ -52,6 +52,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         NotDatalinkIn = 0x40000000,      // LINK[1:0] is valid if then set
         // Name the DSI model uses for the same bit.
         SimpleNonVolatile = NotDatalinkIn,
+        DisablePlusZeroWithEqualValue = 0x80000000,      // The indirect editor offers no disabled entry.
     }
 
 }

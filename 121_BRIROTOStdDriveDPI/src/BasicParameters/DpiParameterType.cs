@@ -15,7 +15,9 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         Char = 7,
         Single = 8,
         // Names the DSI model uses.
-        Boolean8 = Bool_8, Boolean16 = Bool_16
+        Boolean8 = Bool_8, Boolean16 = Bool_16,
+        // Names the bit editors of the DPI list use for the unsigned types.
+        Uint8 = Byte, Uint16 = Int16, Uint32 = Int32, Word = Int16, DoubleWord = Int32
     }
     
 }

@@ -414,7 +414,9 @@ namespace BRIROTO.StdDrive.DPI.Node
         /// <summary>
         /// The host configuration is skipped when modules are compared.
         /// </summary>
-        IgnoreHostConfig = 1
+        IgnoreHostConfig = 1,
+        /// <summary>The module birthdates are compared as well.</summary>
+        CheckBirthdate = 2
     }
 
     /// <summary>

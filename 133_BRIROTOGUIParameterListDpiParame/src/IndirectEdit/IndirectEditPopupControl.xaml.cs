@@ -1,4 +1,4 @@
-using BRIROTO.GUI.ParameterList.DpiParameterList.FilteringComboBox;
+using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.ParameterList.DpiParameterList.Properties;
 
 using System;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using BRIROTO.BasicObjects;
-using BRIROTO.GUI.ParameterList.DpiParameterList.FilteringComboBox;
+using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.Utilities;
 using BRIROTO.StdDrive.DPI.BasicParameters;
 using BRIROTO.StdDrive.DPI.Parameters;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
-using BRIROTO.GUI.ParameterList.DpiParameterList.FilteringComboBox;
+using BRIROTO.GUI.Utilities;
 using BRIROTO.StdDrive.DPI.BasicParameters;
 using BRIROTO.StdDrive.DPI.Parameters;
 using ElnoVan;
