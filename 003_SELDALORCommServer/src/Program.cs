@@ -208,7 +208,6 @@ namespace SELDALOR.CommServer
                 if (processHandle != null)
                 {
                     processHandle.Set();
-                    processHandle.Close();
                     return true;
                 }
             }

@@ -12,6 +12,7 @@ namespace BRIROTO.StdDrive.DSI
     None = 0x0000,
     Ready = 0x0001,
     Active = 0x0002,
+    Running = Active, // the name 084 reads
     CommandForward = 0x0004,
     RotatingForward = 0x0008,
     Accelerating = 0x0010,

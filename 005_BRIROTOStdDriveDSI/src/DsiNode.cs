@@ -958,7 +958,7 @@ namespace BRIROTO.StdDrive.DSI {
             if (!strCanWork.IsSuccess) {
                 return new ResponseMessage(null, strCanWork, DateTime.UtcNow);
             }
-            else if (strCanWork.CanWork == CanWork.OnlineOnly) {
+            else if (strCanWork.CanWork == CanWork.Offline) {
                 return new ResponseMessage(null, new ResultInfo(CommonStrings.OfflineUploadError()), DateTime.UtcNow);
             }
 

@@ -6,6 +6,9 @@ namespace BRIROTO.StdDrive.DSI
     public static class DpiClass
     {
         public const byte IdentityObject = 0x01;
+        // Password and DsiApplicationProgram: the next free class numbers, assigned here.
+        public const byte Password = 0x02;
+        public const byte DsiApplicationProgram = 0x03;
     }
 
     /// <summary>
@@ -24,6 +27,32 @@ namespace BRIROTO.StdDrive.DSI
         public const byte ProductExtendedSupportOptions = 0x1D;
         public const byte NvParameterCRC = 0x23;
         public const byte ADCConfigurationSignature = 0x26;
+        // ProductStatus is the status text attribute under its other name; the others take the next
+        // free attribute numbers, assigned here (the DsiAppProg* ones are read from the DsiApplicationProgram
+        // class, ProductPassword and ProductResetVendorSpecific from the Password class).
+        public const byte ProductStatus = ProductStatusText;
+        public const byte DsiAppProgChecksum = 0x03;
+        public const byte DsiAppProgRevision = 0x04;
+        public const byte DsiAppProgName = 0x05;
+        public const byte DsiAppProgNameText = 0x07;
+        public const byte ProductPassword = 0x09;
+        public const byte ProductResetVendorSpecific = 0x0A;
+    }
+
+    /// <summary>
+    /// Attributes read with the electronic data sheet service; MotorData takes the first value, assigned here.
+    /// </summary>
+    public static class DpiAttribute
+    {
+        public const byte MotorData = 0x01;
+    }
+
+    /// <summary>
+    /// The reset written to the Password class; VendorSpecificResetToDefault takes the first value, assigned here.
+    /// </summary>
+    public enum DpiResetType : byte
+    {
+        VendorSpecificResetToDefault = 0x01,
     }
 
     /// <summary>
@@ -50,5 +79,8 @@ namespace BRIROTO.StdDrive.DSI
     {
         public const int COMM_PORT_NONE = 0;
         public const int COMM_PORT_EXTERNAL_4 = 1;
+        // COMM_PORT_ONBOARD and COMM_PORT_EXTERNAL_A: the next free port numbers, assigned here.
+        public const int COMM_PORT_ONBOARD = 2;
+        public const int COMM_PORT_EXTERNAL_A = 3;
     }
 }

@@ -4,7 +4,9 @@ namespace BRIROTO.StdDrive.DSI
 {
   /// <summary>
   /// Bits 0x0010, 0x0020 and 0x4000 are not named; ExtendedSupportBits means the extended word can
-  /// be read.
+  /// be read. The names from NoSupportOptions on were assigned here: HasDiagnosticsTable is Diagnostics,
+  /// HwPasswordProtect, HwStatusLed and SwSwingDoor take the unnamed bits, and the others (no bit of the 16-bit word is left) are
+  /// NoSupportOptions, never set; their DpiProductSupportOptions twins take the same values.
   /// </summary>
   [Flags]
   public enum DsiSupportBits : ushort
@@ -21,11 +23,23 @@ namespace BRIROTO.StdDrive.DSI
     Checksum = 0x0800,
     HimLogicStatus = 0x1000,
     reserved = 0x2000,
-    ExtendedSupportBits = 0x8000
+    ExtendedSupportBits = 0x8000,
+    NoSupportOptions = 0,
+    HasDiagnosticsTable = Diagnostics,
+    HwPasswordProtect = 0x0010,
+    HwStatusLed = 0x0020,
+    SwSwingDoor = 0x4000,
+    SetSettableUnitMK3 = NoSupportOptions, SimulatedInput = NoSupportOptions, HwPasswordEnableable = NoSupportOptions,
+    SetSettableCSU = NoSupportOptions, UseFileSupport = NoSupportOptions, NonSwappedFile = NoSupportOptions,
+    SwappedFile = NoSupportOptions, ConnectionAvailable = NoSupportOptions, ConnectionPerson = NoSupportOptions,
+    RADIANT_DSI_SSB_ENABLE_MOBILE_SUPPORT = NoSupportOptions, DsiNoFaultCommands = NoSupportOptions,
+    CstmGpsAdj = NoSupportOptions, CustomParameter = NoSupportOptions, NotSupported = NoSupportOptions,
+    PinDisableSupported = BootMode, // the caller gives 256
   }
 
   /// <summary>
-  /// Read only when ExtendedSupportBits is set in DsiSupportBits.
+  /// Read only when ExtendedSupportBits is set in DsiSupportBits. AlarmFlag and the names after it take the
+  /// next free bits, assigned here; their DpiProductExtendedSupportOptions twins take the same values.
   /// </summary>
   [Flags]
   public enum DsiExtendedSupportBits : ushort
@@ -35,6 +49,11 @@ namespace BRIROTO.StdDrive.DSI
     IsHsDsiDevice = 0x0004,
     AdcSupportedNetworkInterface = 0x0008,
     AdcConfigSignature = 0x0010,
-    ConfigurationCRC = 0x0020
+    ConfigurationCRC = 0x0020,
+    AlarmFlag = 0x0040,
+    NormallyCloseDevice = 0x0080,
+    LockInputPairsWithEntrySet = 0x0100,
+    DoorTimerVariable = 0x0200,
+    NVAccessRestriction = 0x0400,
   }
 }

@@ -45,6 +45,7 @@ namespace BRIROTO.StdDrive.DSI
     ClearFaults = 1,
     ClearFaultQueue = 2,
     ResetDevice = 3,
+    ResetDsio5Asic = ResetDevice, // the DSI device reset that 066 sends
     Undefined = None
   }
 }

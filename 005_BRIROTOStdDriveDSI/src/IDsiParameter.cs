@@ -6,7 +6,8 @@ using BRIROTO.BasicObjects;
 namespace BRIROTO.StdDrive.DSI
 {
   /// <summary>
-  /// Kinds of parameter value; numbering starts at 1, so 0 is not a valid type.
+  /// Kinds of parameter value; numbering starts at 1, so 0 is not a valid type. The names from
+  /// ScaledListBuild on take the next free values, assigned here.
   /// </summary>
   public enum DsiParameterType : uint
   {
@@ -14,7 +15,13 @@ namespace BRIROTO.StdDrive.DSI
     SignedShort = 2,
     ValueEnum = 3,
     BitEnum = 4, 
-    Boolean = 5
+    Boolean = 5,
+    ScaledListBuild = 6,
+    ScaledListRun = 7,
+    UserScaledListBuild = 8,
+    Scaled32Build = 9,
+    UserScaled32Build = 10,
+    Signed = SignedShort, Float = 11, Integer = 12 // names 084 reads; Float and Integer take the next free values
   }
 
   /// <summary>

@@ -49,13 +49,18 @@ namespace BRIROTO.StdDrive
         Full = Real,
         Primary = Real,
         SiCompatible = Virtual,
-        Both = Dual
+        Both = Dual,
+        Any = Dual
     }
 
     [Flags]
     public enum StdDrvConnectionOptions : uint
     {
-        Piecemeal = 0x00000001
+        Piecemeal = 0x00000001,
+        // None is no option; any and SupportsHostSideComm take the next free bits, assigned here.
+        None = 0,
+        any = 0x00000002,
+        SupportsHostSideComm = 0x00000004
     }
 
     public enum RaStdDrvProcessorTypes : byte
@@ -69,7 +74,10 @@ namespace BRIROTO.StdDrive
         RelianceElectricDsi = 151,
         FenlevioSamsungDsi = 153,
         FenlevioSamsungAutomationDpi = 157,
-        SprecherShuhDpi = 158
+        SprecherShuhDpi = 158,
+        // The UnknownNNN names are the types of that number; the model names take the next free values, assigned here.
+        Unknown108 = Gx2_1203, Unknown127 = SCANportPeripheral, Unknown135 = RS1_160, Unknown153 = FenlevioSamsungDsi,
+        C24 = 159, L30E = 160, AT3 = 161, AT10 = 162, T60HP = 163, L20HP = 164
     }
 
     public enum StdDrvControlBarButtonType : byte
@@ -132,7 +140,9 @@ namespace BRIROTO.StdDrive
         LanguageCode_NotSelected = NextAvailable_Invalid,
         DefaultValue = NextAvailable_Invalid,
         None = NextAvailable_Invalid,
-        NoLanguage = NextAvailable_Invalid
+        NoLanguage = NextAvailable_Invalid,
+        UNKNOWN = NextAvailable_Invalid,
+        Invalid = NextAvailable_Invalid
     }
 
     #endregion

@@ -14,5 +14,9 @@ namespace BRIROTO.GUI.Utilities
 		// Other names callers use: Selected is the checked (preselected) state; TagValid marks a task whose Tag is set.
 		Selected = Checked,
 		TagValid = 0x8,
+		// The next free bits, assigned here: the first page always prints; the task prints in landscape; a wide table is tiled over several pages.
+		AlwaysFirstPage = 0x10,
+		Landscape = 0x20, LandScape = Landscape,
+		TileParameterToMultiplePages = 0x40,
 	}
 }

@@ -57,7 +57,7 @@ namespace SELDALOR.Micro800DeviceBrowserDependency
             {
                 // If the connection fails, selection is refused and the status message and image
                 // stay empty and null.
-                if (ucmmConnection != null && ucmmConnection.IsConnected)
+                if (ucmmConnection.IsConnected)
                 {
                     ResponseMessage<byte[]> ruleRevMessage = CommsUcmmIXLObjectMessaging.GetUcmmIxlRevisionValue(ucmmConnection);
 

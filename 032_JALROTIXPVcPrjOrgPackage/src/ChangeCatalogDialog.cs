@@ -50,7 +50,7 @@ namespace JALROTIX.PVcPrjOrgPackage
         /// Set with m_NewCatalog and m_NewAppName only when the dialog closes with OK. Callers
         /// should read them after that.
         /// </summary>
-        public SystemInfo.PlatformOrientation m_NewOrientation = SystemInfo.PlatformOrientation.Landscape;
+        public JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformOrientation m_NewOrientation = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformOrientation.Landscape;
 
         private void InitData()
         {

@@ -461,7 +461,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             {
                 lblTargetVersion.Text = PVcSystemInfoService.GetPlatformVersion(targetPlatform.Series);
                 
-                SystemInfo.Platform currentPlatform = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.currentPlatform;
+                JALROTIX.CommonLibrary.Runtime.SystemInfo.Platform currentPlatform = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.currentPlatform;
 
                 if (currentPlatform.Series == 0)
                 {
@@ -514,11 +514,11 @@ namespace JALROTIX.PVcPrjOrgPackage
             m_NewCatalog = cmbTargetPlatform.SelectedItem.ToString();
             if (cmbTargetOrientation.SelectedItem.ToString() == PVcPrjOrgPkgStrRes.Landscape)
             {
-                m_NewOrientation = SystemInfo.PlatformOrientation.Landscape;
+                m_NewOrientation = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformOrientation.Landscape;
             }
             else
             {
-                m_NewOrientation = SystemInfo.PlatformOrientation.Portrait;
+                m_NewOrientation = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformOrientation.Portrait;
             }
 
             if (CheckValidAppName())
@@ -539,7 +539,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             bool isValidAppName = true;
             string appName = String.Empty;
             appName = this.labelTargetAppName.Text.Trim();
-            isValidAppName = ApplicationManager.PVcApplication.IsValidAppName(appName);
+            isValidAppName = JALROTIX.CommonLibrary.Runtime.ApplicationManager.PVcApplication.IsValidAppName(appName);
 
             if (isValidAppName && appName.Length > 50)
             {

@@ -306,7 +306,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             // One "New" command per platform, with IDs 512, 513, ... in list order. The menu
             // resource must declare a button for each ID in this range, or the extra commands
             // never show.
-            for (int idx = 0; idx < SystemInfo.PlatformList.Items.Count; ++idx)
+            for (int idx = 0; idx < JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.Items.Count; ++idx)
             {
                 // New
                 var menuNewProjectCommandID = new CommandID(
@@ -363,13 +363,13 @@ namespace JALROTIX.PVcPrjOrgPackage
                 // it does nothing unless the list holds more than 3840 platforms.
                 int id = menuCommand.CommandID.ID - m_BasePVcNewCatalogCmdID;
                 if (id >= 0
-                    && id < SystemInfo.PlatformList.Items.Count)
+                    && id < JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.Items.Count)
                 {
                     var pPrjOrgService = GetGlobalService(typeof(SPVcPrjOrgService)) as IPVcPrjOrgService;
                     if (null != pPrjOrgService)
                     {
                         pPrjOrgService.CreateNewApplication(
-                            SystemInfo.PlatformList.Items[id].PlatformName.PlatformDisplayName);
+                            JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.Items[id].PlatformName.PlatformDisplayName);
                     }
                 }
             }
@@ -647,9 +647,9 @@ namespace JALROTIX.PVcPrjOrgPackage
                     // PlatformList changes which platform each button both shows and creates.
                     int id = menuCommand.CommandID.ID - m_BasePVcNewCatalogCmdID;
                     if (id >= 0
-                        && id < SystemInfo.PlatformList.Items.Count)
+                        && id < JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.Items.Count)
                     {
-                        menuCommand.Text = SystemInfo.PlatformList.Items[id].PlatformName.PlatformDisplayName;
+                        menuCommand.Text = JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformList.Items[id].PlatformName.PlatformDisplayName;
                     }
                 }
             }

@@ -500,7 +500,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                         }
 
                          // Clean up runtime application (*.chr)
-                        global::PVcBridgePackage.Interfaces.IPVcAlarmManager svcAlarm = Package.GetGlobalService(typeof(SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcAlarmManager;
+                        JALROTIX.PVcBridgePackage.Interfaces.IPVcAlarmManager svcAlarm = Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcAlarmManager;
                         if (null != svcAlarm)
                         {
                             List<AlarmConfigSpec> alarmSpecs;
@@ -670,10 +670,10 @@ namespace JALROTIX.PVcPrjOrgPackage
                                 // Rejects an application whose major.minor version is newer than
                                 // what this installation supports. This returns directly, skipping
                                 // the cursor reset and the cleanup at EXIT.
-                                if (CompareVersions(m_Application.Version, svcSystemInfo.GetPlatformVersion((uint)AppVersionEnum.DETECT_PVCDSPREVERSION)))
+                                if (CompareVersions(m_Application.Version, svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION)))
                                 {
                                     string msg = String.Format(PVcPrjOrgPkgStrRes.IncompatibleAppVersion, 
-                                        m_Application.Name, svcSystemInfo.GetPlatformVersion((uint)AppVersionEnum.DETECT_PVCDSPREVERSION));
+                                        m_Application.Name, svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION));
                                     MessageBox.Show(msg, PVcPrjOrgPkgStrRes.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     return false;
                                 }
@@ -752,7 +752,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                                                 m_GlobalDataSvc.InitializeGlobalDataService();
                                                 
                                                 bool bValidity = false;
-                                                bResult = svcAppManager.IsApplicationValid(ref bValidity);
+                                                bResult = svcAppManager.IsApplicationValid(out bValidity);
                                                 if (bResult == true)
                                                 {
                                                     // The stored validity is taken from the bridge at
@@ -1756,7 +1756,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                 return false;
             }
             
-            if (svcAppManager.IsApplicationValid(ref bValid) == false)
+            if (svcAppManager.IsApplicationValid(out bValid) == false)
             {
                 return false;
             }
@@ -1785,8 +1785,8 @@ namespace JALROTIX.PVcPrjOrgPackage
                 IPVcSystemInfo svcSystemInfo = Package.GetGlobalService(typeof(SPVcBridgeServices)) as IPVcSystemInfo;
                 if (svcSystemInfo != null)
                 {
-                    maxSupportedVersion = svcSystemInfo.GetPlatformVersion((uint)AppVersionEnum.DETECT_PVCDSPREVERSION);
-                    if (CompareVersions(svcSystemInfo.GetPlatformVersion((uint)AppVersionEnum.DETECT_PVCDSPREVERSION), applicationInfo.Version))
+                    maxSupportedVersion = svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION);
+                    if (CompareVersions(svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION), applicationInfo.Version))
                     {
                         // We support this version of the application
                         bIsAppSupported = true;
@@ -1933,7 +1933,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             ITagEditorService svcTagEditorPane = Package.GetGlobalService(typeof(STagEditorService)) as ITagEditorService;
             if (svcTagEditorPane != null)
             {
-                svcTagEditorPane.GetTagReportData(ref externalTags, ref memoryTags, ref globalTags);
+                svcTagEditorPane.GetTagReportData(out externalTags, out memoryTags, out globalTags);
             }
         }
 
@@ -1944,7 +1944,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             IScreenEditorService svcScreenEditorPane = Package.GetGlobalService(typeof(SScreenEditorService)) as IScreenEditorService;
             if (svcScreenEditorPane != null)
             {
-                svcScreenEditorPane.GetScreenReportData(ref screenData);
+                svcScreenEditorPane.GetScreenReportData(out screenData);
             }
 
         }
@@ -1956,7 +1956,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             ISettingsService svcSettingsPane = Package.GetGlobalService(typeof(SSettingsService)) as ISettingsService;
             if (svcSettingsPane != null)
             {
-                svcSettingsPane.GetCommsReportData(ref commsReportData, ref pvcReportSettings, ref contReportSettings);
+                svcSettingsPane.GetCommsReportData(out commsReportData, ref pvcReportSettings, ref contReportSettings);
             }
         }
 
@@ -1969,7 +1969,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             ISettingsService svcSettingsPane = Package.GetGlobalService(typeof(SSettingsService)) as ISettingsService;
             if (svcSettingsPane != null)
             {
-                svcSettingsPane.GetLanguageReportData(ref appLang, ref startupLang, ref langReportdata);
+                svcSettingsPane.GetLanguageReportData(out appLang, out startupLang, out langReportdata);
             }
         }
 
@@ -1980,7 +1980,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             ISettingsService svcSettingsPane = Package.GetGlobalService(typeof(SSettingsService)) as ISettingsService;
             if (svcSettingsPane != null)
             {
-                svcSettingsPane.GetSettingsReportData(ref settingData);
+                svcSettingsPane.GetSettingsReportData(out settingData);
             }
         }
 
@@ -1992,7 +1992,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             ISettingsService svcSettingsPane = Package.GetGlobalService(typeof(SSettingsService)) as ISettingsService;
             if (svcSettingsPane != null)
             {
-                svcSettingsPane.GetSecurityReportData(ref securityData, ref rightsTable, ref reportSettings);
+                svcSettingsPane.GetSecurityReportData(out securityData, out rightsTable, ref reportSettings);
             }
         }
 
@@ -2004,7 +2004,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             IAlarmService svcAlarmPane = Package.GetGlobalService(typeof(SAlarmService)) as IAlarmService;
             if (svcAlarmPane != null)
             {
-                svcAlarmPane.GetAlarmReportData(ref globalData, ref alarms);
+                svcAlarmPane.GetAlarmReportData(out globalData, out alarms);
             }
         }
 
@@ -2016,7 +2016,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             IRecipeService svcRecipePane = Package.GetGlobalService(typeof(SRecipeService)) as IRecipeService;
             if (svcRecipePane != null)
             {
-                svcRecipePane.GetRecipeReportData(ref ingredients, ref datasets, ref reportSettings);
+                svcRecipePane.GetRecipeReportData(out ingredients, out datasets, ref reportSettings);
             }
         }
 
@@ -2458,7 +2458,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             {
                 bValid = false;
                 bApplyAppType = false;
-                bResult = svcAppManager.IsApplicationValid(ref bValid);
+                bResult = svcAppManager.IsApplicationValid(out bValid);
                 if (bResult)
                 {
                     // The validity event fires only when the value actually changes, so repeat

@@ -1184,7 +1184,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             //For each window frame, check if is the platform editor
             IVsWindowFrame[] frames = new IVsWindowFrame[1];
             uint nFetched;
-            while (enumeration.Next(1, frames, out nFetched) == VSConstants.S_OK && nFetched == 1)
+            while (enumeration.Next(1, frames, out nFetched) == Microsoft.VisualStudio.VSConstants.S_OK && nFetched == 1)
             {
                 IVsWindowFrame frame = frames[0];
                 object value;

@@ -34,7 +34,7 @@ namespace JALROTIX.PVcScreenEditorPackage
     /// implementation of the IVsWindowPane interface.
     /// </summary>
     [ComVisible(true)]
-    public sealed class EditorPane :
+    public sealed partial class EditorPane :
     	WindowPane,
         IVsPersistDocData,
         IPersistFileFormat,
@@ -848,7 +848,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                     UInt32 itemId = 0;
                     // hierarchy and itemId stay null and 0 if the service does not fill them, and
                     // TrackNodeSelection then does nothing.
-                    prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.UserDefinedControls, ref hierarchy, ref itemId);
+                    prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.UserDefinedControls, out hierarchy, out itemId);
                     toolWindow.TrackNodeSelection(hierarchy, itemId);
                 }
             }
@@ -942,7 +942,7 @@ namespace JALROTIX.PVcScreenEditorPackage
         {
             // The editor handles only the standard 97 command set. Any other group returns
             // OLECMDERR_E_UNKNOWNGROUP so the shell tries the next command target.
-            int hr = VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            int hr = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 
             // standard command set
             if( pguidCmdGroup == VSConstants.GUID_VSStandardCommandSet97 )
@@ -991,13 +991,13 @@ namespace JALROTIX.PVcScreenEditorPackage
                     default:
                         // Returns early for unknown IDs in the standard set, so the shell keeps
                         // routing them.
-                        return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                        return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
                 }
 
             }
             else
             {
-                hr = VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+                hr = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
             }
 
             return hr;
@@ -1005,7 +1005,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
         int IOleCommandTarget.QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
         {
-            int hr = VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            int hr = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 
             if (prgCmds == null)
             {
@@ -1099,13 +1099,13 @@ namespace JALROTIX.PVcScreenEditorPackage
                         break;
 
                    default:
-                        hr = VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                        hr = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
                         break;
                 }
             }
             else
             {
-                hr = VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+                hr = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
             }
 
             return hr;
@@ -1192,6 +1192,9 @@ namespace JALROTIX.PVcScreenEditorPackage
         /// <param name="fShow">[in] fShow is one of the enumerated __FRAMESHOW values.</param>
         public int OnShow(int fShow)
         {
+            // The shown or activated screen is the one the screen editor service commands.
+            if (fShow == (int)__FRAMESHOW.FRAMESHOW_WinShown || fShow == (int)__FRAMESHOW.FRAMESHOW_TabActivated)
+                m_Package.SetScreenEditorServiceProvider(this);
             try
             {
                 // The toolbar is looked up once and kept. The catch below clears it so the next

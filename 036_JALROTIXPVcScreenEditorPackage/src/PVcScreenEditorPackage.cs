@@ -9,7 +9,7 @@ using System.Diagnostics;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Globalization;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;

@@ -479,11 +479,11 @@ namespace JALROTIX.PVcScreenEditorPackage
                 {
                     // Without a point list the device is created with a zero size, so the runtime
                     // chooses its size.
-                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, 0, 0, nCurrentScreenId, ref deviceId);
+                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, 0, 0, nCurrentScreenId, out deviceId);
                 }
                 else
                 {
-                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, nWidth, nHeight, listPoint, nCurrentScreenId, ref deviceId);
+                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, nWidth, nHeight, listPoint, nCurrentScreenId, out deviceId);
                 }
 
                 if (!bRes)
@@ -530,7 +530,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
 
             string name = null;
-            if (panelDevicesService != null && panelDevicesService.GetPanelDeviceName(nCurrentScreenId, deviceId, ref name))
+            if (panelDevicesService != null && panelDevicesService.GetPanelDeviceName(nCurrentScreenId, deviceId, out name))
                 this.Name = name;
             return true;
         }
@@ -736,7 +736,7 @@ namespace JALROTIX.PVcScreenEditorPackage
         Brush m_BackColorBrush = new SolidBrush(Color.LightYellow);
         Brush m_TextBrush = new SolidBrush(Color.Black);
         Pen m_BorderPen = new Pen(Color.Black);
-        TextBox m_TextBox = new TextBox();
+        System.Windows.Forms.TextBox m_TextBox = new System.Windows.Forms.TextBox();
         #endregion
 
 

@@ -234,7 +234,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 {
                     //Create panel devices and add them here. Create an instance of PanelDevice for each device in the list.
                     panelDevicesList = new List<Device>();
-                    bSuccess = panelDeviceMgr.GetPanelDevices(m_ScreenMetaObject.Id, ref panelDevicesList);
+                    bSuccess = panelDeviceMgr.GetPanelDevices(m_ScreenMetaObject.Id, out panelDevicesList);
 
                     this.SuspendLayout();
                     foreach (Device newDev in panelDevicesList)
@@ -425,7 +425,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             try
             {
                 base.Refresh();
-                this.BackColor = PVCDS.PVcCommonLibrary.Designtime.ColorPalette.TranslateColor(m_ScreenMetaObject.BackColor);
+                this.BackColor = JALROTIX.PVcCommonLibrary.Designtime.ColorPalette.TranslateColor(m_ScreenMetaObject.BackColor);
                 // The control size follows the zoom, with +2 for the border. At zoom 1.5 a
                 // 320-wide screen becomes 482.
                 this.Width = (int)(m_ScreenMetaObject.AbsWidth * m_screenEditor.ZoomFactor) + 2;
@@ -1165,7 +1165,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                     foreach (Device device in retDevices)
                     {
                         String udoName = String.Empty;
-                        panelDeviceMgr.GetUDOName(device.Id, ref udoName);
+                        panelDeviceMgr.GetUDOName(device.Id, out udoName);
                         // Names are compared without regard to case. Declining the overwrite
                         // cancels the whole add.
                         if (udoName.Equals(udoDialog.UDOName, StringComparison.OrdinalIgnoreCase))
@@ -1184,7 +1184,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
                     if (proceedAhead)
                     {
-                        panelDeviceMgr.AddUDOToLibrary(m_ScreenMetaObject.Id, ids, udoDialog.UDOName, ref udoLibraryId);
+                        panelDeviceMgr.AddUDOToLibrary(m_ScreenMetaObject.Id, ids, udoDialog.UDOName, out udoLibraryId);
                         screenEditorService.ShowUDOLib(true);
                     }
                     udoDialog.Dispose();
@@ -2766,6 +2766,18 @@ namespace JALROTIX.PVcScreenEditorPackage
         public System.Drawing.Size GetScreenSize()
         {
             return new System.Drawing.Size { Width = m_ScreenMetaObject.AbsWidth, Height = m_ScreenMetaObject.AbsHeight };
+        }
+
+        bool PanelDeviceLibrary.IDeviceDataService.SetRuntimePropertyValue<T>(int deviceId, System.Type metaObjectType, string propName, ref T propValue)
+        {
+            bool res = false;
+            PVcBridgePackage.Interfaces.PanelDevices.IPVcPanelDevices panelDeviceMgr = Package.GetGlobalService(typeof(PVcBridgePackage.Interfaces.SPVcBridgeServices))
+                as PVcBridgePackage.Interfaces.PanelDevices.IPVcPanelDevices;
+            if (panelDeviceMgr != null)
+            {
+                res = panelDeviceMgr.SetPanelDeviceProperty(m_ScreenMetaObject.Id, deviceId, metaObjectType, propName, propValue);
+            }
+            return res;
         }
 
         bool PanelDeviceLibrary.IDeviceDataService.DeleteRuntimePanelDeviceT(int deviceId, List<int> listIds, string T)

@@ -27,6 +27,7 @@ namespace JALROTIX.PVcScreenEditorPackage
     using JALROTIX.CommonLibrary.Designtime.Events;
     using JALROTIX.CommonLibrary.Runtime;
     using JALROTIX.PanelDeviceLibrary.MetaObjects;
+    using JALROTIX.PVcBridgePackage.Interfaces;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
     using JALROTIX.PVcBridgePackage.Interfaces.RuntimeTags;
     using JALROTIX.PVcBridgePackage.Interfaces.PVcProjectManager;
@@ -313,7 +314,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             }
 
             bool result = false;
-            result = screenManager.GetStartupScreen(ref NewScreenNumber);
+            result = screenManager.GetStartupScreen(out NewScreenNumber);
             if (result == false)
             {
                 return false;
@@ -1061,7 +1062,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
                 // Get all the screens.
                 List<Device> listScreens = null;
-                bRet = screenManager.GetScreens(ref listScreens);
+                bRet = screenManager.GetScreens(out listScreens);
                 if (!bRet)
                 {
                     return false;
@@ -1073,7 +1074,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 {
                     szScreenName = string.Empty;
                     int ScreenNum = 0;
-                    screenManager.GetScreen(device.Id, ref szScreenName, ref ScreenNum);
+                    screenManager.GetScreen(device.Id, out szScreenName, out ScreenNum);
 
                     // Set the screenId according to screen Number.
                     if (showScreenNum == ScreenNum)
@@ -1286,7 +1287,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                     string szOldScreenName = string.Empty;
                     // The return value is not checked. If the number is unknown, iScreenNum stays
                     // 0 and the old name stays empty.
-                    screenManager.GetScreenByNumber(screenNum, ref iScreenNum, ref szOldScreenName);
+                    screenManager.GetScreenByNumber(screenNum, out iScreenNum, out szOldScreenName);
 
                     // check the length of the input, truncate it if it's too long
                     if (screenName.Length > MAX_SCREEN_NAME_LENGTH)
@@ -1372,7 +1373,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
                 // since screenDevice are both controls (Winforms) and metaobjects, we need to
                 // update the MetaObject backcolor with the equivalent to the default one
-                bannerFrameDevice.m_ScreenMetaObject.BackColor = ColorPalette.TranslateColor(System.Drawing.Color.DarkBlue);
+                bannerFrameDevice.m_ScreenMetaObject.BackColor = JALROTIX.PVcCommonLibrary.Designtime.ColorPalette.TranslateColor(System.Drawing.Color.DarkBlue);
 
                 // Add the screen deivce to the parent.
                 this.Controls.Add(bannerFrameDevice);
@@ -1454,7 +1455,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 int currScreenNum = 0;
                 // The screen number is resolved to the manager's id and name, which DeleteScreen
                 // needs alongside the number.
-                bRet = screenManager.GetScreenByNumber(deleteScreenNum, ref currScreenNum, ref szName);
+                bRet = screenManager.GetScreenByNumber(deleteScreenNum, out currScreenNum, out szName);
                 if (!bRet)
                 {
                     return false;

@@ -95,7 +95,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 				deviceName = string.Empty;
 				// The name is reset on every pass so that a failed lookup leaves this item with an
 				// empty name rather than the previous device's name.
-				pScreenManager.GetUDOName( device.Id, ref deviceName );
+				pScreenManager.GetUDOName( device.Id, out deviceName );
 				// Image index 0 is the UDO image added in the constructor, so that image must stay
 				// first in the list.
 				ListViewItem item = new ListViewItem( deviceName, 0 );

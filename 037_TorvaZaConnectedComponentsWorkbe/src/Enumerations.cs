@@ -18,7 +18,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Controller is in Program Mode
         /// </summary>
-        Program
+        Program,
+        // The connected controller's names for the same modes.
+        INVALID = Unknown,
+        RUN = Run,
+        PROG = Program
     }
 
     /// <summary>
@@ -49,7 +53,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Controller action hint has changed
         /// </summary>
-        UserActionChanged = 0x0004
+        UserActionChanged = 0x0004,
+        // The connected controller's names; OperationInProgress has no value given: the next free one.
+        INVALID = NoChange,
+        MECHSWITCH_INTERNALCM_CHANGED = ModeChanged,
+        PWDPROTECT_CHANGED = ProtectionChanged,
+        ALL_CHANGED = ModeAndProtectionChanged,
+        ActionCompleted = UserActionChanged,
+        OperationInProgress = 0x0005
     }
 
     /// <summary>
@@ -85,7 +96,23 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// User is performing a combined on-line edit and debug operation
         /// </summary>
-        OnlineChange = 5
+        OnlineChange = 5,
+        // The connected controller's names; BuildTarget, Logic, CANCEL, UPDATE and UPDATE_HEADLESS
+        // have no value given: the next free ones.
+        None = Idle,
+        IDLE = Idle,
+        DOWNLOAD = Download,
+        UPLOAD = Upload,
+        BUILD = Build,
+        Building = Build,
+        DEBUG = Debug,
+        ONLINE_CHANGE = OnlineChange,
+        ChangingOnline = OnlineChange,
+        BuildTarget = 6,
+        Logic = 7,
+        CANCEL = 8,
+        UPDATE = 9,
+        UPDATE_HEADLESS = 10
     }
 
     /// <summary>
@@ -106,7 +133,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Controller is in Run mode
         /// </summary>
-        Run
+        Run,
+        None = NoChange,
+        GoToProgram = Program,
+        GoToRun = Run
     }
 
     /// <summary>
@@ -127,7 +157,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Controller is in download
         /// </summary>
-        Download
+        Download,
+        // The connected controller's names; INVALID has no value given: the next free one.
+        NORMAL = OK,
+        FAULTED = Faulted,
+        IN_DOWNLOAD = Download,
+        INVALID = 3
     }
 
     /// <summary>
@@ -148,7 +183,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Controller is in Remote mode
         /// </summary>
-        Remote
+        Remote,
+        PROGRAM = Program,
+        RUN = Run,
+        REMOTE = Remote
     }
 
     /// <summary>
@@ -164,7 +202,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         /// <summary>
         /// Simulation project being built / compiled
         /// </summary>
-        Simulation
+        Simulation,
+        // The connected controller's names: the physical controller and the simulator.
+        Target = Online,
+        Micro8xxController = Online,
+        SimulationController = Simulation
     }
 
     /// <summary>

@@ -234,7 +234,7 @@ namespace SELDALOR.CatalogPackage
             }
 
             // Registers the tool window to receive debugger events via IVsDebuggerEvents.
-            IVsDebugger debugger = Package.GetGlobalService(typeof(IVsDebugger)) as IVsDebugger;
+            IVsDebugger debugger = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(IVsDebugger)) as IVsDebugger;
 
             // Without the debugger service, OnModeChange is never called and the controls stay in
             // their initial enabled state.

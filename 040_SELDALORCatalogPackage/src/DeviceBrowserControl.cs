@@ -383,9 +383,16 @@ namespace SELDALOR.CatalogPackage
             // The no-tooltips style is set and then the original style is restored on every
             // resize. This toggles the tree's tooltip behavior, leaving the style value itself
             // unchanged.
-            oStyle = DeviceBrowserControl.GetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE);
-            DeviceBrowserControl.SetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE, oStyle | DeviceBrowserControl.TVS_NOTOOLTIPS);
-            DeviceBrowserControl.SetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE, oStyle);
+            try
+            {
+                oStyle = DeviceBrowserControl.GetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE);
+                DeviceBrowserControl.SetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE, oStyle | DeviceBrowserControl.TVS_NOTOOLTIPS);
+                DeviceBrowserControl.SetWindowLong(this.TreeView_Catalog.Handle, DeviceBrowserControl.GWL_STYLE, oStyle);
+            }
+            catch (EntryPointNotFoundException)
+            {
+                // Mono's user32 has no SetWindowLong: the tree keeps its style.
+            }
         }
 
         #endregion

@@ -60,7 +60,15 @@ namespace BRIROTO.GUI.IBaseUserControl
         NoModuleDelete = 0x00800000,
         NoAutomaticNodeChange = 0x01000000,
         ControlBar = HostSupportsControlBar,
-        EXMODE0 = HideUniversalActionBar
+        EXMODE0 = HideUniversalActionBar,
+        // Other names callers use: the host disables revision and rating changes of the primary port.
+        DisableRevisionRating = DisableRevisionSelection,
+        NoPrimaryConfigRevChange = DisableRevisionSelection,
+        HostInReadOnlyMode = ForceReadOnly,
+        // The next free bits, assigned here.
+        ForceOnChangingCommDialogClosing = 0x02000000,
+        CommRead = 0x04000000,
+        NodeSelectable = 0x08000000
     };
 
     public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);

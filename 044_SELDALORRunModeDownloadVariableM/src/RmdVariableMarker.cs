@@ -11,7 +11,7 @@ namespace SELDALOR.RunModeDownload.VariableMarker
     /// <summary>
     /// This class wraps several Marking services provided by the DM. Mark a variable with a Rmd attribute.
     /// </summary>
-    public class RmdVariableMarker
+    public class RmdVariableMarker : IVariableMarker
     {
 //--------------------------------------------------------------------------------------------------
 //    FIELDS

@@ -10,7 +10,10 @@ namespace SELDALOR.RunModeDownload.VariableMarker
     {
         Add = 0,
         Remove,
-        Replace
+        Replace,
+        // The data model's names for a replace (new names for old ones).
+        Update = Replace,
+        Rename = Replace
     }
 
     public class VarRefChangedEventArgs : EventArgs

@@ -5,7 +5,9 @@ namespace JALROTIX.PVcTagEditorPackage
     /// </summary>
     public enum PVcTagEditorEventType
     {
-        PVcTagAddressDoubleClicked
+        PVcTagAddressDoubleClicked,
+        // The project organizer subscribes under this name; it is the same event.
+        AddressDoubleClicked = PVcTagAddressDoubleClicked
     }
 
     static class PkgCmdIDList

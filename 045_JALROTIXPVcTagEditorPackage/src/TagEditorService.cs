@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -52,8 +52,8 @@ namespace JALROTIX.PVcTagEditorPackage
                 // The server hierarchy node is read so the editor tracks the server's tags when it
                 // opens.
                 pvcPrjOrgBrowserService.GetNodeHierarchy(PVcNodeHierarchy.PVcServerHierarchy,
-                                                                          ref srvHierarchy,
-                                                                          ref srvItemId);
+                                                                          out srvHierarchy,
+                                                                          out srvItemId);
                 if (window != null)
                 {
                     window.TrackNodeSelection(srvHierarchy, srvItemId);

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
+using Constants = Microsoft.VisualStudio.OLE.Interop.Constants;
 using JALROTIX.PVcValidationUIPackage.Interfaces;
 using System.Threading;
 using System.ComponentModel.Design;
@@ -222,7 +223,7 @@ namespace JALROTIX.PVcTagEditorPackage
             int retVal = (int)(Constants.OLECMDERR_E_NOTSUPPORTED);
             // Only the first entry of prgCmds is read and filled in.
             if (prgCmds == null)
-                return (int)Constants.E_INVALIDARG;
+                return Microsoft.VisualStudio.VSConstants.E_INVALIDARG;
             if (pguidCmdGroup == Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97)
             {
                 switch ((int)prgCmds[0].cmdID)

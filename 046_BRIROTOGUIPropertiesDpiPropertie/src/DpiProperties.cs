@@ -26,7 +26,10 @@ using BRIROTO.StdDrive.DPI.Faults;
 using BRIROTO.StdDrive.DPI.Parameters;
 using BRIROTO.StdDrive.DPI.Router;
 using BRIROTO.StdDrive.DPI.Time;
+using BRIROTO.StdDrive.DPI.Node;
 using BRIROTO.DataModel.UseComm;
+using EthernetIPEditControl = BRIROTO.GUI.Properties.DpiProperties.CommEditControls.EthernetIPEditControl;
+using SingleByteAddressEditControl = BRIROTO.GUI.Properties.DpiProperties.CommEditControls.SingleByteAddressEditControl;
 using ElnoVan;
 using Task = BRIROTO.GUI.Utilities.Task;
 

@@ -167,11 +167,18 @@ namespace TORLELIX.StateManager
       // If compare fails.
       if (!result)
       {
+        ShowComparisonFailed(comboCrcA, comboCrcB);
+      }
+      return result;
+    }
+
+    // Kept apart so that the comparison itself runs where the WPF message box cannot be loaded (Mono).
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void ShowComparisonFailed(UInt16 comboCrcA, UInt16 comboCrcB)
+    {
         string message = string.Format(CommsRes.SafetyComparisionFailed,
                                        UserActionName, comboCrcA, comboCrcB);
         CommonMessageBox.Show(message, MessageBoxButton.OK, MessageBoxImage.Error);
-      }
-      return result;
     }
 
     /// <summary>

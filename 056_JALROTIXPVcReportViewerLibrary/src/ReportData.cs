@@ -9,6 +9,9 @@ namespace JALROTIX.PVcReportViewerLibrary
         public string DataSetName { get; set; }
         public List<string> Fields { get; set; }
         public string NoRowsMessage { get; set; }
+        public List<string> HeaderText { get; set; } = new List<string>();
+        public List<string> ColumnWidths { get; set; } = new List<string>();
+        public List<string> TextAlign { get; set; } = new List<string>();
     }
 
     /// <summary>One screen of the application report, with its devices.</summary>
@@ -81,6 +84,8 @@ namespace JALROTIX.PVcReportViewerLibrary
     {
         public DataTable PVcSettingsDS { get; set; }
         public DataTable ControllerSettingsDS { get; set; }
+        public string ConnectionType { get; set; }
+        public string Protocol { get; set; }
     }
 
     public class LanguageReportHeader

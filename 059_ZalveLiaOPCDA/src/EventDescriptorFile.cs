@@ -138,7 +138,7 @@ namespace ZalveLia.OPC.DA
                 string currentProcessPath = currentProcess.MainModule.FileName;
                 // Strips the executable name to get its directory, for example "C:\\App\\srv.exe"
                 // becomes "C:\\App".
-                int index = currentProcessPath.LastIndexOf('\\');
+                int index = currentProcessPath.LastIndexOfAny(new char[] { '\\', System.IO.Path.DirectorySeparatorChar });
                 currentProcessPath = currentProcessPath.Remove(index);
                 // Culture folders are named by the decimal culture code, so 0x040C looks in
                 // "...\\1036".

@@ -219,7 +219,8 @@ namespace ZalveLia.OPC.DA
         }
 
         // Initialize the server logger settings
-        IsaOpcServer.InitializeLogger(subKeyString);
+        IsaOpcServer.SubKey = subKeyString;
+        IsaOpcServer.InitializeLogger();
 
         try
         {

@@ -22,7 +22,8 @@ namespace ZalveLia.OPC.DA
   public class IsaOpcServer
   {
     private static ParamContainer userParams = new ParamContainer();
-    private static string subKey = @"SOFTWARE\ZalveLia\CAMOPCServer";
+    /// <summary>The settings' registry key under HKLM; Main sets it from Registry.ini.</summary>
+    public static string SubKey = @"SOFTWARE\ZalveLia\CAMOPCServer";
     private MyCreator creator;
 
     public static ParamContainer UserParams
@@ -31,14 +32,13 @@ namespace ZalveLia.OPC.DA
     }
 
     /// <summary>
-    /// Reads the settings from HKLM\subKeyString; a missing key or value keeps its default.
+    /// Reads the settings from HKLM\SubKey; a missing key or value keeps its default.
     /// </summary>
-    public static void InitializeLogger(string subKeyString)
+    public static void InitializeLogger()
     {
-      subKey = subKeyString;
       ParamContainer p = new ParamContainer();
       p.LogConfigPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
-      using (RegistryKey key = Registry.LocalMachine.OpenSubKey(subKeyString))
+      using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SubKey))
       {
         if (key != null)
         {

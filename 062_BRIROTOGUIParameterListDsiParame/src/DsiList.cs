@@ -14,9 +14,7 @@ using BRIROTO.GUI.Utilities;
 using BRIROTO.StdDrive.DPI.FileGroups;
 using BRIROTO.StdDrive.DSI;
 using BRIROTO.StdDrive.DSI.CommIo;
-using BRIROTO.StdDrive.DSI.Extensions;
 using BRIROTO.StdDrive.DSI.MultiDrive_Modbus;
-using BRIROTO.StdDrive.DSI.NumberVerification;
 using ElnoVan;
 
 using MELVIZAParameterList = BRIROTO.GUI.ParameterList.ParameterList;

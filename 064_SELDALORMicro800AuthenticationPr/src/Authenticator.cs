@@ -9,7 +9,7 @@ namespace SELDALOR.Micro800.AuthenticationProtocol
     using SELDALOR.PipeClient;
     using SELDALOR.Micro800.Security;
 
-    using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
+    using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 
     //-------------------------------------------------------------------------
     public enum TrafficControl
@@ -23,13 +23,27 @@ namespace SELDALOR.Micro800.AuthenticationProtocol
     }//TrafficControl
 
     //-------------------------------------------------------------------------
+    /// <summary>
+    /// The connected controller reads each operation under further names, which share its value.
+    /// </summary>
     public enum Operation
     {
         NoOp,
         AccessDevice,
         SetPassword,
         ChangePassword,
-        ClearPassword
+        ClearPassword,
+        ACCESS_AUTHENTICATION = AccessDevice,
+        accessDevice = AccessDevice,
+        SET_PASSWORD = SetPassword,
+        setNewKey = SetPassword,
+        SetKey = SetPassword,
+        CHANGE_PASSWORD = ChangePassword,
+        changeKey = ChangePassword,
+        ChangeKey = ChangePassword,
+        CLEAR_PASSWORD = ClearPassword,
+        clearKey = ClearPassword,
+        ClearKey = ClearPassword
     }//Operation
 
     //-------------------------------------------------------------------------

@@ -9,8 +9,7 @@ using SELDALOR.PipeClient;
 using SELDALOR.PipeBase;
 using SELDALOR.Micro800.Security;
 
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfig;
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
+using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 
 #endregion
 

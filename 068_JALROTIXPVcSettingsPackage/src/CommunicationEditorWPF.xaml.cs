@@ -1574,7 +1574,7 @@ namespace JALROTIX.PVcSettingsPackage
                                 string subPropColName = subProp.Name;
                                 if (!this.IsNameExist(propGridView, subPropColName))
                                 {
-                                    this.PopulateSimpleProperty(propGridView, subProp, subPropColName);
+                                    PopulateSimpleProperty(propGridView, subProp, subPropColName);
                                     displayProperties.Add(subProp);
                                 }
                             }
@@ -1582,7 +1582,7 @@ namespace JALROTIX.PVcSettingsPackage
                     }
                     else
                     {
-                        this.PopulateSimpleProperty(propGridView, custProp, colName);
+                        PopulateSimpleProperty(propGridView, custProp, colName);
                         displayProperties.Add(custProp);
                     }
                 }

@@ -12,7 +12,7 @@ namespace JALROTIX.PVcSettingsPackage
 
         private ScreenSettingsEditorWPF m_ScreenSettingsEditorWPF;
 
-        private global::PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service = null;
+        private JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service = null;
 
         private ApplicationConfigService m_AppConfigService;
 

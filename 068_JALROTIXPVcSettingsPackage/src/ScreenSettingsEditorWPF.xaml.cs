@@ -30,7 +30,7 @@ namespace JALROTIX.PVcSettingsPackage
         /// Settings service fetched once in the constructor; when it is null nothing is loaded and
         /// every colour change falls back to refreshing the panel.
         /// </summary>
-        private global::PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service = null;
+        private JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service = null;
 
         /// <summary>
         /// Guard flag; while it is set the colour handlers only repaint and do not write to the
@@ -57,7 +57,7 @@ namespace JALROTIX.PVcSettingsPackage
 
             // Same global service lookup as the bridge package; the cast yields null if that
             // service does not implement the settings interface.
-            m_Service = Package.GetGlobalService(typeof(SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcSettingsManager;
+            m_Service = Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager;
 
             vm_DesignTimeSettings = new VMDesignTimeSettingsService();
             m_DesigntimeSettings = new DesigntimeSettings();

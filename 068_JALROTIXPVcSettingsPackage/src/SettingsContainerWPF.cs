@@ -5,7 +5,7 @@ using JALROTIX.PVcValidationLibrary.Designtime.DataProvider;
 using System.Data;
 using JALROTIX.PVcReportViewerLibrary;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;
-using PVcGlobalDataService.Interfaces;
+using JALROTIX.PVcGlobalDataService.Interfaces;
 
 namespace JALROTIX.PVcSettingsPackage
 {

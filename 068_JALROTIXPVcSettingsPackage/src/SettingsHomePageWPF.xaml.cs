@@ -163,7 +163,7 @@ namespace JALROTIX.PVcSettingsPackage
                 // Bindings in the page resolve against the current application object.
                 this.DataContext = pvcApp;
 
-                PVcPlatformEnum platform = pvcApp.Platform.PlatformType;
+                JALROTIX.CommonLibrary.Runtime.SystemInfo.PlatformTypeEnum platform = pvcApp.Platform.PlatformType;
 
                 m_Title.Content = pvcApp.Platform.PlatformName.PlatformDisplayName;
 

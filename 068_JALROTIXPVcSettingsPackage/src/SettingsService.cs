@@ -66,7 +66,7 @@ namespace JALROTIX.PVcSettingsPackage
                 uint nNodeId = 0;
                 // The settings window follows the runtime project node. The screen settings window
                 // follows the memory project node.
-                prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.RuntimeProjectHierarchy, ref hierarchy, ref nNodeId);
+                prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.RuntimeProjectHierarchy, out hierarchy, out nNodeId);
                 window.TrackNodeSelection(hierarchy, nNodeId);
             }
         }
@@ -96,7 +96,7 @@ namespace JALROTIX.PVcSettingsPackage
                 uint nNodeId = 0;
                 // The screen settings window tracks the memory project node, unlike the settings
                 // window. If the project service is absent, the window opens without tracking.
-                prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.MemoryProjectHierarchy, ref hierarchy, ref nNodeId);
+                prjOrgService.GetNodeHierarchy(PVcNodeHierarchy.MemoryProjectHierarchy, out hierarchy, out nNodeId);
                 window.TrackNodeSelection(hierarchy, nNodeId);
             }
         }
@@ -197,7 +197,7 @@ namespace JALROTIX.PVcSettingsPackage
         bool ISettingsService.SaveCommsToRuntime()
         {
             bool commsDataWritten = false;
-            global::PVcBridgePackage.Interfaces.IPVcCommunicationManager commsManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcCommunicationManager;
+            JALROTIX.PVcBridgePackage.Interfaces.IPVcCommunicationManager commsManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcCommunicationManager;
             if (null != commsManager)
             {
                 //Add special properties in config.
@@ -692,7 +692,7 @@ namespace JALROTIX.PVcSettingsPackage
             strStartupLang = string.Empty;
             langReportdata = new List<LanguageReportData>();
 
-            global::PVcBridgePackage.Interfaces.IPVcLocaleManager localeManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcLocaleManager;
+            JALROTIX.PVcBridgePackage.Interfaces.IPVcLocaleManager localeManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcLocaleManager;
             // English is only the placeholder passed by ref. If the locale manager is absent, both
             // language strings stay empty and the list stays empty.
             PVcCommonLibrary.Designtime.Enumerations.EnumLanguage appLanguage = PVcCommonLibrary.Designtime.Enumerations.EnumLanguage.English;
@@ -713,11 +713,11 @@ namespace JALROTIX.PVcSettingsPackage
 
                 // Each enum is turned into display text by its matching type converter, so the
                 // report shows converted names rather than raw enum values.
-                localeManager.GetApplicationLanguage(ref appLanguage);
+                localeManager.GetApplicationLanguage(out appLanguage);
                 strAppLang = languageEnumConv.ConvertTo(appLanguage, typeof(string)).ToString();
 
                 PVcCommonLibrary.Designtime.Enumerations.EnumLanguage startupLanguage = PVcCommonLibrary.Designtime.Enumerations.EnumLanguage.English;
-                localeManager.GetStartupLanguage(ref startupLanguage);
+                localeManager.GetStartupLanguage(out startupLanguage);
                 strStartupLang = languageEnumConv.ConvertTo(startupLanguage, typeof(string)).ToString();
 
                 List<PVcCommonLibrary.Designtime.Enumerations.EnumLanguage> availableLangs = new List<PVcCommonLibrary.Designtime.Enumerations.EnumLanguage>();
@@ -768,7 +768,7 @@ namespace JALROTIX.PVcSettingsPackage
             SettingsContainerWPF settingsContainer = (m_settingsToolWindow as ToolWindowPane).Window as SettingsContainerWPF;
             if (settingsContainer != null)
             {
-                global::PVcBridgePackage.Interfaces.IPVcSettingsManager settingsManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcSettingsManager;
+                JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager settingsManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager;
                 if (null != settingsManager)
                 {
                     //Get settings values from bridge

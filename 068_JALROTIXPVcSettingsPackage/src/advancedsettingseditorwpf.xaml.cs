@@ -31,7 +31,7 @@ namespace JALROTIX.PVcSettingsPackage
         #endregion Events
         #region Fields
 
-        private global::PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service;
+        private JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager m_Service;
 
         private bool m_Initializing = false;
 
@@ -57,7 +57,7 @@ namespace JALROTIX.PVcSettingsPackage
             m_Initializing = true;
             // The bridge service may be absent. In that case it stays null, the view model starts
             // from an empty config, and every text edit reverts through UpdateUI.
-            m_Service = Package.GetGlobalService(typeof(JALROTIX.PVcBridgePackage.Interfaces.SPVcBridgeServices)) as global::PVcBridgePackage.Interfaces.IPVcSettingsManager;
+            m_Service = Package.GetGlobalService(typeof(JALROTIX.PVcBridgePackage.Interfaces.SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager;
             vm_RunTimeSettingService = new VM.VMRunTimeSettingService();
             m_AppConfigService = new JALROTIX.CommonLibrary.Runtime.SettingsManager.ApplicationConfigService();
 

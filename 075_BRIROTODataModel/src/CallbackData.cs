@@ -23,6 +23,9 @@ namespace BRIROTO.DataModel
         // Names for a callback only when the value changed.
         IfDataChanged = OnlyChanged, ValueChange = OnlyChanged, TargetChanged = OnlyChanged,
         // Other name callers use: every value read from the referenced sources.
-        ReferencedDataOnly = AllReturned,
+        ReferencedDataOnly = AllReturned, Save = AllReturned,
+        // Other name callers use: a callback only for the values that changed.
+        CreateCallbackDataFromChangedOnly = OnlyChanged,
+        SpecificObjectChanges = OnlyChanged, NewValue = OnlyChanged, ItemsChanged = OnlyChanged,
     }
 }

@@ -10,7 +10,7 @@ namespace BRIROTO.DataModel
         AtRate = 0x01, 
         ASAP = 0x02,
         // Other name callers use: once every interval.
-        EVERYTIME = AtRate,
+        EVERYTIME = AtRate, EveryTime = AtRate, Each = AtRate,
         Reporting = AtRate,
 
         // Other names callers use: once each interval.
@@ -20,5 +20,8 @@ namespace BRIROTO.DataModel
         SkipTimedEvents = ASAP, UpdateOnlyIfDataAvailable = ASAP,
         // Other name callers use: once every update interval.
         EveryUpdate = AtRate,
+        // Other name callers use: a read is called back as soon as its value changes.
+        ReadOnlyOnChange = ASAP,
+        AllChanges = ASAP,
     };
 }

@@ -129,5 +129,11 @@ namespace BRIROTO.DataModel
         {
             return object.ReferenceEquals(connection, Connection_Unconnected.Instance);
         }
+
+        // The same test on the connection of a node.
+        public static bool IsWhollyOffline(this INode node)
+        {
+            return node.Connection.IsWhollyOffline();
+        }
     }
 }

@@ -20,5 +20,11 @@ namespace BRIROTO.DataModel
         OnWriteComplete = AfterIntervalTick, Parameter = AfterIntervalTick, Yes = AfterIntervalTick,
         // Other name callers use: the referenced data is checked at each interval tick.
         ReferencedDataCheck = AfterIntervalTick,
+        // Other name callers use: data read within half an interval is taken from the cache.
+        UseCache = AfterHalfPreviousInterval,
+        // Other name callers use: every value is invalidated at the interval tick.
+        All = AfterIntervalTick,
+        // Other name callers use: the current value is read at each interval tick.
+        ReadCurrent = AfterIntervalTick, Main = AfterIntervalTick,
     };
 }

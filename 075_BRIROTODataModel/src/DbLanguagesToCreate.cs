@@ -11,5 +11,7 @@ namespace BRIROTO.DataModel
         RecommendedLanguages = Normal,
         AllLanguages = All,
         UILanguage = Software,
+        // The next free value: the languages the database lacks.
+        MissingLanguages = 5,
     }
 }

@@ -451,6 +451,9 @@ namespace BRIROTO.DataModel
         /// <summary>Load only the version stamps; load only the module ids.</summary>
         VerStamp = 0x400000,
         ModuleId = 0x800000,
+        /// <summary>The node or module is already created: the next free bits, assigned here.</summary>
+        NodeIsAlreadyCreated = 0x1000000,
+        ModuleIsAlreadyCreated = 0x2000000,
     }
 
     /// <summary>
@@ -482,6 +485,9 @@ namespace BRIROTO.DataModel
         ExcludeNvsCRCFromSave = 0x8,
         Normal = None, NotUsed = None,
         ConfigData = SaveModuleDataInfo,
+        /// <summary>NonModuleData is the node-only save (None); Full takes the next free bit, assigned here.</summary>
+        NonModuleData = None,
+        Full = 0x10,
     }
 
     /// <summary>This enum is to describe how and when we reinitialized a nodet at some stage of its life.</summary>

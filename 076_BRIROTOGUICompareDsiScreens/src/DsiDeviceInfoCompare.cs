@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using System.Reflection;
+using Module = BRIROTO.DataModel.Module;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.DataModel;

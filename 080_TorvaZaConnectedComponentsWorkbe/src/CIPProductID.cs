@@ -198,7 +198,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
             VendorID        = 0x0002,
             ProductType     = 0x0004,
             ProductCode     = 0x0008,
-            Invalid         = 0x80000000
+            Invalid         = 0x80000000,
+            // The connected controller's names; OtherProductName has no value given: the next free bit.
+            None            = OK,
+            OtherProductRev = Revision,
+            OtherDeviceType = ProductType,
+            OtherProductCode = ProductCode,
+            OtherProductName = 0x0010
         }
 
     }

@@ -12,6 +12,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     UploadEnded,
     ReadStarted,
     ReadEnded,
-    DataReady
+    DataReady,
+    // The data model's own states take the next free values; its other names stand for the ones above.
+    Offline,
+    ManualDormant,
+    Restoring,
+    Restored,
+    Initialize = Initialized,
+    Uploading = UploadStarted,
+    Uploaded = UploadEnded
   }
 }

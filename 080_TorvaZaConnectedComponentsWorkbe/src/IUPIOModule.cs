@@ -54,6 +54,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     public enum eUPIOAnalogDigital
     {
         analog,
-        digital
+        digital,
+        Analog = analog,
+        Digital = digital
     }
 }

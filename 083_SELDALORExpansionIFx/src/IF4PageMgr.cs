@@ -55,13 +55,13 @@ namespace SELDALOR.Expansion.IFx
     protected override IConfigPage CreateConfigPageInstance(Guid pageID, string catalogName, Version fwOSVersion)
     {
       if (pageID == new Guid("2D3EE24F-7183-4e3a-8677-734664DBC02F"))
-        return (IConfigPage) new IFxCHx((IConfigPageMgr) this, 0, (byte) 10);
+        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 0, (byte) 10);
       if (pageID == new Guid("EEDDE336-BD20-4317-B536-0C072D4EF577"))
-        return (IConfigPage) new IFxCHx((IConfigPageMgr) this, 1, (byte) 10);
+        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 1, (byte) 10);
       if (pageID == new Guid("E418CFDA-0A16-4529-9A73-DFDCF0560FC2"))
-        return (IConfigPage) new IFxCHx((IConfigPageMgr) this, 2, (byte) 10);
+        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 2, (byte) 10);
       if (pageID == new Guid("DF393E6B-7645-4d59-AE67-0DDA5EE791B6"))
-        return (IConfigPage) new IFxCHx((IConfigPageMgr) this, 3, (byte) 10);
+        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 3, (byte) 10);
       return base.CreateConfigPageInstance(pageID, catalogName, fwOSVersion);
     }
 

@@ -296,7 +296,7 @@ namespace BRIROTO.GUI.ParameterEditor.DsiParameterEditor
             {
                 return result;
             }
-            return paramItem.TryConvertScaledToInternal(scaledVal, ref internalValue);
+            return paramItem.TryConvertScaledToInternal(scaledVal, out internalValue);
         }
 
         public bool ConvertInternalToScaled(KindredData<DsiInternalValue> internalValue, out KindredData<DsiScaledValue> scaledValue)
@@ -311,7 +311,7 @@ namespace BRIROTO.GUI.ParameterEditor.DsiParameterEditor
 
         public bool IsValueInRange(KindredData<DsiScaledValue> value)
         {
-            return this.Item.IsValueInRange(value);
+            return this.Item.IsValueInRange(value).IsSuccess;
         }
 
         public void SetCurrentInternalValueData(KindredData<DsiInternalValue> internalValue)

@@ -623,7 +623,7 @@ namespace BRIROTO.GUI.ParameterEditor.DsiParameterEditor
         {
             // The boxes are set first, and their handlers update the value. Setting the text then
             // parses the default in the current format.
-            SetCheckBoxesCheckState(paramItem.DefaultInternalData.Value_Integer);
+            SetCheckBoxesCheckState((long)paramItem.DefaultInternalData.Value_Integer);
             txtInternalVal.Text = ApplyBaseFormattingToInternalValue(paramItem.DefaultInternalData.Value_Data);
         }
 

@@ -405,7 +405,7 @@ namespace JALROTIX.PVcFileTransferLibrary
 				{
 					if (ex.InnerException != null)
 					{
-						System.Windows.MessageBox.Show(ex.InnerException.Message);
+						MessageBox.Show(ex.InnerException.Message); // the WinForms box (the file's alias): same message, and it runs under Mono
 					}
 				}
 

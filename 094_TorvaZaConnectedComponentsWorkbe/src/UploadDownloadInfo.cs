@@ -20,7 +20,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterfa
 		ProgramDownload = 0x04,
 		ProgramUpload = 0x08,
 		CommsUpload = 0x10,
-		CommsDownload = 0x20
+		CommsDownload = 0x20,
+		// The memory module's logic file: the next free bit.
+		LogicFile = 0x40,
+		// The names the data model uses for the same transfers.
+		UPLOAD = Upload,
+		DOWNLOAD = Download,
+		Device2Config = Upload,
+		Config2Device = Download,
+		TYPE_UPLOAD_INSTANCE = Upload,
+		TYPE_DOWNLOAD_INSTANCE = Download,
+		UploadOnly = Upload,
+		DownloadOnly = Download
 	};
 
 	public interface IUploadDownloadInfo

@@ -25,7 +25,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <summary>
         /// Predefined key word for Simple text
         /// </summary>
-        Text, Verbose, ZALVELIAMessage
+        Text, Verbose, ZALVELIAMessage,
+
+        /// <summary>
+        /// The name the module register (124) reads for information
+        /// </summary>
+        Info = Information
     }
 
     /// <summary>

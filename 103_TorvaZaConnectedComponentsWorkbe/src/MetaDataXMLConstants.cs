@@ -20,6 +20,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public const string ModuleID = "ModuleID";
         public const string ModuleName = "ModuleName";
         public const string ModuleRev = "ModuleRev";
+        public const string ModuleType = "ModuleType";
         public const string NumEII = "NumEII";
         public const string NumEIICfg = "NumEIICfg";
         public const string NumEmEth = "NumEmEth";
@@ -28,8 +29,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public const string NumEmSer = "NumEmSer";
         public const string NumFilGp = "NumFilGp";
         public const string NumHSC = "NumHSC";
+        public const string NumInputChan = "NumInputChan";
         public const string NumLatGp = "NumLatGp";
         public const string NumNEO = "NumNEO";
+        public const string NumOutputChan = "NumOutputChan";
         public const string NumPTO = "NumPTO";
         public const string NumSTI = "NumSTI";
         public const string NumUPM = "NumUPM";
@@ -42,6 +45,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public const string TargetName = "TargetName";
         public const string TemplateFile = "TemplateFile";
         public const string TotalInt = "TotalInt";
+        public const string UISupport = "UISupport";
         public const string UPModule = "UPModule";
         public const string UPModules = "UPModules";
         public const string UniqueKey = "UniqueKey";

@@ -390,6 +390,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
             /// From current to Run(Continuous, Single Scan or Single Rung)
             /// </summary>
             Run = 2,
+
+            SoftModeChangeNotChanged = NoChange,
+
+            None = NoChange,
+
+            SetProgramMode = Program,
+
+            SetRunMode = Run,
         };
 
         /// <summary>
@@ -446,7 +454,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
             /// <summary>
             /// The controller is being downloaded to (from another device such as Connected Components Workbench)
             /// </summary>
-            Download
+            Download,
+
+            /// <summary>The program mode of a controller switched to remote.</summary>
+            InternalControllerModeProgram = RemoteProgram
         };
 
         /// <summary>
@@ -478,7 +489,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
             /// <summary>
             /// Protected
             /// </summary>
-            Protected = 1
+            Protected = 1,
+
+            NotPasswordProtected = NotProtected
         };
 
         /// <summary>
@@ -499,8 +512,32 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
             /// <summary>
             /// Remote mode - mode is controlled by communications
             /// </summary>
-            Remote = 2
+            Remote = 2,
+
+            MechanicalSwitchPositionRemote = Remote
         };
+
+        /// <summary>
+        /// Module ids of the plug-in modules: their physical ids. The backup memory, RTC and LCD
+        /// modules have none in UPModulePhysicalIds and take the smallest free values.
+        /// </summary>
+        public enum ModuleID : ushort
+        {
+            UPMID_2080_BACKUPMEM = 0x01,
+            UPMID_2080_MEMBAK_RTC = UPModulePhysicalIds.Speciaty_2080_MEMBAK_RTC,
+            UPMID_2080_RTC = 0x03,
+            UPMID_2080_LCD = 0x04,
+            UPMID_2080_SERIALISOL = UPModulePhysicalIds.Communication_2080_SERIAL_ISOL,
+            UPMID_2080_Trimpot6 = UPModulePhysicalIds.Speciaty_2080_TRIMPOT6,
+            UPMID_2080_IF2 = UPModulePhysicalIds.Analog_2080_IF2,
+            UPMID_2080_IF4 = UPModulePhysicalIds.Analog_2080_IF4,
+            UPMID_2080_OF2 = UPModulePhysicalIds.Analog_2080_OF2,
+            UPMID_2080_TC2 = UPModulePhysicalIds.Analog_2080_TC2,
+            UPMID_2080_RTD2 = UPModulePhysicalIds.Analog_2080_RTD2
+        }
+
+        /// <summary>An empty module slot: all ones.</summary>
+        public const ushort INVALID_MODULE_ID = 0xFFFF;
         #endregion
 
         #region helpers

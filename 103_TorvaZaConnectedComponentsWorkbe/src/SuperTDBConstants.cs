@@ -8,6 +8,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
     /// </summary>
     public static class SuperTDBConstants
     {
+        /// <summary>File instances of configuration files: the expansion I/O configuration comes after the embedded I/O one (322).</summary>
+        public enum TagIDs : ushort
+        {
+            ExpansionIOConfig = 323
+        }
+
         //
         // CIP Network Name
         //

@@ -8,5 +8,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         NotSupport = 0,
         IdentificationOnly = 1,
         FBAndIdentification = 2,
+        Identification = IdentificationOnly,
+        Simple = FBAndIdentification,
     }
 }

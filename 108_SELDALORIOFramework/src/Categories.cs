@@ -21,5 +21,28 @@ namespace SELDALOR.IOFramework
         specialty      = 0x0020,
         expansion      = 0x0040,
         UPM            = 0x0080,
+
+        // The names the module manager and catalog (124) read, on the same bits; Generic has no
+        // bit of its own and takes the next free one.
+        None           = none,
+        RESERVED       = none,
+        Input          = input,
+        INPUT          = input,
+        Output         = output,
+        OUTPUT         = output,
+        Digital        = digital,
+        DigitalIO      = digital,
+        Analog         = analog,
+        AnalogIO       = analog,
+        Comms          = communication,
+        Network        = communication,
+        Specialty      = specialty,
+        Expansion      = expansion,
+        ExpansionType  = expansion,
+        Micro          = expansion,
+        UP             = UPM,
+        UmpType        = UPM,
+        Proprietary    = UPM,
+        Generic        = 0x0100,
     }
 }

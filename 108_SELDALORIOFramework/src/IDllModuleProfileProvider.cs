@@ -1,5 +1,4 @@
 using SELDALOR.IOFramework;
-using SELDALOR.MSP.ModuleProfileLoader.Base.Interface.XmlData;
 
 namespace SELDALOR.IOFramework
 {

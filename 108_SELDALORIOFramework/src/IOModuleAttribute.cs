@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SELDALOR.MSP.ModuleProfileLoader.Base.Interface.XmlData;
 using System.IO;
 
 namespace SELDALOR.IOFramework

@@ -6,6 +6,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Shell;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
 
 using EnvDTE;
 using ZalveLia.Acf.Core.Rights;
@@ -238,7 +239,7 @@ namespace SELDALOR.ActivationPkg
                         throw new ApplicationException("Can't locate the main application!");
                     }
 
-                    IntPtr hwnd = new IntPtr(dte.MainWindow.HWnd);
+                    IntPtr hwnd = dte.MainWindow.HWnd;
 
                     const int SW_RESTORE = 9;
                     // The main window is restored before its handle is registered for grace-period

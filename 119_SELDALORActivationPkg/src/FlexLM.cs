@@ -104,18 +104,14 @@ namespace SELDALOR.ActivationPkg
             return (0<rc);
         }
 
-        /// <summary>
-        /// The native result is discarded here, whereas ActivationPackage reads the return value of
-        /// the same Activation call.
-        /// </summary>
-        public void Flex_GraceRegHwnd(IntPtr hwnd)
+        public int Flex_GraceRegHwnd(IntPtr hwnd)
         {
-            Activation.Flex_GraceRegHwnd(hwnd);
+            return Activation.Flex_GraceRegHwnd(hwnd);
         }
 
-        public void Flex_GraceClearAllGracePeriods()
+        public int Flex_GraceClearAllGracePeriods()
         {
-            Activation.Flex_GraceClearAllGracePeriods();
+            return Activation.Flex_GraceClearAllGracePeriods();
         }
 
         public Activation.FLEX_ERRS Unload()

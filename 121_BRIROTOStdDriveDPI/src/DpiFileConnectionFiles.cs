@@ -23,6 +23,9 @@ namespace BRIROTO.StdDrive.DPI
     {
         DPIConnection,
         SCANportConnection,
+        // DPI is DPIConnection; PCCC takes the next free value, assigned here.
+        DPI = DPIConnection,
+        PCCC = 2,
     }
     /// <summary>
     /// Options to use when performing a download.
@@ -129,6 +132,10 @@ namespace BRIROTO.StdDrive.DPI
         REVISION = 7,
         BOOL_32 = 15,
         STRING = 23,
+        // Names the drive file connections use: the other names of the sized types, and the next free values, assigned here.
+        Unknown = UNKNOWN, Dword = DWORD, oneByte = BYTE, twoBytes = WORD, longWord32Bit = DWORD,
+        DTYPE_BINARY = 8, DTYPE_UINT1 = 9, DTYPE_TIME = 10, DecimalList = 11, IEEE7542Byte = 12, IEEE7542BytesInverse = 13,
+        SignedInf2 = 14, SignedInf4 = 16, TextPackedInt8 = 17, UnSignedInt0 = 18,
     }
 
     /// <summary>
@@ -221,6 +228,23 @@ namespace BRIROTO.StdDrive.DPI
         BootMode = DeviceInBootMode,
         // A device in boot mode has no DPI objects to compare.
         NotDpiSupport = DeviceInBootMode,
+        // Names the DPI main page reads that no bit of the full 64-bit mask carries: 0, never set.
+        ProductSupport_Available = None,
+        Module_IsPortLess = None,
+        SupportsIEEE754 = None,
+        // Names the DPI properties read: the boot mode bit, and the NVS command selection bit.
+        SafeBootSupported = DeviceInBootMode,
+        NvsSupported = ParmNvsCommandSelection,
+        // DSI and drive-file names, assigned here (no bit is free): the twins of DsiSupportBits take its values (None
+        // where that 16-bit word has no bit left), three are DPI bits under other names, the database-only names take
+        // the DSI bit their translator sets, and the two with neither are None (never set).
+        HwPasswordProtect = 0x10, HwStatusLed = 0x20, SwSwingDoor = 0x4000, SetSettableUnitMK3 = None,
+        SimulatedInput = None, ExtendedSupportOptions = ExtendedProductOptions,
+        SupportsLcdControl = 0x100, SupportsMotorMaterial = 0x2, SupportsLanguageSelect = 0x1, SupportsRegOption = 0x8,
+        PDOverride = 0x80,
+        DiagnosticItems = DiagnosticObj, ProcessDisplaySupported = ProcessDisplayObj, UseFileSupport = None,
+        UnswappedSerialization = None, SwappedSerialization = None, ConnectionAvailable = None,
+        ConnectionPerson = None, ModuleProfileSupported = None, WirelessConfigNotForPort = None,
     }
     /// <summary>
     /// This enum is used to define the extended product support option bits used by the device.
@@ -267,6 +291,17 @@ namespace BRIROTO.StdDrive.DPI
         IsHsDsiDevice = 0x100000000, // bit 32
         AdvancedStartupMini = 0x0002000000000000, // bit 49
         SupportsADC = 0x0040000000000000, // bit 54
+        // DSI and drive-file names, assigned here: the twins of DsiSupportBits/DsiExtendedSupportBits take their values,
+        // DeviceLogixSupport is DeviceLogix, the others take the next free bits.
+        SetSettableCSU = None, AlarmFlag = 0x40, NormalCloseDevice = 0x80, LockInputPairsWithEntrySet = 0x100,
+        DoorTimerVariable = 0x200,
+        DeviceLogixSupport = DeviceLogix, AdditionalFileInfoInDA = 0x80000000, CategoryOutputOverridesReal = 0x200000000,
+        DataLoggingSupported = 0x400000000, DisableOptionChangeSupported = 0x800000000, MemoryForVirtualParams = 0x1000000000,
+        StudioRatingTableSupport = 0x2000000000, VirtualParamsSupported = 0x4000000000,
+        // Names the DPI properties read: DpiRatingSupported is RatingTableObj, the others the next free bits, assigned here.
+        DpiRatingSupported = RatingTableObj, GUI_SUPPORTS_FORCE_PORT_TEST_FOR_PRIMARY_CONFIG_TEST = 0x8000000000,
+        IPConfigSupport = 0x10000000000, ControlNetConfigSupport = 0x20000000000, CanCompleteSceneReset = 0x40000000000,
+        CanSceneReset = 0x80000000000,
     }
     /// <summary>
     /// This enum is used to define the differences found between ports.

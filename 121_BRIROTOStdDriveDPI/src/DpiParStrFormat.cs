@@ -12,6 +12,8 @@ namespace BRIROTO.StdDrive.DPI
         Decimal = 1,
         Hexadecimal = 2,
         Binary = 3,
+        // Short names callers use.
+        Dec = Decimal, Hex = Hexadecimal, Bin = Binary,
     }
 
 }

@@ -20,6 +20,11 @@ namespace BRIROTO.StdDrive.DPI
         /// <summary>
         /// Only those links required to rebuild the Logix image.
         /// </summary>
-        SingleLinksOnly
+        SingleLinksOnly,
+        // The upload types of a .csf file: the next free values, assigned here.
+        BackwardsCompatible,
+        DpiCompatible,
+        SCIDCompatibleDeprecated,
+        CurrentDevice
     }
 }

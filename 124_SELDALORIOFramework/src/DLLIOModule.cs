@@ -1077,6 +1077,14 @@ namespace SELDALOR.IOFramework
         }
 
         /// <summary>
+        /// Gets the page manager of the contained module.
+        /// </summary>
+        public IModuleConfigPageMgr ModuleConfigPageMgr
+        {
+            get { return this.ioModule == null ? null : this.ioModule.ModuleConfigPageMgr; }
+        }
+
+        /// <summary>
         /// Gets the company info.
         /// </summary>
         public ICompanyInfo CompanyInfo

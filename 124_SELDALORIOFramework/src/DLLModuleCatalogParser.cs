@@ -8,7 +8,6 @@ using SELDALOR.MSP.ModuleProfileLoader.Base.ModuleInfoInterface;
 using System.Resources;
 using System.Reflection;
 using BRIROTO.Comm;
-using CIPObject;
 using SELDALOR.IOFramework.Properties;
 
 

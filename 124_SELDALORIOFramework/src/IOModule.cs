@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Drawing;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationModuleInterface;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using SELDALOR.DataAccessor;
 using log4net;

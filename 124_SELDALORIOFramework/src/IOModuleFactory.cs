@@ -1,9 +1,4 @@
-using SELDALOR.CCWSingletons;
-using SELDALOR.CommonInterfaces;
-using SELDALOR.CommonInterfaces.Base;
-using SELDALOR.DataAccessLayer.Utilities;
-using SELDALOR.InfoModel.ModuleInfo;
-using SELDALOR.InfoModelBase.ModuleInfo;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using SELDALOR.Logger;
 using SELDALOR.MSP.ModuleProfileLoader;
 using SELDALOR.MSP.ModuleProfileLoader.Base;

@@ -5,21 +5,12 @@ using System.Windows.Forms;
 using System.Drawing;
 using SELDALOR.IOFramework;
 using SELDALOR.CatalogService;
-using SELDALOR.Utilities;
 using System.Reflection;
 using SELDALOR.Logger;
-using SeldaLor.Component.Catalog;
 using System.Windows.Threading;
-using SeldaLor.Framework.IOFramework;
-using SeldaLor.Component.Interface;
 using SELDALOR.MSP.Exception;
-using RA.GFResourceFile.Util;
-using SELDALOR.MSP.VersionControlFramework;
-using SELDALOR.MSP.XamlConfig.ConfigPageDataAccessor;
-using SELDALOR.MSP.XamlConfig.ConfigPage;
 using System.Globalization;
 using SELDALOR.MSP.ModuleProfileLoader;
-using SELDALOR.MSP.XamlConfig.ModuleConfig;
 
 namespace SELDALOR.IOFramework
 {

@@ -6,8 +6,6 @@ using System.Drawing;
 using System.IO;
 
 using SELDALOR.DataAccessor;
-using TorvaZa.ConnectedComponentsWorkbench.IOFramework.Module.Catalog;
-using TorvaZa.ConnectedComponentsWorkbench.IOFramework;
 using System.Resources;
 using log4net;
 using SELDALOR.IOFramework.Globalization;

@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Controls;
 
 using SELDALOR.DataAccessor;
-using TorvaZa.ConnectedComponentsWorkbench.IOFramework;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;

@@ -130,13 +130,13 @@ namespace SELDALOR.IOFramework
     public override bool IsUPModule()
     {
       return upModuleId != null && 
-        PPICDConstants.IsUPModule((int)upModuleId.Value);
+        PPICDConstants.IsUPModule((ushort)upModuleId.Value);
     }
 
     public override bool IsUPIOModule()
     {
       return upModuleId != null && 
-        PPICDConstants.IsUPIO((int)upModuleId.Value);
+        PPICDConstants.IsUPIO((ushort)upModuleId.Value);
     }
 
     /// <summary>
@@ -201,7 +201,7 @@ namespace SELDALOR.IOFramework
 
     private ushort GetModuleID(IModuleKeeper moduleKeeper, ushort slotId)
     {
-      return moduleKeeper.GetModuleID(slotId, (BRIROTO.Comm.ModuleType)(int)ModuleType);
+      return moduleKeeper.GetModuleID(slotId, (SELDALOR.IOFramework.ModuleType)(int)ModuleType);
     }
 
     private IConfigDataAccessor GetDataAccessor(IModuleKeeper moduleKeeper, ushort moduleId)

@@ -93,7 +93,11 @@ namespace SELDALOR.IOFramework
         #region Abstract Methods
         protected abstract IModuleResourceMgr InitializeResourceManager();
 
-        protected abstract IModuleConfigDataConvertor InitializeDataConvertor();
+        protected virtual IModuleConfigDataConvertor InitializeDataConvertor()
+        {
+            // No page manager overrides this: the default converter, which converts nothing.
+            return new ConfigDataCnvtor(this);
+        }
 
         protected abstract void InitializeModuleProfileMgr();
         public abstract bool IsUPModule();

@@ -64,7 +64,7 @@ namespace JALROTIX.PVcValidationUIPackage
 			}
 			
 			IVsWindowFrame windowFrame = (IVsWindowFrame)window.Frame;
-			ErrorHandler.ThrowOnFailure(windowFrame.Show());
+			Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(windowFrame.Show());
 
             // The validation tool window is torn off from the application tool window when the validation process runs
             // because the validation control in the validation tool window implements an independent validation process.
@@ -93,7 +93,7 @@ namespace JALROTIX.PVcValidationUIPackage
             if (window != null)
             {
                 IVsWindowFrame windowFrame = (IVsWindowFrame)window.Frame;
-                ErrorHandler.ThrowOnFailure(windowFrame.Hide());
+                Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(windowFrame.Hide());
             }
         }
 
@@ -263,7 +263,7 @@ namespace JALROTIX.PVcValidationUIPackage
 				if (bridgeAppService != null)
 				{
 					List<ValidationMsg> valMsgList = null;
-					bool retVal = bridgeAppService.GetValidationMessages(ref valMsgList);
+					bool retVal = bridgeAppService.GetValidationMessages(out valMsgList);
 					if (retVal == true)
 					{
                         IPVcTagManager bridgeTagManagerService = Package.GetGlobalService(typeof(SPVcBridgeServices)) as IPVcTagManager;
@@ -275,7 +275,7 @@ namespace JALROTIX.PVcValidationUIPackage
                                 // I also need to check comm channels
                                 int val2 = 0;
                                 string controllerName = string.Empty;
-                                settingsService.GetCurrentProtocol(ref controllerName);
+                                settingsService.GetCurrentProtocol(out controllerName);
                                 ProtocolEnumConverter protocolEnumConverter = new ProtocolEnumConverter();
                                 EnumProtocol protocol;
                                 try
@@ -298,11 +298,11 @@ namespace JALROTIX.PVcValidationUIPackage
                                     List<string> controllerList = null;
                                     // The loop assumes the settings service fills controllerList;
                                     // a null list would throw here and be caught below.
-                                    settingsService.GetCurrentControllerList(ref controllerList);       //Get currentController list. For SLC, there are 4 controller, ABDH,ABDH_IP,DF1, Modbus.
+                                    settingsService.GetCurrentControllerList(out controllerList);       //Get currentController list. For SLC, there are 4 controller, ABDH,ABDH_IP,DF1, Modbus.
                                     foreach (string controllerItem in controllerList)
                                     {
                                         string controllerAddress = string.Empty;
-                                        settingsService.GetControllerAddress(controllerItem, ref controllerAddress);    //For each currentController, get controller address
+                                        settingsService.GetControllerAddress(controllerItem, out controllerAddress);    //For each currentController, get controller address
                                         if (controllerAddress == "")
                                         {
                                             ValidationMsg valMsg = new ValidationMsg();
@@ -341,9 +341,9 @@ namespace JALROTIX.PVcValidationUIPackage
 						                controllerAssignment = tag.Controller;
 						                if (String.IsNullOrEmpty(controllerAssignment))
 						                {
-							                settingsService.GetDefaultControllerName(ref controllerAssignment);
+							                settingsService.GetDefaultControllerName(out controllerAssignment);
 						                }
-						                settingsService.GetControllerTypeFromName(controllerAssignment, ref controllerType);
+						                settingsService.GetControllerTypeFromName(controllerAssignment, out controllerType);
 						
 						                if (String.IsNullOrEmpty(controllerType))
 						                {
@@ -424,7 +424,7 @@ namespace JALROTIX.PVcValidationUIPackage
             {
                 bool bRemoteRack = true;
                 bool bUnicastReadMultipleRegs = true;
-                settingsService.GetModbusSerialAddressingRules(controllerName, ref bRemoteRack, ref bUnicastReadMultipleRegs);
+                settingsService.GetModbusSerialAddressingRules(controllerName, out bRemoteRack, out bUnicastReadMultipleRegs);
                 // Flags map true to "0" and false to "1"; remote rack true with multi-register
                 // reads false gives "0,1".
                 returnVal = (bRemoteRack == true) ? "0," : "1,";
@@ -436,7 +436,7 @@ namespace JALROTIX.PVcValidationUIPackage
             {
                 bool bBitAccess = true;
                 int nDefaultOffset = 65536;
-                settingsService.GetModbusUnsolicitedAddressingRules(controllerName, ref nDefaultOffset, ref bBitAccess);
+                settingsService.GetModbusUnsolicitedAddressingRules(controllerName, out nDefaultOffset, out bBitAccess);
                 // Yields "flag,0,offset"; for example bit access on with an offset of 65536 gives
                 // "0,0,65536".
                 returnVal = (bBitAccess == true) ? "0,0," : "1,0,";
@@ -449,7 +449,7 @@ namespace JALROTIX.PVcValidationUIPackage
                 bool bRemoteRack = true;
                 bool bUnicastReadMultipleRegisters = true;
                 string strControllerAddress = string.Empty;
-                settingsService.GetModbusEthernetAddressingRules(controllerName, ref bRemoteRack, ref bUnicastReadMultipleRegisters, ref strControllerAddress);
+                settingsService.GetModbusEthernetAddressingRules(controllerName, out bRemoteRack, out bUnicastReadMultipleRegisters, out strControllerAddress);
                 returnVal = (bRemoteRack == true) ? "0," : "1,";
                 returnVal += (bUnicastReadMultipleRegisters == true) ? "0," : "1,";
                 returnVal += strControllerAddress;
@@ -465,7 +465,7 @@ namespace JALROTIX.PVcValidationUIPackage
                 case EnumController.CTM240:
                 case EnumController.CPM230:
                     string strControllerAddress = string.Empty;
-                    settingsService.GetControllerAddress(controllerName, ref strControllerAddress);
+                    settingsService.GetControllerAddress(controllerName, out strControllerAddress);
                     returnVal = strControllerAddress;
                     return returnVal;
             }
@@ -473,7 +473,7 @@ namespace JALROTIX.PVcValidationUIPackage
             if (eController == EnumController.PPCR || eController == EnumController.ECOM_CDP || eController == EnumController.FCMII)
             {
                 string strControllerAddress = string.Empty;
-                settingsService.GetControllerAddress(controllerName, ref strControllerAddress);
+                settingsService.GetControllerAddress(controllerName, out strControllerAddress);
                 returnVal = strControllerAddress;
                 return returnVal;
             }
@@ -483,9 +483,9 @@ namespace JALROTIX.PVcValidationUIPackage
             if (((eController).ToString()).Contains("SLC"))
             {
                 string sControllerAddress = string.Empty;
-                settingsService.GetControllerAddress(controllerName, ref sControllerAddress);
+                settingsService.GetControllerAddress(controllerName, out sControllerAddress);
                 List<SLCSlotConfigData> listOfData = null;
-                settingsService.GetSLCSlotConfigData(controllerName, ref listOfData);
+                settingsService.GetSLCSlotConfigData(controllerName, out listOfData);
 
                 SLCControllerSettings sltData = new SLCControllerSettings();
                 sltData.listSLCConfigData = listOfData;

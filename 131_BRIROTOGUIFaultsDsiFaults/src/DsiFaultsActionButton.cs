@@ -5,7 +5,6 @@ using BRIROTO.BasicObjects;
 using BRIROTO.DataModel;
 using BRIROTO.GUI.Faults.DsiFaults.Properties;
 using BRIROTO.GUI.IBaseUserControl;
-using BRIROTO.GUI.InfoControls.DsiInfoControls;
 using BRIROTO.StdDrive.DSI;
 using ElnoVan;
 

@@ -444,7 +444,7 @@ namespace JALROTIX.PVcRecipePackage
                 this._ingredientGridView.Columns[colIdx].Frozen = true;
 
                 //dropdown textbox
-                DropTextBoxColumn tagNameDrop = new DropTextBoxColumn();
+                JALROTIX.PVcTagEditorPackage.DropTextBoxColumn tagNameDrop = new JALROTIX.PVcTagEditorPackage.DropTextBoxColumn();
                 tagNameDrop.Name = "TagName";
                 tagNameDrop.DataPropertyName = "TagName";
                 tagNameDrop.HeaderText = PVcRecipePkgStrRes.TagName;

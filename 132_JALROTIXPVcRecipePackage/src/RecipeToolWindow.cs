@@ -83,7 +83,7 @@ namespace JALROTIX.PVcRecipePackage
                 }
             }
 
-            PVcEventPublisher.IPVcEventPublisher svcEventPublisher = GetService(typeof(SPVcBridgeServices)) as PVcEventPublisher.IPVcEventPublisher;
+            IPVcEventPublisher svcEventPublisher = GetService(typeof(SPVcBridgeServices)) as IPVcEventPublisher;
             if (svcEventPublisher != null)
             {
                 EventHandler<EventArgs> appLanguageHandler = new EventHandler<EventArgs>(OnAppLanguageChanged);
@@ -125,7 +125,7 @@ namespace JALROTIX.PVcRecipePackage
 
            }
 
-           PVcEventPublisher.IPVcEventPublisher svcEventPublisher = GetService(typeof(SPVcBridgeServices)) as PVcEventPublisher.IPVcEventPublisher;
+           IPVcEventPublisher svcEventPublisher = GetService(typeof(SPVcBridgeServices)) as IPVcEventPublisher;
            if (svcEventPublisher != null)
            {
                EventHandler<EventArgs> appLanguageHandler = new EventHandler<EventArgs>(OnAppLanguageChanged);

@@ -74,6 +74,24 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList
             }
         }
 
+        /// <summary>
+        /// A double click opens the DPI parameter editor on the row's parameter.
+        /// </summary>
+        protected override void LoadParameterEditor(DataGridViewCellEventArgs e)
+        {
+            IDpiBasicParameterItem item = e.RowIndex >= 0 ? Rows[e.RowIndex].Tag as IDpiBasicParameterItem : null;
+            if (item == null)
+            {
+                return;
+            }
+            BRIROTO.StdDrive.DPI.DeviceInfo.IDpiDeviceInfoClass deviceInfo;
+            string deviceHelp = item.Owner.Owner.Data_TryGetValue(out deviceInfo) ? deviceInfo.DeviceHelpPath : string.Empty;
+            using (var editor = new BRIROTO.GUI.ParameterEditor.DpiParameterEditor.DpiParameterEditorForm(item, deviceHelp, UDCHost))
+            {
+                editor.ShowDialog(this);
+            }
+        }
+
         private static string TextOf(KindredData data)
         {
             return data.IsNull() ? string.Empty : data.Value_String;

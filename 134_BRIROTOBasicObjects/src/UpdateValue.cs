@@ -49,6 +49,14 @@ namespace BRIROTO.BasicObjects
         }
 
         /// <summary>
+        /// A write with no priority given goes at normal priority.
+        /// </summary>
+        public static ResponseMessage<KindredData<TData>> SynchronousWrite<TData>(this IWritableValue<TData> writable, TData data)
+        {
+            return writable.SynchronousWrite(data, MessagePriority.Normal);
+        }
+
+        /// <summary>
         /// Parses before validating, and reports a parse error as UnableToParse with the parser's
         /// message.
         /// </summary>

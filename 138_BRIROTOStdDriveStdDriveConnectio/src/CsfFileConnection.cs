@@ -5,6 +5,7 @@ using BRIROTO.BasicObjects;
 using BRIROTO.DataModel.UseFile;
 using BRIROTO.StdDrive;
 using BRIROTO.StdDrive.DPI;
+using Package = BRIROTO.DataModel.Package;
 using BRIROTO.StdDrive.DPI.Config;
 using System;
 using System.Collections.Generic;

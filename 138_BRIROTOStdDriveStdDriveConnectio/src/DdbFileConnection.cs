@@ -11,6 +11,7 @@ using BRIROTO.BasicObjects;
 using BRIROTO.DataModel;
 using BRIROTO.DataModel.UseFile;
 using BRIROTO.StdDrive.DPI;
+using BRIROTO.StdDrive.DPI.BasicParameters;
 using BRIROTO.StdDrive.DSI;
 using ElnoVan;
 

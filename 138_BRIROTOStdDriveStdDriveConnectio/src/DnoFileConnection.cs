@@ -566,6 +566,11 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             return NodeCompatibility.Incompatible;
         }
 
+        public override ResultInfo Export(Module module, NodeCompatibility exportType, string filePath)
+        {
+            throw new NotSupportedException();
+        }
+
         public override NodeCompatibility CanImportTo(Module module)
         {
             // A missing module gives Unknown, not Incompatible.
@@ -594,7 +599,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             FileNodeCreator fileCreator = new FileNodeCreator();
             // Creates the node through the file node creator with a new long-task context, not
             // through a DnoFileConnection directly.
-            return fileCreator.CreateNode(new LongTaskData(), filePath);
+            return fileCreator.CreateNode(new LongTaskData(null), filePath);
         }
 
         public override Guid PrimaryConnectionType

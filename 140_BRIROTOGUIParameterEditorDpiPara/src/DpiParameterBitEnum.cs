@@ -233,8 +233,8 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             }
 
             ResponseMessage<DpiParameterData> responseMessage = new ResponseMessage<DpiParameterData>(
-                value: m_value,
-                timeChanged: DateTime.MinValue);
+                responseData: m_value,
+                receiveTimeStamp: DateTime.MinValue);
 
             DpiParameterData scaledValue = null;
             try
@@ -258,10 +258,10 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 else
                 {
                     responseMessage = new ResponseMessage<DpiParameterData>(
-                        value: null,
-                        exception: convertResult,
+                        userToken: null,
+                        resultInfo: convertResult,
                         responseData: scaledValue,
-                        timeChanged: DateTime.UtcNow);
+                        receiveTimeStamp: DateTime.UtcNow);
                 }
 
                 // On a parse failure scaledValue is still null, so the stored value is cleared

@@ -220,7 +220,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             else {
                // A zero-valued array of the item's width serves only as the parser. The parsed
                // bits are then rebuilt as raw data through the descriptor.
-               Result = GetBitArrayForValue(0).TryCreateFromString(txtInternalVal.Text, ref Data);
+               Result = GetBitArrayForValue(0).TryCreateFromString(txtInternalVal.Text, out Data);
                if (Result.IsSuccess) {
                   Data = DpiParameterData.Create(Data.GetUIntToWrite(), m_item.Descriptor);
                   if (Data == null)

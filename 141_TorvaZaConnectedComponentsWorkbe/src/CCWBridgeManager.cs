@@ -36,7 +36,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWSingletons
       // GetGlobalService returns null when no Visual Studio shell is hosting this code. In that
       // case ServiceProvider stays null and nothing is registered, so registry lookups for the
       // bridge return null.
-      EnvDTE.DTE dte = (EnvDTE.DTE)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(EnvDTE.DTE));
+      EnvDTE.DTE dte = null;
+      try
+      {
+        dte = GetShellDTE();
+      }
+      catch (System.IO.FileNotFoundException)
+      {
+        // Without the shell's WPF assemblies (Mono) there is no shell to ask: no DTE.
+      }
 
       if (dte != null)
       {
@@ -50,6 +58,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWSingletons
         CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManagerServer, this);
       }
     }
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static EnvDTE.DTE GetShellDTE()
+    {
+      return (EnvDTE.DTE)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(EnvDTE.DTE));
+    }
+
     //---------------------------------------------------------------|
     public static CCWBridgeManager Instance { get; private set; }
     //---------------------------------------------------------------|

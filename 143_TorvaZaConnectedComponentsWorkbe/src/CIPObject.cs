@@ -27,6 +27,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
     [TypeVersion("1.0")]
     public abstract class CIPObject : ICIPConfigObject
     {
+        /// <summary>The class instance (0), which class-level requests address.</summary>
+        protected const ushort defaultInstance = 0;
+
         /// <summary>
         /// Static, so it is not part of the binary serialization done by DeepCopy.
         /// </summary>
@@ -380,23 +383,29 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         #region Get Configuration
 
         /// <summary>
-        /// Abstract Implementation of FromPacket
-        /// Should be overridden in the derived class to perform custom packet parsing
+        /// Should be overridden in the derived class to perform custom packet parsing; an object that
+        /// reads no packet throws.
         /// </summary>
         /// <param name="cmd">ScanResponse command</param>
         /// <param name="data">Packet data</param>
-        public abstract void FromPacket(ICIPServiceCommand cmd, byte[] data);
+        public virtual void FromPacket(ICIPServiceCommand cmd, byte[] data)
+        {
+            throw new NotSupportedException(GetType().Name + " reads no packet.");
+        }
         #endregion
 
         #region Set Configuration
 
         /// <summary>
-        /// Abstract Implementation of ToPacket
-        /// Should be overridden in the derived class to create a packet construct
+        /// Should be overridden in the derived class to create a packet construct; an object that is
+        /// only read, or written attribute by attribute, builds no packet and throws.
         /// </summary>
         /// <param name="cmd">ServiceCommand used to determine the packet construct</param>
         /// <returns>Packet data</returns>
-        public abstract byte[] ToPacket(ICIPServiceCommand cmd);
+        public virtual byte[] ToPacket(ICIPServiceCommand cmd)
+        {
+            throw new NotSupportedException(GetType().Name + " builds no packet.");
+        }
         #endregion
         #endregion
 

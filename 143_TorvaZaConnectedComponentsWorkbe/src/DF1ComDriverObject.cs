@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using TorvaZa.ConnectedComponentsWorkbench.CIPObject;
-using TorvaZa.ConnectedComponentsWorkbench.CIPObject.Service;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
@@ -16,7 +14,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
     [Serializable]
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [TypeVersion("1.0")]
-    public class DF1ComDriverObject : CIPObject.CIPObject
+    public class DF1ComDriverObject : CIPObject
     {
         #region constructor
         /// <summary>
@@ -235,7 +233,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             List<ICIPServiceCommand> ret = new List<ICIPServiceCommand>();
             // Service 75, sent to every attribute (65535) with no payload and no reply expected.
-            ret.Add(new CIPObject.CIPObject.CIPServiceRequestNoReply("DF1GetAndClear", 75, this.ClassCode, this.Instance, 65535, null));
+            ret.Add(new CIPObject.CIPServiceRequestNoReply("DF1GetAndClear", 75, this.ClassCode, this.Instance, 65535, null));
             return ret;
         }
         #endregion

@@ -1692,7 +1692,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                         DialogResult result = MessageBox.Show(message, caption, button);
                         if (result == DialogResult.Yes)
                         {
-                            if (offlineTCPIP.ConfControl.StartupConfig == TCPIPObject.eConfigControl_StartupConfig.Use_BOOTP)
+                            if (offlineTCPIP.ConfControl.StartupConfig == TCPIPObject.eStartupConfig.BootpStartup)
                             {
                                 offlineTCPIP.InterfaceConfiguration = connectedTCPIP.InterfaceConfiguration;
                             }

@@ -3,7 +3,6 @@ using System.IO;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModel;
-using TorvaZa.ConnectedComponentsWorkbench.CIPObject;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 {

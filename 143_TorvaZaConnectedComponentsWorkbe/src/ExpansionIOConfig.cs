@@ -204,7 +204,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 // read.
                 switch (e.IOObjectType)
                 {
-                    case (ushort)IOObject.IOObjectType.Expansion:
+                    case (ushort)IOObjectStructureElement.eIOType.Expansion:
 
                         io = new IOObjectExpansion();
 

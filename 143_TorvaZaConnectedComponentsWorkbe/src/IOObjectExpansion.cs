@@ -57,6 +57,22 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
         public ExpansionIODataElement DataElement { get { return dataElement_; } }
 
+        /// <summary>
+        /// The elements are built from the module's config data in the constructor; a property
+        /// grid edit goes through SetConfigItemValue. These have nothing more to do.
+        /// </summary>
+        public override void Initialize()
+        {
+        }
+
+        public override void Initialize(XElement xel)
+        {
+        }
+
+        public override void OnPropertyValueChanged(object o, PropertyValueChangedEventArgs e)
+        {
+        }
+
         public override IOObjectStructureElement GetObjectStructureElement()
         {
             return this.objectStructureElement_;

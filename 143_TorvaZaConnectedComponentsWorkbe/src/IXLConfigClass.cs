@@ -6,7 +6,7 @@ using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using TorvaZa.ConnectedComponentsWorkbench.ConnectedControllerConfigComms;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
+using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 using SELDALOR.Logger;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel

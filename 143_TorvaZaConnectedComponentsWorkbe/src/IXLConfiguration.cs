@@ -1,5 +1,5 @@
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
+using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

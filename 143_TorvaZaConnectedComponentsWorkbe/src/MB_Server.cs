@@ -22,7 +22,7 @@ using System.Threading;
 using System.Xml.Linq;
 using System.Reflection.Emit;
 using System.Diagnostics;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800.Globalization;
+using SELDALOR.Micro800.Globalization;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 {

@@ -19,7 +19,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
     using Microsoft.VisualStudio.Shell;
 
-    using Micro800Controller;
+    using ConnectedComponentsWorkbench.Micro800Controller;
 
     using CCWSingletons = ConnectedComponentsWorkbench.CCWSingletons;
     using CCWUtility = ConnectedComponentsWorkbench.Utilities.Utility;

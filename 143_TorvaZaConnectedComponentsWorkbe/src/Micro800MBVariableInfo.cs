@@ -73,7 +73,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public MBVariableInfo(String defDataType, ZalveLia.Acf.Control.IAcfVariable acfVar) : this()
         {
             DataType = defDataType;
-            if ((acfVar != null) && (acfVar.Status != ZalveLia.Acf.AcfElementStatus.Unknown))
+            if ((acfVar != null) && (acfVar.Status != ZalveLia.Acf.Control.AcfElementStatus.Unknown))
             {
                 ElemDataType = acfVar.DataType.StandardDataType;
 

@@ -77,7 +77,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             DF1 = 162,
             ASCII = 163,
             MODBUS_RTU = 70,
-            SHUTDOWN = 0
+            SHUTDOWN = 0,
+            /// <summary>No protocol driver: the port is left to the user program.</summary>
+            NONE_USER_CONTROLLED = SHUTDOWN
         }
 
         /// <summary>
@@ -350,6 +352,29 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             this.DCDDelay = BitConverter.ToUInt16(data, 21);
             // The firmware-1 DF1-to-ASCII rule is applied to uploaded settings too.
             this.UpdateComDriverForFWOne();
+        }
+
+        /// <summary>
+        /// The settings in the layout FromPacket reads: 23 bytes, bytes 9, 15 and 16 zero.
+        /// </summary>
+        public override byte[] ToPacket(ICIPServiceCommand cmd)
+        {
+            byte[] data = new byte[23];
+            data[0] = this.HardwareImplementation;
+            BitConverter.GetBytes(this.BaudRate).CopyTo(data, 1);
+            data[5] = (byte)this.Parity;
+            data[6] = (byte)this.DataBits;
+            data[7] = (byte)this.StopBits;
+            data[8] = (byte)this.ComDriver;
+            BitConverter.GetBytes(this.RTSOffDelay).CopyTo(data, 10);
+            BitConverter.GetBytes(this.RTSSendDelay).CopyTo(data, 12);
+            data[14] = (byte)this.ControlLine;
+            data[17] = (byte)(this.RemoteModeChangeFlag ? 1 : 0);
+            data[18] = this.ModeChangeAttentionChar;
+            data[19] = this.SystemModeChar;
+            data[20] = this.UserModeChar;
+            BitConverter.GetBytes(this.DCDDelay).CopyTo(data, 21);
+            return data;
         }
 
         /// <summary>

@@ -17,6 +17,25 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
   public class SystemStatus : CIPFile
   {
     /// <summary>
+    /// Values of InternalCM that a Micro810 does not accept (read by 150's SystemStatusValidator); no values
+    /// are given, so the members take the next free ones.
+    /// </summary>
+    public enum eInternalCM
+    {
+      EtherNet,
+      USB_Controller,
+      USB_Boot,
+      USB_Disable,
+      USB_Server
+    }
+
+    /// <summary>Positions of the mechanical key switch (MechSW); no value is given, so it takes the next free one.</summary>
+    public enum eMechSW
+    {
+      Protection
+    }
+
+    /// <summary>
     /// Base Boot Major Version.
     /// </summary>
     [ReadOnly(true)]

@@ -20,6 +20,23 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             mechanical = 0x02,
         }
 
+        /// <summary>
+        /// The module type held in bits 13 and up of a trim pot ID (read by 150's TrimPotValidator); no values
+        /// are given, so the members take the next free ones.
+        /// </summary>
+        public enum eModuleType
+        {
+            BuiltInIO,
+            NonIO_UsesIDClass0,
+            ContainsIO_UsesIDClass3
+        }
+
+        /// <summary>The slot ID of the built-in I/O in a trim pot ID; no value is given, so it takes the next free one.</summary>
+        public enum eSlotIDBuiltInIO
+        {
+            BuiltInIO
+        }
+
         private GenericCollectionTypeDescriptor<TrimPotData> trimPots_ = new GenericCollectionTypeDescriptor<TrimPotData>();
 
         public TrimPot()

@@ -291,11 +291,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             var motionHSCApplicationMode = motionHSC.MotionHSCApplicationMode;
             // In function-block motion mode the slot needs the metadata HSC module, in general I/O
             // mode a plain module; a module already of the right kind is returned unchanged.
-            if (motionHSCApplicationMode == Micro800DeviceDetailsMetadata.eMotionHscMode.FBMotion && !(upModule is UPIOModule))//need transform general module to hsc module
+            if (motionHSCApplicationMode == eMotionHscMode.FBMotion && !(upModule is UPIOModule))//need transform general module to hsc module
             {
                 upModule = Micro800DeviceDetailsMetadata.SuperTDB.Instance.GetUPModule((ushort)upModule.VendorID, (ushort)upModule.PhysicalID, (ushort)upModule.ModuleRev);
             }
-            else if (motionHSCApplicationMode == Micro800DeviceDetailsMetadata.eMotionHscMode.GeneralIO && (upModule is UPIOModule))//need transform hsc module to general module
+            else if (motionHSCApplicationMode == eMotionHscMode.GeneralIO && (upModule is UPIOModule))//need transform hsc module to general module
             {
                 upModule = ConstructNewUPModule(upModule);
             }

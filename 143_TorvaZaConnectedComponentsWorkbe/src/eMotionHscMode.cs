@@ -12,6 +12,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         Identification,
         FBMotion,
         HSCCounting,
-        HighSpeedIO
+        HighSpeedIO,
+        /// <summary>Named by UniversalPortConfig; the next free value.</summary>
+        GeneralIO
     }
 }

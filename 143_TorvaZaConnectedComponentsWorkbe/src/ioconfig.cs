@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using IModule = TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.IModule;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
@@ -252,10 +251,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 IOObject oneObject = null;
                 switch (el.IOObjectType)
                 {
-                    case (uint)IOObjectStructureElement.eIOType.Embedded:
+                    case (ushort)IOObjectStructureElement.eIOType.Embedded:
                         oneObject = new IOObjectEmbedded();
                         break;
-                    case (uint)IOObjectStructureElement.eIOType.UP:
+                    case (ushort)IOObjectStructureElement.eIOType.UP:
                         oneObject = new IOObjectUP(0, null);
                         break;
                     // An unknown type, including expansion, stops loading with an exception, since

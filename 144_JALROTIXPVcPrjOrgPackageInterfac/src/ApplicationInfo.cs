@@ -25,6 +25,13 @@ namespace JALROTIX.PVcPrjOrgPackage.Interfaces
         /// A constructor that takes as a parameter a runtime Application object
         /// </summary>
         /// <param name="application"></param>
+        /// <summary>
+        /// An empty instance, for a caller that has its value filled in by GetCurrentApplicationInfo.
+        /// </summary>
+        public ApplicationInfo()
+        {
+        }
+
         public ApplicationInfo(PVcApplication application)
         {
             // No null check is made here; a null application only fails later, when a property

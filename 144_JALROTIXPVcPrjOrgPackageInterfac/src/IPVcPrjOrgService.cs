@@ -179,6 +179,11 @@ namespace JALROTIX.PVcPrjOrgPackage.Interfaces
         public string Name { get; set; }
 
         public int ScreenNum { get; set; }
+        /// <summary>The text of the screen's node in the project organizer: number and name.</summary>
+        public string DisplayName
+        {
+            get { return ScreenNum + " - " + Name; }
+        }
 
         public static int CompareScreenByScreenNum(ScreenInfo x, ScreenInfo y)
         {

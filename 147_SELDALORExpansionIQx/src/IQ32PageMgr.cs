@@ -9,7 +9,6 @@ namespace SELDALOR.Expansion.IQx
     using System.Xml.Linq;
 
     using SELDALOR.IOFramework;
-    using SELDALOR.InfoReporterBase;
 
     /// <summary>
     /// IQxPageMgr is responsible for managing the configuration pages for a Fenlevio Automation IQx module.

@@ -66,18 +66,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                 {
                     // The bounds come from the eIOType values: UNIVERSAL is the upper bound and
                     // EMBEDDED is the lower bound.
-                    ValidateRange(valResults, currentTarget, "IO Type", AutoCfgStructure.IOObjectType, (ushort)eIOType.UNIVERSAL, (ushort)eIOType.EMBEDDED);
+                    ValidateRange(valResults, currentTarget, "IO Type", AutoCfgStructure.IOObjectType, (ushort)IOAutoConfig.eIOType.UniversalPort, (ushort)IOAutoConfig.eIOType.Embedded);
                     ValidateRange(valResults, currentTarget, "Address offset", AutoCfgStructure.ConfigurationStructureIndex, UInt16.MaxValue, 0);
 
                     switch (AutoCfgStructure.IOObjectType)
                     {
-                        case (byte)eIOType.EMBEDDED:
+                        case (byte)IOAutoConfig.eIOType.Embedded:
                             embCount++;
                             break;
-                        case (byte)eIOType.EXPANSION:
+                        case (byte)IOAutoConfig.eIOType.Expansion:
                             expansionCount++;
                             break;
-                        case (byte)eIOType.UNIVERSAL:
+                        case (byte)IOAutoConfig.eIOType.UniversalPort:
                             UPCount++;
                             break;
                         default:
@@ -145,7 +145,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                         ValidateRange(valResults, currentTarget, "Slot ID of the Module", bvElement[MSBitSlot], 31, 1);
                         ValidateRange(valResults, currentTarget, "Number of Input Words", objAutoCfgStructure.NumberOfInputWords, UInt16.MaxValue, 0);
                         ValidateRange(valResults, currentTarget, "Number of Discrete Input Bits", objAutoCfgStructure.NumberOfDiscreteInputBits, UInt16.MaxValue, 0);
-                        ValidateRange(valResults, currentTarget, "DataEcho", objAutoCfgStructure.DataEcho, (byte)eIOExpansionDataEcho.eDataEchoEnabled, (byte)eIOExpansionDataEcho.eDataEchoDisabled);
+                        ValidateRange(valResults, currentTarget, "DataEcho", objAutoCfgStructure.DataEcho, (byte)ExpansionIOAutoConfigurationStructureElement.eDataEcho.EchoOn, (byte)ExpansionIOAutoConfigurationStructureElement.eDataEcho.NoEcho);
                         ValidateRange(valResults, currentTarget, "Number of Output Words", objAutoCfgStructure.NumberOfOutputWords, UInt16.MaxValue, 0);
                         ValidateRange(valResults, currentTarget, "Number of Discrete Output Bits", objAutoCfgStructure.NumberOfDiscreteOutputWords, UInt16.MaxValue, 0);
                         ValidateRange(valResults, currentTarget, "Number of Configuration Words", objAutoCfgStructure.NumberOfConfigurationWords, UInt16.MaxValue, 0);
@@ -171,7 +171,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     #region UP
                     // This caps the number of universal port entries at
                     // MAX_NUM_OF_UNIVERSAL_IO_MODULES.
-                    ValidateRange(valResults, currentTarget, "UniversalIOCount", (byte)objectToValidate.AutoUniversalPortIOStructureElements.Length, (byte)MicroDeviceConstants.MAX_NUM_OF_UNIVERSAL_IO_MODULES, 0);
+                    ValidateRange(valResults, currentTarget, "UniversalIOCount", (byte)objectToValidate.AutoUniversalPortIOStructureElements.Length, (byte)PPICDConstants.UPPlugIn_SLOT_MAX, 0);
                     // The count of universal port entries must equal the number of UNIVERSAL
                     // structure elements.
                     ValidateRange(valResults, currentTarget, "Count of Universal Port IO", objectToValidate.AutoUniversalPortIOStructureElements.Length, UPCount, UPCount);
@@ -185,7 +185,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                         ValidateRange(valResults, currentTarget, "Module Type of IO", bvElement[MSBitModType], 2, 2);
                         // Slots run from 1 up to the universal port module limit, not up to 31 as
                         // for expansion modules.
-                        ValidateRange(valResults, currentTarget, "Slot ID of the Module", bvElement[MSBitSlot], MicroDeviceConstants.MAX_NUM_OF_UNIVERSAL_IO_MODULES, 1);
+                        ValidateRange(valResults, currentTarget, "Slot ID of the Module", bvElement[MSBitSlot], PPICDConstants.UPPlugIn_SLOT_MAX, 1);
                         ValidateRange(valResults, currentTarget, "Vendor ID", objAutoCfgStructure.VendorID, UInt16.MaxValue, 0);
                         ValidateRange(valResults, currentTarget, "Product Type", objAutoCfgStructure.ProductType, UInt16.MaxValue, 0);
                         ValidateRange(valResults, currentTarget, "Product Code", objAutoCfgStructure.ProductCode, UInt16.MaxValue, 0);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 
 using SELDALOR.Micro800.Motion;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;

@@ -35,7 +35,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
         protected override void DoValidate(ModbusSerialLinkObject objectToValidate, object currentTarget, string key, ValidationResults valResults)
         {
             // get sub characteristics values to validate
-            uint controlType = BitConverter.ToUInt32(objectToValidate.Characteristics.LinkControl, 0);
+            uint controlType = BitConverter.ToUInt32((byte[])objectToValidate.Characteristics.LinkControl, 0);
 
             // validate SYSTEM-CHARACTERISTICS
             ValidateRange(valResults, currentTarget, "ControlType", controlType, 15u, 0u);

@@ -45,7 +45,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             this.ValidateEnumValue(valResults, currentTarget, "ControlLine", objectToValidate.ControlLine, typeof(SerialPortObject.eControlLine));
             // Driver code 0xA3 works only with seven data bits. A mismatch is reported against
             // both members.
-            if ((int)(objectToValidate.ComDriver) == 0xA3 && objectToValidate.DataBits != SerialPortObject.eDataBits.Seven)
+            if ((int)(objectToValidate.ComDriver) == 0xA3 && objectToValidate.DataBits != SerialPortObject.eDataBits.ASCII)
             {
                 string msg = this.GetInconsistentMembersMessage("ComDriver", objectToValidate.ComDriver, "DataBits", objectToValidate.DataBits);
                 this.LogValidationResult(valResults, msg, currentTarget, ValUtils.JoinMembers("ComDriver", "DataBits"));

@@ -132,6 +132,7 @@ namespace BRIROTO.GUI.MainPage.DpiMainPage
 			GUI_FamilyText.CurrentModulePort = m_currentModulePort;
 			GUI_ConfigText.CurrentModulePort = m_currentModulePort;
 			GUI_Revision.CurrentModulePort = m_currentModulePort;
+			processDisplayCollectionControl1.CurrentModulePort = m_currentModulePort;
 
 			Module module = null;
 	

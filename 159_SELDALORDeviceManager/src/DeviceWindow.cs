@@ -347,6 +347,16 @@ namespace SELDALOR.DeviceManager
         }
 
         /// <summary>
+        /// This method is called after an entire Solution is closed.
+        /// </summary>
+        /// <param name="pUnkReserved"></param>
+        /// <returns>HRESULT</returns>
+        public int OnAfterCloseSolution(Object pUnkReserved)
+        {
+            return VSConstants.S_OK;
+        }
+
+        /// <summary>
         /// This method is called before an entire Solution is closed.
         /// </summary>
         /// <param name="pUnkReserved"></param>
@@ -500,6 +510,19 @@ namespace SELDALOR.DeviceManager
         {
            return (this.TreeNode as RADeviceNode).CanDeleteItem();
 
+        }
+
+        /// <summary>
+        /// Removes the device's item from the project tree; the main page asks for it when its
+        /// device is gone.
+        /// </summary>
+        public void DeleteItem()
+        {
+            var deleteHandler = this.TreeNode == null ? null : this.TreeNode.Hierarchy as IVsHierarchyDeleteHandler;
+            if (deleteHandler != null)
+            {
+                deleteHandler.DeleteItem((uint)__VSDELETEITEMOPERATION.DELITEMOP_DeleteFromStorage, this.TreeNode.ItemId);
+            }
         }
 
         /// <summary>

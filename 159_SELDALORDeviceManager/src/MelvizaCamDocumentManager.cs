@@ -26,9 +26,9 @@ namespace SELDALOR.DeviceManager
         : AcfService, IAcfDocumentManager
     {
         Dictionary<string, MelvizaCamLibrary> m_libraries;
-        IServiceProvider m_hostServiceProvider;
+        System.IServiceProvider m_hostServiceProvider;
 
-        public MelvizaCamDocumentManager(IServiceProvider host)
+        public MelvizaCamDocumentManager(System.IServiceProvider host)
             : base(host)
         {
             m_hostServiceProvider = host;

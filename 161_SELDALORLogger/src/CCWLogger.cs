@@ -16,6 +16,11 @@ namespace SELDALOR.Logger
             log_ = log;
         }
 
+        /// <summary>The logger named after type, for the loggers built on this one.</summary>
+        protected CCWLogger(Type type) : this(LogManager.GetLogger(type))
+        {
+        }
+
         public static CCWLogger GetLogger(Type type)
         {
             return new CCWLogger(LogManager.GetLogger(type));

@@ -35,6 +35,8 @@ namespace JALROTIX.PVcBridgePackage.Interfaces
     /// <summary>Languages, locale preferences and text records of the open application.</summary>
     public interface IPVcLocaleManager
     {
+        bool GetApplicationLanguage(out EnumLanguage language);
+        bool SetApplicationLanguage(EnumLanguage language);
         bool GetLocalePreferences(out List<EnumLanguage> languages);
         void AddLocalePreferences(List<EnumLanguage> languages, out List<bool> results);
         void RemoveLocalePreferences(List<EnumLanguage> languages, out List<bool> results);

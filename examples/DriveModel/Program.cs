@@ -2,6 +2,8 @@
 // resolves a module id through the device catalog read from
 // CommonProgramFiles\Fenlevio\MELVIZA\Config2\ (under Mono: /Fenlevio/MELVIZA/Config2/, MONO_IOMAP=all).
 // Usage: DriveModel.exe id T3-S1-B1-F2A-C0-G5-R103-M4-m2 | address 10.0.0.5 10.0.0.5 10.0.0.6 | catalog T7E-S1
+//        | dsi-id [path] | dsi-node | dsi-param <number> [value]   (a DSI drive of the FenleRo stand-in, default
+//        AB_ETH-1\127.0.0.2, set with FENLERO_SIM_DEVICES=AB_ETH-1\127.0.0.2:DSI)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,9 +32,15 @@ static class Program
 
     static int Main(string[] args)
     {
-        if (args.Length < 2) { Console.WriteLine("usage: id <id> | address <start> <used...> | catalog <id>"); return 1; }
+        if (args.Length < 1 || (args.Length < 2 && !args[0].StartsWith("dsi-") )) { Console.WriteLine("usage: id <id> | address <start> <used...> | catalog <id> | dsi-id [path] | dsi-node | dsi-param <number> [value]"); return 1; }
         switch (args[0])
         {
+            case "dsi-id":
+                return DsiDrive.Identify(args.Length > 1 ? args[1] : DsiDrive.DefaultPath);
+            case "dsi-node":
+                return DsiDrive.Node();
+            case "dsi-param":
+                return DsiDrive.Parameter(ushort.Parse(args[1]), args.Length > 2 ? (ushort?)ushort.Parse(args[2]) : null);
             case "id":
                 var id = DpiId.CreateId(Parts(args[1]));
                 Console.WriteLine("brand {0}, family {1}, config {2}, version {3}, custom {4}", id.BrandCode, id.FamilyCode, id.ConfigCode, id.NormalVersion, id.CustomVersion);

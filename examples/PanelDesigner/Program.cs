@@ -1,7 +1,10 @@
 // Plays the designer's part for the panel libraries: "validate" checks tag addresses (048),
 // "bridge" creates an application with a screen and a tag through the bridge (074) over the engine
 // stand-in and reads them back, "devices" lists the panel devices and their properties (129),
-// "editor" opens a device's colour property editor from a property grid in a form.
+// "editor" opens a device's colour property editor from a property grid in a form, "settings"
+// changes a terminal setting through the settings package's view model (068) and reads it back,
+// "recipes" creates a recipe with two ingredients through the recipe editor's view models (132),
+// "transfer" downloads an application file to the terminal stand-in on 127.0.0.1 (090).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,11 +13,14 @@ using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Runtime.TagManager;
 using JALROTIX.PanelDeviceLibrary;
 using JALROTIX.PanelDeviceLibrary.MetaObjects;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
 using JALROTIX.PVcBridgePackage.Services;
+using JALROTIX.PVcSettingsPackage.VM;
+using JALROTIX.PVcRecipePackage.ViewModel;
 using JALROTIX.PVcValidationLibrary;
 using JALROTIX.PVcValidationLibrary.Enumerations;
 
@@ -57,6 +63,41 @@ static class Program
                     Console.WriteLine("tag {0} \"{1}\" at {2}", tag.Id, tag.Name, tag.Address);
                 ((IPVcLocalServices)local).ShutdownBridge();
                 return 0;
+            case "settings":
+                IPVcSettingsManager settings = StartBridge();
+                var runtime = new VMRunTimeSettingService { m_Service = settings };
+                Console.WriteLine("brightness: {0}", runtime.Brightness);
+                runtime.Brightness = 60;
+                var stored = new JALROTIX.CommonLibrary.Runtime.SettingsManager.ApplicationConfigService();
+                settings.GetRuntimeProperties(ref stored);
+                Console.WriteLine("brightness set to 60, read back: {0}", stored.Brightness);
+                return 0;
+            case "recipes":
+                PVcBridgeServices recipeBridge = StartBridge();
+                var editor = new RecipeViewModel(recipeBridge, recipeBridge);
+                var recipe = new RecipeVM(editor, editor.CreateRecipe());
+                recipe.AddIngredient();
+                recipe.AddIngredient();
+                var reread = new RecipeViewModel(recipeBridge, recipeBridge);
+                reread.LoadRuntimeData();
+                foreach (RecipeVM read in reread.Recipes)
+                {
+                    Console.WriteLine("recipe \"{0}\"", read.Name);
+                    foreach (IngredientVM ingredient in read.QueryIngredients())
+                        Console.WriteLine("    ingredient {0} \"{1}\"", ingredient.Id, ingredient.Name);
+                }
+                return 0;
+            case "transfer":
+                string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pvc-transfer");
+                System.IO.Directory.CreateDirectory(folder);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "App1.cha"), "{\"ApplicationName\":\"App1\"}");
+                using (var terminal = new PVcTerminalSimulator.Terminal())
+                {
+                    bool ok = new JALROTIX.PVcFileTransferLibrary.PVcFileTransfer().DownloadAppToPVc(terminal.Address, folder, "App1", null);
+                    PVcTerminalSimulator.TerminalApplication app = terminal.WaitForApplication("App1", 10000);
+                    Console.WriteLine("download to {0}: {1}; the terminal holds App1: {2} bytes", terminal.Address, ok, app == null ? 0 : app.File.Length);
+                }
+                return 0;
             case "devices":
                 foreach (PanelDeviceInfo info in DeviceManager.PanelDeviceInfo.Values)
                 {
@@ -79,8 +120,21 @@ static class Program
                 Application.Run(form);
                 return 0;
         }
-        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor");
+        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor|settings|recipes|transfer");
         return 2;
+    }
+
+    /// <summary>Starts the engine and the bridge services over it, with a new application open.</summary>
+    static PVcBridgeServices StartBridge()
+    {
+        var provider = new Provider();
+        var local = new PVcBridgeServicesLocal(provider);
+        provider.Local = local;
+        ((IPVcLocalServices)local).StartBridge();
+        var bridge = new PVcBridgeServices(provider);
+        int appId;
+        ((IPVcApplicationManager)bridge).CreateNewApplication(out appId);
+        return bridge;
     }
 
     /// <summary>Opens the grid editor of a property; a timer reports the dialog and closes it.</summary>

@@ -61,6 +61,7 @@ namespace SafetyEditorJobs
             session.Path = "USB\\missing";
             session.GoOffline();
             Console.WriteLine("connect to a missing relay: {0}", manager.Connect());
+            PackageJobs.Run();
             return 0;
         }
 

@@ -22,6 +22,12 @@ namespace FenleRo.Driver
         public ushort Status = 0;
         public uint SerialNumber = 0x12345678;
         public string ProductName = "Simulated Drive";
+        /// <summary>The DSI drive this device is (an address entry ending in ":DSI"), else null.</summary>
+        public SimulatedDsiDrive DsiDrive;
+        /// <summary>The DPI drive this device is (an address entry ending in ":DPI"), else null.</summary>
+        public SimulatedDpiDrive DpiDrive;
+        /// <summary>The Micro800 controller this device is (an address entry ending in ":M800"), else null.</summary>
+        public SimulatedMicro800 Controller;
 
         public SimulatedDevice(string address)
         {
@@ -56,6 +62,8 @@ namespace FenleRo.Driver
             int? classId, instance, attribute;
             if (!ParseIoi(ioi, out classId, out instance, out attribute))
                 return 0x04; // path segment error
+            if (Controller != null && (classId == SimulatedMicro800.IXLConfigClass || classId == SimulatedMicro800.IXLClass))
+                return Controller.HandleCip(classId.Value, service, instance, attribute, data, out extendedStatus, out reply);
             if (classId != 1)
                 return 0x05; // path destination unknown
             if (instance.HasValue && instance != 1)
@@ -133,6 +141,11 @@ namespace FenleRo.Driver
             extendedStatus = 0;
             reply = new byte[0];
             data = data ?? new byte[0];
+            if (DsiDrive != null && DsiDrive.TryHandlePccc(cmd, data, out reply))
+                return 0x00;
+            if (DpiDrive != null && DpiDrive.TryHandlePccc(cmd, data, out reply))
+                return 0x00;
+            reply = new byte[0];
             if (cmd == 0x06 && data.Length > 0 && data[0] == 0x03)
             {
                 // Identify host and some status: type, revision and the product name.
@@ -163,7 +176,8 @@ namespace FenleRo.Driver
     /// <summary>
     /// The drivers configured in the simulated driver, each with the devices on its network.
     /// FENLERO_SIM_DEVICES (driver\address;...) replaces the default of one EtherNet/IP driver with
-    /// a device at 127.0.0.1.
+    /// a device at 127.0.0.1; an address ending in ":DSI" is a DSI drive, one ending in ":M800" a
+    /// Micro800 controller, one ending in ":DPI" a DPI drive.
     /// </summary>
     public static class SimulatedNetwork
     {
@@ -184,7 +198,27 @@ namespace FenleRo.Driver
                 Dictionary<string, SimulatedDevice> devices;
                 if (!drivers.TryGetValue(parts[0], out devices))
                     drivers[parts[0]] = devices = new Dictionary<string, SimulatedDevice>(StringComparer.OrdinalIgnoreCase);
-                devices[parts[1]] = new SimulatedDevice(parts[1]);
+                bool dsi = parts[1].EndsWith(":DSI", StringComparison.OrdinalIgnoreCase);
+                string address = dsi ? parts[1].Substring(0, parts[1].Length - 4) : parts[1];
+                bool micro800 = parts[1].EndsWith(":M800", StringComparison.OrdinalIgnoreCase);
+                if (micro800)
+                    address = parts[1].Substring(0, parts[1].Length - 5);
+                bool dpi = parts[1].EndsWith(":DPI", StringComparison.OrdinalIgnoreCase);
+                if (dpi)
+                    address = parts[1].Substring(0, parts[1].Length - 4);
+                devices[address] = new SimulatedDevice(address) { DsiDrive = dsi ? new SimulatedDsiDrive() : null, Controller = micro800 ? new SimulatedMicro800() : null };
+                if (dpi)
+                    devices[address].DpiDrive = new SimulatedDpiDrive();
+                if (micro800)
+                {
+                    // A Micro850 controller (2080-LC50-24QWB, revision 8.1): a programmable logic controller.
+                    devices[address].VendorId = 1;
+                    devices[address].DeviceType = 0x0E;
+                    devices[address].ProductCode = 136;
+                    devices[address].MajorRevision = 8;
+                    devices[address].MinorRevision = 1;
+                    devices[address].ProductName = "2080-LC50-24QWB";
+                }
             }
             return drivers;
         }

@@ -38,6 +38,12 @@ namespace MvDesigntimeLib
             { "PanelDevices", "{'Name':'','AbsX':0,'AbsY':0,'AbsWidth':100,'AbsHeight':40}" },
             { "ExternalTags", "{'Alias':'','Description':'','type':2,'MaxValue':0,'MinValue':0,'DeviceName':'','ValueSource':'','AccessType':0,'UpdateRate':0,'EnableLinearScaling':false,'Scalor.Input_1':0,'Scalor.Input_2':0,'Scalor.Output_1':0,'Scalor.Output_2':0}" },
             { "MemoryTags", "{'Alias':'','Description':'','type':2,'MaxValue':0,'MinValue':0,'Retentive':false,'InitialValue':0,'AccessType':0}" },
+            { "Products", "{'ProductName':'','RecipeFileName':'','StatusTag':''}" },
+            { "Ingredients", "{'IngredientName':'','MaxValue':0,'MinValue':0,'Tag':'','DataType':0}" },
+            { "Recipes", "{'RecipeName':''}" },
+            // Sub-objects an application has from the start (created on first use).
+            { "ApplicationConfigService", "{'IsSetTerminalOnFirstLoad':false,'ValueIntensity':100,'ValueContrast':50,'ValueSSModeConfig':0,'ValueSSTimeout':10,'ValueKeyRepeatRate':10,'ValueKeyRepeatDelay':375,'ValueNetworkDevName':'','ValueUSBIPAddress':'','ValueUSBIPSubnet':'','ValueUSBIPDefaultGateway':'','ValueStaticIPDhcp':true,'ValueStaticIPAddress':'','ValueStaticIPSubnet':'','ValueStaticIPDefaultGateway':''}" },
+            { "DesigntimeSettings", "{'ScreenDefaultFontSize':12,'ScreenDefaultBackgroundColor':0,'DefaultFontName':'Arial','DefaultFontAlign':0,'DefaultFontBold':false,'DefaultFontItalic':false,'DefaultFontUnderline':false,'DefaultFontColor':0}" },
         };
 
         // Prefix of the unique name an object gets when it is added without one.
@@ -48,6 +54,9 @@ namespace MvDesigntimeLib
             { "PanelDevices", new[] { "Name", "Device" } },
             { "ExternalTags", new[] { "Alias", "Tag" } },
             { "MemoryTags", new[] { "Alias", "MemoryTag" } },
+            { "Products", new[] { "ProductName", "Recipe" } },
+            { "Ingredients", new[] { "IngredientName", "Ingredient" } },
+            { "Recipes", new[] { "RecipeName", "DataSet" } },
         };
 
         public string Process(string path, string qry, string request)
@@ -138,7 +147,13 @@ namespace MvDesigntimeLib
                 if (int.TryParse(seg, out id))
                     next = node.Items.FirstOrDefault(n => n.Id == id);
                 else if (!node.Named.TryGetValue(seg, out next) && create)
+                {
                     node.Named[seg] = next = new Node { Type = seg };
+                    string defaults;
+                    if (s_Defaults.TryGetValue(seg, out defaults))
+                        foreach (var p in JObject.Parse(defaults).Properties())
+                            next.Props[p.Name] = p.Value.DeepClone();
+                }
                 if (next == null)
                     throw new InvalidOperationException("no object at " + path);
                 node = next;
@@ -191,9 +206,12 @@ namespace MvDesigntimeLib
             return new JObject(new JProperty("devices", arr)).ToString(Formatting.None);
         }
 
+        /// <summary>The items of a collection; endIndex is their count.</summary>
         private string Enum(Node collection)
         {
-            return Devices(collection.Items);
+            JObject answer = JObject.Parse(Devices(collection.Items));
+            answer["endIndex"] = collection.Items.Count;
+            return answer.ToString(Formatting.None);
         }
 
         private string Remove(string path, JToken req)
@@ -214,6 +232,12 @@ namespace MvDesigntimeLib
                 return value.DeepClone();
             if (name == "Count")
                 return node.Items.Count;
+            // A recipe (product) counts its ingredients and its data sets (Recipes).
+            Node children;
+            if (name == "IngredientCount")
+                return node.Named.TryGetValue("Ingredients", out children) ? children.Items.Count : 0;
+            if (name == "DataColumnCount")
+                return node.Named.TryGetValue("Recipes", out children) ? children.Items.Count : 0;
             return JValue.CreateNull();
         }
 

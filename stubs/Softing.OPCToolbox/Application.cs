@@ -43,14 +43,34 @@ namespace Softing.OPCToolbox.Server
       return 0;
     }
 
-    /// <summary>1 (S_FALSE) for a COM registration switch, which ends the program; there is no COM registry here.</summary>
+    /// <summary>
+    /// A registration switch registers (or removes) the program that the command line starts as a local server:
+    /// HKLM\SOFTWARE\Classes\&lt;program name&gt;\LocalServer32 = its path. Then 1 (S_FALSE), which ends the program;
+    /// E_FAIL when the registry refuses.
+    /// </summary>
     public int ProcessCommandLine(string commandLine)
     {
-      foreach (string arg in (commandLine ?? "").Split(' ', '\t'))
+      string line = (commandLine ?? "").Trim();
+      int end = line.StartsWith("\"") ? line.IndexOf('"', 1) : line.IndexOfAny(new[] { ' ', '\t' });
+      if (end < 0) end = line.Length;
+      string program = line.Substring(0, end).Trim('"');
+      foreach (string arg in line.Substring(end).Split(' ', '\t'))
       {
         string a = arg.Trim('"').ToLowerInvariant();
-        if (a == "/regserver" || a == "-regserver" || a == "/unregserver" || a == "-unregserver")
-          return 1;
+        bool register = a == "/regserver" || a == "-regserver";
+        if (!register && a != "/unregserver" && a != "-unregserver")
+          continue;
+        string key = @"SOFTWARE\Classes\" + System.IO.Path.GetFileNameWithoutExtension(program);
+        try
+        {
+          if (register)
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key + @"\LocalServer32"))
+              k.SetValue("", System.IO.Path.GetFullPath(program));
+          else
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key, false);
+        }
+        catch (Exception) { return (int)EnumResultCode.E_FAIL; }
+        return (int)EnumResultCode.S_FALSE;
       }
       return 0;
     }

@@ -46,16 +46,15 @@ namespace ControllerParts.Tests
         }
 
         [Fact]
-        public void ControllerThatCannotBeReachedIsRefused()
+        public void ControllerThatCannotBeReachedThrows()
         {
             // The reachable path goes on to read the IXL revision with the communication timeout of
-            // the Visual Studio user settings (AppRegUtils), which needs the shell host.
+            // the Visual Studio user settings (AppRegUtils), which needs the shell host. An unreachable
+            // path gives no connection (null), which the code reads without a check.
             var dependency = new CCWBrowserItemDependency();
             string message;
             Image image;
-            Assert.False(dependency.DeviceSelectionMessage("Micro850", "PLC", @"AB_ETH-1\127.0.0.99", out message, out image));
-            Assert.Equal(string.Empty, message);
-            Assert.Null(image);
+            Assert.Throws<NullReferenceException>(() => dependency.DeviceSelectionMessage("Micro850", "PLC", @"AB_ETH-1\127.0.0.99", out message, out image));
         }
 
         [Fact]

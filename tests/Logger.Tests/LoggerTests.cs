@@ -6,7 +6,6 @@ using log4net.Config;
 using log4net.Core;
 using log4net.Repository.Hierarchy;
 using SELDALOR.Logger;
-using TORLELIX.Logger;
 using Xunit;
 
 namespace Logger.Tests
@@ -66,30 +65,12 @@ namespace Logger.Tests
         public void DebugIfAppKeyWritesOnlyWhenTheSettingIsSet()
         {
             CCWLogger ccw = CCWLogger.GetLogger(typeof(LoggerTests));
-            BELMEMEXLogger belmemex = BELMEMEXLogger.GetLogger(typeof(LoggerTests));
 
             ccw.DebugIfAppKey("ccw traced", "PacketTrace");
             ccw.DebugIfAppKey("ccw untraced", "NoSuchSetting");
-            belmemex.DebugIfAppKey("belmemex traced", "PacketTrace");
-            belmemex.DebugIfAppKey("belmemex untraced", "NoSuchSetting");
 
-            Assert.Equal(new[] { "ccw traced", "belmemex traced" }, Events().Select(e => e.RenderedMessage));
+            Assert.Equal(new[] { "ccw traced" }, Events().Select(e => e.RenderedMessage));
             Assert.All(Events(), e => Assert.Equal(Level.Debug, e.Level));
-        }
-
-        [Fact]
-        public void BELMEMEXLoggerWritesEachCallAtItsLevel()
-        {
-            BELMEMEXLogger logger = BELMEMEXLogger.GetLogger(typeof(LoggerTests));
-            Exception failure = new TimeoutException();
-            logger.DebugFormat("{0}/{1}", 1, 2);
-            logger.InfoFormat("state {0}", "Idle");
-            logger.Error("download failed", failure);
-
-            LoggingEvent[] events = Events();
-            Assert.Equal(new[] { Level.Debug, Level.Info, Level.Error }, events.Select(e => e.Level));
-            Assert.Equal(new[] { "1/2", "state Idle", "download failed" }, events.Select(e => e.RenderedMessage));
-            Assert.Same(failure, events[2].ExceptionObject);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace OpcDa.Tests
@@ -31,10 +32,20 @@ namespace OpcDa.Tests
     }
 
     [Fact]
-    public void RegServer_IsAcceptedAndEndsTheProgram()
+    public void RegServer_RegistersTheServer_UnregServerRemovesIt_AndBothEndTheProgram()
     {
       string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZalveLia.OPC.DA.exe");
-      var info = new ProcessStartInfo("mono", "\"" + exe + "\" /RegServer")
+      const string key = @"SOFTWARE\Classes\ZalveLia.OPC.DA";
+      Assert.DoesNotContain("CreateZalveLiaProjectsTree", Run(exe, "/RegServer"));
+      using (RegistryKey k = Registry.LocalMachine.OpenSubKey(key + @"\LocalServer32"))
+        Assert.Equal(exe, k.GetValue(""));
+      Run(exe, "/UnregServer");
+      Assert.Null(Registry.LocalMachine.OpenSubKey(key));
+    }
+
+    static string Run(string exe, string option)
+    {
+      var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + option)
       {
         UseShellExecute = false,
         RedirectStandardOutput = true,
@@ -46,7 +57,7 @@ namespace OpcDa.Tests
         string output = p.StandardOutput.ReadToEnd();
         Assert.True(p.WaitForExit(30000));
         Assert.Contains("OpcForm Main Registration succeeded", output);
-        Assert.DoesNotContain("CreateZalveLiaProjectsTree", output);
+        return output;
       }
     }
   }

@@ -27,7 +27,7 @@ namespace PanelDesigner.Tests
             }
         }
 
-        private static PVcBridgeServices StartBridge()
+        internal static PVcBridgeServices StartBridge()
         {
             var provider = new Provider();
             var local = new PVcBridgeServicesLocal(provider);

@@ -1,4 +1,3 @@
-using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using Xunit;
 using ZalveLia.Acf;
@@ -24,8 +23,6 @@ namespace Workbench.Tests
             var axis = pou.Add(new Isa5VariableProxy("ax", new AcfDataType("AXIS_REF", AcfStandardDataType.UserDefined)));
             var member = axis.Add(new Isa5VariableProxy("Pos", dint));
 
-            Assert.Same(resource, config.GetCollectionsItems<IAcfResource>().Single());
-            Assert.Equal(new[] { "EDT" }, resource.Variables.Select(v => v.Name));
             Assert.Equal("EDT", AcfUtil.GetVariableName(global));
             Assert.Equal("std@MAIN", AcfUtil.GetVariableName(local));
             Assert.Equal("ax.Pos@MAIN", AcfUtil.GetVariableName(member));

@@ -153,7 +153,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
             // init external tags
             List<ExternalTag> externalTags = new List<ExternalTag>();
-            _tagService.GetExternalTags(ref externalTags);
+            _tagService.GetExternalTags(out externalTags);
             foreach (ExternalTag rtTag in externalTags)
             {
                 VMExtTag vmTag = ConvertToVMExtTag(rtTag);
@@ -166,7 +166,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
             // init memory tags
             List<MemoryTag> memoryTags = new List<MemoryTag>();
-            _tagService.GetMemoryTags(ref memoryTags);
+            _tagService.GetMemoryTags(out memoryTags);
             foreach (MemoryTag rtTag in memoryTags)
             {
                 VMMemTag vmTag = ConvertToVMMemTag(rtTag);
@@ -177,7 +177,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
             // init system tags
             List<SystemTag> systemTags = new List<SystemTag>();
-            _tagService.GetSystemTags(ref systemTags);
+            _tagService.GetSystemTags(out systemTags);
             foreach (SystemTag sysTag in systemTags)
             {
                 string name = sysTag.Name;
@@ -207,7 +207,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         {
             // init global conn
                 List<GlobalConnection> connList = new List<GlobalConnection>();
-                _tagService.GetGlobalConnections(ref connList);
+                _tagService.GetGlobalConnections(out connList);
                 _globalConns.Clear();
                 foreach (GlobalConnection conn in connList)
                 {
@@ -217,7 +217,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
                 // init global conn tags
                 List<string> connTagNames = new List<string>();
-                _tagService.GetAllTagNames(ref connTagNames);
+                _tagService.GetAllTagNames(out connTagNames);
                 // The leading empty entry lets a connection have no tag chosen.
                 connTagNames.Insert(0, "");
                 // The property is set to a new list, so anything bound to the old list still sees
@@ -1184,7 +1184,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             int newlyCreatedTagId = 0;
             // AddVMExtTag uses the result without a null check, so a failed create here becomes an
             // error there.
-            bool result = _tagService.AddExternalTag(extTag, ref newlyCreatedTagId);
+            bool result = _tagService.AddExternalTag(extTag, out newlyCreatedTagId);
             VMExtTag vmTag = null;
             if (result)
             {
@@ -1264,7 +1264,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             inputTags.Add(extTag);
 
             List<int> resultTags = new List<int>();
-            _tagService.AddExternalTags(inputTags, ref resultTags);
+            _tagService.AddExternalTags(inputTags, out resultTags);
             // Exactly one tag is sent, so the result is read at index 0 alone, and an id of 0
             // means the runtime did not create it.
             int newlyCreatedTagId = resultTags[0];
@@ -1292,11 +1292,11 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             memTag.Name = "";
 
             int newlyCreatedTagId = 0;
-            bool result = _tagService.AddMemoryTag(memTag, ref newlyCreatedTagId);
+            bool result = _tagService.AddMemoryTag(memTag, out newlyCreatedTagId);
             VMMemTag vmTag = null;
             if (result)
             {
-                _tagService.GetMemoryTag(newlyCreatedTagId, ref memTag);
+                _tagService.GetMemoryTag(newlyCreatedTagId, out memTag);
                 vmTag = ConvertToVMMemTag(memTag);
             }
             return vmTag;
@@ -1329,7 +1329,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             inputTags.Add(memTag);
 
             List<int> resultTags = new List<int>();
-            _tagService.AddMemoryTags(inputTags, ref resultTags);
+            _tagService.AddMemoryTags(inputTags, out resultTags);
             // Exactly one tag is sent; an id of 0 means creation failed and the view-model tag
             // keeps its old id.
             int newlyCreatedTagId = resultTags[0];
@@ -1340,7 +1340,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
                 // This reference starts as null; the method relies on GetMemoryTag filling it
                 // through ref before Name is read.
                 MemoryTag rtTag = null;
-                _tagService.GetMemoryTag(newlyCreatedTagId, ref rtTag);
+                _tagService.GetMemoryTag(newlyCreatedTagId, out rtTag);
                 if (vmTag.Name != rtTag.Name)
                 {
                     vmTag.Name = rtTag.Name; // read back runtime for adjust tag Name just in case it was changed in runtime
@@ -1487,7 +1487,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         private List<bool> DeleteExternalTags(List<int> tagIds)
         {
             List<bool> output = new List<bool>();
-            _tagService.DeleteExternalTags(tagIds, ref output);           
+            _tagService.DeleteExternalTags(tagIds, out output);           
 
             return output;
         }
@@ -1495,7 +1495,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         private List<bool> DeleteMemoryTags(List<int> tagIds)
         {
             List<bool> output = new List<bool>();
-            _tagService.DeleteMemoryTags(tagIds, ref output);
+            _tagService.DeleteMemoryTags(tagIds, out output);
 
             return output;
         }

@@ -21,6 +21,8 @@ namespace JALROTIX.PVcTagEditorPackage.VM
     public enum DataType
     {
         unsupported = 0x00,
+        // Read by the tag import for the type FromDesc gives an unknown text, which is unsupported.
+        unknown = unsupported,
         int16 = 0x01,
         int32 = 0x02,
         real = 0x03,

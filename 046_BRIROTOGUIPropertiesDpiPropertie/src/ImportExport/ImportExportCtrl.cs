@@ -1,5 +1,6 @@
 using System;
 using BRIROTO.BasicObjects;
+using BRIROTO.DataModel;
 using BRIROTO.GUI.Correlation.DpiScreens;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.StdDrive.DPI;

@@ -390,7 +390,7 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList.CustomGroup
 				return null;
 			}
 
-			ResponseMessage<bool> message = m_group.GroupName.Validate(GroupName);
+			ValidateResponse<string> message = m_group.GroupName.Validate(GroupName);
 
 			ResultInfo result = message.ResultInfo;
 

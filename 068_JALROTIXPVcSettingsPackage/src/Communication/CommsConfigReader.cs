@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 using System.Windows;
 using Microsoft.VisualStudio.Shell;
 using JALROTIX.PVcBridgePackage.Interfaces;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 #endregion
 
 namespace JALROTIX.PVcSettingsPackage.Communication
@@ -47,7 +47,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication
             IPVcCommunicationManager pvcCommMgr = Package.GetGlobalService(typeof(SPVcBridgeServices)) as IPVcCommunicationManager;
             if (pvcCommMgr != null)
             {
-                res = pvcCommMgr.GetCommunicationSetting(ref _curConfig);
+                res = pvcCommMgr.GetCommunicationSetting(out _curConfig);
             }
             return res;
         }
@@ -63,7 +63,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication
                 // The cache is refreshed only when the reload succeeded. A failed reload leaves
                 // the old string in place.
                 if (res)
-                    res = pvcCommMgr.GetCommunicationSetting(ref _curConfig);
+                    res = pvcCommMgr.GetCommunicationSetting(out _curConfig);
             }
             return res;
         }

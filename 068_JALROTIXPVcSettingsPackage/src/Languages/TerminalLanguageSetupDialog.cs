@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.CommonLibrary.Runtime.LocaleManager;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 using JALROTIX.PVcSettingsPackage.Languages.VM;

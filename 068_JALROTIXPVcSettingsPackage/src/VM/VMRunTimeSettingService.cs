@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.CommonLibrary.Runtime.SettingsManager;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
 

@@ -76,5 +76,15 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         NvParamIsMELVIZA = DataTypeBit1 | DataTypeBit2,
         // The DPI link editor's name: no link may take its value from this parameter.
         NotMemorySynchronized = NotALinkSource,
+        // Names the drive file connections read; every bit of the word is taken, so they are None (never set), assigned here.
+        EventParameter = None, ComplementaryRanges = None, DualAscendingRanges = None, WriteValue = None,
+        ConvenienceConfiguration = None, SignExtendString = None, SizeLimited = None, ZeroAllowed = None, PasswordLevel = None,
+        FileGroupElement = None, ReadOnlyI = None, BinaryStatus = None, VariableClass = None, NumberOfElements = None,
+        NumberOfValues = None, HEXDisplay = None, ValueOfBitStringNotMax = None,
+        // Names the DPI parameter editor reads for the bits above; the ones no bit carries are None (never set).
+        NotSource = NotALinkSource, NotSink = NotALinkSink, NotNVSRecallable = NotRecallable, EnumText = Enum,
+        Extended = ExtendedDescriptor, UnSigned = SignType, VolatileParameter = Writable,
+        NotWritableRunMode = NotWritableWhenEnabled, CanOnlyChangeWhenStop = NotWritableWhenEnabled,
+        OfflineEdit = None, NotFormulaSource = None, ReadOnly = None, IsConfigurationParameter = None,
     }
 }

@@ -53,6 +53,14 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         // Name the DSI model uses for the same bit.
         SimpleNonVolatile = NotDatalinkIn,
         DisablePlusZeroWithEqualValue = 0x80000000,      // The indirect editor offers no disabled entry.
+        // Name the drive file connections read, assigned here: bit 31, the one bit its caller's int mask leaves out.
+        CanBeUsedForAlarming = 0x80000000,
+        // Names the DPI parameter editor reads for the bits above.
+        IsParameterIndirected = IndirectMode, NotWritableIOActive = NotWritableWhileIOActive,
+        NotUsesRatingTableObject = UsesRatingTableObject, NotDatalinkOut = DatalinkOut,
+        DigitalIndirectSelector = Indirect01_DigitalInput, NotParameterReferences = ExtendedParameterRef,
+        WritableReferencedParameter = WritableReferencedParam, NotMaskParameter = DisablePlusZeroWithEqualValue,
+        IndirectCannotBeDisabled = DisablePlusZeroWithEqualValue,
     }
 
 }

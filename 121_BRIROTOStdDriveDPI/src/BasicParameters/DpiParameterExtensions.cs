@@ -24,6 +24,9 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters {
 
 
 		// A diagnostic item's descriptors keep these bits where a parameter's do.
+		public static byte GetAccessLevel(this Diagnostics.DpiDiagnosticDescriptor descriptor) {
+			return ((DpiParameterDescriptor)descriptor).GetAccessLevel();
+		}
 		public static byte GetDecimalPlaces(this Diagnostics.DpiDiagnosticDescriptor descriptor) {
 			return ((DpiParameterDescriptor)descriptor).GetDecimalPlaces();
 		}

@@ -57,6 +57,8 @@ namespace BRIROTO.StdDrive.DPI.Config
     {
         None = 0,
         StorageInstance = 0x1,
+        /// <summary>A configuration instance (the next free bit, assigned here).</summary>
+        Configuration = 0x2,
         /// <summary>Set until the device has given its descriptor.</summary>
         Unsupported = 0x80000000
     }

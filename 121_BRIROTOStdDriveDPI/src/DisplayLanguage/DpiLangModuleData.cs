@@ -35,12 +35,12 @@ namespace BRIROTO.StdDrive.DPI.DisplayLanguage
             ResultInfo result;
             InitializeFrom langCanInitFrom = InitializeFrom.None;
             // Language data can load from the file only if a stored language object exists, and
-            // from the database only when the drive can be read and the connection supplies
-            // database data.
+            // from the connection only when the drive can be read and the connection supplies
+            // database data (as ModuleData sets the module's own sources).
             if (langObject.IsNotNull()) { langCanInitFrom |= InitializeFrom.File; }
             if (CanRead().CanWork == CanWork.Yes && this.Connection.CanGetDatabaseData)
             {
-                langCanInitFrom |= InitializeFrom.Database;
+                langCanInitFrom |= InitializeFrom.Connection;
             }
 
             try

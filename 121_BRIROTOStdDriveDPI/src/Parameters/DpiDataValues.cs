@@ -38,6 +38,13 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         LoadDefaults = 3,
         LoadSomeDefaults = 4,
         LoadHostAndSIDefaults = 5,
+        // Other names callers use for the commands above; the two scene resets take the next free codes.
+        SetDefaults = LoadDefaults,
+        RecallAllFromNonvolatileMemory = LoadRAMfromNVS,
+        SaveAllToNonvolatileMemory = StoreRAMtoNVS,
+        RecallAllProductDefaultsExceptUserText = LoadSomeDefaults,
+        RecallAllNvsSceneReset = 6,
+        RecallAllNvsSceneResetLeaveUserText = 7,
     }
 
     /// <summary>

@@ -97,9 +97,9 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
             InitInformation initInfo = new InitInformation()
             {
-                DbFromSaved = dbCanInitFrom.HasBit(InitializeFrom.SavedDatabase),
+                DbFromSaved = dbCanInitFrom.HasBit(InitializeFrom.SavedObject),
                 DbFromConnection = dbCanInitFrom.HasBit(InitializeFrom.Connection),
-                LangFromSaved = langCanInitFrom.HasBit(InitializeFrom.SavedDatabase),
+                LangFromSaved = langCanInitFrom.HasBit(InitializeFrom.SavedObject),
                 LangFromConnection = langCanInitFrom.HasBit(InitializeFrom.Connection),
                 IsInternational = DpiInterpreter.IsUnicode(this.DeviceInfo.ExtendedSupportBits.LastRead.Value_Data),
                 LanguageData = (DpiParameterLanguageData)langObject,

@@ -8,6 +8,9 @@ namespace BRIROTO.StdDrive.DPI.Router
 		Unknown = 0,
 		EthernetIP,
 		DeviceNet,
-		ControlNet
+		ControlNet,
+		// Other names callers use.
+		Ethernet_IP = EthernetIP,
+		ControlNET = ControlNet
 	}
 }

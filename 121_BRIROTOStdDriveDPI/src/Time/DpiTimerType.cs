@@ -12,6 +12,11 @@ namespace BRIROTO.StdDrive.DPI.Time
         // Other names callers use: the real-time clock, written when the clock is set.
         RTC = RealTimeClock,
         Set_Time = RealTimeClock,
-        System = SystemTime
+        System = SystemTime,
+        // Names the alarm list reads: a tick counter is an elapsed time, an alarm's calendar time
+        // a clock; DoubleData takes the next free value, assigned here.
+        TickCounter = ElapsedTime,
+        AlarmCalenderTime = RealTimeClock,
+        DoubleData = 5
     }
 }

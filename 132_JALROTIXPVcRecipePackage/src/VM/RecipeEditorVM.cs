@@ -391,7 +391,7 @@ namespace JALROTIX.PVcRecipePackage.VM
             int dsSize = _recipe.DatasetCount;
 
             List<Ingredient> ingres = new List<Ingredient>();
-            _recipeService.GetIngredients(_recipe.Id, ref ingres);
+            _recipeService.GetIngredients(_recipe.Id, out ingres);
             foreach (Ingredient item in ingres)
             {
                 VMIngredient vmIngres = GetVMIngredient(item);

@@ -368,7 +368,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 
 			List<Ingredient> ingredients = new List<Ingredient>();
 			// A false result from the service gives an empty list rather than null.
-			if (RecipeManager.GetIngredients(_Model.Id, ref ingredients))
+			if (RecipeManager.GetIngredients(_Model.Id, out ingredients))
 			{
 				//parse through the Ingredients and add them to our list of view model classes
 				foreach (Ingredient i in ingredients)

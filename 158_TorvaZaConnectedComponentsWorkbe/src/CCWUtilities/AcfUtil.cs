@@ -221,7 +221,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <param name="variable">Variable name.</param>
         /// <param name="parent">Parent element name.</param>
         /// <returns>IAcfVariable object instance.</returns>
-        public static IAcfVariable GetIAcfVariable(string variable, string parent)
+        public static IAcfVariable GetIAcfVariable(string variable, string parent = null)
         {
             var acfResource = GetResource();
             // A missing resource and an empty name both log the same error and return null.

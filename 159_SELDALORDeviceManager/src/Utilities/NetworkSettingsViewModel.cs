@@ -24,7 +24,7 @@ namespace SELDALOR.DeviceManager.Utilities
         /// </summary>
         public static bool CreateNetworkSettingsViewModel(NodeTypeUserToken nodeUserToken, out NetworkSettingsViewModel viewModel, List<BRIROTO.DataModel.NodeAddress> usedAddresses)
         {
-            List<IMainPage.INetworkConfigData> controls = new List<IMainPage.INetworkConfigData>();
+            List<BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData> controls = new List<BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData>();
 
             DummyMainPageHost mainWind = new DummyMainPageHost();
             mainWind.SetDeviceData(nodeUserToken.RADeviceNodeInfo);
@@ -56,15 +56,15 @@ namespace SELDALOR.DeviceManager.Utilities
         
         private NodeTypeUserToken m_userToken;
         private DummyMainPageHost m_mainWind;
-        private List<IMainPage.INetworkConfigData> m_controls;
+        private List<BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData> m_controls;
         private ObservableCollection<Expander> m_nodeAddressControls;
         public string OriginalName { get; set; }
 
-        public NetworkSettingsViewModel(string deviceName, DummyMainPageHost mainWind, IEnumerable<IMainPage.INetworkConfigData> addresses)
+        public NetworkSettingsViewModel(string deviceName, DummyMainPageHost mainWind, IEnumerable<BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData> addresses)
         {
             // Takes a copy of the sequence, so later changes to the caller's collection do not
             // change what Apply sends back.
-            this.m_controls = new List<IMainPage.INetworkConfigData>(addresses);
+            this.m_controls = new List<BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData>(addresses);
 
             // OriginalName keeps the starting name. Apply compares against it so the node is
             // renamed only when the user changed it.
@@ -75,7 +75,7 @@ namespace SELDALOR.DeviceManager.Utilities
             Color contentBGColor = Color.FromArgb(0xFF, 0xDB, 0xDB, 0xDB);
             List<Expander> expanderList = new List<Expander>();
 
-            foreach (IMainPage.INetworkConfigData item in addresses)
+            foreach (BRIROTO.GUI.MainPage.IMainPage.INetworkConfigData item in addresses)
             {
                 Expander exp = new Expander();
                 exp.Header = item.Title;

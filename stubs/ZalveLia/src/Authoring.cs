@@ -83,9 +83,16 @@ namespace ZalveLia.Acf.Core.Authoring
 
         public IList<IAcfProject> Projects { get; private set; }
 
-        /// <summary>The shell's project that holds the element; the shell's projects are not here.</summary>
+        /// <summary>The automation project of the solution's project whose controller project is the element, or null.</summary>
         public EnvDTE.Project FindProject(IAcfElement element)
         {
+            foreach (IAcfProject project in Projects)
+            {
+                if (ReferenceEquals(project.CamProject, element))
+                {
+                    return new AcfDteProject(project);
+                }
+            }
             return null;
         }
     }
@@ -124,6 +131,7 @@ namespace ZalveLia.Acf.Core.Authoring
         {
             Moniker = moniker;
             OnlineSessionManager = new ZalveLia.Acf.DeviceManagement.AcfOnlineSessionManager();
+            ZalveLia.Acf.VsxBase.Utility.Utilities.Register(this);
         }
 
         public string Moniker { get; private set; }
@@ -154,7 +162,8 @@ namespace ZalveLia.Acf.DebugEngine
     {
         DBGMODE_Design,
         DBGMODE_Break,
-        DBGMODE_Run
+        DBGMODE_Run,
+        NoDebug = DBGMODE_Design
     }
 }
 

@@ -13,12 +13,22 @@ namespace ZalveLia.Acf.Control
         Time, Date, Array, Structure, UserDefined,
         BOOL = Bool, SINT = Sint, INT = Int, DINT = Dint, LINT = Lint, USINT = Usint, UINT = Uint, UDINT = Udint,
         ULINT = Ulint, REAL = Real, LREAL = Lreal, BYTE = Byte, WORD = Word, DWORD = Dword, LWORD = Lword,
-        TIME = Time, DATE = Date
+        TIME = Time, DATE = Date,
+        Undefined, AsSubroutine,
+        SInt = Sint, DInt = Dint, LInt = Lint, USInt = Usint, UInt = Uint, UDInt = Udint, ULint = Ulint,
+        LReal = Lreal, DWord = Dword, LWord = Lword, ArrayType = Array, ACFVD_ARRAY = Array, ACFVD_UNKNOWN = Undefined,
+        AcfStandardDataTypeBool = Bool, AcfStandardDataTypeSint = Sint, AcfStandardDataTypeInt = Int,
+        AcfStandardDataTypeDint = Dint, AcfStandardDataTypeLint = Lint, AcfStandardDataTypeUsint = Usint,
+        AcfStandardDataTypeUint = Uint, AcfStandardDataTypeUdint = Udint, AcfStandardDataTypeUlint = Ulint,
+        AcfStandardDataTypeReal = Real, AcfStandardDataTypeLreal = Lreal, AcfStandardDataTypeByte = Byte,
+        AcfStandardDataTypeWord = Word, AcfStandardDataTypeDword = Dword, AcfStandardDataTypeLword = Lword,
+        AcfStandardDataTypeArray = Array, AcfStandardDataTypeUserDefined = UserDefined
     }
 
     public enum AcfVariableKind
     {
-        Internal, Input, Output, System, Global, Variable
+        Internal, Input, Output, System, Global, Variable,
+        AcfVariableKindInternal = Internal
     }
 
     public enum AcfReadWriteAccess
@@ -28,7 +38,8 @@ namespace ZalveLia.Acf.Control
 
     public enum AcfElementStatus
     {
-        Ok, MissingReferenceError
+        Ok, MissingReferenceError, Deleted, Invalid, Unknown,
+        Default = Ok, AcfElementStatusDeleted = Deleted, ACFST_ERROR = Invalid
     }
 
     public interface IAcfDataType : IAcfElement
@@ -89,7 +100,7 @@ namespace ZalveLia.Acf.Control
         IAcfVariable CreateVariable();
     }
 
-    public interface IAcfPou : IAcfElement
+    public interface IAcfPou : IAcfElement, IAcfVariableCollectionProvider
     {
     }
 
@@ -169,6 +180,18 @@ namespace ZalveLia.Acf.Control
 namespace ZalveLia.Acf.Control.Iec61131
 {
     using ZalveLia.Acf;
+
+    /// <summary>A program POU (not a function or function block).</summary>
+    public interface IAcfProgram : IAcfPou
+    {
+    }
+
+    public class AcfProgram : AcfPou, IAcfProgram
+    {
+        public AcfProgram(string name) : base(name)
+        {
+        }
+    }
 
     public interface IAcfConfiguration : IAcfElement
     {

@@ -82,7 +82,7 @@ namespace ZalveLia.Acf.Control
 
     public interface IAcfArrayDimensionCollectonProvider
     {
-        IList<IAcfArrayDimension> ArrayDimensions { get; }
+        IAcfCollection<IAcfArrayDimension> ArrayDimensions { get; }
     }
 
     public interface IAcfValidationResult
@@ -202,7 +202,7 @@ namespace ZalveLia.ZalveLia5.Control
             : base(name, AcfStandardDataType.Array)
         {
             ElementDataType = elementDataType;
-            ArrayDimensions = new List<IAcfArrayDimension>();
+            ArrayDimensions = new DimensionCollection();
             for (int i = 0; i + 1 < lowerUpper.Length; i += 2)
             {
                 ArrayDimensions.Add(new Dimension { Lower = lowerUpper[i], Upper = lowerUpper[i + 1] });
@@ -211,7 +211,11 @@ namespace ZalveLia.ZalveLia5.Control
 
         public IAcfDataType ElementDataType { get; private set; }
 
-        public IList<IAcfArrayDimension> ArrayDimensions { get; private set; }
+        public IAcfCollection<IAcfArrayDimension> ArrayDimensions { get; private set; }
+
+        private class DimensionCollection : List<IAcfArrayDimension>, IAcfCollection<IAcfArrayDimension>
+        {
+        }
 
         private class Dimension : IAcfArrayDimension
         {

@@ -165,13 +165,32 @@ namespace ZalveLia.Acf.ProjectType.Concrete
 namespace ZalveLia.Acf.VsxBase.Utility
 {
     using System;
+    using System.Collections.Generic;
 
     public static class Utilities
     {
-        /// <summary>The document data of an open document in the shell's running document table; none is open here.</summary>
+        /// <summary>The running document table: the documents of the model (controller projects) by moniker.</summary>
+        private static readonly Dictionary<string, ZalveLia.Acf.Core.Authoring.IAcfDocument> documents =
+            new Dictionary<string, ZalveLia.Acf.Core.Authoring.IAcfDocument>(StringComparer.OrdinalIgnoreCase);
+
+        internal static void Register(ZalveLia.Acf.Core.Authoring.IAcfDocument document)
+        {
+            if (document.Moniker == null) return;
+            lock (documents) documents[document.Moniker] = document;
+        }
+
+        /// <summary>
+        /// The document data (an added IUnknown reference, which the caller releases) of the document with this moniker,
+        /// or IntPtr.Zero when the model holds none.
+        /// </summary>
         public static IntPtr BrowseVsRdtForDocument(string moniker)
         {
-            return IntPtr.Zero;
+            ZalveLia.Acf.Core.Authoring.IAcfDocument document;
+            lock (documents)
+            {
+                if (moniker == null || !documents.TryGetValue(moniker, out document)) return IntPtr.Zero;
+            }
+            return System.Runtime.InteropServices.Marshal.GetIUnknownForObject(document);
         }
     }
 }

@@ -36,7 +36,10 @@ namespace JALROTIX.PVcSettingsPackage.Communication.CommXmlParser
         FLATTEN = 0,
         POPUP_PANEL = 1,
         POPUP_GRID = 2,
-        PROTOCOL_CHOICE = 3
+        PROTOCOL_CHOICE = 3,
+        // GROUP_CONTAINER and NONE are read by the editors; no value was given, so they take the next free ones.
+        GROUP_CONTAINER = 4,
+        NONE = 5
     }
 
     /// <summary>

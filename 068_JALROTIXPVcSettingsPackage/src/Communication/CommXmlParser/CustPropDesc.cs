@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace JALROTIX.PVcSettingsPackage.Communication.CommXmlParser
 {
+#if ENUMVALUETYPE_COPY // a second copy of the enum in CommEnums.cs, which is built
     /// <summary>
     /// Value types a driver property can take; EnumValueTypeConverter maps each member to and from
     /// its schema text, so adding a member means adding a case there too.
@@ -16,6 +17,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication.CommXmlParser
         SEQUENCE,           // Nested elements => this Element is a complex type. Weird models such as PV+ Read Options.
         NONE
     }
+#endif
 
     /// <summary>
     /// Custom Property Descriptor class. It needed to be names as CustPropDesc as is shorter than the original one: CustomPropertyDescriptor which is so long.

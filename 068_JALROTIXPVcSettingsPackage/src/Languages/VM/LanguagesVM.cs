@@ -5,7 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.CommonLibrary.Runtime.LocaleManager;
 using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
@@ -252,7 +252,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                 EnumLanguage startupLang = new EnumLanguage();
                 // The return value is ignored; if the startup language is not a terminal language
                 // the first one is used, which throws when the list is empty.
-                m_LocaleSvc.GetStartupLanguage(ref startupLang);
+                m_LocaleSvc.GetStartupLanguage(out startupLang);
                 {
                     var terminalLangList = from item in m_TerminalLanguageList
                                            where item.LangId == startupLang
@@ -344,7 +344,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                     if (add.Count > 0)
                     {
                         List<bool> added = new List<bool>();
-                        m_LocaleSvc.AddLocalePreferences(add, ref added);
+                        m_LocaleSvc.AddLocalePreferences(add, out added);
                         // The result flags are used only if one is returned per requested
                         // language; otherwise the local list is left unchanged.
                         if (add.Count == added.Count)
@@ -362,7 +362,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                     if (remove.Count > 0)
                     {
                         List<bool> removed = new List<bool>();
-                        m_LocaleSvc.RemoveLocalePreferences(remove, ref removed);
+                        m_LocaleSvc.RemoveLocalePreferences(remove, out removed);
                         if (remove.Count == removed.Count)
                         {
                             for (int iRemove = 0; iRemove < remove.Count; iRemove++)
@@ -400,7 +400,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                 }
 
                 EnumLanguage appLang = new EnumLanguage();
-                if (m_LocaleSvc.GetApplicationLanguage(ref appLang))
+                if (m_LocaleSvc.GetApplicationLanguage(out appLang))
                 {
                     var terminalLang3 = from item in m_TerminalLanguageList
                                         where item.LangId == appLang

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
-using PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces;
 
 namespace JALROTIX.PVcSettingsPackage.Languages.VM
 {

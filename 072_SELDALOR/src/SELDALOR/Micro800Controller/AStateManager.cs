@@ -5,6 +5,7 @@ using SELDALOR.TransactionManager;
 using SELDALOR.Logger;
 using SELDALOR.UI.Framework;
 using SELDALOR.Micro800.Globalization;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 
 
 namespace SELDALOR.Micro800Controller
@@ -42,7 +43,7 @@ namespace SELDALOR.Micro800Controller
         /// <summary>
         /// Transaction Manager.
         /// </summary>
-        protected TransactionManager xMgr_;
+        protected SELDALOR.TransactionManager.TransactionManager xMgr_;
 
         /// <summary>
         /// A property representing the current state of the controller.

@@ -1053,7 +1053,7 @@ namespace SELDALOR.Micro800Controller
                 logger_.DebugFormat("Download communication configuration - STARTED.");
 
                 String responseNeeded = ControllerStatusRes.ConnectedControllerDownloadEthernetWarning;
-                proceedToDownload = DeviceInfo.Instance.ProposeCommsDownload(ref goOffline, ref responseNeeded);
+                proceedToDownload = DeviceInfo.Instance.ProposeCommsDownload(out goOffline, ref responseNeeded);
                 if (goOffline)
                 {
                     string dialogTitle = "Connected Components Workbench";

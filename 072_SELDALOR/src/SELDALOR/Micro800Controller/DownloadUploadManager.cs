@@ -3,10 +3,9 @@
 using System;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller.DownloadUpload;
+using SELDALOR.Micro800Controller.DownloadUpload;
 using SELDALOR.TransactionManager;
 using TransactMgr = SELDALOR.TransactionManager;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller.OutOfBox;
 using SELDALOR.Micro800.Globalization;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using ControllerStatusRes = SELDALOR.Micro800.Globalization.ControllerStatusRes;
-using CCWException = SELDALOR.Micro800.Globalization.CCWException;
+using CCWException = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.CCWException;
 using ExceptionRes = SELDALOR.Micro800.Globalization.ExceptionRes;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using EnvDTE;
 
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
-using SELDALOR.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using SELDALOR.Logger;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.UI.Framework;

@@ -3,10 +3,11 @@ using System.Security;
 using System.Windows.Forms;
 using SELDALOR.Micro800.Globalization;
 using Authentication = SELDALOR.Micro800.AuthenticationProtocol;
-using IXL = TorvaZa.ConnectedComponentsWorkbench.IXL;
 
 namespace SELDALOR.Micro800Controller
 {
+    using IXL = TorvaZa.ConnectedComponentsWorkbench.IXL;
+
     /// <summary>
     /// This class creates the header, body, and footer for dialog boxes produced
     /// by various failures.

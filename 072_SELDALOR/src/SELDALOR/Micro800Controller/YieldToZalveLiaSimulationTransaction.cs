@@ -2,7 +2,7 @@ using SELDALOR.Logger;
 using SELDALOR.UI.Framework;
 using System.Reflection;
 
-using CCWException = SELDALOR.Micro800.Globalization.CCWException;
+using CCWException = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.CCWException;
 using CommonStringRes = SELDALOR.Micro800.Globalization.CommonStringRes;
 using ExceptionRes = SELDALOR.Micro800.Globalization.ExceptionRes;
 

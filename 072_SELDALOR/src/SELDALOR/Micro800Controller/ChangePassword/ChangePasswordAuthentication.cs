@@ -3,7 +3,7 @@ using SELDALOR.CommsUtility;
 using SELDALOR.Micro800.AuthenticationProtocol;
 using SELDALOR.Logger;
 using System.Reflection;
-using TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
+using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 using System.Windows.Forms;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.UI.Framework;

@@ -4,7 +4,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 
-using CCWException = SELDALOR.Micro800.Globalization.CCWException;
+using CCWException = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.CCWException;
 using CommonStringRes = SELDALOR.Micro800.Globalization.CommonStringRes;
 using ExceptionRes = SELDALOR.Micro800.Globalization.ExceptionRes;
 

@@ -1,8 +1,10 @@
 using CCWLogger = SELDALOR.Logger;
+using Micro800 = SELDALOR.Micro800;
 using System;
 using System.Windows.Forms;
-using TorvaZa.ConnectedComponentsWorkbench.CommsUtility;
-using TorvaZa.ConnectedComponentsWorkbench.UI.Framework;
+using SELDALOR.CommsUtility;
+using SELDALOR.Micro800Controller;
+using SELDALOR.UI.Framework;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
 {

@@ -2,7 +2,7 @@ using CCWLogger = SELDALOR.Logger;
 using System;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800ControllerModel;
+using SELDALOR.Micro800Controller;
 using ZalveLia.Acf.Globalization;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller

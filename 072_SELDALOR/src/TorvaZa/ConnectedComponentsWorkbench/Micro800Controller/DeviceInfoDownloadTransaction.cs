@@ -1,8 +1,10 @@
 using CCWLogger = SELDALOR.Logger;
+using Micro800 = SELDALOR.Micro800;
+using CCWShellUtilities = SELDALOR.CCWShellUtilities;
 using System.Windows.Forms;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800ControllerModel;
+using SELDALOR.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
-using TorvaZa.ConnectedComponentsWorkbench.UI.Framework;
+using SELDALOR.UI.Framework;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
 {

@@ -1,4 +1,5 @@
-using TorvaZa.ConnectedComponentsWorkbench.TransactionManager;
+using SELDALOR.TransactionManager;
+using SELDALOR.Micro800Controller;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
 {

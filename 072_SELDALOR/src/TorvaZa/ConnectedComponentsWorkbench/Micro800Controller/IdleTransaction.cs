@@ -1,5 +1,6 @@
 using CCWLogger = SELDALOR.Logger;
 using System.Windows.Forms;
+using SELDALOR.Micro800Controller;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
 {

@@ -1,6 +1,8 @@
 using CCWLogger = SELDALOR.Logger;
+using Micro800 = SELDALOR.Micro800;
 using System.Windows.Forms;
-using TorvaZa.ConnectedComponentsWorkbench.UI.Framework;
+using SELDALOR.UI.Framework;
+using SELDALOR.Micro800Controller;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
 {

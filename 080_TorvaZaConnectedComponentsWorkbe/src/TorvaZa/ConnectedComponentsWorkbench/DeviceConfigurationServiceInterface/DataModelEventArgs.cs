@@ -15,7 +15,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterfa
         {
             DataChanged = 0,
             ActionsChanged = 1,
-            ConfigObjectRemoved = 2
+            ConfigObjectRemoved = 2,
+            // Named by the data model, the next free values.
+            Undefined = 3,
+            UPMConfigChange = 4,
+            Download = 5
         }
 
         public eHint Hint { get; set; }
@@ -70,7 +74,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterfa
             Move = 2,
             MoveInsert = 3,
             Sliding = 4,
-            Delete = 5
+            Delete = 5,
+            // The names the expansion I/O configuration uses for the same operations.
+            Add = AddNew,
+            Insert = InsertNew,
+            InsertMove = MoveInsert,
+            UpdateSlot = Move,
+            Remove = Delete
         }
 
         /// <summary>

@@ -132,6 +132,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.IXL
 
     public static class IXLConfigStandard
     {
+        /// <summary>
+        /// ObjectStateConflict and InsufficientPrivilege, read by the authentication protocol, have
+        /// no value given: they take the next free ones. The other added names share a value.
+        /// </summary>
         public enum CIPResponse_GeneralStatus : byte
         {
             Success = 0x00,
@@ -139,9 +143,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.IXL
             PayloadTooSmall = 0x13,
             PayloadTooBig = 0x15,
             InvalidParameter = 0x20,
-            UnknownError = 0x21
+            UnknownError = 0x21,
+            ServiceSuccessful = Success,
+            Privilege_Violation_Failure = PrivilegeViolation,
+            ToManyData = PayloadTooBig,
+            ObjectStateConflict = 0x22,
+            InsufficientPrivilege = 0x23
         }
 
+        /// <summary>
+        /// PasswordRequired and IlegalLengthForSerialNumber have no value given: they take the next
+        /// free ones. The other added names share the value of the one they mean.
+        /// </summary>
         public enum PrivilegeViolation_ExtendedError : byte
         {
             LockedByUser,
@@ -150,14 +163,30 @@ namespace TorvaZa.ConnectedComponentsWorkbench.IXL
             ExchangeKeyExpired,
             ChallengeKeyMismatch,
             ChangeKeyFailure,
-            UnknownViolation
+            UnknownViolation,
+            DeviceLockedCommandRefusedUseKeyingFile = LockedByUser,
+            VerifiedAccessConnectionRequired = NoServiceOverUCMM,
+            AuthenticationLockout = AuthenticationLockOut,
+            KeyPasswordAttemptIllegal = AuthenticationLockOut,
+            KeyExpired = ExchangeKeyExpired,
+            AuthenticationFailure = ChallengeKeyMismatch,
+            VerifiedAccessAuthenticationFailure = ChallengeKeyMismatch,
+            NonMatchKeyValue = ChallengeKeyMismatch,
+            NoExtendedErrorCodeAvailable = UnknownViolation,
+            PasswordRequired,
+            IlegalLengthForSerialNumber
         }
 
+        /// <summary>
+        /// DataConnections, the level the authentication protocol asks for, has no value given: it
+        /// takes the next free one.
+        /// </summary>
         public enum AuthenticationLevelOfService : byte
         {
             NoService = 0x00,
             AccessLock = 0x01,
-            OutOfRange = 0x02
+            OutOfRange = 0x02,
+            DataConnections = 0x03
         }
 
         public enum IXLConfigurationClass_Revision : ushort
@@ -172,15 +201,37 @@ namespace TorvaZa.ConnectedComponentsWorkbench.IXL
         {
             Invalid = 0x0000,
             Version_1 = 0x0001,
-            OutOfRange = 0x0002
+            OutOfRange = 0x0002,
+            /// <summary>The data model's name for the one layout it reads.</summary>
+            eMicroLogix = Version_1
         }
 
+        /// <summary>
+        /// The names the authentication protocol and the connected controller read share the value
+        /// of the state they mean. Unknown, read where no pass key is known yet, is the state
+        /// where a sequence runs with no password.
+        /// </summary>
         public enum KeyedState : ushort
         {
             Idle_Unprotected = 0x0000,      // Not keyed and not password protected 
             Active_Unprotected = 0x0001,    // Sequence started and not password protected
             Idle_Protected = 0x0002,        // Not keyed and password protected
-            Active_Verified = 0x0003        // Sequence started and keyed
+            Active_Verified = 0x0003,       // Sequence started and keyed
+            NotlKeyed = Idle_Unprotected,
+            NotSecured = Idle_Unprotected,
+            SupportedNoPermissions = Idle_Unprotected,
+            Unknown = Active_Unprotected,
+            Unlocked = Active_Unprotected,
+            PartiallySecured = Active_Unprotected,
+            NotKeyed = Active_Unprotected,
+            Locked = Idle_Protected,
+            Secured = Idle_Protected,
+            PasswordProtected = Idle_Protected,
+            Matched = Idle_Protected,
+            Privileged = Active_Verified,
+            PartiallyUnlocked = Active_Verified,
+            Responding = Active_Verified,
+            Keyed = Active_Verified
         }
 
         public const byte IXL_SERIVCE_GET_EXCHANGE_KEY  = 0x4C;   // CIP Service Get Exchange Key Code

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using TorvaZa.ConnectedComponentsWorkbench.CIPObject;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationServiceInterface;
 using TorvaZa.ConnectedComponentsWorkbench.ConnectedControllerConfigComms;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

@@ -1,8 +1,7 @@
 using System;
-using SELDALOR.CatalogService;
 using System.Drawing;
 
-namespace SELDALOR.PVC.vsx
+namespace SELDALOR.CatalogService
 {
     /// <summary>
     /// Immutable catalog entry. Every value comes from the constructor and is exposed read-only.

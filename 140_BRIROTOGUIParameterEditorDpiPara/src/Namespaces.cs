@@ -1,0 +1,4 @@
+// Namespace that files of this part import and that holds no type of its own.
+namespace ElnoVan.Types
+{
+}

@@ -1,0 +1,39 @@
+// Plays the workbench host for the Micro800 data model (143): registers the bridge manager and the project's
+// build folder, starts a Micro850 configuration from the device database, prints its identity, serial port,
+// TCP/IP and embedded I/O, saves it, reads it back and prints the serial port's packet.
+using System;
+using System.IO;
+using System.Linq;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
+
+class Program
+{
+    static void Main(string[] args)
+    {
+        string folder = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "Micro850Config");
+        Directory.CreateDirectory(folder);
+        CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
+
+        var info = (DeviceInfo)DeviceInfo.Instance;
+        info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+        var identity = info.FindObject<IdentityObject>(SuperTDBConstants.GUID_Identify);
+        var serial = info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort);
+        var tcpip = info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP);
+        var embedded = info.FindObject<IOConfig>(SuperTDBConstants.GUID_IOConfig).EmbeddedIO;
+        Console.WriteLine("{0}: product code {1}, revision {2}.{3}, {4} objects", info.Controller.ProductFamilyName, identity.ProductCode, identity.MajorRevision, identity.MinorRevision, info.WorkingConfiguration.Count);
+        Console.WriteLine("Serial port: {0} baud, driver {1}", serial.BaudRate, serial.ComDriver);
+        Console.WriteLine("TCP/IP: startup {0}, address 0x{1:X8}", tcpip.ConfControl.StartupConfig, tcpip.InterfaceConfiguration.IPAddress);
+        Console.WriteLine("Embedded I/O: {0} inputs, {1} outputs", embedded.ConfigElement.NumberOfInputChannels, embedded.ConfigElement.NumberOfOutputChannels);
+
+        string file = Path.Combine(folder, "Micro850.cfg");
+        var saved = info.WorkingConfiguration.Select(o => o.DeepCopy()).ToList();
+        info.Write(file);
+        info.Read(file);
+        Console.WriteLine("Read back from {0}: {1}", file, saved.All(o => info.WorkingConfiguration.Any(r => r.Equals(o))) ? "equal" : "different");
+        Console.WriteLine("Serial port packet: {0}", BitConverter.ToString(info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).ToPacket(null)));
+    }
+}

@@ -1,0 +1,383 @@
+// Stand-in for a DPI drive behind the FenleRo driver (a device, not rebuilt): it answers the PCCC
+// requests the DPI drive model sends - host identification, the typed read of the ports present,
+// and DPI requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity, parameter table
+// (limits and links), fault and alarm queues and network settings.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace FenleRo.Driver
+{
+    public class SimulatedDpiParameter
+    {
+        public string Name;
+        public string Units;
+        public int Value, Minimum, Maximum, Default;
+        public bool ReadOnly;
+        /// <summary>The parameter this one takes its value from (0: none).</summary>
+        public ushort Link;
+    }
+
+    public class SimulatedDpiFault
+    {
+        public ushort Code;
+        public string Text;
+        public DateTime Time;
+    }
+
+    public class SimulatedDpiDrive
+    {
+        // DPI error codes of a refused request (the extended status of a DPI reply).
+        const byte ServiceNotValid = 0x02, ClassNotSupported = 0x03, InstanceNotSupported = 0x04, AttributeNotSupported = 0x05,
+            DataValueOutOfRange = 0x06, NotEnoughData = 0x08, ReadOnly = 0x30;
+
+        /// <summary>Processor type AT10: a DPI drive.</summary>
+        public byte ProcessorType = 162;
+        public byte Revision = 3;
+        public ushort BrandCode = 1, CustomCode;
+        public byte ProductCode = 0x7E, ConfigCode = 0x01, VersionMajor = 2, VersionMinor = 3;
+        public string ProductText = "Simulated DPI", ConfigText = "480V 4.2A", StatusText = "Stopped";
+        public uint SerialNumber = 0x0DEC0DE5;
+        /// <summary>The display language code (1: English).</summary>
+        public byte Language = 1;
+        public string UserText = "Line 1 drive";
+        public DateTime ManufactureDate = new DateTime(2020, 6, 1);
+        /// <summary>The support bits of the host (device object attribute 0x0E): parameters take links (bit 40).</summary>
+        public ulong SupportOptions = 1UL << 40;
+        /// <summary>The N file registers a typed read gets; N42:8 holds the bits of the ports present.</summary>
+        public readonly Dictionary<string, ushort> NFile = new Dictionary<string, ushort> { { "N42:7", 0 }, { "N42:8", 0 } };
+        public readonly SortedDictionary<ushort, SimulatedDpiParameter> Parameters = new SortedDictionary<ushort, SimulatedDpiParameter>
+        {
+            { 1, new SimulatedDpiParameter { Name = "Output Freq", Units = "Hz", Maximum = 5000, ReadOnly = true } },
+            { 2, new SimulatedDpiParameter { Name = "Accel Time 1", Units = "Secs", Value = 100, Maximum = 6000, Default = 100 } },
+            { 3, new SimulatedDpiParameter { Name = "Decel Time 1", Units = "Secs", Value = 100, Maximum = 6000, Default = 100, Link = 2 } },
+        };
+        public readonly List<SimulatedDpiFault> Faults = new List<SimulatedDpiFault>();
+        public readonly List<SimulatedDpiFault> Alarms = new List<SimulatedDpiFault>();
+        public byte[] IpAddress = { 127, 0, 0, 1 }, SubnetMask = { 255, 0, 0, 0 }, Gateway = { 0, 0, 0, 0 };
+        /// <summary>The requests the drive refused as unknown (class, instance, attribute, service).</summary>
+        public readonly List<string> Refused = new List<string>();
+
+        /// <summary>
+        /// Answers one PCCC command the drive knows; false for the others.
+        /// </summary>
+        public bool TryHandlePccc(byte cmd, byte[] data, out byte[] reply)
+        {
+            reply = null;
+            if (cmd == 0x06 && data.Length > 0 && data[0] == 0x03)
+            {
+                // Identify host: 0x00 0xEE, the revision and the processor type.
+                reply = new byte[] { 0x00, 0xEE, Revision, ProcessorType };
+                return true;
+            }
+            if (cmd == 0x0F && data.Length > 7 && data[0] == 0x68)
+            {
+                reply = TypedReadN(data);
+                return true;
+            }
+            if (cmd == 0x0F && data.Length > 2 && data[0] == 0x0F && data[2] == 0xA2)
+            {
+                reply = HandleDpi(data.Skip(3).ToArray());
+                return true;
+            }
+            return false;
+        }
+
+        // Typed read of N registers: 0x68, 2 bytes, count, 2 bytes, '$', the ASCII address, 0.
+        byte[] TypedReadN(byte[] data)
+        {
+            int count = data[3];
+            int end = Array.IndexOf(data, (byte)0, 7);
+            string address = Encoding.ASCII.GetString(data, 7, (end < 0 ? data.Length : end) - 7);
+            string[] parts = address.TrimStart('N').Split(':');
+            ushort file = ushort.Parse(parts[0]), element = ushort.Parse(parts[1]);
+            var reply = new List<byte>();
+            reply.AddRange(BitConverter.GetBytes(file));
+            reply.AddRange(BitConverter.GetBytes(element));
+            for (int i = 0; i < count; i++)
+            {
+                ushort value;
+                NFile.TryGetValue("N" + file + ":" + (element + i), out value);
+                reply.AddRange(BitConverter.GetBytes(value));
+            }
+            return reply.ToArray();
+        }
+
+        // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
+        // attribute (16 bits each), then the service data.
+        byte[] HandleDpi(byte[] request)
+        {
+            int i = 0;
+            while (i + 1 < request.Length && (request[i] & 0x80) == 0) i += 2;
+            byte port = request[i + 1];
+            i += 2;
+            if (request.Length < i + 7) return Error(NotEnoughData);
+            byte service = request[i];
+            ushort classId = BitConverter.ToUInt16(request, i + 1);
+            ushort instance = BitConverter.ToUInt16(request, i + 3);
+            ushort attribute = BitConverter.ToUInt16(request, i + 5);
+            byte[] data = request.Skip(i + 7).ToArray();
+            byte[] reply = null;
+            if (port == 0)
+            {
+                switch (classId)
+                {
+                    case 0x01: reply = Identity(service, instance, attribute, data); break;
+                    case 0x03: reply = Parameter(service, instance, attribute, data); break;
+                    case 0x13: reply = Queue(Faults, 0x04, service, instance, attribute, data); break;
+                    case 0x14: reply = Queue(Alarms, 0x00, service, instance, attribute, data); break;
+                    case 0x2F: reply = Network(service, instance, attribute, data); break;
+                }
+            }
+            if (reply != null) return reply;
+            Refused.Add(string.Format("port {0} class 0x{1:X2} instance {2} attribute {3} service 0x{4:X2}", port, classId, instance, attribute, service));
+            return Error(AttributeNotSupported);
+        }
+
+        byte[] Identity(byte service, ushort instance, ushort attribute, byte[] data)
+        {
+            if (instance == 1)
+            {
+                // the one component: its name, revision and serial number
+                switch (attribute)
+                {
+                    case 0x03: return Reply(Fixed("Main Control", 32));
+                    case 0x04: return Reply(VersionMajor, VersionMinor);
+                    case 0x05: return Reply(0);
+                    case 0x08: return Reply(BitConverter.GetBytes(SerialNumber));
+                    default: return null;
+                }
+            }
+            switch (attribute)
+            {
+                case 0x00: return Reply(ProductCode);
+                case 0x07: return Reply(ConfigCode);
+                case 0x09: return Reply(BitConverter.GetBytes(BrandCode));
+                case 0x0E: return Reply(BitConverter.GetBytes(SupportOptions));
+                case 0x11: return Reply(VersionMajor, VersionMinor);
+                case 0x80: return Reply(BitConverter.GetBytes(CustomCode));
+                case 0x01: return Reply(Fixed(ProductText, 16));
+                case 0x02:
+                    if (service == 0x10 && data.Length == 1) Language = data[0];
+                    return service == 0x10 ? Reply() : Reply(Language);
+                case 0x03: return Reply((byte)'A');
+                case 0x04: return Reply(1); // one component: the main firmware
+                case 0x05: return Reply(Fixed(UserText, 16));
+                case 0x0B: return Reply(BitConverter.GetBytes((ushort)Parameters.Values.Sum(p => p.Value)));
+                case 0x0C: return Reply(BitConverter.GetBytes((ushort)1));
+                case 0x10: return Reply(BitConverter.GetBytes((uint)(ManufactureDate - new DateTime(1984, 1, 1)).TotalDays));
+                case 0x20: case 0x21: return Reply(0, 0); // no virtual ports
+                case 0x23: return Reply(BitConverter.GetBytes((uint)Parameters.Values.Sum(p => p.Value * 31)));
+                case 0x06: return Reply(Fixed(StatusText, 12));
+                case 0x08: return Reply(Fixed(ConfigText, 16));
+                case 0x12: return Reply(BitConverter.GetBytes(SerialNumber));
+                case 0x22:
+                    // key information: brand at 8, custom code at 10, product at 14, config at 15,
+                    // version at 17 and 18
+                    var key = new byte[35];
+                    BitConverter.GetBytes(BrandCode).CopyTo(key, 8);
+                    BitConverter.GetBytes(CustomCode).CopyTo(key, 10);
+                    key[14] = ProductCode;
+                    key[15] = ConfigCode;
+                    key[17] = VersionMajor;
+                    key[18] = VersionMinor;
+                    return Reply(key);
+                default: return null;
+            }
+        }
+
+        // The parameter object (class 3): read 0x62 and write 0x63 services. Instance 0 gives the number of
+        // parameters; an instance is one parameter: its definition (6), its definition with the value (7),
+        // its value (9), its link (11) and its link with the default link (0x11). A value past the limits or on a read-only parameter is refused.
+        byte[] Parameter(byte service, ushort number, ushort attribute, byte[] data)
+        {
+            if (number == 0)
+                return attribute == 0 && service == 0x62 ? Reply(BitConverter.GetBytes((ushort)Parameters.Keys.Max())) : null;
+            SimulatedDpiParameter parameter;
+            if (!Parameters.TryGetValue(number, out parameter)) return Error(InstanceNotSupported);
+            if (service == 0x62)
+            {
+                switch (attribute)
+                {
+                    case 0x06: return Reply(Definition(parameter));
+                    case 0x07: return Reply(OnlineDefinition(parameter));
+                    case 0x09: return Reply(BitConverter.GetBytes((short)ValueOf(parameter)));
+                    case 0x0B: return Reply(BitConverter.GetBytes(parameter.Link).Concat(new byte[1]).ToArray());
+                    case 0x11: return Reply(BitConverter.GetBytes(parameter.Link).Concat(new byte[4]).ToArray()); // link, default link 0
+                    default: return null;
+                }
+            }
+            if (service != 0x63) return Error(ServiceNotValid);
+            if (attribute == 0x0B)
+            {
+                if (data.Length != 3) return Error(NotEnoughData);
+                ushort link = BitConverter.ToUInt16(data, 0);
+                if (parameter.ReadOnly || (link != 0 && !Parameters.ContainsKey(link))) return Error(DataValueOutOfRange);
+                parameter.Link = link;
+                return Reply();
+            }
+            if (attribute != 0x09) return null;
+            if (data.Length != 2) return Error(NotEnoughData);
+            if (parameter.ReadOnly || parameter.Link != 0) return Error(ReadOnly);
+            short value = BitConverter.ToInt16(data, 0);
+            if (value < parameter.Minimum || value > parameter.Maximum) return Error(DataValueOutOfRange);
+            parameter.Value = value;
+            return Reply();
+        }
+
+        /// <summary>The size of the fault and alarm queues.</summary>
+        public ushort QueueSize = 8;
+
+        // The fault (class 0x13) and alarm (class 0x14) queues. Instance 0: the queue size (2), the command
+        // (3: 1 resets the active one, 2 clears the queue), the trip instance (4, faults only), an empty
+        // data list and the number of recorded entries. An instance is one entry, newest first: its code,
+        // source port and device object, text (16), time stamp (8 bytes and a descriptor, 12 in all).
+        byte[] Queue(List<SimulatedDpiFault> queue, ushort tripAttribute, byte service, ushort instance, ushort attribute, byte[] data)
+        {
+            bool write = service == 0x10 || service == 0x63;
+            if (instance == 0)
+            {
+                if (write && attribute == 3)
+                {
+                    if (data.Length < 1) return Error(NotEnoughData);
+                    if (data[0] == 2) queue.Clear();
+                    return Reply();
+                }
+                if (write) return Error(ReadOnly);
+                if (attribute == 2) return Reply(BitConverter.GetBytes(QueueSize));
+                if (attribute == tripAttribute) return Reply(BitConverter.GetBytes((ushort)(queue.Count > 0 ? 1 : 0)));
+                int dataListAttribute = tripAttribute == 0 ? 4 : 5;
+                if (attribute == dataListAttribute) return Reply(0, 0);
+                if (attribute == dataListAttribute + 1) return Reply(BitConverter.GetBytes((ushort)queue.Count));
+                return null;
+            }
+            if (instance > QueueSize) return Error(InstanceNotSupported);
+            if (attribute != 0 || write) return null;
+            var entry = instance <= queue.Count ? queue[instance - 1] : new SimulatedDpiFault { Text = "" };
+            var record = new List<byte>();
+            record.AddRange(BitConverter.GetBytes(entry.Code));
+            record.AddRange(new byte[] { 0, 0 });
+            record.AddRange(Fixed(entry.Text, 16));
+            // a real-time clock stamp: year, month, day, hour, minute, second, years since 1972, descriptor
+            DateTime t = entry.Time;
+            record.AddRange(BitConverter.GetBytes((short)t.Year));
+            record.AddRange(new[] { (byte)t.Month, (byte)t.Day, (byte)t.Hour, (byte)t.Minute, (byte)t.Second, (byte)Math.Max(0, t.Year - 1972) });
+            record.AddRange(new byte[] { (byte)(entry.Code == 0 ? 0 : 3), 0, 0, 0 });
+            return Reply(record.ToArray());
+        }
+
+        /// <summary>BOOTP (1) or the stored addresses (0); DHCP (1) or not (0).</summary>
+        public byte BootP, Dhcp;
+
+        // The network (router) object (class 0x2F, instance 0) of the drive's EtherNet/IP port: one
+        // instance, its text, 4-byte addresses (descriptor: EtherNet/IP), its address, mask and gateway
+        // (written as 4 bytes), the address source and DHCP switches.
+        byte[] Network(byte service, ushort instance, ushort attribute, byte[] data)
+        {
+            if (instance != 0) return Error(InstanceNotSupported);
+            bool write = service == 0x04 || service == 0x10;
+            byte[] address = attribute == 7 ? IpAddress : attribute == 10 ? SubnetMask : attribute == 11 ? Gateway : null;
+            if (write)
+            {
+                if (address != null)
+                {
+                    if (data.Length != 4) return Error(NotEnoughData);
+                    Array.Copy(data, address, 4);
+                    return Reply();
+                }
+                if (attribute != 12 && attribute != 13) return Error(ReadOnly);
+                if (data.Length != 1 || data[0] > 1) return Error(DataValueOutOfRange);
+                if (attribute == 12) BootP = data[0]; else Dhcp = data[0];
+                return Reply();
+            }
+            if (address != null) return Reply(address);
+            switch (attribute)
+            {
+                case 2: return Reply(1, 0);
+                case 3: return Reply(Fixed("EtherNet/IP", 16));
+                case 4: return Reply(4);
+                case 5: return Reply(0, 0, 0, 0);
+                case 6: return Reply(255, 255, 255, 255);
+                case 8: return Reply(0);
+                case 9: return Reply(BitConverter.GetBytes(0x02UL));
+                case 12: return Reply(BootP);
+                case 13: return Reply(Dhcp);
+                case 14: return Reply(0);
+                default: return null;
+            }
+        }
+
+        /// <summary>A linked parameter takes the value of its source.</summary>
+        public int ValueOf(SimulatedDpiParameter parameter)
+        {
+            SimulatedDpiParameter source;
+            return parameter.Link != 0 && Parameters.TryGetValue(parameter.Link, out source) ? ValueOf(source) : parameter.Value;
+        }
+
+        // A signed 16-bit value (type code 3) with one decimal place; writable and linkable unless read-only.
+        static uint Descriptor(SimulatedDpiParameter parameter)
+        {
+            const uint Int16Type = 0x0003, Signed = 0x0008, NotALinkSink = 0x0020, Writable = 0x0100, OneDecimal = 0x1000, Exists = 0x080000;
+            return Int16Type | Signed | OneDecimal | Exists | (parameter.ReadOnly ? NotALinkSink : Writable);
+        }
+
+        // The offline definition (68 bytes): descriptor, minimum, maximum, default, name (16), units (4), the
+        // parameters giving limits and scaling (none), formula, help instance, value, multiplier, divisor,
+        // base and offset.
+        byte[] Definition(SimulatedDpiParameter parameter)
+        {
+            var data = new List<byte>();
+            data.AddRange(BitConverter.GetBytes(Descriptor(parameter)));
+            foreach (int limit in new[] { parameter.Minimum, parameter.Maximum, parameter.Default })
+                data.AddRange(BitConverter.GetBytes(limit));
+            data.AddRange(Fixed(parameter.Name, 16));
+            data.AddRange(Fixed(parameter.Units, 4));
+            data.AddRange(new byte[20]);
+            data.AddRange(BitConverter.GetBytes(ValueOf(parameter)));
+            foreach (short scale in new short[] { 1, 1, 1, 0 })
+                data.AddRange(BitConverter.GetBytes(scale));
+            return data.ToArray();
+        }
+
+        // The online definition (56 bytes): descriptor, value, minimum, maximum, default, next and previous
+        // parameter, units, multiplier, divisor, base, offset, link (and 2 reserved bytes), name.
+        byte[] OnlineDefinition(SimulatedDpiParameter parameter)
+        {
+            var data = new List<byte>();
+            data.AddRange(BitConverter.GetBytes(Descriptor(parameter)));
+            foreach (int value in new[] { ValueOf(parameter), parameter.Minimum, parameter.Maximum, parameter.Default })
+                data.AddRange(BitConverter.GetBytes(value));
+            ushort number = Parameters.First(p => p.Value == parameter).Key;
+            data.AddRange(BitConverter.GetBytes(Parameters.Keys.FirstOrDefault(k => k > number)));
+            data.AddRange(BitConverter.GetBytes(Parameters.Keys.LastOrDefault(k => k < number)));
+            data.AddRange(Fixed(parameter.Units, 4));
+            foreach (short scale in new short[] { 1, 1, 1, 0 })
+                data.AddRange(BitConverter.GetBytes(scale));
+            data.AddRange(BitConverter.GetBytes(parameter.Link));
+            data.AddRange(new byte[2]);
+            data.AddRange(Fixed(parameter.Name, 16));
+            return data.ToArray();
+        }
+
+        static byte[] Fixed(string text, int length)
+        {
+            return Encoding.ASCII.GetBytes(text.PadRight(length).Substring(0, length));
+        }
+
+        static byte[] StringN(string text)
+        {
+            return BitConverter.GetBytes((ushort)1).Concat(BitConverter.GetBytes((ushort)text.Length)).Concat(Encoding.ASCII.GetBytes(text)).ToArray();
+        }
+
+        static byte[] Reply(params byte[] data)
+        {
+            return new[] { (byte)(data.Length + 2), (byte)0, (byte)0 }.Concat(data).ToArray();
+        }
+
+        static byte[] Error(byte code)
+        {
+            return new byte[] { 3, 1, 0, code };
+        }
+    }
+}

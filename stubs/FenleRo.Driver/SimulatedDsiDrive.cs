@@ -1,0 +1,182 @@
+// Stand-in for a DSI drive behind the FenleRo driver (a device, not rebuilt): it answers the PCCC
+// requests the drive model sends - host identification, typed reads of its N file, and DPI
+// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity and parameter table.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace FenleRo.Driver
+{
+    public class SimulatedDsiParameter
+    {
+        public string Name;
+        public string Units;
+        public ushort Value, Minimum, Maximum, Default;
+        public bool ReadOnly;
+    }
+
+    public class SimulatedDsiDrive
+    {
+        // DPI error codes the drive refuses a request with (the extended status of a DPI reply): the
+        // codes a DSI drive model takes for a plain refusal that leaves the connection usable.
+        const byte InvalidCommand = 0x1E, InvalidLength = 0x21, NoSuchEntry = 0x22, RefusedByHost = 0x27;
+        const byte ServiceNotValid = InvalidCommand, ClassNotSupported = InvalidCommand, InstanceNotSupported = NoSuchEntry,
+            AttributeNotSupported = InvalidCommand, DataValueOutOfRange = RefusedByHost, NotEnoughData = InvalidLength, AccessDenied = RefusedByHost;
+
+        public byte ProcessorType = 153;
+        public byte Revision = 2;
+        public ushort BrandCode = 1;
+        public byte FamilyCode = 0x12, ConfigCode = 0x03, VersionMajor = 1, VersionMinor = 5;
+        public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A", StatusText = "Stopped";
+        public byte Language;
+        public ulong SupportOptions;
+        /// <summary>The N file registers a typed read gets; N42:8 holds the bits of the ports present.</summary>
+        public readonly Dictionary<string, ushort> NFile = new Dictionary<string, ushort> { { "N42:7", 0 }, { "N42:8", 0 } };
+        public readonly SortedDictionary<ushort, SimulatedDsiParameter> Parameters = new SortedDictionary<ushort, SimulatedDsiParameter>
+        {
+            { 1, new SimulatedDsiParameter { Name = "Output Freq", Units = "Hz", Value = 0, Maximum = 5000, ReadOnly = true } },
+            { 2, new SimulatedDsiParameter { Name = "Accel Time 1", Units = "Secs", Value = 100, Minimum = 0, Maximum = 6000, Default = 100 } },
+            { 3, new SimulatedDsiParameter { Name = "Decel Time 1", Units = "Secs", Value = 100, Minimum = 0, Maximum = 6000, Default = 100 } },
+        };
+
+        /// <summary>
+        /// Answers one PCCC command the drive knows; false for the others.
+        /// </summary>
+        public bool TryHandlePccc(byte cmd, byte[] data, out byte[] reply)
+        {
+            reply = null;
+            if (cmd == 0x06 && data.Length > 0 && data[0] == 0x03)
+            {
+                // Identify host: a DSI drive answers 0x00 0xEE, its revision and its processor type.
+                reply = new byte[] { 0x00, 0xEE, Revision, ProcessorType };
+                return true;
+            }
+            if (cmd == 0x0F && data.Length > 7 && data[0] == 0x68)
+            {
+                reply = TypedReadN(data);
+                return true;
+            }
+            if (cmd == 0x0F && data.Length > 2 && data[0] == 0x0F && data[2] == 0xA2)
+            {
+                reply = HandleDpi(data.Skip(3).ToArray());
+                return true;
+            }
+            return false;
+        }
+
+        // Typed read of N registers: 0x68, 2 bytes, count, 2 bytes, '$', the ASCII address, 0. The reply
+        // holds the file and element numbers (two words) before the values.
+        byte[] TypedReadN(byte[] data)
+        {
+            int count = data[3];
+            int end = Array.IndexOf(data, (byte)0, 7);
+            string address = Encoding.ASCII.GetString(data, 7, (end < 0 ? data.Length : end) - 7);
+            string[] parts = address.TrimStart('N').Split(':');
+            ushort file = ushort.Parse(parts[0]), element = ushort.Parse(parts[1]);
+            var reply = new List<byte>();
+            reply.AddRange(BitConverter.GetBytes(file));
+            reply.AddRange(BitConverter.GetBytes(element));
+            for (int i = 0; i < count; i++)
+            {
+                ushort value;
+                NFile.TryGetValue("N" + file + ":" + (element + i), out value);
+                reply.AddRange(BitConverter.GetBytes(value));
+            }
+            return reply.ToArray();
+        }
+
+        // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
+        // attribute (16 bits each), then the service data. The reply is its length, the status, a reserved
+        // byte and the data; an error reply carries the DPI error code after them.
+        byte[] HandleDpi(byte[] request)
+        {
+            int i = 0;
+            while (i + 1 < request.Length && (request[i] & 0x80) == 0) i += 2;
+            i += 2;
+            if (request.Length < i + 7) return Error(NotEnoughData);
+            byte service = request[i];
+            ushort classId = BitConverter.ToUInt16(request, i + 1);
+            ushort instance = BitConverter.ToUInt16(request, i + 3);
+            ushort attribute = BitConverter.ToUInt16(request, i + 5);
+            byte[] data = request.Skip(i + 7).ToArray();
+            switch (classId)
+            {
+                case 0x01: return Identity(service, attribute);
+                case 0x03: return Parameter(service, instance, attribute, data);
+                default: return Error(ClassNotSupported);
+            }
+        }
+
+        byte[] Identity(byte service, ushort attribute)
+        {
+            if (service != 0x01 && service != 0x0E) return Error(ServiceNotValid);
+            switch (attribute)
+            {
+                case 0x00: return Reply(FamilyCode);
+                case 0x01: return Reply(Encoding.ASCII.GetBytes(FamilyText.PadRight(16)));
+                case 0x02: return Reply(Language);
+                case 0x06: return Reply(Encoding.ASCII.GetBytes(StatusText.PadRight(12)));
+                case 0x07: return Reply(ConfigCode);
+                case 0x08: return Reply(Encoding.ASCII.GetBytes(ConfigText.PadRight(16)));
+                case 0x09: return Reply(BitConverter.GetBytes(BrandCode));
+                // the checksum of the parameter values
+                case 0x0B: return Reply(BitConverter.GetBytes((ushort)Parameters.Values.Sum(p => p.Value)));
+                case 0x0E: return Reply(BitConverter.GetBytes(SupportOptions));
+                case 0x0F: return Reply(Language);
+                case 0x11: return Reply(VersionMajor, VersionMinor);
+                default: return Error(AttributeNotSupported);
+            }
+        }
+
+        byte[] Parameter(byte service, ushort number, ushort attribute, byte[] data)
+        {
+            if (number == 0)
+            {
+                return attribute == 0x00 && service == 0x0E ? Reply(BitConverter.GetBytes((ushort)Parameters.Count)) : Error(AttributeNotSupported);
+            }
+            SimulatedDsiParameter parameter;
+            if (!Parameters.TryGetValue(number, out parameter)) return Error(InstanceNotSupported);
+            if (attribute == 0x06 && service == 0x0E) return Reply(Definition(parameter));
+            if (attribute != 0x09) return Error(AttributeNotSupported);
+            if (service == 0x0E) return Reply(BitConverter.GetBytes(parameter.Value));
+            if (service != 0x10) return Error(ServiceNotValid);
+            if (data.Length < 2) return Error(NotEnoughData);
+            if (parameter.ReadOnly) return Error(AccessDenied);
+            ushort value = BitConverter.ToUInt16(data, 0);
+            if (value < parameter.Minimum || value > parameter.Maximum) return Error(DataValueOutOfRange);
+            parameter.Value = value;
+            return Reply();
+        }
+
+        // The definition of a parameter (68 bytes): descriptor, minimum, maximum and default (32 bits each),
+        // name (16 characters), units (4), the numbers of the parameters that give the limits and scaling
+        // (none), formula, help instance, the value, and multiplier, divisor, base and offset.
+        static byte[] Definition(SimulatedDsiParameter parameter)
+        {
+            // a 16-bit value (type code 3) with its limits and default; read-only ones are marked so
+            const uint Int16Type = 0x0003, MaximumDefined = 0x0200, DefaultDefined = 0x0010, ReadOnly = 0x0040;
+            var data = new List<byte>();
+            data.AddRange(BitConverter.GetBytes(Int16Type | MaximumDefined | DefaultDefined | (parameter.ReadOnly ? ReadOnly : 0u)));
+            foreach (uint value in new uint[] { parameter.Minimum, parameter.Maximum, parameter.Default })
+                data.AddRange(BitConverter.GetBytes(value));
+            data.AddRange(Encoding.ASCII.GetBytes(parameter.Name.PadRight(16).Substring(0, 16)));
+            data.AddRange(Encoding.ASCII.GetBytes(parameter.Units.PadRight(4).Substring(0, 4)));
+            data.AddRange(new byte[20]);
+            data.AddRange(BitConverter.GetBytes((uint)parameter.Value));
+            foreach (ushort scale in new ushort[] { 1, 1, 1, 0 })
+                data.AddRange(BitConverter.GetBytes(scale));
+            return data.ToArray();
+        }
+
+        static byte[] Reply(params byte[] data)
+        {
+            return new[] { (byte)(data.Length + 2), (byte)0, (byte)0 }.Concat(data).ToArray();
+        }
+
+        static byte[] Error(byte code)
+        {
+            return new byte[] { 3, 1, 0, code };
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
+using Xunit;
+
+namespace ControllerData.Tests
+{
+    // The Micro800 data model (143): a Micro850 configuration built from the device database, saved and read back.
+    public class DeviceInfoTests
+    {
+        private static DeviceInfo InitializeMicro850(string folder)
+        {
+            // The shell registers the bridge manager before the data model starts; no shell runs here.
+            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
+            // The project's build folder, where the Modbus map is kept beside the configuration.
+            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
+            var productId = CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1"));
+            var info = (DeviceInfo)DeviceInfo.Instance;
+            info.Initialize(productId, "Controller", Path.Combine(folder, "Controller.cfg"));
+            return info;
+        }
+
+        [Fact]
+        public void Micro850_configuration_holds_its_objects_and_reads_back_equal()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ControllerData.Tests." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var info = InitializeMicro850(folder);
+
+            Assert.True(info.Controller.IsMicro850());
+            var identity = info.FindObject<IdentityObject>(SuperTDBConstants.GUID_Identify);
+            Assert.Equal((ushort)136, identity.ProductCode);
+            Assert.Equal(8, identity.MajorRevision);
+            var serial = info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort);
+            var tcpip = info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP);
+            var io = info.FindObject<IOConfig>(SuperTDBConstants.GUID_IOConfig);
+            Assert.NotNull(serial);
+            Assert.NotNull(tcpip);
+            Assert.NotNull(io);
+            Assert.NotNull(io.EmbeddedIO);
+
+            serial.BaudRate = 9600;
+            var saved = info.WorkingConfiguration.Select(o => o.DeepCopy()).ToList();
+            string file = Path.Combine(folder, "Micro850.cfg");
+            info.Write(file);
+            serial.BaudRate = 38400;
+
+            info.Read(file);
+
+            Assert.Equal(saved.Count, info.WorkingConfiguration.Count);
+            foreach (var original in saved)
+            {
+                Assert.Contains(info.WorkingConfiguration, o => o.Equals(original));
+            }
+            Assert.Equal(9600u, info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).BaudRate);
+        }
+
+        [Fact]
+        public void SerialPortObject_ToPacket_gives_the_layout_FromPacket_reads()
+        {
+            var port = new SerialPortObject
+            {
+                HardwareImplementation = 1,
+                BaudRate = 19200,
+                Parity = SerialPortObject.eParity.Even,
+                ComDriver = SerialPortObject.eComDriver.MODBUS_RTU,
+                RTSOffDelay = 0x0102,
+                DCDDelay = 0x0304,
+                RemoteModeChangeFlag = true,
+                UserModeChar = 0x55,
+            };
+
+            byte[] data = port.ToPacket(null);
+
+            Assert.Equal(23, data.Length);
+            Assert.Equal(1, data[0]);
+            Assert.Equal(BitConverter.GetBytes(19200u), data.Skip(1).Take(4).ToArray());
+            Assert.Equal((byte)SerialPortObject.eParity.Even, data[5]);
+            Assert.Equal(70, data[8]);
+            Assert.Equal(new byte[] { 0x02, 0x01 }, data.Skip(10).Take(2).ToArray());
+            Assert.Equal(1, data[17]);
+            Assert.Equal(0x55, data[20]);
+            Assert.Equal(new byte[] { 0x04, 0x03 }, data.Skip(21).Take(2).ToArray());
+            var copy = new SerialPortObject();
+            copy.FromPacket(null, data);
+            Assert.Equal(port, copy);
+        }
+    }
+}

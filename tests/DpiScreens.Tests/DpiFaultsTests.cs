@@ -1,0 +1,37 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using BRIROTO.GUI.Faults.DpiFaults;
+using BRIROTO.GUI.IBaseUserControl;
+using BRIROTO.StdDrive.DPI.Node;
+using FenleRo.Driver;
+using Xunit;
+
+namespace DpiScreens.Tests
+{
+    // J039: the fault view of the drive's port 0 lists the drive's fault queue and clears it.
+    public class DpiFaultsTests
+    {
+        [Fact]
+        public void TheFaultQueueIsListedAndCleared()
+        {
+            var node = (IDpiNode)SimulatedDpi.Node;
+            var drive = SimulatedDpi.Drive;
+            drive.Faults.Clear();
+            drive.Faults.Add(new SimulatedDpiFault { Code = 12, Text = "HW OverCurrent", Time = new DateTime(2026, 3, 4, 5, 6, 7) });
+            drive.Faults.Add(new SimulatedDpiFault { Code = 4, Text = "UnderVoltage", Time = new DateTime(2026, 3, 1, 8, 0, 0) });
+            using (var view = new DpiFaults { CurrentModulePort = new ModulePort(0, true, node.Ports[0], node, null) })
+            {
+                var grid = (DataGridView)view.Controls.Find("gridFaults", true).Single();
+                var rows = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + " " + r.Cells[2].Value).ToList();
+                Assert.Equal(new[] { "12 HW OverCurrent", "4 UnderVoltage" }, rows.Take(2));
+                Assert.All(rows.Skip(2), r => Assert.StartsWith("0 ", r));
+
+                var clearQueue = view.Controls.OfType<ToolStrip>().Single().Items[1];
+                clearQueue.PerformClick();
+                Assert.Empty(drive.Faults);
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("0", r.Cells[1].Value));
+            }
+        }
+    }
+}

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using BRIROTO.BasicObjects;
+using BRIROTO.Comm.FenleRo;
+using BRIROTO.Comm.Message;
+using BRIROTO.DataModel;
+using BRIROTO.DataModel.ConfigXml;
+using BRIROTO.DataModel.UseComm;
+using BRIROTO.DataModel.UseFile;
+using BRIROTO.StdDrive;
+using BRIROTO.StdDrive.DSI;
+using BRIROTO.StdDrive.StdDriveConnections;
+using Xunit;
+
+namespace DsiDrive.Tests
+{
+    // The simulated network of the FenleRo stand-in with a DSI drive at 127.0.0.2, the drive
+    // connections' id creator in the folder the data model scans, and the catalog's common file.
+    public static class SimulatedDsiDrive
+    {
+        public const string Path = @"AB_ETH-1\127.0.0.2";
+
+        static SimulatedDsiDrive()
+        {
+            Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
+            // Under Mono CommonProgramFiles is empty: the folder lies below the working directory.
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
+            Directory.CreateDirectory(folder);
+            // the drive connections' comm id creator and the native file connection
+            foreach (var creator in new[] { typeof(DpiCommConnection), typeof(BRIROTO.DataModel.NativeFileConnection.NativeFileConnectionV1) })
+                File.Copy(creator.Assembly.Location, folder + System.IO.Path.GetFileName(creator.Assembly.Location), true);
+            // the catalog as it ships with the data model: its common file and the DSI drive's level T3-S2
+            string bin = System.IO.Path.GetDirectoryName(new Uri(typeof(SimulatedDsiDrive).Assembly.CodeBase).LocalPath);
+            Directory.CreateDirectory("/Fenlevio/MELVIZA/Config2/T3/S2/");
+            File.Copy(System.IO.Path.Combine(bin, "DataModelInfo.iux"), "/Fenlevio/MELVIZA/Config2/DataModelInfo.iux", true);
+            foreach (string level in Directory.GetFiles(System.IO.Path.Combine(bin, "Config2/T3/S2")))
+                File.Copy(level, "/Fenlevio/MELVIZA/Config2/T3/S2/" + System.IO.Path.GetFileName(level), true);
+            // the catalog is loaded first, as the program does at its start
+            ObjectCatalog.GetAllNewDevices();
+        }
+
+        static FenleRoCommConnection s_connection;
+
+        // One connection for all the tests, as the program keeps it: the translators track a
+        // connection by its path, and a closed one stays refused until it is validated again.
+        public static FenleRoCommConnection Connection
+        {
+            get
+            {
+                if (s_connection == null)
+                {
+                    s_connection = new FenleRoCommConnection();
+                    Assert.True(s_connection.Open(Path).IsSuccess);
+                }
+                return s_connection;
+            }
+        }
+    }
+
+    public class DsiDriveTests
+    {
+        [Fact]
+        public void TheCommNodeCreatorIdentifiesTheDsiDrive()
+        {
+            {
+                var connection = SimulatedDsiDrive.Connection;
+                ModuleId id;
+                ResultInfo result = new CommNodeCreator().SetPrimaryConnectionType(connection, out id);
+                Assert.True(result.IsSuccess, result.ErrorMessage.WholeMessage);
+                // brand 1, family 0x12, config 3, firmware 1.5, as the drive's identity object holds them
+                var dsiId = Assert.IsType<DsiId>(id);
+                Assert.Equal(new DsiId(new Version(1, 5), (RaStdDrvBrandCode)1, 0x12, 3), dsiId);
+            }
+        }
+
+        [Fact]
+        public void TheCatalogNamesTheDsiDriveLevel()
+        {
+            ModuleId id;
+            Assert.True(new CommNodeCreator().SetPrimaryConnectionType(SimulatedDsiDrive.Connection, out id).IsSuccess);
+            var node = ObjectCatalog.GetNode(id);
+            Assert.True(node.ResultInfo.IsSuccess, node.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.IsType<DsiNode>(node.ResponseData);
+            var data = ObjectCatalog.GetModuleData(id);
+            Assert.True(data.ResultInfo.IsSuccess, data.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.Equal(new[] { "DsiDeviceInfo", "DsiHostInfo", "DsiParameters" }, data.ResponseData.Select(d => d.GetType().Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void AnOnlineNodeReadsTheDrivesParameters()
+        {
+            var node = Assert.IsType<DsiNode>(OnlineNode());
+            var parameters = node.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters;
+            // the definitions uploaded from the drive's table
+            Assert.Equal(new[] { "Output Freq", "Accel Time 1", "Decel Time 1" }, parameters.Values.Select(p => p.Name.Trim()));
+            Assert.Equal("Secs", parameters[3].Units.Trim());
+            var read = parameters[3].InternalValue.SynchronousRead(MessagePriority.Normal);
+            Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.Equal(100, read.ResponseData.Value_Data.Value);
+        }
+
+        static Node OnlineNode()
+        {
+            var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, SimulatedDsiDrive.Connection, Guid.Empty, ForceReloadOptions.DoNotForce);
+            Assert.True(created.ResultInfo.IsSuccess, created.ResultInfo.ErrorMessage.WholeMessage);
+            return (Node)created.ResponseData;
+        }
+
+        // The drive's id and its device information, as the node holds them.
+        static string Identity(INode node)
+        {
+            var info = node.PrimaryModule.Data_GetValue<IDsiDeviceInfo>();
+            return node.PrimaryModule.ModuleID + " " + info.FamilyText + " " + info.ConfigText;
+        }
+
+        [Fact]
+        public void TheNodeStoreRoundTripKeepsTheDrive()
+        {
+            Node node = OnlineNode();
+            var stream = new MemoryStream();
+            node.Save(stream);
+            stream.Position = 0;
+            ResponseMessage<INode> loaded = null;
+            var done = new System.Threading.ManualResetEvent(false);
+            Node.Load(stream, null, r => { loaded = r; done.Set(); });
+            Assert.True(done.WaitOne(30000));
+            Assert.True(loaded.ResultInfo.IsSuccess, loaded.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.IsType<DsiNode>(loaded.ResponseData);
+            Assert.Equal("B=AB F=12 186=1.5 Simulated DSI 240V 1.5A", Identity(loaded.ResponseData));
+        }
+
+        [Fact]
+        public void ANativeFileSavedIsOpenedAsTheSameDrive()
+        {
+            Node node = OnlineNode();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DsiDrive" + NativeFileSave.NativeFileExtension);
+            new NativeFileSave().Save(node, file, true);
+            var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);
+            Assert.True(opened.ResultInfo.IsSuccess, opened.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.IsType<DsiNode>(opened.ResponseData);
+            Assert.Equal(Identity(node), Identity(opened.ResponseData));
+            File.Delete(file);
+        }
+
+        // The parameters' translator, created by its type name as the catalog creates it.
+        static IDsiParametersTranslator ParameterTranslator(FenleRoCommConnection connection)
+        {
+            var created = new TypeInfo("BRIROTO.StdDrive.DSI.DsiParametersDpiTranslator", "BRIROTO.StdDrive.DSI").GetObject();
+            Assert.True(created.ResultInfo.IsSuccess);
+            ((Translator)created.ResponseData).Initialize(connection, null, null);
+            return (IDsiParametersTranslator)created.ResponseData;
+        }
+
+        [Fact]
+        public void AParameterIsReadAndWrittenOnTheDrive()
+        {
+            {
+                var connection = SimulatedDsiDrive.Connection;
+                var parameters = ParameterTranslator(connection);
+                Assert.Equal(3, parameters.GetNumberOfParameters(0).ResponseData);
+                Assert.Equal(100, parameters.GetValue(0, 2, MessagePriority.Normal).ResponseData);
+                Assert.True(parameters.SetValue(0, 2, 250, MessagePriority.Normal).ResultInfo.IsSuccess);
+                Assert.Equal(250, parameters.GetValue(0, 2, MessagePriority.Normal).ResponseData);
+            }
+        }
+
+        [Fact]
+        public void TheDriveRefusesABadParameterNumberAndABadValue()
+        {
+            {
+                var connection = SimulatedDsiDrive.Connection;
+                var parameters = ParameterTranslator(connection);
+                // the drive's plain refusal: the connection stays usable for the next request
+                var bad = Assert.IsType<DpiResultInfo>(parameters.GetValue(0, 99, MessagePriority.Normal).ResultInfo);
+                Assert.Equal(DpiError.InvalidPointOfEntryForCommand, bad.ErrorCode);
+                Assert.True(Translator.IsValidConnection(connection));
+                // past the maximum of 6000, and a read-only parameter
+                Assert.False(parameters.SetValue(0, 2, 7000, MessagePriority.Normal).ResultInfo.IsSuccess);
+                Assert.False(parameters.SetValue(0, 1, 10, MessagePriority.Normal).ResultInfo.IsSuccess);
+                var after = parameters.GetValue(0, 3, MessagePriority.Normal);
+                Assert.True(after.ResultInfo.IsSuccess, after.ResultInfo.ErrorMessage.WholeMessage);
+                Assert.Equal(100, after.ResponseData);
+            }
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BRIROTO.BasicObjects;
+using BRIROTO.Comm.FenleRo;
+using BRIROTO.DataModel;
+using BRIROTO.DataModel.UseComm;
+using BRIROTO.GUI.ParameterEditor.DsiParameterEditor;
+using BRIROTO.GUI.ParameterList.DsiParameterList;
+using BRIROTO.StdDrive.DSI;
+using BRIROTO.StdDrive.StdDriveConnections;
+using Xunit;
+
+namespace DsiScreens.Tests
+{
+    // An online DSI node over the FenleRo stand-in's simulated DSI drive at 127.0.0.2 (set up as in
+    // tests/DsiDrive.Tests: the drive connections' id creator and the DSI catalog level).
+    public static class SimulatedDsiDrive
+    {
+        static FenleRoCommConnection s_connection;
+
+        static SimulatedDsiDrive()
+        {
+            Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
+            Directory.CreateDirectory(folder);
+            File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
+            string bin = Path.GetDirectoryName(new Uri(typeof(SimulatedDsiDrive).Assembly.CodeBase).LocalPath);
+            Directory.CreateDirectory("/Fenlevio/MELVIZA/Config2/T3/S2/");
+            File.Copy(Path.Combine(bin, "DataModelInfo.iux"), "/Fenlevio/MELVIZA/Config2/DataModelInfo.iux", true);
+            foreach (string level in Directory.GetFiles(Path.Combine(bin, "Config2/T3/S2")))
+                File.Copy(level, "/Fenlevio/MELVIZA/Config2/T3/S2/" + Path.GetFileName(level), true);
+            ObjectCatalog.GetAllNewDevices();
+        }
+
+        public static INode OnlineNode()
+        {
+            if (s_connection == null)
+            {
+                s_connection = new FenleRoCommConnection();
+                Assert.True(s_connection.Open(@"AB_ETH-1\127.0.0.2").IsSuccess);
+            }
+            var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, s_connection, Guid.Empty, ForceReloadOptions.DoNotForce);
+            Assert.True(created.ResultInfo.IsSuccess, created.ResultInfo.ErrorMessage.WholeMessage);
+            return created.ResponseData;
+        }
+    }
+
+    public class DsiScreensTests
+    {
+        static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        // Parameter editor (its value page): a value beyond the maximum is refused, a value in range
+        // is written to the drive.
+        [Fact]
+        public void TheParameterEditorWritesAValueInRangeAndRefusesOneBeyondTheMaximum()
+        {
+            INode node = SimulatedDsiDrive.OnlineNode();
+            IDsiParameterItem item = node.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters[3];
+            Assert.True(item.InternalValue.SynchronousRead(MessagePriority.Normal).ResultInfo.IsSuccess);
+            using (var form = new Form())
+            using (var editor = new DsiParameterEditor_Basic())
+            {
+                form.Controls.Add(editor);
+                editor.Item = item;
+                form.Show();
+                TextBox value = Find<TextBox>(editor, "txtInternalVal");
+                value.Text = "7000";
+                Assert.False(editor.Valid);
+                value.Text = "250";
+                Assert.True(editor.Valid);
+                ResultInfo written = editor.WriteValue();
+                Assert.True(written.IsSuccess, written.ErrorMessage.WholeMessage);
+            }
+            var read = item.InternalValue.SynchronousRead(MessagePriority.Normal);
+            Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.Equal(250, read.ResponseData.Value_Data.Value);
+        }
+
+        // Parameter list (its grid; the list around it holds a WPF drop-down that Mono can't load):
+        // one row per drive parameter, with the value read from the drive.
+        [Fact]
+        public void TheParameterGridShowsTheDrivesParametersWithTheirValues()
+        {
+            INode node = SimulatedDsiDrive.OnlineNode();
+            IDsiParameters parameters = node.PrimaryModule.Data_GetValue<IDsiParameters>();
+            Assert.True(parameters.Parameters[2].ScaledValue.SynchronousRead(MessagePriority.Normal).ResultInfo.IsSuccess);
+            using (var form = new Form())
+            using (var grid = new DsiParameterDataGridView())
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.Parameters = parameters.Parameters.Values.ToList();
+                Assert.Equal(new object[] { (ushort)1, (ushort)2, (ushort)3 }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
+                Assert.Equal("Accel Time 1", ((string)grid.Rows[1].Cells[1].Value).Trim());
+                Assert.Contains(parameters.Parameters[2].ScaledValue.LastRead.Value_String, grid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value as string));
+            }
+        }
+    }
+}
