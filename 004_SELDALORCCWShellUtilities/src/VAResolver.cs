@@ -4,6 +4,7 @@ using System.Security.Permissions;
 using HabProImport;
 
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 
 
 using Microsoft.Win32.SafeHandles;

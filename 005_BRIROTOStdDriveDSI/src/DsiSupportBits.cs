@@ -35,6 +35,7 @@ namespace BRIROTO.StdDrive.DSI
     RADIANT_DSI_SSB_ENABLE_MOBILE_SUPPORT = NoSupportOptions, DsiNoFaultCommands = NoSupportOptions,
     CstmGpsAdj = NoSupportOptions, CustomParameter = NoSupportOptions, NotSupported = NoSupportOptions,
     PinDisableSupported = BootMode, // the caller gives 256
+    IsBootLoader = BootMode, FileGroups = NoSupportOptions,
   }
 
   /// <summary>
@@ -55,5 +56,6 @@ namespace BRIROTO.StdDrive.DSI
     LockInputPairsWithEntrySet = 0x0100,
     DoorTimerVariable = 0x0200,
     NVAccessRestriction = 0x0400,
+    AutoUpdateFileGroups = 0x0800,
   }
 }

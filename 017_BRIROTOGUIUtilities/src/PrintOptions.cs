@@ -18,5 +18,6 @@ namespace BRIROTO.GUI.Utilities
 		AlwaysFirstPage = 0x10,
 		Landscape = 0x20, LandScape = Landscape,
 		TileParameterToMultiplePages = 0x40,
+		DefaultSelected = 0x80, // the DSI compare's task of the port shown
 	}
 }

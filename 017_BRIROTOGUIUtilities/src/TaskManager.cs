@@ -82,7 +82,7 @@ namespace BRIROTO.GUI.Utilities
             return new TaskRet<TRet>(this, toCall, userToken, image, title);
         }
 
-        public TaskRet<TData, TRet> CreateTask<TData, TRet>(Func<LongTaskData, TData, ResponseMessage<TRet>> toCall, TData data, object userToken, Image image, string title, string successText = null)
+        public TaskRet<TData, TRet> CreateTask<TData, TRet>(Func<LongTaskData, TData, ResponseMessage<TRet>> toCall, TData data, object userToken = null, Image image = null, string title = null, string successText = null, string taskCompleteOutput = null)
         {
             return new TaskRet<TData, TRet>(this, toCall, data, userToken, image, title);
         }

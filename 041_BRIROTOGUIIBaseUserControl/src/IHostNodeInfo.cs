@@ -17,6 +17,11 @@ namespace BRIROTO.GUI.IBaseUserControl
 
         // a node that is a child of another node
         Child,
+
+        // the drive device manager's (159) states: loading from a file, connecting, and its name for Faulted
+        Loading,
+        Connecting,
+        Fault = Faulted,
     }
 
     public interface IHostNodeInfo

@@ -68,7 +68,16 @@ namespace BRIROTO.GUI.IBaseUserControl
         // The next free bits, assigned here.
         ForceOnChangingCommDialogClosing = 0x02000000,
         CommRead = 0x04000000,
-        NodeSelectable = 0x08000000
+        NodeSelectable = 0x08000000,
+        Offline = 0x10000000,
+        // The drive device manager's (159) host bits: none, unsent changes discarded, and the next free bits.
+        None = 0,
+        PendingActionsDiscarded = PendingChangesLost,
+        P2pConnect = 0x20000000,
+        P2pDisconnect = 0x40000000,
+        ShowReconnectScreen = 0x80000000,
+        UploadDownload = 0x100000000,
+        ModifiedReadOnlyInterlock = 0x200000000
     };
 
     public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);

@@ -524,7 +524,8 @@ namespace BRIROTO.DataModel
         OnlineConnection = Connection, Online = Connection, Communications = Connection, Comm = Connection,
         FromConnection = Connection, FromCommunication = Connection, DeviceComm = Connection,
         Driver = Connection, Translator = Connection, OnlineDevice = Connection,
-        Device = Self, FromDevice = Self, InitFromDevice = Self, Drive = Self, Node = Self, Module = Self,
+        FromDevice = Connection, // its readers (DSI faults, DPI router, DPI parameter references) read the device over the connection
+        Device = Self, InitFromDevice = Self, Drive = Self, Node = Self, Module = Self,
         UsedDeviceObject = Self, DeviceAlreadyInitialized = Self, Verified = Self, FromNow = Self,
         FromInit = Self, UploadCln = Self,
         DefinitionData = Definition, Database = Definition, SavedDatabase = Definition,

@@ -615,6 +615,15 @@ namespace BRIROTO.GUI.Compare.DsiScreens
             this.FocusOnParent();
         }
 
+        /// <summary>
+        /// Gives the focus back to the owning window.
+        /// </summary>
+        private void FocusOnParent()
+        {
+            if (!ReferenceEquals(this.Owner, null))
+                this.Owner.Activate();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

@@ -136,7 +136,7 @@ namespace BRIROTO.GUI.Compare.DsiScreens
 				IDsiGroup group = null;
 				while (true)
 				{
-					if (m_group.Files.TryGetValue((ushort) fileIndex, ref file) == false)
+					if (m_group.Files.TryGetValue((ushort) fileIndex, out file) == false)
 					{
 						// no more groups
 						m_ret = null;
@@ -147,7 +147,7 @@ namespace BRIROTO.GUI.Compare.DsiScreens
 						// groupIndex is incremented before the lookup, so a reset to 0 makes the
 						// next group read number 1.
 						groupIndex++;
-						if (file.Groups.TryGetValue((ushort)groupIndex, ref group) == false)
+						if (file.Groups.TryGetValue((ushort)groupIndex, out group) == false)
 						{
 							// no more groups in this file;
 							groupIndex = 0;

@@ -150,9 +150,6 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                                     break;
                                 // Only the Source table is shown in defaults mode; the other table
                                 // kinds are deliberately passed over.
-                                case CompareTableType.Default:
-
-                                    break;
                                 case CompareTableType.Target:
 
                                     break;
@@ -451,9 +448,6 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                                             paraCompare.PrintTasks.Add(taskCount, data);
                                             taskCount++;
                                         }
-                                        break;
-                                    case CompareTableType.Default:
-
                                         break;
                                     case CompareTableType.Target:
 

@@ -29,6 +29,13 @@ namespace BRIROTO.GUI.Compare
             : base()
         {
             InitializeComponent();
+            // The row styles (label, grid, label, grid) come with the layout settings resource on
+            // Windows; Mono can't apply that resource, so they are added here when missing.
+            if (tableLayoutPanel1.RowStyles.Count == 0)
+            {
+                foreach (RowStyle style in new[] { new RowStyle(SizeType.AutoSize), new RowStyle(SizeType.Percent, 50), new RowStyle(SizeType.AutoSize), new RowStyle(SizeType.Percent, 50) })
+                    tableLayoutPanel1.RowStyles.Add(style);
+            }
         }
 
         [Localizable(true), MergableProperty(true), Browsable(true)]

@@ -11,6 +11,7 @@ namespace BRIROTO.GUI.Compare
         Target,
         Both,
         Connect = Source,
+        Src = Source,
     }
 
 }

@@ -20,6 +20,8 @@ namespace BRIROTO.GUI.Compare
         DeviceLogix,
         CustomGroup,
         Process = ProcessDisplay,
+        // Names the DSI compare uses.
+        General = DeviceInfo, Parameter = Parameters, Diagnostic = Diagnostics, Communication = Communications,
     }
 
 
@@ -31,6 +33,8 @@ namespace BRIROTO.GUI.Compare
         Connected = Online,
         NotConnected = Offline,
         Unknown = Dne,
+        // Names the DSI compare uses: online and connected; no state read (no module).
+        Ok = Online, NotValid = Dne,
     }
 
     /// <summary>

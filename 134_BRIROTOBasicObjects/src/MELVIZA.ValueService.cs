@@ -77,7 +77,6 @@ namespace BRIROTO.BasicObjects
         Yes = DoWork,
         True = DoWork,
         OK = DoWork,
-        Work = DoWork,
         Possible = DoWork,
         ReadWriteAllowed = DoWork,
         Online = DoWork,
@@ -89,6 +88,7 @@ namespace BRIROTO.BasicObjects
         Communicating = DoWork,
         WithoutInterruption = DoWork,
         Synchronous = InternalOnly,
+        Work = InternalOnly, // DSI fault commands: a write that would only be held, refused as needing online
         Synchronously = InternalOnly,
         SynchronousOnly = InternalOnly,
         WithLastData = InternalOnly,

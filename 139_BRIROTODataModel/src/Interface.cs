@@ -76,6 +76,9 @@ namespace BRIROTO.DataModel
         Function,
         ProgramParameter,
         ProgramMessageParameter,
+        // The DSI parameter compare's full tables, the next free values.
+        SourceFull,
+        TargetFull,
     }
 
     /// <summary>

@@ -39,9 +39,9 @@ namespace SELDALOR.DeviceManager
             get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("RADeviceFaulted"); }
         }
 
-        internal static global::System.Drawing.Bitmap RADeviceError
+        internal static global::System.Drawing.Image RADeviceError
         {
-            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("RADeviceError"); }
+            get { return (global::System.Drawing.Image)ResourceManager.GetObject("RADeviceError"); }
         }
     }
 }

@@ -734,10 +734,10 @@ namespace SELDALOR.DeviceManager
 		public IEnumerable<IHelpAboutInformation> GetHelpAboutInformation()
 		{
 			List<IHelpAboutInformation> result = new List<IHelpAboutInformation>();
-			HelpAboutInformation rootInfo = GetHelpInfo("Unified Device Configuration", System.Reflection.Assembly.GetAssembly(typeof(MELVIZA.BasicObjects.ResultInfo)).Location, new Uri("http://www.vendor.example/support/webupdate/"));
+			HelpAboutInformation rootInfo = GetHelpInfo("Unified Device Configuration", System.Reflection.Assembly.GetAssembly(typeof(BRIROTO.BasicObjects.ResultInfo)).Location, new Uri("http://www.vendor.example/support/webupdate/"));
 			result.Add(rootInfo);
 
-			MELVIZA.ActionButton.Wizards.IWizardBrowser wizardBrowser = MELVIZA.ActionButton.Wizards.WizardBrowseReference.GetWizardBrowser();
+			BRIROTO.ActionButton.Wizards.IWizardBrowser wizardBrowser = BRIROTO.ActionButton.Wizards.WizardBrowseReference.GetWizardBrowser();
 			if (wizardBrowser.IsNotNull())
 			{
 				rootInfo.Add(GetHelpInfo("Wizards", wizardBrowser.GetType().Assembly.Location, null));

@@ -56,7 +56,7 @@ namespace FenleRo.Driver
         public readonly List<SimulatedDpiFault> Faults = new List<SimulatedDpiFault>();
         public readonly List<SimulatedDpiFault> Alarms = new List<SimulatedDpiFault>();
         public byte[] IpAddress = { 127, 0, 0, 1 }, SubnetMask = { 255, 0, 0, 0 }, Gateway = { 0, 0, 0, 0 };
-        /// <summary>The requests the drive refused as unknown (class, instance, attribute, service).</summary>
+        /// <summary>The requests the drive refused (port, class, instance, attribute, service).</summary>
         public readonly List<string> Refused = new List<string>();
 
         /// <summary>
@@ -124,15 +124,16 @@ namespace FenleRo.Driver
                 switch (classId)
                 {
                     case 0x01: reply = Identity(service, instance, attribute, data); break;
+                    case 0x02: reply = Ports(service, instance, attribute); break;
                     case 0x03: reply = Parameter(service, instance, attribute, data); break;
                     case 0x13: reply = Queue(Faults, 0x04, service, instance, attribute, data); break;
                     case 0x14: reply = Queue(Alarms, 0x00, service, instance, attribute, data); break;
                     case 0x2F: reply = Network(service, instance, attribute, data); break;
                 }
             }
-            if (reply != null) return reply;
+            if (reply != null && reply[1] == 0) return reply;
             Refused.Add(string.Format("port {0} class 0x{1:X2} instance {2} attribute {3} service 0x{4:X2}", port, classId, instance, attribute, service));
-            return Error(AttributeNotSupported);
+            return reply ?? Error(AttributeNotSupported);
         }
 
         byte[] Identity(byte service, ushort instance, ushort attribute, byte[] data)
@@ -158,6 +159,7 @@ namespace FenleRo.Driver
                 case 0x11: return Reply(VersionMajor, VersionMinor);
                 case 0x80: return Reply(BitConverter.GetBytes(CustomCode));
                 case 0x01: return Reply(Fixed(ProductText, 16));
+                case 0x0F: return Reply(Language);
                 case 0x02:
                     if (service == 0x10 && data.Length == 1) Language = data[0];
                     return service == 0x10 ? Reply() : Reply(Language);
@@ -267,12 +269,30 @@ namespace FenleRo.Driver
             return Reply(record.ToArray());
         }
 
+        // The peripheral port object (class 2, instance 0): the ports present (bit flags: the host only),
+        // its parameter lists (none) and port masks.
+        byte[] Ports(byte service, ushort instance, ushort attribute)
+        {
+            if (instance != 0 || (service != 0x0E && service != 0x62)) return null;
+            switch (attribute)
+            {
+                case 0x03: case 0x12: return Reply(1, 0);
+                // no smart, status or control source parameter lists (a count and a reserved byte)
+                case 0x05: case 0x0A: case 0x0E: return Reply(0, 0, 0);
+                // no user set or access level selection parameter; no required virtual devices
+                case 0x06: case 0x0D: case 0x14: return Reply(0, 0);
+                // write, logic and port masks: the host port's bit (3 bytes)
+                case 0x0F: case 0x10: case 0x11: return Reply(1, 0, 0);
+                default: return null;
+            }
+        }
+
         /// <summary>BOOTP (1) or the stored addresses (0); DHCP (1) or not (0).</summary>
         public byte BootP, Dhcp;
 
         // The network (router) object (class 0x2F, instance 0) of the drive's EtherNet/IP port: one
         // instance, its text, 4-byte addresses (descriptor: EtherNet/IP), its address, mask and gateway
-        // (written as 4 bytes), the address source and DHCP switches.
+        // (4 bytes, the last part first; writable), the address source and DHCP switches.
         byte[] Network(byte service, ushort instance, ushort attribute, byte[] data)
         {
             if (instance != 0) return Error(InstanceNotSupported);
@@ -283,7 +303,7 @@ namespace FenleRo.Driver
                 if (address != null)
                 {
                     if (data.Length != 4) return Error(NotEnoughData);
-                    Array.Copy(data, address, 4);
+                    Array.Copy(data.Reverse().ToArray(), address, 4);
                     return Reply();
                 }
                 if (attribute != 12 && attribute != 13) return Error(ReadOnly);
@@ -291,7 +311,7 @@ namespace FenleRo.Driver
                 if (attribute == 12) BootP = data[0]; else Dhcp = data[0];
                 return Reply();
             }
-            if (address != null) return Reply(address);
+            if (address != null) return Reply(address.Reverse().ToArray());
             switch (attribute)
             {
                 case 2: return Reply(1, 0);
@@ -300,7 +320,7 @@ namespace FenleRo.Driver
                 case 5: return Reply(0, 0, 0, 0);
                 case 6: return Reply(255, 255, 255, 255);
                 case 8: return Reply(0);
-                case 9: return Reply(BitConverter.GetBytes(0x02UL));
+                case 9: return Reply(BitConverter.GetBytes(0x03UL)); // EtherNet/IP, address writable
                 case 12: return Reply(BootP);
                 case 13: return Reply(Dhcp);
                 case 14: return Reply(0);

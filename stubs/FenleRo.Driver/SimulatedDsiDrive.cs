@@ -1,6 +1,6 @@
 // Stand-in for a DSI drive behind the FenleRo driver (a device, not rebuilt): it answers the PCCC
 // requests the drive model sends - host identification, typed reads of its N file, and DPI
-// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity and parameter table.
+// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity, parameter table and fault queue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +39,14 @@ namespace FenleRo.Driver
             { 2, new SimulatedDsiParameter { Name = "Accel Time 1", Units = "Secs", Value = 100, Minimum = 0, Maximum = 6000, Default = 100 } },
             { 3, new SimulatedDsiParameter { Name = "Decel Time 1", Units = "Secs", Value = 100, Minimum = 0, Maximum = 6000, Default = 100 } },
         };
+        /// <summary>The fault queue, newest first (code and text); the buffer holds FaultBufferSize entries.</summary>
+        public readonly List<KeyValuePair<ushort, string>> FaultQueue = new List<KeyValuePair<ushort, string>>
+        {
+            new KeyValuePair<ushort, string>(3, "Power Loss"), new KeyValuePair<ushort, string>(2, "Auxiliary In"),
+        };
+        public ushort FaultBufferSize = 4;
+        /// <summary>Whether the newest fault is still active (cleared by clear faults or a reset).</summary>
+        public bool Faulted = true;
 
         /// <summary>
         /// Answers one PCCC command the drive knows; false for the others.
@@ -104,6 +112,7 @@ namespace FenleRo.Driver
             {
                 case 0x01: return Identity(service, attribute);
                 case 0x03: return Parameter(service, instance, attribute, data);
+                case 0x13: return Fault(service, instance, attribute, data);
                 default: return Error(ClassNotSupported);
             }
         }
@@ -149,15 +158,38 @@ namespace FenleRo.Driver
             return Reply();
         }
 
+        // The fault object: instance 0 gives the buffer size (attribute 2) and takes a command (attribute 3:
+        // 1 clears the active fault, 2 empties the queue, 3 resets); instance n gives the n-th queue entry
+        // (attribute 0: code, 2 reserved bytes, 16 characters of text, 12 reserved bytes), code 0 when empty.
+        byte[] Fault(byte service, ushort instance, ushort attribute, byte[] data)
+        {
+            if (instance == 0 && attribute == 0x02 && service == 0x0E) return Reply(BitConverter.GetBytes(FaultBufferSize));
+            if (instance == 0 && attribute == 0x03 && service == 0x10)
+            {
+                if (data.Length < 1) return Error(NotEnoughData);
+                if (data[0] == 2) FaultQueue.Clear();
+                else if (data[0] == 1 || data[0] == 3) Faulted = false;
+                else return Error(DataValueOutOfRange);
+                return Reply();
+            }
+            if (instance == 0 || instance > FaultBufferSize) return Error(InstanceNotSupported);
+            if (attribute != 0x00 || service != 0x0E) return Error(AttributeNotSupported);
+            var entry = instance <= FaultQueue.Count ? FaultQueue[instance - 1] : new KeyValuePair<ushort, string>(0, "");
+            var record = new List<byte>(BitConverter.GetBytes(entry.Key)) { 0, 0 };
+            record.AddRange(Encoding.ASCII.GetBytes(entry.Value.PadRight(16).Substring(0, 16)));
+            record.AddRange(new byte[12]);
+            return Reply(record.ToArray());
+        }
+
         // The definition of a parameter (68 bytes): descriptor, minimum, maximum and default (32 bits each),
         // name (16 characters), units (4), the numbers of the parameters that give the limits and scaling
         // (none), formula, help instance, the value, and multiplier, divisor, base and offset.
         static byte[] Definition(SimulatedDsiParameter parameter)
         {
-            // a 16-bit value (type code 3) with its limits and default; read-only ones are marked so
-            const uint Int16Type = 0x0003, MaximumDefined = 0x0200, DefaultDefined = 0x0010, ReadOnly = 0x0040;
+            // a 16-bit value (type code 3) with its limits and default; the writable ones are marked so
+            const uint Int16Type = 0x0003, Writable = 0x0100;
             var data = new List<byte>();
-            data.AddRange(BitConverter.GetBytes(Int16Type | MaximumDefined | DefaultDefined | (parameter.ReadOnly ? ReadOnly : 0u)));
+            data.AddRange(BitConverter.GetBytes(Int16Type | (parameter.ReadOnly ? 0u : Writable)));
             foreach (uint value in new uint[] { parameter.Minimum, parameter.Maximum, parameter.Default })
                 data.AddRange(BitConverter.GetBytes(value));
             data.AddRange(Encoding.ASCII.GetBytes(parameter.Name.PadRight(16).Substring(0, 16)));

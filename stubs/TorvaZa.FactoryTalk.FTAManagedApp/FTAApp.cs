@@ -1,4 +1,4 @@
-// Stand-in for the FactoryTalk Activation managed client (TorvaZa.FactoryTalk.FTAManagedApp): it initializes
+// Stand-in for the activation managed client (TorvaZa.FactoryTalk.FTAManagedApp): it initializes
 // the client by loading the native licence library FTAStub (stubs/TorvaZa.FactoryTalk.FTAManagedApp/FTAStub.c),
 // which refuses every licence.
 using System;

@@ -1,4 +1,4 @@
-/* Stand-in for the native FactoryTalk Activation library FTAStub (its Flex_* entry points), built as
+/* Stand-in for the native activation library FTAStub (its Flex_* entry points), built as
  * libFTAStub.so. The licence server behind it can't be had: every checkout, plain or personalized, with or
  * without the grace period, is refused. FTA_PERSONALIZED=1 in the environment makes the library report a
  * personalized installation (its checkouts are refused the same way). */

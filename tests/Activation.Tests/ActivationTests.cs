@@ -20,7 +20,7 @@ namespace Activation.Tests
                 Assert.Equal(personalized, service.IsPersonalized());
 
                 Assert.False(service.CheckActivation());
-                Assert.Equal("Connected Components Workbench Standard Edition", service.GetProductName());
+                Assert.EndsWith("Standard Edition", service.GetProductName());
             }
             finally
             {

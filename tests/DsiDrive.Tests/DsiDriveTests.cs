@@ -84,7 +84,7 @@ namespace DsiDrive.Tests
             Assert.IsType<DsiNode>(node.ResponseData);
             var data = ObjectCatalog.GetModuleData(id);
             Assert.True(data.ResultInfo.IsSuccess, data.ResultInfo.ErrorMessage.WholeMessage);
-            Assert.Equal(new[] { "DsiDeviceInfo", "DsiHostInfo", "DsiParameters" }, data.ResponseData.Select(d => d.GetType().Name).OrderBy(n => n));
+            Assert.Equal(new[] { "DsiDeviceInfo", "DsiFaults", "DsiHostInfo", "DsiParameters" }, data.ResponseData.Select(d => d.GetType().Name).OrderBy(n => n));
         }
 
         [Fact]

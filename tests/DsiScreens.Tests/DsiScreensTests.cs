@@ -6,6 +6,9 @@ using BRIROTO.BasicObjects;
 using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
 using BRIROTO.DataModel.UseComm;
+using BRIROTO.GUI.Compare.DsiScreens;
+using BRIROTO.GUI.Faults.DsiFaults;
+using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.GUI.ParameterEditor.DsiParameterEditor;
 using BRIROTO.GUI.ParameterList.DsiParameterList;
 using BRIROTO.StdDrive.DSI;
@@ -79,6 +82,54 @@ namespace DsiScreens.Tests
             var read = item.InternalValue.SynchronousRead(MessagePriority.Normal);
             Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.ErrorMessage.WholeMessage);
             Assert.Equal(250, read.ResponseData.Value_Data.Value);
+        }
+
+        // Faults (131): the drive's fault queue is listed; clearing the queue, once confirmed, empties it.
+        [Fact]
+        public void TheFaultViewListsTheDrivesFaultQueueAndClearsIt()
+        {
+            INode node = SimulatedDsiDrive.OnlineNode();
+            FenleRo.Driver.SimulatedDevice device;
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
+            using (var view = new DsiFaults { CurrentModulePort = new ModulePort(0, true, node.PrimaryModule, node, null) })
+            {
+                Assert.Equal(new[] { "1 3 Power Loss", "2 2 Auxiliary In" }, view.Rows.Select(r => string.Join(" ", r).Trim()));
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                        foreach (Button ok in f.Controls.OfType<Button>().Where(b => b.Text == "OK"))
+                        {
+                            timer.Stop();
+                            ok.PerformClick();
+                        }
+                };
+                timer.Start();
+                view.SendFaultCommand(DsiFaultService.ClearFaultQueue);
+                timer.Dispose();
+                Assert.Empty(device.DsiDrive.FaultQueue);
+                Assert.Empty(view.Rows);
+            }
+        }
+
+        // Compare (076) against the defaults: a parameter the drive holds away from its default is listed
+        // with its value.
+        [Fact]
+        public void TheParameterCompareListsAValueThatDiffersFromItsDefault()
+        {
+            INode node = SimulatedDsiDrive.OnlineNode();
+            FenleRo.Driver.SimulatedDevice device;
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
+            device.DsiDrive.Parameters[2].Value = 4321;
+            foreach (IDsiParameterItem item in node.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters.Values)
+                Assert.True(item.InternalValue.SynchronousRead(MessagePriority.Normal).ResultInfo.IsSuccess);
+            DsiParameterCompare compare;
+            Assert.True(DsiParameterCompare.TryCreateParameters(node.PrimaryModule, null, true, out compare));
+            Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            var cells = all(compare).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>())
+                .Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
+            Assert.Contains(cells, r => r.Contains("Accel Time 1") && r.Contains("4321"));
         }
 
         // Parameter list (its grid; the list around it holds a WPF drop-down that Mono can't load):

@@ -12,7 +12,7 @@ namespace SELDALOR.RunModeDownload.StateMachine
     /// </summary>
     public class StateMgrBase : IStateMgr
     {
-        private TransactionManager _xMgr;
+        private TransactionManager.TransactionManager _xMgr;
         private static CCWLogger logger = CCWLogger.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         protected object _stateLock;
@@ -23,7 +23,7 @@ namespace SELDALOR.RunModeDownload.StateMachine
 
         protected StateMgrBase()
         {
-            _xMgr = new TransactionManager();
+            _xMgr = new TransactionManager.TransactionManager();
             // A new manager starts in Idle with Stop, which is the only combination in which
             // InitiateUserAction accepts a new action.
             _operation = EVerbs.Stop;

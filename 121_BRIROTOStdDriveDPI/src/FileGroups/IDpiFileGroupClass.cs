@@ -73,6 +73,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
         ApplicationGroup = 1 << 5,
         // Names the DSI model uses: a writable group; an application group, whose name can be erased or defaulted.
         ConfigurableGroup = Writable, Element1Editable = Writable, Erasable = ApplicationGroup, HasDefaultableName = ApplicationGroup,
+        VisibleNonOp = ApplicationGroup, // the custom groups the DSI compare lists
         // Names the DSI parameter list reads, the next free bits: a group kept in RAM, one kept in flash.
         Ram = 1 << 6, Flash = 1 << 7
     }

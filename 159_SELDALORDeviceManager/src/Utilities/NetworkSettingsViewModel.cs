@@ -29,9 +29,9 @@ namespace SELDALOR.DeviceManager.Utilities
             DummyMainPageHost mainWind = new DummyMainPageHost();
             mainWind.SetDeviceData(nodeUserToken.RADeviceNodeInfo);
 
-            if (mainWind.MainPage.MainDevicePage is IMainPage.INetworkConfig)
+            if (mainWind.MainPage.MainDevicePage is BRIROTO.GUI.MainPage.IMainPage.INetworkConfig)
             {
-                controls = ((IMainPage.INetworkConfig)mainWind.MainPage.MainDevicePage).GetNetworkConfigControls(usedAddresses);
+                controls = ((BRIROTO.GUI.MainPage.IMainPage.INetworkConfig)mainWind.MainPage.MainDevicePage).GetNetworkConfigControls(usedAddresses);
             }
 
             // An empty list means either the page lacks INetworkConfig or it supplied no controls;
@@ -142,9 +142,9 @@ namespace SELDALOR.DeviceManager.Utilities
         {
             try
             {
-                if (this.m_mainWind.MainPage.MainDevicePage is IMainPage.INetworkConfig)
+                if (this.m_mainWind.MainPage.MainDevicePage is BRIROTO.GUI.MainPage.IMainPage.INetworkConfig)
                 {
-                    ((IMainPage.INetworkConfig)this.m_mainWind.MainPage.MainDevicePage).ApplyNetworkValues(this.m_controls);
+                    ((BRIROTO.GUI.MainPage.IMainPage.INetworkConfig)this.m_mainWind.MainPage.MainDevicePage).ApplyNetworkValues(this.m_controls);
                 }
 
                 // Values are applied first and the name second. If applying the values throws, the

@@ -19,7 +19,7 @@ namespace ZalveLia.Acf.Core.Authoring
     {
         IAcfDocument Document { get; }
 
-        object OnlineSessionManager { get; }
+        ZalveLia.Acf.Fieldbus.Monitor.IAcfOnlineSessionManager OnlineSessionManager { get; }
     }
 
     public interface IAcfProject
@@ -29,6 +29,9 @@ namespace ZalveLia.Acf.Core.Authoring
         IAcfCamProject CamProject { get; }
 
         IAcfTreeNode FindTreeNode(object element);
+
+        /// <summary>The data that the package keeps with the project.</summary>
+        IAcfProjectExtension GetModuleExtension(Guid package);
     }
 
     public interface IAcfSolution
@@ -59,15 +62,19 @@ namespace ZalveLia.Acf.Core.Authoring
         uint ItemId { get; }
 
         object Hierarchy { get; }
+
+        void Refresh();
     }
 
     public interface IAcfSelection
     {
-        object Project { get; }
+        IAcfProject Project { get; }
 
         IAcfTreeNode Node { get; }
 
         IAcfCamProject CamProject { get; }
+
+        object Tag { get; }
     }
 
     /// <summary>A solution file with its projects.</summary>
@@ -101,6 +108,7 @@ namespace ZalveLia.Acf.Core.Authoring
     public class AcfProject : IAcfProject
     {
         private readonly AcfTreeNode rootNode;
+        private readonly Dictionary<Guid, AcfProjectExtension> extensions = new Dictionary<Guid, AcfProjectExtension>();
 
         public AcfProject(IAcfCamProject camProject)
         {
@@ -121,6 +129,16 @@ namespace ZalveLia.Acf.Core.Authoring
         public IAcfTreeNode FindTreeNode(object element)
         {
             return rootNode.Find(element);
+        }
+
+        public IAcfProjectExtension GetModuleExtension(Guid package)
+        {
+            AcfProjectExtension extension;
+            if (!extensions.TryGetValue(package, out extension))
+            {
+                extensions[package] = extension = new AcfProjectExtension();
+            }
+            return extension;
         }
     }
 
@@ -143,14 +161,14 @@ namespace ZalveLia.Acf.Core.Authoring
             get { return this; }
         }
 
-        public object OnlineSessionManager { get; private set; }
+        public ZalveLia.Acf.Fieldbus.Monitor.IAcfOnlineSessionManager OnlineSessionManager { get; private set; }
     }
 }
 
 namespace ZalveLia.Acf.DeviceManagement
 {
     /// <summary>Online session of a project; set while a download runs.</summary>
-    public class AcfOnlineSessionManager
+    public class AcfOnlineSessionManager : ZalveLia.Acf.Fieldbus.Monitor.IAcfOnlineSessionManager
     {
         public bool IsDownloading { get; set; }
     }

@@ -16,6 +16,11 @@ namespace ZalveLia.Acf
     {
         private readonly AcfElement owner;
 
+        /// <summary>A plain collection that belongs to no element.</summary>
+        public AcfCollection()
+        {
+        }
+
         public AcfCollection(AcfElement owner)
         {
             this.owner = owner;
@@ -27,13 +32,19 @@ namespace ZalveLia.Acf
 
         protected override void InsertItem(int index, T item)
         {
-            owner.Add((IAcfElement)item);
+            if (owner != null)
+            {
+                owner.Add((IAcfElement)item);
+            }
             base.InsertItem(index, item);
         }
 
         protected override void RemoveItem(int index)
         {
-            owner.Remove((IAcfElement)this[index]);
+            if (owner != null)
+            {
+                owner.Remove((IAcfElement)this[index]);
+            }
             base.RemoveItem(index);
         }
     }

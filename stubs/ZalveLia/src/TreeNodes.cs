@@ -14,6 +14,8 @@ namespace ZalveLia.Acf.Core.Authoring
     public interface IAcfTreeNodeType
     {
         Guid Guid { get; }
+
+        IAcfTreeNodeCommand GetCommandHandler(System.ComponentModel.Design.CommandID command);
     }
 
     /// <summary>Adds children of one node type under one node.</summary>
@@ -25,7 +27,7 @@ namespace ZalveLia.Acf.Core.Authoring
     /// <summary>What a tree node shows: its project, the element it stands for and the data it was created with.</summary>
     public class AcfSelection : IAcfSelection
     {
-        public object Project { get; internal set; }
+        public IAcfProject Project { get; internal set; }
 
         public IAcfTreeNode Node { get; internal set; }
 
@@ -82,6 +84,11 @@ namespace ZalveLia.Acf.Core.Authoring
             get { return Name; }
         }
 
+        /// <summary>Redraws the node in the shell's tree; no tree is shown here.</summary>
+        public virtual void Refresh()
+        {
+        }
+
         public virtual string UniqueId
         {
             get { return uniqueId; }
@@ -117,7 +124,7 @@ namespace ZalveLia.Acf.Core.Authoring
             selection.Tag = creationTag;
         }
 
-        internal void Attach(object project, AcfTreeNode parent, object tag)
+        internal void Attach(IAcfProject project, AcfTreeNode parent, object tag)
         {
             Parent = parent;
             selection.Project = project;
@@ -179,6 +186,60 @@ namespace ZalveLia.Acf.Core.Authoring
         }
 
         public abstract AcfTreeNode CreateAcfTreeNode();
+
+        private static readonly AcfTreeNodeTypeService service = new AcfTreeNodeTypeService();
+
+        /// <summary>Raised when a node of this type is double-clicked.</summary>
+        public event AcfTreeNodeEventHandler OnDoubleClick;
+
+        /// <summary>The host's node type registry.</summary>
+        protected AcfTreeNodeTypeService Service
+        {
+            get { return service; }
+        }
+
+        public IAcfTreeNodeCommand GetCommandHandler(System.ComponentModel.Design.CommandID command)
+        {
+            return AcfTreeNodeTypeService.GetCommandHandler(Guid, command);
+        }
+
+        /// <summary>Attaches the type's command handlers; the host calls it once the type is registered.</summary>
+        public virtual void InitCommands()
+        {
+        }
+
+        public virtual Guid ContextMenuGuid
+        {
+            get { return Guid.Empty; }
+        }
+
+        public virtual int ContextMenuId
+        {
+            get { return 0; }
+        }
+
+        /// <summary>The node types under which nodes of this type are shown.</summary>
+        public virtual Guid[] Parents
+        {
+            get { return new Guid[0]; }
+        }
+
+        /// <summary>Called when a parent node is built, to add this type's nodes under it.</summary>
+        protected virtual void OnParentBuild(IAcfTreeNode parentNode, IAcfTreeNodeFactory factory)
+        {
+        }
+
+        /// <summary>The host builds the parent node: the type adds its nodes under it.</summary>
+        public void BuildParent(IAcfTreeNode parentNode)
+        {
+            OnParentBuild(parentNode, parentNode.GetFactory(Guid));
+        }
+
+        /// <summary>The host's double click on a node of this type.</summary>
+        public void DoubleClick(IAcfTreeNode node)
+        {
+            OnDoubleClick?.Invoke(node);
+        }
 
         public virtual Guid StyleDefault
         {

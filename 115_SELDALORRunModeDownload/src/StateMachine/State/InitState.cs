@@ -2,6 +2,7 @@ namespace SELDALOR.RunModeDownload.StateMachine.State
 {
     using SELDALOR.TransactionManager;
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.StateMachine;
+    using IState = SELDALOR.RunModeDownload.StateMachine.IState;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 
     /// <summary>
