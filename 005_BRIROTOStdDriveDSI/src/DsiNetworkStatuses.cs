@@ -15,6 +15,7 @@ namespace BRIROTO.StdDrive.DSI
     Running = Active, // the name 084 reads
     CommandForward = 0x0004,
     RotatingForward = 0x0008,
+    DriveDirectionStatusBit = RotatingForward, // the name 077 reads
     Accelerating = 0x0010,
     Decelerating = 0x0020,
     Alarm = 0x0040,

@@ -36,6 +36,10 @@ namespace BRIROTO.StdDrive.DSI
     CstmGpsAdj = NoSupportOptions, CustomParameter = NoSupportOptions, NotSupported = NoSupportOptions,
     PinDisableSupported = BootMode, // the caller gives 256
     IsBootLoader = BootMode, FileGroups = NoSupportOptions,
+    // Names 099, 077 and 088 read: boot mode under other names; no bit is free for the others.
+    BootProgramMode = BootMode, BootFirmware = BootMode, BOOT_MODE = BootMode, Supports_300V_Drive = NoSupportOptions,
+    RapidArcMB = NoSupportOptions, Func_NoTransmitAddress = NoSupportOptions,
+    DS_INDEPENDANT_STEPPER = NoSupportOptions, NonDrive = NoSupportOptions, // names 024 reads; no bit is free
   }
 
   /// <summary>

@@ -14,7 +14,12 @@ namespace BRIROTO.StdDrive.DSI
 	{
 		None = 0,
 		ConfigData = 1,
-		NonConfigData = 2
+		NonConfigData = 2,
+		// Names 099 reads: another name of ConfigData, then the next free bits.
+		kUploadConfigData = ConfigData,
+		Refresh = 4,
+		UploadRenameAsMelvizaFormat = 8,
+		UpgradingNotRequired = 0x10
 	}
 
 	#region IDsiConfigModuleData

@@ -30,8 +30,9 @@ namespace BRIROTO.StdDrive.DSI
   [Flags]
   public enum DsiNodeOptions
   {
-    PreserveConnectedComm = 0x0001      // (Connected comm port, connecting through Master, 
+    PreserveConnectedComm = 0x0001,     // (Connected comm port, connecting through Master, 
                                         // Connecting at different baud, Connecting to HIM module
+    SaveReplaced = 0x0002               // the next free bit, read by 099
   }
 
   public interface IDsiSetPoint : IDsiParameters

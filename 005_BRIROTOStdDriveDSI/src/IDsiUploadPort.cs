@@ -25,7 +25,7 @@ namespace BRIROTO.StdDrive.DSI
 
         ResponseMessage SynchronousRead(LongTaskData taskData,
                                         DsiUploadDataOptions options,
-                                        bool pushToBaseCache);
+                                        bool pushToBaseCache = false);
 
     } //end interface IDsiUploadPort
 

@@ -87,7 +87,10 @@ namespace BRIROTO.StdDrive
         Latching = 2,
         // Other names the control bars use.
         PressbutttonCommand = Standard,
-        TogglebuttonCommand = Latching
+        TogglebuttonCommand = Latching,
+        // Other names 077 reads.
+        Button = Standard,
+        ToggleButton = Latching
     }
 
     public enum StdDrvLanguage : byte
@@ -240,6 +243,9 @@ namespace BRIROTO.StdDrive
         }
 
         #region Enum converters
+        /// <summary>The language names by language, as ToLocalString gives them (the name 099 reads).</summary>
+        public static readonly LanguageDisplayNames Language_Display = new LanguageDisplayNames();
+
         /// <summary>
         /// Returns the language name from resources, or null for NextAvailable_Invalid or any
         /// unlisted value.

@@ -54,6 +54,12 @@ namespace ElnoVan
 			return false;
 		}
 
+		/// <summary>The same test on a value already cut to 16 bits (099 DsiUploadActionButton).</summary>
+		public static bool IsBitSetUInt16(this ushort value, ushort bit)
+		{
+			return (value & bit) != 0;
+		}
+
 		public static bool IsBitSetUInt16(this Enum value, Enum bit)
 		{
 			#region Bits

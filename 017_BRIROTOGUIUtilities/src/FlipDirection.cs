@@ -5,6 +5,8 @@ namespace BRIROTO.GUI.Utilities
 	/// </summary>
 	public enum FlipDirection
 	{
-		Up, Down, Left, Right
+		Up, Down, Left, Right,
+		// The next free value, read by 077.
+		SlideOut
 	};
 }

@@ -16,6 +16,9 @@ namespace BRIROTO.GUI.Utilities
 		FlipToA = FlipToSideA,
 		FlipToB = FlipToSideB,
 		CrossFadeSideAToSideB = FlipToOtherSide,
-		InstantSideASmallerToLargerSize = GoToSideA
+		InstantSideASmallerToLargerSize = GoToSideA,
+		// Other names 077 reads: a flip from the side shown to the other one, or to a given side.
+		SideAToSideB = FlipToOtherSide, SideBToSideA = FlipToOtherSide,
+		SideA = FlipToSideA, SideB = FlipToSideB
 	}
 }

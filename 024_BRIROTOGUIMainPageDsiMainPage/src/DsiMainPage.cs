@@ -191,6 +191,20 @@ namespace BRIROTO.GUI.MainPage.DsiMainPage
         return m_AddTabPage;
       }
     }
+
+    /// <summary>
+    /// The add page is shown while the device is not connected and has peripherals to add (as the DPI main page).
+    /// </summary>
+    public bool CanAddPage
+    {
+      get
+      {
+        if (DeviceRootNode != m_AddTabPage.DeviceRootNode)
+          m_AddTabPage.DeviceRootNode = DeviceRootNode;
+        m_AddTabPage.RefreshInformation();
+        return !DeviceRootNode.Connection.IsConnected && m_AddTabPage.AvailablePeripherals;
+      }
+    }
     
     public void CustomDispose()
     {

@@ -22,7 +22,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         // The connected controller's names for the same modes.
         INVALID = Unknown,
         RUN = Run,
-        PROG = Program
+        PROG = Program,
+        // The presenters' names for the modes in remote switch position, no value given: the next free ones.
+        RemoteRun = 3,
+        RemoteProgram = 4
     }
 
     /// <summary>
@@ -112,7 +115,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         Logic = 7,
         CANCEL = 8,
         UPDATE = 9,
-        UPDATE_HEADLESS = 10
+        UPDATE_HEADLESS = 10,
+        // Run-mode download's actions, no value given: the next free ones.
+        EnterRmd = 11,
+        ConnectedDesign = 12,
+        // The presenters' names; Online and ForceControllerReset have no value given: the next free ones.
+        NoAction = Idle,
+        Online = 13,
+        ForceControllerReset = 14
     }
 
     /// <summary>
@@ -162,7 +172,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         NORMAL = OK,
         FAULTED = Faulted,
         IN_DOWNLOAD = Download,
-        INVALID = 3
+        INVALID = 3,
+        // The presenters' names, no value given: the next free ones.
+        Idle = 4,
+        Self_Test = 5,
+        Startup = 6
     }
 
     /// <summary>

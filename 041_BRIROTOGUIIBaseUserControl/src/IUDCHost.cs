@@ -77,7 +77,21 @@ namespace BRIROTO.GUI.IBaseUserControl
         P2pDisconnect = 0x40000000,
         ShowReconnectScreen = 0x80000000,
         UploadDownload = 0x100000000,
-        ModifiedReadOnlyInterlock = 0x200000000
+        ModifiedReadOnlyInterlock = 0x200000000,
+        // Names the DSI correlation screens (099) read: other names of the bits above, then the next free bits.
+        ReadOnly = ForceReadOnly,
+        kShowUploadSummaryDialog = UseSummaryUpload,
+        MultiDrive = 0x400000000,
+        DSIMultidrive = MultiDrive,
+        MultiDriveCorrelationMode = 0x800000000,
+        kShowMultidriveLoadRequiredValuesDialog = 0x1000000000,
+        ImprovedUpload_ListView = 0x2000000000,
+        IsLibraryMode = 0x4000000000,
+        SupportsProcessPids = 0x8000000000,
+        UsesSeparateOfflineApp = 0x10000000000,
+        // Names the DSI wizards (088) read: the next free bits.
+        SupportsOnlineEmulator = 0x20000000000,
+        SupportsOfflineEmulator = 0x40000000000
     };
 
     public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);

@@ -42,7 +42,17 @@ namespace BRIROTO.GUI.IBaseUserControl
             }
         }
 
-        ElementHost m_elementHost = new ElementHost();
+        // Made apart from the class's layout: Mono has no WPF interop, and there a plain panel stands in for the
+        // reconnection area so the action views open.
+        Control m_elementHost = NewElementHost();
+
+        static Control NewElementHost()
+        {
+            try { return CreateElementHost(); }
+            catch (System.Exception e) when (e is System.IO.FileNotFoundException || e is System.TypeLoadException) { return new Panel(); }
+        }
+
+        static Control CreateElementHost() { return new ElementHost(); }
         Panel m_itemHost = new Panel();
 
         public ViewItemHost()
@@ -77,7 +87,7 @@ namespace BRIROTO.GUI.IBaseUserControl
                     // A new progress item is made for each start; the stop branch drops it.
                     ProgressItem item = new ProgressItem(e.Owner);
 
-                    m_elementHost.Child = item;
+                    ((ElementHost)m_elementHost).Child = item;
                     m_elementHost.Visible = true;
                     m_itemHost.Visible = false;
 
@@ -85,7 +95,7 @@ namespace BRIROTO.GUI.IBaseUserControl
                 }
                 else
                 {
-                    m_elementHost.Child = null;
+                    ((ElementHost)m_elementHost).Child = null;
                     m_elementHost.Visible = false;
                     m_itemHost.Visible = true;
                 }

@@ -3358,6 +3358,30 @@ namespace SELDALOR.Micro800.Globalization {
             }
         }
 
+        public static string RmcActionNameTestLogicChanges {
+            get {
+                return ResourceManager.GetString("RmcActionNameTestLogicChanges", resourceCulture);
+            }
+        }
+
+        public static string RmcActionNameQuitTest {
+            get {
+                return ResourceManager.GetString("RmcActionNameQuitTest", resourceCulture);
+            }
+        }
+
+        public static string RmcActionNameRevertChanges {
+            get {
+                return ResourceManager.GetString("RmcActionNameRevertChanges", resourceCulture);
+            }
+        }
+
+        public static string RmcQuitUncommittedChangeMessage {
+            get {
+                return ResourceManager.GetString("RmcQuitUncommittedChangeMessage", resourceCulture);
+            }
+        }
+
         public static string RmcQuitUntestedChangesMessage {
             get {
                 return ResourceManager.GetString("RmcQuitUntestedChangesMessage", resourceCulture);

@@ -392,6 +392,43 @@ namespace SELDALOR.Shell.CmdPackage {
         }
         #endregion
 
+        #region IVsShellPropertyEvents Members
+
+        /// <summary>
+        /// The shell leaves its zombie state once it is fully loaded: DTE is then available, so the
+        /// exit and settings command events, the main window listener, the feature matrix and the
+        /// design profile are set up here, once.
+        /// </summary>
+        public int OnShellPropertyChange(int propid, object var)
+        {
+            if ((int)__VSSPROPID.VSSPROPID_Zombie == propid && !(bool)var)
+            {
+                IVsShell shellService = GetService(typeof(SVsShell)) as IVsShell;
+                if (shellService != null)
+                {
+                    ErrorHandler.ThrowOnFailure(shellService.UnadviseShellPropertyChanges(this.shellCookie));
+                    this.shellCookie = 0;
+                }
+                this.m_ApplicationObject = GetService(typeof(DTE)) as DTE;
+                if (this.m_ApplicationObject != null)
+                {
+                    m_cmdEvents = this.m_ApplicationObject.Events.get_CommandEvents(typeof(VSConstants.VSStd97CmdID).GUID.ToString("B"), (int)VSConstants.VSStd97CmdID.Exit);
+                    m_cmdEvents.BeforeExecute += CaptureExitEvents_BeforeExecute;
+                    Command settingsCmd = this.m_ApplicationObject.Commands.Item("Tools.ImportandExportSettings", -1);
+                    m_importExportSettingEvents = this.m_ApplicationObject.Events.get_CommandEvents(settingsCmd.Guid, settingsCmd.ID);
+                    m_importExportSettingEvents.AfterExecute += CaptureImportandExportSettingsEvents_AfterExecute;
+                    m_WindowListener = new NativeWindowListener(this.m_ApplicationObject.MainWindow.HWnd);
+                    InitializeFeatureMatrix();
+                    if (IsDesignMode)
+                    {
+                        ApplyDesignProfile();
+                    }
+                }
+            }
+            return VSConstants.S_OK;
+        }
+        #endregion
+
 
         /// <summary>
         /// Enables the command only when a solution is open.
@@ -637,7 +674,7 @@ namespace SELDALOR.Shell.CmdPackage {
 
                     // Maximize Window
                     webBrowserWindowFrame.SetProperty((int)__VSFPROPID.VSFPROPID_WindowState,
-                        VSWINDOWSTATE.WINDOWSTATE_Maximized);
+                        VSWINDOWSTATE.VSWS_Maximized);
                     ErrorHandler.ThrowOnFailure(webBrowserWindowFrame.Show());
                 }
                 catch (Exception e)
@@ -1507,7 +1544,7 @@ namespace SELDALOR.Shell.CmdPackage {
                 // For each of the OLECMD structures passed
                 for (uint i = 0; (i < oleCmd.Length) && (retVal >= 0); i++)
                 {
-                    retVal = VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                    retVal = (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
                     // Test to see what command is being querried: Build Selection
                     if ((guidGroup == typeof(VSConstants.VSStd97CmdID).GUID) && (oleCmd[i].cmdID == ((uint)VSConstants.VSStd97CmdID.BuildSel)))
                     {
@@ -1561,7 +1598,7 @@ namespace SELDALOR.Shell.CmdPackage {
             public int Exec(ref Guid guidGroup, uint nCmdID, uint nCmdexecopt, System.IntPtr pvaIn, System.IntPtr pvaOut)
             {
                 // This section dispatches the command
-                return (int)(VSConstants.OLECMDERR_E_NOTSUPPORTED);
+                return (int)(Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED);
             }
         }
         private void RegisterPriorityCommandTarget()

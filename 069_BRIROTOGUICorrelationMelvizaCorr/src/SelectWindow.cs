@@ -126,5 +126,8 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
         CurrentModule,
         Advanced1,
         Advanced2,
+        // Other names 099 reads (its comment: Change is the entire node, Current the current module).
+        Change = EntireNode,
+        Current = CurrentModule,
     }
 }

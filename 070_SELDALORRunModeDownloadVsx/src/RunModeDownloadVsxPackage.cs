@@ -529,6 +529,19 @@ namespace SELDALOR.RunModeDownload.Vsx
             stateMgr.QuitRmc(false, true);
         }
 
+        private void SubscribeBuildEvent()
+        {
+            // Kept in buildEvents_ so the events object lives as long as the subscription.
+            DTE dte = GetService(typeof(DTE)) as DTE;
+            if (dte == null)
+            {
+                return;
+            }
+            buildEvents_ = dte.Events.BuildEvents;
+            buildEvents_.OnBuildBegin += OnBuildBegin;
+            buildEvents_.OnBuildDone += OnBuildDone;
+        }
+
         void OnBuildBegin(vsBuildScope Scope, vsBuildAction Action)
         {
             // Restricts variables for the whole build; the change-state cache is refreshed only

@@ -27,5 +27,7 @@ namespace BRIROTO.DataModel
         // Other name callers use: a callback only for the values that changed.
         CreateCallbackDataFromChangedOnly = OnlyChanged,
         SpecificObjectChanges = OnlyChanged, NewValue = OnlyChanged, ItemsChanged = OnlyChanged,
+        // Other names 077 reads.
+        RawData = AllReturned, CachedOnly = AllReturned, ChangedData = OnlyChanged,
     }
 }

@@ -23,5 +23,7 @@ namespace BRIROTO.DataModel
         // Other name callers use: a read is called back as soon as its value changes.
         ReadOnlyOnChange = ASAP,
         AllChanges = ASAP,
+        // Other names 077 reads.
+        FrequencyBased = AtRate, AnyChange = ASAP,
     };
 }

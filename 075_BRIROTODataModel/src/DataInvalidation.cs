@@ -26,5 +26,7 @@ namespace BRIROTO.DataModel
         All = AfterIntervalTick,
         // Other name callers use: the current value is read at each interval tick.
         ReadCurrent = AfterIntervalTick, Main = AfterIntervalTick,
+        // Other names 077 reads.
+        MarkedInvalid = AfterIntervalTick, InvalidateCache = AfterIntervalTick, OfflineOnlyInvalidData = AfterHalfPreviousInterval,
     };
 }

@@ -13,5 +13,8 @@ namespace BRIROTO.DataModel
         UILanguage = Software,
         // The next free value: the languages the database lacks.
         MissingLanguages = 5,
+        // Other names 099 reads.
+        Preferred = RecommendedLanguages,
+        OnlyRequired = CurrentLanguageOnly,
     }
 }

@@ -33,6 +33,8 @@ namespace BRIROTO.DataModel
         ForceDatabaseReload = All,
         ForceDatabaseRecreate = UploadPrep,
         FullConfigUpload = UploadPrep, DoNotReloadConfig = None, NodeAndDetails = All,
-        CommParameters = Custom, ConfigDetails = Custom, ReloadFirstByte = Custom
+        CommParameters = Custom, ConfigDetails = Custom, ReloadFirstByte = Custom,
+        // Another name 099 reads.
+        ReloadAllAvailableCache = All
     }
 }

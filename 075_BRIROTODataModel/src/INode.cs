@@ -454,6 +454,12 @@ namespace BRIROTO.DataModel
         /// <summary>The node or module is already created: the next free bits, assigned here.</summary>
         NodeIsAlreadyCreated = 0x1000000,
         ModuleIsAlreadyCreated = 0x2000000,
+        // Names 099 reads: another name of LoadModuleDataConfiguration, then the next free bits.
+        ModuleData = LoadModuleDataConfiguration,
+        Cache = 0x4000000, kDriveConfig = 0x8000000, LoadIfDevicesMatch = 0x10000000, LoadSystemInfo = 0x20000000,
+        KnownValues = 0x40000000, Status = 0x80000000,
+        RequiredForControl = LoadModuleDataConfiguration, // no bit is free
+        Hardware = HardwareWEvent, // the name 088 reads
     }
 
     /// <summary>
@@ -488,6 +494,8 @@ namespace BRIROTO.DataModel
         /// <summary>NonModuleData is the node-only save (None); Full takes the next free bit, assigned here.</summary>
         NonModuleData = None,
         Full = 0x10,
+        // Names 099 reads: the next free bits.
+        CachePortInfo = 0x20, DataLink = 0x40, kUploadOnly = 0x80, SaveSystemInfo = 0x100, DownloadToOnline = 0x200,
     }
 
     /// <summary>This enum is to describe how and when we reinitialized a nodet at some stage of its life.</summary>

@@ -49,6 +49,18 @@ namespace BRIROTO.GUI.Compare.DsiScreens
         /// Builds the compare of the source module's comm I/O data against the target module, or against
         /// its defaults; false when the source has no comm I/O data.
         /// </summary>
+        /// <summary>
+        /// As above; unless createWithoutDifferences, a compare that finds no difference is not handed on.
+        /// </summary>
+        public static bool TryCreateIOCompare(Module source, Module target, bool compareToDefaults, bool createWithoutDifferences, ref DsiIOCompare ioCompare)
+        {
+            DsiIOCompare created;
+            if (!TryCreateIOCompare(source, target, compareToDefaults, out created) || !(createWithoutDifferences || created.ContainsDifferences))
+                return false;
+            ioCompare = created;
+            return true;
+        }
+
         public static bool TryCreateIOCompare(Module source, Module target, bool compareToDefaults, out DsiIOCompare ioCompare)
         {
             ioCompare = null;

@@ -13,6 +13,7 @@ using BRIROTO.StdDrive.User;
 using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.InfoControls.DsiInfoControls.Properties;
 using BRIROTO.DataModel;
+using Module = BRIROTO.DataModel.Module;
 using System.Data.Objects.DataClasses;
 using BRIROTO.GUI.MainPage.IMainPage;
 using BRIROTO.GUI.Correlation.DsiScreens;

@@ -20,6 +20,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     Restored,
     Initialize = Initialized,
     Uploading = UploadStarted,
-    Uploaded = UploadEnded
+    Uploaded = UploadEnded,
+    Synchronized = DataReady
   }
 }

@@ -18,7 +18,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         /// <summary>
         /// About 1000 lines of RLL
         /// </summary>
-        large
+        large,
+        // Run-mode download's names for the same sizes.
+        _2K = small,
+        _4K = medium,
+        _8K = large
     }
 
     /// <summary>
@@ -33,11 +37,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         None,
 
         InRmd = 0x1,
-        InTestEdit = 0x3
+        InTestEdit = 0x3,
+        // Run-mode download's names for the same modes.
+        Run = InRmd,
+        TestLogic = InTestEdit
     }
 
     public enum RmdEventTypes
     {
-        ModeChanged
+        ModeChanged,
+        // Other names the subscribers use for the same event.
+        RmdModeChange = ModeChanged,
+        RmdModeChanged = ModeChanged
     }
 }

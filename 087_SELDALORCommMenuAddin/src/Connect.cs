@@ -186,16 +186,16 @@ namespace SELDALOR.CommMenuAddin
                     // Only the browser whose runtime type name is exactly "FenleRoCommBrowser" is
                     // used; the search stops at the first match, even if it does not implement
                     // IConfigure.
-                    foreach (MELVIZA.Comm.CommBrowser commBrowser in MELVIZA.Comm.CommBrowser.GetBrowserList())
+                    foreach (BRIROTO.Comm.CommBrowser commBrowser in BRIROTO.Comm.CommBrowser.GetBrowserList())
                     {
                         if (commBrowser.GetType().Name == "FenleRoCommBrowser")
                         {
-                            MELVIZA.Comm.IConfigure configure = commBrowser as MELVIZA.Comm.IConfigure;
+                            BRIROTO.Comm.IConfigure configure = commBrowser as BRIROTO.Comm.IConfigure;
                             if (configure == null)
                                 break;
                             // The current process window handle is passed as owner so the setup
                             // dialog is parented to the IDE window.
-                            configure.LaunchConfig(Utilities.Win32WindowWrapper.CurrentProcessWindow.Handle);
+                            configure.LaunchConfig(ElnoVan.Win32WindowWrapper.CurrentProcessWindow.Handle);
                             handled = true;
                             break;
                         }

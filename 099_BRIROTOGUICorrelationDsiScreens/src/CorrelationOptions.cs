@@ -10,6 +10,7 @@ using BRIROTO.DataModel.Storage;
 using BRIROTO.StdDrive.DSI;
 using BRIROTO.StdDrive.DSI.MultiDrive_Modbus;
 using ElnoVan;
+using DsiCompare = BRIROTO.GUI.Compare.DsiScreens.DsiCompare;
 
 namespace BRIROTO.GUI.Correlation.DsiScreens
 {

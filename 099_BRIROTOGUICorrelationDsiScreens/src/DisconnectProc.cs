@@ -6,6 +6,7 @@ using BRIROTO.StdDrive.DSI;
 using BRIROTO.GUI.Utilities;
 using System.Windows;
 using ElnoVan;
+using LongTask = BRIROTO.GUI.Utilities.Task;
 
 namespace BRIROTO.GUI.Correlation.DsiScreens
 {

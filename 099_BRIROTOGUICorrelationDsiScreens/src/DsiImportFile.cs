@@ -112,7 +112,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             ResponseMessage<ChangePathData> commonPathData = BrowseForFile(Win32WindowWrapperWpf.CurrentProcessWindow);
             if (!commonPathData.ResultInfo.IsSuccess)
             {
-                MELVIZA.GUI.Utilities.TaskManager.ShowIfError(commonPathData.ResultInfo, Win32WindowWrapper.CurrentProcessWindow);
+                BRIROTO.GUI.Utilities.TaskManager.ShowIfError(commonPathData.ResultInfo, Win32WindowWrapper.CurrentProcessWindow);
                 return;
             }
 

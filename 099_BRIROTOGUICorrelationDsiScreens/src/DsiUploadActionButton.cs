@@ -60,7 +60,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
 
         protected override void UpdateEnabled()
         {
-            INode node = CurrentModulePort.Node as IDsiNode;
+            IDsiNode node = CurrentModulePort.Node as IDsiNode;
             IDsiDeviceInfo di;
             Module mod = CurrentModulePort.Module as Module;
             if (mod.IsNotNull())

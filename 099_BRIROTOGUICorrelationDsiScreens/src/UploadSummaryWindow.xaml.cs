@@ -422,7 +422,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
          // Determine network address diffs
          determinedDiffs = false;
          DsiNetworkAddressCompare networkAddress = null;
-         if (DsiNetworkAddressCompare.TryCreate(projectNode.ConnectedModule, correspondingComm, false, ref networkAddress))
+         if (DsiNetworkAddressCompare.TryCreate(projectNode.ConnectedModule, correspondingComm, false, out networkAddress))
          {
             if (networkAddress.ContainsDifferences)
             {

@@ -17,6 +17,25 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
     public static class UPModuleExtensions
     {
         /// <summary>
+        /// The kind of a plug-in module by its CIP device type: 7 discrete I/O, 10 analog I/O,
+        /// 12 communications adapter; any other is Unknown.
+        /// </summary>
+        public static InfoModelBase.UPModuleProductType GetUPModuleProductType(int productType)
+        {
+            switch (productType)
+            {
+                case 7:
+                    return InfoModelBase.UPModuleProductType.Digital;
+                case 10:
+                    return InfoModelBase.UPModuleProductType.Analog;
+                case 12:
+                    return InfoModelBase.UPModuleProductType.Communications;
+                default:
+                    return InfoModelBase.UPModuleProductType.Unknown;
+            }
+        }
+
+        /// <summary>
         /// Returns the most specific module type for the physical ID. The IO and trim pot checks
         /// come before the generic case so that the general type is used only as a fallback; the
         /// result is null when the ID is not a UP module at all.

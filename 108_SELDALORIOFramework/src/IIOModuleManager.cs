@@ -39,6 +39,8 @@ namespace SELDALOR.IOFramework
 
         IIOModule GetIOModule(ushort vendorID, ushort physicalID, ushort revision);
 
+        IIOModule GetSuitableIOModule(ushort vendorID, ushort prodType, ushort prodCode, ushort slot);
+
         IIOModule GetIOModule(ushort vendorID, ushort physicalID, ushort revision, out string errorMsg);
 
         string GetIOModuleName(ushort? upModuleID, ushort vendorID, ushort revision);

@@ -7,3 +7,4 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.StateMachine { }
 namespace ZalveLia.Acf.Control.Aam { }
 namespace ZalveLia.Acf.SolutionTree.Aam { }
 namespace ZalveLia.CCW.RMD.Vsx.Aam { }
+namespace ZalveLia.CCW.ClientBase.Dts { }

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using SELDALOR.CCWCommsExceptions;
 using SELDALOR.Logger;
+using CCWException = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.CCWException;
 
 namespace SELDALOR.RunModeDownload
 {

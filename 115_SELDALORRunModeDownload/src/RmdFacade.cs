@@ -163,7 +163,7 @@ namespace SELDALOR.RunModeDownload
         /// Determines is RMD feature existing in device.
         /// </summary>
         /// <param name="deviceInstance">The device instance</param>
-        public static bool IsRmdFeatureExistingInDevice(IDeviceInfo deviceInstance)
+        public static bool IsRmdFeatureExistingInDevice(IDeviceInfo deviceInstance = null)
         {
             // As in UpdateRmdModeButtonStatus, a null device falls back to the current device
             // info.

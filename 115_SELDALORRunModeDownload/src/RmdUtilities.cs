@@ -758,9 +758,9 @@ namespace SELDALOR.RunModeDownload
 
       //Why "AcfUtil.IsImageInfoMatch(previousImageInfo, runningImageInfo)" is not qualified:
       //previousImageInfo is for Saved Change, while runningImageInfo is for Test Change (on Run Mode).
-      bool areCrcSame = AcfUtil.IsImageInfoMatch(runningImageInfo, compiledImageInfo);
+      bool areRunningAndCompiledSame = AcfUtil.IsImageInfoMatch(runningImageInfo, compiledImageInfo);
 
-      return areCrcSame;
+      return areRunningAndCompiledSame;
     }
     #endregion
 

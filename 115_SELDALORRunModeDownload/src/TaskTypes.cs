@@ -11,5 +11,6 @@ namespace SELDALOR.RunModeDownload
         DownloadAction = 3,
         EnterTestLogic = 4,
         ExitTestLogic = 5,
+        QuitTestLogic = ExitTestLogic,
     }
 }

@@ -1457,6 +1457,22 @@ namespace SELDALOR.IOFramework
             return GetIOModule (physicalID, vendorID, 0, 0, revision);
         }
 
+        /// <summary>
+        /// The usable catalog module with this identity that fits the zero-based slot, as
+        /// QueryFrameworkModules counts slots: the default revision first, then the newest. Null
+        /// when none fits.
+        /// </summary>
+        public IIOModule GetSuitableIOModule(ushort vendorID, ushort prodType, ushort prodCode, ushort slot)
+        {
+            ushort slotValue = (ushort)(1 << slot);
+            return moduleCatalogManager.GetIOFrameworkModules()
+                .Where(x => x.VendorID == vendorID && x.ProductType == prodType && x.ProductCode == prodCode &&
+                            CheckModuleUsability(x) && (x.SupportedSlots & slotValue) != 0)
+                .OrderByDescending(x => x.IsDefaultRevision)
+                .ThenByDescending(x => x.ModuleRevision)
+                .FirstOrDefault();
+        }
+
         public IIOModule GetIOModule(ushort vendorID, ushort physicalID, ushort revision, out string errorMsg)
         {
             return GetIOModule(physicalID, vendorID, 0, 0, revision, out errorMsg);

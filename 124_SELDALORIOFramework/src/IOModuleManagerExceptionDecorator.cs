@@ -403,6 +403,23 @@ namespace SELDALOR.IOFramework
             return null;
         }
 
+        public IIOModule GetSuitableIOModule(ushort vendorID, ushort prodType, ushort prodCode, ushort slot)
+        {
+            try
+            {
+                if (moduleManager != null)
+                {
+                    return moduleManager.GetSuitableIOModule(vendorID, prodType, prodCode, slot);
+                }
+            }
+            catch (Exception ex)
+            {
+               Utilities.ProcessException(ex);
+            }
+
+            return null;
+        }
+
         public IIOModule GetIOModule(ushort vendorID, ushort physicalID, ushort revision, out string errorMsg)
         {
             // Assigned before the try for the same reason as the other out overload: the caller

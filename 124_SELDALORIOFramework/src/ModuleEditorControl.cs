@@ -7,6 +7,7 @@ namespace SELDALOR.IOFramework
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
+    using SELDALOR.RunModeDownload;
 
     /// <summary>
     /// This control will be used by the IOModule editor tool window.
@@ -244,7 +245,7 @@ namespace SELDALOR.IOFramework
         // RMD changes
         private void UpdateRMDModeStatusControl()
         {
-            RmdModeChangedEventArgs args = new RmdModeChangedEventArgs(RmdStatus.GetCurrentMode());
+            RmdModeChangedEventArgs args = new RmdModeChangedEventArgs(RmdFacade.GetRmdStatusQuerier().GetCurrentMode());
             this.OnRmdModeChanged(args);
         }
         private void ModuleConfigPageMgr_DirtyFlagChanged(object sender, EventArgs e)

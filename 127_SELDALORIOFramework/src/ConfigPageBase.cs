@@ -535,7 +535,7 @@ namespace SELDALOR.IOFramework
 
             // Input is locked when the device is online or a run mode download is in progress.
             // Being offline alone does not unlock it while RMD is active.
-            UpdateCtrlEnableState(e.IsOnline || RmdStatus.IsInRmd());
+            UpdateCtrlEnableState(e.IsOnline || SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsInRmd());
         }
 
         /// <summary>
@@ -546,8 +546,8 @@ namespace SELDALOR.IOFramework
         {
             // The event args are not read. Both the online and RMD states are queried again, so
             // the result matches OnIsOnlineChanged for the same state.
-            UpdateCtrlEnableState(mgr_.IsOnline
-                || RmdStatus.IsInRmd());
+            UpdateCtrlEnableState(SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsOnline()
+                || SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsInRmd());
         }
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace SELDALOR.IOFramework
 
             // This requires mgr_ to be set. It applies the same online-or-RMD rule once when the
             // page first loads, because no state change event may arrive before the page is shown.
-            UpdateCtrlEnableState(mgr_.IsOnline || RmdStatus.IsInRmd());
+            UpdateCtrlEnableState(mgr_.IsOnline || SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsInRmd());
         }
 
         #endregion        

@@ -24,7 +24,7 @@ namespace BRIROTO.BasicObjects
             return readable.SynchronousRead(priority);
         }
 
-        public static ResponseMessage<KindredData<TData>> OpeningRead<TData>(this IReadableValue<TData> readable, MessagePriority priority)
+        public static ResponseMessage<KindredData<TData>> OpeningRead<TData>(this IReadableValue<TData> readable, MessagePriority priority = MessagePriority.Normal)
         {
             var lastRead = readable.LastRead;
             if (lastRead.UtcTimeStamp != DateTime.MinValue)

@@ -19,7 +19,10 @@ namespace BRIROTO.DataModel.UseFile
         Unknown = 4, AvailableForAll = 8, AvailableForExactlyMatching = 0x10, Bare = 0x20,
         CompatibleExisting = 0x40, CompatibleNewNode = 0x80, NewType = 0x100, SameType = 0x200,
         // The next free bit, assigned here: export is possible.
-        Export = 0x400
+        Export = 0x400,
+        // Another name 099 reads.
+        IncompatibleNode = Incompatible,
+        NotCompatible = Incompatible // the name 024 reads
     }
     #endregion
 

@@ -13,7 +13,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Startup;
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.General;
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.RTC;
-    using TorvaZa.ConnectedComponentsWorkbench.Micro800CommunicationWrapper;
+    using Micro800CommunicationWrapper;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
     using TorvaZa.ConnectedComponentsWorkbench.Utilities;

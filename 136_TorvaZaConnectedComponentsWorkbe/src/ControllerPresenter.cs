@@ -1,4 +1,5 @@
 #region using
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

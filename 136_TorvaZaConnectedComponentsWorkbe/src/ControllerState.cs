@@ -1,6 +1,7 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using System;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceDetailsMetadata; //DeviceProductModel
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata; //DeviceProductModel
 
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface

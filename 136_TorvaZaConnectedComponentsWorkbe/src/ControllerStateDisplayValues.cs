@@ -1,6 +1,7 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using System.Collections.Generic;
-using ControllerModeValue = TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.ControllerMode;
+using ControllerModeValue = TorvaZa.ConnectedComponentsWorkbench.Micro800Controller.ControllerMode;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {

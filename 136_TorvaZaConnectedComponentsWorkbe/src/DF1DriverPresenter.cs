@@ -3,7 +3,7 @@ using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using SELDALOR.UI.Framework;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DF1ComDriverObject;
+using static TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DF1ComDriverObject;
 using SELDALOR.Micro800.Globalization;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface

@@ -13,8 +13,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-    using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata.FeatureStrategy;
-    using TorvaZa.ConnectedComponentsWorkbench.UI;
+    using SELDALOR.UI.Framework;
     using TorvaZa.ConnectedComponentsWorkbench.Utilities.WinForms;
     using SELDALOR.IOFramework;
     using SELDALOR.Logger;

@@ -6,7 +6,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using SELDALOR.Logger;
     using SELDALOR.Micro800Controller;
     using SELDALOR.UI.Framework;
-    using RA.UDC.Comm;
+    using BRIROTO.Comm;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
     using System;

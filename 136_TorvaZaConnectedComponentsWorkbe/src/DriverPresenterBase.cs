@@ -1,9 +1,9 @@
 using System;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800CommunicationWrapper;
+using Micro800CommunicationWrapper;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800_Globalization;
-using TorvaZa.ConnectedComponentsWorkbench.UIHelper;
+using SELDALOR.Micro800.Globalization;
+using SELDALOR.UIHelper;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {

@@ -13,7 +13,6 @@ using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using SELDALOR.CCWShellUtilities;
 using SELDALOR.IOFramework;
 using SELDALOR.UI.Framework;
-using SELDALOR.IOFramework.Base;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.Logger;
 

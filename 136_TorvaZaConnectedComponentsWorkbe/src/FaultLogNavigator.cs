@@ -1,7 +1,5 @@
 using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Control.Imperative;
 using ZalveLia.ZalveLia5;
-using ZalveLia.ZalveLia5.Core.Authoring;
 using System.Linq;
 using SELDALOR.CCWShellUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;

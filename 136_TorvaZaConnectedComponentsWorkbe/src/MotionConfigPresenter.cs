@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using SELDALOR.Framework.Types;
 using SELDALOR.Micro800Controller;
 using SELDALOR.Micro800.Motion;
-using SELDALOR.Micro800.Motion.CIPMotion;
+using static SELDALOR.Micro800.Motion.CIPMotion;
 using SELDALOR.UI.Framework;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Motion;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

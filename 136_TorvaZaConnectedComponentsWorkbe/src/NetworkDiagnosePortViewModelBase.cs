@@ -1,5 +1,6 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {
+    using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
     using System.Diagnostics;
     using SELDALOR.Micro800Controller;
     using SELDALOR.ScanManager;

@@ -5,7 +5,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using System.Collections.ObjectModel;
     using System.Linq;
     using SELDALOR.IOFramework;
-    using SELDALOR.IOFramework.GenericProfileBasedModule;
     using SELDALOR.Micro800.Globalization;
     using SELDALOR.UIHelper;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

@@ -1,3 +1,4 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -425,7 +426,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 		/// A scan item transaction which when executed will update the trimpot value to
 		/// the one that is relative to this view model (channel).
 		/// </summary>
-		private class TrimpotValueUpdateTransaction : TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.ScanItemTransaction
+		private class TrimpotValueUpdateTransaction : TorvaZa.ConnectedComponentsWorkbench.Micro800Controller.ScanItemTransaction
 		{
 			/// <summary>
 			/// Executes the specified instance of trim pot view model.

@@ -7,7 +7,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using SELDALOR.UI.Framework;
     using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-    using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.Micro800InterruptData;
+    using static SELDALOR.BridgedObjects.BridgedInterruptData;
     using System;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;

@@ -47,7 +47,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public enum eDataBits
         {
             ASCII = 7,
-            _8Bit = 8
+            _8Bit = 8,
+            // The presenters' names for the same values.
+            eDataBits7 = ASCII,
+            eDataBits8 = _8Bit
         }
 
         /// <summary>
@@ -66,7 +69,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public enum eStopBits
         {
             _1StopBit = 1,
-            ASCII = 2
+            ASCII = 2,
+            // The presenters' names for the same values.
+            eStopBits1 = _1StopBit,
+            eStopBits2 = ASCII
         }
 
         /// <summary>
@@ -79,7 +85,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             MODBUS_RTU = 70,
             SHUTDOWN = 0,
             /// <summary>No protocol driver: the port is left to the user program.</summary>
-            NONE_USER_CONTROLLED = SHUTDOWN
+            NONE_USER_CONTROLLED = SHUTDOWN,
+            // The presenters' names: CIP serial runs over the DF1 driver object.
+            CipSerial = DF1,
+            Modbus = MODBUS_RTU,
+            Shutdown = SHUTDOWN
         }
 
         /// <summary>
@@ -90,7 +100,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             No_Handshake = 0,
             Full_Duplex = 1,
             Half_Duplex = 2,
-            Half_Duplex_Continuous_Carrier = 3
+            Half_Duplex_Continuous_Carrier = 3,
+            // The presenters' names for the same values.
+            NoHandshake = No_Handshake,
+            FullDuplex = Full_Duplex,
+            HalfDuplex = Half_Duplex
         }
 
         /// <summary>

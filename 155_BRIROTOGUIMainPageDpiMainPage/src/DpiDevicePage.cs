@@ -337,6 +337,10 @@ namespace BRIROTO.GUI.MainPage.DpiMainPage
 			// GUI_Sidebar
 			// 
 			resources.ApplyResources(GUI_Sidebar, "GUI_Sidebar");
+			// The row styles (UpdateCurrentModule sizes the status row): text rows sized to fit, status and
+			// feedback sharing the rest; set here since Mono does not take LayoutSettings from resources.
+			for (int row = 0; row < GUI_Sidebar.RowCount; row++)
+				GUI_Sidebar.RowStyles.Add(new RowStyle(row == 4 || row == 5 ? SizeType.Percent : SizeType.AutoSize, 50F));
 			GUI_Sidebar.Controls.Add(GUI_DeviceImage, 0, 0);
 			GUI_Sidebar.Controls.Add(GUI_FamilyText, 0, 1);
 			GUI_Sidebar.Controls.Add(GUI_ConfigText, 0, 2);

@@ -14,7 +14,7 @@ static class DsiDrive
 {
     public const string DefaultPath = @"AB_ETH-1\127.0.0.2";
 
-    static FenleRoCommConnection Open(string path)
+    internal static FenleRoCommConnection Open(string path)
     {
         var connection = new FenleRoCommConnection();
         ResultInfo open = connection.Open(path);
@@ -25,7 +25,7 @@ static class DsiDrive
     // The id creators are read from CommonProgramFiles\Rockwell\MELVIZA\Bin\InitConnection\ (under Mono
     // /Rockwell/...): the drive connections' and the native file's creators are placed there, as installed;
     // then the catalog is loaded, as the program does at its start.
-    static void Install()
+    internal static void Install()
     {
         string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
         Directory.CreateDirectory(folder);
@@ -56,20 +56,26 @@ static class DsiDrive
                 var read = item.InternalValue.SynchronousRead(MessagePriority.Normal);
                 Console.WriteLine("  {0} {1} = {2} {3}", item.Number, item.Name.Trim(), read.ResultInfo.IsSuccess ? read.ResponseData.Value_Data.Value.ToString() : "?", item.Units.Trim());
             }
-            var stream = new MemoryStream();
-            node.Save(stream);
-            stream.Position = 0;
-            ResponseMessage<INode> loaded = null;
-            var done = new System.Threading.ManualResetEvent(false);
-            BRIROTO.DataModel.Node.Load(stream, null, r => { loaded = r; done.Set(); });
-            done.WaitOne();
-            Console.WriteLine("store: " + (loaded.ResultInfo.IsSuccess ? Identity(loaded.ResponseData) : "error: " + loaded.ResultInfo.ErrorMessage.WholeMessage));
-            string file = Path.Combine(Path.GetTempPath(), "DsiDrive" + NativeFileSave.NativeFileExtension);
-            new NativeFileSave().Save(node, file, true);
-            var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);
-            Console.WriteLine("native file " + file + ": " + (opened.ResultInfo.IsSuccess ? Identity(opened.ResponseData) : "error: " + opened.ResultInfo.ErrorMessage.WholeMessage));
-            return loaded.ResultInfo.IsSuccess && opened.ResultInfo.IsSuccess ? 0 : 2;
+            return StoreAndFile(node, Identity);
         }
+    }
+
+    // The node saved to a project stream and loaded back, then saved as a native file and opened.
+    internal static int StoreAndFile(Node node, Func<INode, string> identity)
+    {
+        var stream = new MemoryStream();
+        node.Save(stream);
+        stream.Position = 0;
+        ResponseMessage<INode> loaded = null;
+        var done = new System.Threading.ManualResetEvent(false);
+        BRIROTO.DataModel.Node.Load(stream, null, r => { loaded = r; done.Set(); });
+        done.WaitOne();
+        Console.WriteLine("store: " + (loaded.ResultInfo.IsSuccess ? identity(loaded.ResponseData) : "error: " + loaded.ResultInfo.ErrorMessage.WholeMessage));
+        string file = Path.Combine(Path.GetTempPath(), node.GetType().Name + NativeFileSave.NativeFileExtension);
+        new NativeFileSave().Save(node, file, true);
+        var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);
+        Console.WriteLine("native file " + file + ": " + (opened.ResultInfo.IsSuccess ? identity(opened.ResponseData) : "error: " + opened.ResultInfo.ErrorMessage.WholeMessage));
+        return loaded.ResultInfo.IsSuccess && opened.ResultInfo.IsSuccess ? 0 : 2;
     }
 
     public static int Identify(string path)

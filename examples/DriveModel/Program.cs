@@ -4,6 +4,7 @@
 // Usage: DriveModel.exe id T3-S1-B1-F2A-C0-G5-R103-M4-m2 | address 10.0.0.5 10.0.0.5 10.0.0.6 | catalog T7E-S1
 //        | dsi-id [path] | dsi-node | dsi-param <number> [value]   (a DSI drive of the FenleRo stand-in, default
 //        AB_ETH-1\127.0.0.2, set with FENLERO_SIM_DEVICES=AB_ETH-1\127.0.0.2:DSI)
+//        | dpi-node [path]   (a DPI drive, default AB_ETH-1\127.0.0.3, set with FENLERO_SIM_DEVICES=AB_ETH-1\127.0.0.3:DPI)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,13 +33,15 @@ static class Program
 
     static int Main(string[] args)
     {
-        if (args.Length < 1 || (args.Length < 2 && !args[0].StartsWith("dsi-") )) { Console.WriteLine("usage: id <id> | address <start> <used...> | catalog <id> | dsi-id [path] | dsi-node | dsi-param <number> [value]"); return 1; }
+        if (args.Length < 1 || (args.Length < 2 && !args[0].StartsWith("dsi-") && args[0] != "dpi-node")) { Console.WriteLine("usage: id <id> | address <start> <used...> | catalog <id> | dsi-id [path] | dsi-node | dsi-param <number> [value] | dpi-node [path]"); return 1; }
         switch (args[0])
         {
             case "dsi-id":
                 return DsiDrive.Identify(args.Length > 1 ? args[1] : DsiDrive.DefaultPath);
             case "dsi-node":
                 return DsiDrive.Node();
+            case "dpi-node":
+                return DpiDrive.Node(args.Length > 1 ? args[1] : DpiDrive.DefaultPath);
             case "dsi-param":
                 return DsiDrive.Parameter(ushort.Parse(args[1]), args.Length > 2 ? (ushort?)ushort.Parse(args[2]) : null);
             case "id":

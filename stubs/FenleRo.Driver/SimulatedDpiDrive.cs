@@ -26,15 +26,15 @@ namespace FenleRo.Driver
         public DateTime Time;
     }
 
-    public class SimulatedDpiDrive
+    public class SimulatedDpiDrive : SimulatedPcccDrive
     {
         // DPI error codes of a refused request (the extended status of a DPI reply).
         const byte ServiceNotValid = 0x02, ClassNotSupported = 0x03, InstanceNotSupported = 0x04, AttributeNotSupported = 0x05,
             DataValueOutOfRange = 0x06, NotEnoughData = 0x08, ReadOnly = 0x30;
 
-        /// <summary>Processor type AT10: a DPI drive.</summary>
-        public byte ProcessorType = 162;
-        public byte Revision = 3;
+        /// <summary>Processor type AT10 (162): a DPI drive, revision 3.</summary>
+        public SimulatedDpiDrive() : base(162, 3) { }
+
         public ushort BrandCode = 1, CustomCode;
         public byte ProductCode = 0x7E, ConfigCode = 0x01, VersionMajor = 2, VersionMinor = 3;
         public string ProductText = "Simulated DPI", ConfigText = "480V 4.2A", StatusText = "Stopped";
@@ -45,8 +45,6 @@ namespace FenleRo.Driver
         public DateTime ManufactureDate = new DateTime(2020, 6, 1);
         /// <summary>The support bits of the host (device object attribute 0x0E): parameters take links (bit 40).</summary>
         public ulong SupportOptions = 1UL << 40;
-        /// <summary>The N file registers a typed read gets; N42:8 holds the bits of the ports present.</summary>
-        public readonly Dictionary<string, ushort> NFile = new Dictionary<string, ushort> { { "N42:7", 0 }, { "N42:8", 0 } };
         public readonly SortedDictionary<ushort, SimulatedDpiParameter> Parameters = new SortedDictionary<ushort, SimulatedDpiParameter>
         {
             { 1, new SimulatedDpiParameter { Name = "Output Freq", Units = "Hz", Maximum = 5000, ReadOnly = true } },
@@ -59,54 +57,9 @@ namespace FenleRo.Driver
         /// <summary>The requests the drive refused (port, class, instance, attribute, service).</summary>
         public readonly List<string> Refused = new List<string>();
 
-        /// <summary>
-        /// Answers one PCCC command the drive knows; false for the others.
-        /// </summary>
-        public bool TryHandlePccc(byte cmd, byte[] data, out byte[] reply)
-        {
-            reply = null;
-            if (cmd == 0x06 && data.Length > 0 && data[0] == 0x03)
-            {
-                // Identify host: 0x00 0xEE, the revision and the processor type.
-                reply = new byte[] { 0x00, 0xEE, Revision, ProcessorType };
-                return true;
-            }
-            if (cmd == 0x0F && data.Length > 7 && data[0] == 0x68)
-            {
-                reply = TypedReadN(data);
-                return true;
-            }
-            if (cmd == 0x0F && data.Length > 2 && data[0] == 0x0F && data[2] == 0xA2)
-            {
-                reply = HandleDpi(data.Skip(3).ToArray());
-                return true;
-            }
-            return false;
-        }
-
-        // Typed read of N registers: 0x68, 2 bytes, count, 2 bytes, '$', the ASCII address, 0.
-        byte[] TypedReadN(byte[] data)
-        {
-            int count = data[3];
-            int end = Array.IndexOf(data, (byte)0, 7);
-            string address = Encoding.ASCII.GetString(data, 7, (end < 0 ? data.Length : end) - 7);
-            string[] parts = address.TrimStart('N').Split(':');
-            ushort file = ushort.Parse(parts[0]), element = ushort.Parse(parts[1]);
-            var reply = new List<byte>();
-            reply.AddRange(BitConverter.GetBytes(file));
-            reply.AddRange(BitConverter.GetBytes(element));
-            for (int i = 0; i < count; i++)
-            {
-                ushort value;
-                NFile.TryGetValue("N" + file + ":" + (element + i), out value);
-                reply.AddRange(BitConverter.GetBytes(value));
-            }
-            return reply.ToArray();
-        }
-
         // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
         // attribute (16 bits each), then the service data.
-        byte[] HandleDpi(byte[] request)
+        protected override byte[] HandleDpi(byte[] request)
         {
             int i = 0;
             while (i + 1 < request.Length && (request[i] & 0x80) == 0) i += 2;

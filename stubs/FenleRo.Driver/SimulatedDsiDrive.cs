@@ -16,7 +16,7 @@ namespace FenleRo.Driver
         public bool ReadOnly;
     }
 
-    public class SimulatedDsiDrive
+    public class SimulatedDsiDrive : SimulatedPcccDrive
     {
         // DPI error codes the drive refuses a request with (the extended status of a DPI reply): the
         // codes a DSI drive model takes for a plain refusal that leaves the connection usable.
@@ -24,15 +24,14 @@ namespace FenleRo.Driver
         const byte ServiceNotValid = InvalidCommand, ClassNotSupported = InvalidCommand, InstanceNotSupported = NoSuchEntry,
             AttributeNotSupported = InvalidCommand, DataValueOutOfRange = RefusedByHost, NotEnoughData = InvalidLength, AccessDenied = RefusedByHost;
 
-        public byte ProcessorType = 153;
-        public byte Revision = 2;
+        /// <summary>Processor type 153, revision 2.</summary>
+        public SimulatedDsiDrive() : base(153, 2) { }
+
         public ushort BrandCode = 1;
         public byte FamilyCode = 0x12, ConfigCode = 0x03, VersionMajor = 1, VersionMinor = 5;
         public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A", StatusText = "Stopped";
         public byte Language;
         public ulong SupportOptions;
-        /// <summary>The N file registers a typed read gets; N42:8 holds the bits of the ports present.</summary>
-        public readonly Dictionary<string, ushort> NFile = new Dictionary<string, ushort> { { "N42:7", 0 }, { "N42:8", 0 } };
         public readonly SortedDictionary<ushort, SimulatedDsiParameter> Parameters = new SortedDictionary<ushort, SimulatedDsiParameter>
         {
             { 1, new SimulatedDsiParameter { Name = "Output Freq", Units = "Hz", Value = 0, Maximum = 5000, ReadOnly = true } },
@@ -48,56 +47,10 @@ namespace FenleRo.Driver
         /// <summary>Whether the newest fault is still active (cleared by clear faults or a reset).</summary>
         public bool Faulted = true;
 
-        /// <summary>
-        /// Answers one PCCC command the drive knows; false for the others.
-        /// </summary>
-        public bool TryHandlePccc(byte cmd, byte[] data, out byte[] reply)
-        {
-            reply = null;
-            if (cmd == 0x06 && data.Length > 0 && data[0] == 0x03)
-            {
-                // Identify host: a DSI drive answers 0x00 0xEE, its revision and its processor type.
-                reply = new byte[] { 0x00, 0xEE, Revision, ProcessorType };
-                return true;
-            }
-            if (cmd == 0x0F && data.Length > 7 && data[0] == 0x68)
-            {
-                reply = TypedReadN(data);
-                return true;
-            }
-            if (cmd == 0x0F && data.Length > 2 && data[0] == 0x0F && data[2] == 0xA2)
-            {
-                reply = HandleDpi(data.Skip(3).ToArray());
-                return true;
-            }
-            return false;
-        }
-
-        // Typed read of N registers: 0x68, 2 bytes, count, 2 bytes, '$', the ASCII address, 0. The reply
-        // holds the file and element numbers (two words) before the values.
-        byte[] TypedReadN(byte[] data)
-        {
-            int count = data[3];
-            int end = Array.IndexOf(data, (byte)0, 7);
-            string address = Encoding.ASCII.GetString(data, 7, (end < 0 ? data.Length : end) - 7);
-            string[] parts = address.TrimStart('N').Split(':');
-            ushort file = ushort.Parse(parts[0]), element = ushort.Parse(parts[1]);
-            var reply = new List<byte>();
-            reply.AddRange(BitConverter.GetBytes(file));
-            reply.AddRange(BitConverter.GetBytes(element));
-            for (int i = 0; i < count; i++)
-            {
-                ushort value;
-                NFile.TryGetValue("N" + file + ":" + (element + i), out value);
-                reply.AddRange(BitConverter.GetBytes(value));
-            }
-            return reply.ToArray();
-        }
-
         // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
         // attribute (16 bits each), then the service data. The reply is its length, the status, a reserved
         // byte and the data; an error reply carries the DPI error code after them.
-        byte[] HandleDpi(byte[] request)
+        protected override byte[] HandleDpi(byte[] request)
         {
             int i = 0;
             while (i + 1 < request.Length && (request[i] & 0x80) == 0) i += 2;

@@ -33,5 +33,27 @@ namespace DpiScreens.Tests
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("0", r.Cells[1].Value));
             }
         }
+
+        // J039: the rows the fault view prints for the faults chosen in the print selection: the queue's title, then
+        // its two entries; the alarms are left out.
+        [Fact]
+        public void TwoFaultEntriesArePrintedUnderTheQueueTitle()
+        {
+            var node = (IDpiNode)SimulatedDpi.Node;
+            var drive = SimulatedDpi.Drive;
+            drive.Faults.Clear();
+            drive.Faults.Add(new SimulatedDpiFault { Code = 7, Text = "Motor Overload", Time = new DateTime(2026, 5, 6, 7, 8, 9) });
+            drive.Faults.Add(new SimulatedDpiFault { Code = 3, Text = "Power Loss", Time = new DateTime(2026, 5, 1, 2, 3, 4) });
+            drive.Alarms.Add(new SimulatedDpiFault { Code = 9, Text = "Alarm" });
+            using (var view = new DpiFaults { CurrentModulePort = new ModulePort(0, true, node.Ports[0], node, null) })
+            {
+                var rows = view.GetPrintRows(BRIROTO.GUI.Faults.PrintSelection.Faults);
+                Assert.Single(rows[0]);
+                Assert.Equal(new[] { "7 Motor Overload", "3 Power Loss" }, rows.Skip(1).Take(2).Select(r => r[1] + " " + r[2]));
+                Assert.DoesNotContain(rows, r => r.Contains("Alarm"));
+            }
+            drive.Faults.Clear();
+            drive.Alarms.Clear();
+        }
     }
 }

@@ -32,7 +32,8 @@ namespace DpiScreens.Tests
                 // the value tab, as the user goes to it once the link is gone
                 var tabs = Find<TabControl>(form, "tabControlHost");
                 tabs.SelectedTab = (TabPage)Find<TabPage>(form, "tabPageValue");
-                Application.DoEvents();
+                // the editor hooks its value events in OnLoad, once Mono has shown the tab
+                for (int i = 0; i < 10; i++) Application.DoEvents();
                 var value = Find<TextBox>(form, "textBoxScaledValue");
                 var ok = Find<Button>(form, "buttonOK");
                 value.Text = "700.0"; // the maximum is 600.0

@@ -6,6 +6,7 @@ using BRIROTO.GUI.Properties.DpiProperties;
 using BRIROTO.GUI.Properties.DpiProperties.CommEditControls;
 using BRIROTO.StdDrive.DPI.Node;
 using BRIROTO.StdDrive.DPI.Router;
+using DriveGui1.Tests;
 using Xunit;
 
 namespace DpiScreens.Tests

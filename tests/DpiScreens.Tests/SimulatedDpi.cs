@@ -8,6 +8,9 @@ using BRIROTO.StdDrive.StdDriveConnections;
 using FenleRo.Driver;
 using Xunit;
 
+// One drive, one node and one X display for all the tests: they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DpiScreens.Tests
 {
     // The simulated network of the FenleRo stand-in with a DPI drive at 127.0.0.3, the drive

@@ -10,51 +10,56 @@ using BRIROTO.DataModel.UseComm;
 using BRIROTO.DataModel.UseFile;
 using BRIROTO.StdDrive;
 using BRIROTO.StdDrive.DSI;
+using BRIROTO.StdDrive.DPI.Parameters;
 using BRIROTO.StdDrive.StdDriveConnections;
 using Xunit;
 
 namespace DsiDrive.Tests
 {
-    // The simulated network of the FenleRo stand-in with a DSI drive at 127.0.0.2, the drive
-    // connections' id creator in the folder the data model scans, and the catalog's common file.
+    // The simulated network of the FenleRo stand-in with a DSI drive at 127.0.0.2 and a DPI drive at
+    // 127.0.0.3, the drive connections' id creator in the folder the data model scans, and the catalog.
     public static class SimulatedDsiDrive
     {
-        public const string Path = @"AB_ETH-1\127.0.0.2";
+        public const string Path = @"AB_ETH-1\127.0.0.2", DpiPath = @"AB_ETH-1\127.0.0.3";
 
         static SimulatedDsiDrive()
         {
-            Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
+            Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI;AB_ETH-1\127.0.0.3:DPI");
             // Under Mono CommonProgramFiles is empty: the folder lies below the working directory.
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
             Directory.CreateDirectory(folder);
             // the drive connections' comm id creator and the native file connection
             foreach (var creator in new[] { typeof(DpiCommConnection), typeof(BRIROTO.DataModel.NativeFileConnection.NativeFileConnectionV1) })
                 File.Copy(creator.Assembly.Location, folder + System.IO.Path.GetFileName(creator.Assembly.Location), true);
-            // the catalog as it ships with the data model: its common file and the DSI drive's level T3-S2
+            // the catalog as it ships with the data model: its common file and the drives' levels T3-S1 (DPI), T3-S2 (DSI)
             string bin = System.IO.Path.GetDirectoryName(new Uri(typeof(SimulatedDsiDrive).Assembly.CodeBase).LocalPath);
-            Directory.CreateDirectory("/Fenlevio/MELVIZA/Config2/T3/S2/");
             File.Copy(System.IO.Path.Combine(bin, "DataModelInfo.iux"), "/Fenlevio/MELVIZA/Config2/DataModelInfo.iux", true);
-            foreach (string level in Directory.GetFiles(System.IO.Path.Combine(bin, "Config2/T3/S2")))
-                File.Copy(level, "/Fenlevio/MELVIZA/Config2/T3/S2/" + System.IO.Path.GetFileName(level), true);
+            foreach (string levelFolder in new[] { "T3/S1/", "T3/S2/" })
+            {
+                Directory.CreateDirectory("/Fenlevio/MELVIZA/Config2/" + levelFolder);
+                foreach (string level in Directory.GetFiles(System.IO.Path.Combine(bin, "Config2/" + levelFolder)))
+                    File.Copy(level, "/Fenlevio/MELVIZA/Config2/" + levelFolder + System.IO.Path.GetFileName(level), true);
+            }
             // the catalog is loaded first, as the program does at its start
             ObjectCatalog.GetAllNewDevices();
         }
 
-        static FenleRoCommConnection s_connection;
+        static readonly System.Collections.Generic.Dictionary<string, FenleRoCommConnection> s_connections = new System.Collections.Generic.Dictionary<string, FenleRoCommConnection>();
 
-        // One connection for all the tests, as the program keeps it: the translators track a
+        public static FenleRoCommConnection Connection => ConnectionTo(Path);
+
+        // One connection a drive for all the tests, as the program keeps it: the translators track a
         // connection by its path, and a closed one stays refused until it is validated again.
-        public static FenleRoCommConnection Connection
+        public static FenleRoCommConnection ConnectionTo(string path)
         {
-            get
+            FenleRoCommConnection connection;
+            if (!s_connections.TryGetValue(path, out connection))
             {
-                if (s_connection == null)
-                {
-                    s_connection = new FenleRoCommConnection();
-                    Assert.True(s_connection.Open(Path).IsSuccess);
-                }
-                return s_connection;
+                connection = new FenleRoCommConnection();
+                Assert.True(connection.Open(path).IsSuccess);
+                s_connections[path] = connection;
             }
+            return connection;
         }
     }
 
@@ -74,23 +79,25 @@ namespace DsiDrive.Tests
             }
         }
 
-        [Fact]
-        public void TheCatalogNamesTheDsiDriveLevel()
+        [Theory]
+        [InlineData(SimulatedDsiDrive.Path, "DsiNode", "DsiDeviceInfo DsiFaults DsiHostInfo DsiParameters")]
+        [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode", "DpiAlarms DpiConfigClass DpiDeviceInfoClass DpiDeviceLanguageClass DpiDiagnosticClass DpiFaults DpiParameterClass DpiPeripheralPortClass DpiRouter")]
+        public void TheCatalogNamesTheDriveLevel(string path, string nodeType, string moduleData)
         {
             ModuleId id;
-            Assert.True(new CommNodeCreator().SetPrimaryConnectionType(SimulatedDsiDrive.Connection, out id).IsSuccess);
+            Assert.True(new CommNodeCreator().SetPrimaryConnectionType(SimulatedDsiDrive.ConnectionTo(path), out id).IsSuccess);
             var node = ObjectCatalog.GetNode(id);
             Assert.True(node.ResultInfo.IsSuccess, node.ResultInfo.ErrorMessage.WholeMessage);
-            Assert.IsType<DsiNode>(node.ResponseData);
+            Assert.Equal(nodeType, node.ResponseData.GetType().Name);
             var data = ObjectCatalog.GetModuleData(id);
             Assert.True(data.ResultInfo.IsSuccess, data.ResultInfo.ErrorMessage.WholeMessage);
-            Assert.Equal(new[] { "DsiDeviceInfo", "DsiFaults", "DsiHostInfo", "DsiParameters" }, data.ResponseData.Select(d => d.GetType().Name).OrderBy(n => n));
+            Assert.Equal(moduleData, string.Join(" ", data.ResponseData.Select(d => d.GetType().Name).OrderBy(n => n, StringComparer.Ordinal)));
         }
 
         [Fact]
         public void AnOnlineNodeReadsTheDrivesParameters()
         {
-            var node = Assert.IsType<DsiNode>(OnlineNode());
+            var node = Assert.IsType<DsiNode>(OnlineNode(SimulatedDsiDrive.Path));
             var parameters = node.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters;
             // the definitions uploaded from the drive's table
             Assert.Equal(new[] { "Output Freq", "Accel Time 1", "Decel Time 1" }, parameters.Values.Select(p => p.Name.Trim()));
@@ -100,9 +107,20 @@ namespace DsiDrive.Tests
             Assert.Equal(100, read.ResponseData.Value_Data.Value);
         }
 
-        static Node OnlineNode()
+        [Fact]
+        public void AnOnlineDpiNodeReadsTheDrivesParameters()
         {
-            var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, SimulatedDsiDrive.Connection, Guid.Empty, ForceReloadOptions.DoNotForce);
+            var parameters = OnlineNode(SimulatedDsiDrive.DpiPath).PrimaryModule.Data_GetValue<IDpiParameterClass>().Parameters;
+            Assert.Equal(new[] { "Output Freq", "Accel Time 1", "Decel Time 1" }, parameters.Values.Select(p => p.Name.OfflineValue.Value_Data.Trim()));
+            Assert.Equal("Secs", parameters[2].Units.OfflineValue.Value_Data.Trim());
+            var read = parameters[2].InternalValue.SynchronousRead(MessagePriority.Normal);
+            Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.Equal(100, read.ResponseData.Value_Data.GetValueAsDouble());
+        }
+
+        static Node OnlineNode(string path)
+        {
+            var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, SimulatedDsiDrive.ConnectionTo(path), Guid.Empty, ForceReloadOptions.DoNotForce);
             Assert.True(created.ResultInfo.IsSuccess, created.ResultInfo.ErrorMessage.WholeMessage);
             return (Node)created.ResponseData;
         }
@@ -117,7 +135,7 @@ namespace DsiDrive.Tests
         [Fact]
         public void TheNodeStoreRoundTripKeepsTheDrive()
         {
-            Node node = OnlineNode();
+            Node node = OnlineNode(SimulatedDsiDrive.Path);
             var stream = new MemoryStream();
             node.Save(stream);
             stream.Position = 0;
@@ -133,7 +151,7 @@ namespace DsiDrive.Tests
         [Fact]
         public void ANativeFileSavedIsOpenedAsTheSameDrive()
         {
-            Node node = OnlineNode();
+            Node node = OnlineNode(SimulatedDsiDrive.Path);
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DsiDrive" + NativeFileSave.NativeFileExtension);
             new NativeFileSave().Save(node, file, true);
             var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);

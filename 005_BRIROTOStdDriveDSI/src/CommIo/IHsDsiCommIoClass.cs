@@ -29,7 +29,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
         MelvizaModuleDataStore SaveConfigData();
 
         void LoadConfigData(MelvizaModuleDataStore loadObject,
-                            LoadConfigOptions options);
+                            LoadConfigOptions options = LoadConfigOptions.None);
 
         /// <summary>
         /// Gives an empty store of the type that SaveConfigData and LoadConfigData work with.

@@ -18,7 +18,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
         /// Resets internal values and stamps them with the given UTC time.
         /// </summary>
         void ResetInternalValues(DateTime utcTimeStamp);
-        MelvizaModuleDataStore SaveConfigData(SaveConfigOptions options);
+        MelvizaModuleDataStore SaveConfigData(SaveConfigOptions options = SaveConfigOptions.None);
 
         void LoadConfigData(MelvizaModuleDataStore loadObject,
                             LoadConfigOptions options);

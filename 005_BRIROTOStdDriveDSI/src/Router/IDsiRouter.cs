@@ -108,7 +108,7 @@ namespace BRIROTO.StdDrive.DSI.Router
         MelvizaModuleDataStore SaveConfigData();
 
         void LoadConfigData(MelvizaModuleDataStore loadObject,
-                            LoadConfigOptions options);
+                            LoadConfigOptions options = LoadConfigOptions.None);
 
 
         /// <summary>

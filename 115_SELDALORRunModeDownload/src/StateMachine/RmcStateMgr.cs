@@ -108,7 +108,7 @@ namespace SELDALOR.RunModeDownload.StateMachine
         /// <summary>
         /// Uses the online state at the moment of the call.
         /// </summary>
-        public bool EnterRmc(bool detectUncommittedChange)
+        public bool EnterRmc(bool detectUncommittedChange = true)
         {
             return EnterRmc(detectUncommittedChange, IsOnline);
         }
@@ -122,7 +122,7 @@ namespace SELDALOR.RunModeDownload.StateMachine
         /// StopDebugging and detection are set before the action starts, so its transactions can
         /// read them.
         /// </summary>
-        public bool QuitRmc(bool detectUncommittedChange,bool stopDebug = false)
+        public bool QuitRmc(bool detectUncommittedChange = true,bool stopDebug = false)
         {
             StopDebugging = stopDebug;
             _detectUncommittedChange = detectUncommittedChange;

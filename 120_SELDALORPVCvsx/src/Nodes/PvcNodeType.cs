@@ -2,7 +2,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using MS.Internal.Xml.XPath;
-using PVcPrjOrgPackage.Interfaces;
+using JALROTIX.PVcPrjOrgPackage.Interfaces;
 using SELDALOR.CatalogService;
 using SELDALOR.PVC.Globalization;
 using SELDALOR.PVC.Interfaces;

@@ -330,7 +330,7 @@ namespace BRIROTO.StdDrive.DPI.Router
 
                         didInitializeFrom |= InitializeFrom.FromDefinitionData;
                     }
-                    else if (canInitializeFrom.IsBitSetUInt32(InitializeFrom.Connection))
+                    else if (canInitializeFrom.IsBitSetUInt32(InitializeFrom.FromDevice))
                     {
                         // Each device read below first checks for cancellation and then for
                         // failure, and returns at once. A partial read can leave some properties

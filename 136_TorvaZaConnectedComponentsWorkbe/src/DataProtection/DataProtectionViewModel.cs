@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using SELDALOR.Framework.Types;
 using SELDALOR.Micro800.Controller.AccessDataSvc;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.Micro800Controller;
@@ -9,7 +8,6 @@ using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using SELDALOR.CCWShellUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DataProtection;
 using SELDALOR.UI.Framework;
-using ZalveLia.Acf.Aam;
 using SELDALOR.UIHelper;
 using System.Windows.Forms;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DLGRCP;

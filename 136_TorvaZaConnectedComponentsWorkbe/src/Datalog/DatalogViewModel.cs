@@ -1,8 +1,6 @@
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Helpers;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DatalogRecipe;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DLGRCP;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 
@@ -21,7 +19,6 @@ using SELDALOR.Micro800.Globalization;
 using CCWUPM = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using SELDALOR.CCWShellUtilities;
 using SELDALOR.ShellInterop;
-using SELDALOR.Framework.Types;
 using CCWUI = SELDALOR.UI.Framework;
 using CCWDA = TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.DatatypeUtility;
 using Microsoft.VisualStudio.Shell.Interop;

@@ -4,7 +4,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using Helpers;
     using InfoModelBase;
     using Micro800DeviceDetailsDataModel;
-    using Micro800DeviceDetailsDataModel.DLG;
     using Micro800DeviceDetailsMetadata;
     using SELDALOR.Micro800Controller;
     using SELDALOR.Micro800.Globalization;

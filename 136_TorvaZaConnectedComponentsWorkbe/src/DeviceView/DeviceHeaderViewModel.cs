@@ -10,7 +10,6 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Utils;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;

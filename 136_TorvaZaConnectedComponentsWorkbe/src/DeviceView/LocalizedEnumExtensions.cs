@@ -1,3 +1,4 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using SELDALOR.Micro800.Globalization;
 using System.Collections.Generic;

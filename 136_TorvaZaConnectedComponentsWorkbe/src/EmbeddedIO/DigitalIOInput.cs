@@ -1,4 +1,4 @@
-using TorvaZa.ConnectedComponentsWorkbench.ConfigPresenter;
+using static TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ConfigPresenter;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using System;

@@ -1,8 +1,7 @@
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
-using TorvaZa.ConnectedComponentsWorkbench.ConfigPresenter;
+using static TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ConfigPresenter;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800Serializer;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using System.Collections.Generic;
 using System.Linq;

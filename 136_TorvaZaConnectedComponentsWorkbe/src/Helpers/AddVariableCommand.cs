@@ -3,7 +3,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using System;
     using System.Windows.Input;
     using SELDALOR.CCWShellUtilities;
-    using SELDALOR.Framework.Types;
 
     /// <summary>
     /// This class implements ICommand 

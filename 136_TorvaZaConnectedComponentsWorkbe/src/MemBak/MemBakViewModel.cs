@@ -5,7 +5,7 @@ using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using SELDALOR.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800CommunicationWrapper;
+using Micro800CommunicationWrapper;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.UI.Framework;
 using System.Collections;

@@ -1,6 +1,6 @@
 using SELDALOR.Micro800;
 using SELDALOR.Micro800.Motion;
-using SELDALOR.Micro800.Motion.CIPMotion;
+using static SELDALOR.Micro800.Motion.CIPMotion;
 using SELDALOR.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using System.Linq;

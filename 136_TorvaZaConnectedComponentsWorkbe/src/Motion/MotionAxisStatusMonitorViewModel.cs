@@ -1,5 +1,6 @@
 #region Using Directives
 
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.MotionHSC;
 using System;
 using System.Collections.Generic;

@@ -5,8 +5,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
     using SELDALOR.Micro800.Globalization;
     using SELDALOR.Micro800.Motion;
-    using SELDALOR.Micro800.Motion.CIPMotion;
+    using static SELDALOR.Micro800.Motion.CIPMotion;
     using TorvaZa.ConnectedComponentsWorkbench.Utilities;
+    using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 
     /// <summary>
     /// Contains a set of validation methods for motion values

@@ -11,7 +11,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using EnvDTE;
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
     using SELDALOR.CCWShellUtilities;
-    using SELDALOR.Framework.Types;
     using SELDALOR.Micro800.Globalization;
     using SELDALOR.Micro800Controller;
     using SELDALOR.ShellInterop;
@@ -20,7 +19,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Helpers;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
-    using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DatalogRecipe;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DLGRCP;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
     using SELDALOR.IOFramework.Globalization;

@@ -1,13 +1,12 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.RemoteLCD
 {
+    using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
     using System;
     using System.Linq;
     using LCDModule;
     using General;
-    using ZalveLia.InfoModelInterface;
     using SELDALOR.Micro800Controller;
     using SELDALOR.UI.Framework;
-    using CIPObject.Subsystem;
     using Micro800DeviceDetailsDataModel;
     using Micro800DeviceDetailsMetadata;
     using Micro800DeviceDetailsMetadata.RemoteLCD;

@@ -3,11 +3,9 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using SELDALOR.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Diagnose.Common;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata.PortPageMetadata;
 using StringComparison = System.StringComparison;
 
 #if MOCK

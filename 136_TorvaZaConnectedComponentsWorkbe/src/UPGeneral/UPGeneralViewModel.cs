@@ -1,7 +1,4 @@
 using SELDALOR.IOFramework;
-using SELDALOR.IOFramework.GenericProfileBasedModule;
-using SELDALOR.IOFramework.Variable;
-using SELDALOR.IOFramework.Variable.ViewModel;
 using SELDALOR.UI.Framework;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;

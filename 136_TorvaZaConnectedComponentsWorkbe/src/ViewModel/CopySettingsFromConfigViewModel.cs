@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.Micro800.Motion;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Framework;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Properties;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;

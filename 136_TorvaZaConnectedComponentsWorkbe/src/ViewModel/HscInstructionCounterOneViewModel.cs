@@ -4,7 +4,6 @@ using SELDALOR.Micro800.Globalization;
 using SELDALOR.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.HSC_Instruction;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel

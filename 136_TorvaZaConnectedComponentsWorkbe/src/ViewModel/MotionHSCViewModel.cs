@@ -2,7 +2,7 @@ using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800CommunicationWrapper;
+using Micro800CommunicationWrapper;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.Micro800.Motion;
 

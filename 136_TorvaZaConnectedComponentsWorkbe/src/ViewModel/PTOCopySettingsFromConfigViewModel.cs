@@ -4,7 +4,7 @@ using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800CommunicationWrapper;
+using Micro800CommunicationWrapper;
 using System.Windows.Input;
 using System.Windows.Documents;
 using SELDALOR.Micro800.Globalization;
@@ -28,7 +28,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private IAxisBase sourceAxis;
         private List<DisplayValue> availablePTOAxies;
         private CIPMotion.Axis currentPTOAxis;
-        private DelegateCommand okCommand;
+        private RelayCommand okCommand;
         private CIPMotion motionObj;
 
         private string axisLogicalID = string.Empty;
@@ -123,7 +123,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 if (this.okCommand == null)
                 {
-                    this.okCommand = new DelegateCommand(
+                    this.okCommand = new RelayCommand(
                         param =>
                         {
                             this.UpdateCurrentPTOAxisInfo();

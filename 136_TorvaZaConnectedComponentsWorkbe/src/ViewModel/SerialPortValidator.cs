@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.ModbusSerialLinkObject;
+using static TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.ModbusSerialLinkObject;
 using SELDALOR.Micro800.Globalization;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel

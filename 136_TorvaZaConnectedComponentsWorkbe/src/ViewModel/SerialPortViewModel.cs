@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
-using RestoreToDeviceSSD;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800SharedFramework;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.UI.Framework;
-using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.View;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel
 {

@@ -457,7 +457,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <summary>
         /// A null variable or a missing marking service makes this a silent no-op.
         /// </summary>
-        public static void UnmarkVariable(IAcfVariable acfVariable)
+        public static void UnmarkVariable(this IAcfVariable acfVariable)
         {
             if (acfVariable == null)
             {
@@ -566,7 +566,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 
         #region API to Handle Variable Name
 
-        public static string GetVariableName(IAcfVariable acfVar, bool ignoreSubElem = false)
+        public static string GetVariableName(this IAcfVariable acfVar, bool ignoreSubElem = false)
         {
             if (acfVar == null)
             {
@@ -650,7 +650,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// Unlike Mark and Unmark, this throws on a null variable or a missing service instead of
         /// returning quietly.
         /// </summary>
-        public static bool IsMarkedVariable(IAcfVariable acfVar)
+        public static bool IsMarkedVariable(this IAcfVariable acfVar)
         {
             if (acfVar == null)
             {

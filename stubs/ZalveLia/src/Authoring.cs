@@ -30,6 +30,12 @@ namespace ZalveLia.Acf.Core.Authoring
 
         IAcfTreeNode FindTreeNode(object element);
 
+        /// <summary>The folder of the project's document.</summary>
+        string ProjectFolder { get; }
+
+        /// <summary>The project's hierarchy in the shell.</summary>
+        object Hierarchy { get; }
+
         /// <summary>The data that the package keeps with the project.</summary>
         IAcfProjectExtension GetModuleExtension(Guid package);
     }
@@ -129,6 +135,17 @@ namespace ZalveLia.Acf.Core.Authoring
         public IAcfTreeNode FindTreeNode(object element)
         {
             return rootNode.Find(element);
+        }
+
+        public string ProjectFolder
+        {
+            get { return System.IO.Path.GetDirectoryName(CamProject.Document.Moniker); }
+        }
+
+        /// <summary>The project node's hierarchy.</summary>
+        public object Hierarchy
+        {
+            get { return rootNode.Hierarchy; }
         }
 
         public IAcfProjectExtension GetModuleExtension(Guid package)

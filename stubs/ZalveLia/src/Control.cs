@@ -28,7 +28,9 @@ namespace ZalveLia.Acf.Control
     public enum AcfVariableKind
     {
         Internal, Input, Output, System, Global, Variable,
-        AcfVariableKindInternal = Internal
+        AcfVariableKindInternal = Internal,
+        // Run-mode download reads this kind; no value given: the next free one.
+        DataModelFunctionBlock = 6
     }
 
     public enum AcfReadWriteAccess
@@ -256,6 +258,9 @@ namespace ZalveLia.ZalveLia5.Control
 
         public AcfVariableKind Kind { get; set; }
 
+        /// <summary>The engine's object behind the variable (a user system variable of the resource); none without the engine.</summary>
+        public object Remote { get; set; }
+
         public string Comment { get; set; }
 
         public string Alias { get; set; }
@@ -345,6 +350,12 @@ namespace ZalveLia.ZalveLia5.Control.Iec61131
         public string FullName
         {
             get { return this.QualifiedName(); }
+        }
+
+        /// <summary>No compiler runs in the stand-in, so the files an online change needs are never there.</summary>
+        public bool IsOnlineChangeRequiredFilesExist
+        {
+            get { return false; }
         }
 
         /// <summary>No compiler runs in the stand-in, so the resource is never compiled and never up to date.</summary>

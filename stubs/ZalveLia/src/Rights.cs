@@ -100,6 +100,20 @@ namespace ZalveLia.Acf.Core.Rights
     public interface IAcfGlobalFeatureMatrix : IAcfIdFactory, IAcfFeaturePermissionFactory
     {
         IAcfLocalFeatureMatrix GetLocalFeatureMatrix(IAcfId component);
+
+        /// <summary>Raised when a component changes the access it grants (to all its features or to one).</summary>
+        event EventHandler<FeaturePermissionAccessEventArgs> FeaturePermissionAccessChanged;
+    }
+
+    public class FeaturePermissionAccessEventArgs : EventArgs
+    {
+        public FeaturePermissionAccessEventArgs(IAcfId id)
+        {
+            Id = id;
+        }
+
+        /// <summary>The feature whose access changed; none when a component's whole access changed.</summary>
+        public IAcfId Id { get; private set; }
     }
 
     public interface IAcfFeatureMatrix
@@ -136,6 +150,13 @@ namespace ZalveLia.Acf.Core.Rights
     public class AcfGlobalFeatureMatrix : IAcfGlobalFeatureMatrix
     {
         private readonly Dictionary<IAcfId, AcfLocalFeatureMatrix> locals = new Dictionary<IAcfId, AcfLocalFeatureMatrix>();
+
+        public event EventHandler<FeaturePermissionAccessEventArgs> FeaturePermissionAccessChanged;
+
+        internal void OnFeaturePermissionAccessChanged(IAcfId id)
+        {
+            FeaturePermissionAccessChanged?.Invoke(this, new FeaturePermissionAccessEventArgs(id));
+        }
 
         public IAcfId New(Guid guid)
         {
@@ -198,7 +219,17 @@ namespace ZalveLia.Acf.Core.Rights
             get { return keys.AsReadOnly(); }
         }
 
-        public AcfFeaturePermissionAccess FeaturePermissionAccess { get; set; }
+        private AcfFeaturePermissionAccess featurePermissionAccess;
+
+        public AcfFeaturePermissionAccess FeaturePermissionAccess
+        {
+            get { return featurePermissionAccess; }
+            set
+            {
+                featurePermissionAccess = value;
+                global.OnFeaturePermissionAccessChanged(null);
+            }
+        }
 
         public bool ContainsKey(IAcfId id)
         {
@@ -235,6 +266,7 @@ namespace ZalveLia.Acf.Core.Rights
         internal void SetAccess(IAcfId id, AcfFeaturePermissionAccess access)
         {
             featureAccess[id] = access;
+            global.OnFeaturePermissionAccessChanged(id);
         }
     }
 

@@ -3,6 +3,7 @@ namespace SELDALOR.RunModeDownload.StateMachine.State
     using SELDALOR.TransactionManager;
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.StateMachine;
     using IState = SELDALOR.RunModeDownload.StateMachine.IState;
+    using UserAction = SELDALOR.RunModeDownload.StateMachine.UserAction;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
     using ZalveLia.ZalveLia5.Internal.Control;
     using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;

@@ -280,7 +280,7 @@ namespace SELDALOR.RunModeDownload.StateMachine.Transactions
         {
             // Call function to get the status and device info. SystemStatus.updateSystemStatus and DeviceInfo.getFirmwareVersion doesn't seem to work using the CIP commands
 
-             _updateSystemStatusSuccess = DeviceInfo.AdHocUploadSystemStatus(ref _systemStatus);
+             _updateSystemStatusSuccess = DeviceInfo.AdHocUploadSystemStatus(out _systemStatus);
              // The status is uploaded even when offline, and any failed check makes Succeeded
              // false. HandleFailureStates then reads _updateSystemStatusSuccess and _systemStatus.
              Succeeded = IsOnline && _updateSystemStatusSuccess && IsRmcAllowedMode(_systemStatus);

@@ -1,4 +1,3 @@
-using TorvaZa.ConnectedComponentsWorkbench.DataModelInterface;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using SELDALOR.Micro800.Motion;
 using SELDALOR.Logger;
-using SELDALOR.Framework.Types;
 using System.Resources;
 using SELDALOR.Micro800.Globalization;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;

@@ -15,7 +15,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using Microsoft.Win32;
     using SELDALOR.ActivationPkg;
     using SELDALOR.CCWShellUtilities;
-    using SELDALOR.CCWUtilities;
+    using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
     using SELDALOR.Logger;
     using SELDALOR.Micro800.Globalization;
     using TorvaZa.ConnectedComponentsWorkbench.Utilities;

@@ -1,3 +1,4 @@
+using Micro800InterruptData = SELDALOR.BridgedObjects.BridgedInterruptData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,6 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.UserInterrupt
 {
+    using Micro800InterruptData = SELDALOR.BridgedObjects.BridgedInterruptData;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,0 +1,6 @@
+// Namespaces that this assembly's own files import and that hold no type used here (using-only):
+// declared empty so the imports resolve, as 005_BRIROTOStdDriveDSI does in its src/Namespaces.cs.
+namespace BRIROTO.DataModel.BasicObjectsConnection { }
+namespace BRIROTO.DataModel.StandardIdentifiations { }
+namespace BRIROTO.StdDrive.DSI.NetworkAddress { }
+namespace BRIROTO.StdDrive.DSI.ThisUnit { }
