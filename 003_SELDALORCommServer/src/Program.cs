@@ -208,6 +208,7 @@ namespace SELDALOR.CommServer
                 if (processHandle != null)
                 {
                     processHandle.Set();
+                    processHandle.Close();
                     return true;
                 }
             }

@@ -1,9 +1,11 @@
 // Plays the workbench host for the Micro800 data model (143): registers the bridge manager and the project's
 // build folder, starts a Micro850 configuration from the device database, prints its identity, serial port,
-// TCP/IP and embedded I/O, saves it, reads it back and prints the serial port's packet.
+// TCP/IP and embedded I/O, saves it, reads it back and prints the serial port's packet; then validates the TCP/IP
+// object through CCWValidation (the validators App.config names): with a multicast gateway, and as it was.
 using System;
 using System.IO;
 using System.Linq;
+using TorvaZa.ConnectedComponentsWorkbench.CCWInitAndValidate;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
@@ -35,5 +37,13 @@ class Program
         info.Read(file);
         Console.WriteLine("Read back from {0}: {1}", file, saved.All(o => info.WorkingConfiguration.Any(r => r.Equals(o))) ? "equal" : "different");
         Console.WriteLine("Serial port packet: {0}", BitConverter.ToString(info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).ToPacket(null)));
+    
+
+        uint gateway = tcpip.InterfaceConfiguration.GatewayAddress;
+        tcpip.InterfaceConfiguration.GatewayAddress = 0xE0000000u;
+        foreach (IValidationResult result in CCWValidation.Validate(tcpip))
+            Console.WriteLine("Gateway 224.0.0.0: {0}", result.Message);
+        tcpip.InterfaceConfiguration.GatewayAddress = gateway;
+        Console.WriteLine("As configured: {0} validation results", CCWValidation.Validate(tcpip).Count);
     }
 }

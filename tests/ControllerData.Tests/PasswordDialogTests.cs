@@ -1,10 +1,11 @@
 using System.Linq;
+using SynchronizationContext = System.Threading.SynchronizationContext;
 using System.Windows.Forms;
 using SELDALOR.Micro800.AuthenticationProtocol;
 using SELDALOR.Micro800Controller;
 using Xunit;
 
-namespace ConnectedController.Tests
+namespace ControllerData.Tests
 {
     public class PasswordDialogTests
     {
@@ -40,13 +41,24 @@ namespace ConnectedController.Tests
         [Fact]
         public void ThePasswordDialogRefusesAnEmptyPasswordAndTakesAGivenOne()
         {
-            using (var provider = new ChallengeKeySecurePasswordProvider(Operation.ACCESS_AUTHENTICATION))
+            // The dialog installs a WinForms synchronization context on this thread; the tests that follow
+            // on it must not post to a context nobody pumps. (It runs here, apart from the pipe tests: once
+            // Mono's WinForms runs in a process, the in-process communication server there stops answering.)
+            SynchronizationContext context = SynchronizationContext.Current;
+            try
             {
-                Assert.False(Prompt(provider, ""));
-                Assert.Null(provider.SecureOldPassword);
+                using (var provider = new ChallengeKeySecurePasswordProvider(Operation.ACCESS_AUTHENTICATION))
+                {
+                    Assert.False(Prompt(provider, ""));
+                    Assert.Null(provider.SecureOldPassword);
 
-                Assert.True(Prompt(provider, "secret"));
-                Assert.Equal(6, provider.SecureOldPassword.Length);
+                    Assert.True(Prompt(provider, "secret"));
+                    Assert.Equal(6, provider.SecureOldPassword.Length);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
             }
         }
     }
