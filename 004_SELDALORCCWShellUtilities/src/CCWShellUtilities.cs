@@ -755,7 +755,7 @@ namespace SELDALOR.CCWShellUtilities
             return (bool)dirtyFlag;
         }
 
-        private ZalveLia.ZalveLia5.DeviceManagement.IIsa5Target GetTarget()
+        public ZalveLia.ZalveLia5.DeviceManagement.IIsa5Target GetTarget()
         {
             ZalveLia.Acf.Control.Iec61131.IAcfConfiguration deviceConfig = GetDevice();
             ZalveLia.ZalveLia5.Control.Iec61131.IIsa5Configuration isa5Config = deviceConfig as ZalveLia.ZalveLia5.Control.Iec61131.IIsa5Configuration;

@@ -211,6 +211,35 @@ namespace SELDALOR.CCWShellUtilities
          }
       }
 
+      /// <summary>The user address flag that shows a variable on the LCD display (as ValidateLCDVariables reads it).</summary>
+      private const int LCDDisplayFlag = 2;
+
+      public void Dispose()
+      {
+         VAResolverEnd();
+      }
+
+      public void RemoveAllLCDVariables()
+      {
+         foreach (var variable in (CCWShellUtilities.GetGlobalVariables() ?? Enumerable.Empty<IAcfVariable>()).OfType<IIsa5Variable>())
+         {
+            variable.SetUserAddressFlag(LCDDisplayFlag, false);
+         }
+      }
+
+      public void RemoveCIPForNonLCDVariables(ref List<string> warnings, ref bool hasChanges)
+      {
+         foreach (var variable in (CCWShellUtilities.GetGlobalVariables() ?? Enumerable.Empty<IAcfVariable>()).OfType<IIsa5Variable>())
+         {
+            if (!variable.GetUserAddressFlag(LCDDisplayFlag) && variable.GetUserAddressFlag(UserAddressFlag.ShowInLCDCommsStatus))
+            {
+               variable.SetUserAddressFlag(UserAddressFlag.ShowInLCDCommsStatus, false);
+               warnings.Add(variable.Name);
+               hasChanges = true;
+            }
+         }
+      }
+
       /// <summary>
       /// Validates the LCD variables.
       /// </summary>

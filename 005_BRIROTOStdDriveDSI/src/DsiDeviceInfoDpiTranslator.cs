@@ -461,6 +461,10 @@ namespace BRIROTO.StdDrive.DSI
             {
                 supportBits = supportBits | DsiSupportBits.HwStatusLed;
             }
+            if (EnumHelper.IsBitSetUInt64(productSupportOptions, DpiProductSupportOptions.DiagnosticObj))
+            {
+                supportBits = supportBits | DsiSupportBits.Diagnostics;
+            }
 
             if (EnumHelper.IsBitSetUInt64(productSupportOptions, DpiProductSupportOptions.SwSwingDoor))
             {

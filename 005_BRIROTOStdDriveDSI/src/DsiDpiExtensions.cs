@@ -172,8 +172,9 @@ namespace BRIROTO.StdDrive.DSI
             if (canWork.CanWork == CanWork.WithConnectionOffline)
             {
                 // Offline, support also requires the translator's DpiSupported flag; online the
-                // xml decision stands alone.
-                supported &= DsiDpiExtensionsTranslator.DpiSupported;
+                // xml decision stands alone. The flag is only asked when the xml marks support: an
+                // offline node loaded from a store may have no translator.
+                supported = supported && DsiDpiExtensionsTranslator.DpiSupported;
             }
             this.Supported = supported;
             // Reports metadata-from-xml even when no child nodes matched.

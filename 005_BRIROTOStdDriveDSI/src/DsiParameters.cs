@@ -27,7 +27,7 @@ namespace BRIROTO.StdDrive.DSI
     /// Initialization Process:
     /// XmlNode --> InitializeDsi --> LoadParameters --> CreateItem --> DsiParameterItem.Create
     /// </remarks>
-    internal class DsiParameters : DsiLangModuleData, IDsiParameters, IDsiConfigModuleData
+    internal class DsiParameters : DsiLangModuleData, IDsiParameters, IDsiConfigModuleData, IDefinitionModuleData
     {
         #region Constants, Readonly, and Static Elements
         /// <summary>

@@ -61,7 +61,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             task.FeatureCategory = error.FeatureCategory;
             task.HierarchyItem = null;
             task.Navigate += OnErrorNavigation;
-            task.ErrorCategory = error.Type;
+            task.ErrorCategory = (TaskErrorCategory)error.Type;
             // The return value is whatever the task collection's Add returns.
             return taskProvider.Tasks.Add(task);
         }

@@ -357,7 +357,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                     // Lookups use the name produced by GenerateVariableName, not
                                     // the raw variable name.
                                     var resolvedAddr = 0u;
-                                    res = symbolTableUtils.VAResolverGetVA(tableItemName, out resolvedAddr);
+                                    res = symbolTableUtils.VAResolverGetVA(tableItemName, ref resolvedAddr);
                                     if (res != VAResolverErrorFlag.RESOLVER_OK)
                                     {
                                         var errMsg = GetVAResolverErrorMessage(res, var.Name);

@@ -379,7 +379,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                             {
                                 ZalveLia_RESULT hr = ZalveLia_RESULT.SR_NoError;
                                 bool isComplex = false;
-                                hr = ccwShellUtils.VariableIsComplex(dlgVar.Name, ref isComplex);
+                                hr = ccwShellUtils.VariableIsComplex(dlgVar.Name, out isComplex);
                                 // A failed query (hr not SR_NoError) is treated the same as a
                                 // positive result, so the variable is rejected whenever its kind
                                 // cannot be confirmed.
@@ -393,7 +393,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                 else
                                 {
                                     bool isElementOfStructure = false;
-                                    hr = ccwShellUtils.VariableIsElementOfStructure(dlgVar.Name, ref isElementOfStructure);
+                                    hr = ccwShellUtils.VariableIsElementOfStructure(dlgVar.Name, out isElementOfStructure);
                                     if (isElementOfStructure || hr != ZalveLia_RESULT.SR_NoError)
                                     {
                                         string errorMsg = string.Format(DataAndMetadataRes.DatalogBuildVariableNotExistMessage,
@@ -405,7 +405,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                     {
                                         // Check if the variable data type is a user defined data type.
                                         bool isTypeUserDefined = false;
-                                        hr = ccwShellUtils.VariableDatatypeIsUserDefined(dlgVar.Name, ref isTypeUserDefined);
+                                        hr = ccwShellUtils.VariableDatatypeIsUserDefined(dlgVar.Name, out isTypeUserDefined);
                                         if (isTypeUserDefined || hr != ZalveLia_RESULT.SR_NoError)
                                         {
                                             string errorMsg = string.Format(DataAndMetadataRes.DatalogBuildVariableNotExistMessage,
@@ -417,7 +417,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                         {
                                             // Check if the variable is an array more than 3 dimensions.   
                                             int dimensions = 0;
-                                            hr = ccwShellUtils.GetVariableDimension(dlgVar.Name, ref dimensions);
+                                            hr = ccwShellUtils.GetVariableDimension(dlgVar.Name, out dimensions);
                                             if (dimensions > 3 || hr != ZalveLia_RESULT.SR_NoError)
                                             {
                                                 string errorMsg = string.Format(DataAndMetadataRes.DatalogBuildVariableNotExistMessage,

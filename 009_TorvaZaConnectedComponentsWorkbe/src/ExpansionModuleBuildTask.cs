@@ -317,7 +317,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 // parameterList is filled by the manager with the names of the parameters that
                 // failed, and each of those becomes its own error on this slot.
                 bool isValidated = ioModuleManager.ValidateModuleConfigData(null, expnConfigElem.VendorID, expnConfigElem.ProductType, expnConfigElem.ProductCode,
-                    expnConfigElem.SeriesRev, expnDataElem.Data, ref parameterList);
+                    expnConfigElem.SeriesRev, expnDataElem.Data, out parameterList);
                 if (!isValidated)
                 {
                     errorDesList.AddRange(GenerateErrorDesPair(parameterList, slotID));

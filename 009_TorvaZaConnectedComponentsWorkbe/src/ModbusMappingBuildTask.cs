@@ -76,7 +76,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 
                 // The validator fills inValidList through the ref parameter; each string in it
                 // becomes one error.
-                bool compileResult = validator.Compile(ref inValidList);
+                bool compileResult = validator.Compile(out inValidList);
                 if (compileResult == false)
                 {
                     // If compiling fails but no messages come back, this becomes null, not an

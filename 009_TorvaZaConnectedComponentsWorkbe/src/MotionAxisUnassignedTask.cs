@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using SELDALOR.Micro800.Motion.CIPMotion;
+using static SELDALOR.Micro800.Motion.CIPMotion;
 using SELDALOR.Micro800.Globalization;
 
 namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask

@@ -330,7 +330,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                 {
                                     ZalveLia_RESULT itfResult = ZalveLia_RESULT.ZalveLia_NO_ERROR;
                                     bool isComplex = false;
-                                    itfResult = ccwShellUtilities.VariableIsComplex(varObj.Name, ref isComplex);
+                                    itfResult = ccwShellUtilities.VariableIsComplex(varObj.Name, out isComplex);
                                     // Complex, structure members, user-defined types and more than
                                     // 3 dimensions all reuse the not-exist message; an interface
                                     // error counts as failure too.
@@ -343,7 +343,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                     else
                                     {
                                         bool isElementOfStructure = false;
-                                        itfResult = ccwShellUtilities.VariableIsElementOfStructure(varObj.Name, ref isElementOfStructure);
+                                        itfResult = ccwShellUtilities.VariableIsElementOfStructure(varObj.Name, out isElementOfStructure);
                                         if ((isElementOfStructure) || (itfResult != ZalveLia_RESULT.ZalveLia_NO_ERROR))
                                         {
                                             string errMsg = String.Format(DataAndMetadataRes.RecipeBuildVariableNotExistMessage, varObj.Name, varObj.ISaDataType, listObj.Name);
@@ -353,7 +353,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                         else
                                         {
                                             bool isUserDefined = false;
-                                            itfResult = ccwShellUtilities.VariableDatatypeIsUserDefined(varObj.Name, ref isUserDefined);
+                                            itfResult = ccwShellUtilities.VariableDatatypeIsUserDefined(varObj.Name, out isUserDefined);
                                             if ((isUserDefined) || (itfResult != ZalveLia_RESULT.ZalveLia_NO_ERROR))
                                             {
                                                 string errMsg = String.Format(DataAndMetadataRes.RecipeBuildVariableNotExistMessage, varObj.Name, varObj.ISaDataType, listObj.Name);
@@ -363,7 +363,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                             else
                                             {
                                                 int dim = 0;
-                                                itfResult = ccwShellUtilities.GetVariableDimension(varObj.Name, ref dim);
+                                                itfResult = ccwShellUtilities.GetVariableDimension(varObj.Name, out dim);
 
                                                 if ((dim > 3) || (itfResult != ZalveLia_RESULT.ZalveLia_NO_ERROR))
                                                 {
@@ -383,7 +383,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                                                     // the returned rights are compared.
                                                     ZalveLia_VariableReadWriteAccess varAccessRights;
                                                     varAccessRights = ZalveLia_VariableReadWriteAccess.Read;
-                                                    itfResult = ccwShellUtilities.GetVariableAccessRights(varObj.Name, ref varAccessRights);
+                                                    itfResult = ccwShellUtilities.GetVariableAccessRights(varObj.Name, out varAccessRights);
                                                     // Only variables with both read and write access are
                                                     // accepted.
                                                     if (varAccessRights != (ZalveLia_VariableReadWriteAccess.Write | ZalveLia_VariableReadWriteAccess.Read))

@@ -32,7 +32,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 return null;
             }
             RemoteLCDBootMessageConfig remoteLcdBootMessageConfig =
-                DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDBootConfig)
+                DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDBootConfig, ushort.MaxValue)
                 as RemoteLCDBootMessageConfig;
             List<CCWBuildError> results = new List<CCWBuildError>();
 
@@ -53,7 +53,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 }
             }
 
-            RemoteLCDConfig remoteLcdObject = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDConfig) 
+            RemoteLCDConfig remoteLcdObject = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDConfig, ushort.MaxValue) 
                 as RemoteLCDConfig;
             // Backlight time only matters in Interval mode, so other modes skip the check.
             if ((remoteLcdObject != null) && (IsBacklightModeInterval(remoteLcdObject) == true))
@@ -72,7 +72,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             List<string> lcdReadVarWarniningMsgs = new List<string>();
             // Variable checks run even when neither config object is found, and produce both
             // errors and warnings.
-            RemoteLCDValidator.ValidateLCDVariables(ref lcdReadVarErrMsgs, ref lcdReadVarWarniningMsgs);
+            // The validator collects its messages in its own lists.
+            bool hasChanges;
+            RemoteLCDValidator.ClearErrorsAndWarnings();
+            RemoteLCDValidator.ValidateLCDVariables(out hasChanges);
+            lcdReadVarErrMsgs.AddRange(RemoteLCDValidator.Errors);
+            lcdReadVarWarniningMsgs.AddRange(RemoteLCDValidator.Warnings);
             foreach (string err in lcdReadVarErrMsgs)
             {
                 LogError(results, err, CCWBuildErrorType.Error);

@@ -252,7 +252,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                     asciiErrorList.Add(asciiError);
                 }
                 else if (!SerialPortValidator.ValidateTermCharConfiguration(asciiObj.TermiChars, PPICDConstants.ASCIICharsNumMaxValue, 
-                                                                        instance, ErrorHeader, ref validateErrorList))
+                                                                        instance, ErrorHeader, out validateErrorList))
                 {
                     asciiErrorList.AddRange(validateErrorList);
                 }
@@ -264,7 +264,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                     asciiErrorList.Add(asciiError);
                 }
                 else if (!SerialPortValidator.ValidateAppendCharConfiguration(asciiObj.AppendChars, PPICDConstants.ASCIICharsNumMaxValue,
-                                                                        instance, ErrorHeader, ref validateErrorList))
+                                                                        instance, ErrorHeader, out validateErrorList))
                 {
                     asciiErrorList.AddRange(validateErrorList);
                 }               

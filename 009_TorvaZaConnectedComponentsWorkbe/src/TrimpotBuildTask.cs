@@ -135,13 +135,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                         byte channelID = TrimPotData.GetChannelID(configObject.ID);
                         // The mixture check for the lower limit runs only if the lower limit alone
                         // is valid, so one channel gets at most one lower-side error.
-                        if (!TrimpotValidation.ValidateLowerLimit(configObject.LowerLimit, ref errDes))
+                        if (!TrimpotValidation.ValidateLowerLimit(configObject.LowerLimit, out errDes))
                         {
                             trimpotErr.slot = currentPortID;
                             trimpotErr.errorDes = string.Format(DataAndMetadataRes.TrimpotBuildErrorDescription, channelID,errDes);
                             trimpotErrors.Add(trimpotErr);
                         }
-                        else if (!TrimpotValidation.ValidateLimitsMixture(configObject.LowerLimit, configObject.UpperLimit, true, ref errDes))
+                        else if (!TrimpotValidation.ValidateLimitsMixture(configObject.LowerLimit, configObject.UpperLimit, true, out errDes))
                         {
                             trimpotErr.slot = currentPortID;
                             trimpotErr.errorDes = string.Format(DataAndMetadataRes.TrimpotBuildErrorDescription, channelID, errDes);
@@ -149,13 +149,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                         }
                         // The upper side is checked on its own as well, so one channel can yield
                         // two entries: one lower-side and one upper-side.
-                        if (!TrimpotValidation.ValidateUpperLimit(configObject.UpperLimit, ref errDes))
+                        if (!TrimpotValidation.ValidateUpperLimit(configObject.UpperLimit, out errDes))
                         {
                             trimpotErr.slot = currentPortID;
                             trimpotErr.errorDes = string.Format(DataAndMetadataRes.TrimpotBuildErrorDescription, channelID,errDes);
                             trimpotErrors.Add(trimpotErr);
                         }
-                        else if (!TrimpotValidation.ValidateLimitsMixture(configObject.LowerLimit, configObject.UpperLimit, false, ref errDes))
+                        else if (!TrimpotValidation.ValidateLimitsMixture(configObject.LowerLimit, configObject.UpperLimit, false, out errDes))
                         {
                             trimpotErr.slot = currentPortID;
                             trimpotErr.errorDes = string.Format(DataAndMetadataRes.TrimpotBuildErrorDescription, channelID,errDes);

@@ -184,7 +184,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             {
                 List<String> errList = null;
                 // Type and subtype are passed as 0, and the slot is narrowed to ushort.
-                bool bResult = ioModuleManager.ValidateModuleConfigData(upModuleConfig.ModuleID, upModuleConfig.VendorID, 0, 0, upModuleConfig.Revision, (ushort)slotId, ref errList);
+                bool bResult = ioModuleManager.ValidateModuleConfigData(upModuleConfig.ModuleID, upModuleConfig.VendorID, 0, 0, upModuleConfig.Revision, (ushort)slotId, out errList);
                 if (!bResult)
                 {
                     errorDesList.AddRange(GenerateErrorDesPair(errList, slotId));

@@ -13,7 +13,9 @@ namespace Micro800CommunicationWrapper
         public enum CommunicationMessageType : int
         {
             UnconnectedMessage = 0,
-            ConnectedMessage = 1
+            ConnectedMessage = 1,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            Explicit = 2,
         }
 
         public enum ScannerMode : int

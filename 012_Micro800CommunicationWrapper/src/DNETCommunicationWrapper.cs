@@ -92,6 +92,11 @@ namespace Micro800CommunicationWrapper
             return true;
         }
 
+        public void Dispose()
+        {
+            CloseConnection();
+        }
+
         public void CloseConnection()
         {
             commUtility.CloseConnection();

@@ -1,6 +1,7 @@
 namespace Micro800CommunicationWrapper
 {
-    public interface IDNETCommWrapper : ICommunicationWrapper
+    /// <remarks>Disposing closes the connection to the module.</remarks>
+    public interface IDNETCommWrapper : ICommunicationWrapper, System.IDisposable
     {
         CommunicationMetadata.CommunicationMessageType MessageType { get; set; }
 

@@ -145,7 +145,8 @@ namespace BRIROTO.StdDrive
         None = NextAvailable_Invalid,
         NoLanguage = NextAvailable_Invalid,
         UNKNOWN = NextAvailable_Invalid,
-        Invalid = NextAvailable_Invalid
+        Invalid = NextAvailable_Invalid,
+        LAST_EL = NextAvailable_Invalid // the name 118 reads
     }
 
     #endregion

@@ -37,7 +37,13 @@ namespace ElnoVan
             {
                 // A process with no main window reports a zero handle, which makes the constructor
                 // throw.
-                return new Win32WindowWrapper(Process.GetCurrentProcess().MainWindowHandle);
+                IntPtr handle = Process.GetCurrentProcess().MainWindowHandle;
+                // Mono reports no main window of a process (always zero): its first open form stands for it.
+                if (handle == IntPtr.Zero && Type.GetType("Mono.Runtime") != null && System.Windows.Forms.Application.OpenForms.Count > 0)
+                {
+                    handle = System.Windows.Forms.Application.OpenForms[0].Handle;
+                }
+                return new Win32WindowWrapper(handle);
             }
         }
 

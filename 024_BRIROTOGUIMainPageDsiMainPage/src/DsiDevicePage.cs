@@ -271,6 +271,10 @@ namespace BRIROTO.GUI.MainPage.DsiMainPage
             // GUI_Sidebar
             // 
             resources.ApplyResources(this.GUI_Sidebar, "GUI_Sidebar");
+            // The row styles (UpdateCurrentModule sizes the feedback row): text rows sized to fit, status and
+            // feedback sharing the rest; set here since Mono does not take LayoutSettings from resources.
+            for (int row = 0; row < this.GUI_Sidebar.RowCount; row++)
+                this.GUI_Sidebar.RowStyles.Add(new RowStyle(row == 5 || row == 6 ? SizeType.Percent : SizeType.AutoSize, 50F));
             this.GUI_Sidebar.Controls.Add(this.GUI_DeviceImage, 0, 0);
             this.GUI_Sidebar.Controls.Add(this.GUI_FamilyText, 0, 1);
             this.GUI_Sidebar.Controls.Add(this.GUI_ConfigText, 0, 2);

@@ -169,7 +169,10 @@ namespace JALROTIX.PVcScreenEditorPackage
 
         public static bool IsImageTransparent(string fullName)
         {
-            using (Bitmap img = Image.FromFile(fullName) as Bitmap)
+            // Read through a stream, as Refresh reads the picture: the path may hold backslashes,
+            // which only the managed file layer maps on Mono.
+            using (FileStream stream = new FileStream(fullName, FileMode.Open, FileAccess.Read))
+            using (Bitmap img = Image.FromStream(stream) as Bitmap)
             {
                 PixelFormat[] pxfTransparent = new PixelFormat[] {  
             PixelFormat.Indexed, PixelFormat.Gdi, PixelFormat.Alpha,  

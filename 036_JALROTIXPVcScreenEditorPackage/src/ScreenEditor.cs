@@ -217,7 +217,9 @@ namespace JALROTIX.PVcScreenEditorPackage
 			// your control must become a ClipboardViewer. 
 
 			// Get handle for the Next Clipboard Viewer
-            nextClipboardViewer = (IntPtr)SetClipboardViewer((int)this.Handle);
+            // The clipboard viewer chain is a Windows one; elsewhere (Mono) the editor is not in it.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                nextClipboardViewer = (IntPtr)SetClipboardViewer((int)this.Handle);
 
             // Both screen-manager subscriptions are removed again in Delete with the same handler
             // delegates. Any new subscription here needs a matching unsubscription there.
@@ -382,7 +384,8 @@ namespace JALROTIX.PVcScreenEditorPackage
             BorderPenBanner.Dispose();
 
             // remove current viewer from Chain of Clipboard Viewers
-            ChangeClipboardChain(this.Handle, nextClipboardViewer);
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                ChangeClipboardChain(this.Handle, nextClipboardViewer);
 
             return true;
         }

@@ -25,7 +25,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         PROG = Program,
         // The presenters' names for the modes in remote switch position, no value given: the next free ones.
         RemoteRun = 3,
-        RemoteProgram = 4
+        RemoteProgram = 4,
+        // Added for 136: its names for the unknown mode (what the connected controller reports outside
+        // normal operation) and the program mode.
+        NotKnown = Unknown,
+        ProgramMode = Program,
     }
 
     /// <summary>
@@ -122,7 +126,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         // The presenters' names; Online and ForceControllerReset have no value given: the next free ones.
         NoAction = Idle,
         Online = 13,
-        ForceControllerReset = 14
+        ForceControllerReset = 14,
+        // Added for 136 (names its callers read): Downloading and Uploading are its names for Download and
+        // Upload (same resource texts); Connecting is the action an offline controller state keeps (136
+        // ControllerState): ForceControllerReset; the others have no value given: the next free values.
+        Downloading = Download,
+        Uploading = Upload,
+        Connecting = ForceControllerReset,
+        Configuring = 15,
+        NewUpload = 16,
+        MovingToProgram = 17,
+        MovingToRun = 18,
+        FirmwareUpdate = 19,
+        ShuttingDown = 20,
+        SelectOnlinePath = 21,
     }
 
     /// <summary>
@@ -176,7 +193,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         // The presenters' names, no value given: the next free ones.
         Idle = 4,
         Self_Test = 5,
-        Startup = 6
+        Startup = 6,
+        // Added for 136 (names its callers read): NA is its name for normal operation and Fault for the
+        // faulted state, the states the connected controller reports (ControllerStateDisplayValues keys on them);
+        // Program has no value given and matches no state 072 reports (NORMAL, FAULTED, IN_DOWNLOAD, INVALID):
+        // the next free one.
+        Program = 7,
+        NA = OK,
+        Fault = Faulted,
     }
 
     /// <summary>
@@ -200,7 +224,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         Remote,
         PROGRAM = Program,
         RUN = Run,
-        REMOTE = Remote
+        REMOTE = Remote,
+        // Added for 136 (names its callers read; no value given): the next free values.
+        None = 3,
     }
 
     /// <summary>
@@ -220,7 +246,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         // The connected controller's names: the physical controller and the simulator.
         Target = Online,
         Micro8xxController = Online,
-        SimulationController = Simulation
+        SimulationController = Simulation,
+        // Added for 136: its names for Online and Simulation.
+        LiveController = Online,
+        Simulator = Simulation,
     }
 
     /// <summary>

@@ -91,7 +91,14 @@ namespace BRIROTO.GUI.IBaseUserControl
         UsesSeparateOfflineApp = 0x10000000000,
         // Names the DSI wizards (088) read: the next free bits.
         SupportsOnlineEmulator = 0x20000000000,
-        SupportsOfflineEmulator = 0x40000000000
+        SupportsOfflineEmulator = 0x40000000000,
+        // Names the DSI properties (118) read: other names of the bits above, then the next free bits.
+        DisableConfigRev = DisableRevisionSelection,
+        SupportReadOnlyProperties = ForceReadOnly,
+        SupportElectronicKeying = ElectronicKeyingForPeripherals,
+        MULTIDRIVE_COMM_QUIRKS = 0x80000000000,
+        SupportsWriteUserProperties = 0x100000000000,
+        SupportUMConnectedMode = 0x200000000000
     };
 
     public delegate ResultInfo UDCHostHandler(Object sender, EventArgs e);

@@ -51,7 +51,10 @@ namespace SELDALOR.UI.Framework
             /// <summary>
             /// Returns the an unmanaged wrapped value.
             /// </summary>
-            WrappedValue
+            WrappedValue,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            MapAndWrap = WrappedValue,
+            Updated = 5,
         }
 
         /// <summary>
@@ -272,6 +275,12 @@ namespace SELDALOR.UI.Framework
         /// <param name="rawValue">The raw value of the <see cref="IdentifiedValue"/> to return.</param>
         /// <param name="notInValueRangeOption">Specifies what to do if <paramref name="rawValue"/> isn't in the <see cref="ValueRange"/> for this <see cref="PropDescriptor"/>.</param>
         /// <returns>An <see cref="IdentifiedValue"/> whose raw value is <paramref name="rawValue"/>.</returns>
+        /// <summary>The <see cref="IdentifiedValue"/> of <paramref name="rawValue"/>: its range entry, else the wrapped value.</summary>
+        public IdentifiedValue GetWrappedValue(object rawValue)
+        {
+            return GetWrappedValue(rawValue, GetWrappedValueOption.WrappedValue);
+        }
+
         public IdentifiedValue GetWrappedValue(object rawValue, GetWrappedValueOption notInValueRangeOption)
         {
             IdentifiedValue iv = null;

@@ -16,6 +16,15 @@ namespace SELDALOR.UI.Framework {
 		/// <summary>
 		/// Unbounded range (ex: 0..inf)
 		/// </summary>
-		Unbounded
+		Unbounded,
+		// Added for 136 (names its callers read; no value given): the next free values.
+		Mapped = Discrete,
+		MappedValues = Discrete,
+		Enumerated = Discrete,
+		Range = BoundedNumeric,
+		Constraint = BoundedNumeric,
+		None = Unbounded,
+		Arbitrary = Unbounded,
+		Hex = 3,
 	}
 }

@@ -16,5 +16,6 @@ namespace BRIROTO.DataModel
         // Other names 099 reads.
         Preferred = RecommendedLanguages,
         OnlyRequired = CurrentLanguageOnly,
+        CurrentLanguage = CurrentLanguageOnly, // the name 118 reads
     }
 }

@@ -519,8 +519,8 @@ namespace BRIROTO.DataModel
         /// the device, but could possibly create the device if that goes well, based on
         /// ManageConnection data.</summary>
         Self = 0x4,
-        /// <summary>Definition data: the device database, its XML and defaults, with no device or file.</summary>
-        Definition = 0x8,
+        /// <summary>Definition data: the stored definition object the module data is handed (ModuleData sets SavedObject).</summary>
+        Definition = SavedObject,
 
         /// <summary>Other names callers use for the sources above.</summary>
         Nothing = None, NoInit = None, NoSource = None, NotInitialized = None, NoneFrom = None,

@@ -6,7 +6,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     {
         Error,
         Warning,
-        Message
+        Message,
+        /// <summary>
+        /// The names the build tasks (009) give: input validation and build or compile errors are
+        /// errors, build warnings warnings (the values match the error list's categories).
+        /// </summary>
+        ERROR = Error,
+        BuildError = Error,
+        BUILD_ERROR = Error,
+        COMPILE_ERROR = Error,
+        VALIDATION = Error,
+        BuildWarning = Warning,
+        BUILD_WARNING = Warning
     };
 
     /// <summary>

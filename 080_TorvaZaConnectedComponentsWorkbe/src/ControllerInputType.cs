@@ -8,6 +8,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     /// </summary>
     A = 1, AC = 1,
     Q = 2, DC_24 = 2,
-    D = 3, DC_12_24 = 3
-  }
+    D = 3, DC_12_24 = 3,
+    // Added for 136: its name for AC inputs.
+    AC_INPUTS = AC,
+}
 }

@@ -6,6 +6,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
   public enum DNETDiagnoseSourceType
   {
     Default,
-    Module
-  }
+    Module,
+    // Added for 136 (names its callers read; no value given): the next free values.
+    Online = 2,
+    Offline = 3,
+    DeviceListSourceType = 4,
+}
 }

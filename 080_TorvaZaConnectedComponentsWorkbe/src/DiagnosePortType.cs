@@ -11,6 +11,26 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     USBPortDiagnose,
     FaultDiagnose,
     ControllerDiagnose,
-    DeviceNetDiagnose
-  }
+    DeviceNetDiagnose,
+    // Added for 136 (names its callers read; no value given): the next free values.
+    DeviceNet = DeviceNetDiagnose,
+    SerialPort = SerialPortDiagnose,
+    Ethernet = EthernetDiagnose,
+    Invalid = 10,
+    Network = 11,
+    Faults = FaultDiagnose,
+    Controller = ControllerDiagnose,
+    Device = 14,
+    Fault = FaultDiagnose,
+    Server = 16,
+    Embedded = 17,
+    MemoryModule = 18,
+    MemBakModule = 19,
+    EthernetPort = EthernetDiagnose,
+    DeviceNetPort = DeviceNetDiagnose,
+    USBPort = USBPortDiagnose,
+    UsbPort = USBPortDiagnose,
+    DNET = DeviceNetDiagnose,
+    Serial_Serial = 25,
+}
 }

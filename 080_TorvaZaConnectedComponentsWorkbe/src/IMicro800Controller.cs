@@ -161,6 +161,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         bool IsMicro820();
         bool IsMicro830();
         bool IsMicro850();
+
+        bool IsMicro870();
+
+        /// <summary>The configuration is for the simulated controller.</summary>
+        bool IsSimulator();
         bool SupportUPM();
 
         /// <summary>

@@ -7,8 +7,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     /// <summary>
     /// This interface defines the methods that are needed to find out about the variables in the project.
     /// </summary>
-    public interface ISymbolTableUtils
+    /// <remarks>Disposing ends the variable address resolver.</remarks>
+    public interface ISymbolTableUtils : IDisposable
     {
+        /// <summary>Takes every global variable off the LCD display.</summary>
+        void RemoveAllLCDVariables();
+
+        /// <summary>Clears the LCD communication-status flag of the variables that are not shown on the LCD.</summary>
+        void RemoveCIPForNonLCDVariables(ref List<string> warnings, ref bool hasChanges);
+
         /// <summary>
         /// A method to check whether a symbol table file for a given project exists.
         /// </summary>
@@ -81,6 +88,28 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         UNRESOLVED_VARIABLE_ADDRESS = 3,
         SYMBOL_TABLE_NOT_FOUND = 4,
         RESOURCE_NOT_FOUND = 5,
+        /// <summary>
+        /// The names the build tasks (009) read for the same results; the failures no value above
+        /// names take the next free values.
+        /// </summary>
+        RESOLVER_OK = NO_ERROR,
+        None = NO_ERROR,
+        VAResolver_Success = NO_ERROR,
+        RESOLVER_SYMAP_NOT_EXIST = SYMBOL_TABLE_NOT_FOUND,
+        ErrSymTableNotExist = SYMBOL_TABLE_NOT_FOUND,
+        VAResolver_ST_Missing = SYMBOL_TABLE_NOT_FOUND,
+        ErrHandleNotInit = CANNOT_GET_HANDLE,
+        RESOLVER_CAN_NOT_RESOLVE = UNRESOLVED_VARIABLE_ADDRESS,
+        VAResolver_UnResolved = UNRESOLVED_VARIABLE_ADDRESS,
+        RESOLVER_GENERAL_FAIL = 6,
+        ErrGeneral = RESOLVER_GENERAL_FAIL,
+        RESOLVER_INTERNAL_ERROR = 7,
+        RESOLVER_DESTORY_API_WARNING = 8,
+        ErrLibFailure = 9,
+        ErrNotPersistent = 10,
+        VAResolver_Invalid_Argument = 11,
+        VAResolver_Metadata_Missing = 12,
+        VAResolver_OVWrite_FailedVA = 13,
     }
 
     /// <summary>

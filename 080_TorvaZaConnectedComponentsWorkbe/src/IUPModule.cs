@@ -7,6 +7,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     /// </summary>
     public interface IUPModule
     {
+        /// <summary>The module's description, as the plug-in module's page shows it.</summary>
+        string Description
+        {
+            get;
+        }
+
         string Name
         {
             get;

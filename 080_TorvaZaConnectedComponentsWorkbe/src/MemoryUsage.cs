@@ -118,6 +118,30 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         public bool IsTemporaryVariablesUsageValid { get; set; }
         public bool IsRunModeChangeUsageValid { get; set; }
 
+        // Embedded file (project files kept on the controller) and retentive data memory, filled by the build like the others.
+        public bool IsEmbeddedFileUsageValid { get; set; }
+        public uint MaxAvailableEmbeddedFileSize { get; set; }
+        public uint MemoryUsageByEmbeddedFileSize { get; set; }
+        public uint EmbeddedFileFreeMemorySize
+        {
+            get { return (MaxAvailableEmbeddedFileSize <= MemoryUsageByEmbeddedFileSize) ? 0 : MaxAvailableEmbeddedFileSize - MemoryUsageByEmbeddedFileSize; }
+        }
+
+        public bool IsRetentiveMemoryValid { get; set; }
+        public uint MaxRententiveDataMemoryInBytes { get; set; }
+        public uint MaxRententiveDataMemoryInBlocks { get; set; }
+        public uint MemoryUsageByRetainBytes { get; set; }
+        public uint MemoryUsageByRetainBlocks { get; set; }
+
+        /// <summary>The controller has the large user memory.</summary>
+        public bool IsLargeMemory { get; set; }
+
+        /// <summary>Bytes of one program step.</summary>
+        public uint StepByteNumber
+        {
+            get { return Stepmultiple; }
+        }
+
         public void Update()
         {
         }

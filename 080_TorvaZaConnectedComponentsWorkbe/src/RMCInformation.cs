@@ -48,6 +48,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         ModeChanged,
         // Other names the subscribers use for the same event.
         RmdModeChange = ModeChanged,
-        RmdModeChanged = ModeChanged
+        ModeChange = ModeChanged,
+        RmdModeChanged = ModeChanged,
+        // Added for 136: its name for the same event.
+        Mode = ModeChanged,
     }
 }

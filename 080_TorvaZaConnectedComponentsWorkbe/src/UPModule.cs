@@ -2,6 +2,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
 {
     public class UPModule : IUPModule
     {
+        public string Description
+        {
+            get;
+            set;
+        }
+
         public string Name
         {
             get;

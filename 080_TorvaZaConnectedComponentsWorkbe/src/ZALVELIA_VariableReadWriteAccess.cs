@@ -11,5 +11,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         Read = 0x01,
         Write = 0x02,
         ReadWrite = 0x03, ReadOnly = Read,
+        // Added for 136: its names for the read and read-write access above.
+        VARACC_READ = Read,
+        VARACC_READWRITE = ReadWrite,
     }
 }

@@ -25,6 +25,8 @@ namespace SELDALOR.ScanManager
 
     public static long SCAN_PORT_SETTING = 10000;
     public static long SCAN_IP_UPDATE = 10000;
+    /// <summary>The trim pot page's value refresh; no file gives its rate: the fast data rate.</summary>
+    public static long SCAN_TRIMPOT_VALUE_UPDATE = SCAN_RATE_FAST_DATA;
 
     private List<ScanItem> scanList_ = new List<ScanItem>();
     private static CCWLogger logger_ = CCWLogger.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
@@ -51,7 +53,9 @@ namespace SELDALOR.ScanManager
 
     ~ScanManager()
     {
-      Dispose();
+      // The timer is another finalizable object: a finalizer that runs while the runtime shuts
+      // down must not call into it.
+      Dispose(false);
     }
 
     public void Start()
@@ -158,8 +162,7 @@ namespace SELDALOR.ScanManager
     }
 
     /// <summary>
-    /// Stops the timer and clears the items only on an explicit Dispose; the finalizer path also
-    /// calls Dispose(true).
+    /// Stops the timer and clears the items only on an explicit Dispose.
     /// </summary>
     public void Dispose(bool bDisposing)
     {

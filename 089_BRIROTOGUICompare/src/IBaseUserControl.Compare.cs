@@ -165,7 +165,10 @@ namespace BRIROTO.GUI.Compare
                     dataGridViewSource.Rows[e.RowIndex].Selected = true;
                     // Queued for the same reason as the target side: CurrentCell is changed only
                     // after RowEnter finishes.
-                    dataGridViewSource.BeginInvoke(new SetGridCellValue(SetSourceGridCell), dataGridViewSource.SelectedRows[0].Cells[e.ColumnIndex]);
+                    // (Mono raises this while the target data is bound, before the grid has a
+                    // window: then there is no current cell to set yet.)
+                    if (dataGridViewSource.IsHandleCreated)
+                        dataGridViewSource.BeginInvoke(new SetGridCellValue(SetSourceGridCell), dataGridViewSource.SelectedRows[0].Cells[e.ColumnIndex]);
                 }
                 else
                     dataGridViewSource.ClearSelection();

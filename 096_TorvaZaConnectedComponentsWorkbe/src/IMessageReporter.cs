@@ -30,7 +30,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <summary>
         /// The name the module register (124) reads for information
         /// </summary>
-        Info = Information
+        Info = Information,
+
+        // Named by the controller change (106); no value given: the next free values.
+        WarningMessage = Warning,
+        Note = 6,
+        FeatureLessCompatibilityError = 7,
+        FeatureLessCompatibilityInfo = 8,
+        Downgraded = 9
     }
 
     /// <summary>

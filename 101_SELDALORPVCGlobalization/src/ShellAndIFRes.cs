@@ -251,6 +251,24 @@ namespace SELDALOR.PVC.Globalization {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        public static string PvcCopyright {
+            get {
+                return ResourceManager.GetString("PvcCopyright", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string PvcDesignStation {
+            get {
+                return ResourceManager.GetString("PvcDesignStation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         public static string PvcHMICatalogCaption {
             get {
                 return ResourceManager.GetString("PvcHMICatalogCaption", resourceCulture);

@@ -71,6 +71,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// Returns the actual supported HSC Mode for the current connected Controller.
         /// </summary>
         /// <returns></returns>
+        public bool IsInstructionModeSupported()
+        {
+            if (string.IsNullOrWhiteSpace(plugInSupportValue))
+                return false;
+
+            // Bit 2 (value 4), the next free bit after identification and feedback, marks the HSC
+            // instruction mode.
+            return (Utility.Int16Parse(plugInSupportValue) & (1 << 2)) != 0;
+        }
+
         public eControllerSupportHSCMode GetCurrentControllerSupportHSCMode()
         {
             //Not having PlugIn Support Info dosn't signify anything. Defaulting to Not Supported.

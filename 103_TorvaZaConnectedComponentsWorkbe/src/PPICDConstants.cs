@@ -95,6 +95,22 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// </summary>
         public static readonly ushort MaxFeedbackAxisSupported = 4;
 
+        // HSC instruction counters: the mode of a disabled counter (0 and 12 are modes of counter
+        // 1, 1 and 13 of counter 0) and the range and factory value of each pulse setting.
+        // The file instance of the Micro810 LCD object (LCDObject), read by the LCD build check (009).
+        public const ushort TRUNC_NUM_VER1 = 313;
+
+        public const uint HscInstructionDisabledCounterMode = 0xFF;
+        public const uint HscNumberOfPulseLowLimit = 1;
+        public const uint HscNumberOfPulseUpperLimit = 65535;
+        public const uint HscTimePeriodLowLimit = 1;
+        public const uint HscTimePeriodUpperLimit = 65535;
+        public const uint HscPulsePerUserUnitLowLimit = 1;
+        public const uint HscPulsePerUserUnitUpperLimit = 65535;
+        public const uint HscInstructionCounterDefaultNumberofPulse = 1;
+        public const uint HscInstructionCounterDefaultTimePerid = 1000;
+        public const uint HscInstructionCounterDefaultPulsePerUserUnit = 1;
+
         /// <summary>
         /// MinFeedbackAxisLogicalId
         /// </summary>    
@@ -339,7 +355,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
             _32ms = 4,
             AC_8ms = 5,
             AC_16ms = 6,
-            AC_28ms = 7
+            AC_28ms = 7,
+            // Added for 136: its names for the lowest and highest values above (its validator's bounds).
+            Default = _default,
+            Value_7 = AC_28ms,
         };
 
         #endregion Micro820 IO
@@ -366,6 +385,65 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// R8 is listed next to R7 for version checks. The offset limits above are tied only to R7.
         /// </summary>
         public static readonly int R8_MAJORVERSION = 8;
+
+        // The firmware versions the configuration pages (136) check.
+        public static readonly int R9_MAJORVERSION = 9;
+        public static readonly int R10_MAJORVERSION = 10;
+        public static readonly int R12_MAJORVERSION = 12;
+
+        /// <summary>Module id of an empty plug-in slot.</summary>
+        public static readonly ushort InvalidUpModuleId = 0x0000;
+
+        /// <summary>A plug-in module maker's vendor id; no file gives its number: the next free one after VendorID_RA.</summary>
+        public static readonly ushort VendorID_Spectrum = 2;
+
+        /// <summary>Catalog numbers of the memory plug-ins (the first one as UniversalPortConfig names it).</summary>
+        public static readonly string UPM_2080_MEMBAK_RTC_Catalog = "2080-MEMBAK-RTC";
+        public static readonly string UPM_2080_MEMBAK_RTC2_Catalog = "2080-MEMBAK-RTC2";
+        public static readonly string UPM_2080_SDMEMBAK_RTC_Catalog = "2080-SDMEMBAK-RTC";
+
+        public static bool IsUpSdCard(string catalogID)
+        {
+            return string.Equals(catalogID, UPM_2080_SDMEMBAK_RTC_Catalog, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>The plug-in of the vendor and physical id, as the catalog names it, is the SD card plug-in.</summary>
+        public static bool IsUpSdCard(ushort vendorID, ushort physicalID)
+        {
+            return IsUpSdCard(SuperTDB.Instance.GetUPCatalogID(vendorID, physicalID));
+        }
+
+        public static bool IsUpMembakrtc(string catalogID)
+        {
+            return string.Equals(catalogID, UPM_2080_MEMBAK_RTC_Catalog, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static bool IsUpMembakrtc2(string catalogID)
+        {
+            return string.Equals(catalogID, UPM_2080_MEMBAK_RTC2_Catalog, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Module ids of the memory plug-ins (UPM_2080_MEMBAK_RTC is 0x0002); no file gives the other two: the next
+        /// free ids after it.
+        /// </summary>
+        public static readonly ushort UPM_2080_MEMBAK_RTC2 = 0x0003;
+        public static readonly ushort UPM_2080_SDMEMBAK_RTC = 0x0004;
+
+        public static bool IsUpSdCard(ushort moduleID)
+        {
+            return moduleID == UPM_2080_SDMEMBAK_RTC;
+        }
+
+        public static bool IsUpMembakrtc(ushort moduleID)
+        {
+            return moduleID == UPM_2080_MEMBAK_RTC;
+        }
+
+        public static bool IsUpMembakrtc2(ushort moduleID)
+        {
+            return moduleID == UPM_2080_MEMBAK_RTC2;
+        }
 
         #endregion Micro820 Analog input calibration
         #endregion values

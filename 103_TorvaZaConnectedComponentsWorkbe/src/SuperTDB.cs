@@ -692,6 +692,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 				configObjectList.Add(SuperTDBConstants.GUID_MotionHSCApplicationCIP);
 			}
 
+			if (IsHscInstructionModeSupported)
+			{
+				configObjectList.Add(SuperTDBConstants.GUID_HSCInstructionCIP);
+			}
+
 			return configObjectList;
 		}
 		#endregion
@@ -717,7 +722,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 			set;
 		}
 
-		internal string UniqueKey
+		public string UniqueKey
 		{
 			get;
 			set;
@@ -1181,6 +1186,90 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 
 		#endregion
 
+		/// <summary>
+		/// The controller features that the configuration pages (136) ask for: each is the controller's TDB entry
+		/// attribute of the same name ("true"), false when the entry does not name it or no controller is set.
+		/// </summary>
+		private bool TDBFlag(string name)
+		{
+			return ControllerTDBEntry != null && ControllerTDBEntry.GetAttrValue(name, false);
+		}
+
+		public bool IsCommunicationAccessSupported
+		{
+			get { return TDBFlag("IsCommunicationAccessSupported"); }
+		}
+
+		public bool IsEmbeddedProjectRemovalSupported
+		{
+			get { return TDBFlag("IsEmbeddedProjectRemovalSupported"); }
+		}
+
+		public bool IsEnipTcpServerSupported
+		{
+			get { return TDBFlag("IsEnipTcpServerSupported"); }
+		}
+
+		public bool IsEthernetInactivitySupported
+		{
+			get { return TDBFlag("IsEthernetInactivitySupported"); }
+		}
+
+		public bool IsFreeRunningRtcOptionSupported
+		{
+			get { return TDBFlag("IsFreeRunningRtcOptionSupported"); }
+		}
+
+		public bool IsHardFaultOccureSupported
+		{
+			get { return TDBFlag("IsHardFaultOccureSupported"); }
+		}
+
+		public bool IsModbusTcpServerToggleSupported
+		{
+			get { return TDBFlag("IsModbusTcpServerToggleSupported"); }
+		}
+
+		public bool IsRetentiveDataMemorySupported
+		{
+			get { return TDBFlag("IsRetentiveDataMemorySupported"); }
+		}
+
+		public bool IsSdCardPlugInSupported
+		{
+			get { return TDBFlag("IsSdCardPlugInSupported"); }
+		}
+
+		public bool IsSkipCounterSupported
+		{
+			get { return TDBFlag("IsSkipCounterSupported"); }
+		}
+
+		public bool IsSocketProgrammingSupported
+		{
+			get { return TDBFlag("IsSocketProgrammingSupported"); }
+		}
+
+		public bool IsSimulator
+		{
+			get { return TDBFlag("IsSimulator"); }
+		}
+
+		/// <summary>The Micro870 family (catalog numbers with LC70).</summary>
+		public bool IsMicro870
+		{
+			get { return CatalogID != null && CatalogID.Contains(Micro870CatalogID); }
+		}
+
+		/// <summary>No file gives the family's catalog prefix; named like the others (Micro850CatalogID).</summary>
+		public const string Micro870CatalogID = "LC70";
+
+		/// <summary>Whether the catalog lists a plug-in module of the vendor and physical id.</summary>
+		public bool IsUPCatalogIDKnown(ushort venderID, ushort physicalID)
+		{
+			return GetUPElements(venderID, physicalID).Any(e => e != null);
+		}
+
 		public bool IsEmbeddedAnalogSupported
 		{
 			get
@@ -1345,13 +1434,21 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 			}
 		}
 
-		public bool IsCCWRevisonSupportedHSC
+		public bool IsCCWRevisionSupportedHSC
 		{
 			get
 			{
 				//Not supporting the HSC Application in previous CCW 7.0 releases.
 				//Motion Firmware is supported for 7.0. HSC Application supported from 8.0.
 				return FWOSRevision.MajorRev >= 8;
+			}
+		}
+
+		public bool IsHscInstructionModeSupported
+		{
+			get
+			{
+				return new HSCSupportedModeParser(HSCPlugInSupportValue).IsInstructionModeSupported();
 			}
 		}
 
@@ -1384,7 +1481,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 			{
 				// A Micro820 on firmware 8 or later always shows the page. Other models show it
 				// only when feedback motion is supported.
-				if (IsMicro820 && IsCCWRevisonSupportedHSC)
+				if (IsMicro820 && IsCCWRevisionSupportedHSC)
 				{
 					return true;
 				}

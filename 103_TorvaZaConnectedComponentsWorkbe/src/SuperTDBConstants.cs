@@ -189,6 +189,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 
         public static readonly Guid GUID_RemoteLCDBootConfig = new Guid("b1b85c81-370d-11df-bda3-005056c00008");
 
+        // Bits 0-2 of the remote LCD control word hold its backlight mode (read by the remote LCD build check, 009).
+        public const ushort REMOTE_LCDCONTROLWORD_BACKLIGHTMODE_BITS = 0x0007;
+
         public static readonly Guid GUID_DatalogConfig = new Guid("b1b85c82-370d-11df-bda3-005056c00008");
 
         public static readonly Guid GUID_RecipeConfig = new Guid("b1b85c83-370d-11df-bda3-005056c00008");
@@ -200,6 +203,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public static readonly Guid GUID_MotionHSCApplicationCIP = new Guid("b1b85c8a-370d-11df-bda3-005056c00008");
 
         public static readonly Guid GUID_CIPFBMotionStatus = new Guid("b1b85c8b-370d-11df-bda3-005056c00008");
+
+        public static readonly Guid GUID_HSCInstructionCIP = new Guid("b1b85c8c-370d-11df-bda3-005056c00008");
+
+        public static readonly Guid GUID_MiscellaneousConfig2 = new Guid("b1b85c8d-370d-11df-bda3-005056c00008");
         //
         // PAGES
         //
@@ -219,6 +226,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public static readonly Guid CAT_EmbeddedIO = new Guid("c7d859a5-6e74-11df-ace8-005056c00008");
 
         public static readonly Guid CAT_UP = new Guid("c7d859a6-6e74-11df-ace8-005056c00008");
+
+        public static readonly Guid CAT_HscInstructionCounters = new Guid("c7d859c7-6e74-11df-ace8-005056c00008");
 
         /// <summary>
         /// The UP instance page uses ...ab and is listed out of numeric order. The order here does

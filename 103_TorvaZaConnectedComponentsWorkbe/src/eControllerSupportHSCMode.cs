@@ -10,5 +10,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         FBAndIdentification = 2,
         Identification = IdentificationOnly,
         Simple = FBAndIdentification,
+        /// <summary>Named by 136's HSC page: the feedback and user-defined function block modes.</summary>
+        FB_UDFB = FBAndIdentification,
     }
 }

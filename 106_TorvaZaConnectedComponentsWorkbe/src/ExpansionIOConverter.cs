@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using SELDALOR.Micro800.Messages;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using SELDALOR.IOFramework;

@@ -6,7 +6,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
     using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
     using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-    using TorvaZa.ConnectedComponentsWorkbench.InfoReporterBase;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
     using System;
@@ -352,7 +351,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
             string upModuleName = UPConfigPresenter.Instance.GetCatalogName(upIOModule.VendorID, upIOModule.ModuleID, upIOModule.Revision);
             // The presenter decides whether the target can take the module in this slot; strReason
             // tells how the warning is worded when it cannot.
-            if (UPConfigPresenter.Instance.AllowAddPlugin(upIOModule.VendorID, upIOModule.ModuleID, upIOModule.Revision, slot, upModuleName, ref strReason))
+            if (UPConfigPresenter.Instance.AllowAddPlugin(upIOModule.VendorID, upIOModule.ModuleID, upIOModule.Revision, slot, upModuleName, out strReason))
             {
                 // The module is placed in the target slot only when allowed; a refused module is
                 // left out of the target.

@@ -56,7 +56,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
                         string oldCatalogID = srcConfig.TDBInfo.CustomFields.CatalogID;
                         // Settings are adjusted only when the target is a Micro820; any other
                         // target gets the source object unchanged.
-                        if (newCatalogID.IsMicro820Controller())
+                        if (SuperTDB.IsMicro820Controller(newCatalogID))
                         {
                             //Micro820 CCW version will introduce an MICRO SERIAL PORT (IN POTR). Modbus format
                             if (isMLX)
@@ -77,7 +77,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
                                         // The warning appears only when the change actually comes
                                         // from a different model; going from one Micro820 to
                                         // another adjusts silently.
-                                        if (!oldCatalogID.IsMicro820Controller())
+                                        if (!SuperTDB.IsMicro820Controller(oldCatalogID))
                                         {
                                             outputMsgs.Add(new OutputMessage(PresentationAndUIRes.ControllerChangeMicro820SerialPortModbusWarningMessage, MessageType.Warning));
                                         }
@@ -96,7 +96,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
                                             sSerialObj.ControlLine = SerialPortObject.eControlLine.no_handshake;
                                         }
 
-                                        if (!oldCatalogID.IsMicro820Controller())
+                                        if (!SuperTDB.IsMicro820Controller(oldCatalogID))
                                         {
                                             outputMsgs.Add(new OutputMessage(PresentationAndUIRes.ControllerChangeMicro820SerialPortASCIIWarningMessage, MessageType.Warning));
                                         }

@@ -5,14 +5,11 @@ using SELDALOR.Micro800.Motion;
 using SELDALOR.Micro800.Globalization;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
-using TorvaZa.ConnectedComponentsWorkbench.CCWShellUtilities;
+using SELDALOR.CCWShellUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
-using TorvaZa.ConnectedComponentsWorkbench.CIPObjects;
-using TorvaZa.ConnectedComponentsWorkbench.ConfigPresenter;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800Ctrl;
 namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
 {
 	/// <summary>

@@ -43,6 +43,16 @@ namespace SELDALOR.IOFramework
         UP             = UPM,
         UmpType        = UPM,
         Proprietary    = UPM,
+        Plugin         = UPM,
         Generic        = 0x0100,
+        // Added for 136 (names its callers read; no value given): the next free bits, or the bits the name combines.
+        IOBlad = 0x0200,
+        IfmExpansionIOBlade = 0x0400,
+        IOBladOptional = 0x0800,
+        Communication = communication,
+        UPAnalog = UPM | analog,
+        UPDigital = UPM | digital,
+        UPComms = UPM | communication,
+        UPSpecialty = UPM | specialty,
     }
 }

@@ -18,6 +18,8 @@ using BRIROTO.StdDrive.DSI.Router;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.GUI.Utilities;
 using BRIROTO.GUI.Properties.DsiProperties.CommEditControls;
+using EthernetIPEditControl = BRIROTO.GUI.Properties.DsiProperties.CommEditControls.EthernetIPEditControl;
+using SingleByteAddressEditControl = BRIROTO.GUI.Properties.DsiProperties.CommEditControls.SingleByteAddressEditControl;
 using BRIROTO.GUI.Properties.DsiProperties.Properties;
 using SelectDevice = BRIROTO.GUI.Correlation.SelectDevice;
 
@@ -275,7 +277,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                     StdDrvLanguage currentDisplayLang = default(StdDrvLanguage);
                     // If the UI culture maps to no language, LAST_EL is used as a value that
                     // matches no entry, so every entry gets its local name appended.
-                    if (!StdDrvHelper.TryGetLanguageForLcid(System.Globalization.CultureInfo.CurrentUICulture.LCID, ref currentDisplayLang))
+                    if (!StdDrvHelper.TryGetLanguageForLcid(System.Globalization.CultureInfo.CurrentUICulture.LCID, out currentDisplayLang))
                     {
                         currentDisplayLang = StdDrvLanguage.LAST_EL;
                     }
@@ -1290,6 +1292,23 @@ namespace BRIROTO.GUI.Properties.DsiProperties
             m_selfChange &= ~EditingInfo.DeviceLanguage;
             m_userEditing &= ~EditingInfo.DeviceLanguage;
             EnableApplyButton();
+        }
+
+        /// <summary>
+        /// Writes the chosen language synchronously on the apply worker thread, as ApplyUserText does.
+        /// </summary>
+        private ResultInfo ApplyDeviceLanguage()
+        {
+            if ((m_userEditing & EditingInfo.DeviceLanguage) == EditingInfo.None || m_currentLanguage == null)
+            {
+                return ResultInfo.GetSuccessResult();
+            }
+
+            m_userEditing &= ~EditingInfo.DeviceLanguage;
+
+            ResultInfo synchronousWriteResult = m_devLang.Language.SynchronousWrite(m_currentLanguage.Language, MessagePriority.Normal).ResultInfo;
+            m_updates.ReadUpdates.Add(m_devLang.Language);
+            return synchronousWriteResult;
         }
         
         private void GUI_DeviceLanguageComboBox_Enter(object sender, EventArgs e)

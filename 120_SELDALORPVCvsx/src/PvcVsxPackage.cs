@@ -318,7 +318,7 @@ namespace SELDALOR.PVC.vsx
             // selected".
             try
             {
-                selectedResource = CCWShellUtilities.Instance.GetResource();
+                selectedResource = SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.GetResource();
             }
             catch { }
 
@@ -730,7 +730,7 @@ namespace SELDALOR.PVC.vsx
                     int startupScreenNum = 0;
                     // The startup number is copied only when the organizer reports success.
                     // Otherwise the application node keeps its old value.
-                    bool bRet = pvcPrjOrgService.GetStartupScreenNumber(ref startupScreenNum);
+                    bool bRet = pvcPrjOrgService.GetStartupScreenNumber(out startupScreenNum);
                     if (bRet)
                     {
                         IAcfTreeNode pvcAppTreeNode = GetPvcAppTreeNode();
@@ -962,7 +962,7 @@ namespace SELDALOR.PVC.vsx
                     return;
                 }
             }
-            OpenFileDialog pvcAppFileDialog = new OpenFileDialog();
+            System.Windows.Forms.OpenFileDialog pvcAppFileDialog = new System.Windows.Forms.OpenFileDialog();
             pvcAppFileDialog.Filter = ShellAndIFRes.PvcAppFilesDialog;
 
             DialogResult result = pvcAppFileDialog.ShowDialog();

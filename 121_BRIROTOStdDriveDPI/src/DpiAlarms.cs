@@ -20,7 +20,7 @@ namespace BRIROTO.StdDrive.DPI
     /// Alarm queue module: the number of alarm slots, which parameters come with alarms, and the
     /// clear-alarm command.
     /// </summary>
-    internal class DpiAlarms : DpiModuleData, IDpiAlarms
+    internal class DpiAlarms : DpiModuleData, IDpiAlarms, IDefinitionModuleData
     {
         #region CONSTANTS
         internal const String IDpiAlarmsGuid = "F613A62F-FFB9-4c45-9539-399A23B1224C";

@@ -15,7 +15,7 @@ namespace BRIROTO.StdDrive.DPI
     /// <summary>
     /// The Faults Basic Module.
     /// </summary>
-    internal class DpiFaults : DpiModuleData, IDpiFaults
+    internal class DpiFaults : DpiModuleData, IDpiFaults, IDefinitionModuleData
     {
         #region Class Members
         internal static ILog logger = LogManager.GetLogger(typeof(DpiFaults));

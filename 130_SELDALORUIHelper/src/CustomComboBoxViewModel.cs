@@ -13,6 +13,9 @@ namespace SELDALOR.UIHelper
 
         public string Name { get; private set; }
 
+        /// <summary>The text shown for the entry (its Name).</summary>
+        public string DisplayName { get { return Name; } }
+
         public object Value { get; private set; }
 
         public override string ToString()

@@ -16,6 +16,9 @@ namespace BRIROTO.BasicObjects
             ReceiveTimeStamp = receiveTimeStamp;
         }
 
+        // The form 118 calls: a result with no user token.
+        public ResponseMessage(ResultInfo resultInfo, DateTime responseTime = default(DateTime)) : this(null, resultInfo, responseTime) { }
+
         public ResultInfo ResultInfo { get; set; }
         public object UserToken { get; set; }
 

@@ -22,7 +22,8 @@ namespace BRIROTO.DataModel.UseFile
         Export = 0x400,
         // Another name 099 reads.
         IncompatibleNode = Incompatible,
-        NotCompatible = Incompatible // the name 024 reads
+        NotCompatible = Incompatible, // the name 024 reads
+        FullySupported = SameType // the name 118 reads: the file holds the same type
     }
     #endregion
 

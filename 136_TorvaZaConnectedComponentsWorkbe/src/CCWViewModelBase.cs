@@ -1,3 +1,4 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -116,6 +116,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 switch (opState)
                 {
                     case OperatingState.Idle:
+                    default:
                         UserAction = userAction;
                         SwitchPos = switchPos;
                         ControllerMode = mode;

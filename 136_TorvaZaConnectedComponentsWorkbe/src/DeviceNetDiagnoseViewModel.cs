@@ -10,6 +10,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
     using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
     using System;
+    using SELDALOR.Micro800DeviceBrowserDependency;
     using System.Collections.Generic;
 
     /// <summary>
@@ -309,7 +310,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         protected override bool CheckIsSameConfiguration()
         {
-            return SELDALOR.RunModeDownload.CommonDiagnoseFunction.IsSameConfiguration();
+            return CommonDiagnoseFunction.IsSameConfiguration();
         }
 
         protected virtual string GetControllerSelectedPath()
@@ -322,7 +323,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         protected virtual int GetScanNodesValidCount()
         {
-            var builder = SELDALOR.RunModeDownload.CommonDiagnoseFunction.GetDeviceNetObject();
+            var builder = CommonDiagnoseFunction.GetDeviceNetObject();
             if (builder != null)
             {
                 if (builder.VendorID.Equals(PPICDConstants.VendorID_RA))

@@ -54,7 +54,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // The selected module name is cleared before showing the window. Show throws if the
             // window is not registered, because GetToolWindow then returns null.
-            SELDALOR.RunModeDownload.CommonDiagnoseFunction.ControllerDiagnosticSelectedModuleName = string.Empty;
+            CommonDiagnoseFunction.ControllerDiagnosticSelectedModuleName = string.Empty;
             Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(this.GetToolWindow().Show());
         }
 

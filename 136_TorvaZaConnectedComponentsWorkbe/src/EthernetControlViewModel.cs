@@ -749,12 +749,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         private bool IsTCPIPObjectChanged()
         {
-            return DeviceInfo.GetEthernetSettingsChange(TcpIPOnlineObject, TcpIPObject, ref tcpIPSettingGoOffline, ref tcpIPSettingChangedStr);
+            return DeviceInfo.GetEthernetSettingsChange(TcpIPOnlineObject, TcpIPObject, out tcpIPSettingGoOffline, out tcpIPSettingChangedStr);
         }
 
         private bool IsEthernetConfigChanged()
         {
-            return DeviceInfo.GetEthernetSettingsChange(EthernetLinkOnlineObject, EthernetLinkOfflineObject, ref ethernetSettingGoOffline, ref ethernetSettingChangedStr);
+            return DeviceInfo.GetEthernetSettingsChange(EthernetLinkOnlineObject, EthernetLinkOfflineObject, out ethernetSettingGoOffline, out ethernetSettingChangedStr);
         }
 
         private bool IsTCPIPAutoUpdating

@@ -611,7 +611,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <summary>
         /// Determines wether it has already had power supply
         /// </summary>
-        public bool HasPowerSupply(List<IOObject> expansionIOConfigs)
+        public bool HasPowerSupply(IList<IOObject> expansionIOConfigs)
         {
             if (expansionIOConfigs == null)
             {
@@ -630,7 +630,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <summary>
         /// Get power supply count.
         /// </summary>
-        public int GetPowersupplyCount(List<IOObject> expansionIOConfigs)
+        public int GetPowersupplyCount(IList<IOObject> expansionIOConfigs)
         {
             int retValue=0;
             foreach (var obj in expansionIOConfigs)

@@ -1,6 +1,7 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {
     using System;
+    using SELDALOR.IOFramework.GenericProfileBasedModule;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
@@ -63,7 +64,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="menu">menu to be popuated</param>
         /// <param name="index">index of item to be add</param>
         /// <param name="rightClickOnOverlay">right click odn overlay mark, for the extra slot in the view</param>
-        public static void PopulateWithExpnCategories(this ContextMenuStrip menu, int index, bool rightClickOnOverlay)
+        public static void PopulateWithExpnCategories(this ContextMenuStrip menu, int index, bool rightClickOnOverlay = false)
         {
             Utility.VerifyParamNotNull(menu, "menu");
             menu.Items.Clear();

@@ -1,6 +1,7 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {
     using System;
+    using SELDALOR.IOFramework.GenericProfileBasedModule;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
@@ -148,7 +149,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // This lookup repeats the constructor's check on every read, so a generic module
                 // whose catalog is not known still counts as supporting the choice; majorRev stays
                 // zero for known catalogs.
-                var ioModule = UPModuleConfig.GetUPIOModule(this.catalogVendorID, this.catalogModuleID, this.majorRev, out resultVersion);
+                var ioModule = SELDALOR.IOFramework.IOModuleManager.Instance.GetIOModule(this.catalogVendorID, this.catalogModuleID, this.majorRev, out resultVersion);
                 if (SuperTDB.Instance.IsUPCatalogIDKnown(this.catalogVendorID, this.catalogModuleID) || ioModule is GenericIOModule)
                 {
                     // A null isOptional means an empty slot or no matching IO object was found,
@@ -269,7 +270,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         this.majorRev = (ushort)upConfig.Modules[zeroBasedIndex].UPModule.ModuleRev;
 
                         string resultVersion;
-                        IIOModule IOModule = UPModuleConfig.GetUPIOModule(this.catalogVendorID, this.catalogModuleID, this.majorRev, out resultVersion);
+                        IIOModule IOModule = SELDALOR.IOFramework.IOModuleManager.Instance.GetIOModule(this.catalogVendorID, this.catalogModuleID, this.majorRev, out resultVersion);
                         GenericIOModule genericIOModule = IOModule as GenericIOModule;
                         if (genericIOModule != null)
                         {

@@ -287,7 +287,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         systemStatusChangeEvent.GetCopyOfCurrStatus();
                         tmp = (SystemStatus)systemStatusChangeEvent.StatusObject;
                     }
-                } else if (!DeviceInfo.AdHocUploadSystemStatus(ref tmp)) {
+                } else if (!DeviceInfo.AdHocUploadSystemStatus(out tmp)) {
                     tmp = null;
                 }
             }

@@ -1,3 +1,4 @@
+using SELDALOR.IOFramework.GenericProfileBasedModule;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -526,7 +527,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="upModuleObj">The new universal port module object.</param>
         /// <param name="slot">The slot</param>
         /// <param name="getSuitableRevsion">Whether need to get suitable revsion.</param>
-        public void ChangeUPModule(IUPModule upModuleObj, int slot, bool getSuitableRevsion, bool controllerChange = false)
+        public void ChangeUPModule(IUPModule upModuleObj, int slot, bool getSuitableRevsion = true, bool controllerChange = false)
         {
             if (null == this.UniversalPortConfig)
             {
@@ -841,7 +842,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 var result = IsSupportByIOFramework(venderId, upModuleId, moduleRevision, out errMsg);
                 // The product type and code are passed as 0. errMsg from the framework lookup is
                 // passed by ref, so the slot check can replace it.
-                return result && IOModuleManager.IsSupportedSlot(upModuleId, venderId, 0, 0, moduleRevision, (ushort)index, ref errMsg);
+                return result && IOModuleManager.IsSupportedSlot(upModuleId, venderId, 0, 0, moduleRevision, (ushort)index, out errMsg);
             }
         }
 

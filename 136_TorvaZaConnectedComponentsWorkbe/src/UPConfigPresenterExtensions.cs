@@ -614,7 +614,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         public virtual IIOModule GetIOModule(ushort venderId, ushort upModuleId, ushort moduleRevision, out string errMsg)
         {
-            return UPModuleConfig.GetUPIOModule(venderId, upModuleId, moduleRevision, out errMsg);
+            return SELDALOR.IOFramework.IOModuleManager.Instance.GetIOModule(venderId, upModuleId, moduleRevision, out errMsg);
         }
         public virtual UPModule FormatUPModule(IIOModule module)
         {

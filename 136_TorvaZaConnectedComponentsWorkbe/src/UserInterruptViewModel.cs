@@ -34,7 +34,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // for one event even if this code runs again for the same instance.
             CCWSingleton.Instance.GetDeviceInfo().UnInitialized -= this.DeviceInfo_UnInitialized;
             CCWSingleton.Instance.GetDeviceInfo().UnInitialized += this.DeviceInfo_UnInitialized;
-            this._ioConfigObj = CCWSingleton.Instance.GetDeviceInfo().FindObject(SuperTDBConstants.GUID_IOConfig) as IOConfig;
+            this._ioConfigObj = CCWSingleton.Instance.GetDeviceInfo().FindObject<IOConfig>(SuperTDBConstants.GUID_IOConfig);
             // When no IO configuration object is found, both embedded IO fields stay null and each
             // Interrupt is built with a null config element.
             if (this._ioConfigObj != null)

@@ -24,7 +24,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             IGNORE = 0,
             CRT = 1,
-            PRINTER = 2
+            PRINTER = 2,
+            // Added for 136: its names for the modes above (its page shows them as CRT, Ignore and Printer).
+            Character = CRT,
+            Cancel = IGNORE,
+            Printer = PRINTER,
         };
         protected ushort numTermiChars;
         protected ushort numAppendChars;

@@ -39,7 +39,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             PointToPoint = 0x00,
             HD_Slave = 0x01,
             HD_Master = 0x02,
-            Shutdown = 0xff
+            Shutdown = 0xff,
+            // Added for 136: its names for the values above.
+            HalfDuplexSlave = HD_Slave,
+            HalfDuplexMaster = HD_Master,
+            ShutDown = Shutdown,
         }
 
 
@@ -52,7 +56,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public enum eEmbeddedResponse
         {
             AfterOneReceived = 0x00,
-            Unconditionally = 0x01
+            Unconditionally = 0x01,
+            // Added for 136: its names for the values above.
+            RespondAfterOneScan = AfterOneReceived,
+            RespondAfterUnConditionally = Unconditionally,
         }
         //17.0 Enhanced polling mode
         public enum ePollingMode
@@ -60,7 +67,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             MessageBased_DoNotAllowSlaveInitiate = 0x00,
             MessageBased_AllowSlaveInitiate = 0x01,
             SingleMessageXferPerScan = 0x02,
-            MultipleMessageXferPerScan = 0x03
+            MultipleMessageXferPerScan = 0x03,
+            // Added for 136: its names for the values above, by its captions (136 DF1DriverPresenter); the two
+            // "multiple per scan" captions keep distinct values there, so NormalOnly takes the one left, 0.
+            MultiplePerScanNormalOnly = MessageBased_DoNotAllowSlaveInitiate,
+            MultiplePerScanMsgPolling = MessageBased_AllowSlaveInitiate,
+            MultiplePerScanAlteratingMessages = MultipleMessageXferPerScan,
+            OneMsgPerScanAlteratingMessages = SingleMessageXferPerScan,
         }
 
         public enum eMasterMessageTransmit

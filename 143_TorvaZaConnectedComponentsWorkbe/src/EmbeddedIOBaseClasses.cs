@@ -46,7 +46,31 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             _DC32ms = 14,
             _AC8ms = 15,
             _AC16ms = 16,
-            _AC28ms = 17
+            _AC28ms = 17,
+            // The names 136 reads for the same filter times.
+            e8ms_AC = _AC8ms,
+            e16ms_AC = _AC16ms,
+            e28ms_AC = _AC28ms,
+            e5us_DC = _DC5,
+            e12p5us_DC = _DC12_5,
+            e25us_DC = _DC25,
+            e75us_DC = _DC75,
+            e100us_DC = _DC100,
+            e250us_DC = _DC250,
+            e500us_DC = _DC500,
+            e1ms_DC = _DC1ms,
+            e2ms_DC = _DC2ms,
+            e4ms_DC = _DC4ms,
+            e8ms_DC = _DC8ms,
+            e16ms_DC = _DC16ms,
+            e32ms_DC = _DC32ms,
+            // The names the controller change (106) reads; 5 ms and 10 ms have no value given: the next free ones.
+            _100uS = _DC100,
+            _500uS = _DC500,
+            _1mS = _DC1ms,
+            _2mS = _DC2ms,
+            _5mS = 18,
+            _10mS = 19,
         } // eInputFilter
 
         /// <summary>

@@ -27,7 +27,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             Speed_0 = 0,
             Speed_10 = 10,
-            Speed_100 = 100
+            Speed_100 = 100,
+            // Added for 136: its names for the values above.
+            Mbps10 = Speed_10,
+            Speed_None = Speed_0,
+            Speed_10M = Speed_10,
+            Speed_100M = Speed_100,
         }
         public enum eInterfaceType : byte
         {
@@ -46,14 +51,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public enum eAdminState : byte
         {
             Enable = 1,
-            Disable = 2
+            Disable = 2,
+            // Added for 136: its names for the values above.
+            Off = Disable,
+            Disabled = Disable,
+            Enabled = Enable,
         }
 
         public enum eDuplexMode : uint
         {
             half = 0,
-            full = 1
-
+            full = 1,
+            // Added for 136: its names for the values above.
+            Half = half,
+            Full = full,
         }
         public enum eNegotiationStatus : uint
         {

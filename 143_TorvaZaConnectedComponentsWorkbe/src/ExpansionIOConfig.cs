@@ -131,6 +131,31 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
         public ushort ExpansionIOBaudRate { get; set; }
 
+        /// <summary>The scan interval that the modules of a custom interval share (expansion I/O page).</summary>
+        public ScanPriority CustomScanPriority { get; set; } = ScanPriority.Priority1;
+
+        /// <summary>All modules start their scans on the same cycle (scan init 0) instead of staggered.</summary>
+        public bool IsSyncInitial { get; set; }
+
+        /// <summary>
+        /// Checks the optional setting of each module: only a module that can be missing without changing the
+        /// addresses of the others may be optional, so an optional module must not be followed by a required one.
+        /// </summary>
+        public void ValidateExpansionModulesOptionalStatus()
+        {
+            bool requiredAfter = false;
+            foreach (IOObject module in this.ExpansionIOConfigs.OrderByDescending(o => o.GetSlotID()))
+            {
+                ExpansionIOConfigElement element = module.GetConfigElement() as ExpansionIOConfigElement;
+                if (element == null)
+                {
+                    continue;
+                }
+                element.IsOptionalStatusValid = !element.IsOptionalModule || !requiredAfter;
+                requiredAfter |= !element.IsOptionalModule;
+            }
+        }
+
         public IList<IOObject> ExpansionIOConfigs
         {
             get
@@ -437,12 +462,27 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         }
 
         /// <summary>
+        /// The module of the configuration data: an expansion power supply for the generic product type (the one
+        /// module with no I/O of its own, see the expansion presenter's power supply rules), else an I/O module.
+        /// </summary>
+        private static IOObjectExpansion CreateExpansionModule(IDictionary<String, Object> configData)
+        {
+            object productType;
+            if (configData != null && configData.TryGetValue(IOObjectExpansion.ConfigKeyProductType, out productType) &&
+                productType != null && Convert.ToUInt16(productType) == (ushort)ProductType.Generic)
+            {
+                return new PowerSupplyObjectExpansion(configData);
+            }
+            return new IOObjectExpansion(configData);
+        }
+
+        /// <summary>
         /// Add a new expansion module
         /// </summary>
         /// <param name="configData">configuration data for IO module</param>
         public void AddExpansionModule(IDictionary<String, Object> configData)
         {
-            IOObjectExpansion expansionModule = new IOObjectExpansion(configData);
+            IOObjectExpansion expansionModule = CreateExpansionModule(configData);
 
             this.AddExpansionModule(expansionModule);
 
@@ -469,7 +509,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
         public void InsertExpansionIO(IDictionary<String, Object> configData)
         {
-            IOObjectExpansion expansionModule = new IOObjectExpansion(configData);
+            IOObjectExpansion expansionModule = CreateExpansionModule(configData);
 
             IList<NEOConfigChangedEventArgs.SlidingAction> slidingActions = new List<NEOConfigChangedEventArgs.SlidingAction>();
             this.InsertExpansionIO(expansionModule, ref slidingActions, null);

@@ -112,6 +112,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         [TypeConverter(typeof(HexTypeConverter))]
         public ushort ModuleID { get; set; }
 
+        /// <summary>The cycle, counted from 0, on which the module's first scan falls (see ScanPriorityParser).</summary>
+        public ushort ScanInit { get; set; }
+
+        /// <summary>Cycles skipped between two scans of the module (see ScanPriorityParser).</summary>
+        public ushort ScanInterval { get; set; }
+
+        /// <summary>The controller does not fault when this module is missing.</summary>
+        public bool IsOptionalModule { get; set; }
+
+        /// <summary>The module's optional setting is valid (see ExpansionIOConfig.ValidateExpansionModulesOptionalStatus).</summary>
+        public bool IsOptionalStatusValid { get; set; } = true;
+
         /// <summary>
         /// The address offset of the expansion IO module.
         /// </summary>

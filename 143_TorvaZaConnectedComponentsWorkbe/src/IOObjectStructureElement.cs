@@ -12,7 +12,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             Embedded           = 0,
             Expansion          = 1,
             UP                 = 2,
-            ExpansionTerminator = 5
+            uP                 = UP,
+            ExpansionTerminator = 5,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            Channel = 6,
+            IOType_UP = 7,
+            UPModule = 8,
+            UniversalPort = 9,
+            eUniversalIOPort = 10,
+            // Named by the controller change (106); no value given: the next free one.
+            IO_Custom = 11,
         }
 
         public IOObjectStructureElement(FixupTable fixup)

@@ -312,6 +312,39 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             }
         }
 
+        /// <summary>Adds a mapping of the variable at the default address of its type; null, with the reason, when the type cannot be mapped.</summary>
+        public ModbusServerMapping AddNewMapping(IAcfVariable var, out string errorMessage)
+        {
+            errorMessage = null;
+            ModbusServerMapping mapping = new ModbusServerMapping(null, "0", var);
+            string address = MappingUtility.GetDefaultAddressBasedOnDataType(mapping.MBVarInfo);
+            if (!MappingUtility.IsValidDataType(var, MappingUtility.GetRegisterTypeFromMBAddr(address)))
+            {
+                errorMessage = var == null ? string.Empty : var.Name;
+                return null;
+            }
+            mapping.UpdateMapping(var, null, address, 0);
+            this.MappingTable.Add(mapping);
+            return mapping;
+        }
+
+        /// <summary>Adds the imported mappings whose address is not mapped yet; true when the table was read.</summary>
+        public bool MergeImportMappingTable(SortableBindingList<ModbusServerMapping> importedTable)
+        {
+            if (importedTable == null)
+            {
+                return false;
+            }
+            foreach (ModbusServerMapping mapping in importedTable)
+            {
+                if (!this.MappingTable.Any(m => m.ModbusAddress == mapping.ModbusAddress))
+                {
+                    this.MappingTable.Add(mapping);
+                }
+            }
+            return true;
+        }
+
         public bool ModifyMapping(int index, IAcfVariable var, string defDataType, string modbusAddress, uint vaAddress, bool bShowMessage)
         {
             // The row index is tried first. The Modbus address is used only when the index is out

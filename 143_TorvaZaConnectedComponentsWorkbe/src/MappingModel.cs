@@ -43,7 +43,31 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
     /// </summary>
     [Serializable]
     public class ModbusServerMapping : IModbusAddrMapItem
-    {        
+    {
+        /// <summary>Raised when the mapping's variable, type or address is updated.</summary>
+        [field: NonSerialized]
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The last Modbus address the mapping covers (its address plus its span less one).</summary>
+        public uint EndAddress
+        {
+            get
+            {
+                uint start;
+                if (!uint.TryParse(ModbusAddress, out start))
+                {
+                    return 0;
+                }
+                return start + (uint)Math.Max(1, MappingUtility.GetMBAddrSpan(RegisterType, this)) - 1;
+            }
+        }
+
+        /// <summary>The addresses the mapping covers, as "400001 - 400002".</summary>
+        public string AddressRange
+        {
+            get { return string.Format("{0} - {1:d6}", ModbusAddress, EndAddress); }
+        }
+        
         [NonSerialized]
         private static CCWLogger logger;
         [NonSerialized]
@@ -512,6 +536,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             ModbusAddress = mbAddr;
             VA = va;
+            OnMappingChanged();
             if (null != acfVar && acfVar.Status != AcfElementStatus.Deleted)
             {
                 // Type info is built only from a live variable. Deleted or null variables get
@@ -570,6 +595,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             IMBVarTypeInfo acfVarInfo, string mbAddr, uint va)
         {
             UpdateMapping(varName, parentName, defDataType, acfVarInfo, mbAddr, va, true);
+        }
+
+        private void OnMappingChanged()
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(null));
         }
 
         public void UpdateVA(uint va)

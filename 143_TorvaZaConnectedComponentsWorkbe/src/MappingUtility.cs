@@ -2015,6 +2015,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// </summary>
         /// <param name="mbAddr">The input address</param>
         /// <param name="autoCompletionAddr">Address can be given from external auto completion method</param>
+        /// <summary>The completion of a short address to six digits; the page's six-digit flag asks for the same.</summary>
+        public static bool GetAutoCompletionMBAddr(string mbAddr, ref string autoCompletionAddr, bool sixDigitAddress)
+        {
+            return GetAutoCompletionMBAddr(mbAddr, ref autoCompletionAddr);
+        }
+
+        /// <summary>The first address of the register type a variable of the type maps to: coils for BOOL, holding registers else.</summary>
+        public static string GetDefaultAddressBasedOnDataType(IMBVarTypeInfo mbVarInfo)
+        {
+            return mbVarInfo != null && (mbVarInfo.IsBoolType || mbVarInfo.IsBoolArray) ? "000001" : "400001";
+        }
+
+        /// <summary>A single value of a basic type (not an array).</summary>
+        public static bool IsOfBasicDataType(IMBVarTypeInfo mbVarInfo)
+        {
+            return mbVarInfo != null && !mbVarInfo.IsArrayType;
+        }
+
         public static bool GetAutoCompletionMBAddr(string mbAddr, ref string autoCompletionAddr)
         {
             if (string.IsNullOrEmpty(mbAddr))

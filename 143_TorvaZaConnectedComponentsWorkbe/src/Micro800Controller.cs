@@ -376,6 +376,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             return SuperTDB.Instance.IsMicro850;
         }
 
+        public bool IsMicro870()
+        {
+            return SuperTDB.Instance.IsMicro870;
+        }
+
+        public bool IsSimulator()
+        {
+            return SuperTDB.Instance.IsSimulator;
+        }
+
         /// <summary>
         /// NumberOfUPMs is -1 before Initialize, so this is false until capabilities are loaded.
         /// </summary>
@@ -539,6 +549,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
             if (guid == SuperTDBConstants.GUID_MotionHSCApplicationCIP)
                 return new MotionHSCApplicationCIP();
+
+            if (guid == SuperTDBConstants.GUID_HSCInstructionCIP)
+                return new HSCInstructionsCIP();
 
             if (guid == SuperTDBConstants.GUID_RemoteLCDConfig)
                 return new RemoteLCDConfig();

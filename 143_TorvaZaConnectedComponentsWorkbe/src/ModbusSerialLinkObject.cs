@@ -577,7 +577,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             Modbus_Master = 0x00,
             Modbus_Slave = 0x01,
-            Hybrid_Mode = 0x02
+            Hybrid_Mode = 0x02,
+            // Added for 136: its names for the values above.
+            ModbusMaster = Modbus_Master,
+            ModbusSlave = Modbus_Slave,
+            Hybrid = Hybrid_Mode,
+            Client = Modbus_Master,
+            Slave = Modbus_Slave,
         }
 
         /// <summary>
@@ -710,7 +716,23 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             RS232_RTS_CTS = 2,
             RS422_4_Wire = 3,
             RS485_4_Wire = 4,
-            RS485_3_Wire = 5
+            RS485_3_Wire = 5,
+            // Added for 136 and 106: their names for the values above, by 136's captions (RS232 and RS485 3-wire;
+            // RS485_NoFC and RS485_Half_Duplex are 3-wire RS485); RS485_FC, InternalRJ45 and MMI match none and
+            // have no value given: the next free values.
+            RS485_3Wire = RS485_3_Wire,
+            RS232_3Wire = RS232_3_Wire,
+            RS232 = RS232_3_Wire,
+            RS232_CTS = RS232_RTS_CTS,
+            RS422 = RS422_4_Wire,
+            RS485_FC = 6,
+            RS485_NoFC = RS485_3_Wire,
+            RS232_With_RTSCTS = RS232_RTS_CTS,
+            RS485_4Wire = RS485_4_Wire,
+            RS232_No_RTSCTS = RS232_3_Wire,
+            RS485_Half_Duplex = RS485_3_Wire,
+            InternalRJ45 = 7,
+            MMI = 8,
         }
 
         public enum eProtocol : byte

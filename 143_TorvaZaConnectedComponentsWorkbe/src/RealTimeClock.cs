@@ -83,6 +83,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		[Description( "RTC Battery Low" )]
 		public bool BatteryLow { get; set; }
 
+		/// <summary>The battery no longer holds the clock (the page's warning; no status bit gives it).</summary>
+		public bool BatteryDead { get; set; }
+
+		/// <summary>The clock may be changed while the controller runs, and whether it is.</summary>
+		public bool IsRunModeClockChangeConfigurable { get; set; }
+
+		public bool IsRunModeClockChangeEnabled { get; set; }
+
+		/// <summary>The clock runs freely when not set by the program.</summary>
+		public bool IsFreeRunningRtcOptionEnabled { get; set; }
+
 		[Category( "Real Time Clock Settings" )]
 		[Description( "RTC Enable" )]
 		public bool RTCEnable { get; set; }

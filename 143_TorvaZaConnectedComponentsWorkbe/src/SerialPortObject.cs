@@ -50,7 +50,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             _8Bit = 8,
             // The presenters' names for the same values.
             eDataBits7 = ASCII,
-            eDataBits8 = _8Bit
+            eDataBits8 = _8Bit,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            EightBits = _8Bit,
         }
 
         /// <summary>
@@ -78,6 +80,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// <summary>
         /// Com deivers
         /// </summary>
+        /// <summary>The controller presenter's names of drivers (SerialPortObject.id.BHC).</summary>
+        public static class id
+        {
+            public const eComDriver BHC = eComDriver.BHC;
+        }
+
         public enum eComDriver
         {
             DF1 = 162,
@@ -89,7 +97,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // The presenters' names: CIP serial runs over the DF1 driver object.
             CipSerial = DF1,
             Modbus = MODBUS_RTU,
-            Shutdown = SHUTDOWN
+            Shutdown = SHUTDOWN,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            CIP = DF1,
+            ModbusRTU = MODBUS_RTU,
+            ModbusSlave = MODBUS_RTU,
+            None = SHUTDOWN,
+            // Named by the build check of enabled ports (009); no value given: the next free one.
+            PPIDriver = 164,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            BHC = 165,
+            // The controller change's (106) name.
+            Modbus_RTU = MODBUS_RTU,
         }
 
         /// <summary>
@@ -104,7 +123,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // The presenters' names for the same values.
             NoHandshake = No_Handshake,
             FullDuplex = Full_Duplex,
-            HalfDuplex = Half_Duplex
+            HalfDuplex = Half_Duplex,
+            // Added for 136 (names its callers read; no value given): the next free values.
+            NO_Handshake = No_Handshake,
+            // The build check's (009) name for full duplex.
+            Full = Full_Duplex,
+            // The controller change's (106) name.
+            no_handshake = No_Handshake,
         }
 
         /// <summary>

@@ -146,6 +146,31 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         [Category("TCP/IP Object Settings")]
         public bool SelectACD { get; set; }
 
+        /// <summary>Seconds without traffic after which the controller closes an encapsulation connection.</summary>
+        [Category("TCP/IP Object Settings")]
+        public ushort InactivityTimeout { get; set; } = DefaultInactivityTimeout;
+
+        [Category("TCP/IP Object Settings")]
+        public bool InactivityTimeoutEnabled { get; set; }
+
+        public const ushort DefaultInactivityTimeout = 120;
+
+        public ushort MinInactivityTimeout
+        {
+            get { return 1; }
+        }
+
+        public ushort MaxInactivityTimeout
+        {
+            get { return 3600; }
+        }
+
+        /// <summary>The timeout lies within its limits.</summary>
+        public bool VerifyInactivityTimeout()
+        {
+            return InactivityTimeout >= MinInactivityTimeout && InactivityTimeout <= MaxInactivityTimeout;
+        }
+
         [Category("TCP/IP Object Settings")]
         [Description("Structure containing information related to the last conflict detected")]
         public CLastConflictDetected ConflictDetected { get; set; }
@@ -201,6 +226,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             /// DHCP startup configuration
             /// </summary>
             DHCPStartup = 2,
+            // Added for 136: its names for the values above.
+            BOOTP = BootpStartup,
+            Stored = StoreStartup,
         }
         /// <summary>
         /// Enumeration for Interface configuration statuses
@@ -349,6 +377,19 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 set
                 {
                     statusData = value ? statusData | 64 : statusData & 0xFFFFFFBF;
+                }
+            }
+
+            /// <summary>The address conflict detection found a fault (bit 7, after AcdStatus).</summary>
+            public bool AcdFault
+            {
+                get
+                {
+                    return ((statusData & 128) != 0);
+                }
+                set
+                {
+                    statusData = value ? statusData | 128 : statusData & 0xFFFFFF7F;
                 }
             }
 

@@ -185,6 +185,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         [Editor(typeof(UPModuleNameTypeEdit), typeof(UITypeEditor))]
         public String UPModuleName { get; set; }
 
+        /// <summary>The controller does not fault when this plug-in module is missing.</summary>
+        public bool IsOptionalModule { get; set; }
+
         [ReadOnly(true)]
         [TypeConverter(typeof(HexTypeConverter))]
         public UInt16 ModuleID { get; set; }

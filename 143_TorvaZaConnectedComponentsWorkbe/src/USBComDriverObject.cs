@@ -73,12 +73,21 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			Fault,
 			Initialized,
 			Configured,
-			Ready
+			Ready,
+			// Added for 136: the names its callers read for the states above.
+			configured = Configured,
+			initialized = Initialized,
+			initializing = Iinitializing,
+			ready = Ready,
 		}
 		public enum eStatus : byte
 		{
 			Enabled = 0,
-			Disabled = 1
+			Disabled = 1,
+			// Added for 136 (names its callers read; no value given): the next free values.
+			UserDisabled = 2,
+			enabled = Enabled,
+			disabled = Disabled,
 		}
 		public enum eBus_Speed : byte
 		{
@@ -89,7 +98,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		public enum eMode : byte
 		{
 			Slave_Mode = 0,
-			Host_Mode = 1
+			Host_Mode = 1,
+			// Added for 136: the names its callers read for the modes above.
+			Slave = Slave_Mode,
+			Host = Host_Mode,
 		}
 		[Serializable]
 		[ReadOnly(true)]

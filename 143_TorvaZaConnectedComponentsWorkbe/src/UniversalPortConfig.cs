@@ -561,6 +561,22 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             return SuperTDBConstants.GUID_UPConfig;
         }
 
+        /// <summary>
+        /// Sets the working mode of the slot's (0-based) motion HSC record, then formats the module
+        /// for it.
+        /// </summary>
+        public void ChangeHSCModuleMode(int slot, eMotionHscMode mode)
+        {
+            var motionHSCCip = DeviceInfo.Instance.FindObject<MotionHSCApplicationCIP>(SuperTDBConstants.GUID_MotionHSCApplicationCIP);
+            var motionHSC = motionHSCCip == null ? null : motionHSCCip.ConfiguredMotionHSC.FirstOrDefault(c => c.SlotID == slot + 1);
+            if (motionHSC != null)
+            {
+                motionHSC.MotionHSCApplicationMode = mode;
+            }
+
+            ChangeHSCModuleMode(slot);
+        }
+
         public void ChangeHSCModuleMode(int slot)
         {
             // Re-applies the motion mode to the slot's module and syncs I/O configuration without

@@ -282,6 +282,35 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             this.VerifyUserInterrupt();
             CCWSingleton.Instance.GetCCWBridgeManager().Commit(CCWBridgeManagerConstants.UserInterrupts, this);
         }
+
+        // The page's calls with the project's resource: the program list comes through the bridge, so the resource
+        // only names whose programs they are.
+        public UserInterruptObjects(ZalveLia.Acf.Control.IAcfResource resource)
+            : this()
+        {
+        }
+
+        public void UpdatePrograms(ZalveLia.Acf.Control.IAcfResource resource)
+        {
+            this.UpdatePrograms();
+        }
+
+        /// <summary>Re-links the entries to their programs by name after programs were renamed or renumbered.</summary>
+        public void UpdateProgramsWhenNameChanges(ZalveLia.Acf.Control.IAcfResource resource)
+        {
+            this.UpdatePrograms();
+        }
+
+        public void Commit(ZalveLia.Acf.Control.IAcfResource resource)
+        {
+            this.Commit();
+        }
+
+        /// <summary>The type of the entry, or null when the entry has no known type.</summary>
+        public InterruptType GetInterruptType(InterruptEntry entry)
+        {
+            return this.InterruptTypeOf(entry);
+        }
     }
     
     /// <summary>

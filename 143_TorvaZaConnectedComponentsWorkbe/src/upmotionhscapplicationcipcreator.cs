@@ -47,6 +47,19 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // The axis is added with a mode chosen from what the controller supports and whether
             // another FB axis fits.
             motionHSCApplicationCIPObject.AddHscAxis(slot, workMode);
+
+            // The HSC instruction counters of the slot are kept beside its axis.
+            if (SuperTDB.Instance.IsHscInstructionModeSupported)
+            {
+                HSCInstructionsCIP hscInstructions = GetDeviceInfo().FindObject<HSCInstructionsCIP>(SuperTDBConstants.GUID_HSCInstructionCIP);
+                if (hscInstructions == null)
+                {
+                    hscInstructions = new HSCInstructionsCIP();
+                    GetDeviceInfo().SetObject(hscInstructions);
+                }
+
+                hscInstructions.AddHscInstruction(slot, workMode);
+            }
         }
 
         /// <summary>
@@ -86,6 +99,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             if (motionHSCApplicationCIP != null)
             {
                 motionHSCApplicationCIP.RemoveHscAxis(slot);
+            }
+
+            HSCInstructionsCIP hscInstructions = GetDeviceInfo().FindObject<HSCInstructionsCIP>(SuperTDBConstants.GUID_HSCInstructionCIP);
+            if (hscInstructions != null)
+            {
+                hscInstructions.RemoveHscInstruction(slot);
             }
         }
 

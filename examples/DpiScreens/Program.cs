@@ -45,7 +45,7 @@ static class Program
         device.DpiDrive.Faults.Add(new FenleRo.Driver.SimulatedDpiFault { Code = 12, Text = "HW OverCurrent", Time = DateTime.Now });
 
         var window = new Form { Text = "DPI drive", StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(420, 560) };
-        var host = new Host(window);
+        var host = new DeviceWindowHost(window);
         var port = new ModulePort(0, true, node.Ports[0], node, host);
         var page = new DpiDevicePage { Dock = DockStyle.Fill };
         window.Controls.Add(page);
@@ -92,39 +92,5 @@ static class Program
         form.Location = location;
         if (!size.IsEmpty) form.Size = size;
         for (int i = 0; i < 20; i++) Application.DoEvents();
-    }
-
-    // The device window's host part: action views are the FormActionManager's forms, owned by the window.
-    class Host : FormActionManager, IUDCHost2
-    {
-        public Host(Form window) : base(window, null) { }
-        public UDCHostSupportBits SupportBits { get { return UDCHostSupportBits.HostManagesActionView; } }
-        public bool HostManagesMainView { get { return false; } }
-        public bool HostManagesActionView { get { return true; } }
-        public bool HostManagesHelp { get { return false; } }
-        public IHostNodeInfo NodeInfo { get { return null; } }
-        public int CreateActionView(int nViewID, int nViewGroupID, Type typeOfUserControl, ModulePort currentModulePort, string strDeviceName)
-        {
-            return CreateActionView(nViewID, nViewGroupID, typeOfUserControl, currentModulePort, strDeviceName, false);
-        }
-        public bool CanDelete() { return false; }
-        public void DeleteItem() { }
-        public void SetHelpContext(string helpContext) { }
-        public void DisplayHelpTopic(string helpContext) { }
-        public bool GetAllowDeleteConnectedCommModule() { return false; }
-        public bool GetAllowShowConnectButton() { return false; }
-        public System.Collections.Generic.SortedList<int, string> GetKeyingIDs(int portNumber) { return new System.Collections.Generic.SortedList<int, string>(); }
-        public int GetCurrentKeyingID(int portNumber) { return 0; }
-        public bool SetCurrentKeyingID(int portNumber, int value) { return false; }
-        public string DatalinkConfigLocation { get { return string.Empty; } }
-        public bool GetPortADCSupported(int portNumber) { return false; }
-        public bool GetPortADCEnabled(int portNumber) { return false; }
-        public bool GetPortADCShutdownParentOnFault(int portNumber) { return false; }
-        public void SetPortADC(int portNumber, bool bDrivesADCEnabled, bool bShutdownParentOnFault) { }
-        public void CommitADC() { }
-        public event UDCHostHandler OnDeviceDeleting { add { } remove { } }
-        public event UDCHostHandler OnMainWindowClosing { add { } remove { } }
-        public event EventHandler OnHostReadOnlyStatusChanged { add { } remove { } }
-        public event EventHandler OnADCEnabledChanged { add { } remove { } }
     }
 }

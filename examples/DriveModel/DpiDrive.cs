@@ -14,7 +14,8 @@ static class DpiDrive
     static string Identity(INode node)
     {
         var info = node.PrimaryModule.Data_GetValue<IDpiDeviceInfoClass>();
-        return node.GetType().Name + " " + node.PrimaryModule.ModuleID + ", " + info.FamilyText.Trim() + ", " + info.ConfigText.Trim();
+        return node.GetType().Name + " " + string.Join("-", node.PrimaryModule.ModuleID.AllIdParts) + ", " + info.FamilyText.Trim() + ", " + info.ConfigText.Trim()
+            + ", parameters " + string.Join(" ", node.PrimaryModule.Data_GetValue<IDpiParameterClass>().Parameters.Keys);
     }
 
     public static int Node(string path)
@@ -31,7 +32,7 @@ static class DpiDrive
                 var read = item.InternalValue.SynchronousRead(MessagePriority.Normal);
                 Console.WriteLine("  {0} {1} = {2} {3}", item.Number, item.Name.OfflineValue.Value_Data.Trim(), read.ResultInfo.IsSuccess ? read.ResponseData.Value_Data.GetValueAsDouble().ToString() : "?", item.Units.OfflineValue.Value_Data.Trim());
             }
-            return DsiDrive.StoreAndFile(node, Identity);
+            return DsiDrive.StoreAndFile(node, Identity, new BRIROTO.DataModel.UseFile.NativeFileSaveV2());
         }
     }
 }

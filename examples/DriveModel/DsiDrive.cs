@@ -56,12 +56,13 @@ static class DsiDrive
                 var read = item.InternalValue.SynchronousRead(MessagePriority.Normal);
                 Console.WriteLine("  {0} {1} = {2} {3}", item.Number, item.Name.Trim(), read.ResultInfo.IsSuccess ? read.ResponseData.Value_Data.Value.ToString() : "?", item.Units.Trim());
             }
-            return StoreAndFile(node, Identity);
+            return StoreAndFile(node, Identity, new NativeFileSave());
         }
     }
 
-    // The node saved to a project stream and loaded back, then saved as a native file and opened.
-    internal static int StoreAndFile(Node node, Func<INode, string> identity)
+    // The node saved to a project stream and loaded back, then saved as a native file and opened
+    // (the V1 file for a node whose store has a V1 form, as the DSI drive's; else the V2 file).
+    internal static int StoreAndFile(Node node, Func<INode, string> identity, INativeSaveLoad nativeFile)
     {
         var stream = new MemoryStream();
         node.Save(stream);
@@ -71,8 +72,8 @@ static class DsiDrive
         BRIROTO.DataModel.Node.Load(stream, null, r => { loaded = r; done.Set(); });
         done.WaitOne();
         Console.WriteLine("store: " + (loaded.ResultInfo.IsSuccess ? identity(loaded.ResponseData) : "error: " + loaded.ResultInfo.ErrorMessage.WholeMessage));
-        string file = Path.Combine(Path.GetTempPath(), node.GetType().Name + NativeFileSave.NativeFileExtension);
-        new NativeFileSave().Save(node, file, true);
+        string file = Path.Combine(Path.GetTempPath(), node.GetType().Name + nativeFile.FileExtension);
+        nativeFile.Save(node, file);
         var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);
         Console.WriteLine("native file " + file + ": " + (opened.ResultInfo.IsSuccess ? identity(opened.ResponseData) : "error: " + opened.ResultInfo.ErrorMessage.WholeMessage));
         return loaded.ResultInfo.IsSuccess && opened.ResultInfo.IsSuccess ? 0 : 2;

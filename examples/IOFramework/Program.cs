@@ -1,6 +1,7 @@
 // Plays the I/O framework's part for a XAML module package (as its XAML page manager does): loads
 // the module profile, then the feature page's texts and data sources over the module's
-// configuration data, writes a value and validates it.
+// configuration data, writes a value and validates it. With "modules" (and a picture file) it runs
+// the module manager over the module package folder instead (Modules.cs).
 using System;
 using System.Globalization;
 using System.IO;
@@ -16,8 +17,14 @@ namespace IOFramework
 {
     internal static class Program
     {
+        [STAThread]
         private static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "modules")
+            {
+                return Modules.Run(args.Length > 1 ? args[1] : null);
+            }
+
             string dir = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ModuleProfile");
             XElement root = XElement.Load(Path.Combine(dir, "ModuleProfile.xml"));
             var modules = ModuleProfileUtilities.LoadModuleProfile(root, ModuleProfileUtilities.GetProfileFileVersion(null, root));

@@ -15,13 +15,20 @@ class Program
 {
     static void Main(string[] args)
     {
-        string folder = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "Micro850Config");
+        if (args.Length > 0 && args[0] == "change") { ChangeControllerMode.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "Micro850Config")); return; }
+        bool serialMode = args.Length > 1 && args[0] == "serial";
+        string folder = serialMode ? (args.Length > 2 ? args[2] : Path.Combine(Path.GetTempPath(), "Micro850Config")) : args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "Micro850Config");
         Directory.CreateDirectory(folder);
         CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
         CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
 
         var info = (DeviceInfo)DeviceInfo.Instance;
         info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+        if (serialMode)
+        {
+            SerialPortMode.Run(info, folder, uint.Parse(args[1]));
+            return;
+        }
         var identity = info.FindObject<IdentityObject>(SuperTDBConstants.GUID_Identify);
         var serial = info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort);
         var tcpip = info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP);

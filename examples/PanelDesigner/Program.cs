@@ -4,7 +4,13 @@
 // "editor" opens a device's colour property editor from a property grid in a form, "settings"
 // changes a terminal setting through the settings package's view model (068) and reads it back,
 // "recipes" creates a recipe with two ingredients through the recipe editor's view models (132),
-// "transfer" downloads an application file to the terminal stand-in on 127.0.0.1 (090).
+// "transfer" downloads an application file to the terminal stand-in on 127.0.0.1 (090), "tags"
+// adds, renames and deletes tags through the tag editor's view model (045), a duplicate name
+// refused, "validation" validates an application with one bad tag address in the validation
+// package (128) and lists the results, "screens" opens screen 1 in the screen editor (036), adds
+// a rectangle, saves the application and reopens it with the rectangle, "project" creates a
+// panel project in the project organizer (032) and lists its screens; all in the shell stand-in
+// (stubs/VsShellHost).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,6 +29,13 @@ using JALROTIX.PVcSettingsPackage.VM;
 using JALROTIX.PVcRecipePackage.ViewModel;
 using JALROTIX.PVcValidationLibrary;
 using JALROTIX.PVcValidationLibrary.Enumerations;
+using JALROTIX.PVcTagEditorPackage.VM;
+using JALROTIX.PVcValidationUIPackage;
+using JALROTIX.PVcValidationUIPackage.Interfaces;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using System.Data;
+using VsShellHost;
 
 static class Program
 {
@@ -98,6 +111,77 @@ static class Program
                     Console.WriteLine("download to {0}: {1}; the terminal holds App1: {2} bytes", terminal.Address, ok, app == null ? 0 : app.File.Length);
                 }
                 return 0;
+            case "tags":
+                // The tag editor's view model reaches the bridge through the shell's global services.
+                ShellHost.Instance.Add(typeof(SPVcBridgeServices), StartBridge());
+                var tagEditor = new TagEditorVM();
+                tagEditor.InitRuntimeService();
+                tagEditor.AddVMExtTag();
+                tagEditor.AddVMExtTag();
+                VMExtTag speed = tagEditor.ExternalTags[0], other = tagEditor.ExternalTags[1];
+                speed.Name = "Speed";
+                other.Name = "Speed";
+                Console.WriteLine("renamed to Speed: \"{0}\" and \"{1}\"", speed["Name"], other["Name"]);
+                tagEditor.DeleteVMExtTag(new List<VMExtTag> { speed });
+                var tagsRead = new TagEditorVM();
+                tagsRead.InitRuntimeService();
+                foreach (VMExtTag tag in tagsRead.ExternalTags)
+                    Console.WriteLine("tag \"{0}\" left after deleting Speed", tag.Name);
+                return 0;
+            case "validation":
+                // The settings and validation packages sited in the shell stand-in; one tag has a bad address.
+                ShellHost shell = ShellHost.Instance;
+                PVcBridgeServices validated = StartBridge();
+                shell.Add(typeof(SPVcBridgeServices), validated);
+                ((IVsPackage)new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage()).SetSite(shell);
+                ((JALROTIX.PVcSettingsPackage.ISettingsService)Package.GetGlobalService(typeof(JALROTIX.PVcSettingsPackage.SSettingsService))).InitializeDefaultComms("df1");
+                int badTag;
+                ((IPVcTagManager)validated).AddExternalTag(new ExternalTag { DataType = 3 }, out badTag);
+                ((IPVcTagManager)validated).SetExternalTagProperty(badTag, "Address", "X9:0");
+                var validationPackage = new PVcValidationUIPackagePackage();
+                ((IVsPackage)validationPackage).SetSite(shell);
+                var validation = (IValidationUIService)Package.GetGlobalService(typeof(SValidationUIService));
+                var complete = new System.Threading.ManualResetEvent(false);
+                validation.SubscribePVcValidationEvent<EventArgs>(PVcValidationUIPackageEventType.ValidationComplete, (s, e) => complete.Set());
+                validation.Validate();
+                complete.WaitOne(10000);
+                var results = (Control)validationPackage.FindToolWindow(typeof(ValidationToolWindow), 0, false).Window;
+                foreach (DataRow row in ((DataTable)Find<DataGridView>(results).DataSource).Rows)
+                    Console.WriteLine("{0} | {1} | {2} | {3}", row["Type"], row["Location"], row["No"], row["Description"]);
+                return 0;
+            case "screens":
+                // Plays the installer: the runtime's install folder, where the engine draws the objects.
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\AB\MVR\ApplicationConfigInfo").SetValue("InstallLocation", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pvc-runtime"));
+                PVcBridgeServices screensBridge = StartBridge();
+                OpenStartupScreen(screensBridge).CreatePanelDevice(DeviceManager.EnumPanelDeviceType.Rectangle, 10, 20, 0, 0, null, 0, true);
+                string appName;
+                ((IPVcApplicationManager)screensBridge).GetApplicationName(out appName);
+                Console.WriteLine("rectangle added to screen 1 of {0}, saved: {1}", appName, ((IPVcApplicationManager)screensBridge).SaveApplication(System.IO.Path.Combine(System.IO.Path.GetTempPath(), appName)));
+                PVcBridgeServices reopened = OpenBridge();
+                int reopenedId;
+                ((IPVcApplicationManager)reopened).OpenExistingApplication(appName, out reopenedId);
+                foreach (Control shown in OpenStartupScreen(reopened).Controls)
+                    if (shown is JALROTIX.PVcScreenEditorPackage.PanelDevice)
+                    {
+                        MetaObject meta = ((JALROTIX.PVcScreenEditorPackage.PanelDevice)shown).MetaObject;
+                        Console.WriteLine("reopened: {0} at {1},{2} size {3}x{4}", meta.GetType().Name, meta.AbsX, meta.AbsY, meta.AbsWidth, meta.AbsHeight);
+                    }
+                return 0;
+            case "project":
+                // The project organizer (032) with the settings and screen editor packages in the shell stand-in.
+                Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\AB\MVR\ApplicationConfigInfo").SetValue("InstallLocation", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pvc-runtime"));
+                ShellHost.Instance.Add(typeof(SPVcBridgeServices), OpenBridge());
+                ShellHost.Instance.Add(typeof(JALROTIX.PVcGlobalDataService.Interfaces.SPVcGlobalDataService), new JALROTIX.PVcBridgePackage.PVcBridgePackagePackage());
+                foreach (Package sited in new Package[] { new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage(),
+                    new JALROTIX.PVcScreenEditorPackage.PVcScreenEditorPkgPackage(), new JALROTIX.PVcPrjOrgPackage.PVcPrjOrgPackagePackage() })
+                    ((IVsPackage)sited).SetSite(ShellHost.Instance);
+                var organizer = (JALROTIX.PVcPrjOrgPackage.Interfaces.IPVcPrjOrgService)Package.GetGlobalService(typeof(JALROTIX.PVcPrjOrgPackage.Interfaces.SPVcPrjOrgService));
+                Console.WriteLine("new 2711C-T10C project: {0}", organizer.CreateNewApplication("2711C-T10C"));
+                List<JALROTIX.PVcPrjOrgPackage.Interfaces.ScreenInfo> screenList;
+                organizer.GetScreenInfoList(out screenList);
+                foreach (var info in screenList)
+                    Console.WriteLine("screen {0} \"{1}\"", info.ScreenNum, info.Name);
+                return 0;
             case "devices":
                 foreach (PanelDeviceInfo info in DeviceManager.PanelDeviceInfo.Values)
                 {
@@ -120,21 +204,57 @@ static class Program
                 Application.Run(form);
                 return 0;
         }
-        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor|settings|recipes|transfer");
+        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor|settings|recipes|transfer|tags|validation|screens|project");
         return 2;
     }
 
-    /// <summary>Starts the engine and the bridge services over it, with a new application open.</summary>
-    static PVcBridgeServices StartBridge()
+    /// <summary>Starts the engine and the bridge services over it, with no application open.</summary>
+    static PVcBridgeServices OpenBridge()
     {
         var provider = new Provider();
         var local = new PVcBridgeServicesLocal(provider);
         provider.Local = local;
         ((IPVcLocalServices)local).StartBridge();
-        var bridge = new PVcBridgeServices(provider);
+        return new PVcBridgeServices(provider);
+    }
+
+    /// <summary>
+    /// Sites the screen editor package in the shell stand-in, opens its editor as the shell opens a
+    /// document (through the registered editor factory) and returns the startup screen it shows.
+    /// </summary>
+    static JALROTIX.PVcScreenEditorPackage.ScreenDevice OpenStartupScreen(PVcBridgeServices bridge)
+    {
+        ShellHost.Instance.Add(typeof(SPVcBridgeServices), bridge);
+        ((IVsPackage)new JALROTIX.PVcScreenEditorPackage.PVcScreenEditorPkgPackage()).SetSite(ShellHost.Instance);
+        var uiShell = (UIShell)Package.GetGlobalService(typeof(SVsUIShell));
+        IntPtr view, data;
+        string caption;
+        Guid cmdUI;
+        int flags;
+        uiShell.Editors[typeof(JALROTIX.PVcScreenEditorPackage.EditorFactory).GUID].CreateEditorInstance(2, "Screens", null, null, 0, IntPtr.Zero, out view, out data, out caption, out cmdUI, out flags);
+        var editor = (JALROTIX.PVcScreenEditorPackage.EditorPane)System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(view);
+        ((IPersistFileFormat)editor).Load("Screens", 0, 0);
+        return Find<JALROTIX.PVcScreenEditorPackage.ScreenDevice>((Control)editor.Window);
+    }
+
+    /// <summary>Starts the engine and the bridge services over it, with a new application open.</summary>
+    static PVcBridgeServices StartBridge()
+    {
+        PVcBridgeServices bridge = OpenBridge();
         int appId;
         ((IPVcApplicationManager)bridge).CreateNewApplication(out appId);
         return bridge;
+    }
+
+    static T Find<T>(Control parent) where T : Control
+    {
+        foreach (Control child in parent.Controls)
+        {
+            T found = child as T ?? Find<T>(child);
+            if (found != null)
+                return found;
+        }
+        return null;
     }
 
     /// <summary>Opens the grid editor of a property; a timer reports the dialog and closes it.</summary>

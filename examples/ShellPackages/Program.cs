@@ -1,16 +1,31 @@
 // Plays the workbench shell for its packages: hands a clicked build error to the build-error manager (006), and
-// shows the device toolbox (040) in a Form with a sample catalog provider, chooses an item and saves a screenshot.
+// shows the device toolbox (040) in a Form with a sample catalog provider, chooses an item and saves a screenshot;
+// lists the operator-panel package's catalog (120) with the project organizer (032) and the bridge over the engine
+// stand-in (074) in the shell stand-in.
 //   ShellPackages navigate <subcategory> <code>
 //   ShellPackages catalog [screenshot.png]
+//   ShellPackages pvc-catalog
+// and the drive device manager (159): meets the FenleRo stand-in's simulated DSI drive and lists the drive catalog
+// (catalog files first copied to /Fenlevio/MELVIZA/Config2/, as for DriveModel):
+//   ShellPackages drives
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using JALROTIX.PVcBridgePackage;
+using JALROTIX.PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
+using JALROTIX.PVcBridgePackage.Services;
+using JALROTIX.PVcGlobalDataService.Interfaces;
+using JALROTIX.PVcPrjOrgPackage;
+using JALROTIX.PVcPrjOrgPackage.Interfaces;
 using SELDALOR.CatalogPackage;
 using SELDALOR.CatalogService;
+using SELDALOR.PVC.vsx;
 using SELDALOR.ZalveLiaBuildErrorManager;
+using VsShellHost;
 using ZalveLia.Acf.VsxBase.Utility;
 
 class Program
@@ -57,16 +72,63 @@ class Program
             };
             Application.Run(form);
         }
+        else if (args.Length == 1 && args[0] == "pvc-catalog")
+        {
+            ShellHost shell = ShellHost.Instance;
+            BridgeProvider provider = new BridgeProvider();
+            provider.Local = new PVcBridgeServicesLocal(provider);
+            ((IPVcLocalServices)provider.Local).StartBridge();
+            shell.Add(typeof(SPVcBridgeServices), new PVcBridgeServices(provider));
+            shell.Add(typeof(SPVcGlobalDataService), new PVcBridgePackagePackage());
+            shell.Add(typeof(SPVcPrjOrgService), ((IServiceProvider)new PVcPrjOrgPackagePackage()).GetService(typeof(SPVcPrjOrgService)));
+            // The toolbox creates a registered catalog provider from its registration, as here.
+            Type catalogType = typeof(PvcVsxPackage).GetCustomAttribute<CcwCatalogServiceAttribute>().CcwCatalogType;
+            List<IDeviceCatalogItem> items = ((IDeviceCatalog)Activator.CreateInstance(catalogType)).GetCatalogItems();
+            if (items == null)
+                Console.WriteLine("No panel terminals: the panel software is not installed (InstallLocation)");
+            else
+                foreach (IDeviceCatalogItem item in items) Console.WriteLine("{0}: {1}", item.Category, item.Name);
+            ((IPVcLocalServices)provider.Local).ShutdownBridge();
+        }
+        else if (args.Length >= 1 && args[0] == "drives")
+        {
+            Drives();
+        }
         else
         {
-            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png]");
+            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png] | pvc-catalog | drives");
         }
+    }
+
+    static void Drives()
+    {
+        Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
+        // the drive connections' id creators where the data model looks for them (below the working folder under Mono)
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
+        System.IO.Directory.CreateDirectory(folder);
+        string creators = typeof(BRIROTO.StdDrive.StdDriveConnections.DpiCommConnection).Assembly.Location;
+        System.IO.File.Copy(creators, folder + System.IO.Path.GetFileName(creators), true);
+        BRIROTO.DataModel.ObjectCatalog.GetAllNewDevices();
+        var connection = new BRIROTO.Comm.FenleRo.FenleRoCommConnection();
+        connection.Open(@"AB_ETH-1\127.0.0.2");
+        var met = new BRIROTO.DataModel.UseComm.CommNodeCreator().CreateNode(new BRIROTO.BasicObjects.LongTaskData(null), null, connection, Guid.Empty, BRIROTO.DataModel.ForceReloadOptions.DoNotForce);
+        Console.WriteLine("Met online: " + (met.ResultInfo.IsSuccess ? met.ResponseData.Name : met.ResultInfo.ErrorMessage.WholeMessage));
+        foreach (IDeviceCatalogItem item in new SELDALOR.DeviceManager.UdcCatalogService().GetCatalogItems())
+            Console.WriteLine("Drive catalog: " + item.Name);
     }
 
     static void Print(TreeNode node, string indent)
     {
         Console.WriteLine(indent + node.Text);
         foreach (TreeNode child in node.Nodes) Print(child, indent + "  ");
+    }
+
+    /// <summary>Hands the bridge services their local services, as the bridge package does.</summary>
+    class BridgeProvider : IServiceProvider
+    {
+        public PVcBridgeServicesLocal Local;
+
+        public object GetService(Type serviceType) { return serviceType == typeof(SPVcBridgeServicesLocal) ? Local : null; }
     }
 
     /// <summary>A catalog provider as the shell would find it registered.</summary>

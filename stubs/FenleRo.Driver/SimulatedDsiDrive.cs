@@ -1,6 +1,7 @@
 // Stand-in for a DSI drive behind the FenleRo driver (a device, not rebuilt): it answers the PCCC
 // requests the drive model sends - host identification, typed reads of its N file, and DPI
-// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity, parameter table and fault queue.
+// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity, parameter table, fault queue and
+// diagnostic items.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +32,8 @@ namespace FenleRo.Driver
         public byte FamilyCode = 0x12, ConfigCode = 0x03, VersionMajor = 1, VersionMinor = 5;
         public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A", StatusText = "Stopped";
         public byte Language;
-        public ulong SupportOptions;
+        /// <summary>The support options: the diagnostic object (bit 18).</summary>
+        public ulong SupportOptions = 0x40000;
         public readonly SortedDictionary<ushort, SimulatedDsiParameter> Parameters = new SortedDictionary<ushort, SimulatedDsiParameter>
         {
             { 1, new SimulatedDsiParameter { Name = "Output Freq", Units = "Hz", Value = 0, Maximum = 5000, ReadOnly = true } },
@@ -66,6 +68,7 @@ namespace FenleRo.Driver
                 case 0x01: return Identity(service, attribute);
                 case 0x03: return Parameter(service, instance, attribute, data);
                 case 0x13: return Fault(service, instance, attribute, data);
+                case 0x21: return Diagnostic(service, instance, attribute);
                 default: return Error(ClassNotSupported);
             }
         }
@@ -131,6 +134,39 @@ namespace FenleRo.Driver
             var record = new List<byte>(BitConverter.GetBytes(entry.Key)) { 0, 0 };
             record.AddRange(Encoding.ASCII.GetBytes(entry.Value.PadRight(16).Substring(0, 16)));
             record.AddRange(new byte[12]);
+            return Reply(record.ToArray());
+        }
+
+        /// <summary>The diagnostic items, each a name, units and its value worked out from the drive's state.</summary>
+        public readonly List<KeyValuePair<string, Func<SimulatedDsiDrive, ushort>>> DiagnosticItems = new List<KeyValuePair<string, Func<SimulatedDsiDrive, ushort>>>
+        {
+            new KeyValuePair<string, Func<SimulatedDsiDrive, ushort>>("Fault Count", d => (ushort)d.FaultQueue.Count),
+            new KeyValuePair<string, Func<SimulatedDsiDrive, ushort>>("Last Fault Code", d => d.FaultQueue.Count > 0 ? d.FaultQueue[0].Key : (ushort)0),
+            new KeyValuePair<string, Func<SimulatedDsiDrive, ushort>>("Drive Faulted", d => (ushort)(d.Faulted ? 1 : 0)),
+        };
+
+        // The diagnostic object (bulk reads): instance 0 gives the item count (attribute 2); instance n its
+        // value (attribute 1) or its record (attribute 0: descriptor, value, minimum, maximum and default
+        // (32 bits each), 4 reserved bytes, units (4), multiplier, divisor, base and offset, 4 reserved
+        // bytes, name (16)). The items are read-only 16-bit values.
+        byte[] Diagnostic(byte service, ushort instance, ushort attribute)
+        {
+            if (service != 0x55) return Error(ServiceNotValid);
+            if (instance == 0) return attribute == 0x02 ? Reply(BitConverter.GetBytes((ushort)DiagnosticItems.Count)) : Error(AttributeNotSupported);
+            if (instance > DiagnosticItems.Count) return Error(InstanceNotSupported);
+            var item = DiagnosticItems[instance - 1];
+            ushort value = item.Value(this);
+            if (attribute == 0x01) return Reply(BitConverter.GetBytes(value));
+            if (attribute != 0x00) return Error(AttributeNotSupported);
+            var record = new List<byte>();
+            foreach (uint field in new uint[] { 0x0003, value, 0, ushort.MaxValue, 0 })
+                record.AddRange(BitConverter.GetBytes(field));
+            record.AddRange(new byte[4]);
+            record.AddRange(Encoding.ASCII.GetBytes("    "));
+            foreach (ushort scale in new ushort[] { 1, 1, 1, 0 })
+                record.AddRange(BitConverter.GetBytes(scale));
+            record.AddRange(new byte[4]);
+            record.AddRange(Encoding.ASCII.GetBytes(item.Key.PadRight(16).Substring(0, 16)));
             return Reply(record.ToArray());
         }
 

@@ -3,7 +3,9 @@
 // key, change key, end keyed access), answered from the controller's own pass key, keyed state and
 // owner, and checked with the same Security classes the tool uses; and the IXL object (class
 // 0x350) whose execute service runs IXL packets (dialogs, the resource mode and remote switch
-// system variables) and whose attributes give the class revision, the keyed state and the owner.
+// system variables, the configuration password check) and whose attributes give the class
+// revision, the keyed state and the owner; its port object (one Ethernet entry port) and its
+// status file (the mode and the soft mode change, over the file object's transfer services).
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -14,7 +16,9 @@ namespace FenleRo.Driver
 {
     public class SimulatedMicro800
     {
-        public const int IXLConfigClass = 0x352, IXLClass = 0x350;
+        public const int IXLConfigClass = 0x352, IXLClass = 0x350, PortClass = 0xF4, FileClass = 0x37;
+        // The controller's status file (file object instance 0x141, 32 bytes).
+        private const int StatusFile = 0x141, StatusFileSize = 32, MaxPacketSize = 64;
         private const ushort ResourceModeVariable = 0x0124, RemoteSwitchVariable = 0x0180;
         private const byte PrivilegeViolation = 0x0F, NotEnoughData = 0x13, InvalidParameter = 0x20;
         // Extended errors of a privilege violation: locked by another user, exchange key expired,
@@ -26,6 +30,8 @@ namespace FenleRo.Driver
                 .GetAuthenticationObject(Micro800CryptographicCapability.MD5);
         private byte[] passKey_;
         private byte[] exchangeKey_;
+        // The resource's configuration password (none until one is set).
+        private byte[] configPassword_ = new byte[0];
 
         public SimulatedMicro800()
         {
@@ -53,6 +59,10 @@ namespace FenleRo.Driver
         {
             extendedStatus = new ushort[0];
             reply = new byte[0];
+            if (classId == FileClass)
+                return instance == StatusFile ? HandleStatusFile(service, data, out reply) : (byte)0x16;
+            if (classId == PortClass)
+                return service == 0x0E ? GetPortAttribute(instance ?? 0, attribute, out reply) : (byte)0x08;
             if (classId == IXLClass && instance == 0 && service == 0x0E)
             {
                 if (attribute != 1)
@@ -116,6 +126,14 @@ namespace FenleRo.Driver
                 case 0x07: // start dialog
                 case 0x08: // stop dialog
                     break;
+                case 0x06: // message processing, request at byte 10: check (0x79) or change (0x7A) the configuration password
+                    byte[] given = Need(packet, 12).Skip(11).Take(packet.Length - 12).ToArray();
+                    bool known = given.Take(configPassword_.Length).SequenceEqual(configPassword_);
+                    if (packet[10] == 0x7A && known)
+                        configPassword_ = given.Skip(configPassword_.Length).ToArray();
+                    else if (packet[10] != 0x79 || !known || given.Length != configPassword_.Length)
+                        reply[0] = (byte)(queue | 0xC0);
+                    break;
                 case 0x01: // read a system variable
                     ushort read = (ushort)(Need(packet, 16)[14] << 8 | packet[15]);
                     if (read == ResourceModeVariable)
@@ -137,6 +155,71 @@ namespace FenleRo.Driver
                     break;
             }
             return 0x00;
+        }
+
+        /// <summary>
+        /// The port object: one port, the Ethernet port (number 1, type TCP/IP), which is the
+        /// entry port and links to the TCP/IP object (class 0xF5) instance 1.
+        /// </summary>
+        private static byte GetPortAttribute(int instance, int? attribute, out byte[] reply)
+        {
+            reply = new byte[0];
+            if (instance == 1 && attribute == 3)
+                reply = new byte[] { 2, 0, 0x20, 0xF5, 0x24, 0x01 };
+            else if (instance == 0 && attribute == 9) // (type, number) of instances 0 and 1
+                reply = new ushort[] { 0, 0, 4, 1 }.SelectMany(BitConverter.GetBytes).ToArray();
+            else if (instance == 0 && (attribute == 1 || attribute == 2 || attribute == 3 || attribute == 8))
+                reply = BitConverter.GetBytes((ushort)1); // revision, max instance, number of instances, entry port
+            else
+                return instance > 1 ? (byte)0x16 : (byte)0x14;
+            return 0x00;
+        }
+
+        /// <summary>
+        /// The status file through the file object's services: initiate upload (0x4B) and upload
+        /// transfer (0x4F) give the status in one packet; initiate download (0x4C) and download
+        /// transfer (0x50) take one, whose soft mode change (byte 31: 1 program, 2 run) changes the
+        /// resource mode under the same rule as the IXL write.
+        /// </summary>
+        private byte HandleStatusFile(byte service, byte[] data, out byte[] reply)
+        {
+            reply = new byte[0];
+            switch (service)
+            {
+                case 0x4B:
+                    reply = BitConverter.GetBytes((uint)StatusFileSize).Concat(new[] { (byte)MaxPacketSize }).ToArray();
+                    return 0x00;
+                case 0x4F:
+                    byte[] status = new byte[StatusFileSize];
+                    status[7] = 8; // firmware revision 8.1, big-endian words
+                    status[9] = 1;
+                    status[28] = (byte)(ResourceMode == 3 ? 3 : 1); // internal mode: remote run or remote program
+                    status[29] = 2; // mode switch: remote
+                    status[30] = (byte)(HasPassword ? 1 : 0);
+                    reply = new[] { Need(data, 1)[0], (byte)0x04 }.Concat(status).Concat(BitConverter.GetBytes(FileChecksum(status))).ToArray();
+                    return 0x00;
+                case 0x4C:
+                    reply = BitConverter.GetBytes((uint)StatusFileSize).Concat(new byte[] { 0, 0, MaxPacketSize }).ToArray();
+                    return 0x00;
+                case 0x50:
+                    byte[] file = Need(data, StatusFileSize + 4).Skip(2).Take(StatusFileSize).ToArray();
+                    if (data[1] != 0x04 || BitConverter.ToUInt16(data, StatusFileSize + 2) != FileChecksum(file))
+                        return InvalidParameter;
+                    if (file[31] != 0 && HasPassword && KeyedState != 3)
+                        return PrivilegeViolation;
+                    if (file[31] == 1 || file[31] == 2)
+                        ResourceMode = (byte)(file[31] == 2 ? 3 : 0);
+                    reply = new[] { data[0] };
+                    return 0x00;
+                default:
+                    return 0x08;
+            }
+        }
+
+        // Two's complement of the byte sum, low 16 bits.
+        private static ushort FileChecksum(byte[] file)
+        {
+            return (ushort)(0x10000 - (file.Sum(b => (int)b) & 0xFFFF));
         }
 
         private byte GetExchangeKey(byte[] data, out byte[] reply)

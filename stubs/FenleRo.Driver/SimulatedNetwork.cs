@@ -62,7 +62,7 @@ namespace FenleRo.Driver
             int? classId, instance, attribute;
             if (!ParseIoi(ioi, out classId, out instance, out attribute))
                 return 0x04; // path segment error
-            if (Controller != null && (classId == SimulatedMicro800.IXLConfigClass || classId == SimulatedMicro800.IXLClass))
+            if (Controller != null && (classId == SimulatedMicro800.IXLConfigClass || classId == SimulatedMicro800.IXLClass || classId == SimulatedMicro800.PortClass || classId == SimulatedMicro800.FileClass))
                 return Controller.HandleCip(classId.Value, service, instance, attribute, data, out extendedStatus, out reply);
             if (classId != 1)
                 return 0x05; // path destination unknown

@@ -33,7 +33,7 @@ namespace MvDesigntimeLib
         // Defaults of the objects the engine creates, by the collection they are added to.
         private static readonly Dictionary<string, string> s_Defaults = new Dictionary<string, string>
         {
-            { "Applications", "{'ApplicationName':'','PlatformType':'','AppEngineMode':0,'AppStatus':0,'Modified':false,'Valid':false,'PreviouslySaved':false}" },
+            { "Applications", "{'ApplicationName':'','PlatformType':'','AppEngineMode':0,'AppStatus':0,'Modified':false,'Valid':false,'PreviouslySaved':false,'EngineMajorVersion':1,'EngineMinorVersion':0,'SecuredDesign':false}" },
             { "Screens", "{'Name':'','ScreenNum':0,'AbsX':0,'AbsY':0,'AbsWidth':640,'AbsHeight':480,'BackColor':0}" },
             { "PanelDevices", "{'Name':'','AbsX':0,'AbsY':0,'AbsWidth':100,'AbsHeight':40}" },
             { "ExternalTags", "{'Alias':'','Description':'','type':2,'MaxValue':0,'MinValue':0,'DeviceName':'','ValueSource':'','AccessType':0,'UpdateRate':0,'EnableLinearScaling':false,'Scalor.Input_1':0,'Scalor.Input_2':0,'Scalor.Output_1':0,'Scalor.Output_2':0}" },
@@ -43,6 +43,8 @@ namespace MvDesigntimeLib
             { "Recipes", "{'RecipeName':''}" },
             // Sub-objects an application has from the start (created on first use).
             { "ApplicationConfigService", "{'IsSetTerminalOnFirstLoad':false,'ValueIntensity':100,'ValueContrast':50,'ValueSSModeConfig':0,'ValueSSTimeout':10,'ValueKeyRepeatRate':10,'ValueKeyRepeatDelay':375,'ValueNetworkDevName':'','ValueUSBIPAddress':'','ValueUSBIPSubnet':'','ValueUSBIPDefaultGateway':'','ValueStaticIPDhcp':true,'ValueStaticIPAddress':'','ValueStaticIPSubnet':'','ValueStaticIPDefaultGateway':''}" },
+            // The validator validates nothing itself: a run is complete at once, with no messages.
+            { "Validator", "{'ValidationTypeFilter':0,'Target':'','ValidationProgress':100,'ValidationStage':0}" },
             { "DesigntimeSettings", "{'ScreenDefaultFontSize':12,'ScreenDefaultBackgroundColor':0,'DefaultFontName':'Arial','DefaultFontAlign':0,'DefaultFontBold':false,'DefaultFontItalic':false,'DefaultFontUnderline':false,'DefaultFontColor':0}" },
         };
 
@@ -58,6 +60,13 @@ namespace MvDesigntimeLib
             { "Ingredients", new[] { "IngredientName", "Ingredient" } },
             { "Recipes", new[] { "RecipeName", "DataSet" } },
         };
+
+        public Engine()
+        {
+            // The engine's own properties: the monitor it draws on.
+            m_Root.Props["MonitorWidth"] = 1024;
+            m_Root.Props["MonitorHeight"] = 768;
+        }
 
         public string Process(string path, string qry, string request)
         {
@@ -124,13 +133,15 @@ namespace MvDesigntimeLib
                 case "GetProperty":
                     return GetProperty(Resolve(path, true), req);
                 case "SetProperty":
-                    return SetProperty(Resolve(path, true), req);
+                    return SetProperty(Resolve(path, true), req, path);
                 case "GetPropertyBlock":
                     return GetPropertyBlock(Resolve(path, true), req);
                 case "MoveSubElement":
                     return Move(Resolve(path, true), req);
                 case "Block":
                     return Block(path, q, req);
+                case "GetImage":
+                    return Snapshot(path, Resolve(path, false));
                 default:
                     return Error("unknown command " + cmd);
             }
@@ -193,16 +204,31 @@ namespace MvDesigntimeLib
                     n++;
                 node.Props[naming[0]] = naming[1] + n;
             }
+            if (NameTaken(path, node))
+                return Error("name " + node.Props[naming[0]] + " exists");
             if (coll == "Screens" && (int)node.Props["ScreenNum"] == 0)
                 node.Props["ScreenNum"] = Enumerable.Range(1, collection.Items.Count + 1).First(n => !collection.Items.Any(i => (int)i.Props["ScreenNum"] == n));
             collection.Items.Add(node);
             MarkModified(path);
+            if (coll == "Applications")
+            {
+                // A new application is made for the platform set on the engine, and starts with
+                // its first screen as the startup screen.
+                JToken platform;
+                if (m_Root.Props.TryGetValue("PlatformType", out platform))
+                    node.Props["PlatformType"] = platform.DeepClone();
+                string screens = path.TrimEnd('/') + "/" + node.Id + "/Screens";
+                Add(Resolve(screens, true), screens, new JArray("Screen"));
+                node.Props["StartupScreenNumber"] = 1;
+            }
             return Devices(new[] { node });
         }
 
         private static string Devices(IEnumerable<Node> nodes)
         {
-            var arr = new JArray(nodes.Select(n => new JObject(new JProperty("devId", n.Id), new JProperty("devType", n.Type))));
+            // An object created with a DeviceType (a panel device) is listed by it.
+            var arr = new JArray(nodes.Select(n => new JObject(new JProperty("devId", n.Id),
+                new JProperty("devType", n.Props.ContainsKey("DeviceType") ? n.Props["DeviceType"].DeepClone() : n.Type))));
             return new JObject(new JProperty("devices", arr)).ToString(Formatting.None);
         }
 
@@ -238,6 +264,9 @@ namespace MvDesigntimeLib
                 return node.Named.TryGetValue("Ingredients", out children) ? children.Items.Count : 0;
             if (name == "DataColumnCount")
                 return node.Named.TryGetValue("Recipes", out children) ? children.Items.Count : 0;
+            // The engine itself is the one engine process that runs.
+            if (name == "RTEProcessCount" && node.Type == "Root")
+                return 1;
             return JValue.CreateNull();
         }
 
@@ -256,7 +285,23 @@ namespace MvDesigntimeLib
                 node.Props[(string)names[i]] = values[i].DeepClone();
         }
 
-        private string SetProperty(Node node, JToken req)
+        /// <summary>
+        /// A name is unique among the objects that the owner of the collection at path keeps under
+        /// the same name property (external and memory tags share one list of names).
+        /// </summary>
+        private bool NameTaken(string path, Node node)
+        {
+            string[] naming;
+            JToken name;
+            if (!s_Naming.TryGetValue(CollectionName(path), out naming) || !node.Props.TryGetValue(naming[0], out name) || string.IsNullOrEmpty((string)name))
+                return false;
+            string[] segs = path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            Node owner = Resolve(string.Join("/", segs.Take(segs.Length - 1)), false);
+            return owner.Named.Where(c => s_Naming.ContainsKey(c.Key) && s_Naming[c.Key][0] == naming[0])
+                .SelectMany(c => c.Value.Items).Any(i => i != node && (string)i.Props[naming[0]] == (string)name);
+        }
+
+        private string SetProperty(Node node, JToken req, string path = null)
         {
             JArray names = (JArray)req[0];
             JArray values = (JArray)req[1];
@@ -270,7 +315,15 @@ namespace MvDesigntimeLib
                 node.Props["PreviouslySaved"] = true;
                 return Ok();
             }
+            var old = node.Props.ToDictionary(p => p.Key, p => p.Value);
             SetValues(node, names, values);
+            int last;
+            string[] segs = (path ?? string.Empty).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            if (segs.Length > 1 && int.TryParse(segs[segs.Length - 1], out last) && NameTaken(string.Join("/", segs.Take(segs.Length - 1)), node))
+            {
+                node.Props = old;
+                return Error("name exists");
+            }
             if (!names.Any(n => (string)n == "Modified"))
                 node.Props["Modified"] = true;
             return Ok();
@@ -302,7 +355,8 @@ namespace MvDesigntimeLib
         private string Block(string path, Dictionary<string, string> q, JToken req)
         {
             // [{"params":[],"blockRequests":[{"subElem":id,"cmdData":request}, ...]}]: one
-            // command of the given type for each sub-element of the collection at path.
+            // command of the given type for each sub-element of the collection at path, answered
+            // as {"blockResponses":[{"subElem":id,"cmdData":answer}, ...]}.
             string type;
             q.TryGetValue("Type", out type);
             var answers = new JArray();
@@ -315,15 +369,48 @@ namespace MvDesigntimeLib
                 {
                     case "Add": answer = Add(Resolve(path, true), path, itemReq); break;
                     case "Remove": answer = Remove(itemPath, itemReq); break;
-                    case "SetProperty": answer = SetProperty(Resolve(itemPath, false), itemReq); break;
+                    case "SetProperty": answer = SetProperty(Resolve(itemPath, false), itemReq, itemPath); break;
                     case "GetProperty": answer = GetProperty(Resolve(itemPath, false), itemReq); break;
                     case "GetObject": answer = ToJson(Resolve(itemPath, false)).ToString(Formatting.None); break;
                     case "SetObject": FromJson(Resolve(itemPath, false), (JObject)itemReq[0]); answer = Ok(); break;
                     default: return Error("unknown block type " + type);
                 }
-                answers.Add(JObject.Parse(answer));
+                // Each answer comes back as the cmdData of its sub-element; an error shows at both levels.
+                JObject data = JObject.Parse(answer);
+                var response = new JObject(new JProperty("subElem", item["subElem"]), new JProperty("cmdData", data));
+                if (data["error"] != null)
+                    response["error"] = data["error"].DeepClone();
+                answers.Add(response);
             }
             return new JObject(new JProperty("blockResponses", answers)).ToString(Formatting.None);
+        }
+
+        /// <summary>
+        /// Draws an object as the runtime shows it (here a plain frame of its size) into the www
+        /// cache of the runtime's install folder (opaque, as Mono's GDI+ reads no 64-bit pixels)
+        /// and answers the picture's path below www.
+        /// </summary>
+        private static string Snapshot(string path, Node node)
+        {
+            string install = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\AB\MVR\ApplicationConfigInfo", "InstallLocation", null);
+            if (string.IsNullOrEmpty(install))
+                install = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\MileDex\PanelView Component DesignStation\PVcRuntime";
+            string name = "Cache/" + string.Join("_", path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries).Skip(2)) + "_.png";
+            string file = Path.Combine(Path.Combine(install, "www"), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            JToken w, h;
+            int width = node.Props.TryGetValue("AbsWidth", out w) && (int)w > 0 ? (int)w : 1;
+            int height = node.Props.TryGetValue("AbsHeight", out h) && (int)h > 0 ? (int)h : 1;
+            using (var picture = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(picture))
+                {
+                    g.Clear(System.Drawing.Color.White);
+                    g.DrawRectangle(System.Drawing.Pens.Black, 0, 0, width - 1, height - 1);
+                }
+                picture.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            return name;
         }
 
         private void MarkModified(string path)

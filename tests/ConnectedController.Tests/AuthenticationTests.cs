@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security;
 using System.Threading;
 using SELDALOR.CommServer;
@@ -7,6 +8,9 @@ using SELDALOR.Micro800.AuthenticationProtocol;
 using SELDALOR.PipeBase;
 using SELDALOR.PipeClient;
 using SELDALOR.PipeServer;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using Xunit;
 using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 
@@ -15,7 +19,14 @@ using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 namespace ConnectedController.Tests
 {
     // SELDALOR.CommServer.exe's Main runs once in this process (Mono keeps named events inside the
-    // process that makes them); the simulated Micro800 controller sits at 127.0.0.2.
+    // process that makes them); the simulated Micro800 controller sits at 127.0.0.2. The project's
+    // controller, a Micro850 like the simulated one, is opened first, as the workbench does before
+    // its shell utilities (004) run.
+    [CollectionDefinition("Controller")]
+    public class ControllerCollection : ICollectionFixture<CommServerFixture>
+    {
+    }
+
     public sealed class CommServerFixture : IDisposable
     {
         static readonly string Exe = typeof(PipeServerHost).Assembly.Location;
@@ -23,12 +34,22 @@ namespace ConnectedController.Tests
 
         public CommServerFixture()
         {
+            // The shell is there before the workbench's parts run (Mono never retries an assembly
+            // reference that once failed to load, such as the SDK's to WPF).
+            VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:M800");
             server_ = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(Exe, new[] { "-diag" }));
             server_.Start();
             while (!EventWaitHandle.TryOpenExisting(Server.CCWServerReadyEvent, out EventWaitHandle ready))
                 Thread.Sleep(50);
+            string folder = Path.Combine(Path.GetTempPath(), "ConnectedController.Tests");
+            Directory.CreateDirectory(folder);
+            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
+            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
+            ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")),
+                "Controller", Path.Combine(folder, "Controller.cfg"));
+            ShellUtilitiesTests.OpenProject(shell, Path.Combine(folder, "Controller.ccwsln"));
         }
 
         public void Dispose()
@@ -38,7 +59,8 @@ namespace ConnectedController.Tests
         }
     }
 
-    public class AuthenticationTests : IClassFixture<CommServerFixture>, IDisposable
+    [Collection("Controller")]
+    public class AuthenticationTests : IDisposable
     {
         static readonly string Owner = TorvaZa.ConnectedComponentsWorkbench.IXL.OwnerID.MyOwnerID.ToString();
         const string Target = "2080-LC50-24QWB";

@@ -10,6 +10,7 @@ using BRIROTO.DataModel.UseComm;
 using BRIROTO.DataModel.UseFile;
 using BRIROTO.StdDrive;
 using BRIROTO.StdDrive.DSI;
+using BRIROTO.StdDrive.DPI.DeviceInfo;
 using BRIROTO.StdDrive.DPI.Parameters;
 using BRIROTO.StdDrive.StdDriveConnections;
 using Xunit;
@@ -80,8 +81,8 @@ namespace DsiDrive.Tests
         }
 
         [Theory]
-        [InlineData(SimulatedDsiDrive.Path, "DsiNode", "DsiDeviceInfo DsiFaults DsiHostInfo DsiParameters")]
-        [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode", "DpiAlarms DpiConfigClass DpiDeviceInfoClass DpiDeviceLanguageClass DpiDiagnosticClass DpiFaults DpiParameterClass DpiPeripheralPortClass DpiRouter")]
+        [InlineData(SimulatedDsiDrive.Path, "DsiNode", "DsiDeviceInfo DsiDiagnostics DsiDpiExtensions DsiDriveNetworkIo DsiFaults DsiHostInfo DsiParameters")]
+        [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode", "DpiAlarms DpiConfigClass DpiDeviceInfoClass DpiDeviceLanguageClass DpiDiagnosticClass DpiFaults DpiParameterClass DpiPeripheralPortClass DpiRouter DpiSelections")]
         public void TheCatalogNamesTheDriveLevel(string path, string nodeType, string moduleData)
         {
             ModuleId id;
@@ -125,17 +126,27 @@ namespace DsiDrive.Tests
             return (Node)created.ResponseData;
         }
 
-        // The drive's id and its device information, as the node holds them.
+        // The drive's id, its device information and its parameters' numbers, as the node holds them
+        // (their names are display-language data, which neither drive's catalog level holds).
         static string Identity(INode node)
         {
-            var info = node.PrimaryModule.Data_GetValue<IDsiDeviceInfo>();
-            return node.PrimaryModule.ModuleID + " " + info.FamilyText + " " + info.ConfigText;
+            string id = string.Join("-", node.PrimaryModule.ModuleID.AllIdParts);
+            IDsiDeviceInfo dsi;
+            if (node.PrimaryModule.Data_TryGetValue(out dsi))
+                return id + " " + dsi.FamilyText + " " + dsi.ConfigText + ": " + string.Join(", ",
+                    node.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters.Values.Select(p => p.Number));
+            var dpi = node.PrimaryModule.Data_GetValue<IDpiDeviceInfoClass>();
+            return id + " " + dpi.FamilyText + " " + dpi.ConfigText + ": " + string.Join(", ",
+                node.PrimaryModule.Data_GetValue<IDpiParameterClass>().Parameters.Values.Select(p => p.Number));
         }
 
-        [Fact]
-        public void TheNodeStoreRoundTripKeepsTheDrive()
+        // The node saved to a project stream and loaded back, offline, with the same data.
+        [Theory]
+        [InlineData(SimulatedDsiDrive.Path, "DsiNode")]
+        [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode")]
+        public void TheNodeStoreRoundTripKeepsTheDrive(string path, string nodeType)
         {
-            Node node = OnlineNode(SimulatedDsiDrive.Path);
+            Node node = OnlineNode(path);
             var stream = new MemoryStream();
             node.Save(stream);
             stream.Position = 0;
@@ -144,19 +155,25 @@ namespace DsiDrive.Tests
             Node.Load(stream, null, r => { loaded = r; done.Set(); });
             Assert.True(done.WaitOne(30000));
             Assert.True(loaded.ResultInfo.IsSuccess, loaded.ResultInfo.ErrorMessage.WholeMessage);
-            Assert.IsType<DsiNode>(loaded.ResponseData);
-            Assert.Equal("B=AB F=12 186=1.5 Simulated DSI 240V 1.5A", Identity(loaded.ResponseData));
+            Assert.Equal(nodeType, loaded.ResponseData.GetType().Name);
+            Assert.Contains("Simulated", Identity(node));
+            Assert.EndsWith(": 1, 2, 3", Identity(node));
+            Assert.Equal(Identity(node), Identity(loaded.ResponseData));
         }
 
-        [Fact]
-        public void ANativeFileSavedIsOpenedAsTheSameDrive()
+        // The V1 native file for a node whose store has a V1 form (the DSI drive), the V2 file for the DPI drive.
+        [Theory]
+        [InlineData(SimulatedDsiDrive.Path, "DsiNode", typeof(NativeFileSave))]
+        [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode", typeof(NativeFileSaveV2))]
+        public void ANativeFileSavedIsOpenedAsTheSameDrive(string path, string nodeType, Type saver)
         {
-            Node node = OnlineNode(SimulatedDsiDrive.Path);
-            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DsiDrive" + NativeFileSave.NativeFileExtension);
-            new NativeFileSave().Save(node, file, true);
+            Node node = OnlineNode(path);
+            var nativeFile = (INativeSaveLoad)Activator.CreateInstance(saver);
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), nodeType + nativeFile.FileExtension);
+            nativeFile.Save(node, file);
             var opened = new FileNodeCreator().CreateNode(new LongTaskData(null), file);
             Assert.True(opened.ResultInfo.IsSuccess, opened.ResultInfo.ErrorMessage.WholeMessage);
-            Assert.IsType<DsiNode>(opened.ResponseData);
+            Assert.Equal(nodeType, opened.ResponseData.GetType().Name);
             Assert.Equal(Identity(node), Identity(opened.ResponseData));
             File.Delete(file);
         }

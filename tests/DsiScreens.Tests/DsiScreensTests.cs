@@ -7,6 +7,7 @@ using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
 using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.Compare.DsiScreens;
+using BRIROTO.GUI.DiagnosticList.DsiDiagnosticList;
 using BRIROTO.GUI.Faults.DsiFaults;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.GUI.ParameterEditor.DsiParameterEditor;
@@ -50,6 +51,8 @@ namespace DsiScreens.Tests
         }
     }
 
+    // The screens' tests share the one simulated drive and answer each other's message boxes: one at a time.
+    [Collection("simulated DSI drive")]
     public class DsiScreensTests
     {
         static T Find<T>(Control parent, string name) where T : Control
@@ -109,6 +112,54 @@ namespace DsiScreens.Tests
                 timer.Dispose();
                 Assert.Empty(device.DsiDrive.FaultQueue);
                 Assert.Empty(view.Rows);
+            }
+        }
+
+        // Diagnostics (085): the action button is offered, and the list's grid shows the drive's diagnostic
+        // items, each with the value the drive works out from its state.
+        [Fact]
+        public void TheDiagnosticListShowsTheDrivesDiagnosticItems()
+        {
+            INode node = SimulatedDsiDrive.OnlineNode();
+            FenleRo.Driver.SimulatedDevice device;
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
+            var button = new DsiDiagnosticsActionButton { CurrentModulePort = new ModulePort(0, true, node.PrimaryModule, node, null) };
+            Assert.True(button.Supported);
+            IDsiDiagnostics diagnostics = node.PrimaryModule.Data_GetValue<IDsiDiagnostics>();
+            foreach (IDsiDiagnosticItem item in diagnostics.Parameters.Values)
+                Assert.True(item.InternalValue.SynchronousRead(MessagePriority.Normal).ResultInfo.IsSuccess);
+            using (var form = new Form())
+            using (var grid = new DsiDiagnosticDataGridView())
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.Parameters = diagnostics.Parameters.Values.Cast<IDsiParameterItem>().ToList();
+                var rows = grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
+                Assert.Equal(3, rows.Count);
+                Assert.StartsWith("1 Fault Count", rows[0]);
+                Assert.Contains(" " + device.DsiDrive.FaultQueue.Count + " ", rows[0] + " ");
+                Assert.StartsWith("3 Drive Faulted", rows[2]);
+            }
+        }
+
+        // A drive that doesn't report the diagnostic object has no diagnostic items, and the button is not offered.
+        [Fact]
+        public void ADriveWithoutTheDiagnosticObjectOffersNoDiagnostics()
+        {
+            FenleRo.Driver.SimulatedDevice device;
+            SimulatedDsiDrive.OnlineNode();
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
+            ulong options = device.DsiDrive.SupportOptions;
+            device.DsiDrive.SupportOptions = 0;
+            try
+            {
+                INode node = SimulatedDsiDrive.OnlineNode();
+                Assert.Empty(node.PrimaryModule.Data_GetValue<IDsiDiagnostics>().Parameters);
+                Assert.False(new DsiDiagnosticsActionButton { CurrentModulePort = new ModulePort(0, true, node.PrimaryModule, node, null) }.Supported);
+            }
+            finally
+            {
+                device.DsiDrive.SupportOptions = options;
             }
         }
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using SELDALOR.Expansion.IFx;
 using SELDALOR.Expansion.IQx;
 using SELDALOR.Expansion.IRT4;
+using SELDALOR.Expansion.OF4;
 using SELDALOR.IOFramework;
 using Xunit;
 
@@ -20,7 +21,7 @@ namespace IOFramework.Tests
         public void IQ16PageMgr_InputTimeIsWrittenToTheModuleConfigData()
         {
             IIOModule module = new IQ16PageMgr().Modules.Single();
-            var mgr = new IQ16PageMgr(null, module);
+            var mgr = new IQ16PageMgr(IOModuleManagerCreator.GetIOModuleManagerInstance(), module);
 
             Assert.Equal("2085-IQ16", mgr.CatalogName);
             Assert.Equal(2, mgr.PageInfoInstances.Count);
@@ -49,7 +50,7 @@ namespace IOFramework.Tests
         public void IRT4PageMgr_Channel0SensorTypeIsWrittenToTheModuleConfigData()
         {
             IIOModule module = new IRT4PageMgr().Modules.Single();
-            var mgr = new IRT4PageMgr(null, module);
+            var mgr = new IRT4PageMgr(IOModuleManagerCreator.GetIOModuleManagerInstance(), module);
 
             Assert.Equal(5, mgr.PageInfoInstances.Count);
             var page = (ConfigPageBase)mgr.GetConfigPage(mgr.DefaultPageID, mgr.CatalogName, new Version(1, 0));
@@ -65,6 +66,43 @@ namespace IOFramework.Tests
 
             var written = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
             Assert.NotEqual(0u, BitConverter.ToUInt32(written, 0));
+        }
+
+        /// <summary>
+        /// The IF4 page manager shows its channel 0 page (its custom controls are UI Automation
+        /// providers: the stand-in answers for UI Automation under Mono); a new input range lands in
+        /// the high nibble of channel 0's configuration word of its module's data.
+        /// </summary>
+        [Fact]
+        public void IF4PageMgr_Channel0InputRangeIsWrittenToTheModuleConfigData()
+        {
+            UIAutomation.UIAutomationHost.Install();
+            IIOModule module = new IF4PageMgr().Modules.Single();
+            // The module's stored configuration (the profile's is all zeros, no range): channel 0 at
+            // 4-20mA, raw data, with that range's default alarms HH, H, LL and L.
+            var stored = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
+            stored[0] = 0x20;
+            BitConverter.GetBytes((short)32767).CopyTo(stored, 10);
+            BitConverter.GetBytes((short)29086).CopyTo(stored, 18);
+            BitConverter.GetBytes((short)-32768).CopyTo(stored, 26);
+            BitConverter.GetBytes((short)-29822).CopyTo(stored, 34);
+            var mgr = new IF4PageMgr(IOModuleManagerCreator.GetIOModuleManagerInstance(), module);
+
+            var page = (ConfigPageBase)mgr.GetConfigPage(mgr.DefaultPageID, mgr.CatalogName, new Version(1, 0));
+            using (var form = new Form { ClientSize = new Size(700, 500) })
+            {
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                var range = (ComboBox)page.Controls.Find("cmbInputRange", true).Single();
+                Assert.Equal(1, range.SelectedIndex);
+                range.SelectedIndex = 3;
+                Application.DoEvents();
+            }
+
+            var written = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
+            Assert.Equal(0x4, written[0] >> 4);
+            Assert.True(mgr.IsDirty);
         }
 
         /// <summary>
@@ -85,6 +123,28 @@ namespace IOFramework.Tests
             var errors = mgr.ValidateConfigData(data);
 
             Assert.Contains(errors, e => e.Contains("HH Alarm Out Max Range"));
+        }
+
+        /// <summary>
+        /// The OF4 page manager loads its module profile and lists its channel pages; an enabled
+        /// channel whose high clamp lies above its engineering-unit range is reported by the
+        /// validator, a disabled one is not checked.
+        /// </summary>
+        [Fact]
+        public void OF4PageMgr_ValidatorReportsAClampOutOfRange()
+        {
+            var mgr = new OF4PageMgr();
+            Assert.Equal("2085-OF4", mgr.CatalogName);
+            Assert.Equal(5, mgr.PageInfoInstances.Count);
+            var data = (byte[])mgr.DefaultConfigData.Clone();
+            data[0] = 0x80;
+            BitConverter.GetBytes((short)30000).CopyTo(data, 8);
+            Assert.Empty(mgr.ValidateConfigData(data));
+
+            data[1] = 0x91;
+            var errors = mgr.ValidateConfigData(data);
+
+            Assert.Contains(errors, e => e.Contains("H Clamp Out Max Range"));
         }
     }
 }

@@ -29,14 +29,20 @@ namespace PanelDesigner.Tests
 
         internal static PVcBridgeServices StartBridge()
         {
+            PVcBridgeServices bridge = OpenBridge();
+            int appId;
+            Assert.True(((IPVcApplicationManager)bridge).CreateNewApplication(out appId));
+            return bridge;
+        }
+
+        /// <summary>The bridge services over the engine, with no application open yet.</summary>
+        internal static PVcBridgeServices OpenBridge()
+        {
             var provider = new Provider();
             var local = new PVcBridgeServicesLocal(provider);
             provider.Services[typeof(SPVcBridgeServicesLocal)] = local;
             Assert.True(((IPVcLocalServices)local).StartBridge());
-            var bridge = new PVcBridgeServices(provider);
-            int appId;
-            Assert.True(((IPVcApplicationManager)bridge).CreateNewApplication(out appId));
-            return bridge;
+            return new PVcBridgeServices(provider);
         }
 
         [Fact]
@@ -55,7 +61,7 @@ namespace PanelDesigner.Tests
             string name;
             int number;
             Assert.True(screens.GetScreen(second, out name, out number));
-            Assert.Equal(2, number);
+            Assert.Equal(3, number); // after the new application's first screen
             Assert.Equal(2, added.Count);
 
             var tag = new ExternalTag { DataType = 3, Controller = "PLC1" };

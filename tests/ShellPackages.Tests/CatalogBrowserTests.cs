@@ -15,6 +15,7 @@ namespace ShellPackages.Tests
     /// The device toolbox (040) in a Form: the tree of the catalog items a provider gives, and an item
     /// chosen there created by that provider.
     /// </summary>
+    [Collection("Shell")]
     public class CatalogBrowserTests
     {
         /// <summary>Plays a registered catalog provider: its items, and what it was asked to create.</summary>

@@ -10,6 +10,7 @@ namespace ShellPackages.Tests
     /// The communications menu add-in (087) as the shell loads it: its Configure command is the one
     /// it reports enabled, under the add-in's ProgID; any other command is unsupported.
     /// </summary>
+    [Collection("Shell")]
     public class CommMenuAddinTests
     {
         /// <summary>Plays the shell's add-in object: only its ProgID is read.</summary>

@@ -17,8 +17,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
     using SELDALOR.UI.Framework;
     using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
     using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
-    using TorvaZa.ConnectedComponentsWorkbench.Utilities.Collections;
-    using TorvaZa.ConnectedComponentsWorkbench.Utilities.WinForms.Controls;
+    using static TorvaZa.ConnectedComponentsWorkbench.Utilities.Collections;
+    using static TorvaZa.ConnectedComponentsWorkbench.Utilities.WinForms.Controls;
 
     public partial class Micro800ConfigOverview : CCWUserControl
     {

@@ -611,6 +611,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
         {
             List<PresenterBase> presenters = base.GetPresenters().ToList();
 
+            // The editor shows the controller's plug-in and expansion modules: their module keeper is created here,
+            // before the presenters read it, unless one is registered already.
+            if (TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Instance.GetServiceProvider(TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Provider_IOModuleKeeper) == null)
+            {
+                new ModuleKeeper();
+            }
+
             // add the presenters that this editor requires
             presenters.Add(UPConfigPresenter.Instance);
             presenters.Add(SelectionPresenter.Instance);
@@ -1305,7 +1312,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
         private void SetUserControlState(UserControl ctrl)
         {
             //skip WPFControlContainer state setting to avoid double independent code from WPF direct hosting
-            if (ctrl != null && !(ctrl is WPFControlContainer))
+            if (ctrl != null && !IsWpfControlContainer(ctrl))
             {
                 if (IsInRmdMode())
                 {

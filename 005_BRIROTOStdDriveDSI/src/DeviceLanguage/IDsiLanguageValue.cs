@@ -33,9 +33,9 @@ namespace BRIROTO.StdDrive.DSI.DeviceLanguage
         }
 
         /// <summary>
-        /// Wraps a language and its timestamp as full value data.
+        /// Wraps a language and its timestamp as full value data; 118 calls it without a timestamp.
         /// </summary>
-        KindredData<StdDrvLanguage> GetFullData(StdDrvLanguage data, DateTime timeStamp);
+        KindredData<StdDrvLanguage> GetFullData(StdDrvLanguage data, DateTime timeStamp = default(DateTime));
 
     }
 

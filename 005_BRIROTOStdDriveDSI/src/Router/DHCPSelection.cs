@@ -9,7 +9,9 @@ namespace BRIROTO.StdDrive.DSI.Router
 
         BootP,
 
-        DHCP
+        DHCP,
+
+        Manual = Parameters // the name 118 reads: the address set by hand in the parameters
     } // end enum DHCPSelection
 
 

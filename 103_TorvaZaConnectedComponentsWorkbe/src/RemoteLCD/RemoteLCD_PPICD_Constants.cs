@@ -14,5 +14,19 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata.Rem
 
         /// <summary>The boot message in UTF-16 words: the 520-byte file less its four header words.</summary>
         public const int RemoteLCD_BootMessageSizeInWords = 256;
+
+        // The limits the remote LCD page checks. No file gives them: the backlight uses the limits of PPICDConstants,
+        // the contrast is a percentage, the boot message time a count of seconds in one byte, and a boot message
+        // holds the characters of its words, fewer for larger fonts.
+        public const ushort RemoteLCD_BacklightTime_Min = 10;
+        public const ushort RemoteLCD_BacklightTime_Max = 120;
+        public const ushort RemoteLCD_Contrast_Min = 0;
+        public const ushort RemoteLCD_Contrast_Max = 100;
+        public const ushort RemoteLCD_BootMessageTimeMin = 1;
+        public const ushort RemoteLCD_BootMessageTimeMax = 255;
+        public const int RemoteLCD_BOOTMSG_MAXCHARS_SMALL = RemoteLCD_BootMessageSizeInWords;
+        public const int RemoteLCD_BOOTMSG_MAXCHARS_DEFAULT = RemoteLCD_BootMessageSizeInWords / 2;
+        public const int RemoteLCD_BOOTMSG_MAXCHARS_LARGE = RemoteLCD_BootMessageSizeInWords / 4;
+        public const int RemoteLCD_BOOTMSG_MAXCHARS_EXTRALARGE = RemoteLCD_BootMessageSizeInWords / 8;
     }
 }

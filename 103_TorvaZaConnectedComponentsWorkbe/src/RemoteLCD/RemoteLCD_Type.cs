@@ -29,7 +29,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata.Rem
     {
         NOT_PRESENT = 0,
         PRESENT_NOT_CONNECTED = 1,
-        CONNECTED = 2
+        CONNECTED = 2,
+        // Added for 136: its name for the not-connected status.
+        NotConnected = PRESENT_NOT_CONNECTED,
     }
 
     /// <summary>
@@ -83,7 +85,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata.Rem
         Default = 0,
         Small = 1,
         Large = 2,
-        ExtraLarge = 3
+        ExtraLarge = 3,
+        // Added for 136: Ecclarge takes the extra-large length (136 RemoteLCDValidator); Font2 names font code 2.
+        Ecclarge = ExtraLarge,
+        Font2 = Large,
     }//RemoteLCD_CBM_FONT
 
 

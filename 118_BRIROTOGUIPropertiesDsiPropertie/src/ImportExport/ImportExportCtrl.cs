@@ -8,6 +8,7 @@ using BRIROTO.StdDrive.DSI;
 using BRIROTO.GUI.Correlation;
 using ElnoVan;
 using BRIROTO.GUI.Utilities;
+using BRIROTO.BasicObjects;
 
 
 namespace BRIROTO.GUI.Properties.DsiProperties.ImportExport

@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using System.Xml;
 using ZalveLia.Acf.Control.Network;
+using ZalveLia.Acf.DeviceManagement;
 using ZalveLia.Acf.Control.Iec61131;
 using ZalveLia.Acf.Control;
 using System.Runtime.Serialization;

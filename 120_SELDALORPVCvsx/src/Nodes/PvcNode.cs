@@ -26,6 +26,7 @@ using System.Diagnostics;
 using ZalveLia.Acf;
 using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Network;
+using ZalveLia.Acf.DeviceManagement;
 using ZalveLia.Acf.Control.Iec61131;
 using ZalveLia.Acf.Core.Authoring;
 using System.Runtime.Serialization;

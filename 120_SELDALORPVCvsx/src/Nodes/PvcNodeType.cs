@@ -541,7 +541,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 
             //Update IAcfTreeNode of startup screen
 
-            prjOrgService.GetStartupScreenNumber(ref startupScreen);
+            prjOrgService.GetStartupScreenNumber(out startupScreen);
 
             // Single throws unless exactly one screens child exists. The type is compared by name
             // string.

@@ -6,6 +6,7 @@ using ZalveLia.Acf;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using ZalveLia.Acf.Control.Network;
+using ZalveLia.Acf.DeviceManagement;
 using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Iec61131;
 using System.Runtime.Serialization;

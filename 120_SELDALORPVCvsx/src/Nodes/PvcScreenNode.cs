@@ -12,6 +12,7 @@ namespace SELDALOR.PVC.vsx.Nodes
    using ZalveLia.Acf.Control;
    using ZalveLia.Acf.Control.Iec61131;
    using ZalveLia.Acf.Control.Network;
+   using ZalveLia.Acf.DeviceManagement;
    using ZalveLia.Acf.ProjectType.Core.Authoring;
    using Microsoft.VisualStudio.Shell;
    using Microsoft.VisualStudio.Shell.Interop;

@@ -145,7 +145,7 @@ namespace SELDALOR.PVC.vsx.Nodes
             screenInfoList.Sort(PvcScreensNodeType.SortScreenByAscendingScreenNum);
 
             int startupScreenNumber = 0;
-            result = PvcPrjOrgService.GetStartupScreenNumber(ref startupScreenNumber);
+            result = PvcPrjOrgService.GetStartupScreenNumber(out startupScreenNumber);
             if (result)
             {
                 // If startup screen, is same as deleting screen.
@@ -211,7 +211,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 
             // Get existing startup Screennumber
             int startupScreenNumber = 0;
-            PvcPrjOrgService.GetStartupScreenNumber(ref startupScreenNumber);
+            PvcPrjOrgService.GetStartupScreenNumber(out startupScreenNumber);
 
             int screenNum = 0;
             PvcScreenNodeProperties screenNodeProp = acfNode.Selection.Tag as PvcScreenNodeProperties;

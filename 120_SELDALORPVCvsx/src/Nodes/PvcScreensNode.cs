@@ -9,6 +9,7 @@ using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Control.Iec61131;
 using ZalveLia.Acf.Core.Authoring;
 using ZalveLia.Acf.Control.Network;
+using ZalveLia.Acf.DeviceManagement;
 using SELDALOR.PVC.Globalization;
 using Microsoft.VisualStudio.Shell;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;

@@ -415,7 +415,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 
 			int startupScreenNumber = 0;
 			// If the service cannot report a startup screen, nothing is changed.
-			bool retValue = ppvcPrjOrgService.GetStartupScreenNumber(ref startupScreenNumber);
+			bool retValue = ppvcPrjOrgService.GetStartupScreenNumber(out startupScreenNumber);
 			if (!retValue)
 			{
 				return;

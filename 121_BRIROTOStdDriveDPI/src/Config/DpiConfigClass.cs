@@ -9,7 +9,7 @@ using System.Xml;
 using BRIROTO.StdDrive.DPI.Properties;
 
 namespace BRIROTO.StdDrive.DPI.Config {
-	internal class DpiConfigClass : DpiModuleData, IDpiConfigClass, IDpiLoadModuleData {
+	internal class DpiConfigClass : DpiModuleData, IDpiConfigClass, IDpiLoadModuleData, IDefinitionModuleData {
 		/// <summary>
 		/// GUID for the configuration object.
 		/// </summary>

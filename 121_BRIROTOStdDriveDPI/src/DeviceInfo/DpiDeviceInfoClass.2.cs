@@ -28,7 +28,7 @@ using BRIROTO.StdDrive.DPI.RatingTable;
 
 namespace BRIROTO.StdDrive.DPI.DeviceInfo
 {
-    internal partial class DpiDeviceInfoClass : ModuleData, IDpiDeviceInfoClass, IDpiLoadModuleData
+    internal partial class DpiDeviceInfoClass : ModuleData, IDpiDeviceInfoClass, IDpiLoadModuleData, IDefinitionModuleData
     {
         internal static ILog logger = LogManager.GetLogger(typeof(DpiDeviceInfoClass));
 

@@ -20,7 +20,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
     /// and the supported languages, and works with configuration and definition storage.
     /// </summary>
     internal class DpiDeviceLanguageClass : DpiModuleData, 
-                                            IDpiDeviceLanguageClass, IDpiLoadModuleData
+                                            IDpiDeviceLanguageClass, IDpiLoadModuleData, IDefinitionModuleData
     {
         internal const string IDpiDeviceLanguageGuid = "DCAFE153-943C-4BA9-91C8-52073041F1AA";
 

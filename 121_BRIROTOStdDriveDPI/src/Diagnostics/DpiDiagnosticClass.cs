@@ -19,7 +19,7 @@ using SaveConfigOptions = BRIROTO.DataModel.SaveConfigOptions;
 
 namespace BRIROTO.StdDrive.DPI.Diagnostics
 {
-  internal class DpiDiagnosticClass : DpiLangModuleData, IDpiDiagnosticClass, IDpiLoadModuleData
+  internal class DpiDiagnosticClass : DpiLangModuleData, IDpiDiagnosticClass, IDpiLoadModuleData, IDefinitionModuleData
   {
     internal static ILog logger = LogManager.GetLogger(typeof(DpiDiagnosticClass));
 

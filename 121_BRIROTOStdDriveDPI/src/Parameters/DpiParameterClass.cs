@@ -24,7 +24,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 {
     internal class DpiParameterClass
         : DpiLangModuleData, IDpiParameterClass, IDpiLoadModuleData
-        , IDpiExtraConfigLoadModuleData
+        , IDpiExtraConfigLoadModuleData, IDefinitionModuleData
     {
         #region implementation
 

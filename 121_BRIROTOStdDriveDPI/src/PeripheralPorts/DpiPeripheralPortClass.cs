@@ -33,7 +33,7 @@ using BRIROTO.StdDrive.DPI.Services;
 
 namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 {
-    internal class DpiPeripheralPortClass : DpiLangModuleData, IDpiPeripheralPortClass, IDpiModuleData, IDpiLoadModuleData, IConfigModuleData
+    internal class DpiPeripheralPortClass : DpiLangModuleData, IDpiPeripheralPortClass, IDpiModuleData, IDpiLoadModuleData, IConfigModuleData, IDefinitionModuleData
     {
         #region Xml Strings
 

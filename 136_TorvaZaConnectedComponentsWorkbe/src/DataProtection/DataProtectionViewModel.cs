@@ -256,7 +256,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
             bool isStructure = false;
-            if (Micro800Utility.VariableIsElementOfStructure(variableName, ref isStructure) != ZalveLia_RESULT.ZALVELIA_RESULT_OK)
+            if (Micro800Utility.VariableIsElementOfStructure(variableName, out isStructure) != ZalveLia_RESULT.ZALVELIA_RESULT_OK)
             {
                 Logger.ErrorFormat("Failed to check variable {0} is structure!", variableName);
                 return;
@@ -274,7 +274,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 Name = variableName,
                 DataType = acfType,
-                TotalSize = totalSize,
+                TotalSize = (ushort)totalSize,
                 Dimensions = limitPerDimension,
                 DataTypeValue = (byte)dataType,
                 VirtualAddress = 0,

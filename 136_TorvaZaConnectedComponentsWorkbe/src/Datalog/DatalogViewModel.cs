@@ -1,3 +1,4 @@
+using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Helpers;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
@@ -164,7 +165,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// Every property change marks the datalog as not compiled. Because of this, any edit made
         /// through this view model invalidates the previous compile status.
         /// </summary>
-        protected override void OnPropertyChanged(string propertyName)
+        protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             CCWShlUtil.Micro800Utility.SetDatalogCompileStatus(false);
             base.OnPropertyChanged(propertyName);
@@ -800,7 +801,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // array dimension, string quota. Only a definite positive answer shows the user a
             // message.
             bool ret = false;
-            ZalveLia_RESULT varIsComplexSdkCallResult = CCWShlUtil.Micro800Utility.VariableIsComplex(variableName, ref ret);
+            ZalveLia_RESULT varIsComplexSdkCallResult = CCWShlUtil.Micro800Utility.VariableIsComplex(variableName, out ret);
             // if IsComplex return's status other than OK, we don't know whether it is actual problem with variable,
             // so maybe statement should be changed
             if (varIsComplexSdkCallResult != ZalveLia_RESULT.OK)
@@ -816,7 +817,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             }
 
             bool varIsElementOfStructure = false;
-            ZalveLia_RESULT varIsElementOfStructureSdkCallResult = CCWShlUtil.Micro800Utility.VariableIsElementOfStructure(variableName, ref varIsElementOfStructure);
+            ZalveLia_RESULT varIsElementOfStructureSdkCallResult = CCWShlUtil.Micro800Utility.VariableIsElementOfStructure(variableName, out varIsElementOfStructure);
             if (varIsElementOfStructureSdkCallResult != ZalveLia_RESULT.OK)
             {
                 CCWViewModelBase.Logger.ErrorFormat("Failed to check variable {0} is array/structure!", variableName);
@@ -829,7 +830,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             }
 
             bool varDataType_IsUserDefined = false;
-            ZalveLia_RESULT varUserDefinedCheck = CCWShlUtil.Micro800Utility.VariableDatatypeIsUserDefined(variableName, ref varDataType_IsUserDefined);
+            ZalveLia_RESULT varUserDefinedCheck = CCWShlUtil.Micro800Utility.VariableDatatypeIsUserDefined(variableName, out varDataType_IsUserDefined);
             if (varUserDefinedCheck != ZalveLia_RESULT.OK)
             {
                 CCWViewModelBase.Logger.ErrorFormat("Failed to check variable {0} datatype!", variableName);
@@ -843,7 +844,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
 
             int varDimension = 0;
-            ZalveLia_RESULT varGetDimensionSdkCallResult = CCWShlUtil.Micro800Utility.GetVariableDimension(variableName, ref varDimension);
+            ZalveLia_RESULT varGetDimensionSdkCallResult = CCWShlUtil.Micro800Utility.GetVariableDimension(variableName, out varDimension);
             if (varGetDimensionSdkCallResult != ZalveLia_RESULT.OK)
             {
                 CCWViewModelBase.Logger.ErrorFormat("Failed to get variable {0} dimension!", variableName);

@@ -1,3 +1,4 @@
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using System;
 using System.Globalization;
 using System.IO;
@@ -664,7 +665,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         private void ShowHelp()
         {
-            Utility.DisplayF1HelpTopic("Micro800DeviceDetails");
+            TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext.CCWHelpContextProvider.Instance.DisplayHelp("Micro800DeviceDetails");
         }
 
         private void ShowManual()

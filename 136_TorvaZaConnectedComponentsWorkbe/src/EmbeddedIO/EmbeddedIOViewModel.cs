@@ -184,7 +184,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 		 {
 			 if (DeviceInfoInstance != null)
 			 {
-				 Micro800DeviceDetailsDataModel.Controller controller = DeviceInfoInstance.Controller;
+				 TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.IMicro800Controller controller = DeviceInfoInstance.Controller;
 			 }
 
 			 // The lists are cleared before fetching so that repeated UpdateDataObjects calls do

@@ -274,7 +274,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // Refreshes SysStatusObject through the ref argument in place rather than by
             // assignment.
-            DeviceInfo.AdHocUploadSystemStatus(ref SysStatusObject);
+            DeviceInfo.AdHocUploadSystemStatus(out SysStatusObject);
         }
 
         protected override string GetValidationError(string propertyName)

@@ -1,6 +1,7 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Helpers
 {
     using System;
+    using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
     using System.Windows.Input;
     using SELDALOR.CCWShellUtilities;
 

@@ -23,6 +23,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         [SuppressMessage("Microsoft.Security", "CA2119:Seal methods that satisfy private interfaces",
 Justification = "Legacy code. Too many dependencies on this to fix.")]
+        /// <summary>
+        /// Gives each command property of the page (AddDataSetCommand, ...) the command of the same name, bound to
+        /// this page.
+        /// </summary>
+        protected void Initialize()
+        {
+            foreach (var property in GetType().GetProperties())
+            {
+                Type commandType = property.PropertyType == typeof(ICommand) && property.CanWrite
+                    ? typeof(TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands.DatalogRecipeCommandViewModelCommandBase).Assembly.GetType(typeof(TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands.DatalogRecipeCommandViewModelCommandBase).Namespace + "." + property.Name)
+                    : null;
+                if (commandType != null)
+                {
+                    property.SetValue(this, Activator.CreateInstance(commandType, this));
+                }
+            }
+        }
+
         public virtual bool CanExecute(ICommand command)
         {
             return true;

@@ -32,6 +32,21 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             IsChecked = true;
             SetYearMonthDay();
         }
+
+        /// <summary>A file found by FileManagementObject: its full path on the controller, size and date.</summary>
+        public FileParameters(string path, ulong size, DateTime creationDate)
+            : this(path, 0u, null, creationDate)
+        {
+            Size = size;
+        }
+
+        public ulong Size { get; set; }
+
+        /// <summary>Full path of the file.</summary>
+        public string Path { get { return FileName; } }
+
+        /// <summary>Name of the folder that holds the file (a datalog group or recipe name).</summary>
+        public string ParentDirectoryName { get { return System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(FileName)); } }
         private void SetYearMonthDay()
         {
             Year = CreationDate.Year;
@@ -117,13 +132,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             newPath = null;
             // A null newPath after ChangeDirectory means the date folder could not be entered, so
             // that date adds no files.
-            FileManager.ChangeDirectory(FileManagerConstants.sessionID, parentFolderPath, ref newPath);
+            FileManager.ChangeDirectory(FileManagerConstants.sessionID, parentFolderPath, out newPath);
             if (newPath != null)
             {
                 string[] SubFolder = null;
                 string[] Files = null;
                 uint Result;
-                Result = FileManager.DirectoryService(FileManagerConstants.sessionID, ref Files, ref SubFolder);
+                Result = (uint)FileManager.DirectoryService(FileManagerConstants.sessionID, out Files, out SubFolder);
                 if (0 == Result)
                 {
                     // Only the Files array from the listing is walked here; SubFolder is not used.
@@ -168,11 +183,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="dt">DateTime object</param>
         private void SearchFiles(string SubFolder, string defaultPath, string fileExtension, DateTime dt)
         {
-            FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, ref newPath);
+            FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, out newPath);
             if (newPath != null)
             {
-                uint Result = FileManager.FindFirst(fileExtension, ref FileManagerConstants.pot, ref flags, ref timestamp_create,
-                                                       ref timestamp_lastAccess, ref timestamp_lastWrite, ref fielsize, ref uniqueID, ref crc, ref name);
+                uint Result = FileManager.FindFirst(fileExtension, out FileManagerConstants.pot, out flags, out timestamp_create,
+                                                       out timestamp_lastAccess, out timestamp_lastWrite, out fielsize, out uniqueID, out crc, out name);
                 if (Result == 0)
                 {
                     // FindFirst can return "." or ".." as the first match, so those names are left
@@ -190,8 +205,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     // the search, whether it means no more files or an error.
                     while (Result == 0)
                     {
-                        Result = FileManager.FindNext(FileManagerConstants.pot, ref flags, ref timestamp_create, ref timestamp_lastAccess, ref timestamp_lastWrite,
-                                                     ref fielsize, ref uniqueID, ref crc, ref name);
+                        Result = FileManager.FindNext(FileManagerConstants.pot, out flags, out timestamp_create, out timestamp_lastAccess, out timestamp_lastWrite,
+                                                     out fielsize, out uniqueID, out crc, out name);
                         if (Result == 0x0)
                         {
                             if (name.Equals(".") || name.Equals(".."))
@@ -219,7 +234,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // called only when the file's folder differs from that cache.
             if (FileManagerConstants.DirectoryServicePath == string.Empty || FileManagerConstants.DirectoryServicePath != Path)
             {
-                FileManager.ChangeDirectory(FileManagerConstants.sessionID, Path, ref newPath);
+                FileManager.ChangeDirectory(FileManagerConstants.sessionID, Path, out newPath);
                 FileManagerConstants.DirectoryServicePath = Path;
             }
         }
@@ -231,7 +246,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public string ChangeDirectory(string defaultPath)
         {
             // Returns null when the folder cannot be entered.
-            FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, ref newPath);
+            FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, out newPath);
             return newPath;
         }
         #region old find file methods
@@ -244,8 +259,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="dt">DateTime object</param>
         public bool FindFirst(string SubFolder, string defaultPath, string fileExtension, DateTime dt)
         {
-            uint Result = FileManager.FindFirst(fileExtension, ref FileManagerConstants.pot, ref flags, ref timestamp_create,
-                                                ref timestamp_lastAccess, ref timestamp_lastWrite, ref fielsize, ref uniqueID, ref crc, ref name);
+            uint Result = FileManager.FindFirst(fileExtension, out FileManagerConstants.pot, out flags, out timestamp_create,
+                                                out timestamp_lastAccess, out timestamp_lastWrite, out fielsize, out uniqueID, out crc, out name);
             // Each call reuses the shared find handle and fields, so only one search can run at a
             // time.
             if (Result == 0 && name != null)
@@ -267,8 +282,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <returns>Returns file</returns>
         public FileParameters FindFirst(string SubFolder, string defaultPath, string fileExtension)
         {
-            uint Result = FileManager.FindFirst(fileExtension, ref FileManagerConstants.pot, ref flags, ref timestamp_create,
-                                                    ref timestamp_lastAccess, ref timestamp_lastWrite, ref fielsize, ref uniqueID, ref crc, ref name);
+            uint Result = FileManager.FindFirst(fileExtension, out FileManagerConstants.pot, out flags, out timestamp_create,
+                                                    out timestamp_lastAccess, out timestamp_lastWrite, out fielsize, out uniqueID, out crc, out name);
             if (Result == 0 && name != null)
             {
                 if (!(name.Equals(".") || name.Equals("..")))
@@ -289,8 +304,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public bool FindNext(string SubFolder, string defaultPath, string fileExtension, DateTime dt)
         {
             uint Result = 0x0;
-            Result = FileManager.FindNext(FileManagerConstants.pot, ref flags, ref timestamp_create, ref timestamp_lastAccess, ref timestamp_lastWrite,
-                                                         ref fielsize, ref uniqueID, ref crc, ref name);
+            Result = FileManager.FindNext(FileManagerConstants.pot, out flags, out timestamp_create, out timestamp_lastAccess, out timestamp_lastWrite,
+                                                         out fielsize, out uniqueID, out crc, out name);
             if (Result == 0x0 && name != null)
             {
                 if (!(name.Equals(".") || name.Equals("..")))
@@ -311,8 +326,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public FileParameters FindNext(string SubFolder, string defaultPath, string fileExtension)
         {
             uint Result = 0x0;
-            Result = FileManager.FindNext(FileManagerConstants.pot, ref flags, ref timestamp_create, ref timestamp_lastAccess, ref timestamp_lastWrite,
-                                                         ref fielsize, ref uniqueID, ref crc, ref name);
+            Result = FileManager.FindNext(FileManagerConstants.pot, out flags, out timestamp_create, out timestamp_lastAccess, out timestamp_lastWrite,
+                                                         out fielsize, out uniqueID, out crc, out name);
             if (Result == 0x0 && name != null)
             {
                 if (!(name.Equals(".") || name.Equals("..")))
@@ -385,14 +400,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // previous session open.
             UnMount();
             IsMounted = false;
-            uint Result = FileManager.Mount(ref sessionID);
+            uint Result = FileManager.Mount(out sessionID);
             if (Result == SUCCESS) // 0 - successful
             {
                 IsMounted = true;
                 FileManagerConstants.sessionID = sessionID;
                 // Changing to "." only returns the current path; the first folder under its root
                 // is taken as the base for the DATALOG and RECIPE folders.
-                FileManager.ChangeDirectory(FileManagerConstants.sessionID, ".", ref newPath);
+                FileManager.ChangeDirectory(FileManagerConstants.sessionID, ".", out newPath);
                 if (newPath != null)
                 {
                     string root = Path.GetPathRoot(newPath);
@@ -478,7 +493,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // On success DestArrayData holds the file contents; if every open attempt fails,
                 // the method returns null and Result holds the error code.
-                FileManager.ReadFile(pFileHandle, ref DestArrayData);
+                FileManager.ReadFile(pFileHandle, out DestArrayData);
                 FileManager.Close(pFileHandle);
             }
             else if (0x1F8002 == Result) // 0x1F8002 - File Already Open error
@@ -489,7 +504,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     Result = FileManager.CreateFile(Path.GetFileName(param.FileName), OpenMode, Reserved, Flag, FileAttribute, FileMask, CreateTimestamp, out pFileHandle);
                     if (Result == SUCCESS)
                     {
-                        FileManager.ReadFile(pFileHandle, ref DestArrayData);
+                        FileManager.ReadFile(pFileHandle, out DestArrayData);
                         FileManager.Close(pFileHandle);
                     }
                 }
@@ -509,7 +524,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public bool IsFolderPresent(string folderPath, bool CreateFolder)
         {
             uint Result = 0;
-            Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, folderPath, ref newPath);
+            Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, folderPath, out newPath);
             // A folder is created only when the change fails and creation was requested, and the
             // created folder is always RecipeProjectPath, whatever folderPath was given.
             if (newPath == null)
@@ -548,13 +563,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Recipes are written into a folder named after the group under RECIPE; the folder is
             // created when it cannot be entered.
             string path = Path.Combine(RecipeProjectPath, param.GroupID);
-            FileManager.ChangeDirectory(FileManagerConstants.sessionID, path, ref newPath);
+            FileManager.ChangeDirectory(FileManagerConstants.sessionID, path, out newPath);
             // The DirCreate result is overwritten by the second ChangeDirectory; success is
             // decided by whether newPath is set.
             if (newPath == null)
             {
                 Result = FileManager.DirCreate(path);
-                Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, path, ref newPath);
+                Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, path, out newPath);
             }
             if (newPath != null)
             {

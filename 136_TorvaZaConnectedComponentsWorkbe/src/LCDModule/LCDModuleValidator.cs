@@ -51,7 +51,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             ICCWShellUtilities shellUtils = CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities) as ICCWShellUtilities;
             if (shellUtils != null)
             {
-                using (ISymbolTableUtils symbolselector = shellUtils.GetSymbolTableUtils())
+                using (ISymbolTableUtils symbolselector = shellUtils.SymbolTableUtils)
                 {
                     if (symbolselector != null)
                     {
@@ -77,7 +77,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            using (ISymbolTableUtils symbolselector = shellUtils.GetSymbolTableUtils())
+            using (ISymbolTableUtils symbolselector = shellUtils.SymbolTableUtils)
             {
                 if (symbolselector == null)
                 {
@@ -95,7 +95,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         #endregion
 
         #region Validate LCD Variables
-        public static void ValidateLCDVariables()
+        public static void ValidateLCDVariables(ref List<string> errors, ref List<string> warnings)
         {
             ICCWShellUtilities shellUtils = CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities) as ICCWShellUtilities;
             if (shellUtils == null)
@@ -105,7 +105,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            using (ISymbolTableUtils symbolutils = shellUtils.GetSymbolTableUtils())
+            using (ISymbolTableUtils symbolutils = shellUtils.SymbolTableUtils)
             {
                 if (symbolutils == null)
                 {
@@ -116,7 +116,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
                 // Each name returned here becomes a warning to remove a complex LCD variable.
                 List<string> internalWarnings = new List<string>();
-                int numLCDVars = symbolutils.ValidateLCDVariables(ref internalWarnings);
+                int numLCDVars = symbolutils.ValidateLCDVariables(out internalWarnings);
                 // A count equal to MaxLCDVariable passes. Only a larger count is an error.
                 if (numLCDVars > SuperTDB.Instance.MaxLCDVariable)
                 {

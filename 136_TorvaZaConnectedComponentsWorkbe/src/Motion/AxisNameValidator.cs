@@ -71,7 +71,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                             string existingVariable = string.Empty;
                             // Any result other than OK from the creation check is reported as a
                             // name that already exists.
-                            if (Micro800Utility.ValidateVariableCreation(strName, ccwshellutility.MotionUtils.Axis_DataType_Name, out existingVariable) == SELDALOR.Framework.Types.ZalveLia_RESULT.OK)
+                            if (Micro800Utility.ValidateVariableCreation(strName, ccwshellutility.MotionUtils.Axis_DataType_Name, out existingVariable) == TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.ZalveLia_RESULT.OK)
                             {
                                 // A non-empty existingVariable means a variable with this name is
                                 // already present, even though creation was reported as OK.

@@ -492,7 +492,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             dataMatrix.Columns.Add(new DataColumn() { Name = PresentationAndUIRes.MotionAxisGeneralPTOChannelWarningCurrentValue });
             dataMatrix.Columns.Add(new DataColumn() { Name = PresentationAndUIRes.MotionAxisGeneralPTOChannelWarningNewValue });
             List<object[]> rows = new List<object[]>();
-            Axis.PTOChangeInfo[] changedItemList = currentAxis.GetPTOChangeInfo(newPto);
+            Axis.PTOChangeInfo[] changedItemList = currentAxis.GetPTOChangeInfo(newPto).ToArray();
             foreach (var item in changedItemList)
             {
                 rows.Add(new string[] { Validators.GetFriendlyLabelName(item.PropertyName), item.CurrentValue, item.NewValue });

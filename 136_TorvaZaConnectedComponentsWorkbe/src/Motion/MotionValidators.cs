@@ -139,9 +139,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // so a soft limit of 10 units is checked as 4000 steps.
                 ratio = _pto.StepsPerRev / _pto.TravelPerRev;
             }
-            else if (motionTDB._TravelPerRev.Def != 0)
+            else if (Convert.ToSingle(motionTDB._TravelPerRev.Def) != 0)
             {
-                ratio = motionTDB._StepsPerRev.Def / motionTDB._TravelPerRev.Def;
+                ratio = Convert.ToSingle(motionTDB._StepsPerRev.Def) / Convert.ToSingle(motionTDB._TravelPerRev.Def);
             }
 
             return ratio;
@@ -777,7 +777,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // not the one being validated.
             if (!Validators.ValidateValueRange(motionTDB._TravelPerRev.Min, motionTDB._TravelPerRev.Max, pto.TravelPerRev))
             {
-                travelPerRev = motionTDB._TravelPerRev.Def;
+                travelPerRev = Convert.ToSingle(motionTDB._TravelPerRev.Def);
 
                 if (travelPerRev == 0)
                 {
@@ -797,7 +797,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             float travelPerRev = pto.TravelPerRev;
             if (!Validators.ValidateValueRange(motionTDB._TravelPerRev.Min, motionTDB._TravelPerRev.Max, pto.TravelPerRev))
             {
-                travelPerRev = motionTDB._TravelPerRev.Def;
+                travelPerRev = Convert.ToSingle(motionTDB._TravelPerRev.Def);
 
                 if (travelPerRev == 0)
                 {

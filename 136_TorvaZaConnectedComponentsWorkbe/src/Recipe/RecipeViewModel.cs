@@ -1,6 +1,7 @@
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.Recipe
 {
     using System;
+    using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.IO;

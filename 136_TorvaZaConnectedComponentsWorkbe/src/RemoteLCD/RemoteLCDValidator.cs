@@ -141,7 +141,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             ICCWShellUtilities _ccwShellUtils = CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities) as ICCWShellUtilities;
             if (_ccwShellUtils != null)
             {
-                using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.GetSymbolTableUtils())
+                using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.SymbolTableUtils)
                 {
                     if (symbolTableUtils != null)
                     {
@@ -165,7 +165,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.GetSymbolTableUtils())
+            using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.SymbolTableUtils)
             {
                 if (symbolTableUtils == null)
                 {
@@ -197,7 +197,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.GetSymbolTableUtils())
+            using (ISymbolTableUtils symbolTableUtils = _ccwShellUtils.SymbolTableUtils)
             {
                 if (symbolTableUtils == null)
                 {
@@ -207,7 +207,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 else
                 {
                     List<string> removedVariables = new List<string>();
-                    int tagAliasCount = symbolTableUtils.ValidateLCDVariables(ref removedVariables);
+                    int tagAliasCount = symbolTableUtils.ValidateLCDVariables(out removedVariables);
                     if (tagAliasCount > SuperTDB.Instance.MaxLCDVariable)
                     {
                         errors.Add(string.Format(PresentationAndUIRes.RemoteLCD_ExceedMaxNumberOfLCDVariablesMessage, tagAliasCount, SuperTDB.Instance.MaxLCDVariable));

@@ -865,7 +865,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 confirmPromptText = String.Format(SysConsts.MemoryCard_OperationSuccessful, operation);
             }
-            else if (ConnectedController.Instance.HasUncommittedChanges())
+            else if (ConnectedController.Instance.HaveUncommittedChanges())
             {
                 confirmPromptText = String.Format(SysConsts.OperationFailByUncommittedChangeMsg, operation);
             }

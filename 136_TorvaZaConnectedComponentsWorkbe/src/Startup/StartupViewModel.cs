@@ -1,4 +1,5 @@
 using SELDALOR.UI.Framework;
+using SELDALOR.Micro800.Globalization;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using SELDALOR.Micro800Controller;

@@ -1,4 +1,7 @@
+using SELDALOR.IOFramework.GenericProfileBasedModule;
 using SELDALOR.IOFramework;
+using SELDALOR.IOFramework.Variable;
+using SELDALOR.IOFramework.Variable.ViewModel;
 using SELDALOR.UI.Framework;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
@@ -142,7 +145,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                             int moduleRevision = module.UPModule.ModuleRev;
                             string platfrom;
 
-                            var genericModule = UPModuleConfig.GetUPIOModule(vendorId, (UInt16)phyId, (UInt16)moduleRevision, out platfrom) as GenericIOModule;
+                            var genericModule = SELDALOR.IOFramework.IOModuleManager.Instance.GetIOModule(vendorId, (UInt16)phyId, (UInt16)moduleRevision, out platfrom) as GenericIOModule;
                             if (genericModule != null)
                             {
                                 return genericModule.VendorName;

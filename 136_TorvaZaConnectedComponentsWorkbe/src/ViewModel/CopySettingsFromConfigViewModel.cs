@@ -230,7 +230,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 {
                     // The command can always run; it applies whatever SourceAxis holds at the
                     // moment it is confirmed.
-                    this.okCommand = new DelegateCommand(param =>
+                    this.okCommand = new RelayCommand(param =>
                     {
                         this.UpdataCurrentFBAxisInfo();
                     }, param =>
@@ -251,7 +251,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             bool isChanged = false;
             // The copy reports through isChanged whether any value differed, so confirming with
             // identical settings raises no configuration change.
-            this.CurrentFBAxis.CopyMotorLimitsInfoFrom(this.SourceAxis, out isChanged);
+            this.CurrentFBAxis.CopyMotorLimitsInfoFrom(this.SourceAxis, ref isChanged);
 
             if (isChanged)
             {

@@ -317,8 +317,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // the copy result is not used.
                 if (fbAxis.PairingFlag && fbAxis.PairedPtoID == sourceAxis.LogicalAxisId)
                 {
-                    bool updateResult;
-                    fbAxis.CopyMotorLimitsInfoFrom(sourceAxis, out updateResult);
+                    bool updateResult = false;
+                    fbAxis.CopyMotorLimitsInfoFrom(sourceAxis, ref updateResult);
                 }
             }
         }

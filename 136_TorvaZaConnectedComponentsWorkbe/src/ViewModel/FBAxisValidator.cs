@@ -239,9 +239,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // unless the device range allows zero.
                 motorStepsPerTravelRatio = (fbAxis.StepsPerRev / fbAxis.TravelPerRev);
             }
-            else if (SuperTDB.Instance.FBMotion._TravelPerRev.Def != 0)
+            else if (System.Convert.ToSingle(SuperTDB.Instance.FBMotion._TravelPerRev.Def) != 0)
             {
-                motorStepsPerTravelRatio = (SuperTDB.Instance.FBMotion._StepsPerRev.Def / SuperTDB.Instance.FBMotion._TravelPerRev.Def);
+                motorStepsPerTravelRatio = (System.Convert.ToSingle(SuperTDB.Instance.FBMotion._StepsPerRev.Def) / System.Convert.ToSingle(SuperTDB.Instance.FBMotion._TravelPerRev.Def));
             }
 
             return motorStepsPerTravelRatio;

@@ -338,7 +338,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             // Copying limits may change the home direction, which needs a configuration change
             // notice.
-            this.currentFBAxis.CopyMotorLimitsInfoFrom(sourceAxis, out isHomeDirChanged);
+            this.currentFBAxis.CopyMotorLimitsInfoFrom(sourceAxis, ref isHomeDirChanged);
 
             if (isHomeDirChanged)
             {

@@ -1297,8 +1297,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public override void ShowDiagnoseControl()
         {
-            this.CommonDiagnoseFunction.DiagnoseSelectedPortType = DiagnosePortType.Serial_Serial;
-            this.CommonDiagnoseFunction.DiagnoseSelectedSlot = this.Instance;
+            CommonDiagnoseFunction.DiagnoseSelectedPortType = DiagnosePortType.Serial_Serial;
+            CommonDiagnoseFunction.DiagnoseSelectedSlot = this.Instance;
             base.ShowDiagnoseControl();
         }
 

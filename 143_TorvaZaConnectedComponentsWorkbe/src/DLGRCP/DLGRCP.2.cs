@@ -25,7 +25,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         ISA_TYPBYTE,        //--16--
         ISA_TYPWORD,
         ISA_TYPDWORD,
-        ISA_TYPLWORD
+        ISA_TYPLWORD,
+        // Added for 136 (names its callers read; no value given): the next free values.
+        USER = 20,
+        UNSUPPORT_DATATYPE = 21,
     }
 
     public enum DLGRCP_SEPARATOR
@@ -37,6 +40,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         /// <summary>
         /// UNDEFINED is pinned at 0xFF so new separators can take 4 onward without clashing.
         /// </summary>
-        UNDEFINED = 0xFF
+        UNDEFINED = 0xFF,
+        // Added for 136 (names its callers read; no value given): the next free values.
+        NA = UNDEFINED,
+        Comma = COMMA,
+        Space = SPACE,
+        SemiColon = SEMI_COLON,
+        Tab = TAB,
+        DLGRCP_SEPARATOR_COMMA = COMMA,
+        DLGRCP_SEPARATOR_SEMICOLON = SEMI_COLON,
+        DLGRCP_SEPARATOR_SPACE = SPACE,
+        DLGRCP_SEPARATOR_TAB = TAB,
+        SEMICOLON = SEMI_COLON,
+        NONE = UNDEFINED,
     }  
 }

@@ -421,7 +421,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         /// <summary>
         /// Serializes a Datalog manager
         /// </summary>
-        public bool SaveToXMLFile(string filePath)
+        public bool SaveToXMLFile(string filePath = null)
         {
             // Reports success without writing anything while export suppression is set.
             if (this.SkipSaveToFileDuringExport)

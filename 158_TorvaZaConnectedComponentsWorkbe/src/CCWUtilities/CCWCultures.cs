@@ -17,6 +17,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         
         esES = 3082, //Spanish (Spain, i.e Spain excluding Latin America)
         
-        ptBR = 1046  // Portuguese (Brazil)
+        ptBR = 1046,  // Portuguese (Brazil)
+        // Added for 136 (names its callers read; no value given): the next free values.
+        LIGHTENING_CHINESE_SIMPLIFLED = 3083,
     }
 }

@@ -161,6 +161,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 		/// Adds project name to the MruList
 		/// </summary>
 		/// <param name="itemToAdd">Name of project</param>
+		/// <summary>The recent connection paths, newest first, as the connection path page adds them.</summary>
+		public static System.Collections.Generic.List<string> GetRecentConnections()
+		{
+			return new System.Collections.Generic.List<string>(recentConnections);
+		}
+
+		/// <summary>Puts a connection path at the top of the recent connections.</summary>
+		public static void AddRecentConnection(string path)
+		{
+			if (!string.IsNullOrEmpty(path))
+			{
+				recentConnections.Remove(path);
+				recentConnections.Insert(0, path);
+			}
+		}
+
+		private static readonly System.Collections.Generic.List<string> recentConnections = new System.Collections.Generic.List<string>();
+
 		public static void AddToMRUList(string itemToAdd)
 		{
 			if (m_mruList != null && !string.IsNullOrEmpty(itemToAdd))

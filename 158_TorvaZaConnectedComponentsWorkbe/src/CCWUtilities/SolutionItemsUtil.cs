@@ -71,6 +71,19 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
             return ccwProjects;
         }
 
+        /// <summary>The names of the solution's controller projects.</summary>
+        public static List<string> GetProjectNodeNameList()
+        {
+            return GetCCWProjects().Select(p => p.Name).ToList();
+        }
+
+        /// <summary>The folder of the solution: the one that holds the controller project's folder.</summary>
+        public static string GetSolutionDirectory()
+        {
+            string projectPath = Micro800ProjectPath;
+            return projectPath == null ? null : Path.GetDirectoryName(projectPath);
+        }
+
         public static string Micro800ProjectPath
         {
           get

@@ -13,6 +13,12 @@ namespace ZalveLia.Acf.Core.Authoring
         string Moniker { get; }
 
         bool IsDirty { get; }
+
+        /// <summary>Raised before the document is written, with the file it goes to.</summary>
+        event EventHandler<AcfDocumentSavingEventArgs> DocumentSaving;
+
+        /// <summary>Raised once the document is written.</summary>
+        event EventHandler<AcfDocumentSavedEventArgs> DocumentSaved;
     }
 
     public interface IAcfCamProject : IAcfElement
@@ -33,6 +39,9 @@ namespace ZalveLia.Acf.Core.Authoring
         /// <summary>The folder of the project's document.</summary>
         string ProjectFolder { get; }
 
+        /// <summary>The project's file (its document's moniker).</summary>
+        string ProjectFile { get; }
+
         /// <summary>The project's hierarchy in the shell.</summary>
         object Hierarchy { get; }
 
@@ -40,6 +49,8 @@ namespace ZalveLia.Acf.Core.Authoring
         IAcfProjectExtension GetModuleExtension(Guid package);
     }
 
+    /// <summary>The shell's solution service; the GUID names it to the shell's service lookup (Mono gives none to a type without one).</summary>
+    [System.Runtime.InteropServices.Guid("e8676e06-6f97-4690-a010-1d7c1278b793")]
     public interface IAcfSolution
     {
         string FullName { get; }
@@ -53,7 +64,13 @@ namespace ZalveLia.Acf.Core.Authoring
 
         IAcfSelection Selection { get; }
 
-        IList<IAcfTreeNode> Nodes { get; }
+        System.Collections.ObjectModel.ReadOnlyCollection<IAcfTreeNode> Nodes { get; }
+
+        /// <summary>Takes a child node out of the tree.</summary>
+        void RemoveChild(IAcfTreeNode child);
+
+        /// <summary>Redraws the node's children in the shell's tree.</summary>
+        void RefreshChildren();
 
         string UniqueId { get; }
 
@@ -79,6 +96,9 @@ namespace ZalveLia.Acf.Core.Authoring
         IAcfTreeNode Node { get; }
 
         IAcfCamProject CamProject { get; }
+
+        /// <summary>The document of the node's project.</summary>
+        IAcfDocument Library { get; }
 
         object Tag { get; }
     }
@@ -142,6 +162,11 @@ namespace ZalveLia.Acf.Core.Authoring
             get { return System.IO.Path.GetDirectoryName(CamProject.Document.Moniker); }
         }
 
+        public string ProjectFile
+        {
+            get { return CamProject.Document.Moniker; }
+        }
+
         /// <summary>The project node's hierarchy.</summary>
         public object Hierarchy
         {
@@ -172,6 +197,10 @@ namespace ZalveLia.Acf.Core.Authoring
         public string Moniker { get; private set; }
 
         public bool IsDirty { get; set; }
+
+        public event EventHandler<AcfDocumentSavingEventArgs> DocumentSaving;
+
+        public event EventHandler<AcfDocumentSavedEventArgs> DocumentSaved;
 
         public IAcfDocument Document
         {

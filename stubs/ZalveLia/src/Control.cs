@@ -41,7 +41,9 @@ namespace ZalveLia.Acf.Control
     public enum AcfElementStatus
     {
         Ok, MissingReferenceError, Deleted, Invalid, Unknown,
-        Default = Ok, AcfElementStatusDeleted = Deleted, ACFST_ERROR = Invalid
+        Default = Ok, AcfElementStatusDeleted = Deleted, ACFST_ERROR = Invalid,
+        // The operator-panel nodes (120) read these; no value given: the next free ones.
+        Uptodate = 5, ShowError, Exists, WriteAccess, ReadAccess, Activable, Edited, Runnable, Normal, Compilable
     }
 
     public interface IAcfDataType : IAcfElement
@@ -93,6 +95,9 @@ namespace ZalveLia.Acf.Control
         IAcfDirectVariable Channel { get; }
 
         IAcfValidator Validator { get; }
+
+        /// <summary>The element whose variables hold this one (a resource for a global variable, a POU for a local one).</summary>
+        IAcfElement Document { get; }
     }
 
     public interface IAcfVariableCollectionProvider
@@ -102,8 +107,23 @@ namespace ZalveLia.Acf.Control
         IAcfVariable CreateVariable();
     }
 
-    public interface IAcfPou : IAcfElement, IAcfVariableCollectionProvider
+    public interface IAcfPou : IAcfElement, IAcfVariableCollectionProvider, System.ComponentModel.INotifyPropertyChanged
     {
+        /// <summary>The bodies of the POU.</summary>
+        IAcfCollection<IAcfLanguageContainer> LangageContainers { get; }
+
+        /// <summary>The POU's number in the project (the interrupt entries name their program by it).</summary>
+        AcfElementId Id { get; }
+
+        /// <summary>Program, function block or function.</summary>
+        AcfPouKind Kind { get; }
+    }
+
+    public enum AcfPouKind
+    {
+        Program,
+        FunctionBlock,
+        Function
     }
 
     public interface IAcfPouCollectionProvider
@@ -163,9 +183,12 @@ namespace ZalveLia.Acf.Control
     /// <summary>A POU with its local variables.</summary>
     public class AcfPou : AcfElement, IAcfPou, IAcfVariableCollectionProvider, IAcfNamedPart
     {
-        public AcfPou(string name) : base(name)
+        public AcfPou(string name, AcfPouKind kind = AcfPouKind.Function) : base(name)
         {
+            Kind = kind;
         }
+
+        public AcfPouKind Kind { get; private set; }
 
         public IAcfCollection<IAcfVariable> Variables
         {
@@ -175,6 +198,23 @@ namespace ZalveLia.Acf.Control
         public IAcfVariable CreateVariable()
         {
             return new ZalveLia.ZalveLia5.Control.Isa5VariableProxy(null, null, AcfVariableKind.Variable);
+        }
+
+        public IAcfCollection<IAcfLanguageContainer> LangageContainers
+        {
+            get { return new AcfCollection<IAcfLanguageContainer>(this); }
+        }
+
+        private static long lastId;
+
+        public AcfElementId Id { get; } = new AcfElementId(System.Threading.Interlocked.Increment(ref lastId));
+
+        /// <summary>Raised by the workbench when the POU is renamed.</summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public string FullName
+        {
+            get { return this.QualifiedName(); }
         }
     }
 }
@@ -190,16 +230,16 @@ namespace ZalveLia.Acf.Control.Iec61131
 
     public class AcfProgram : AcfPou, IAcfProgram
     {
-        public AcfProgram(string name) : base(name)
+        public AcfProgram(string name) : base(name, AcfPouKind.Program)
         {
         }
     }
 
     public interface IAcfConfiguration : IAcfElement
     {
-        object Parent { get; }
+        IAcfElement Parent { get; }
 
-        object Document { get; }
+        ZalveLia.Acf.Core.Authoring.IAcfDocument Document { get; }
     }
 
     public interface IAcfConfigurationCollectionProvider
@@ -214,7 +254,7 @@ namespace ZalveLia.Acf.Control.Iec61131
         }
 
         /// <summary>The project document that holds the configuration (the nearest parent that is a document).</summary>
-        public object Document
+        public ZalveLia.Acf.Core.Authoring.IAcfDocument Document
         {
             get
             {
@@ -223,8 +263,13 @@ namespace ZalveLia.Acf.Control.Iec61131
                 {
                     parent = ((AcfElement)parent).Parent;
                 }
-                return parent;
+                return parent as ZalveLia.Acf.Core.Authoring.IAcfDocument;
             }
+        }
+
+        IAcfElement IAcfConfiguration.Parent
+        {
+            get { return Parent as IAcfElement; }
         }
     }
 }
@@ -277,6 +322,11 @@ namespace ZalveLia.ZalveLia5.Control
         public IAcfValidator Validator
         {
             get { return AcfVariableValidator.Instance; }
+        }
+
+        public IAcfElement Document
+        {
+            get { return Parent as IAcfElement; }
         }
 
         /// <summary>A reference is missing while the variable has no data type.</summary>

@@ -178,8 +178,8 @@ namespace ZalveLia.Acf.DeviceManagement
 {
     using ZalveLia.Acf.Control.Network;
 
-    /// <summary>A device shown in the project tree.</summary>
-    public interface IAcfDeviceNode
+    /// <summary>A device shown in the project tree; it describes itself.</summary>
+    public interface IAcfDeviceNode : IAcfDeviceInfo
     {
     }
 

@@ -77,6 +77,8 @@ namespace ZalveLia.Acf.Control
     /// <summary>An element with a name that parts of it (variables of a POU) report as their owner.</summary>
     public interface IAcfNamedPart : IAcfElement
     {
+        /// <summary>The name qualified by the names of the parts that hold it.</summary>
+        string FullName { get; }
     }
 
     /// <summary>An element known by symbol to the compiler (a resource).</summary>
@@ -306,6 +308,8 @@ namespace ZalveLia.ZalveLia5.DeviceManagement
     /// <summary>The target (controller model) of a configuration, with the data types it supports.</summary>
     public interface IIsa5Target : IAcfDataTypeCollectionProvider
     {
+        /// <summary>The target description's custom fields (limits of the controller model), by name.</summary>
+        System.Collections.Generic.IDictionary<string, string> CustomFields { get; }
     }
 }
 

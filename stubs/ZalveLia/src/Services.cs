@@ -16,6 +16,9 @@ namespace ZalveLia.Acf.Control
         IAcfVariable Variable { get; }
 
         IAcfDataType DataType { get; }
+
+        /// <summary>The index and member accesses that follow the variable.</summary>
+        IAcfCollection<ZalveLia.Acf.Control.Imperative.IAcfExpression> Statements { get; }
     }
 }
 

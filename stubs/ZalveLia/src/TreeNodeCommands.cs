@@ -24,23 +24,23 @@ namespace ZalveLia.Acf.Core.Authoring
         SupportedAndInvisible = Visible | Invisible
     }
 
-    public delegate void AcfTreeNodeCommandQueryHandler(IAcfTreeNode node, ref AcfCommandStatus status, ref string text);
+    public delegate void TreeNodeCommandQueryHandler(IAcfTreeNode node, ref AcfCommandStatus status, ref string text);
 
-    public delegate void AcfTreeNodeEventHandler(IAcfTreeNode node);
+    public delegate void TreeNodeCommandInvokeHandler(IAcfTreeNode node);
 
     /// <summary>One menu command of a node type: asked for its state, then invoked on the selected node.</summary>
     public interface IAcfTreeNodeCommand
     {
-        event AcfTreeNodeCommandQueryHandler Query;
+        event TreeNodeCommandQueryHandler Query;
 
-        event AcfTreeNodeEventHandler Invoke;
+        event TreeNodeCommandInvokeHandler Invoke;
     }
 
     public class AcfTreeNodeCommand : IAcfTreeNodeCommand
     {
-        public event AcfTreeNodeCommandQueryHandler Query;
+        public event TreeNodeCommandQueryHandler Query;
 
-        public event AcfTreeNodeEventHandler Invoke;
+        public event TreeNodeCommandInvokeHandler Invoke;
 
         /// <summary>The command's state on the node, as the handlers set it; not supported when none is attached.</summary>
         public AcfCommandStatus QueryStatus(IAcfTreeNode node, ref string text)
@@ -57,7 +57,7 @@ namespace ZalveLia.Acf.Core.Authoring
     }
 
     /// <summary>The node types registered by the loaded packages, and their command handlers.</summary>
-    public class AcfTreeNodeTypeService
+    public class AcfTreeNodeTypeService : IAcfSystemService
     {
         private static readonly Dictionary<Tuple<Guid, CommandID>, AcfTreeNodeCommand> commands = new Dictionary<Tuple<Guid, CommandID>, AcfTreeNodeCommand>();
 
@@ -89,9 +89,16 @@ namespace ZalveLia.Acf.Core.Authoring
     {
         public readonly Dictionary<Guid, string> Styles = new Dictionary<Guid, string>();
 
+        /// <summary>The styles registered with any style manager, in order: a node's image index is its style's position.</summary>
+        internal static readonly List<Guid> Registered = new List<Guid>();
+
         public void RegisterStyle(Guid style, string name, string description, Image image)
         {
             Styles[style] = name;
+            lock (Registered)
+            {
+                if (!Registered.Contains(style)) Registered.Add(style);
+            }
         }
     }
 }

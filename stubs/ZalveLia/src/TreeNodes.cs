@@ -11,7 +11,7 @@ namespace ZalveLia.Acf.Core.Authoring
     using ZalveLia.Acf.ProjectType;
 
     /// <summary>A kind of tree node, known by its GUID.</summary>
-    public interface IAcfTreeNodeType
+    public interface IAcfTreeNodeType : IAcfNodeType
     {
         Guid Guid { get; }
 
@@ -37,6 +37,11 @@ namespace ZalveLia.Acf.Core.Authoring
         }
 
         public object Element { get; internal set; }
+
+        public IAcfDocument Library
+        {
+            get { return CamProject == null ? null : CamProject.Document; }
+        }
 
         public object Tag { get; set; }
     }
@@ -89,6 +94,62 @@ namespace ZalveLia.Acf.Core.Authoring
         {
         }
 
+        /// <summary>Whether the tree's Delete command may remove the node; not unless its type says so.</summary>
+        public virtual bool CanDeleteItem()
+        {
+            return false;
+        }
+
+        /// <summary>The tree's Delete command: the node leaves its parent.</summary>
+        public virtual void Delete()
+        {
+            if (Parent != null)
+            {
+                Parent.RemoveChild(this);
+            }
+        }
+
+        /// <summary>Called once the tree has opened the node (after its type's double-click); the shell's tree is not here.</summary>
+        public virtual void Select()
+        {
+        }
+
+        /// <summary>The tree's in-place rename hands the new label.</summary>
+        public virtual void SetEditLabel(string label)
+        {
+            Name = label;
+        }
+
+        public virtual string GetEditLabel()
+        {
+            return Caption;
+        }
+
+        /// <summary>The node's icon: the index of its type's style among the registered styles.</summary>
+        public virtual int ImageIndex
+        {
+            get { return GetImageIndex(NodeType == null ? Guid.Empty : NodeType.Guid); }
+        }
+
+        /// <summary>The index of a registered node style; 0 for a style not registered.</summary>
+        public int GetImageIndex(Guid style)
+        {
+            int index = AcfStyleManager.Registered.IndexOf(style);
+            return index < 0 ? 0 : index;
+        }
+
+        /// <summary>The order of two sibling nodes in the tree: by caption.</summary>
+        public virtual int Compare(IAcfTreeNode node)
+        {
+            return string.Compare(Caption, node.Caption, StringComparison.CurrentCulture);
+        }
+
+        /// <summary>A service of the shell, as the host hands its services in.</summary>
+        public object GetService(Type serviceType)
+        {
+            return ZalveLia.VisualStudio.Util.VsServiceUtils.GetGlobalService(serviceType);
+        }
+
         public virtual string UniqueId
         {
             get { return uniqueId; }
@@ -106,9 +167,19 @@ namespace ZalveLia.Acf.Core.Authoring
             get { return selection; }
         }
 
-        public IList<IAcfTreeNode> Nodes
+        public System.Collections.ObjectModel.ReadOnlyCollection<IAcfTreeNode> Nodes
         {
-            get { return nodes; }
+            get { return nodes.AsReadOnly(); }
+        }
+
+        public void RemoveChild(IAcfTreeNode child)
+        {
+            nodes.Remove(child);
+        }
+
+        /// <summary>Redraws the node's children in the shell's tree; no tree is shown here.</summary>
+        public virtual void RefreshChildren()
+        {
         }
 
         /// <summary>The factory for children of the registered node type whose style or class GUID is nodeType; null if none is registered.</summary>
@@ -190,7 +261,7 @@ namespace ZalveLia.Acf.Core.Authoring
         private static readonly AcfTreeNodeTypeService service = new AcfTreeNodeTypeService();
 
         /// <summary>Raised when a node of this type is double-clicked.</summary>
-        public event AcfTreeNodeEventHandler OnDoubleClick;
+        public event TreeNodeCommandInvokeHandler OnDoubleClick;
 
         /// <summary>The host's node type registry.</summary>
         protected AcfTreeNodeTypeService Service
@@ -249,7 +320,9 @@ namespace ZalveLia.Acf.Core.Authoring
         /// <summary>The node type that a loaded package registers under the GUID, as the host finds it.</summary>
         internal static AcfTreeNodeType Find(Guid nodeType)
         {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            string framework = typeof(AcfTreeNodeTypeAttribute).Assembly.GetName().Name;
+            // only a package built on the framework registers node types (the others' attributes may not even load)
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == framework)))
             {
                 foreach (AcfTreeNodeTypeAttribute registration in SafeTypes(assembly).SelectMany(t => t.GetCustomAttributes(typeof(AcfTreeNodeTypeAttribute), false)))
                 {

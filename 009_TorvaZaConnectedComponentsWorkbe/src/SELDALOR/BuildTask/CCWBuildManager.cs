@@ -12,7 +12,7 @@ using System.Text;
 using System;
 using System.Diagnostics;
 using System.IO;
-using TorvaZa.ConnectedComponentsWorkbench.ConfigPresenter;
+using static TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ConfigPresenter;
 
 namespace SELDALOR.BuildTask
 {
@@ -20,7 +20,7 @@ namespace SELDALOR.BuildTask
     /// Runs every build task found through MEF for one configuration, sends each reported problem
     /// to the error list, and prints a summary to the build pane.
     /// </summary>
-    public class CCWBuildManager
+    public class CCWBuildManager : ICCWBuildManager
     {
         /// <summary>
         /// Counts from the last BuildAll call, kept so the summary methods can print them after the

@@ -1568,7 +1568,13 @@ namespace SELDALOR.Micro800Controller
             {
                 if (resultTaken) Monitor.Exit(stateLock_);
             }
+
+            // Raised outside the lock, so handlers may read the path.
+            OnControllerPathChangedEvent?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Called when the path to the controller was set (the device header page subscribes and checks it for null).</summary>
+        public EventHandler OnControllerPathChangedEvent;
                 
         #endregion
 

@@ -586,7 +586,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             InvalidMBAddr errType = default(InvalidMBAddr);
 
             // Get all mapping item whose end address lie between min and max address of basic data type.
-            var basicDataTypeMap = this._modBusServer.MappingTable.Take(this._modBusServer.MappingTable.Count - 1).Where(map => map.EndAddress < Convert.ToInt32(MaxDefaultAddressForBasicDataTypes) && map.ModbusAddress.Length > PPICDConstants.MBMappingAddrLengthFiveDig && mappingItem.IsValidMBAddr(map.ModbusAddress, ref errType)).ToList<ModbusServerMapping>();
+            var basicDataTypeMap = this._modBusServer.MappingTable.Take(this._modBusServer.MappingTable.Count - 1).Where(map => map.EndAddress < Convert.ToInt32(MaxDefaultAddressForBasicDataTypes) && map.ModbusAddress.Length > PPICDConstants.MBMappingAddrLengthFiveDig && mappingItem.IsValidMBAddr(map.ModbusAddress, out errType)).ToList<ModbusServerMapping>();
             // With no usable earlier mapping, the data-type default is used.
             if (!basicDataTypeMap.Any())
             {
@@ -644,7 +644,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             // Uses the type default only when none of the current rows has an address this item
             // would accept.
-            if (!MappingVariableCollection.Any((mapping) => mappingItem.IsValidMBAddr(mapping.VariableAddress, ref errType)))
+            if (!MappingVariableCollection.Any((mapping) => mappingItem.IsValidMBAddr(mapping.VariableAddress, out errType)))
             {
                 return MappingUtility.GetDefaultAddressBasedOnDataType(mappingItem.MBVarInfo);
             }

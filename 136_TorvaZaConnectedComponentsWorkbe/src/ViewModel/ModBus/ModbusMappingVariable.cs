@@ -112,7 +112,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 					if (value.Length < 6)
 					{
 						string fullAddr = string.Empty;
-						if (MappingUtility.GetAutoCompletionMBAddr(value, out fullAddr, false))
+						if (MappingUtility.GetAutoCompletionMBAddr(value, ref fullAddr, false))
 						{
 							value = fullAddr;
 						}
@@ -195,7 +195,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             // The format check runs first; the existing-item check only runs when the format is
             // valid, and errorMessage holds the message of whichever check failed.
-            if (!MappingUtility.ValidateMBAddressString(variableAddress, out errorMessage) || !ValidateMbAddrForExistingMapItem(ModbusServerMapping, out errorMessage))
+            if (!MappingUtility.ValidateMBAddressString(variableAddress, ref errorMessage) || !ValidateMbAddrForExistingMapItem(ModbusServerMapping, out errorMessage))
             {
                 return errorMessage;
             }
@@ -216,7 +216,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         private bool ValidateMbAddrForExistingMapItem(IModbusAddrMapItem mapping, out string errorMessage)
         {
-             return MappingUtility.IsValidateMBAddrForExistingMapItem(mapping, this.VariableAddress, out errorMessage);
+             errorMessage = string.Empty;
+             return MappingUtility.IsValidateMBAddrForExistingMapItem(mapping, this.VariableAddress, ref errorMessage);
 
         }
         /// <summary>

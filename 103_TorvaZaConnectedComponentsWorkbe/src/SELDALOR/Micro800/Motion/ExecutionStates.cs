@@ -46,12 +46,21 @@ namespace SELDALOR.Micro800.Motion
         /// The member name is spelled "Decelaration". Renaming it breaks references to it.
         /// </summary>
         Decelaration = 1,
+        // Added for 136: its names for the stops above; its fast stop skips the deceleration settings
+        // (136 MotionValidators): the immediate stop.
+        StopTypeFastStop = Immediate,
+        MC_DECELERATE_TO_STOP = Decelaration,
     }
 
     public enum SoftwareLimitUse
     {
         Disable = 0,
         Enable = 1,
+        // Added for 136: its names for the two values above.
+        Off = Disable,
+        On = Enable,
+        Disabled = Disable,
+        Enabled = Enable,
     }
 
     public enum HardStop
@@ -64,6 +73,8 @@ namespace SELDALOR.Micro800.Motion
     {
         NotUse = 0,
         Use = 1,
+        // Added for 136: its name for Use.
+        Enabled = Use,
     }
 
     public enum RotaryMode
@@ -80,7 +91,9 @@ namespace SELDALOR.Micro800.Motion
     {
         QuadratureX1 = 6,
         QuadratureX4 = 8,
-        QuadratureX2 = 10
+        QuadratureX2 = 10,
+        // Added for 136: its name for value 6, the default when paired (136 MotionFBAxisGeneralConfigViewModel).
+        FBMotion_00006 = QuadratureX1,
     } // CountingMode
 
     public enum HomeDirectionMode
@@ -98,6 +111,11 @@ namespace SELDALOR.Micro800.Motion
         Axis1 = 335,
         Axis2 = 336,
         Axis3 = 337,
+        // Added for 136: its names for the axes above.
+        M_AXIS_0 = Axis0,
+        M_AXIS_1 = Axis1,
+        M_AXIS_2 = Axis2,
+        M_AXIS_3 = Axis3,
     }
 
     /// <summary>
@@ -180,5 +198,23 @@ namespace SELDALOR.Micro800.Motion
         /// Input Parameter set has been edited.
         /// </summary>
         MC_FB_PARAM_MODIFIED = 128,
+        // Added for 136: its names for the codes above.
+        Mc_FB_ERR_NONE = MC_FB_ERR_NO,
+        Mc_FB_ERR_WRONG_STATE = MC_FB_ERR_WRONG_STATE,
+        Mc_FB_ERR_RANGE = MC_FB_ERR_RANGE,
+        Mc_FB_ERR_PARAM = MC_FB_ERR_PARAM,
+        Mc_FB_ERR_AXISNUM = MC_FB_ERR_AXISNUM,
+        Mc_FB_ERR_MECHAN = MC_FB_ERR_MECHAN,
+        Mc_FB_ERR_NOPOWER = MC_FB_ERR_NOPOWER,
+        Mc_FB_ERR_RESOURCE = MC_FB_ERR_RESOURCE,
+        Mc_FB_ERR_PROFILE = MC_FB_ERR_PROFILE,
+        Mc_FB_ERR_VELOCITY = MC_FB_ERR_VELOCITY,
+        Mc_FB_ERR_SOFT_LIMIT = MC_FB_ERR_SOFT_LIMIT,
+        Mc_FB_ERR_HARD_LIMIT = MC_FB_ERR_HARD_LIMIT,
+        Mc_FB_ERR_LOG_LIMIT = MC_FB_ERR_LOG_LIMIT,
+        Mc_FB_ERR_ENGINE = MC_FB_ERR_ENGINE,
+        Mc_FB_ERR_NOT_HOMED = MC_FB_ERR_NOT_HOMED,
+        Mc_FB_PARAM_MODIFIED = MC_FB_PARAM_MODIFIED,
+        MC_FB_ERR_OK = MC_FB_ERR_NO,
     }
 }

@@ -1,0 +1,51 @@
+// "change [folder]": plays the workbench for the change-controller part (106): the shell (VsShellHost) with the
+// controller project open, a Micro830 configuration with its serial baud rate set, backed up through
+// ControllerChangeManager; then the Micro850 configuration the new project gets, the backup converted into it, the
+// serial and Ethernet settings and the messages of the output window's conversion pane printed.
+using System;
+using System.IO;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.ControllerChange;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
+using VsShellHost;
+using ZalveLia.Acf;
+using ZalveLia.Acf.Control;
+using ZalveLia.Acf.Core.Authoring;
+using ZalveLia.ZalveLia5.Control.Iec61131;
+using ZalveLia.ZalveLia5.DeviceManagement;
+
+static class ChangeControllerMode
+{
+    public static void Run(string folder)
+    {
+        ShellHost shell = ShellHost.Instance;
+        Directory.CreateDirectory(folder);
+        CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
+        var project = new SELDALOR.Vsx.Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln"));
+        var resource = project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
+        var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
+        solution.Projects.Add(new AcfProject(project));
+        shell.Add(typeof(IAcfSolution), solution);
+        var dte = new Dte();
+        shell.Add(typeof(EnvDTE.DTE), dte);
+        shell.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(SELDALOR.Vsx.Micro800CamLibrary));
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
+
+        var info = (DeviceInfo)DeviceInfo.Instance;
+        info.Initialize(CIPProductID.ABPLCProductID("2080-LC30-24QWB", 128, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+        info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).BaudRate = 19200;
+
+        ControllerChangeManager.Instance.BackupConfiguration("Micro850");
+        info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+        ControllerChangeManager.Instance.ConvertConfiguration();
+        Console.WriteLine("Serial port: {0} baud", info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).BaudRate);
+        Console.WriteLine("TCP/IP (the Micro830 has none; the Micro850's own): address 0x{0:X8}", info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP).InterfaceConfiguration.IPAddress);
+        foreach (DteOutputWindowPane pane in ((DteToolWindows)dte.ToolWindows).DteOutputWindow.OutputWindowPanes)
+            Console.WriteLine("{0}:{1}{2}", pane.Name, Environment.NewLine, pane.Text);
+    }
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Threading;
+using SELDALOR.Micro800Controller;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
+using Xunit;
+
+namespace ConnectedController.Tests
+{
+    [Collection("Controller")]
+    public class GoOnlineTests
+    {
+        // Going online from the workbench's UI thread, inside the shell (its global service provider):
+        // the connection manager (026) takes this thread's context when first used and sends its
+        // mutex request there (run in place here: a WinForms context made on this thread would take
+        // over the FenleRo thread's posts under Mono, and this thread pumps no messages). The state
+        // machine selects the path, connects, checks the identity against the project's controller,
+        // takes keyed access, checks the password and reads the status file, then reports online;
+        // the mode changes go through that file.
+        [Fact]
+        public void GoingOnlineReadsTheModeAndReportsTheModeChanges()
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            var controller = SELDALOR.Micro800Controller.ConnectedController.Instance;
+            var modes = new List<ControllerMode>();
+            var online = new List<bool>();
+            controller.ControllerStateChanged += (s, e) => modes.Add(((IControllerStateChange)e).CurrentControllerMode);
+            controller.IsOnlineChanged += (s, e) => online.Add(controller.IsOnline);
+            controller.SetSelectedPath(@"AB_ETH-1\127.0.0.2");
+            try
+            {
+                controller.GoOnline(UserAction.Online);
+                Assert.True(Assert.Single(online));
+                Assert.Equal(ControllerMode.Program, Assert.Single(modes));
+
+                Assert.True(controller.ProgramMode());
+                Assert.True(controller.RunMode());
+                Assert.Equal(ControllerMode.Run, modes[modes.Count - 1]);
+                Assert.Equal(ControllerMode.Run, controller.GetCurrentControllerMode());
+                Assert.True(controller.ProgramMode());
+                Assert.Equal(ControllerMode.Program, controller.GetCurrentControllerMode());
+
+                // the transaction manager (060) takes the next stream once going online has ended
+                controller.GoOffline();
+                Assert.Equal(new[] { true, false }, online);
+            }
+            finally
+            {
+                if (controller.IsOnline)
+                    controller.GoOffline();
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using SELDALOR.IOFramework;
+using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
+using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsFeaturePages;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI;
+using Xunit;
+
+namespace DeviceEditor.Tests
+{
+    public class DeviceEditorTests
+    {
+        [Fact]
+        public void EditorShowsTheControllerTreeAndTheSerialPortPage()
+        {
+            VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
+            string folder = Path.Combine(Path.GetTempPath(), "DeviceEditor.Tests." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
+            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
+            ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+
+            using (var form = new Form())
+            {
+                var editor = new Micro800ConfigPropertiesCtrl { Dock = DockStyle.Fill };
+                form.Controls.Add(editor);
+                form.Show();
+                Application.DoEvents();
+
+                // Opening the editor created the module keeper of its plug-in and expansion modules.
+                Assert.IsType<ModuleKeeper>(CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_IOModuleKeeper));
+                var tree = (TreeView)editor.Controls.Find("configPropsTree", true).Single();
+                TreeNode controller = tree.Nodes["Controller"];
+                Assert.Equal("Controller", controller.Text);
+                Assert.Equal("Communications", controller.Nodes["Communications"].Text);
+                Assert.Equal("Embedded I/O", controller.Nodes["EmbeddedIO"].Text);
+                Assert.Equal("Plug-In Modules", tree.Nodes["PlugInModules"].Text);
+
+                tree.SelectedNode = controller.Nodes["Communications"].Nodes["SerialPort"];
+                Application.DoEvents();
+                var page = Assert.IsType<FeaturePage>(editor.FeaturePageCtrl);
+                var serial = SerialPortPresenter.GetInstance(PPICDConstants.COMMSChannelID_EMBD_SERIAL_1);
+                ListViewItem baudRate = page.Properties.Items.Cast<ListViewItem>().Single(item => item.Text == serial.BaudRateProp.Text);
+                Assert.Equal(serial.GetValue(serial.BaudRateProp).StringRepresentation, baudRate.SubItems[1].Text);
+                form.Close();
+            }
+        }
+    }
+}
