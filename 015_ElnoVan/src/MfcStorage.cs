@@ -90,10 +90,13 @@ namespace ElnoVan
         }
 
         /// <summary>
-        /// Creates a new file, replacing one that is there, and returns its root storage.
+        /// Creates a new file, replacing one that is there, and returns its root storage. The
+        /// folders of its path are made first (a drive database's name holds its brand, language
+        /// and family folders).
         /// </summary>
         public static MfcStorage CreateStorageFile(string path)
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             RootStorage root = RootStorage.Create(path, OpenMcdf.Version.V3, StorageModeFlags.None);
             return new MfcStorage(root, root);
         }

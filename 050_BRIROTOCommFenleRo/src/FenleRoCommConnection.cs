@@ -207,6 +207,8 @@ namespace BRIROTO.Comm.FenleRo
                 {
                     // Makes Application.Run return on the FenleRo thread. That thread then closes
                     // any CIP connection, destroys the DTSAs and uninitialises DTL.
+                    // Mono ends a context's loop only when ExitThread runs on the thread that runs it: there it is posted to that thread.
+                    if (Type.GetType("Mono.Runtime") != null) m_threadData.Context.Post(new Action(m_threadData.Context.ExitThread));
                     m_threadData.Context.ExitThread();
                 }
 

@@ -533,10 +533,11 @@ namespace BRIROTO.DataModel
         FromConnection = Connection, FromCommunication = Connection, DeviceComm = Connection,
         Driver = Connection, Translator = Connection, OnlineDevice = Connection,
         FromDevice = Connection, // its readers (DSI faults, DPI router, DPI parameter references) read the device over the connection
+        DefinitionData = Connection, // its readers (DSI diagnostic items, value and bit enums) ask the translator for the texts
         Device = Self, InitFromDevice = Self, Drive = Self, Node = Self, Module = Self,
         UsedDeviceObject = Self, DeviceAlreadyInitialized = Self, Verified = Self, FromNow = Self,
         FromInit = Self, UploadCln = Self,
-        DefinitionData = Definition, Database = Definition, SavedDatabase = Definition,
+        Database = Definition, SavedDatabase = Definition,
         CachedDatabase = Definition, ProductFile = Definition, FromDefinitionFile = Definition,
         FromDefinitionData = Definition, DefinitionsTool = Definition, Default = Definition, Xml = Definition,
         DsiXml = Definition, MetadataFromXml = Definition, XmlVersionCheck = Definition, Config = Definition,

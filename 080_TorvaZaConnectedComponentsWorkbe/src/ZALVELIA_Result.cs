@@ -10,11 +10,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         /// </summary>
         SUCCESS, NOOP, FAIL, ERROR, ZalveLia_RESULT_OK, ZalveLia_RESULT_Status_Error100, ZalveLia_RESULT_Status_Error200, OperationFailed, NoError, NotFound, AlreadyExist,
         SR_SUCCESS = ZalveLia_RESULT_OK, SR_FAIL = FAIL,
-        // Added for 136: its names for the values above; IsgResCommError, Not_Valid and Warning match none and
-        // have no value given: the next free values.
+        // Added for 136: its names for the values above; IsgResCommError and Not_Valid match none and have no
+        // value given: the next free values.
         ZALVELIA_RESULT_OK = ZalveLia_RESULT_OK,
         OK = ZalveLia_RESULT_OK,
-        IsgResOk = ZalveLia_RESULT_OK,
         IsgResAlreadyExist = AlreadyExist,
         IsgResError = ERROR,
         IsgResCommError = 11,
@@ -22,7 +21,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         Not_Valid = 12,
         Failure = FAIL,
         Success = SUCCESS,
-        Warning = 13,
         TRUE = ZalveLia_RESULT_OK,
         // Named by the build tasks (009): success.
         ISG_OK = ZalveLia_RESULT_OK,

@@ -12,6 +12,7 @@ namespace JALROTIX.PVcAlarmPackage
     /// <summary>
     /// Empty marker type used only as the service key for IAlarmService.
     /// </summary>
+    [Guid("F341CEBA-6F43-48BA-87D7-F02CB4A261C7")]
     public interface SAlarmService
     {
     }

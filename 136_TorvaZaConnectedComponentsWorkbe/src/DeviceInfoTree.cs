@@ -820,9 +820,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <returns>UPModulePageType value</returns>
         private UPModulePageType GetUPModulePageType(ushort physicalId)
         {
-            // Throws KeyNotFoundException when the physical ID is not in the dictionary; the cast
-            // assumes the ID is a defined physical ID.
-            UPModulePageType uPModulePageType = UPTDBPageCreatorMetadata.UPTDBSubTreeNodeDefineDict[(UPModulePhysicalIds)physicalId];
+            // The dictionary names only the modules with a page of their own; any other plug-in
+            // module (an ID not in it) has the plug-in module page.
+            UPModulePageType uPModulePageType;
+            if (!UPTDBPageCreatorMetadata.UPTDBSubTreeNodeDefineDict.TryGetValue((UPModulePhysicalIds)physicalId, out uPModulePageType))
+            {
+                uPModulePageType = UPModulePageType.PluginModule;
+            }
             if (this.IsHscWithoutConfigurationSubTreeNode(physicalId))
             {
                 // An HSC module gets no configuration or counter sub node when the HSC

@@ -14,14 +14,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             UP                 = 2,
             uP                 = UP,
             ExpansionTerminator = 5,
-            // Added for 136 (names its callers read; no value given): the next free values.
-            Channel = 6,
-            IOType_UP = 7,
-            UPModule = 8,
-            UniversalPort = 9,
-            eUniversalIOPort = 10,
-            // Named by the controller change (106); no value given: the next free one.
-            IO_Custom = 11,
+            // Added for 136 (names its callers read): the plug-in module names are aliases of UP,
+            // under which the writers put plug-in modules.
+            IOType_UP = UP,
+            Channel = UP,
+            UPModule = UP,
+            UniversalPort = UP,
+            eUniversalIOPort = UP,
+            // Named by the controller change (106), which reads a plug-in module under it: UP.
+            IO_Custom = UP,
         }
 
         public IOObjectStructureElement(FixupTable fixup)

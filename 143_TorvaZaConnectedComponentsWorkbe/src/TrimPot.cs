@@ -18,9 +18,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             reserved = 0x00, //!< No Value
             digital = 0x01,
             mechanical = 0x02,
-            // Added for 136 (names its callers read; no value given): the next free values.
-            Configuration = 3,
-            Voltage = 4,
+            // Named by 136's trim-pot readers: aliases of the type the trim pots are written with (AddNewTrimPotData).
+            Configuration = mechanical,
+            Voltage = mechanical,
         }
 
         /// <summary>

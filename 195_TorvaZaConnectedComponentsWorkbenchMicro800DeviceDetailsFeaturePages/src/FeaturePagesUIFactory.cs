@@ -20,7 +20,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsFeaturePages
         public static event Action<Guid, ushort?> evtInvokeSpecificView;
 
         /// <summary>Creates the page of the node that the tag names.</summary>
-        public UserControl CreateEditor(DeviceInfoTreeTag tag)
+        public virtual UserControl CreateEditor(DeviceInfoTreeTag tag)
         {
             return new FeaturePage(GetPresenter(tag));
         }

@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Text;
-using System.Windows.Forms;
 
 using BRIROTO.BasicObjects;
-using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.StdDrive.DPI;
 using BRIROTO.StdDrive.DPI.DeviceInfo;
 using ElnoVan;
@@ -12,80 +8,21 @@ using ElnoVan;
 namespace BRIROTO.GUI.DeviceDetails.DpiDeviceDetails
 {
     /// <summary>
-    /// The Details tab of the DPI properties: the identity of the device on the current port
-    /// (description, family, configuration, port, revision, serial number, date of manufacture,
-    /// user text), one row each, as read from the device information of the port's module.
+    /// The Details tab of the DPI properties: the rows of DeviceDetails, then the serial number,
+    /// date of manufacture and user text, read from the DPI device information of the port's
+    /// real (else virtual) module.
     /// </summary>
-    public class DpiDeviceDetails : UserControl
+    public class DpiDeviceDetails : DeviceDetails<IDpiDeviceInfoClass>
     {
-        private ModulePort m_currentModulePort;
-        private readonly ListView m_details;
-        private readonly List<KeyValuePair<string, string>> m_rows = new List<KeyValuePair<string, string>>();
+        protected override string DescriptionOf(IDpiDeviceInfoClass info) { return info.DeviceDescription; }
 
-        public DpiDeviceDetails()
+        protected override string FamilyOf(IDpiDeviceInfoClass info) { return info.FamilyText; }
+
+        protected override string ConfigOf(IDpiDeviceInfoClass info) { return info.ConfigText; }
+
+        protected override BRIROTO.DataModel.Module GetModule()
         {
-            m_details = new ListView();
-            m_details.Name = "m_details";
-            m_details.View = View.Details;
-            m_details.FullRowSelect = true;
-            m_details.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            m_details.Dock = DockStyle.Fill;
-            m_details.Columns.Add(Properties.Resources.Get("Item"), 150);
-            m_details.Columns.Add(Properties.Resources.Get("Value"), 250);
-            Controls.Add(m_details);
-        }
-
-        /// <summary>
-        /// The host of the properties window; set by the designer of its owner.
-        /// </summary>
-        public IUDCHost UDCHost { get; set; }
-
-        /// <summary>
-        /// Instructions shown while the control is active.
-        /// </summary>
-        public string DisplayCaption { get; set; }
-
-        /// <summary>
-        /// The description of the device on the current port, empty when it has no device information.
-        /// </summary>
-        public string DeviceDescription
-        {
-            get
-            {
-                IDpiDeviceInfoClass info = GetDeviceInfo();
-                return info.IsNotNull() && info.DeviceDescription != null ? info.DeviceDescription.Trim() : string.Empty;
-            }
-        }
-
-        /// <summary>
-        /// The port whose device is shown; setting it reads the details again.
-        /// </summary>
-        public ModulePort CurrentModulePort
-        {
-            get { return m_currentModulePort; }
-            set
-            {
-                m_currentModulePort = value;
-                RefreshDetails();
-            }
-        }
-
-        /// <summary>
-        /// The details as printed: one "item: value" line per row.
-        /// </summary>
-        public string Text2Print()
-        {
-            StringBuilder text = new StringBuilder();
-            foreach (KeyValuePair<string, string> row in m_rows)
-            {
-                text.Append(row.Key).Append(": ").Append(row.Value).Append(Environment.NewLine);
-            }
-            return text.ToString();
-        }
-
-        private BRIROTO.DataModel.Module GetModule()
-        {
-            DpiPort port = m_currentModulePort.IsNotNull() ? m_currentModulePort.Module as DpiPort : null;
+            DpiPort port = CurrentModulePort.IsNotNull() ? CurrentModulePort.Module as DpiPort : null;
             if (port == null)
             {
                 return null;
@@ -93,55 +30,20 @@ namespace BRIROTO.GUI.DeviceDetails.DpiDeviceDetails
             return port.Real ?? port.Virtual;
         }
 
-        private IDpiDeviceInfoClass GetDeviceInfo()
+        protected override void AddDeviceRows(IDpiDeviceInfoClass info)
         {
-            BRIROTO.DataModel.Module module = GetModule();
-            IDpiDeviceInfoClass info = null;
-            if (module != null)
+            if (info.SerialNumber.IsNotNull() && info.SerialNumber.IsSupported)
             {
-                module.Data_TryGetValue(out info);
+                AddRow("SerialNumber", Read(info.SerialNumber, v => v.ToString("X8")));
             }
-            return info;
-        }
-
-        private void RefreshDetails()
-        {
-            m_rows.Clear();
-            BRIROTO.DataModel.Module module = GetModule();
-            IDpiDeviceInfoClass info = GetDeviceInfo();
-            if (info.IsNotNull())
+            if (info.DateOfManufacture.IsNotNull() && info.DateOfManufacture.IsSupported)
             {
-                AddRow("Description", DeviceDescription);
-                AddRow("Family", info.FamilyText);
-                AddRow("Configuration", info.ConfigText);
-                AddRow("Port", m_currentModulePort.SortSlot.ToString());
-                AddRow("Revision", module.ModuleID.Version.Major + "." + module.ModuleID.Version.Minor.ToString("000"));
-                if (info.SerialNumber.IsNotNull() && info.SerialNumber.IsSupported)
-                {
-                    AddRow("SerialNumber", Read(info.SerialNumber, v => v.ToString("X8")));
-                }
-                if (info.DateOfManufacture.IsNotNull() && info.DateOfManufacture.IsSupported)
-                {
-                    AddRow("DateOfManufacture", Read(info.DateOfManufacture, v => v.ToShortDateString()));
-                }
-                if (info.UserText.IsNotNull())
-                {
-                    AddRow("UserText", Read(info.UserText, v => v));
-                }
+                AddRow("DateOfManufacture", Read(info.DateOfManufacture, v => v.ToShortDateString()));
             }
-
-            m_details.BeginUpdate();
-            m_details.Items.Clear();
-            foreach (KeyValuePair<string, string> row in m_rows)
+            if (info.UserText.IsNotNull())
             {
-                m_details.Items.Add(new ListViewItem(new[] { row.Key, row.Value }));
+                AddRow("UserText", Read(info.UserText, v => v));
             }
-            m_details.EndUpdate();
-        }
-
-        private void AddRow(string resourceName, string value)
-        {
-            m_rows.Add(new KeyValuePair<string, string>(Properties.Resources.Get(resourceName), (value ?? string.Empty).Trim()));
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // Plays the Micro800 package's part for the device editor (001): with a Micro850 configuration started from the
 // device database, it shows the editor's configuration tree and feature page panel in a window, prints the tree,
-// clicks "Serial Port" and prints the page shown for it (the serial port's properties and values); given a file,
-// it saves a picture of the window there.
+// clicks "General" and prints its page (the controller overview) and picture, clicks "Serial Port" and prints the
+// page shown for it (the serial port's properties and values); given a file, it saves a picture of the window there.
 using System;
 using System.Drawing;
 using System.IO;
@@ -36,6 +36,11 @@ class Program
             var tree = (TreeView)editor.Controls.Find("configPropsTree", true).Single();
             tree.ExpandAll();
             Print(tree.Nodes, "");
+
+            tree.SelectedNode = tree.Nodes.Find("General", true).Single();
+            Application.DoEvents();
+            Control picture = editor.FeaturePageCtrl.Controls.Find("controllerImagePnl", true).FirstOrDefault();
+            Console.WriteLine("Page of General: {0}, picture {1}", editor.FeaturePageCtrl.GetType().Name, picture == null ? null : picture.BackgroundImage.Tag);
 
             tree.SelectedNode = tree.Nodes.Find("SerialPort", true).Single();
             Application.DoEvents();

@@ -5,14 +5,11 @@
 // a picture of the screen there.
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
-using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.Faults.DpiFaults;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.GUI.MainPage.DpiMainPage;
@@ -20,25 +17,16 @@ using BRIROTO.GUI.ParameterEditor.DpiParameterEditor;
 using BRIROTO.GUI.Properties.DpiProperties;
 using BRIROTO.StdDrive.DPI.Node;
 using BRIROTO.StdDrive.DPI.Parameters;
-using BRIROTO.StdDrive.StdDriveConnections;
+using static DeviceWindowHost;
 
 static class Program
 {
     [STAThread]
     static int Main(string[] args)
     {
-        // The drive connections' id creator where the data model looks for it, then the catalog, as installed.
-        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-        Directory.CreateDirectory(folder);
-        File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
-        ObjectCatalog.GetAllNewDevices();
-
         var connection = new FenleRoCommConnection();
-        ResultInfo open = connection.Open(@"AB_ETH-1\127.0.0.3");
-        if (!open.IsSuccess) { Console.WriteLine("open: " + open.ErrorMessage.WholeMessage); return 2; }
-        var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-        if (!created.ResultInfo.IsSuccess) { Console.WriteLine("node: " + created.ResultInfo.ErrorMessage.WholeMessage); return 2; }
-        var node = (IDpiNode)created.ResponseData;
+        var node = (IDpiNode)OpenDrive(@"AB_ETH-1\127.0.0.3", connection);
+        if (node == null) return 2;
         // a fault in the simulated drive's queue, as the drive would log it
         FenleRo.Driver.SimulatedDevice device;
         FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.3", out device);
@@ -68,29 +56,11 @@ static class Program
         Place(new Point(700, 420), Size.Empty);
         Console.WriteLine("parameter editor: " + editor.Text);
 
-        if (args.Length > 0)
-        {
-            Rectangle screen = Screen.PrimaryScreen.Bounds;
-            using (var bitmap = new Bitmap(screen.Width, screen.Height))
-            {
-                using (var g = Graphics.FromImage(bitmap))
-                    g.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
-                bitmap.Save(Path.Combine(args[0], "dpi-screens.png"), ImageFormat.Png);
-            }
-        }
+        SaveScreen(args, "dpi-screens.png");
         editor.Close();
         host.CloseAllActionViews(0, true);
         window.Close();
         connection.Dispose();
         return 0;
-    }
-
-    // The last window opened, moved (and sized) where the picture shows it beside the others.
-    static void Place(Point location, Size size)
-    {
-        Form form = Application.OpenForms.Cast<Form>().Last();
-        form.Location = location;
-        if (!size.IsEmpty) form.Size = size;
-        for (int i = 0; i < 20; i++) Application.DoEvents();
     }
 }

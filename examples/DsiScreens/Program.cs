@@ -6,14 +6,11 @@
 // drop-down that Mono can't load) (pass a folder to save a picture of them there), and the reset (066) confirmed.
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
-using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.DeviceDetails.DsiDeviceDetails;
 using BRIROTO.GUI.DiagnosticList.DsiDiagnosticList;
 using BRIROTO.GUI.DsiResetDevice;
@@ -23,25 +20,16 @@ using BRIROTO.GUI.MainPage.IMainPage;
 using BRIROTO.GUI.Properties.DsiProperties;
 using BRIROTO.GUI.StatusFeedback.DsiStatusFeedback;
 using BRIROTO.StdDrive.DSI;
-using BRIROTO.StdDrive.StdDriveConnections;
+using static DeviceWindowHost;
 
 static class Program
 {
     [STAThread]
     static int Main(string[] args)
     {
-        // The drive connections' id creator where the data model looks for it, then the catalog, as installed.
-        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-        Directory.CreateDirectory(folder);
-        File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
-        ObjectCatalog.GetAllNewDevices();
-
         var connection = new FenleRoCommConnection();
-        ResultInfo open = connection.Open(@"AB_ETH-1\127.0.0.2");
-        if (!open.IsSuccess) { Console.WriteLine("open: " + open.ErrorMessage.WholeMessage); return 2; }
-        var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-        if (!created.ResultInfo.IsSuccess) { Console.WriteLine("node: " + created.ResultInfo.ErrorMessage.WholeMessage); return 2; }
-        INode node = created.ResponseData;
+        INode node = OpenDrive(@"AB_ETH-1\127.0.0.2", connection);
+        if (node == null) return 2;
 
         // The main page the catalog names for the drive, given the host and the node, as the main page control sets it up.
         var window = new Form { Text = "DSI drive", StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), Size = new Size(420, 480) };
@@ -87,16 +75,7 @@ static class Program
         foreach (DataGridViewRow row in grid.Rows)
             Console.WriteLine("  diagnostic " + string.Join(" ", row.Cells.Cast<DataGridViewCell>().Select(c => c.Value)).Trim());
 
-        if (args.Length > 0)
-        {
-            Rectangle screen = Screen.PrimaryScreen.Bounds;
-            using (var bitmap = new Bitmap(screen.Width, screen.Height))
-            {
-                using (var g = Graphics.FromImage(bitmap))
-                    g.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
-                bitmap.Save(Path.Combine(args[0], "dsi-screens.png"), ImageFormat.Png);
-            }
-        }
+        SaveScreen(args, "dsi-screens.png");
 
         // The reset, confirmed as the user would: the drive's active fault is cleared.
         FenleRo.Driver.SimulatedDevice device;
@@ -132,17 +111,4 @@ static class Program
         return parent as T ?? parent.Controls.Cast<Control>().Select(c => Last<T>(c)).FirstOrDefault(c => c != null);
     }
 
-    static void Pump()
-    {
-        for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-    }
-
-    // The last window opened, moved (and sized) where the picture shows it beside the others.
-    static void Place(Point location, Size size)
-    {
-        Form form = Application.OpenForms.Cast<Form>().Last();
-        form.Location = location;
-        if (!size.IsEmpty) form.Size = size;
-        Pump();
-    }
 }

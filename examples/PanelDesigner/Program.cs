@@ -9,7 +9,8 @@
 // refused, "validation" validates an application with one bad tag address in the validation
 // package (128) and lists the results, "screens" opens screen 1 in the screen editor (036), adds
 // a rectangle, saves the application and reopens it with the rectangle, "project" creates a
-// panel project in the project organizer (032) and lists its screens; all in the shell stand-in
+// panel project in the project organizer (032) and lists its screens, "comms" saves a changed
+// communication setting (068) and reads it back; all in the shell stand-in
 // (stubs/VsShellHost).
 using System;
 using System.Collections.Generic;
@@ -128,6 +129,26 @@ static class Program
                 foreach (VMExtTag tag in tagsRead.ExternalTags)
                     Console.WriteLine("tag \"{0}\" left after deleting Speed", tag.Name);
                 return 0;
+            case "comms":
+                // The communication editor's metadata (068): the drivers, DH485's schema, its station address changed, saved to the engine stand-in and read back.
+                ShellHost.Instance.Add(typeof(SPVcBridgeServices), StartBridge());
+                ((IVsPackage)new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage()).SetSite(ShellHost.Instance);
+                var drivers = new JALROTIX.PVcSettingsPackage.Communication.CommXmlParser.DriverInfoExtractor();
+                drivers.Process();
+                drivers.AllDrivers.ForEach(d => Console.WriteLine("driver {0}: {1}", d.Key, d.Description));
+                var dh485 = new JALROTIX.PVcSettingsPackage.Communication.CommXmlParser.SchemaParser(JALROTIX.PVcSettingsPackage.Communication.CommXmlParser.EnumCommProtocol.AB_DH485);
+                dh485.Process();
+                Console.WriteLine("DH485 channel: {0}; models: {1}", string.Join(", ", dh485.CustChannelProperties.ConvertAll(p => p.Name + "=" + p.DefaultValue)), string.Join(", ", dh485.GetValidTypes().ConvertAll(m => m.Value)));
+                var comms = (JALROTIX.PVcSettingsPackage.ISettingsService)Package.GetGlobalService(typeof(JALROTIX.PVcSettingsPackage.SSettingsService));
+                comms.InitializeDefaultComms("allenbradley_dh485");
+                string station = dh485.CustChannelProperties.Find(p => p.Name == "StationAddress").PropPath;
+                var config = Newtonsoft.Json.Linq.JObject.Parse(JALROTIX.PVcSettingsPackage.Communication.CommsConfigWriter.CurCommsconfig);
+                JALROTIX.PVcSettingsPackage.Communication.CommsConfigWriter.SetValueByPropertyPath(station, ref config, 5u);
+                JALROTIX.PVcSettingsPackage.Communication.CommsConfigWriter.CurCommsconfig = config.ToString(Newtonsoft.Json.Formatting.None);
+                Console.WriteLine("station address 5 saved: {0}, read back: {1}", comms.SaveCommsToRuntime(), JALROTIX.PVcSettingsPackage.Communication.CommsConfigReader.GetCommsConfigFromRuntime());
+                Console.WriteLine("StationAddress {0}, CHMIPort {1}", JALROTIX.PVcSettingsPackage.Communication.CommsConfigReader.GetValueByPropertyPath(station, JALROTIX.PVcSettingsPackage.Communication.CommsConfigReader.CurCommsConfig),
+                    JALROTIX.PVcSettingsPackage.Communication.CommsConfigReader.GetValueByPropertyName("CHMIPort", JALROTIX.PVcSettingsPackage.Communication.CommsConfigReader.CurCommsConfig));
+                return 0;
             case "validation":
                 // The settings and validation packages sited in the shell stand-in; one tag has a bad address.
                 ShellHost shell = ShellHost.Instance;
@@ -145,6 +166,8 @@ static class Program
                 validation.SubscribePVcValidationEvent<EventArgs>(PVcValidationUIPackageEventType.ValidationComplete, (s, e) => complete.Set());
                 validation.Validate();
                 complete.WaitOne(10000);
+                // The results reach the window's grid through its UI thread's message queue.
+                Application.DoEvents();
                 var results = (Control)validationPackage.FindToolWindow(typeof(ValidationToolWindow), 0, false).Window;
                 foreach (DataRow row in ((DataTable)Find<DataGridView>(results).DataSource).Rows)
                     Console.WriteLine("{0} | {1} | {2} | {3}", row["Type"], row["Location"], row["No"], row["Description"]);
@@ -168,19 +191,46 @@ static class Program
                     }
                 return 0;
             case "project":
-                // The project organizer (032) with the settings and screen editor packages in the shell stand-in.
+                // The project organizer (032) with the settings, screen editor, tag editor and alarm
+                // packages in the shell stand-in: a new project shown in a form, its tree listed, and
+                // its Tags and Alarms nodes opened as a double click opens them.
                 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\AB\MVR\ApplicationConfigInfo").SetValue("InstallLocation", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pvc-runtime"));
-                ShellHost.Instance.Add(typeof(SPVcBridgeServices), OpenBridge());
+                PVcBridgeServices projectBridge = OpenBridge();
+                ShellHost.Instance.Add(typeof(SPVcBridgeServices), projectBridge);
                 ShellHost.Instance.Add(typeof(JALROTIX.PVcGlobalDataService.Interfaces.SPVcGlobalDataService), new JALROTIX.PVcBridgePackage.PVcBridgePackagePackage());
+                var tagPackage = new JALROTIX.PVcTagEditorPackage.PVcTagEditorPackagePackage();
+                var alarmPackage = new JALROTIX.PVcAlarmPackage.PVcAlarmPackagePackage();
+                var prjOrgPackage = new JALROTIX.PVcPrjOrgPackage.PVcPrjOrgPackagePackage();
                 foreach (Package sited in new Package[] { new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage(),
-                    new JALROTIX.PVcScreenEditorPackage.PVcScreenEditorPkgPackage(), new JALROTIX.PVcPrjOrgPackage.PVcPrjOrgPackagePackage() })
+                    new JALROTIX.PVcScreenEditorPackage.PVcScreenEditorPkgPackage(), tagPackage, alarmPackage, prjOrgPackage })
                     ((IVsPackage)sited).SetSite(ShellHost.Instance);
                 var organizer = (JALROTIX.PVcPrjOrgPackage.Interfaces.IPVcPrjOrgService)Package.GetGlobalService(typeof(JALROTIX.PVcPrjOrgPackage.Interfaces.SPVcPrjOrgService));
                 Console.WriteLine("new 2711C-T10C project: {0}", organizer.CreateNewApplication("2711C-T10C"));
-                List<JALROTIX.PVcPrjOrgPackage.Interfaces.ScreenInfo> screenList;
-                organizer.GetScreenInfoList(out screenList);
-                foreach (var info in screenList)
-                    Console.WriteLine("screen {0} \"{1}\"", info.ScreenNum, info.Name);
+                int projectTag, projectAlarm;
+                ((IPVcTagManager)projectBridge).AddExternalTag(new ExternalTag { DataType = 3 }, out projectTag);
+                ((IPVcTagManager)projectBridge).SetExternalTagProperty(projectTag, "Address", "N7:0");
+                ((IPVcAlarmManager)projectBridge).AddAlarmConfigSpec(out projectAlarm);
+                var organizerForm = new Form { Text = "Project organizer", Width = 300, Height = 500 };
+                organizerForm.Controls.Add((Control)prjOrgPackage.FindToolWindow(typeof(JALROTIX.PVcPrjOrgPackage.ProjectOrganizerToolWindow), 0, false).Window);
+                organizerForm.Show();
+                TreeView tree = Find<TreeView>(organizerForm);
+                foreach (TreeNode node in tree.Nodes)
+                    Print(node, "");
+                foreach (string node in new[] { "Tags", "Alarms" })
+                    typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.Nodes[0].Nodes[node], MouseButtons.Left, 2, 0, 0) });
+                foreach (Control opened in new[] { (Control)tagPackage.FindToolWindow(typeof(JALROTIX.PVcTagEditorPackage.TagEditorToolWindow), 0, false).Window,
+                    (Control)alarmPackage.FindToolWindow(typeof(JALROTIX.PVcAlarmPackage.AlarmToolWindow), 0, false).Window })
+                    foreach (DataGridView listing in FindAll<DataGridView>(opened))
+                        foreach (DataGridViewRow row in listing.Rows)
+                        {
+                            var tag = row.DataBoundItem as VMExtTag;
+                            var alarm = row.DataBoundItem as JALROTIX.PVcAlarmPackage.VM.VMAlarmConfigSpec;
+                            if (tag != null)
+                                Console.WriteLine("tag editor lists tag \"{0}\" at {1}", tag.Name, tag.Address);
+                            else if (alarm != null)
+                                Console.WriteLine("alarm editor lists alarm {0}: trigger \"{1}\", acknowledge {2}", alarm.Id, alarm.TriggerAddress, alarm.AckRequired);
+                        }
                 return 0;
             case "devices":
                 foreach (PanelDeviceInfo info in DeviceManager.PanelDeviceInfo.Values)
@@ -204,7 +254,7 @@ static class Program
                 Application.Run(form);
                 return 0;
         }
-        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor|settings|recipes|transfer|tags|validation|screens|project");
+        Console.WriteLine("usage: PanelDesigner validate|bridge|devices|editor|settings|recipes|transfer|tags|validation|screens|project|comms");
         return 2;
     }
 
@@ -244,6 +294,24 @@ static class Program
         int appId;
         ((IPVcApplicationManager)bridge).CreateNewApplication(out appId);
         return bridge;
+    }
+
+    static IEnumerable<T> FindAll<T>(Control parent) where T : Control
+    {
+        foreach (Control child in parent.Controls)
+        {
+            if (child is T)
+                yield return (T)child;
+            foreach (T found in FindAll<T>(child))
+                yield return found;
+        }
+    }
+
+    static void Print(TreeNode node, string indent)
+    {
+        Console.WriteLine("{0}{1} ({2})", indent, node.Text, node.Name);
+        foreach (TreeNode child in node.Nodes)
+            Print(child, indent + "    ");
     }
 
     static T Find<T>(Control parent) where T : Control

@@ -1,9 +1,18 @@
 // The device window's host part for the drive-screen examples and tests: action views are the FormActionManager's
-// forms, owned by the window.
+// forms, owned by the window. With the examples' common steps: the drive opened, windows placed, the screen saved.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using BRIROTO.BasicObjects;
+using BRIROTO.Comm.FenleRo;
+using BRIROTO.DataModel;
+using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.IBaseUserControl;
+using BRIROTO.StdDrive.StdDriveConnections;
 
 class DeviceWindowHost : FormActionManager, IUDCHost2
 {
@@ -36,4 +45,47 @@ class DeviceWindowHost : FormActionManager, IUDCHost2
     public event UDCHostHandler OnMainWindowClosing { add { } remove { } }
     public event EventHandler OnHostReadOnlyStatusChanged { add { } remove { } }
     public event EventHandler OnADCEnabledChanged { add { } remove { } }
+
+    // The drive connections' id creator where the data model looks for it, then the catalog, as installed; then the
+    // drive at the address opened over the connection and its node made (null, once told why, where either fails).
+    public static INode OpenDrive(string address, FenleRoCommConnection connection)
+    {
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
+        Directory.CreateDirectory(folder);
+        File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
+        ObjectCatalog.GetAllNewDevices();
+
+        ResultInfo open = connection.Open(address);
+        if (!open.IsSuccess) { Console.WriteLine("open: " + open.ErrorMessage.WholeMessage); return null; }
+        var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
+        if (!created.ResultInfo.IsSuccess) { Console.WriteLine("node: " + created.ResultInfo.ErrorMessage.WholeMessage); return null; }
+        return created.ResponseData;
+    }
+
+    public static void Pump()
+    {
+        for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+    }
+
+    // The last window opened, moved (and sized) where the picture shows it beside the others.
+    public static void Place(Point location, Size size)
+    {
+        Form form = Application.OpenForms.Cast<Form>().Last();
+        form.Location = location;
+        if (!size.IsEmpty) form.Size = size;
+        Pump();
+    }
+
+    // A picture of the screen saved as the file in the folder that the example is given, if any.
+    public static void SaveScreen(string[] args, string fileName)
+    {
+        if (args.Length == 0) return;
+        Rectangle screen = Screen.PrimaryScreen.Bounds;
+        using (var bitmap = new Bitmap(screen.Width, screen.Height))
+        {
+            using (var g = Graphics.FromImage(bitmap))
+                g.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
+            bitmap.Save(Path.Combine(args[0], fileName), ImageFormat.Png);
+        }
+    }
 }

@@ -8,6 +8,9 @@
 // and the drive device manager (159): meets the FenleRo stand-in's simulated DSI drive and lists the drive catalog
 // (catalog files first copied to /Fenlevio/MELVIZA/Config2/, as for DriveModel):
 //   ShellPackages drives
+// and its .dno import (160's add-in hands the file to 159's catalog service): the drive's database written by the
+// product, with port 0's user streams added (Accel Time 1 set to 250), imported into the stand-in project:
+//   ShellPackages dno
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -94,13 +97,17 @@ class Program
         {
             Drives();
         }
+        else if (args.Length == 1 && args[0] == "dno")
+        {
+            ImportDno(Drives());
+        }
         else
         {
-            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png] | pvc-catalog | drives");
+            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png] | pvc-catalog | drives | dno");
         }
     }
 
-    static void Drives()
+    static BRIROTO.DataModel.INode Drives()
     {
         Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
         // the drive connections' id creators where the data model looks for them (below the working folder under Mono)
@@ -115,6 +122,40 @@ class Program
         Console.WriteLine("Met online: " + (met.ResultInfo.IsSuccess ? met.ResponseData.Name : met.ResultInfo.ErrorMessage.WholeMessage));
         foreach (IDeviceCatalogItem item in new SELDALOR.DeviceManager.UdcCatalogService().GetCatalogItems())
             Console.WriteLine("Drive catalog: " + item.Name);
+        return met.ResponseData;
+    }
+
+    static void ImportDno(BRIROTO.DataModel.INode met)
+    {
+        // the drive's database as the product writes it, then port 0's user streams as the .dno reader reads them
+        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shellpackages-example-dno");
+        if (System.IO.Directory.Exists(folder)) System.IO.Directory.Delete(folder, true);
+        Console.WriteLine("Database written: " + new BRIROTO.StdDrive.StdDriveConnections.DdbFileConnection().ExportToDdbFile(folder, met).IsSuccess);
+        string path = System.IO.Path.Combine(folder, "drive.dno");
+        System.IO.File.Move(System.IO.Directory.GetFiles(folder, "*.ddb", System.IO.SearchOption.AllDirectories).Single(), path);
+        using (var root = ElnoVan.MfcStorage.OpenStorageFile(path, ElnoVan.MfcStorageFlags.Write))
+        using (var port = root.OpenStorage("RADrvDBMgr", ElnoVan.MfcStorageFlags.Write).OpenStorage("Port0", ElnoVan.MfcStorageFlags.Write))
+        {
+            var parameters = met.PrimaryModule.Data_GetValue<BRIROTO.StdDrive.DSI.IDsiParameters>().Parameters.Values;
+            using (var writer = new System.IO.BinaryWriter(port.CreateStream("UserParameterData", ElnoVan.MfcStorageFlags.Write)))
+                foreach (string text in new[] { parameters.Count.ToString() }.Concat(parameters.Select(p => string.Format("{0};0;{1:X};Alias;Comment", p.Number, p.Number == 2 ? 250 : 0))))
+                    ElnoVan.MfcSerializeHelpers.WriteBstr(writer, text);
+            using (var writer = new System.IO.BinaryWriter(port.CreateStream("UserProjectData", ElnoVan.MfcStorageFlags.Write)))
+                foreach (string text in new[] { "1", "@", "@", "Driver Assembly Data:00000001", "User Defined Text: Imported", "0", "", "0" })
+                    ElnoVan.MfcSerializeHelpers.WriteBstr(writer, text);
+            root.Commit();
+        }
+        // the shell's solution with the drive project, and the workbench's style manager
+        var library = new SELDALOR.DeviceManager.MelvizaCamLibrary();
+        var project = new ZalveLia.Acf.Core.Authoring.AcfProject(library);
+        var solution = new ZalveLia.Acf.Core.Authoring.AcfSolution(System.IO.Path.Combine(folder, "Project1.sln"));
+        solution.Projects.Add(project);
+        ShellHost.Instance.Add(typeof(ZalveLia.Acf.Core.Authoring.IAcfSolution), solution);
+        ShellHost.Instance.Add(typeof(ZalveLia.Acf.Core.Authoring.IAcfStyleManager), new ZalveLia.Acf.Core.Authoring.AcfStyleManager());
+        new SELDALOR.DeviceManager.UdcCatalogService().CreateFromObject(new System.IO.FileInfo(path), typeof(SELDALOR.DeviceManager.MelvizaCamLibrary));
+        foreach (SELDALOR.DeviceManager.RADeviceNode node in project.FindTreeNode(library).Nodes)
+            Console.WriteLine("Imported {0}: Accel Time 1 = {1}", node.Caption, node.DeviceNodeInfo.RootNode.PrimaryModule.Data_GetValue<BRIROTO.StdDrive.DSI.IDsiParameters>()
+                .Parameters[2].InternalValue.SynchronousRead(BRIROTO.BasicObjects.MessagePriority.Normal).ResponseData.Value_Data.Value);
     }
 
     static void Print(TreeNode node, string indent)

@@ -29,6 +29,7 @@ namespace MvDesigntimeLib
         private readonly Node m_Root = new Node { Type = "Root" };
         private readonly HashSet<string> m_Sessions = new HashSet<string>();
         private int m_NextId = 1;
+        private string m_Comms = string.Empty;
 
         // Defaults of the objects the engine creates, by the collection they are added to.
         private static readonly Dictionary<string, string> s_Defaults = new Dictionary<string, string>
@@ -41,10 +42,12 @@ namespace MvDesigntimeLib
             { "Products", "{'ProductName':'','RecipeFileName':'','StatusTag':''}" },
             { "Ingredients", "{'IngredientName':'','MaxValue':0,'MinValue':0,'Tag':'','DataType':0}" },
             { "Recipes", "{'RecipeName':''}" },
+            { "AlarmConfigSpec", "{'TriggerAddress':'','TriggDataType':1,'EdgeDetect':0,'TriggerValue':0,'DeadBandType':1,'DeadBandLevel':0,'AlarmMessage':'','AckRequired':true,'DispReq':true,'Log':true,'BackColor':0,'ForeColor':0}" },
             // Sub-objects an application has from the start (created on first use).
             { "ApplicationConfigService", "{'IsSetTerminalOnFirstLoad':false,'ValueIntensity':100,'ValueContrast':50,'ValueSSModeConfig':0,'ValueSSTimeout':10,'ValueKeyRepeatRate':10,'ValueKeyRepeatDelay':375,'ValueNetworkDevName':'','ValueUSBIPAddress':'','ValueUSBIPSubnet':'','ValueUSBIPDefaultGateway':'','ValueStaticIPDhcp':true,'ValueStaticIPAddress':'','ValueStaticIPSubnet':'','ValueStaticIPDefaultGateway':''}" },
             // The validator validates nothing itself: a run is complete at once, with no messages.
             { "Validator", "{'ValidationTypeFilter':0,'Target':'','ValidationProgress':100,'ValidationStage':0}" },
+            { "GlobalAlarmSetting", "{'HistoryPowerCycle':false,'HistorySize':50}" },
             { "DesigntimeSettings", "{'ScreenDefaultFontSize':12,'ScreenDefaultBackgroundColor':0,'DefaultFontName':'Arial','DefaultFontAlign':0,'DefaultFontBold':false,'DefaultFontItalic':false,'DefaultFontUnderline':false,'DefaultFontColor':0}" },
         };
 
@@ -74,7 +77,19 @@ namespace MvDesigntimeLib
             {
                 try
                 {
-                    return Dispatch(path ?? string.Empty, ParseQuery(qry), string.IsNullOrEmpty(request) ? null : JToken.Parse(request));
+                    // The communication setting: SetComms sends the setting's JSON text as it stands
+                    // inside ["..."] (so not as JSON) and wants an empty answer; GetComms gives it back.
+                    Dictionary<string, string> q = ParseQuery(qry);
+                    string cmd;
+                    q.TryGetValue("Cmd", out cmd);
+                    if (cmd == "SetComms")
+                    {
+                        m_Comms = request.Substring(2, request.Length - 4);
+                        return string.Empty;
+                    }
+                    if (cmd == "GetComms")
+                        return m_Comms;
+                    return Dispatch(path ?? string.Empty, q, string.IsNullOrEmpty(request) ? null : JToken.Parse(request));
                 }
                 catch (Exception ex)
                 {

@@ -2,7 +2,7 @@
 // answers the services added to it and becomes the SDK's global provider, so the packages' calls
 // to Package.GetGlobalService reach them, with the services that sited packages proffer. It also answers the shell's activity log, which the
 // SDK writes to when it is sited, and the window services of UIShell. Under Mono it hands the SDK this assembly for WPF's
-// PresentationFramework (see Application.cs).
+// PresentationFramework and PresentationCore (see Application.cs and PresentationCore.cs).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -28,7 +28,7 @@ namespace VsShellHost
                 if (s_Instance == null)
                 {
                     AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-                        new AssemblyName(e.Name).Name == "PresentationFramework" ? typeof(ShellHost).Assembly : null;
+                        new AssemblyName(e.Name).Name == "PresentationFramework" || new AssemblyName(e.Name).Name == "PresentationCore" ? typeof(ShellHost).Assembly : null;
                     s_Instance = new ShellHost();
                     s_Instance.Add(typeof(SVsActivityLog), s_Instance);
                     s_Instance.Add(typeof(SProfferService), s_Instance);

@@ -1,6 +1,6 @@
 // Stand-in for the Visual Studio shell's window services: its UI shell creates a tool window
 // frame for each pane a package asks for (kept by its persistence slot, found again by
-// FindToolWindow), it keeps the editor factories that packages register and opens documents in
+// FindToolWindow; shown the first time, it sites the pane and has it create its window), it keeps the editor factories that packages register and opens documents in
 // them (document frames, enumerated as the shell does), and its task scheduler hands out the joinable task context that the SDK's
 // tool window code runs on. Nothing is drawn; every other call answers S_OK with empty values.
 using System;
@@ -25,7 +25,7 @@ namespace VsShellHost
         public int GetToolWindowEnum(out IEnumWindowFrames ppenum) { ppenum = default; return 0; }
         public int GetDocumentWindowEnum(out IEnumWindowFrames ppenum) { ppenum = new FrameEnum(m_Documents); return 0; }
         public int FindToolWindow(uint grfFTW, ref Guid rguidPersistenceSlot, out IVsWindowFrame ppWindowFrame) { WindowFrame frame; m_ToolWindows.TryGetValue(rguidPersistenceSlot, out frame); ppWindowFrame = frame; return 0; }
-        public int CreateToolWindow(uint grfCTW, uint dwToolWindowId, object punkTool, ref Guid rclsidTool, ref Guid rguidPersistenceSlot, ref Guid rguidAutoActivate, OLE.IServiceProvider psp, string pszCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = m_ToolWindows[rguidPersistenceSlot] = new WindowFrame { Pane = punkTool, Caption = pszCaption }; return 0; }
+        public int CreateToolWindow(uint grfCTW, uint dwToolWindowId, object punkTool, ref Guid rclsidTool, ref Guid rguidPersistenceSlot, ref Guid rguidAutoActivate, OLE.IServiceProvider psp, string pszCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = m_ToolWindows[rguidPersistenceSlot] = new WindowFrame { Pane = punkTool, Caption = pszCaption, Site = psp ?? ShellHost.Instance }; return 0; }
         public int CreateDocumentWindow(uint grfCDW, string pszMkDocument, IVsUIHierarchy pUIH, uint itemid, IntPtr punkDocView, IntPtr punkDocData, ref Guid rguidEditorType, string pszPhysicalView, ref Guid rguidCmdUI, OLE.IServiceProvider psp, string pszOwnerCaption, string pszEditorCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = default; return 0; }
         public int SetErrorInfo(int hr, string pszDescription, uint dwReserved, string pszHelpKeyword, string pszSource) { return 0; }
         public int ReportErrorInfo(int hr) { return 0; }
@@ -136,9 +136,29 @@ namespace VsShellHost
         public object DocData;
         public string Caption;
         public bool Shown;
+        /// <summary>The service provider a tool window's pane is sited with when its window is first created (then null).</summary>
+        public OLE.IServiceProvider Site;
 
         public int Show()
         {
+            // As the shell does, a tool window's pane is sited and its window created when the
+            // frame is first shown (the pane's OnCreate runs there).
+            var pane = Pane as IVsWindowPane;
+            if (Site != null && pane != null)
+            {
+                IntPtr hwnd;
+                pane.SetSite(Site);
+                Site = null;
+                try
+                {
+                    pane.CreatePaneWindow(IntPtr.Zero, 0, 0, 0, 0, out hwnd);
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    // After OnCreate the SDK parents a WinForms pane's control into the frame
+                    // through user32 (SetWindowLongPtr), which Mono lacks; no frame is drawn here.
+                }
+            }
             // The shell tells a view that implements the frame notifications that it is shown.
             Shown = true;
             var notify = Pane as IVsWindowFrameNotify;

@@ -8,8 +8,6 @@ using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using VsShellHost;
 using Xunit;
 using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 
 // Both test classes share the one DeviceInfo of the process.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,23 +20,11 @@ namespace ControllerPresenters.Tests
         [Fact]
         public void Micro830_converted_to_Micro850_keeps_the_serial_port_and_reports_no_error()
         {
-            // The shell first, as in the workbench: it answers for WPF, which doesn't run here.
-            ShellHost shell = ShellHost.Instance;
-            string folder = Path.Combine(Path.GetTempPath(), "ControllerPresenters.Tests." + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
-            var project = new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln"));
-            var resource = project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
-            var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
-            solution.Projects.Add(new AcfProject(project));
-            shell.Add(typeof(IAcfSolution), solution);
-            var dte = new Dte();
-            shell.Add(typeof(EnvDTE.DTE), dte);
-            shell.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(AcfCamProject));
+            string folder = Micro850.NewFolder();
+            var resource = Micro850.OpenProject(new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln")), folder);
+            ShellHost.Instance.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
+            var dte = (Dte)CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.ApplicationObject);
 
             var info = (DeviceInfo)DeviceInfo.Instance;
             info.Initialize(CIPProductID.ABPLCProductID("2080-LC30-24QWB", 128, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));

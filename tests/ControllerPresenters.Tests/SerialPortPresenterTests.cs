@@ -1,9 +1,6 @@
-using System;
 using System.IO;
 using SELDALOR.UI.Framework;
-using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
-using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using Xunit;
@@ -13,23 +10,11 @@ namespace ControllerPresenters.Tests
     // The serial port page's presenter (136) over a Micro850 configuration of the data model (143).
     public class SerialPortPresenterTests
     {
-        // The shell stand-in is set up before the SDK is first touched in this process (the other test runs in it):
-        // once the SDK has failed to load WPF here, Mono doesn't try again.
-        public SerialPortPresenterTests()
-        {
-            Assert.NotNull(VsShellHost.ShellHost.Instance);
-        }
-
         [Fact]
         public void Baud_rate_change_is_written_with_the_device_info_and_a_rate_off_the_list_is_refused()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ControllerPresenters.Tests." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            // The shell registers the bridge manager before the configuration opens; no shell runs here.
-            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
-            var info = (DeviceInfo)DeviceInfo.Instance;
-            info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+            string folder = Micro850.NewFolder();
+            var info = Micro850.OpenConfiguration(folder);
 
             var presenter = SerialPortPresenter.GetInstance(PPICDConstants.COMMSChannelID_EMBD_SERIAL_1);
             IdentifiedValue rate = presenter.BaudRateProp.GetWrappedValue(9600u, PropDescriptor.GetWrappedValueOption.Null);

@@ -42,6 +42,13 @@ namespace DeviceEditor.Tests
                 Assert.Equal("Embedded I/O", controller.Nodes["EmbeddedIO"].Text);
                 Assert.Equal("Plug-In Modules", tree.Nodes["PlugInModules"].Text);
 
+                // The General page is the controller overview, on the Micro850's picture from the device images.
+                tree.SelectedNode = controller.Nodes["General"];
+                Application.DoEvents();
+                Assert.IsType<Micro800ConfigOverview>(editor.FeaturePageCtrl);
+                Control picture = editor.FeaturePageCtrl.Controls.Find("controllerImagePnl", true).Single();
+                Assert.Equal("2080-LC50-24QWB (Micro850_24pt_200px)", picture.BackgroundImage.Tag);
+
                 tree.SelectedNode = controller.Nodes["Communications"].Nodes["SerialPort"];
                 Application.DoEvents();
                 var page = Assert.IsType<FeaturePage>(editor.FeaturePageCtrl);

@@ -81,7 +81,7 @@ namespace DsiDrive.Tests
         }
 
         [Theory]
-        [InlineData(SimulatedDsiDrive.Path, "DsiNode", "DsiDeviceInfo DsiDiagnostics DsiDpiExtensions DsiDriveNetworkIo DsiFaults DsiHostInfo DsiParameters")]
+        [InlineData(SimulatedDsiDrive.Path, "DsiNode", "DsiDeviceInfo DsiDiagnostics DsiDisplayLanguage DsiDpiExtensions DsiDriveNetworkIo DsiFaults DsiFileGroups DsiHostInfo DsiParameters")]
         [InlineData(SimulatedDsiDrive.DpiPath, "DpiNode", "DpiAlarms DpiConfigClass DpiDeviceInfoClass DpiDeviceLanguageClass DpiDiagnosticClass DpiFaults DpiParameterClass DpiPeripheralPortClass DpiRouter DpiSelections")]
         public void TheCatalogNamesTheDriveLevel(string path, string nodeType, string moduleData)
         {

@@ -19,7 +19,7 @@ using Xunit;
 namespace DsiScreens.Tests
 {
     // An online DSI node over the FenleRo stand-in's simulated DSI drive at 127.0.0.2 (set up as in
-    // tests/DsiDrive.Tests: the drive connections' id creator and the DSI catalog level).
+    // tests/DsiDrive.Tests: the drive connections' and the native file's id creators and the DSI catalog level).
     public static class SimulatedDsiDrive
     {
         static FenleRoCommConnection s_connection;
@@ -29,7 +29,8 @@ namespace DsiScreens.Tests
             Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
             Directory.CreateDirectory(folder);
-            File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
+            foreach (var creator in new[] { typeof(DpiCommConnection), typeof(BRIROTO.DataModel.NativeFileConnection.NativeFileConnectionV1) })
+                File.Copy(creator.Assembly.Location, folder + Path.GetFileName(creator.Assembly.Location), true);
             string bin = Path.GetDirectoryName(new Uri(typeof(SimulatedDsiDrive).Assembly.CodeBase).LocalPath);
             Directory.CreateDirectory("/Fenlevio/MELVIZA/Config2/T3/S2/");
             File.Copy(Path.Combine(bin, "DataModelInfo.iux"), "/Fenlevio/MELVIZA/Config2/DataModelInfo.iux", true);

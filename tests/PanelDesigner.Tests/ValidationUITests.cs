@@ -41,6 +41,8 @@ namespace PanelDesigner.Tests
             validation.SubscribePVcValidationEvent<EventArgs>(PVcValidationUIPackageEventType.ValidationComplete, (s, e) => complete.Set());
             validation.Validate();
             Assert.True(complete.WaitOne(10000));
+            // The results reach the window's grid through its UI thread's message queue.
+            Application.DoEvents();
 
             var window = (ValidationToolWindow)package.FindToolWindow(typeof(ValidationToolWindow), 0, false);
             DataGridView grid = Find<DataGridView>((Control)window.Window);

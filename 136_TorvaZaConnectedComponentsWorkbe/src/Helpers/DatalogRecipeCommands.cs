@@ -34,6 +34,11 @@ Justification = "Legacy code. Too many dependencies on this to fix.")]
                 Type commandType = property.PropertyType == typeof(ICommand) && property.CanWrite
                     ? typeof(TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands.DatalogRecipeCommandViewModelCommandBase).Assembly.GetType(typeof(TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface.ViewModel.Helpers.Commands.DatalogRecipeCommandViewModelCommandBase).Namespace + "." + property.Name)
                     : null;
+                // The add-variable button's command (AddVariableCommand) stands in this class's namespace.
+                if (commandType == null && property.PropertyType == typeof(ICommand) && property.CanWrite)
+                {
+                    commandType = typeof(DatalogRecipeCommandViewModel).Assembly.GetType(typeof(DatalogRecipeCommandViewModel).Namespace + "." + property.Name);
+                }
                 if (commandType != null)
                 {
                     property.SetValue(this, Activator.CreateInstance(commandType, this));

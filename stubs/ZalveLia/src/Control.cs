@@ -366,6 +366,7 @@ namespace ZalveLia.ZalveLia5.Control
 namespace ZalveLia.ZalveLia5.Control.Iec61131
 {
     using System.Collections.Generic;
+    using System.Linq;
     using ZalveLia.Acf;
     using ZalveLia.Acf.Control;
 
@@ -402,10 +403,24 @@ namespace ZalveLia.ZalveLia5.Control.Iec61131
             get { return this.QualifiedName(); }
         }
 
-        /// <summary>No compiler runs in the stand-in, so the files an online change needs are never there.</summary>
+        /// <summary>
+        /// The files an online change needs: the resource's compiled symbol table where its callers read it, in
+        /// map folder\configuration\resource\resource_SymbolsDebug.xtc, the map folder being the folder of the
+        /// project's document. No compiler runs in the stand-in: the file is there once a build has put it there.
+        /// </summary>
         public bool IsOnlineChangeRequiredFilesExist
         {
-            get { return false; }
+            get
+            {
+                var configuration = this.GetThreadElements<ZalveLia.Acf.Control.Iec61131.IAcfConfiguration>().FirstOrDefault();
+                var document = this.GetThreadElements<ZalveLia.Acf.Core.Authoring.IAcfDocument>().FirstOrDefault();
+                if (configuration == null || document == null || string.IsNullOrEmpty(document.Moniker))
+                {
+                    return false;
+                }
+                string folder = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(document.Moniker), configuration.Name, Name);
+                return System.IO.File.Exists(System.IO.Path.Combine(folder, Name + "_SymbolsDebug.xtc"));
+            }
         }
 
         /// <summary>No compiler runs in the stand-in, so the resource is never compiled and never up to date.</summary>

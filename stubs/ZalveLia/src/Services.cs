@@ -27,7 +27,8 @@ namespace ZalveLia.Workbench.Aam.Dictionary
     using ZalveLia.Acf;
     using ZalveLia.Acf.Control;
 
-    /// <summary>The shell's variable selection dialog (a service of the shell).</summary>
+    /// <summary>The shell's variable selection dialog (a service of the shell); the GUID names it to the shell's service lookup.</summary>
+    [System.Runtime.InteropServices.Guid("37fe70c6-8dd2-4cf2-b1c2-d565499cacbe")]
     public interface IWbVariableSelectorManager
     {
         IAcfElementAccess ShowSelectionDialog(IAcfElement scope, IAcfElementAccess current, bool allowComplex, WbVisibleGridType grids);

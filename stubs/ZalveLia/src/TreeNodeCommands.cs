@@ -79,7 +79,8 @@ namespace ZalveLia.Acf.Core.Authoring
         }
     }
 
-    /// <summary>The node styles (icon and name) that the tree shows, known by GUID.</summary>
+    /// <summary>The node styles (icon and name) that the tree shows, known by GUID. The shell's service; the GUID names it to the shell's service lookup (Mono gives none to a type without one).</summary>
+    [System.Runtime.InteropServices.Guid("08507edc-c366-42a3-9939-f30e11fa7aa9")]
     public interface IAcfStyleManager
     {
         void RegisterStyle(Guid style, string name, string description, Image image);

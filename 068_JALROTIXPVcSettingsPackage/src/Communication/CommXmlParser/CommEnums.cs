@@ -37,9 +37,10 @@ namespace JALROTIX.PVcSettingsPackage.Communication.CommXmlParser
         POPUP_PANEL = 1,
         POPUP_GRID = 2,
         PROTOCOL_CHOICE = 3,
-        // GROUP_CONTAINER and NONE are read by the editors; no value was given, so they take the next free ones.
-        GROUP_CONTAINER = 4,
-        NONE = 5
+        // GROUP_CONTAINER and NONE are read by the editors as the group whose sub-properties get
+        // their own columns, which is the FLATTEN that the parsers give every group.
+        GROUP_CONTAINER = FLATTEN,
+        NONE = FLATTEN
     }
 
     /// <summary>

@@ -191,9 +191,9 @@ namespace JALROTIX.PVcSettingsPackage.Communication.CommXmlParser
                 JToken jToken = jObj[propName];
                 if (jToken != null)
                 {
-                    string value = jToken.ToString();
-                    // JToken.ToString() keeps the quotes around a JSON string, so only the string
-                    // "1" sets the flag. A bare number 1, "true" or "yes" all give false.
+                    // Written as JSON text the value keeps the quotes around a string, so only
+                    // the string "1" sets the flag. A bare number 1, "true" or "yes" all give false.
+                    string value = jToken.ToString(Newtonsoft.Json.Formatting.None);
                     retVal = value.Equals("\"1\"");
                 }
             }
