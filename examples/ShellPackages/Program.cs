@@ -11,6 +11,8 @@
 // and its .dno import (160's add-in hands the file to 159's catalog service): the drive's database written by the
 // product, with port 0's user streams added (Accel Time 1 set to 250), imported into the stand-in project:
 //   ShellPackages dno
+// and the about box's data (019's view model, which its WPF window shows) with no shell: title, edition, serial number:
+//   ShellPackages about
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -101,9 +103,15 @@ class Program
         {
             ImportDno(Drives());
         }
+        else if (args.Length == 1 && args[0] == "about")
+        {
+            ShellHost.Instance.ToString(); // WPF's members the SDK reads, handed in before its attributes are read
+            var about = new SELDALOR.AboutBox.AboutBoxViewModel();
+            Console.WriteLine(about.WindowTitle + ": " + about.ProductName + ", " + about.ProductEdition + ", serial number: " + (about.SerialNumber ?? "none"));
+        }
         else
         {
-            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png] | pvc-catalog | drives | dno");
+            Console.WriteLine("ShellPackages navigate <subcategory> <code> | catalog [screenshot.png] | pvc-catalog | drives | dno | about");
         }
     }
 
