@@ -14,8 +14,8 @@ namespace Micro800CommunicationWrapper
         {
             UnconnectedMessage = 0,
             ConnectedMessage = 1,
-            // Added for 136 (names its callers read; no value given): the next free values.
-            Explicit = 2,
+            // Added for 136 (names its callers read): an explicit message as the DeviceNet wrapper sends it, unconnected.
+            Explicit = UnconnectedMessage,
         }
 
         public enum ScannerMode : int

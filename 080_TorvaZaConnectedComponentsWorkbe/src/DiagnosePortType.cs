@@ -12,7 +12,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     FaultDiagnose,
     ControllerDiagnose,
     DeviceNetDiagnose,
-    // Added for 136 (names its callers read; no value given): the next free values.
+    // Added for 136 (names its callers read): aliases where a member of the same meaning stands, else the next free values.
     DeviceNet = DeviceNetDiagnose,
     SerialPort = SerialPortDiagnose,
     Ethernet = EthernetDiagnose,
@@ -20,7 +20,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     Network = 11,
     Faults = FaultDiagnose,
     Controller = ControllerDiagnose,
-    Device = 14,
+    Device = ControllerDiagnose,
     Fault = FaultDiagnose,
     Server = 16,
     Embedded = 17,
@@ -31,6 +31,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
     USBPort = USBPortDiagnose,
     UsbPort = USBPortDiagnose,
     DNET = DeviceNetDiagnose,
-    Serial_Serial = 25,
+    Serial_Serial = SerialPortDiagnose,
 }
 }

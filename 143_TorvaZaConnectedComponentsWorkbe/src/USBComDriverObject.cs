@@ -84,8 +84,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		{
 			Enabled = 0,
 			Disabled = 1,
-			// Added for 136 (names its callers read; no value given): the next free values.
-			UserDisabled = 2,
+			// Added for 136 (names its callers read): the state the USB page writes for a port the user disabled.
+			UserDisabled = Disabled,
 			enabled = Enabled,
 			disabled = Disabled,
 		}
