@@ -397,9 +397,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// <summary>A plug-in module maker's vendor id; no file gives its number: the next free one after VendorID_RA.</summary>
         public static readonly ushort VendorID_Spectrum = 2;
 
-        /// <summary>Catalog numbers of the memory plug-ins (the first one as UniversalPortConfig names it).</summary>
-        public static readonly string UPM_2080_MEMBAK_RTC_Catalog = "2080-MEMBAK-RTC";
-        public static readonly string UPM_2080_MEMBAK_RTC2_Catalog = "2080-MEMBAK-RTC2";
+        /// <summary>Catalog number of the SD card plug-in.</summary>
         public static readonly string UPM_2080_SDMEMBAK_RTC_Catalog = "2080-SDMEMBAK-RTC";
 
         public static bool IsUpSdCard(string catalogID)
@@ -411,16 +409,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public static bool IsUpSdCard(ushort vendorID, ushort physicalID)
         {
             return IsUpSdCard(SuperTDB.Instance.GetUPCatalogID(vendorID, physicalID));
-        }
-
-        public static bool IsUpMembakrtc(string catalogID)
-        {
-            return string.Equals(catalogID, UPM_2080_MEMBAK_RTC_Catalog, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public static bool IsUpMembakrtc2(string catalogID)
-        {
-            return string.Equals(catalogID, UPM_2080_MEMBAK_RTC2_Catalog, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

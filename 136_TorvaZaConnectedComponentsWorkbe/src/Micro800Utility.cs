@@ -210,17 +210,9 @@ namespace SELDALOR.CCWShellUtilities
         /// <summary>Picks a variable in the dictionary with its type, size in bytes, whether the type is basic, and its dimension.</summary>
         public static ZalveLia_RESULT SelectVariableFromDictionary(ref string name, ref string dataType, ref uint totalSize, ref bool isBasicType, ref int dimension)
         {
-            ZalveLia_RESULT result = Shell.SelectVariableFromDictionary(out name, out dataType);
-            if (result != ZalveLia_RESULT.ZalveLia_RESULT_OK)
-            {
-                return result;
-            }
-            IAcfDataType type = Shell.CheckValidDataType(dataType);
-            bool isComplex;
-            Shell.VariableIsComplex(name, out isComplex);
-            isBasicType = !isComplex;
-            totalSize = type == null ? 0u : (uint)type.MemoryLength;
-            Shell.GetVariableDimension(name, out dimension);
+            ushort size;
+            ZalveLia_RESULT result = Shell.SelectVariableFromDictionary(out name, out dataType, out size, out isBasicType, out dimension);
+            totalSize = size;
             return result;
         }
 

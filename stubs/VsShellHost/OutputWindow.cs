@@ -42,12 +42,6 @@ namespace VsShellHost
             this.name = name;
         }
 
-        /// <summary>What was written to the pane.</summary>
-        public string Text
-        {
-            get { return text.ToString(); }
-        }
-
         public int OutputString(string pszOutputString)
         {
             text.Append(pszOutputString);

@@ -25,7 +25,7 @@ namespace VsShellHost
         public int GetToolWindowEnum(out IEnumWindowFrames ppenum) { ppenum = default; return 0; }
         public int GetDocumentWindowEnum(out IEnumWindowFrames ppenum) { ppenum = new FrameEnum(m_Documents); return 0; }
         public int FindToolWindow(uint grfFTW, ref Guid rguidPersistenceSlot, out IVsWindowFrame ppWindowFrame) { WindowFrame frame; m_ToolWindows.TryGetValue(rguidPersistenceSlot, out frame); ppWindowFrame = frame; return 0; }
-        public int CreateToolWindow(uint grfCTW, uint dwToolWindowId, object punkTool, ref Guid rclsidTool, ref Guid rguidPersistenceSlot, ref Guid rguidAutoActivate, OLE.IServiceProvider psp, string pszCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = m_ToolWindows[rguidPersistenceSlot] = new WindowFrame { Pane = punkTool, Caption = pszCaption, Site = psp ?? ShellHost.Instance }; return 0; }
+        public int CreateToolWindow(uint grfCTW, uint dwToolWindowId, object punkTool, ref Guid rclsidTool, ref Guid rguidPersistenceSlot, ref Guid rguidAutoActivate, OLE.IServiceProvider psp, string pszCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = m_ToolWindows[rguidPersistenceSlot] = new WindowFrame { Pane = punkTool, Site = psp ?? ShellHost.Instance }; return 0; }
         public int CreateDocumentWindow(uint grfCDW, string pszMkDocument, IVsUIHierarchy pUIH, uint itemid, IntPtr punkDocView, IntPtr punkDocData, ref Guid rguidEditorType, string pszPhysicalView, ref Guid rguidCmdUI, OLE.IServiceProvider psp, string pszOwnerCaption, string pszEditorCaption, int[] pfDefaultPosition, out IVsWindowFrame ppWindowFrame) { ppWindowFrame = default; return 0; }
         public int SetErrorInfo(int hr, string pszDescription, uint dwReserved, string pszHelpKeyword, string pszSource) { return 0; }
         public int ReportErrorInfo(int hr) { return 0; }
@@ -96,7 +96,7 @@ namespace VsShellHost
             int hr = factory.CreateEditorInstance(2 /* CEF_OPENFILE */, pszMkDocument, pszPhysicalView, null, 0, IntPtr.Zero, out view, out data, out caption, out cmdUI, out flags);
             if (hr != 0)
                 return hr;
-            var frame = new WindowFrame { Pane = Marshal.GetObjectForIUnknown(view), DocData = Marshal.GetObjectForIUnknown(data), Caption = caption };
+            var frame = new WindowFrame { Pane = Marshal.GetObjectForIUnknown(view), DocData = Marshal.GetObjectForIUnknown(data) };
             Marshal.Release(view);
             Marshal.Release(data);
             var persist = frame.DocData as IVsPersistDocData;
@@ -134,8 +134,6 @@ namespace VsShellHost
     {
         public object Pane;
         public object DocData;
-        public string Caption;
-        public bool Shown;
         /// <summary>The service provider a tool window's pane is sited with when its window is first created (then null).</summary>
         public OLE.IServiceProvider Site;
 
@@ -160,7 +158,6 @@ namespace VsShellHost
                 }
             }
             // The shell tells a view that implements the frame notifications that it is shown.
-            Shown = true;
             var notify = Pane as IVsWindowFrameNotify;
             if (notify != null)
                 notify.OnShow((int)__FRAMESHOW.FRAMESHOW_WinShown);
@@ -169,7 +166,7 @@ namespace VsShellHost
                 notify3.OnShow((int)__FRAMESHOW.FRAMESHOW_WinShown);
             return 0;
         }
-        public int Hide() { Shown = false; return 0; }
+        public int Hide() { return 0; }
         public int IsVisible() { return 0; }
         public int ShowNoActivate() { return 0; }
         public int CloseFrame(uint grfSaveOptions) { return 0; }

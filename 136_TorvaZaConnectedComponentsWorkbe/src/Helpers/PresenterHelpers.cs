@@ -176,17 +176,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             get { return instance; }
         }
 
-        /// <summary>Marks a feature unsupported on the controller of the unique key.</summary>
-        public void SetFeatureUnsupported(string feature, string uniqueKey)
-        {
-            HashSet<string> features;
-            if (!unsupported.TryGetValue(uniqueKey ?? string.Empty, out features))
-            {
-                unsupported[uniqueKey ?? string.Empty] = features = new HashSet<string>();
-            }
-            features.Add(feature);
-        }
-
         public bool IsFeatureFoundUnsupported(string feature, string uniqueKey)
         {
             HashSet<string> features;
@@ -235,9 +224,6 @@ namespace SELDALOR.IOFramework.GenericProfileBasedModule
     /// <summary>A module defined by a generic module profile (installed module support package).</summary>
     public interface IGenericIOModule : SELDALOR.IOFramework.IIOModule
     {
-        string CatalogName { get; }
-
-        string VendorName { get; }
     }
 
     /// <summary>The base of the modules loaded from a generic module profile.</summary>

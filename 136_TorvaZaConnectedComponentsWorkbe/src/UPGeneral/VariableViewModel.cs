@@ -28,7 +28,7 @@ namespace SELDALOR.IOFramework.Variable
     {
         /// <summary>
         /// The input or output variables of the module in plug-in slot <paramref name="displaySlot"/> (one-based):
-        /// IO_P1_AI_00, IO_P1_AI_01, ... or IO_P1_AO_00, ...; none for no module.
+        /// IO_P1_AI_00, IO_P1_AI_01, ... or IO_P1_AO_00, ... (DI/DO for a digital module); none for no module.
         /// </summary>
         public static List<VariableViewModel> GetPluginVariableData(IUPIOModule module, UPDeviceTypeConstants.eInputOutput direction, int displaySlot)
         {
@@ -41,7 +41,7 @@ namespace SELDALOR.IOFramework.Variable
             int count = input ? module.NumInputChan : module.NumOutputChan;
             for (int channel = 0; channel < count; channel++)
             {
-                variables.Add(new VariableViewModel(string.Format("IO_P{0}_{1}_{2:D2}", displaySlot, input ? "AI" : "AO", channel), channel));
+                variables.Add(new VariableViewModel(string.Format("IO_P{0}_{1}_{2:D2}", displaySlot, (module.Type == eUPIOAnalogDigital.digital ? "D" : "A") + (input ? "I" : "O"), channel), channel));
             }
             return variables;
         }
