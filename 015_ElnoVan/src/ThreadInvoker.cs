@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using log4net;
 
 namespace ElnoVan
@@ -32,7 +33,40 @@ namespace ElnoVan
         /// </summary>
         public static ThreadInvoker Current
         {
-            get { return new ThreadInvoker(SynchronizationContext.Current); }
+            get
+            {
+                SynchronizationContext context = SynchronizationContext.Current;
+                if (context is WindowsFormsSynchronizationContext && Type.GetType("Mono.Runtime") != null)
+                    context = ControlContext.OfCurrentThread;
+                return new ThreadInvoker(context);
+            }
+        }
+
+        /// <summary>
+        /// Mono's WindowsFormsSynchronizationContext posts every call through one control, made on the first
+        /// thread that used one, whatever thread its loop runs on; a control made on the calling thread posts
+        /// to that thread's loop.
+        /// </summary>
+        private sealed class ControlContext : SynchronizationContext
+        {
+            [ThreadStatic]
+            private static ControlContext t_current;
+            private readonly Control m_control = new Control();
+
+            private ControlContext()
+            {
+                m_control.CreateControl();
+            }
+
+            public static ControlContext OfCurrentThread
+            {
+                get { return t_current ?? (t_current = new ControlContext()); }
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                m_control.BeginInvoke(d, state);
+            }
         }
 
         /// <summary>
@@ -83,7 +117,7 @@ namespace ElnoVan
         {
             // On the invoker's own thread, or without a context, the call runs directly; waiting
             // on the own thread would dead lock.
-            if (!CanInvoke || ReferenceEquals(SynchronizationContext.Current, m_context))
+            if (!CanInvoke || Equals(Current))
             {
                 result = Unwrap(method, args);
                 return true;

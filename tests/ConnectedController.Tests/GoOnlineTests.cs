@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Threading;
+using SELDALOR.IXL;
 using SELDALOR.Micro800Controller;
+using SELDALOR.PipeBase;
+using SELDALOR.PipeClient;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using Xunit;
 
@@ -9,10 +12,11 @@ namespace ConnectedController.Tests
     [Collection("Controller")]
     public class GoOnlineTests
     {
-        // Going online from the workbench's UI thread, inside the shell (its global service provider):
-        // the connection manager (026) takes this thread's context when first used and sends its
-        // mutex request there (run in place here: a WinForms context made on this thread would take
-        // over the FenleRo thread's posts under Mono, and this thread pumps no messages). The state
+        // Going online from the workbench's UI thread, inside the shell (its global service provider),
+        // after the client had the server open a connection: going online disposes that one and opens
+        // its own, whose FenleRo thread serves it. The connection manager (026) takes this thread's
+        // context when first used and sends its mutex request there (run in place here: this thread
+        // pumps no messages). The state
         // machine selects the path, connects, checks the identity against the project's controller,
         // takes keyed access, checks the password and reads the status file, then reports online;
         // the mode changes go through that file.
@@ -26,6 +30,8 @@ namespace ConnectedController.Tests
             controller.ControllerStateChanged += (s, e) => modes.Add(((IControllerStateChange)e).CurrentControllerMode);
             controller.IsOnlineChanged += (s, e) => online.Add(controller.IsOnline);
             controller.SetSelectedPath(@"AB_ETH-1\127.0.0.2");
+            PipeTransaction setPath = new SetCIPPathTransaction(@"AB_ETH-1\127.0.0.2");
+            Assert.True(new IXLClient().SendMessage(ref setPath));
             try
             {
                 controller.GoOnline(UserAction.Online);
