@@ -413,10 +413,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 
         /// <summary>
         /// Module ids of the memory plug-ins (UPM_2080_MEMBAK_RTC is 0x0002); no file gives the other two: the next
-        /// free ids after it.
+        /// ids that no module uses (0x03 and 0x04 are the RTC and LCD modules' in ModuleID).
         /// </summary>
-        public static readonly ushort UPM_2080_MEMBAK_RTC2 = 0x0003;
-        public static readonly ushort UPM_2080_SDMEMBAK_RTC = 0x0004;
+        public static readonly ushort UPM_2080_MEMBAK_RTC2 = 0x0005;
+        public static readonly ushort UPM_2080_SDMEMBAK_RTC = 0x0006;
 
         public static bool IsUpSdCard(ushort moduleID)
         {

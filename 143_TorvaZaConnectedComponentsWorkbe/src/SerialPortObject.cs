@@ -51,7 +51,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // The presenters' names for the same values.
             eDataBits7 = ASCII,
             eDataBits8 = _8Bit,
-            // Added for 136 (names its callers read; no value given): the next free values.
+            // Added for 136: its name for the same value.
             EightBits = _8Bit,
         }
 
@@ -98,14 +98,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             CipSerial = DF1,
             Modbus = MODBUS_RTU,
             Shutdown = SHUTDOWN,
-            // Added for 136 (names its callers read; no value given): the next free values.
+            // Added for 136: its names for the same values.
             CIP = DF1,
             ModbusRTU = MODBUS_RTU,
             ModbusSlave = MODBUS_RTU,
             None = SHUTDOWN,
             // Named by the build check of enabled ports (009); no value given: the next free one.
             PPIDriver = 164,
-            // Added for 136 (names its callers read; no value given): the next free values.
+            // Added for 136 (names its callers read; no value given): the next free value.
             BHC = 165,
             // The controller change's (106) name.
             Modbus_RTU = MODBUS_RTU,
@@ -124,7 +124,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             NoHandshake = No_Handshake,
             FullDuplex = Full_Duplex,
             HalfDuplex = Half_Duplex,
-            // Added for 136 (names its callers read; no value given): the next free values.
+            // Added for 136: its name for the same value.
             NO_Handshake = No_Handshake,
             // The build check's (009) name for full duplex.
             Full = Full_Duplex,

@@ -41,7 +41,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         /// UNDEFINED is pinned at 0xFF so new separators can take 4 onward without clashing.
         /// </summary>
         UNDEFINED = 0xFF,
-        // Added for 136 (names its callers read; no value given): the next free values.
+        // Added for 136: its names for the same values.
         NA = UNDEFINED,
         Comma = COMMA,
         Space = SPACE,

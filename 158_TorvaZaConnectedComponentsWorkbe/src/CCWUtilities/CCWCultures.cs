@@ -18,7 +18,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         esES = 3082, //Spanish (Spain, i.e Spain excluding Latin America)
         
         ptBR = 1046,  // Portuguese (Brazil)
-        // Added for 136 (names its callers read; no value given): the next free values.
-        LIGHTENING_CHINESE_SIMPLIFLED = 3083,
+        // Added for 136: its name for simplified Chinese.
+        LIGHTENING_CHINESE_SIMPLIFLED = zhCN,
     }
 }
