@@ -325,8 +325,8 @@ namespace BRIROTO.StdDrive.DSI
         public override CanWorkResult CanWrite()
         {
             CanWorkResult canWork = base.CanWrite();
-            // A write that would only be held (offline) becomes a NeedOnline error, so this check
-            // never reports Work. Any other base result is passed through unchanged.
+            // Turns a base "can write" into a NeedOnline error, so this check never reports Work.
+            // Any other base result is passed through unchanged.
             if (canWork.CanWork == CanWork.Work)
             {
                 canWork = new CanWorkResult(new ResultInfoErrorText(CommonStrings.Header_CommError(),

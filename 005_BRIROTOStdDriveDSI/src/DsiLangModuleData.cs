@@ -34,13 +34,13 @@ namespace BRIROTO.StdDrive.DSI
 
 			ResultInfo retResult;
 
-			// Database is offered as a source only when a stored language object exists. Device is
-			// offered only when the drive can be read and the connection can fetch database data.
+			// Database is offered as a source only when a stored language object exists. The connection
+			// is offered only when the drive can be read and the connection can fetch database data.
 			InitializeFrom langCanInitializeFrom = InitializeFrom.NoSource;
 			if (langObj.IsNotNull())
 				langCanInitializeFrom |= InitializeFrom.Database;
 			if (CanRead().CanWork == CanWork.Yes && Connection.CanGetDatabaseData)
-				langCanInitializeFrom |= InitializeFrom.Device;
+				langCanInitializeFrom |= InitializeFrom.Connection;
 
 			try
 			{

@@ -6,7 +6,7 @@ namespace BRIROTO.StdDrive.DSI
   /// Bits 0x0010, 0x0020 and 0x4000 are not named; ExtendedSupportBits means the extended word can
   /// be read. The names from NoSupportOptions on were assigned here: HasDiagnosticsTable is Diagnostics,
   /// HwPasswordProtect, HwStatusLed and SwSwingDoor take the unnamed bits, and the others (no bit of the 16-bit word is left) are
-  /// NoSupportOptions, never set; their DpiProductSupportOptions twins take the same values.
+  /// NoSupportOptions, never set. Their DpiProductSupportOptions twins are None (that 64-bit mask has no free bit).
   /// </summary>
   [Flags]
   public enum DsiSupportBits : ushort
@@ -44,7 +44,7 @@ namespace BRIROTO.StdDrive.DSI
 
   /// <summary>
   /// Read only when ExtendedSupportBits is set in DsiSupportBits. AlarmFlag and the names after it take the
-  /// next free bits, assigned here; their DpiProductExtendedSupportOptions twins take the same values.
+  /// next free bits, assigned here; their DpiProductExtendedSupportOptions twins take free bits of that mask.
   /// </summary>
   [Flags]
   public enum DsiExtendedSupportBits : ushort

@@ -82,9 +82,20 @@ namespace BRIROTO.GUI.Utilities
             return new TaskRet<TRet>(this, toCall, userToken, image, title);
         }
 
+        /// <summary>
+        /// A task with data and a result; taskCompleteOutput, when given, is what the task outputs once its work has
+        /// succeeded: its last progress line.
+        /// </summary>
         public TaskRet<TData, TRet> CreateTask<TData, TRet>(Func<LongTaskData, TData, ResponseMessage<TRet>> toCall, TData data, object userToken = null, Image image = null, string title = null, string successText = null, string taskCompleteOutput = null)
         {
-            return new TaskRet<TData, TRet>(this, toCall, data, userToken, image, title);
+            Func<LongTaskData, TData, ResponseMessage<TRet>> call = taskCompleteOutput == null ? toCall : (task, value) =>
+            {
+                ResponseMessage<TRet> response = toCall(task, value);
+                if (response.IsNotNull() && response.ResultInfo.IsNotNull() && response.ResultInfo.IsSuccess)
+                    task.ProgressTask.UpdateCompletion(1.0, taskCompleteOutput);
+                return response;
+            };
+            return new TaskRet<TData, TRet>(this, call, data, userToken, image, title);
         }
 
         public TaskRet<TData1, TData2, TRet> CreateTask<TData1, TData2, TRet>(Func<LongTaskData, TData1, TData2, ResponseMessage<TRet>> toCall, TData1 data1, TData2 data2, object userToken, Image image, string title, string successText = null)

@@ -180,7 +180,7 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList
         /// <summary>
         /// Parses a scaled value, checks it against the parameter's limits and writes it.
         /// </summary>
-        public static ResultInfo WriteScaled(IDsiParameterItem item, string text)
+        private static ResultInfo WriteScaled(IDsiParameterItem item, string text)
         {
             KindredData<DsiScaledValue> data;
             ResultInfo result = item.ScaledValue.TryParse(text, out data);

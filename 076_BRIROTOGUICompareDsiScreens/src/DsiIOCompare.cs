@@ -46,11 +46,7 @@ namespace BRIROTO.GUI.Compare.DsiScreens
         }
 
         /// <summary>
-        /// Builds the compare of the source module's comm I/O data against the target module, or against
-        /// its defaults; false when the source has no comm I/O data.
-        /// </summary>
-        /// <summary>
-        /// As above; unless createWithoutDifferences, a compare that finds no difference is not handed on.
+        /// As the overload below; unless createWithoutDifferences, a compare that finds no difference is not handed on.
         /// </summary>
         public static bool TryCreateIOCompare(Module source, Module target, bool compareToDefaults, bool createWithoutDifferences, ref DsiIOCompare ioCompare)
         {
@@ -61,6 +57,10 @@ namespace BRIROTO.GUI.Compare.DsiScreens
             return true;
         }
 
+        /// <summary>
+        /// Builds the compare of the source module's comm I/O data against the target module, or against
+        /// its defaults; false when the source has no comm I/O data.
+        /// </summary>
         public static bool TryCreateIOCompare(Module source, Module target, bool compareToDefaults, out DsiIOCompare ioCompare)
         {
             ioCompare = null;

@@ -235,10 +235,10 @@ namespace BRIROTO.StdDrive.DPI
         // Names the DPI properties read: the boot mode bit, and the NVS command selection bit.
         SafeBootSupported = DeviceInBootMode,
         NvsSupported = ParmNvsCommandSelection,
-        // DSI and drive-file names, assigned here (no bit is free): the twins of DsiSupportBits take its values (None
-        // where that 16-bit word has no bit left), three are DPI bits under other names, the database-only names take
-        // the DSI bit their translator sets, and the two with neither are None (never set).
-        HwPasswordProtect = 0x10, HwStatusLed = 0x20, SwSwingDoor = 0x4000, SetSettableUnitMK3 = None,
+        // DSI and drive-file names, assigned here (no bit is free: bit 27, the one the mask left unassigned, is
+        // FlashObjComponent): the twins of DsiSupportBits are None (never set), three are DPI bits under other names,
+        // the database-only names take the DSI bit their translator sets, and the two with neither are None.
+        HwPasswordProtect = None, HwStatusLed = None, SwSwingDoor = None, SetSettableUnitMK3 = None,
         SimulatedInput = None, ExtendedSupportOptions = ExtendedProductOptions,
         SupportsLcdControl = 0x100, SupportsMotorMaterial = 0x2, SupportsLanguageSelect = 0x1, SupportsRegOption = 0x8,
         PDOverride = 0x80,
@@ -291,10 +291,10 @@ namespace BRIROTO.StdDrive.DPI
         IsHsDsiDevice = 0x100000000, // bit 32
         AdvancedStartupMini = 0x0002000000000000, // bit 49
         SupportsADC = 0x0040000000000000, // bit 54
-        // DSI and drive-file names, assigned here: the twins of DsiSupportBits/DsiExtendedSupportBits take their values,
-        // DeviceLogixSupport is DeviceLogix, the others take the next free bits.
-        SetSettableCSU = None, AlarmFlag = 0x40, NormalCloseDevice = 0x80, LockInputPairsWithEntrySet = 0x100,
-        DoorTimerVariable = 0x200,
+        // DSI and drive-file names, assigned here: DeviceLogixSupport is DeviceLogix, SetSettableCSU is None (never
+        // set), the others take free bits (the twins of DsiExtendedSupportBits bits 44-47, no name uses them).
+        SetSettableCSU = None, AlarmFlag = 0x100000000000, NormalCloseDevice = 0x200000000000,
+        LockInputPairsWithEntrySet = 0x400000000000, DoorTimerVariable = 0x800000000000,
         DeviceLogixSupport = DeviceLogix, AdditionalFileInfoInDA = 0x80000000, CategoryOutputOverridesReal = 0x200000000,
         DataLoggingSupported = 0x400000000, DisableOptionChangeSupported = 0x800000000, MemoryForVirtualParams = 0x1000000000,
         StudioRatingTableSupport = 0x2000000000, VirtualParamsSupported = 0x4000000000,

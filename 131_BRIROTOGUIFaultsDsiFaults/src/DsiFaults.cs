@@ -32,21 +32,7 @@ namespace BRIROTO.GUI.Faults.DsiFaults
         public DsiFaults()
         {
             m_preferredSize = new Size(520, 360);
-            gridFaults.Name = "gridFaults";
-            gridFaults.AllowUserToAddRows = false;
-            gridFaults.AllowUserToDeleteRows = false;
-            gridFaults.ReadOnly = true;
-            gridFaults.RowHeadersVisible = false;
-            gridFaults.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            gridFaults.Dock = DockStyle.Fill;
-            gridFaults.Columns.Add("columnNumber", "#");
-            gridFaults.Columns.Add("columnCode", Resources.CodeStr);
-            gridFaults.Columns.Add("columnText", Resources.DescStr);
-            gridFaults.Columns[2].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-            if (Settings.Default.FaultColCodeWidth > 0)
-            {
-                gridFaults.Columns[1].Width = Settings.Default.FaultColCodeWidth;
-            }
+            SetUpQueueGrid(gridFaults, Settings.Default.FaultColCodeWidth, "#", Resources.CodeStr, Resources.DescStr);
 
             buttonClear.Click += (s, e) => SendFaultCommand(DsiFaultService.ClearFaults);
             buttonClearQueue.Click += (s, e) => SendFaultCommand(DsiFaultService.ClearFaultQueue);
@@ -94,14 +80,6 @@ namespace BRIROTO.GUI.Faults.DsiFaults
         }
 
         /// <summary>
-        /// The rows shown: number, code and text of each queue entry.
-        /// </summary>
-        public IEnumerable<string[]> Rows
-        {
-            get { return gridFaults.Rows.Cast<DataGridViewRow>().Select(r => r.Cells.Cast<DataGridViewCell>().Select(c => System.Convert.ToString(c.Value)).ToArray()); }
-        }
-
-        /// <summary>
         /// Reads every entry of the fault queue from the device, in number order; entries
         /// holding no fault are left out.
         /// </summary>
@@ -131,7 +109,7 @@ namespace BRIROTO.GUI.Faults.DsiFaults
         /// <summary>
         /// Clears the faults or the queue once the user confirms.
         /// </summary>
-        public void SendFaultCommand(DsiFaultService command)
+        private void SendFaultCommand(DsiFaultService command)
         {
             if (m_faults.IsNull())
             {

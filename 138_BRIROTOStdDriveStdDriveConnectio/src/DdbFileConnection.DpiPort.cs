@@ -67,7 +67,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 {
                     ResponseMessage<string> text = CreateSParameterString(item);
                     if (!text.ResultInfo.IsSuccess) { return new ResponseMessage<DdbPortInfo>(text.ResultInfo); }
-                    items.Add(item.Number, WithEnumData(new SParameter(text.ResponseData)));
+                    items.Add(item.Number, WithEnumData(new SParameter(text.ResponseData), item));
                 }
                 info.DiagnosticItemParameterData = new Stream_BaseParameterData() { ParameterData = items };
                 info.DiagnosticItemTableStatistics = GetTableStatistics(items);
@@ -103,7 +103,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             {
                 ResponseMessage<string> text = CreateSParameterString(item);
                 if (!text.ResultInfo.IsSuccess) { return new ResponseMessage<SortedDictionary<int, SParameter>>(text.ResultInfo); }
-                table.Add(item.Number, WithEnumData(new SParameter(text.ResponseData)));
+                table.Add(item.Number, WithEnumData(new SParameter(text.ResponseData), item));
             }
             return new ResponseMessage<SortedDictionary<int, SParameter>>(table, DateTime.UtcNow);
         }
@@ -116,19 +116,20 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             return new Stream_DataTableStatistics(string.Format(CultureInfo.InvariantCulture, "{0};0;0;{0};0;{1};", table.Count, highest));
         }
 
-        // A DPI item carries no enum texts here: an enumerated parameter gets one label a bit or value,
-        // as ParseDsiPort pads a DSI list.
-        private static SParameter WithEnumData(SParameter parameter)
+        // An enumerated parameter gets the item's enum texts, padded after them with one label a bit or
+        // value, as ParseDsiPort pads a DSI list.
+        private static SParameter WithEnumData(SParameter parameter, IDpiBasicParameterItem item)
         {
             if (!parameter.IsEnumerated) { return parameter; }
-            parameter.EnumData = new List<KeyValuePair<byte, string>>();
+            var enumItem = item as IDpiBasicParameterItemEnum;
+            parameter.EnumData = enumItem == null ? new List<KeyValuePair<byte, string>>() : new List<KeyValuePair<byte, string>>(enumItem.EnumList);
             uint minimum = parameter.IsBitEnumerated ? 0 : parameter.dwMinValue;
             uint maximum = parameter.dwMaxValue;
             if (parameter.IsBitEnumerated)
             {
                 maximum = parameter.nDataType == DtlsDataType.oneByte ? 7u : parameter.nDataType == DtlsDataType.longWord32Bit ? 31u : 15u;
             }
-            for (uint i = minimum; i <= maximum && i <= byte.MaxValue; i++)
+            for (uint i = minimum + (uint)parameter.EnumData.Count; i <= maximum && i <= byte.MaxValue; i++)
             {
                 parameter.EnumData.Add(new KeyValuePair<byte, string>((byte)i, (parameter.IsBitEnumerated ? "Bit " : "Value ") + i.ToString(CultureInfo.InvariantCulture)));
             }

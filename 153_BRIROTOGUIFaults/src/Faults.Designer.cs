@@ -81,6 +81,26 @@ namespace BRIROTO.GUI.Faults
         /// </summary>
         public event EventHandler OnHelpContextChanged;
 
+        /// <summary>
+        /// Sets up the grid of a fault queue: read-only, whole rows selected, no row headers, a column a header (the
+        /// third, the text, fills the width); the code column (the second) takes the width the settings keep, if any.
+        /// </summary>
+        protected static void SetUpQueueGrid(DataGridView grid, int codeWidth, params string[] headers)
+        {
+            grid.Name = "gridFaults";
+            grid.AllowUserToAddRows = false;
+            grid.AllowUserToDeleteRows = false;
+            grid.ReadOnly = true;
+            grid.RowHeadersVisible = false;
+            grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            grid.Dock = DockStyle.Fill;
+            foreach (string header in headers)
+                grid.Columns.Add(header, header);
+            grid.Columns[2].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            if (codeWidth > 0)
+                grid.Columns[1].Width = codeWidth;
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)

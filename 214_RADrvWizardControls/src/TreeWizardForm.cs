@@ -34,7 +34,6 @@ namespace RADrvWizardControls
             pageTree.AfterSelect += (s, e) => ShowPage(e.Node.Tag as WizardPage);
         }
 
-        public IList<WizardPage> Pages => pages.AsReadOnly();
         public WizardPage CurrentPage { get; private set; }
 
         public void AddPage(string title, WizardPage page)

@@ -5,6 +5,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using PF525StartupWizard;
 using PF755_StartupWizard;
@@ -48,7 +49,7 @@ static class Program
         setpoint.Text = "45.50";
         Save(wizard, "pf755-reference.png");
 
-        wizard.ShowPage(wizard.Pages[1]);
+        Next(wizard);
         Application.DoEvents();
         var ip = Find(wizard, "parameterIPControl1");
         Console.WriteLine("IP address {0}.{1}.{2}.{3}", ip.Controls[0].Text, ip.Controls[2].Text, ip.Controls[4].Text, ip.Controls[6].Text);
@@ -58,6 +59,9 @@ static class Program
     }
 
     static Control Find(Form form, string name) => form.Controls.Find(name, true)[0];
+
+    // The wizard's Next button, pressed as the user would.
+    static void Next(Form wizard) => wizard.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "Next >").PerformClick();
 
     static string Read(DeviceAccess drive, int port, int number)
     {

@@ -52,8 +52,8 @@ static class Program
 
         Console.WriteLine("faults view " + host.CreateActionView(0, 1, typeof(DsiFaults), port, ((IDevicePage)page).DeviceText, false));
         Place(new Point(600, 0), new Size(560, 300));
-        foreach (string[] row in Last<DsiFaults>().Rows)
-            Console.WriteLine("  fault " + string.Join(" ", row).Trim());
+        foreach (DataGridViewRow row in Last<DsiFaults>().Controls.Find("gridFaults", true).OfType<DataGridView>().Single().Rows)
+            Console.WriteLine("  fault " + string.Join(" ", row.Cells.Cast<DataGridViewCell>().Select(c => c.Value)).Trim());
 
         Console.WriteLine("properties view " + host.CreateActionView(0, 2, typeof(DsiProperties), port, ((IDevicePage)page).DeviceText, false));
         Place(new Point(0, 480), new Size(600, 400));
@@ -77,9 +77,14 @@ static class Program
 
         SaveScreen(args, "dsi-screens.png");
 
-        // The reset, confirmed as the user would: the drive's active fault is cleared.
-        FenleRo.Driver.SimulatedDevice device;
-        FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device);
+        // The reset, confirmed as the user would: the drive's active fault is cleared. The drive's status is read as the
+        // extended status shows it: the status word of the drive's network I/O.
+        IDsiStatus status = node.PrimaryModule.Data_GetValue<IDsiDriveNetworkIo>().StatusBits;
+        Func<string> read = () =>
+        {
+            ResultInfo result = status.ReadSource.SynchronousRead(MessagePriority.Normal).ResultInfo;
+            return result.IsSuccess ? status.LastRead.Value_Data.ToString() : result.ErrorMessage.WholeMessage;
+        };
         var reset = new DsiResetDeviceActionButton { CurrentModulePort = port };
         var confirm = new Timer { Interval = 50 };
         confirm.Tick += (s, e) =>
@@ -91,11 +96,12 @@ static class Program
             }
         };
         confirm.Start();
-        Console.Write("reset: drive faulted " + device.DsiDrive.Faulted);
+        Console.Write("reset: drive status " + read());
         reset.PerformClick();
         confirm.Dispose();
-        for (int i = 0; i < 100 && device.DsiDrive.Faulted; i++) Pump();
-        Console.WriteLine(", then " + device.DsiDrive.Faulted);
+        string after = read();
+        for (int i = 0; i < 100 && after.Contains("Faulted"); i++) { Pump(); after = read(); }
+        Console.WriteLine(", then " + after);
 
         diagnosticsWindow.Close();
         host.CloseAllActionViews(0, true);

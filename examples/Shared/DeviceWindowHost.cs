@@ -1,7 +1,6 @@
-// The device window's host part for the drive-screen examples and tests: action views are the FormActionManager's
-// forms, owned by the window. With the examples' common steps: the drive opened, windows placed, the screen saved.
+// The device window's host part for the drive-screen examples and tests (UdcHost.cs beside it): action views are the
+// FormActionManager's forms, owned by the window. With the examples' common steps: the drive opened, windows placed, the screen saved.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -14,37 +13,25 @@ using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.StdDrive.StdDriveConnections;
 
-class DeviceWindowHost : FormActionManager, IUDCHost2
+class DeviceWindowHost : UdcHost
 {
-    public DeviceWindowHost(Form window) : base(window, null) { }
-    public UDCHostSupportBits SupportBits { get { return UDCHostSupportBits.HostManagesActionView; } }
-    public bool HostManagesMainView { get { return false; } }
-    public bool HostManagesActionView { get { return true; } }
-    public bool HostManagesHelp { get { return false; } }
-    public IHostNodeInfo NodeInfo { get { return null; } }
-    public int CreateActionView(int nViewID, int nViewGroupID, Type typeOfUserControl, ModulePort currentModulePort, string strDeviceName)
+    readonly FormActionManager views;
+
+    public DeviceWindowHost(Form window)
     {
-        return CreateActionView(nViewID, nViewGroupID, typeOfUserControl, currentModulePort, strDeviceName, false);
+        views = new FormActionManager(window, null);
+        SupportBits = UDCHostSupportBits.HostManagesActionView;
     }
-    public bool CanDelete() { return false; }
-    public void DeleteItem() { }
-    public void SetHelpContext(string helpContext) { }
-    public void DisplayHelpTopic(string helpContext) { }
-    public bool GetAllowDeleteConnectedCommModule() { return false; }
-    public bool GetAllowShowConnectButton() { return false; }
-    public SortedList<int, string> GetKeyingIDs(int portNumber) { return new SortedList<int, string>(); }
-    public int GetCurrentKeyingID(int portNumber) { return 0; }
-    public bool SetCurrentKeyingID(int portNumber, int value) { return false; }
-    public string DatalinkConfigLocation { get { return string.Empty; } }
-    public bool GetPortADCSupported(int portNumber) { return false; }
-    public bool GetPortADCEnabled(int portNumber) { return false; }
-    public bool GetPortADCShutdownParentOnFault(int portNumber) { return false; }
-    public void SetPortADC(int portNumber, bool bDrivesADCEnabled, bool bShutdownParentOnFault) { }
-    public void CommitADC() { }
-    public event UDCHostHandler OnDeviceDeleting { add { } remove { } }
-    public event UDCHostHandler OnMainWindowClosing { add { } remove { } }
-    public event EventHandler OnHostReadOnlyStatusChanged { add { } remove { } }
-    public event EventHandler OnADCEnabledChanged { add { } remove { } }
+
+    public override int CreateActionView(int nViewID, int nViewGroupID, Type typeOfUserControl, ModulePort currentModulePort, string strDeviceName, bool modal)
+    {
+        return views.CreateActionView(nViewID, nViewGroupID, typeOfUserControl, currentModulePort, strDeviceName, modal);
+    }
+    public override int UpdateActionViewModulePort(int nViewID, ModulePort currentModulePort) { return views.UpdateActionViewModulePort(nViewID, currentModulePort); }
+    public override int UpdateActionViewDeviceName(int nViewID, string strDeviceName) { return views.UpdateActionViewDeviceName(nViewID, strDeviceName); }
+    public override int CloseActionView(int nViewID) { return views.CloseActionView(nViewID); }
+    public override void ToggleReconnectionScreen(TaskEventArgs e, string dialogTitle) { views.ToggleReconnectionScreen(e, dialogTitle); }
+    public override ResultInfo CloseAllActionViews(int nViewGroupID, bool deleting) { return views.CloseAllActionViews(nViewGroupID, deleting); }
 
     // The drive connections' id creator where the data model looks for it, then the catalog, as installed; then the
     // drive at the address opened over the connection and its node made (null, once told why, where either fails).

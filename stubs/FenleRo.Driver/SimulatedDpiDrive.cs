@@ -54,8 +54,8 @@ namespace FenleRo.Driver
         public readonly List<SimulatedDpiFault> Faults = new List<SimulatedDpiFault>();
         public readonly List<SimulatedDpiFault> Alarms = new List<SimulatedDpiFault>();
         public byte[] IpAddress = { 127, 0, 0, 1 }, SubnetMask = { 255, 0, 0, 0 }, Gateway = { 0, 0, 0, 0 };
-        /// <summary>The requests the drive refused (port, class, instance, attribute, service).</summary>
-        public readonly List<string> Refused = new List<string>();
+        /// <summary>Whether the newest fault and the newest alarm are still active (command 1 clears them).</summary>
+        public bool Faulted = true, Alarmed = true;
 
         // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
         // attribute (16 bits each), then the service data.
@@ -84,8 +84,6 @@ namespace FenleRo.Driver
                     case 0x2F: reply = Network(service, instance, attribute, data); break;
                 }
             }
-            if (reply != null && reply[1] == 0) return reply;
-            Refused.Add(string.Format("port {0} class 0x{1:X2} instance {2} attribute {3} service 0x{4:X2}", port, classId, instance, attribute, service));
             return reply ?? Error(AttributeNotSupported);
         }
 
@@ -185,9 +183,10 @@ namespace FenleRo.Driver
         public ushort QueueSize = 8;
 
         // The fault (class 0x13) and alarm (class 0x14) queues. Instance 0: the queue size (2), the command
-        // (3: 1 resets the active one, 2 clears the queue), the trip instance (4, faults only), an empty
-        // data list and the number of recorded entries. An instance is one entry, newest first: its code,
-        // source port and device object, text (16), time stamp (8 bytes and a descriptor, 12 in all).
+        // (3: 1 clears the active one, 2 clears the queue), the trip instance (4, faults only: 1 while the
+        // newest fault is active), an empty data list and the number of recorded entries. An instance is one
+        // entry, newest first: its code, source port and device object, text (16), time stamp (8 bytes and a
+        // descriptor, 12 in all).
         byte[] Queue(List<SimulatedDpiFault> queue, ushort tripAttribute, byte service, ushort instance, ushort attribute, byte[] data)
         {
             bool write = service == 0x10 || service == 0x63;
@@ -197,11 +196,14 @@ namespace FenleRo.Driver
                 {
                     if (data.Length < 1) return Error(NotEnoughData);
                     if (data[0] == 2) queue.Clear();
+                    else if (data[0] == 1 && queue == Faults) Faulted = false;
+                    else if (data[0] == 1) Alarmed = false;
+                    else return Error(DataValueOutOfRange);
                     return Reply();
                 }
                 if (write) return Error(ReadOnly);
                 if (attribute == 2) return Reply(BitConverter.GetBytes(QueueSize));
-                if (attribute == tripAttribute) return Reply(BitConverter.GetBytes((ushort)(queue.Count > 0 ? 1 : 0)));
+                if (attribute == tripAttribute) return Reply(BitConverter.GetBytes((ushort)(queue.Count > 0 && (queue == Faults ? Faulted : Alarmed) ? 1 : 0)));
                 int dataListAttribute = tripAttribute == 0 ? 4 : 5;
                 if (attribute == dataListAttribute) return Reply(0, 0);
                 if (attribute == dataListAttribute + 1) return Reply(BitConverter.GetBytes((ushort)queue.Count));
@@ -214,10 +216,11 @@ namespace FenleRo.Driver
             record.AddRange(BitConverter.GetBytes(entry.Code));
             record.AddRange(new byte[] { 0, 0 });
             record.AddRange(Fixed(entry.Text, 16));
-            // a real-time clock stamp: year, month, day, hour, minute, second, years since 1972, descriptor
+            // a real-time clock stamp as 121's DpiTime reads it: milliseconds (2 bytes), second, minute, hour, day,
+            // month, years since 1972, descriptor
             DateTime t = entry.Time;
-            record.AddRange(BitConverter.GetBytes((short)t.Year));
-            record.AddRange(new[] { (byte)t.Month, (byte)t.Day, (byte)t.Hour, (byte)t.Minute, (byte)t.Second, (byte)Math.Max(0, t.Year - 1972) });
+            record.AddRange(BitConverter.GetBytes((short)t.Millisecond));
+            record.AddRange(new[] { (byte)t.Second, (byte)t.Minute, (byte)t.Hour, (byte)t.Day, (byte)t.Month, (byte)Math.Max(0, t.Year - 1972) });
             record.AddRange(new byte[] { (byte)(entry.Code == 0 ? 0 : 3), 0, 0, 0 });
             return Reply(record.ToArray());
         }
@@ -336,11 +339,6 @@ namespace FenleRo.Driver
         static byte[] Fixed(string text, int length)
         {
             return Encoding.ASCII.GetBytes(text.PadRight(length).Substring(0, length));
-        }
-
-        static byte[] StringN(string text)
-        {
-            return BitConverter.GetBytes((ushort)1).Concat(BitConverter.GetBytes((ushort)text.Length)).Concat(Encoding.ASCII.GetBytes(text)).ToArray();
         }
 
         static byte[] Reply(params byte[] data)

@@ -1,7 +1,7 @@
 // Stand-in for a DSI drive behind the FenleRo driver (a device, not rebuilt): it answers the PCCC
-// requests the drive model sends - host identification, typed reads of its N file, and DPI
-// requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity, parameter table, fault queue and
-// diagnostic items.
+// requests the drive model sends - host identification, typed reads of its N file (the status and feedback
+// in N41 from its state), and DPI requests carried in PCCC (CMD 0x0F, FNC 0xA2) - from its own identity,
+// parameter table, fault queue, diagnostic items and application program.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,8 +32,12 @@ namespace FenleRo.Driver
         public byte FamilyCode = 0x12, ConfigCode = 0x03, VersionMajor = 1, VersionMinor = 5;
         public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A", StatusText = "Stopped";
         public byte Language;
-        /// <summary>The support options: the diagnostic object (bit 18).</summary>
-        public ulong SupportOptions = 0x40000;
+        /// <summary>The support options: the diagnostic object (bit 18); the extended ones (read when bit 23 is set).</summary>
+        public ulong SupportOptions = 0x40000, ExtendedSupportOptions;
+        /// <summary>The application program the drive runs: its name, build and code (the checksum sums its bytes).</summary>
+        public string ProgramName = "Main Program";
+        public ushort ProgramBuild = 7;
+        public byte[] Program = { 0x10, 0x20, 0x30 };
         public readonly SortedDictionary<ushort, SimulatedDsiParameter> Parameters = new SortedDictionary<ushort, SimulatedDsiParameter>
         {
             { 1, new SimulatedDsiParameter { Name = "Output Freq", Units = "Hz", Value = 0, Maximum = 5000, ReadOnly = true } },
@@ -48,6 +52,15 @@ namespace FenleRo.Driver
         public ushort FaultBufferSize = 4;
         /// <summary>Whether the newest fault is still active (cleared by clear faults or a reset).</summary>
         public bool Faulted = true;
+
+        // The status and feedback the drive gives in N41: N41:0 the status word (faulted while the newest fault is
+        // active, else ready), N41:2 the feedback (the output frequency, P1).
+        protected override ushort NValue(string address)
+        {
+            if (address == "N41:0") return (ushort)(Faulted ? 0x0080 : 0x0001);
+            if (address == "N41:2") return Parameters[1].Value;
+            return base.NValue(address);
+        }
 
         // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
         // attribute (16 bits each), then the service data. The reply is its length, the status, a reserved
@@ -69,6 +82,7 @@ namespace FenleRo.Driver
                 case 0x03: return Parameter(service, instance, attribute, data);
                 case 0x13: return Fault(service, instance, attribute, data);
                 case 0x21: return Diagnostic(service, instance, attribute);
+                case 0x32: return ApplicationProgram(service, instance, attribute);
                 default: return Error(ClassNotSupported);
             }
         }
@@ -88,6 +102,7 @@ namespace FenleRo.Driver
                 // the checksum of the parameter values
                 case 0x0B: return Reply(BitConverter.GetBytes((ushort)Parameters.Values.Sum(p => p.Value)));
                 case 0x0E: return Reply(BitConverter.GetBytes(SupportOptions));
+                case 0x1D: return Reply(BitConverter.GetBytes(ExtendedSupportOptions));
                 case 0x0F: return Reply(Language);
                 case 0x11: return Reply(VersionMajor, VersionMinor);
                 default: return Error(AttributeNotSupported);
@@ -135,6 +150,21 @@ namespace FenleRo.Driver
             record.AddRange(Encoding.ASCII.GetBytes(entry.Value.PadRight(16).Substring(0, 16)));
             record.AddRange(new byte[12]);
             return Reply(record.ToArray());
+        }
+
+        // The application program object (class 0x32, as 005's DpiClass numbers it), instance 1: its checksum (3),
+        // build (4) and name (5).
+        byte[] ApplicationProgram(byte service, ushort instance, ushort attribute)
+        {
+            if (service != 0x01 && service != 0x0E) return Error(ServiceNotValid);
+            if (instance != 1) return Error(InstanceNotSupported);
+            switch (attribute)
+            {
+                case 0x03: return Reply(BitConverter.GetBytes((ushort)Program.Sum(b => b)));
+                case 0x04: return Reply(BitConverter.GetBytes(ProgramBuild));
+                case 0x05: return Reply(Encoding.ASCII.GetBytes(ProgramName));
+                default: return Error(AttributeNotSupported);
+            }
         }
 
         /// <summary>The diagnostic items, each a name, units and its value worked out from the drive's state.</summary>

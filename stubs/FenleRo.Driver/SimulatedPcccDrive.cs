@@ -59,12 +59,16 @@ namespace FenleRo.Driver
             reply.AddRange(BitConverter.GetBytes(file));
             reply.AddRange(BitConverter.GetBytes(element));
             for (int i = 0; i < count; i++)
-            {
-                ushort value;
-                NFile.TryGetValue("N" + file + ":" + (element + i), out value);
-                reply.AddRange(BitConverter.GetBytes(value));
-            }
+                reply.AddRange(BitConverter.GetBytes(NValue("N" + file + ":" + (element + i))));
             return reply.ToArray();
+        }
+
+        /// <summary>The value of an N register: as the N file holds it, 0 where it holds none.</summary>
+        protected virtual ushort NValue(string address)
+        {
+            ushort value;
+            NFile.TryGetValue(address, out value);
+            return value;
         }
 
         /// <summary>Answers a DPI request carried in PCCC (the bytes after CMD, FNC and the 0xA2).</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the drive-access server (RADrvAPI): reads and writes the parameters of a simulated drive
 // (SimulatedDrive), converts between internal and engineering values from each parameter's decimals, checks
-// limits and read-only flags, and answers port and link queries from the drive's table.
+// limits and read-only flags, answers port and link queries from the drive's table and resets a port's module.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,13 +51,8 @@ namespace RADrvAPI
             if (p == null) return ErrorNoParameter;
             info = new ParameterInfo
             {
-                strName = p.Name, nValue = p.Value, nMin = p.Min, nMax = p.Max, nDefault = p.Default, nDecimals = p.Decimals,
-                strEnumTexts = p.Texts ?? new string[0],
-                Descriptor = new DescriptorAttributes
-                {
-                    bParameterHiddenType = p.Hidden, bReadOnly = p.ReadOnly, bIndirect = p.Indirect,
-                    bEnumerated = p.Texts != null && !p.Bits, bBitEnumerated = p.Bits
-                }
+                strName = p.Name, nValue = p.Value, strEnumTexts = p.Texts ?? new string[0],
+                Descriptor = new DescriptorAttributes { bParameterHiddenType = p.Hidden, bReadOnly = p.ReadOnly }
             };
             engInfo = new ParameterEngInfo
             {
@@ -122,11 +117,18 @@ namespace RADrvAPI
             return p == null ? ErrorNoPort : Success;
         }
 
-        /// <summary>A generic request to a port's device (class, instance, attribute, service with data).</summary>
+        /// <summary>
+        /// A generic request to a port's device (class, instance, attribute, service with data). The device knows the
+        /// module reset that 033 sends (a set request: class 1, instance 19, attribute 0, service 3, data 3): the port
+        /// does its reset; it refuses any other request.
+        /// </summary>
         public int SendGeneric(int port, bool setRequest, int classCode, int instance, int attribute, int service, ref byte[] data, ref int length)
         {
-            if (!Drive.Online || !Drive.Ports.ContainsKey(port)) return ErrorNoPort;
-            if (!setRequest) length = 0;
+            SimulatedPort p;
+            if (!Drive.Online || !Drive.Ports.TryGetValue(port, out p)) return ErrorNoPort;
+            bool reset = setRequest && classCode == 1 && instance == 19 && attribute == 0 && service == 3 && length == 1 && data[0] == 3;
+            if (!reset || p.Reset == null) return ErrorBadValue;
+            p.Reset();
             return Success;
         }
 

@@ -74,16 +74,13 @@ namespace RADrvAPI
     {
         public bool bParameterHiddenType;
         public bool bReadOnly;
-        public bool bEnumerated;
-        public bool bBitEnumerated;
-        public bool bIndirect;
     }
 
     /// <summary>A parameter's information in internal units.</summary>
     public class ParameterInfo
     {
         public string strName;
-        public int nValue, nMin, nMax, nDefault, nDecimals;
+        public int nValue;
         public string[] strEnumTexts = new string[0];
         public DescriptorAttributes Descriptor = new DescriptorAttributes();
     }

@@ -1,5 +1,6 @@
 // Stand-in for the drive behind the drive-access server (RADrvAPI): a simulated drive made of ports, each with a
-// parameter table (name, units, decimals, limits, enumeration or bit texts, links). Values live in memory.
+// parameter table (name, units, decimals, limits, enumeration or bit texts, links) and what a reset of its
+// module does. Values live in memory.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -18,6 +19,8 @@ namespace RADrvAPI
         public int Number, Master, Device;
         public string Name = "";
         public readonly SortedDictionary<int, SimulatedParameter> Parameters = new SortedDictionary<int, SimulatedParameter>();
+        /// <summary>What the port's module does when it is reset (null: it takes no reset).</summary>
+        public System.Action Reset;
 
         public SimulatedPort Add(int number, SimulatedParameter p)
         {
@@ -105,23 +108,25 @@ namespace RADrvAPI
                     .Add(52 + 10 * i, Num("Anlg In" + i + " Lo", "V", 0, -10000, 10000, 3))
                     .Add(53 + 10 * i, Enum("Anlg In" + i + " LssActn", 0, "Ignore", "Alarm", "Flt Minor", "FltCoastStop"));
 
-            string[] faultActions = { "Fault", "Stop", "Zero Data", "Hold Last", "Send Flt Cfg" };
-            string[] rates = { "Autodetect", "10Mbps Full", "10Mbps Half", "100Mbps Full", "100Mbps Half" };
             var enet = drive.Port(13, "EtherNet/IP Adapter")
                 .Add(34, new SimulatedParameter { Name = "DLs From Net Act", ReadOnly = true, Max = 16 })
                 .Add(35, new SimulatedParameter { Name = "DLs To Net Act", ReadOnly = true, Max = 16 })
                 .Add(36, Enum("BOOTP", 0, "Disabled", "Enabled"))
-                .Add(37, Enum("Net Addr Src", 1, "Switches", "Parameters", "BOOTP"))
-                .Add(50, Enum("Net Rate Cfg", 0, rates))
-                .Add(51, new SimulatedParameter { Name = "Net Rate Act", ReadOnly = true, Value = 3, Max = 4, Texts = rates })
-                .Add(52, Enum("Web Enable", 0, "Disabled", "Enabled"))
-                .Add(53, new SimulatedParameter { Name = "Web Features", Bits = true, Texts = new[] { "E-mail Cfg" }, Max = 1 })
-                .Add(54, Enum("Comm Flt Action", 0, faultActions))
-                .Add(55, Enum("Idle Flt Action", 0, faultActions));
+                .Add(37, Enum("Net Addr Src", 1, "Switches", "Parameters", "BOOTP"));
+            // The configured address, subnet mask and gateway from P38 on, the actual ones in P49-P60 (as 033 reads
+            // them: P49, the configured gateway's last byte, is the actual address's first); a module reset sets the
+            // actual ones to the configured ones.
             int[] ip = { 10, 0, 0, 20, 255, 255, 255, 0, 0, 0, 0, 0 };
-            string[] ipNames = { "IP Addr Cfg ", "Subnet Cfg ", "Gateway Cfg " };
+            string[] ipNames = { "IP Addr ", "Subnet ", "Gateway " };
+            for (int i = 0; i < 11; i++)
+                enet.Add(38 + i, Num(ipNames[i / 4] + "Cfg " + (i % 4 + 1), "", ip[i], 0, 255));
             for (int i = 0; i < 12; i++)
-                enet.Add(38 + i, Num(ipNames[i / 4] + (i % 4 + 1), "", ip[i], 0, 255));
+                enet.Add(49 + i, new SimulatedParameter { Name = ipNames[i / 4] + "Act " + (i % 4 + 1), Value = ip[i], Max = 255, ReadOnly = true });
+            enet.Reset = () =>
+            {
+                int[] configured = Enumerable.Range(38, 12).Select(n => enet.Parameters[n].Value).ToArray();
+                for (int i = 0; i < 12; i++) enet.Parameters[49 + i].Value = configured[i];
+            };
             return drive;
         }
 

@@ -1,15 +1,18 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using BRIROTO.BasicObjects;
 using BRIROTO.GUI.Faults.DpiFaults;
 using BRIROTO.GUI.IBaseUserControl;
+using BRIROTO.StdDrive.DPI.Faults;
 using BRIROTO.StdDrive.DPI.Node;
 using FenleRo.Driver;
 using Xunit;
 
 namespace DpiScreens.Tests
 {
-    // J039: the fault view of the drive's port 0 lists the drive's fault queue and clears it.
+    // J039: the fault view of the drive's port 0 lists the drive's fault queue, with each fault's time, clears the
+    // active fault and clears the queue.
     public class DpiFaultsTests
     {
         [Fact]
@@ -17,6 +20,7 @@ namespace DpiScreens.Tests
         {
             var node = (IDpiNode)SimulatedDpi.Node;
             var drive = SimulatedDpi.Drive;
+            drive.Faulted = true;
             drive.Faults.Clear();
             drive.Faults.Add(new SimulatedDpiFault { Code = 12, Text = "HW OverCurrent", Time = new DateTime(2026, 3, 4, 5, 6, 7) });
             drive.Faults.Add(new SimulatedDpiFault { Code = 4, Text = "UnderVoltage", Time = new DateTime(2026, 3, 1, 8, 0, 0) });
@@ -26,6 +30,13 @@ namespace DpiScreens.Tests
                 var rows = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + " " + r.Cells[2].Value).ToList();
                 Assert.Equal(new[] { "12 HW OverCurrent", "4 UnderVoltage" }, rows.Take(2));
                 Assert.All(rows.Skip(2), r => Assert.StartsWith("0 ", r));
+                Assert.Equal("2026-03-04 05:06:07.000", grid.Rows[0].Cells[3].Value);
+
+                // Clear Faults: the drive's fault trip instance (its active fault) is gone
+                IReadableValue<ushort> trip = node.Ports[0].DefaultModule.Data_GetValue<IDpiFaults>().FaultTripInstance;
+                Assert.Equal(1, trip.SynchronousRead(MessagePriority.Normal).ResponseData.Value_Data);
+                view.Controls.OfType<ToolStrip>().Single().Items[0].PerformClick();
+                Assert.Equal(0, trip.SynchronousRead(MessagePriority.Normal).ResponseData.Value_Data);
 
                 var clearQueue = view.Controls.OfType<ToolStrip>().Single().Items[1];
                 clearQueue.PerformClick();

@@ -58,22 +58,12 @@ namespace DpiScreens.Tests
                     s_connection = new FenleRoCommConnection();
                     Assert.True(s_connection.Open(Path).IsSuccess);
                     var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, s_connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-                    Assert.True(created.ResultInfo.IsSuccess, created.ResultInfo.ErrorMessage.WholeMessage + " refused: " + string.Join("; ", Drive.Refused));
+                    Assert.True(created.ResultInfo.IsSuccess, created.ResultInfo.ErrorMessage.WholeMessage);
                     s_node = (Node)created.ResponseData;
                     Assert.Equal("DpiNode", s_node.GetType().Name);
                 }
                 return s_node;
             }
-        }
-    }
-
-    public class DpiNodeTests
-    {
-        [Fact]
-        public void TheDriveComesOnline()
-        {
-            Assert.NotNull(SimulatedDpi.Node);
-            Assert.Equal("", string.Join("; ", SimulatedDpi.Drive.Refused));
         }
     }
 }

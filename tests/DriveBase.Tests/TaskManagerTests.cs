@@ -21,7 +21,7 @@ namespace DriveBase.Tests
             {
                 data.ProgressTask.UpdateCompletion(0.5, "half");
                 return new ResponseMessage<int>(data.UserToken, ResultInfo.GetSuccessResult(), value * 2, DateTime.UtcNow);
-            }, 21, "token", null, "Doubling");
+            }, 21, "token", null, "Doubling", taskCompleteOutput: @"AB_ETH-1\127.0.0.2");
             task.StartStop += (s, e) => events.Add(e.IsStarting ? "start" : "end");
             task.TaskData.ProgressTask.Update += (s, e) => progress.Add(task.TaskData.ProgressTask.PercentDone);
 
@@ -31,6 +31,8 @@ namespace DriveBase.Tests
             Assert.Equal(42, response.ResponseData);
             Assert.Equal(new[] { "start", "end" }, events);
             Assert.Contains(0.5, progress);
+            // the task's output once it has succeeded: its last progress line
+            Assert.Equal(@"AB_ETH-1\127.0.0.2", task.TaskData.ProgressTask.CurrentTask);
             Assert.True(task.LastEvent.IsEnding);
         }
 

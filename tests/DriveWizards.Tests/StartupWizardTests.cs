@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using PF525StartupWizard;
 using PF755_StartupWizard;
@@ -31,6 +32,15 @@ public class StartupWizardTests
     {
         var wizard = new PF755_Wizard(drive);
         wizard.Show();
+        Application.DoEvents();
+        return wizard;
+    }
+
+    // The wizard on its Ethernet port page, reached with Next as the user would.
+    static PF755_Wizard EthernetPortWizard(DeviceAccess drive)
+    {
+        var wizard = ReferenceWizard(drive);
+        wizard.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "Next >").PerformClick();
         Application.DoEvents();
         return wizard;
     }
@@ -128,9 +138,7 @@ public class StartupWizardTests
     public void EthernetPortPage_EditedIpAddressIsWrittenOnFinish()
     {
         var drive = new DeviceAccess(SimulatedDrive.Pf755());
-        var wizard = ReferenceWizard(drive);
-        wizard.ShowPage(wizard.Pages[1]);
-        Application.DoEvents();
+        var wizard = EthernetPortWizard(drive);
         var ip = Find(wizard, "parameterIPControl1");
         Assert.Equal("20", ip.Controls[6].Text);
         Assert.Equal("Parameters", Find(wizard, "AddressConfigSourceCB").Text);
@@ -139,5 +147,20 @@ public class StartupWizardTests
         Assert.True(wizard.Finish());
         Assert.Equal("30", Read(drive, 13, 41));
         Assert.Equal("10", Read(drive, 13, 38));
+    }
+
+    // The page's online panel shows the adapter's actual address; the module reset (its button) applies the page
+    // and the module takes the address configured.
+    [Fact]
+    public void EthernetPortPage_ResetModuleTakesTheConfiguredAddress()
+    {
+        var wizard = EthernetPortWizard(new DeviceAccess(SimulatedDrive.Pf755()));
+        var actual = Find(wizard, "IPAddressActualTB");
+        Assert.Equal("10.0.0.20", actual.Text.Replace(" ", ""));
+
+        Find(wizard, "parameterIPControl1").Controls[6].Text = "30";
+        ((Button)Find(wizard, "resetModuleButton")).PerformClick();
+        Assert.Equal("10.0.0.30", actual.Text.Replace(" ", ""));
+        wizard.Close();
     }
 }

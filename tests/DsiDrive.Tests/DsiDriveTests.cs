@@ -119,6 +119,34 @@ namespace DsiDrive.Tests
             Assert.Equal(100, read.ResponseData.Value_Data.GetValueAsDouble());
         }
 
+        // The drive's device information: the support options map to the DSI support bits by name (TrendObj, GroupObj
+        // and SelectionObj are no password, status LED or swing door bits; the extended RealObjects to RatingTableObj no
+        // alarm, door or input bits), and the application program's build is read from the program's own object.
+        [Fact]
+        public void TheDeviceInformationReadsTheSupportBitsAndTheProgramBuild()
+        {
+            FenleRo.Driver.SimulatedDevice device;
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(SimulatedDsiDrive.Path, out device));
+            ulong options = device.DsiDrive.SupportOptions;
+            // the diagnostic object, the extended options, TrendObj, GroupObj and SelectionObj
+            device.DsiDrive.SupportOptions = 0x40000 | 0x800000 | 0x10 | 0x20 | 0x4000;
+            device.DsiDrive.ExtendedSupportOptions = 0x40 | 0x80 | 0x100 | 0x200;
+            try
+            {
+                var info = OnlineNode(SimulatedDsiDrive.Path).PrimaryModule.Data_GetValue<IDsiDeviceInfo>();
+                Assert.Equal(DsiSupportBits.Diagnostics | DsiSupportBits.ExtendedSupportBits, info.SupportBits.LastRead.Value_Data);
+                Assert.Equal((DsiExtendedSupportBits)0, info.ExtendedSupportBits.LastRead.Value_Data);
+                var build = info.FirmwareBuild.SynchronousRead(MessagePriority.Normal);
+                Assert.True(build.ResultInfo.IsSuccess, build.ResultInfo.IsSuccess ? null : build.ResultInfo.ErrorMessage.WholeMessage);
+                Assert.Equal(device.DsiDrive.ProgramBuild, build.ResponseData.Value_Data);
+            }
+            finally
+            {
+                device.DsiDrive.SupportOptions = options;
+                device.DsiDrive.ExtendedSupportOptions = 0;
+            }
+        }
+
         static Node OnlineNode(string path)
         {
             var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, SimulatedDsiDrive.ConnectionTo(path), Guid.Empty, ForceReloadOptions.DoNotForce);

@@ -97,7 +97,9 @@ namespace DsiScreens.Tests
             Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
             using (var view = new DsiFaults { CurrentModulePort = new ModulePort(0, true, node.PrimaryModule, node, null) })
             {
-                Assert.Equal(new[] { "1 3 Power Loss", "2 2 Auxiliary In" }, view.Rows.Select(r => string.Join(" ", r).Trim()));
+                var grid = Find<DataGridView>(view, "gridFaults");
+                Func<string[]> rows = () => grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value)).Trim()).ToArray();
+                Assert.Equal(new[] { "1 3 Power Loss", "2 2 Auxiliary In" }, rows());
                 var timer = new Timer { Interval = 50 };
                 timer.Tick += (s, e) =>
                 {
@@ -109,10 +111,11 @@ namespace DsiScreens.Tests
                         }
                 };
                 timer.Start();
-                view.SendFaultCommand(DsiFaultService.ClearFaultQueue);
+                // the Clear Fault Queue button
+                view.Controls.OfType<ToolStrip>().Single().Items[1].PerformClick();
                 timer.Dispose();
                 Assert.Empty(device.DsiDrive.FaultQueue);
-                Assert.Empty(view.Rows);
+                Assert.Empty(rows());
             }
         }
 
@@ -138,7 +141,7 @@ namespace DsiScreens.Tests
                 var rows = grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToList();
                 Assert.Equal(3, rows.Count);
                 Assert.StartsWith("1 Fault Count", rows[0]);
-                Assert.Contains(" " + device.DsiDrive.FaultQueue.Count + " ", rows[0] + " ");
+                Assert.Equal(device.DsiDrive.FaultQueue.Count.ToString(), ((string)grid.Rows[0].Cells["ValueCol"].Value).Trim());
                 Assert.StartsWith("3 Drive Faulted", rows[2]);
             }
         }

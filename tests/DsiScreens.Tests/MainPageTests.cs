@@ -42,11 +42,14 @@ namespace DsiScreens.Tests
         }
 
         // The main page (024) the catalog names for the drive: its device page over the primary port, and
-        // the page's "..." button opening the extended status (193), one row a status bit of the DSI bar.
+        // the page's "..." button opening the extended status (193), its rows fed the drive's status word.
         [Fact]
         public void TheMainPageShowsTheDriveAndOpensItsExtendedStatus()
         {
             INode node = SimulatedDsiDrive.OnlineNode();
+            FenleRo.Driver.SimulatedDevice device;
+            Assert.True(FenleRo.Driver.SimulatedNetwork.TryGetDevice(@"AB_ETH-1\127.0.0.2", out device));
+            device.DsiDrive.Faulted = true;
             using (var window = new Form())
             {
                 var host = new DeviceWindowHost(window);
@@ -63,7 +66,10 @@ namespace DsiScreens.Tests
                 Application.DoEvents();
                 Form status = Application.OpenForms.Cast<Form>().Last();
                 Assert.StartsWith("Extended Status - Simulated DSI", status.Text);
-                Assert.Equal(16, Find<DsiStatusFeedback>(status).Controls[0].Controls.Count);
+                // the status word the rows show, as the page's updates read it: the drive is faulted, not ready
+                IDsiStatus bits = node.PrimaryModule.Data_GetValue<IDsiDriveNetworkIo>().StatusBits;
+                for (int i = 0; i < 100 && (bits.LastRead == null || bits.LastRead.UtcTimeStamp == DateTime.MinValue); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                Assert.Equal(DsiNetworkStatuses.Faulted, bits.LastRead.Value_Data & (DsiNetworkStatuses.Faulted | DsiNetworkStatuses.Ready));
                 // the window grows to hold every row
                 Assert.True(status.ClientSize.Height >= Find<DsiStatusFeedback>(status).PreferredSize.Height, status.ClientSize.ToString());
                 status.Close();

@@ -18,8 +18,6 @@ namespace PF755_StartupWizardResources
 
         internal static string NewMinChange => ResourceManager.GetString("NewMinChange", Culture);
 
-        internal static string WizardTitle => ResourceManager.GetString("WizardTitle", Culture);
-
         internal static string ReferencePage => ResourceManager.GetString("ReferencePage", Culture);
 
         internal static string EthernetPortPage => ResourceManager.GetString("EthernetPortPage", Culture);

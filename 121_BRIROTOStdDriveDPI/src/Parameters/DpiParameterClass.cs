@@ -97,9 +97,9 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
             InitInformation initInfo = new InitInformation()
             {
-                DbFromSaved = dbCanInitFrom.HasBit(InitializeFrom.SavedObject),
+                DbFromSaved = dbCanInitFrom.HasBit(InitializeFrom.SavedDatabase),
                 DbFromConnection = dbCanInitFrom.HasBit(InitializeFrom.Connection),
-                LangFromSaved = langCanInitFrom.HasBit(InitializeFrom.SavedObject),
+                LangFromSaved = langCanInitFrom.HasBit(InitializeFrom.SavedDatabase),
                 LangFromConnection = langCanInitFrom.HasBit(InitializeFrom.Connection),
                 IsInternational = DpiInterpreter.IsUnicode(this.DeviceInfo.ExtendedSupportBits.LastRead.Value_Data),
                 LanguageData = (DpiParameterLanguageData)langObject,

@@ -11,6 +11,7 @@ using BRIROTO.GUI.Utilities;
 using BRIROTO.StdDrive.DPI;
 using BRIROTO.StdDrive.DPI.Alarms;
 using BRIROTO.StdDrive.DPI.Faults;
+using BRIROTO.StdDrive.DPI.Time;
 using ElnoVan;
 using Res = My.Resources.Resources;
 
@@ -47,23 +48,8 @@ namespace BRIROTO.GUI.Faults.DpiFaults
             m_preferredSize = new Size(560, 420);
             DisplayTitle = Res.FaultsTitle;
 
-            gridFaults.Name = "gridFaults";
-            gridFaults.AllowUserToAddRows = false;
-            gridFaults.AllowUserToDeleteRows = false;
-            gridFaults.ReadOnly = true;
-            gridFaults.RowHeadersVisible = false;
-            gridFaults.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            gridFaults.Dock = DockStyle.Fill;
-            gridFaults.Columns.Add("columnInstance", Res.DisplayTitleItemNumber);
-            gridFaults.Columns.Add("columnCode", Res.CodeStr);
-            gridFaults.Columns.Add("columnText", Res.DescStr);
-            gridFaults.Columns.Add("columnTime", Res.timestampHeader);
+            SetUpQueueGrid(gridFaults, Properties.Settings.Default.FaultColCodeWidth, Res.DisplayTitleItemNumber, Res.CodeStr, Res.DescStr, Res.timestampHeader);
             gridFaults.Columns[0].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-            gridFaults.Columns[2].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-            if (Properties.Settings.Default.FaultColCodeWidth > 0)
-            {
-                gridFaults.Columns[1].Width = Properties.Settings.Default.FaultColCodeWidth;
-            }
             if (Properties.Settings.Default.FaultColTimeWidth > 0)
             {
                 gridFaults.Columns[3].Width = Properties.Settings.Default.FaultColTimeWidth;
@@ -169,7 +155,7 @@ namespace BRIROTO.GUI.Faults.DpiFaults
                     gridFaults.Rows.Add(fault.Key.ToString(), string.Empty, Res.CommErrorDuringUpdate, string.Empty);
                     continue;
                 }
-                string time = info.FaultTimeStamp != null ? info.FaultTimeStamp.Text : string.Empty;
+                string time = info.FaultTimeStamp != null ? DpiTimerValueData.GetFormattedString(info.FaultTimeStamp.Descriptor.Type, info.FaultTimeStamp.Value) : string.Empty;
                 gridFaults.Rows.Add(fault.Key.ToString(), info.FaultCode.ToString(), info.FaultText, time);
             }
         }
