@@ -1,43 +1,37 @@
 namespace TORLELIX.Vsx
 {
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Data;
+    using System.Windows.Forms;
+    using TORLELIX.Utility;
 
     /// <summary>
-    /// Asks which firmware revision a new relay project gets: the supported revisions, the choice
-    /// to always take the latest, OK and Cancel.
+    /// Asks which firmware revision a new relay project gets: the supported revisions, the choice to always take the
+    /// latest, OK and Cancel.
     /// </summary>
-    public class BELMEMEXRevisionSelectionWindow : Window
+    public class BELMEMEXRevisionSelectionWindow : Form
     {
         public BELMEMEXRevisionSelectionWindow(BELMEMEXRevisionWindowVM vm)
         {
-            DataContext = vm;
-            Title = vm.CatalogName;
-            SizeToContent = SizeToContent.WidthAndHeight;
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            Text = vm.CatalogName;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            AutoSize = true;
             Result = SelectionWinDialogResult.Cancelled;
 
-            ComboBox revisions = new ComboBox { ItemsSource = vm.Revisions, Margin = new Thickness(8) };
-            revisions.SetBinding(ComboBox.SelectedItemProperty, new Binding("SelectedRevision"));
-            CheckBox alwaysLatest = new CheckBox { Content = "Latest", Margin = new Thickness(8) };
-            alwaysLatest.SetBinding(CheckBox.IsCheckedProperty, new Binding("IsFirmwareRevisionAlawaysLatest"));
-            Button ok = new Button { Content = "OK", IsDefault = true, Margin = new Thickness(8), MinWidth = 70 };
-            ok.Click += (s, e) =>
-            {
-                Result = SelectionWinDialogResult.ChosenAProfile;
-                DialogResult = true;
-            };
-            Button cancel = new Button { Content = "Cancel", IsCancel = true, Margin = new Thickness(8), MinWidth = 70 };
+            ComboBox revisions = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+            revisions.Items.AddRange(vm.Revisions.ToArray());
+            revisions.SelectedItem = vm.SelectedRevision;
+            revisions.SelectedIndexChanged += (s, e) => vm.SelectedRevision = (MajorMinorRevision)revisions.SelectedItem;
+            CheckBox alwaysLatest = new CheckBox { Text = "Latest", Checked = vm.IsFirmwareRevisionAlawaysLatest };
+            alwaysLatest.CheckedChanged += (s, e) => vm.IsFirmwareRevisionAlawaysLatest = alwaysLatest.Checked;
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            ok.Click += (s, e) => Result = SelectionWinDialogResult.ChosenAProfile;
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
 
-            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            buttons.Children.Add(ok);
-            buttons.Children.Add(cancel);
-            StackPanel panel = new StackPanel();
-            panel.Children.Add(revisions);
-            panel.Children.Add(alwaysLatest);
-            panel.Children.Add(buttons);
-            Content = panel;
+            FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
+            panel.Controls.AddRange(new Control[] { revisions, alwaysLatest, ok, cancel });
+            Controls.Add(panel);
+            AcceptButton = ok;
+            CancelButton = cancel;
         }
 
         public SelectionWinDialogResult Result { get; private set; }

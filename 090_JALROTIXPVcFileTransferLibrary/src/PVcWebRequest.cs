@@ -405,7 +405,8 @@ namespace JALROTIX.PVcFileTransferLibrary
 				{
 					if (ex.InnerException != null)
 					{
-						MessageBox.Show(ex.InnerException.Message); // the WinForms box (the file's alias): same message, and it runs under Mono
+						// Mono has no WPF: in a lambda the box is compiled only when shown, so the rest of the method runs there
+						new Action(() => System.Windows.MessageBox.Show(ex.InnerException.Message))();
 					}
 				}
 

@@ -18,6 +18,9 @@ namespace SELDALOR.CatalogService
             this.Priority = uPriority;
             // The GUID is read here, so a null type throws at construction.
             this.CatalogTypeGuid = this.CcwCatalogType.GUID;
+            // Mono gives a type without a Guid attribute an empty GUID, where Windows makes one from the type: one from its name here
+            if (this.CatalogTypeGuid == Guid.Empty)
+                this.CatalogTypeGuid = new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(ccwCatalogType.AssemblyQualifiedName)));
         }
 
         #region Properties

@@ -104,6 +104,11 @@ namespace TORLELIX.ModelInterface
         List<MajorMinorRevision> SupportedFirmwareRevisions { get; }
     }
 
+    /// <summary>
+    /// The host's device profiles, a service of the shell; the GUID names it to the shell's service lookup (Mono gives
+    /// none to a type without one).
+    /// </summary>
+    [System.Runtime.InteropServices.Guid("e0b19a8b-f702-4f1e-bb17-78081b3bcf3b")]
     public interface IDeviceProfileManager
     {
         List<DeviceUniqueKey> GetSupportedDevices();

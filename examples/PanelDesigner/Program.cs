@@ -78,11 +78,14 @@ static class Program
                 ((IPVcLocalServices)local).ShutdownBridge();
                 return 0;
             case "settings":
+                // as the settings editor does: the engine's runtime settings read, then handed to the view model
                 IPVcSettingsManager settings = StartBridge();
-                var runtime = new VMRunTimeSettingService { m_Service = settings };
-                Console.WriteLine("brightness: {0}", runtime.Brightness);
-                runtime.Brightness = 60;
                 var stored = new JALROTIX.CommonLibrary.Runtime.SettingsManager.ApplicationConfigService();
+                settings.GetRuntimeProperties(ref stored);
+                var runtime = new VMRunTimeSettingService { m_Service = settings };
+                runtime.Initialize(stored);
+                Console.WriteLine("brightness: {0}, contrast: {1}", runtime.Brightness, runtime.Contrast);
+                runtime.Brightness = 60;
                 settings.GetRuntimeProperties(ref stored);
                 Console.WriteLine("brightness set to 60, read back: {0}", stored.Brightness);
                 return 0;

@@ -14,7 +14,7 @@ namespace SafetyEditorJobs
     /// <summary>
     /// Plays the host of the safety relay editor against a simulated CR30: builds a logic
     /// (E-stop -> AND -> immediate output), validates it, saves and reloads it, then connects to
-    /// the relay and uploads its files.
+    /// the relay, uploads its files and downloads them.
     /// </summary>
     internal static class Program
     {
@@ -58,10 +58,12 @@ namespace SafetyEditorJobs
             BELMEMEXStateManager manager = new BELMEMEXStateManager(session);
             Console.WriteLine("connect: {0}, in progress: {1}", manager.Connect(), manager.InProgress);
             Console.WriteLine("upload: {0}, in progress: {1}", manager.Upload(), manager.InProgress);
+            // the relay's logic cleared: the download puts the project's back
+            relay.Store(new CipFile(CIPDefConsts.CIP_APPConfigPart1FileA, SafetyFileKind.APP_CFG_PART1, 1, new string[0]));
+            Console.WriteLine("download: {0}, relay SMF 0 type {1}", manager.Download(), relay.Read(CIPDefConsts.CIP_APPConfigPart1FileA).ConfigUserData[0]);
             session.Path = "USB\\missing";
             session.GoOffline();
             Console.WriteLine("connect to a missing relay: {0}", manager.Connect());
-            PackageJobs.Run();
             return 0;
         }
 

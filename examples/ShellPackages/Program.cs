@@ -1,7 +1,9 @@
-// Plays the workbench shell for its packages: hands a clicked build error to the build-error manager (006), and
-// shows the device toolbox (040) in a Form with a sample catalog provider, chooses an item and saves a screenshot;
-// lists the operator-panel package's catalog (120) with the project organizer (032) and the bridge over the engine
-// stand-in (074) in the shell stand-in.
+// Plays the workbench shell for its packages, in the shell stand-in (stubs/VsShellHost) with its DTE: hands a clicked
+// build error to the build-error manager (006), which executes its command through the DTE; shows the device toolbox
+// (040) in a Form over the catalog providers registered by their packages (159, 120, 078), chooses the safety relay and
+// answers its revision dialog, the relay catalog (078) adding the relay to the solution's relay project, and saves a
+// screenshot; lists the operator-panel package's catalog (120) with the project organizer (032) and the bridge over
+// the engine stand-in (074).
 //   ShellPackages navigate <subcategory> <code>
 //   ShellPackages catalog [screenshot.png]
 //   ShellPackages pvc-catalog
@@ -30,7 +32,10 @@ using SELDALOR.CatalogPackage;
 using SELDALOR.CatalogService;
 using SELDALOR.PVC.vsx;
 using SELDALOR.ZalveLiaBuildErrorManager;
+using Microsoft.VisualStudio.Shell.Interop;
+using TORLELIX.Vsx;
 using VsShellHost;
+using ZalveLia.Acf.Core.Authoring;
 using ZalveLia.Acf.VsxBase.Utility;
 
 class Program
@@ -40,30 +45,46 @@ class Program
     {
         if (args.Length == 3 && args[0] == "navigate")
         {
-            try
-            {
-                new ZalveLiaBuildErrorManager().Navigate(new LogErrorTask(args[1], args[2]));
+            // the shell's command that opens a project's property pages, in the command set the product names
+            Dte dte = new Dte();
+            ((DteCommands)dte.Commands).Add("{39D28AF3-E975-4B34-BBE0-7F6FB0E9149A}", 0x1227, "Project.Properties");
+            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
+            new ZalveLiaBuildErrorManager().Navigate(new LogErrorTask(args[1], args[2]));
+            foreach (Tuple<string, string> command in ((DteCommands)dte.Commands).Executed)
+                Console.WriteLine("Error {0}/{1} navigated: {2} {3}", args[1], args[2], command.Item1, command.Item2);
+            if (((DteCommands)dte.Commands).Executed.Count == 0)
                 Console.WriteLine("No provider navigates error {0}/{1}", args[1], args[2]);
-            }
-            catch (Exception e)
-            {
-                // The provider asks the shell for its DTE; the SDK's lookup needs WPF, which Mono lacks.
-                Console.WriteLine("Error {0}/{1} navigated: {2}", args[1], args[2], e.StackTrace.Contains("ErrorOnNavigation") ? "the provider asked the shell for its DTE" : e.Message);
-            }
         }
         else if (args.Length >= 1 && args[0] == "catalog")
         {
-            SampleCatalog catalog = new SampleCatalog();
+            // the shell: a solution open with an empty relay project, the host's relay profiles, the packages registered
+            // with it and the relay package sited
+            Dte dte = new Dte();
+            dte.Solution.Open(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shellpackages-example-catalog", "Project1.sln"));
+            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
+            AcfSolution solution = new AcfSolution(dte.Solution.FullName);
+            AcfProject relayProject = new AcfProject(new BELMEMEXLibrary());
+            solution.Projects.Add(relayProject);
+            ShellHost.Instance.Add(typeof(IAcfSolution), solution);
+            ShellHost.Instance.Add(typeof(TORLELIX.ModelInterface.IDeviceProfileManager), new BelmemexRelaySimulator.DeviceProfileManager(new BelmemexRelaySimulator.DeviceMetaData()));
+            foreach (Type package in new[] { typeof(SELDALOR.DeviceManager.SeldaLorDeviceManagerPackage), typeof(PvcVsxPackage), typeof(BELMEMEXPackage) })
+                LocalRegistry.Register(package);
+            ((IVsPackage)new BELMEMEXPackage()).SetSite(ShellHost.Instance);
+            IPVcLocalServices bridge = StartPanelPackages();
+
             Form form = new Form { Text = "Device toolbox", Size = new Size(320, 480) };
-            DeviceBrowserControl browser = new DeviceBrowserControl(catalog) { Dock = DockStyle.Fill };
+            DeviceBrowserControl browser = new DeviceBrowserControl(new CcwCatalogManager()) { Dock = DockStyle.Fill };
             form.Controls.Add(browser);
             form.Shown += delegate
             {
                 TreeView tree = browser.Controls.Find("TreeView_Catalog", true).OfType<TreeView>().Single();
                 tree.ExpandAll();
                 foreach (TreeNode category in tree.Nodes) Print(category, "");
-                tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == TORLELIX.Vsx.Globalization.GeneralRes.BELMEMEXCatalogName).Nodes[0];
+                Application.Idle += AnswerRevisionDialog;
                 typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
+                foreach (IAcfTreeNode node in relayProject.FindTreeNode(relayProject.CamProject).Nodes)
+                    Console.WriteLine("Created in project {0}: {1}", relayProject.Name, node.Caption);
                 Application.DoEvents();
                 if (args.Length > 1)
                 {
@@ -76,16 +97,11 @@ class Program
                 form.Close();
             };
             Application.Run(form);
+            bridge.ShutdownBridge();
         }
         else if (args.Length == 1 && args[0] == "pvc-catalog")
         {
-            ShellHost shell = ShellHost.Instance;
-            BridgeProvider provider = new BridgeProvider();
-            provider.Local = new PVcBridgeServicesLocal(provider);
-            ((IPVcLocalServices)provider.Local).StartBridge();
-            shell.Add(typeof(SPVcBridgeServices), new PVcBridgeServices(provider));
-            shell.Add(typeof(SPVcGlobalDataService), new PVcBridgePackagePackage());
-            shell.Add(typeof(SPVcPrjOrgService), ((IServiceProvider)new PVcPrjOrgPackagePackage()).GetService(typeof(SPVcPrjOrgService)));
+            IPVcLocalServices bridge = StartPanelPackages();
             // The toolbox creates a registered catalog provider from its registration, as here.
             Type catalogType = typeof(PvcVsxPackage).GetCustomAttribute<CcwCatalogServiceAttribute>().CcwCatalogType;
             List<IDeviceCatalogItem> items = ((IDeviceCatalog)Activator.CreateInstance(catalogType)).GetCatalogItems();
@@ -93,7 +109,7 @@ class Program
                 Console.WriteLine("No panel terminals: the panel software is not installed (InstallLocation)");
             else
                 foreach (IDeviceCatalogItem item in items) Console.WriteLine("{0}: {1}", item.Category, item.Name);
-            ((IPVcLocalServices)provider.Local).ShutdownBridge();
+            bridge.ShutdownBridge();
         }
         else if (args.Length >= 1 && args[0] == "drives")
         {
@@ -166,6 +182,18 @@ class Program
                 .Parameters[2].InternalValue.SynchronousRead(BRIROTO.BasicObjects.MessagePriority.Normal).ResponseData.Value_Data.Value);
     }
 
+    /// <summary>The panel packages in the shell: the bridge over the engine stand-in, the global data and project organizer services.</summary>
+    static IPVcLocalServices StartPanelPackages()
+    {
+        BridgeProvider provider = new BridgeProvider();
+        provider.Local = new PVcBridgeServicesLocal(provider);
+        ((IPVcLocalServices)provider.Local).StartBridge();
+        ShellHost.Instance.Add(typeof(SPVcBridgeServices), new PVcBridgeServices(provider));
+        ShellHost.Instance.Add(typeof(SPVcGlobalDataService), new PVcBridgePackagePackage());
+        ShellHost.Instance.Add(typeof(SPVcPrjOrgService), ((IServiceProvider)new PVcPrjOrgPackagePackage()).GetService(typeof(SPVcPrjOrgService)));
+        return provider.Local;
+    }
+
     static void Print(TreeNode node, string indent)
     {
         Console.WriteLine(indent + node.Text);
@@ -180,30 +208,15 @@ class Program
         public object GetService(Type serviceType) { return serviceType == typeof(SPVcBridgeServicesLocal) ? Local : null; }
     }
 
-    /// <summary>A catalog provider as the shell would find it registered.</summary>
-    class SampleCatalog : IDeviceCatalog2
+    /// <summary>The user, when the relay's revision dialog opens: keeps the revision it offers and presses OK.</summary>
+    static void AnswerRevisionDialog(object sender, EventArgs e)
     {
-        public event EventHandler<EventArgs> CatalogUpdated;
-
-        public List<IDeviceCatalogItem> GetCatalogItems()
-        {
-            return new List<IDeviceCatalogItem>
-            {
-                new DeviceCatalogItem("Controllers/Micro830", "2080-LC30-24QWB", null, null, null),
-                new DeviceCatalogItem("Controllers/Micro850", "2080-LC50-24QWB", null, null, null),
-                new DeviceCatalogItem("Drives", "PowerFlex 525", null, null, null)
-            };
-        }
-
-        public void CreateFromCatalogItem(IDeviceCatalogItem catalogItem) { Console.WriteLine("Created from the catalog: " + catalogItem.Name); }
-        public bool CanCreateFromCommResponse(BRIROTO.Comm.CommConnection commResponseData) { return false; }
-        public void CreateFromCommResponse(BRIROTO.Comm.CommConnection commResponseData) { }
-        public void CreateFromObject(object o, Type type) { }
-        public Type CamType { get { return null; } }
-        public bool CanUseClipboardData(IDataObject clipboardData) { return false; }
-        public void SetClipboardData(IDataObject clipboardData) { }
-        public void BeginDragEventRaised(ItemDragEventArgs e) { }
-        public void EndDragEventRaised(ItemDragEventArgs e) { }
-        public void ItemAfterSelectEventRaised(TreeViewEventArgs e) { }
+        BELMEMEXRevisionSelectionWindow dialog = Application.OpenForms.OfType<BELMEMEXRevisionSelectionWindow>().SingleOrDefault();
+        if (dialog == null)
+            return;
+        Application.Idle -= AnswerRevisionDialog;
+        ComboBox revisions = dialog.Controls[0].Controls.OfType<ComboBox>().Single();
+        Console.WriteLine("Revision dialog {0}: {1} chosen", dialog.Text, revisions.SelectedItem);
+        ((Button)dialog.AcceptButton).PerformClick();
     }
 }

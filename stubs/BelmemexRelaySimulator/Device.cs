@@ -1,6 +1,6 @@
 // Stand-in for the BELMEMEX relay (a CR30 at firmware 8.1) and the device data layer that the
-// editor's host would register: the relay's configuration objects, its metadata and its online
-// session. The relay keeps whatever is downloaded to it and answers uploads from that.
+// editor's host would register: the relay's configuration objects, its metadata, the device profiles
+// made from the metadata of the relays it knows, and its online session. The relay keeps whatever is downloaded to it and answers uploads from that.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +108,40 @@ namespace BelmemexRelaySimulator
         public bool IsFeatureSupported(FeatureMatrix feature)
         {
             return true;
+        }
+    }
+
+    /// <summary>
+    /// The host's device profiles, made from the metadata of the relays it knows: each catalog id once, with the
+    /// firmware revisions of its relays.
+    /// </summary>
+    public class DeviceProfileManager : IDeviceProfileManager
+    {
+        private readonly IDeviceMetaData[] devices_;
+
+        public DeviceProfileManager(params IDeviceMetaData[] devices)
+        {
+            devices_ = devices;
+        }
+
+        public List<DeviceUniqueKey> GetSupportedDevices()
+        {
+            return devices_.Select(d => d.CatalogId).Distinct().Select(id => new DeviceUniqueKey(id, null)).ToList();
+        }
+
+        public IDeviceProfile GetDeviceProfile(string catalogId)
+        {
+            return new DeviceProfile { SupportedFirmwareRevisions = devices_.Where(d => d.CatalogId == catalogId).Select(d => d.BelmemexFWRevision).ToList() };
+        }
+
+        public List<string> GetDependencyKeys(string catalogId)
+        {
+            throw new NotSupportedException();
+        }
+
+        private class DeviceProfile : IDeviceProfile
+        {
+            public List<MajorMinorRevision> SupportedFirmwareRevisions { get; set; }
         }
     }
 

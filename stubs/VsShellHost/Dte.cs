@@ -1,7 +1,8 @@
 // Stand-in for the Visual Studio shell's automation object (DTE): as in the shell, its service
 // provider side answers what the shell's global provider (ShellHost) answers, so code that wraps
-// the DTE in a ServiceProvider reaches the shell's services. The automation members, which
-// nothing here calls, are not supported.
+// the DTE in a ServiceProvider reaches the shell's services. Its commands (run by name through
+// ExecuteCommand) and its solution are the shell's (DteCommands, DteSolution). The automation
+// members, which nothing here calls, are not supported.
 using System;
 using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
@@ -24,8 +25,8 @@ namespace VsShellHost
         public EnvDTE.Window MainWindow { get { throw new NotSupportedException(); } }
         public EnvDTE.Window ActiveWindow { get { throw new NotSupportedException(); } }
         public EnvDTE.vsDisplay DisplayMode { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-        public EnvDTE.Solution Solution { get { throw new NotSupportedException(); } }
-        public EnvDTE.Commands Commands { get { throw new NotSupportedException(); } }
+        public EnvDTE.Solution Solution { get; } = new DteSolution();
+        public EnvDTE.Commands Commands { get; } = new DteCommands();
         public EnvDTE.Properties get_Properties(string Category, string Page) { throw new NotSupportedException(); }
         public EnvDTE.SelectedItems SelectedItems { get { throw new NotSupportedException(); } }
         public string CommandLineArguments { get { throw new NotSupportedException(); } }
@@ -60,7 +61,7 @@ namespace VsShellHost
         public void Quit() { throw new NotSupportedException(); }
         public object GetObject(string Name) { throw new NotSupportedException(); }
         public EnvDTE.Window OpenFile(string ViewKind, string FileName) { throw new NotSupportedException(); }
-        public void ExecuteCommand(string CommandName, string CommandArgs) { throw new NotSupportedException(); }
+        public void ExecuteCommand(string CommandName, string CommandArgs) { ((DteCommands)Commands).Execute(CommandName, CommandArgs); }
         public EnvDTE.wizardResult LaunchWizard(string VSZFile, ref object[] ContextParams) { throw new NotSupportedException(); }
         public string SatelliteDllPath(string Path, string Name) { throw new NotSupportedException(); }
         public System.UInt32 GetThemeColor(EnvDTE80.vsThemeColors Element) { throw new NotSupportedException(); }

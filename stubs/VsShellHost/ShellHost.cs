@@ -1,7 +1,7 @@
 // Stand-in for the Visual Studio shell's service provider, the one a package is sited with: it
 // answers the services added to it and becomes the SDK's global provider, so the packages' calls
 // to Package.GetGlobalService reach them, with the services that sited packages proffer. It also answers the shell's activity log, which the
-// SDK writes to when it is sited, and the window services of UIShell. Under Mono it hands the SDK this assembly for WPF's
+// SDK writes to when it is sited, and the window services of UIShell and the registry roots of LocalRegistry. Under Mono it hands the SDK this assembly for WPF's
 // PresentationFramework and PresentationCore (see Application.cs and PresentationCore.cs).
 using System;
 using System.Collections.Generic;
@@ -38,6 +38,7 @@ namespace VsShellHost
                     s_Instance.Add(typeof(SVsRegisterEditors), shell);
                     s_Instance.Add(typeof(SVsUIShellOpenDocument), shell);
                     s_Instance.Add(typeof(IVsUIShellOpenDocument), shell);
+                    s_Instance.Add(typeof(SLocalRegistry), new LocalRegistry());
                     ServiceProvider.CreateFromSetSite(s_Instance);
                 }
                 return s_Instance;

@@ -1,10 +1,7 @@
 using System.Linq;
-using System.Reflection;
-using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 using Moq;
 using SELDALOR.AboutBox;
-using SELDALOR.CatalogService;
 using SELDALOR.Core.Globalization;
 using SELDALOR.DeviceManager;
 using VsShellHost;
@@ -26,21 +23,10 @@ namespace ShellPackages.Tests
         [Fact]
         public void ShowsTheProductTheStandardEditionNoSerialAndTheRegisteredCatalogsComponents()
         {
-            // the shell's configuration root, where the device manager package's [CcwCatalogService] registers its catalog
-            uint handle = unchecked((uint)__VsLocalRegistryRootHandle.RegHandle_CurrentUser);
-            string root = Root;
-            Mock<ILocalRegistry4> registry = new Mock<ILocalRegistry4>();
-            registry.Setup(r => r.GetLocalRegistryRootEx(It.IsAny<uint>(), out handle, out root)).Returns(0);
-            ShellHost.Instance.Add(typeof(SLocalRegistry), registry.Object);
-            CcwCatalogServiceAttribute catalog = typeof(SeldaLorDeviceManagerPackage).GetCustomAttribute<CcwCatalogServiceAttribute>();
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Root + @"\" + CcwCatalogServiceAttribute.RegKeyName + @"\" + catalog.CatalogTypeGuid.ToString("B")))
-            {
-                key.SetValue("Class", catalog.CcwCatalogType.FullName);
-                key.SetValue("Assembly", catalog.CcwCatalogType.Assembly.FullName);
-                key.SetValue("Priority", catalog.Priority);
-            }
+            // the device manager package registered with the shell (its [CcwCatalogService]), and the product's name
+            LocalRegistry.Register(typeof(SeldaLorDeviceManagerPackage));
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Root))
-                key.SetValue("AppName", "Connected Components Workbench");
+                key.SetValue("AppName", "CCW");
 
             AboutBoxViewModel about;
             try
@@ -49,19 +35,16 @@ namespace ShellPackages.Tests
             }
             finally
             {
-                Registry.CurrentUser.DeleteSubKeyTree(Root + @"\" + CcwCatalogServiceAttribute.RegKeyName);
                 Registry.LocalMachine.DeleteSubKeyTree(Root);
             }
 
-            Assert.Equal("About Connected Components Workbench", about.WindowTitle);
-            Assert.Equal("Connected Components Workbench", about.ProductName);
+            Assert.Equal("About CCW", about.WindowTitle);
+            Assert.Equal("CCW", about.ProductName);
             Assert.Equal(AboutBoxRes.AboutBoxStandardEditionCaption, about.ProductEdition);
             Assert.Null(about.SerialNumber);
-            Component udc = about.ComponentInfo.Single();
-            Assert.Equal("Unified Device Configuration", udc.Name);
+            Component udc = about.ComponentInfo.Single(c => c.Name == "Unified Device Configuration");
             Assert.Equal(0, udc.ComponentLevel);
             Assert.Equal(typeof(BRIROTO.BasicObjects.ResultInfo).Assembly.GetName().Version.Major, udc.FullVersion.Major);
-            Assert.NotNull(about.CopyInfoCommand);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.ShellInterop;
 using VsShellHost;
 using Xunit;
@@ -16,20 +15,6 @@ namespace ShellPackages.Tests
     [Collection("Shell")]
     public class PreferencesTests
     {
-        /// <summary>Plays the shell's local registry: its user settings root under HKCU.</summary>
-        private class LocalRegistry : ILocalRegistry4
-        {
-            public int RegisterClassObject(ref Guid rclsid, out uint pdwCookie) { pdwCookie = 0; return 0; }
-            public int RevokeClassObject(uint dwCookie) { return 0; }
-            public int RegisterInterface(ref Guid riid) { return 0; }
-            public int GetLocalRegistryRootEx(uint dwRegType, out uint pdwRegRootHandle, out string pbstrRoot)
-            {
-                pdwRegRootHandle = unchecked((uint)__VsLocalRegistryRootHandle.RegHandle_CurrentUser);
-                pbstrRoot = @"Software\Fenlevio\ShellPackagesTests";
-                return 0;
-            }
-        }
-
         /// <summary>
         /// The options page as the shell creates it, less the SDK's DialogPage constructor: that one needs
         /// the shell's own interop assembly, which comes with the shell and is not served.
@@ -42,7 +27,7 @@ namespace ShellPackages.Tests
         [Fact]
         public void AChangedPreferenceIsSavedAndReadBack()
         {
-            ShellHost.Instance.Add(typeof(SLocalRegistry), new LocalRegistry());
+            _ = ShellHost.Instance; // the shell, whose registry root (LocalRegistry) the page reads
             int chosen;
             using (Form form = new Form())
             {

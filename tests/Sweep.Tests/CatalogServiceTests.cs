@@ -39,7 +39,7 @@ namespace Sweep.Tests
         {
             CcwCatalogServiceAttribute attribute = new CcwCatalogServiceAttribute(typeof(CatalogServiceTests), 7);
             MemoryContext context = new MemoryContext();
-            string key = @"CcwCatalogContrib\" + typeof(CatalogServiceTests).GUID.ToString("B");
+            string key = @"CcwCatalogContrib\" + attribute.CatalogTypeGuid.ToString("B");
 
             attribute.Register(context);
 

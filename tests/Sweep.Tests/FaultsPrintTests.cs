@@ -11,14 +11,14 @@ namespace Sweep.Tests
             PrintData data = new PrintData();
             data.PrintSelections = PrintSelection.Faults | PrintSelection.Alarms;
             data.PrintStatus = PrintSelection.Faults;
-            data.PrintTitle = "*Faults - PowerFlex 755";
+            data.PrintTitle = "*Faults - PF755";
             data.RowPosition = 12;
 
-            Assert.Equal("Faults - PowerFlex 755", data.PrintTitle);
+            Assert.Equal("Faults - PF755", data.PrintTitle);
 
             data.IncrementPrintStatus();
             Assert.Equal(PrintSelection.Alarms, data.PrintStatus);
-            Assert.Equal("Alarms - PowerFlex 755", data.PrintTitle);
+            Assert.Equal("Alarms - PF755", data.PrintTitle);
             Assert.Equal(0, data.RowPosition);
 
             data.IncrementPrintStatus();
