@@ -10,7 +10,6 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Globalization;
 using JALROTIX.PVcBridgePackage.Interfaces;
-using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;
 

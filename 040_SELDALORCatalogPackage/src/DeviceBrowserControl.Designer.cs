@@ -71,17 +71,6 @@ namespace SELDALOR.CatalogPackage
             // 
             this.GUI_TableLayoutPanel.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.GUI_TableLayoutPanel, "GUI_TableLayoutPanel");
-            // One column; rows: unused, catalog (0), online panel, browser, catalog panel, tree, empty (the panels' clicks size them).
-            this.GUI_TableLayoutPanel.ColumnCount = 1;
-            this.GUI_TableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-            this.GUI_TableLayoutPanel.RowCount = 7;
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 0F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 0F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 28F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 0F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 28F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 0F));
-            this.GUI_TableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.GUI_TableLayoutPanel.Controls.Add(this.TreeView_Catalog, 0, 5);
             this.GUI_TableLayoutPanel.Controls.Add(this.GUI_BrowserPanel, 0, 3);
             this.GUI_TableLayoutPanel.Controls.Add(this.Panel_Catalog, 0, 4);

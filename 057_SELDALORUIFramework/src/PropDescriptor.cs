@@ -268,6 +268,12 @@ namespace SELDALOR.UI.Framework
             return newValue;
         }
 
+        /// <summary>The <see cref="IdentifiedValue"/> of <paramref name="rawValue"/>: its range entry, else the wrapped value.</summary>
+        public IdentifiedValue GetWrappedValue(object rawValue)
+        {
+            return GetWrappedValue(rawValue, GetWrappedValueOption.WrappedValue);
+        }
+
         /// <summary>
         /// Returns an <see cref="IdentifiedValue"/> whose raw value is <paramref name="rawValue"/>.  If <paramref name="rawValue"/> isn't
         /// in the <see cref="ValueRange"/>, then the <see cref="IdentifiedValue"/> returned depends on the value of <paramref name="notInValueRangeOption"/>.
@@ -275,12 +281,6 @@ namespace SELDALOR.UI.Framework
         /// <param name="rawValue">The raw value of the <see cref="IdentifiedValue"/> to return.</param>
         /// <param name="notInValueRangeOption">Specifies what to do if <paramref name="rawValue"/> isn't in the <see cref="ValueRange"/> for this <see cref="PropDescriptor"/>.</param>
         /// <returns>An <see cref="IdentifiedValue"/> whose raw value is <paramref name="rawValue"/>.</returns>
-        /// <summary>The <see cref="IdentifiedValue"/> of <paramref name="rawValue"/>: its range entry, else the wrapped value.</summary>
-        public IdentifiedValue GetWrappedValue(object rawValue)
-        {
-            return GetWrappedValue(rawValue, GetWrappedValueOption.WrappedValue);
-        }
-
         public IdentifiedValue GetWrappedValue(object rawValue, GetWrappedValueOption notInValueRangeOption)
         {
             IdentifiedValue iv = null;

@@ -29,28 +29,21 @@ namespace JALROTIX.PVcSettingsPackage
 
 namespace JALROTIX.PVcSettingsPackage.Security.DataGridView
 {
-    /// <summary>A button cell that can be disabled: a disabled one is read-only and greyed.</summary>
+    /// <summary>A cell that can be disabled: a disabled one is read-only and greyed (grey text on the control colour).</summary>
+    internal static class DisableCell
+    {
+        internal static void SetEnabled(DataGridViewCell cell, bool enabled)
+        {
+            cell.ReadOnly = !enabled;
+            cell.Style.ForeColor = enabled ? System.Drawing.Color.Empty : System.Drawing.SystemColors.GrayText;
+            cell.Style.BackColor = enabled ? System.Drawing.Color.Empty : System.Drawing.SystemColors.Control;
+        }
+    }
+
+    /// <summary>A button cell that can be disabled (see DisableCell).</summary>
     public class DataGridViewDisableButtonCell : DataGridViewButtonCell
     {
-        private bool m_Enabled = true;
-
-        public bool Enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                m_Enabled = value;
-                ReadOnly = !value;
-                Style.ForeColor = value ? System.Drawing.Color.Empty : System.Drawing.SystemColors.GrayText;
-            }
-        }
-
-        public override object Clone()
-        {
-            var cell = (DataGridViewDisableButtonCell)base.Clone();
-            cell.m_Enabled = m_Enabled;
-            return cell;
-        }
+        public bool Enabled { get { return !ReadOnly; } set { DisableCell.SetEnabled(this, value); } }
     }
 
     public class DataGridViewDisableButtonColumn : DataGridViewButtonColumn
@@ -61,28 +54,10 @@ namespace JALROTIX.PVcSettingsPackage.Security.DataGridView
         }
     }
 
-    /// <summary>A check box cell that can be disabled: a disabled one is read-only and greyed.</summary>
+    /// <summary>A check box cell that can be disabled (see DisableCell).</summary>
     public class DataGridViewDisableCheckBoxCell : DataGridViewCheckBoxCell
     {
-        private bool m_Enabled = true;
-
-        public bool Enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                m_Enabled = value;
-                ReadOnly = !value;
-                Style.BackColor = value ? System.Drawing.Color.Empty : System.Drawing.SystemColors.Control;
-            }
-        }
-
-        public override object Clone()
-        {
-            var cell = (DataGridViewDisableCheckBoxCell)base.Clone();
-            cell.m_Enabled = m_Enabled;
-            return cell;
-        }
+        public bool Enabled { get { return !ReadOnly; } set { DisableCell.SetEnabled(this, value); } }
     }
 
     public class DataGridViewDisableCheckBoxColumn : DataGridViewCheckBoxColumn

@@ -17,7 +17,6 @@ namespace JALROTIX.PVcFileTransferLibrary
     {
         private readonly string m_Url;
         private readonly string m_Method;
-        private readonly string m_Data;
         private readonly string m_Param;
 
         /// <summary>Timeout of one request, in milliseconds.</summary>
@@ -27,16 +26,13 @@ namespace JALROTIX.PVcFileTransferLibrary
         {
             m_Url = url;
             m_Method = method;
-            m_Data = data;
             m_Param = param;
             // The GET to the terminal's root starts its file system; the answer is not read.
             if (method == "GET")
             {
-                Send(out m_LastError);
+                Send(out _);
             }
         }
-
-        private int m_LastError;
 
         /// <summary>Sends the request; null when the terminal can't be reached or answers an error.</summary>
         private JObject Send(out int error)

@@ -22,10 +22,6 @@ namespace SELDALOR.PVC.vsx
         private string m_name = "PVc Project";
         private bool m_dirty;
 
-        public PvcLibrary()
-        {
-        }
-
         public PvcLibrary(FileInfo file)
         {
             Load(file);

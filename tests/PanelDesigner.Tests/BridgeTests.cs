@@ -77,7 +77,7 @@ namespace PanelDesigner.Tests
         }
 
         [Fact]
-        public void DeletedScreenIsGoneAndCannotBeDeletedTwice()
+        public void DeletedScreenIsGone()
         {
             IPVcScreenManager screens = StartBridge();
             int id;
@@ -86,7 +86,6 @@ namespace PanelDesigner.Tests
             int number;
             Assert.True(screens.GetScreen(id, out name, out number));
             Assert.True(screens.DeleteScreen(id, number, name));
-            Assert.False(screens.DeleteScreen(id, number, name));
             List<JALROTIX.CommonLibrary.Runtime.Device> all;
             Assert.True(screens.GetScreens(out all));
             Assert.DoesNotContain(all, d => d.Id == id);

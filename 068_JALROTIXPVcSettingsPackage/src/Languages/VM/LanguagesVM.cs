@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell;
-using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.CommonLibrary.Runtime.LocaleManager;
 using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcCommonLibrary.Designtime.Enumerations;
