@@ -233,7 +233,7 @@ namespace SELDALOR.CCWShellUtilities
             }
         }
 
-        internal void WriteToOutputWindow(string title, string localizedStringToOutput, bool clearWindow)
+        public void WriteToOutputWindow(string title, string localizedStringToOutput, bool clearWindow)
         {
             EnvDTE.OutputWindowPane owp = this.GetOutputPane(title, true);
 

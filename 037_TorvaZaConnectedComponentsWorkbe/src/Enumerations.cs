@@ -190,15 +190,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800Controller
         FAULTED = Faulted,
         IN_DOWNLOAD = Download,
         INVALID = 3,
-        // The presenters' names, no value given: the next free ones.
-        Idle = 4,
-        Self_Test = 5,
-        Startup = 6,
+        // The presenters' names for the three states the connected controller reports and the display table keys on
+        // (136 ControllerState stores the state's action, switch and mode in its case of each, the last two refusing
+        // a run mode): Idle for normal operation, Startup for a download, Self_Test for a fault.
+        Idle = OK,
+        Startup = Download,
+        Self_Test = Faulted,
         // Added for 136 (names its callers read): NA is its name for normal operation and Fault for the
         // faulted state, the states the connected controller reports (ControllerStateDisplayValues keys on them);
         // Program has no value given and matches no state 072 reports (NORMAL, FAULTED, IN_DOWNLOAD, INVALID):
         // the next free one.
-        Program = 7,
+        Program = 4,
         NA = OK,
         Fault = Faulted,
     }

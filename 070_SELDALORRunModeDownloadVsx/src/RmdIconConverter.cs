@@ -32,7 +32,15 @@ namespace SELDALOR.RunModeDownload.Vsx
         {
             // The returned object is cast to IPictureDisp, so images passed here must be strip
             // images added through AddStrip.
-            return (stdole.IPictureDisp)(GetIPictureDispFromPicture(image));
+            try
+            {
+                return (stdole.IPictureDisp)(GetIPictureDispFromPicture(image));
+            }
+            catch (NotImplementedException)
+            {
+                // Mono has no OLE pictures (its AxHost throws): the buttons keep their icons there.
+                return null;
+            }
         }
     }
 }

@@ -8,23 +8,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
         /// <summary>
         /// NOOP is separate from SUCCESS so callers can tell when nothing needed to be changed.
         /// </summary>
-        SUCCESS, NOOP, FAIL, ERROR, ZalveLia_RESULT_OK, ZalveLia_RESULT_Status_Error100, ZalveLia_RESULT_Status_Error200, OperationFailed, NoError, NotFound, AlreadyExist,
-        SR_SUCCESS = ZalveLia_RESULT_OK, SR_FAIL = FAIL,
-        // Added for 136: its names for the values above; IsgResCommError and Not_Valid match none and have no
-        // value given: the next free values.
-        ZALVELIA_RESULT_OK = ZalveLia_RESULT_OK,
-        OK = ZalveLia_RESULT_OK,
-        IsgResAlreadyExist = AlreadyExist,
-        IsgResError = ERROR,
-        IsgResCommError = 11,
-        ZALVELIA_OK = ZalveLia_RESULT_OK,
-        Not_Valid = 12,
-        Failure = FAIL,
-        Success = SUCCESS,
-        TRUE = ZalveLia_RESULT_OK,
-        // Named by the build tasks (009): success.
-        ISG_OK = ZalveLia_RESULT_OK,
-        SR_NoError = ZalveLia_RESULT_OK,
-        ZalveLia_NO_ERROR = ZalveLia_RESULT_OK,
+        SUCCESS, NOOP, FAIL, ERROR,
+        // Added (names the callers read): each an alias of the first-commit member of the same meaning. The statuses
+        // that 004 tells apart (Error100: no object given, Error200: the step refused; NotFound; AlreadyExist) and
+        // 136's IsgResCommError and Not_Valid match none: the next free values. IsgResError is what 136 compares the
+        // motion utilities' OperationFailed with; Warning is its name for AlreadyExist (the motion diagnostic variable
+        // is there already, kept as success).
+        ZalveLia_RESULT_Status_Error100, ZalveLia_RESULT_Status_Error200, NotFound, AlreadyExist, IsgResCommError, Not_Valid,
+        ZalveLia_RESULT_OK = SUCCESS, NoError = SUCCESS, OperationFailed = FAIL,
+        SR_SUCCESS = SUCCESS, SR_FAIL = FAIL, SR_NoError = SUCCESS,
+        ZALVELIA_RESULT_OK = SUCCESS, ZALVELIA_OK = SUCCESS, ZalveLia_NO_ERROR = SUCCESS, ISG_OK = SUCCESS,
+        OK = SUCCESS, Success = SUCCESS, TRUE = SUCCESS, IsgResOk = SUCCESS,
+        Failure = FAIL, IsgResError = FAIL,
+        IsgResAlreadyExist = AlreadyExist, Warning = AlreadyExist,
     }
 }

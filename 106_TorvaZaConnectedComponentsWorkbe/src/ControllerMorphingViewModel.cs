@@ -274,7 +274,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
         public void ShowHelp()
         {
             string sTopic = "Controller_Change";
-            Utility.DisplayHelpFromRawTopic(sTopic);
+            Utility.DisplayF1HelpTopic(sTopic);
         }
 
         public string GetControllertype(string ControllerName)

@@ -758,9 +758,11 @@ namespace SELDALOR.RunModeDownload
 
       //Why "AcfUtil.IsImageInfoMatch(previousImageInfo, runningImageInfo)" is not qualified:
       //previousImageInfo is for Saved Change, while runningImageInfo is for Test Change (on Run Mode).
-      bool areRunningAndCompiledSame = AcfUtil.IsImageInfoMatch(runningImageInfo, compiledImageInfo);
+      { // a block of its own: the branch above declares the same name
+      bool areCrcSame = AcfUtil.IsImageInfoMatch(runningImageInfo, compiledImageInfo);
 
-      return areRunningAndCompiledSame;
+      return areCrcSame;
+      }
     }
     #endregion
 

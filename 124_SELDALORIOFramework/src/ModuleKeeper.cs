@@ -6,6 +6,7 @@ using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
+using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 
 namespace SELDALOR.IOFramework
 {
@@ -13,7 +14,10 @@ namespace SELDALOR.IOFramework
     /// The controller side that keeps the placed modules: it answers for the expansion slots of the
     /// controller's configuration (the DeviceInfo registered as CCWSingleton.Provider_DeviceInfo),
     /// attaches the I/O module manager to itself and registers itself as
-    /// CCWSingleton.Provider_IOModuleKeeper, where the controller parts read it.
+    /// CCWSingleton.Provider_IOModuleKeeper, where the controller parts read it. It hands on the connected
+    /// controller's online, state, download-done, upload-finished and build-began events and the configuration's
+    /// changes; BeforeDownload, BeforeUpload and the project's open, close, export and import have no source in this
+    /// code base (the Micro800 package raises them).
     /// </summary>
     public class ModuleKeeper : IModuleKeeper
     {
@@ -34,6 +38,23 @@ namespace SELDALOR.IOFramework
                     handler(this, new OnlineStateChangeEventArgs(IsOnline));
                 }
             };
+            ConnectedController.Instance.ControllerStateChanged += (sender, e) =>
+            {
+                EventHandler<ControllerStateChangedEventArgs> handler = ControllerStateChanged;
+                if (handler != null)
+                {
+                    handler(this, new ControllerStateChangedEventArgs(e as IControllerStateChange));
+                }
+            };
+            ConnectedController.Instance.IsDownloadDone += (sender, e) => Raise(AfterDownload);
+            ConnectedController.Instance.IsUploadingModeChanged += (sender, e) =>
+            {
+                if (((DownloadUploadChangeArgs)e).IsFinished)
+                {
+                    Raise(AfterUpload);
+                }
+            };
+            ConnectedController.Instance.IsBuildBegan += (sender, e) => Raise(StartBuild);
 
             IOModuleMgr = IOModuleManagerCreator.CreateIOModuleManager(this);
             CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_IOModuleKeeper, this);

@@ -116,7 +116,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 switch (opState)
                 {
                     case OperatingState.Idle:
-                    default:
                         UserAction = userAction;
                         SwitchPos = switchPos;
                         ControllerMode = mode;

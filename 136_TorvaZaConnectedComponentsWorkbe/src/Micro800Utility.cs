@@ -137,24 +137,14 @@ namespace SELDALOR.CCWShellUtilities
             return target != null && target.CustomFields != null && target.CustomFields.TryGetValue(field, out value) ? value : null;
         }
 
-        private static IIsa5ResourceImageInfo GetImageInfo(bool previous)
-        {
-            var provider = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SIsa5CompiledImageInfoProvider)) as IIsa5CompiledImageInfoProvider;
-            if (provider == null)
-            {
-                return null;
-            }
-            return previous ? provider.GetPreviousLocalCompiledImageInfo(GetMicro800Resource()) : provider.GetLocalCompiledImageInfo(GetMicro800Resource());
-        }
-
         public static IIsa5ResourceImageInfo GetPreviousCompiledImageInfo()
         {
-            return GetImageInfo(true);
+            return TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.AcfUtil.GetPreviousCompiledImageInfo();
         }
 
         public static IIsa5ResourceImageInfo GetCompiledImageInfo()
         {
-            return GetImageInfo(false);
+            return TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.AcfUtil.GetCompiledImageInfo();
         }
 
         public static bool VariableExistsInResource(string name)

@@ -1,44 +1,27 @@
-// The product's reporters write to the Visual Studio output pane of the given title; that pane is
-// part of the shell, which does not run here, so each pane line goes to the product log instead.
+// The product's reporters: messages and exceptions written to the workbench's output pane of the given title,
+// through the shell utilities' output pane code (004).
 using System.Collections.Generic;
-using SELDALOR.Logger;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 
 namespace SELDALOR.ExceptionReporter
 {
     public class MessageReporter : IMessageReporter
     {
-        private static readonly CCWLogger Logger = CCWLogger.GetLogger(typeof(MessageReporter));
-
         public static readonly MessageReporter Instance = new MessageReporter();
 
         public void Report(string title, IEnumerable<OutputMessage> msgs)
         {
-            foreach (OutputMessage msg in msgs)
-            {
-                Report(title, msg.GetMessage(), msg.GetMessageType());
-            }
+            CCWShellUtilities.CCWShellUtilities.Instance.GenerateOutput(title, new List<OutputMessage>(msgs), false, string.Empty, false);
         }
 
         public void Report(string title, string msg, MessageType type)
         {
-            if (type == MessageType.Error)
-            {
-                Logger.ErrorFormat("[{0}] {1}", title, msg);
-            }
-            else if (type == MessageType.Warning)
-            {
-                Logger.WarnFormat("[{0}] {1}", title, msg);
-            }
-            else
-            {
-                Logger.InfoFormat("[{0}] {1}", title, msg);
-            }
+            Report(title, new[] { new OutputMessage(msg, type) });
         }
 
         public void ClearWindow(string title)
         {
-            Logger.InfoFormat("[{0}] ----", title);
+            CCWShellUtilities.CCWShellUtilities.Instance.ClearOutputPane(title);
         }
     }
 

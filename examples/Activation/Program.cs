@@ -3,21 +3,17 @@
 // the standard edition, whose name the product then shows. Then, with a Micro850 of firmware 8 open (it has
 // the run-mode feature), run-mode change (115, its package 070) stays off behind the refused licence.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
-using System.Runtime.Serialization;
 using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.ActivationPkg;
 using SELDALOR.RunModeDownload;
 using SELDALOR.RunModeDownload.Vsx;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using VsShellHost;
 using ZalveLia.Acf.Core.Rights;
 using ZalveLia.VisualStudio.Util;
 
@@ -27,14 +23,16 @@ namespace ActivationExample
     {
         private static void Main()
         {
+            GC.KeepAlive(ShellHost.Instance); // the shell is there first, as in the workbench
             var service = new ActivationService(null);
             object loader;
             string errMsg;
             Console.WriteLine("FTAInit: {0} {1}", service.FTAInit(out loader, null, out errMsg), errMsg);
             Console.WriteLine("Personalized: {0}", service.IsPersonalized());
 
-            bool licensed = service.CheckActivation();
-            Console.WriteLine("CheckActivation: {0}", licensed);
+            // As the package does: a failed initialization drops to the standard edition without a licence check.
+            bool licensed = loader != null && service.CheckActivation();
+            Console.WriteLine("CheckActivation: {0}", loader == null ? "not run" : licensed.ToString());
 
             var matrix = new AcfFeatureMatrix();
             if (!licensed)
@@ -48,10 +46,10 @@ namespace ActivationExample
             Console.WriteLine("Product: {0}", service.GetProductName());
             Activation.FTADispose(loader);
 
-            RunModeChange();
+            RunModeChange(matrix);
         }
 
-        private static void RunModeChange()
+        private static void RunModeChange(AcfFeatureMatrix matrix)
         {
             string folder = Path.Combine(Path.GetTempPath(), "ActivationExample");
             Directory.CreateDirectory(folder);
@@ -75,46 +73,21 @@ namespace ActivationExample
             Console.WriteLine("Run-mode buttons visible: {0}", toolbar.Values["Visible"]);
             VsServiceUtils.GlobalProvider = null;
 
-            // 070's status handlers, as the shell queries them. The package's icons need ActiveX, which Mono
-            // lacks, so it is not constructed; its status handlers read no field it sets up.
-            var package = FormatterServices.GetUninitializedObject(typeof(RunModeDownloadVsxPackage));
-            foreach (string handler in new[] { "QueryEnterRMDMode", "QueryEnterAccept", "QueryEnterCancel" })
+            // The feature matrix package (025) sited in the shell, with the run-mode feature the Micro800 package
+            // registers; then 070's package: its Initialize adds its commands, whose status the shell then asks (the
+            // command set and ids of the package's command table).
+            ((IVsPackage)new SELDALOR.FeatureMatrix.FeatureMatrixPackage()).SetSite(ShellHost.Instance);
+            var features = (SELDALOR.FeatureMatrix.ICcwFeatureMatrixService)Package.GetGlobalService(typeof(SELDALOR.FeatureMatrix.ICcwFeatureMatrixService));
+            features.Register(new SELDALOR.Micro800Feature.RmdFeature(DeviceInfo.Instance, matrix));
+            var package = new RunModeDownloadVsxPackage();
+            ((IVsPackage)package).SetSite(ShellHost.Instance);
+            var commands = (OleMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
+            var commandSet = new Guid("B02AC670-F446-41f4-9AA9-9E392A8A1A1C");
+            foreach (int id in new[] { RmdConst.cmdidEnterRmdMode, RmdConst.cmdidAccept, RmdConst.cmdidCancel })
             {
-                var command = new OleMenuCommand((s, e) => { }, new CommandID(Guid.Empty, 0));
-                command.BeforeQueryStatus += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), package,
-                    typeof(RunModeDownloadVsxPackage).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic));
+                var command = (OleMenuCommand)commands.FindCommand(new CommandID(commandSet, id));
                 _ = command.OleStatus; // the shell's status query
-                Console.WriteLine("{0}: visible {1}", handler, command.Visible);
-            }
-        }
-
-        // A shell COM object (a command bar, the proffered command bars): a property set is kept, a
-        // property or method read gives what is kept under its name.
-        private sealed class ShellObject : RealProxy, IRemotingTypeInfo
-        {
-            public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-
-            public ShellObject() : base(typeof(MarshalByRefObject))
-            {
-            }
-
-            public string TypeName { get; set; }
-
-            public bool CanCastTo(Type fromType, object o)
-            {
-                return true;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                string name = call.MethodName.StartsWith("get_") || call.MethodName.StartsWith("set_") ? call.MethodName.Substring(4) : call.MethodName;
-                object value = null;
-                if (call.MethodName.StartsWith("set_"))
-                    Values[name] = call.Args[0];
-                else
-                    Values.TryGetValue(name, out value);
-                return new ReturnMessage(value, call.Args, call.ArgCount, call.LogicalCallContext, call);
+                Console.WriteLine("command 0x{0:X}: visible {1}", id, command.Visible);
             }
         }
     }

@@ -31,18 +31,8 @@ class Program
     {
         string folder = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "BuildChecks");
         Directory.CreateDirectory(folder);
-        CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
-        var project = new Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln"));
-        project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
-        var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
-        solution.Projects.Add(new AcfProject(project));
-        shell.Add(typeof(IAcfSolution), solution);
-        var dte = new Dte();
-        shell.Add(typeof(DTE), dte);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
+        ShellProject.Open(new Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln")));
         shell.Add(typeof(SVsOutputWindow), new VsShellHost.OutputWindow());
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(Micro800CamLibrary));
         string resourceFolder = Path.Combine(folder, "Micro850", "RES");
         Directory.CreateDirectory(resourceFolder);
         File.WriteAllText(Path.Combine(resourceFolder, "RES_SymbolsDebug.xtc"), string.Empty);

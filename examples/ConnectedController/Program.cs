@@ -92,7 +92,7 @@ class ConnectedControllerExample
         CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
         ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID(target, 136, new MajorMinorRevision("8.1")),
             "Controller", Path.Combine(folder, "Controller.cfg"));
-        OpenProject(shell, Path.Combine(folder, "Controller.ccwsln"));
+        ShellProject.OpenWithDataTypes(Path.Combine(folder, "Controller.ccwsln"));
         var controller = SELDALOR.Micro800Controller.ConnectedController.Instance;
         controller.IsOnlineChanged += (s, e) => Console.WriteLine("IsOnlineChanged: online {0}", controller.IsOnline);
         controller.ControllerStateChanged += (s, e) => Console.WriteLine("ControllerStateChanged: {0}", controller.GetCurrentControllerMode());
@@ -102,26 +102,6 @@ class ConnectedControllerExample
         Console.WriteLine("to program: {0}, mode: {1}", controller.ProgramMode(), controller.GetCurrentControllerMode());
         Console.WriteLine("to run: {0}, mode: {1}", controller.RunMode(), controller.GetCurrentControllerMode());
         controller.GoOffline();
-    }
-
-    // The workbench's solution as the Micro800 package opens it: the Micro850 project with its data types,
-    // one configuration on the controller's target with a resource, handed out through the shell's DTE.
-    static void OpenProject(ShellHost shell, string moniker)
-    {
-        var project = new SELDALOR.Vsx.Micro800CamLibrary("Controller", moniker);
-        project.DataTypes.Add(new AcfDataType("BOOL", AcfStandardDataType.Bool));
-        project.DataTypes.Add(new AcfDataType("DINT", AcfStandardDataType.Dint));
-        var model = new Isa5Target(target);
-        model.DataTypes.Add(new AcfDataType("DINT", AcfStandardDataType.Dint));
-        model.DataTypes.Add(new AcfDataType("TON", AcfStandardDataType.UserDefined));
-        project.Add(new Isa5Configuration("Micro850", model)).Add(new Isa5Resource("RES"));
-        var solution = new AcfSolution(Path.ChangeExtension(moniker, ".sln"));
-        solution.Projects.Add(new AcfProject(project));
-        shell.Add(typeof(IAcfSolution), solution);
-        var dte = new Dte();
-        shell.Add(typeof(EnvDTE.DTE), dte);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(SELDALOR.Vsx.Micro800CamLibrary));
     }
 
     static void Show(string step, AuthenticationErrorObject error)

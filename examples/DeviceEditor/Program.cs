@@ -26,6 +26,8 @@ class Program
         CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
         var info = (DeviceInfo)DeviceInfo.Instance;
         info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+        // The package also creates the module keeper of the controller's plug-in and expansion modules.
+        new SELDALOR.IOFramework.ModuleKeeper();
 
         using (var form = new Form { Text = info.Controller.ProductFamilyName, ClientSize = new Size(800, 500) })
         {

@@ -20,20 +20,11 @@ static class ChangeControllerMode
 {
     public static void Run(string folder)
     {
-        ShellHost shell = ShellHost.Instance;
         Directory.CreateDirectory(folder);
-        CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
         var project = new SELDALOR.Vsx.Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln"));
-        var resource = project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
-        var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
-        solution.Projects.Add(new AcfProject(project));
-        shell.Add(typeof(IAcfSolution), solution);
-        var dte = new Dte();
-        shell.Add(typeof(EnvDTE.DTE), dte);
-        shell.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
-        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(SELDALOR.Vsx.Micro800CamLibrary));
+        var resource = ShellProject.Open(project);
+        var dte = (Dte)CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.ApplicationObject);
+        ShellHost.Instance.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
         CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
 
         var info = (DeviceInfo)DeviceInfo.Instance;

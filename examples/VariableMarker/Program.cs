@@ -1,27 +1,31 @@
-// Plays the workbench host for the variable reference monitor (044): a project in the workbench stand-in, its
-// marking service handed in, and a consumer (as a Modbus map or a data log would be) that adds, removes and
-// replaces variable references; prints which variables are marked after each change.
+// Plays the workbench host for the variable reference monitor (044): the Micro850 project open in the shell stand-in
+// with the marking service among the shell's services, and a consumer (as a Modbus map or a data log, which register
+// with VarRefMonitor.Instance) that adds, removes and replaces variable references; prints which variables are
+// marked after each change. The monitor finds "name@POU" in the project through 158's AcfUtil.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using SELDALOR.RunModeDownload.VariableMarker;
-using ZalveLia.Acf;
+using VsShellHost;
 using ZalveLia.Acf.Control;
 using ZalveLia.CCW.RMD.Vsx;
 using ZalveLia.ZalveLia5.Control;
-using ZalveLia.ZalveLia5.Control.Iec61131;
 
 class Program
 {
     static void Main()
     {
-        var resource = new Isa5Resource("RES");
+        string folder = Path.Combine(Path.GetTempPath(), "VariableMarker");
+        Directory.CreateDirectory(folder);
+        var resource = ShellProject.Open(new SELDALOR.Vsx.Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln")));
+        var marking = new RmdVariableMarking();
+        ShellHost.Instance.Add(typeof(IRmdVariableMarking), marking);
         var dint = new AcfDataType("DINT", AcfStandardDataType.Dint);
         var pou = resource.Add(new AcfPou("MAIN"));
         var variables = new[] { pou.Add(new Isa5VariableProxy("count", dint)), pou.Add(new Isa5VariableProxy("speed", dint)), pou.Add(new Isa5VariableProxy("start", dint, AcfVariableKind.Input)) };
-        var marking = new RmdVariableMarking();
         var consumer = new Consumer();
-        new HostVarRefMonitor(resource, marking).Register(consumer);
+        VarRefMonitor.Instance.Register(consumer);
 
         Action<string> show = step => Console.WriteLine("{0}: marked {1}", step, string.Join(", ", variables.Where(marking.IsMarkedVariable).Select(v => v.Name)));
         consumer.Raise(VarRefChangedAction.Add, new[] { "count@MAIN", "speed@MAIN", "start@MAIN" }, null);
@@ -46,39 +50,5 @@ class Consumer : IVariableConsumer
     public void Raise(VarRefChangedAction action, string[] names, string[] originalNames)
     {
         VariableReferenceChanged(this, new VarRefChangedEventArgs(action, names, originalNames));
-    }
-}
-
-// The host's part: hands in its marking service and finds "name@POU" in the open resource.
-class HostVarRefMonitor : VarRefMonitor
-{
-    private readonly RmdVariableMarker marker;
-
-    public HostVarRefMonitor(IAcfResource resource, IRmdVariableMarking marking)
-    {
-        marker = new HostVariableMarker(GetFilter(), marking, resource);
-    }
-
-    protected override RmdVariableMarker VariableMarker
-    {
-        get { return marker; }
-    }
-}
-
-class HostVariableMarker : RmdVariableMarker
-{
-    private readonly IAcfResource resource;
-
-    public HostVariableMarker(Func<IAcfVariable, bool> filter, IRmdVariableMarking marking, IAcfResource resource)
-        : base(filter, marking)
-    {
-        this.resource = resource;
-    }
-
-    protected override IAcfVariable GetAcfVariable(string varName)
-    {
-        string[] parts = varName.Split('@');
-        return resource.GetCollectionsItems<IAcfPou>().Single(p => p.Name == parts[1])
-            .GetCollectionsItems<IAcfVariable>().SingleOrDefault(v => v.Name == parts[0]);
     }
 }

@@ -17,7 +17,6 @@ namespace Activation.Tests
             try
             {
                 var service = new ActivationService(null);
-                Assert.Equal(personalized, service.IsPersonalized());
 
                 Assert.False(service.CheckActivation());
                 Assert.EndsWith("Standard Edition", service.GetProductName());

@@ -1,17 +1,14 @@
 using System;
 using System.ComponentModel.Design;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting;
-using System.Runtime.Serialization;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.RunModeDownload;
 using SELDALOR.RunModeDownload.Vsx;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using VsShellHost;
 using Xunit;
 using ZalveLia.VisualStudio.Util;
 
@@ -25,6 +22,7 @@ namespace Activation.Tests
     {
         public RunModeButtonsTests()
         {
+            GC.KeepAlive(ShellHost.Instance); // the shell is there first, as in the workbench
             string folder = Path.Combine(Path.GetTempPath(), "Activation.Tests");
             Directory.CreateDirectory(folder);
             CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
@@ -55,50 +53,23 @@ namespace Activation.Tests
             }
         }
 
-        [Theory]
-        [InlineData("QueryEnterRMDMode")]
-        [InlineData("QueryEnterAccept")]
-        [InlineData("QueryEnterCancel")]
-        public void TheEnterAcceptAndCancelCommandsAreNotVisible(string statusHandler)
+        [Fact]
+        public void TheEnterAcceptAndCancelCommandsAreNotVisible()
         {
-            // The package's icons need ActiveX, which Mono lacks, so it is not constructed; its
-            // status handlers read no field it sets up.
-            var package = FormatterServices.GetUninitializedObject(typeof(RunModeDownloadVsxPackage));
-            var command = new OleMenuCommand((s, e) => { }, new CommandID(Guid.Empty, 0));
-            command.BeforeQueryStatus += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), package,
-                typeof(RunModeDownloadVsxPackage).GetMethod(statusHandler, BindingFlags.Instance | BindingFlags.NonPublic));
-            Assert.True(command.Visible);
-            _ = command.OleStatus; // the shell's status query
-            Assert.False(command.Visible);
-        }
-
-        // A shell COM object (a command bar, the proffered command bars): a property set is kept, a
-        // property or method read gives what is kept under its name.
-        private sealed class ShellObject : RealProxy, IRemotingTypeInfo
-        {
-            public readonly System.Collections.Generic.Dictionary<string, object> Values = new System.Collections.Generic.Dictionary<string, object>();
-
-            public ShellObject() : base(typeof(MarshalByRefObject))
+            // The shell with the feature matrix package (025) and the run-mode feature the Micro800 package registers;
+            // 070's package sited there adds its commands (the command set and ids of its command table).
+            ((IVsPackage)new SELDALOR.FeatureMatrix.FeatureMatrixPackage()).SetSite(ShellHost.Instance);
+            var features = (SELDALOR.FeatureMatrix.ICcwFeatureMatrixService)Package.GetGlobalService(typeof(SELDALOR.FeatureMatrix.ICcwFeatureMatrixService));
+            features.Register(new SELDALOR.Micro800Feature.RmdFeature(DeviceInfo.Instance, new ZalveLia.Acf.Core.Rights.AcfFeatureMatrix()));
+            var package = new RunModeDownloadVsxPackage();
+            Assert.Equal(0, ((IVsPackage)package).SetSite(ShellHost.Instance));
+            var commands = (OleMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
+            foreach (int id in new[] { RmdConst.cmdidEnterRmdMode, RmdConst.cmdidAccept, RmdConst.cmdidCancel })
             {
-            }
-
-            public string TypeName { get; set; }
-
-            public bool CanCastTo(Type fromType, object o)
-            {
-                return true;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                string name = call.MethodName.StartsWith("get_") || call.MethodName.StartsWith("set_") ? call.MethodName.Substring(4) : call.MethodName;
-                object value = null;
-                if (call.MethodName.StartsWith("set_"))
-                    Values[name] = call.Args[0];
-                else
-                    Values.TryGetValue(name, out value);
-                return new ReturnMessage(value, call.Args, call.ArgCount, call.LogicalCallContext, call);
+                var command = (OleMenuCommand)commands.FindCommand(new CommandID(new Guid("B02AC670-F446-41f4-9AA9-9E392A8A1A1C"), id));
+                Assert.True(command.Visible);
+                _ = command.OleStatus; // the shell's status query
+                Assert.False(command.Visible);
             }
         }
     }

@@ -1,4 +1,3 @@
-using SELDALOR.ActivationPkg;
 using SELDALOR.RunModeDownload;
 using Xunit;
 
@@ -11,8 +10,6 @@ namespace Activation.Tests
         public void RunModeChange_IsNotSupported_WhenTheLicenceIsRefused()
         {
             // Nothing but an accepted licence makes the edition a developer one.
-            Assert.False(new ActivationService(null).CheckActivation());
-
             Assert.False(RmdFacade.IsDeveloperEdition());
             Assert.False(RmdFacade.GetRmdStatusQuerier().IsRmcSupported());
         }

@@ -44,20 +44,10 @@ namespace BuildChecks.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "BuildChecks.Tests." + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
             // The shell with the workbench's solution open (a Micro850 project, its configuration and resource), and
             // the shell utilities the build tasks reach through the singleton, as the host registers them.
-            var project = new Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln"));
-            project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
-            var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
-            solution.Projects.Add(new AcfProject(project));
-            shell.Add(typeof(IAcfSolution), solution);
-            var dte = new Dte();
-            shell.Add(typeof(DTE), dte);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
+            ShellProject.Open(new Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln")));
             shell.Add(typeof(SVsOutputWindow), new VsShellHost.OutputWindow());
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, typeof(Micro800CamLibrary));
             // The project as the workbench's compiler leaves it: the resource's symbol table and project database.
             string resourceFolder = Path.Combine(folder, "Micro850", "RES");
             Directory.CreateDirectory(resourceFolder);

@@ -49,7 +49,7 @@ namespace ConnectedController.Tests
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
             ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")),
                 "Controller", Path.Combine(folder, "Controller.cfg"));
-            ShellUtilitiesTests.OpenProject(shell, Path.Combine(folder, "Controller.ccwsln"));
+            ShellProject.OpenWithDataTypes(Path.Combine(folder, "Controller.ccwsln"));
         }
 
         public void Dispose()

@@ -39,7 +39,7 @@ namespace ControllerPresenters.Tests
             var project = new Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln"));
             var dint = new AcfDataType("DINT", AcfStandardDataType.Dint);
             project.DataTypes.Add(dint);
-            var speed = Micro850.OpenProject(project, folder).Add(new Isa5VariableProxy("Motor_Speed", dint));
+            var speed = ShellProject.Open(project).Add(new Isa5VariableProxy("Motor_Speed", dint));
             ShellHost.Instance.Add(typeof(IWbVariableSelectorManager), new Picker { Variable = speed });
             Assert.NotNull(CCWShellUtilities.Instance);
             var page = new Page();

@@ -21,7 +21,7 @@ namespace ControllerPresenters.Tests
         public void Micro830_converted_to_Micro850_keeps_the_serial_port_and_reports_no_error()
         {
             string folder = Micro850.NewFolder();
-            var resource = Micro850.OpenProject(new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln")), folder);
+            var resource = ShellProject.Open(new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln")));
             ShellHost.Instance.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
             var dte = (Dte)CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.ApplicationObject);

@@ -4,14 +4,10 @@ using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using VsShellHost;
-using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 
 namespace ControllerPresenters.Tests
 {
-    // The setup the controller tests share (linked into DeviceEditor.Tests too): a Micro850 configuration, and the
-    // controller project open in the shell.
+    // The setup the controller tests share (linked into DeviceEditor.Tests too): a Micro850 configuration.
     internal static class Micro850
     {
         // A new folder for the test's files. The shell stand-in comes first, as in the workbench: it answers for WPF,
@@ -41,22 +37,6 @@ namespace ControllerPresenters.Tests
             var info = (DeviceInfo)DeviceInfo.Instance;
             info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
             return info;
-        }
-
-        // The controller project open in the shell's solution, with the DTE the bridge manager hands on; gives the
-        // resource of the project's Micro850 configuration.
-        public static Isa5Resource OpenProject(AcfCamProject project, string folder)
-        {
-            var resource = project.Add(new Isa5Configuration("Micro850", new Isa5Target("2080-LC50-24QWB"))).Add(new Isa5Resource("RES"));
-            var solution = new AcfSolution(Path.Combine(folder, "Controller.sln"));
-            solution.Projects.Add(new AcfProject(project));
-            ShellHost.Instance.Add(typeof(IAcfSolution), solution);
-            var dte = new Dte();
-            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
-            KeepMapFiles(folder);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.ApplicationObject, dte);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Micro800CamLibraryType, project.GetType());
-            return resource;
         }
     }
 }

@@ -25,6 +25,8 @@ namespace DeviceEditor.Tests
             CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
             ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+            // The Micro800 package creates the module keeper of the controller's plug-in and expansion modules.
+            new ModuleKeeper();
 
             using (var form = new Form())
             {
@@ -33,8 +35,6 @@ namespace DeviceEditor.Tests
                 form.Show();
                 Application.DoEvents();
 
-                // Opening the editor created the module keeper of its plug-in and expansion modules.
-                Assert.IsType<ModuleKeeper>(CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_IOModuleKeeper));
                 var tree = (TreeView)editor.Controls.Find("configPropsTree", true).Single();
                 TreeNode controller = tree.Nodes["Controller"];
                 Assert.Equal("Controller", controller.Text);

@@ -13,6 +13,9 @@ namespace IOFramework.Tests
 {
     public class ExpansionPageTests
     {
+        // The shell is there first, as in the workbench: it hands the SDK its stand-in for WPF before anything asks.
+        private readonly VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
+
         /// <summary>
         /// The IQ16 page manager loads its module profile, lists its pages and shows its input page in
         /// a form; a new off-to-on time lands in the configuration data its module's accessor holds.

@@ -14,6 +14,9 @@ namespace IOFramework.Tests
 {
     public class ModuleManagerTests
     {
+        // The shell is there first, as in the workbench: it hands the SDK its stand-in for WPF before anything asks.
+        private readonly VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
+
         /// <summary>
         /// The module package folder beside the framework's folder holds the digital input modules'
         /// DLL; with a Micro850 project and its module keeper, the manager finds the IQ16, opens its

@@ -611,13 +611,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
         {
             List<PresenterBase> presenters = base.GetPresenters().ToList();
 
-            // The editor shows the controller's plug-in and expansion modules: their module keeper is created here,
-            // before the presenters read it, unless one is registered already.
-            if (TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Instance.GetServiceProvider(TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Provider_IOModuleKeeper) == null)
-            {
-                new ModuleKeeper();
-            }
-
             // add the presenters that this editor requires
             presenters.Add(UPConfigPresenter.Instance);
             presenters.Add(SelectionPresenter.Instance);

@@ -1011,7 +1011,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public override void ImportDatalog()
         {
-            CCWUPM.OutputWindowUtility.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
+            SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
             openFileDialog.Filter = PresentationAndUIRes.DatalogViewModelImportExportDatalogFilter;
             openFileDialog.InitialDirectory = AppRegUtils.CCWDatalogFolderPath;
@@ -1035,15 +1035,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // The cursor reset sits inside the try, so it does not run on the failure path.
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 
-                CCWUPM.OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName)
-                   + "\r\n" + PresentationAndUIRes.DatalogViewModelImportDatalogSuccessMessage + "\r\n");
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName)
+                   + "\r\n" + PresentationAndUIRes.DatalogViewModelImportDatalogSuccessMessage + "\r\n", false);
 
                 OnPropertyChanged();
             }
             catch (Exception)
             {
-                CCWUPM.OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName)
-                  + "\r\n" + PresentationAndUIRes.DatalogViewModelImportDatalogFailMessage + "\r\n");
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName)
+                  + "\r\n" + PresentationAndUIRes.DatalogViewModelImportDatalogFailMessage + "\r\n", false);
             }
 
 
@@ -1072,7 +1072,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public override void ExportDatalog()
         {
-            CCWUPM.OutputWindowUtility.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
+            SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
             System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog.Filter = PresentationAndUIRes.DatalogViewModelImportExportDatalogFilter;
             saveFileDialog.InitialDirectory = AppRegUtils.CCWDatalogFolderPath;
@@ -1109,14 +1109,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 ImportExportHelper.SaveToXml(DataSetList, saveFileDialog.FileName, DataLogElementNodeName);
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 
-                CCWUPM.OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, String.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName)
-                   + "\r\n" + replcaeSuccessMessage + "\r\n");
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, String.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName)
+                   + "\r\n" + replcaeSuccessMessage + "\r\n", false);
 
             }
             catch (Exception)
             {
-                CCWUPM.OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, String.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName)
-                  + "\r\n" + PresentationAndUIRes.DatalogViewModelExportDatalogFailMessage + "\r\n");
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, String.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName)
+                  + "\r\n" + PresentationAndUIRes.DatalogViewModelExportDatalogFailMessage + "\r\n", false);
             }
         }
 

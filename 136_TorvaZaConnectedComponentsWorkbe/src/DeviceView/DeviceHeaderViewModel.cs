@@ -665,7 +665,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         private void ShowHelp()
         {
-            TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext.CCWHelpContextProvider.Instance.DisplayHelp("Micro800DeviceDetails");
+            Utility.DisplayF1HelpTopic("Micro800DeviceDetails");
         }
 
         private void ShowManual()

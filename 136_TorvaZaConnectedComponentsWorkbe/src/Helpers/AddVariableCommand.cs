@@ -60,7 +60,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             // The variable is added only on success; a cancelled or failed pick leaves the view
             // model unchanged.
-            if (retVal == ZalveLia_RESULT.ZalveLia_RESULT_OK)
+            if (retVal == ZalveLia_RESULT.SUCCESS)
             {
                 m_ViewModel.AddVariable(str, fullName);
             }

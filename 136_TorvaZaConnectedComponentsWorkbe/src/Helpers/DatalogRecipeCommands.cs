@@ -19,11 +19,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
         }
         /// <summary>
-        /// Always answers true, so every command stays enabled unless a subclass overrides this.
-        /// </summary>
-        [SuppressMessage("Microsoft.Security", "CA2119:Seal methods that satisfy private interfaces",
-Justification = "Legacy code. Too many dependencies on this to fix.")]
-        /// <summary>
         /// Gives each command property of the page (AddDataSetCommand, ...) the command of the same name, bound to
         /// this page.
         /// </summary>
@@ -46,6 +41,11 @@ Justification = "Legacy code. Too many dependencies on this to fix.")]
             }
         }
 
+        /// <summary>
+        /// Always answers true, so every command stays enabled unless a subclass overrides this.
+        /// </summary>
+        [SuppressMessage("Microsoft.Security", "CA2119:Seal methods that satisfy private interfaces",
+Justification = "Legacy code. Too many dependencies on this to fix.")]
         public virtual bool CanExecute(ICommand command)
         {
             return true;

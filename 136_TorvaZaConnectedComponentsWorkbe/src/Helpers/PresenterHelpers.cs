@@ -3,64 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Xml.Serialization;
-using Microsoft.VisualStudio.Shell;
-using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.CCWShellUtilities;
 using ZalveLia.Acf.Control;
-
-namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
-{
-    /// <summary>Writes to a named pane of the workbench's output window (one pane a page, created on first use).</summary>
-    public static class OutputWindowUtility
-    {
-        private static IVsOutputWindowPane GetPane(string title)
-        {
-            IVsOutputWindow window = Package.GetGlobalService(typeof(SVsOutputWindow)) as IVsOutputWindow;
-            if (window == null)
-            {
-                return null;
-            }
-            // A pane is known by a GUID; the same title always gives the same pane.
-            Guid guid = new Guid(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(title ?? string.Empty)));
-            IVsOutputWindowPane pane;
-            if (window.GetPane(ref guid, out pane) != 0 || pane == null)
-            {
-                window.CreatePane(ref guid, title, 1, 1);
-                window.GetPane(ref guid, out pane);
-            }
-            return pane;
-        }
-
-        public static void ClearOutputPane(string title)
-        {
-            IVsOutputWindowPane pane = GetPane(title);
-            if (pane != null)
-            {
-                pane.Clear();
-            }
-        }
-
-        public static void WriteToOutputWindow(string title, string text, bool clear = false, bool activate = true)
-        {
-            IVsOutputWindowPane pane = GetPane(title);
-            if (pane != null)
-            {
-                if (clear)
-                {
-                    pane.Clear();
-                }
-                pane.OutputString(text);
-                if (activate)
-                {
-                    pane.Activate();
-                }
-            }
-        }
-    }
-}
 
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {

@@ -112,7 +112,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
       }
 
       CIPMotion.Axis axis = CIPConfig.AddAxis(name, tn.AxisLogicalId);
-      ZalveLia_RESULT result = ZalveLia_RESULT.NoError;
+      ZalveLia_RESULT result = ZalveLia_RESULT.IsgResOk;
       if (axis != null)
       {
         // Create the AXIS_REF variable 
@@ -122,17 +122,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
           // First of all, we have to create the MOTION_ENGINE_DIAG variable 
           result = utils.MotionUtils.CreateMotionEngineDiagVariable();
           // Now, create the axis variable
-          if (result == ZalveLia_RESULT.IsgResAlreadyExist || result == ZalveLia_RESULT.NoError)
+          if (result == ZalveLia_RESULT.IsgResAlreadyExist || result == ZalveLia_RESULT.IsgResOk)
           {
             result = utils.MotionUtils.CreateAxisVariable(name, axis.LogicalAxisId);
           }
         }
 
         // Any result other than an error, including IsgResAlreadyExist from either variable call
-        // or the untouched NoError when the shell utilities are unavailable, counts as success.
+        // or the untouched IsgResOk when the shell utilities are unavailable, counts as success.
         // On failure the new axis is removed again so the configuration and the tree node stay as
         // before.
-        if(result == ZalveLia_RESULT.IsgResError || result == ZalveLia_RESULT.IsgResCommError || result == ZalveLia_RESULT.OperationFailed)
+        if(result == ZalveLia_RESULT.IsgResError || result == ZalveLia_RESULT.IsgResCommError)
         {
           Logger.Error("CreateAxis failed!");
           RemoveAxis(target, axis.LogicalAxisId);
@@ -158,7 +158,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
       }
 
       CIPMotion.Axis axis = CIPConfig.AddAxis(name, logicalId);
-      ZalveLia_RESULT result = ZalveLia_RESULT.NoError;
+      ZalveLia_RESULT result = ZalveLia_RESULT.IsgResOk;
       if (axis != null)
       {
         // Create the AXIS_REF variable 
@@ -168,7 +168,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
           // First of all, we have to create the MOTION_ENGINE_DIAG variable 
           result = utils.MotionUtils.CreateMotionEngineDiagVariable();
           // Now, create the axis variable
-          if (result == ZalveLia_RESULT.IsgResAlreadyExist || result == ZalveLia_RESULT.NoError)
+          if (result == ZalveLia_RESULT.IsgResAlreadyExist || result == ZalveLia_RESULT.IsgResOk)
           {
             result = utils.MotionUtils.CreateAxisVariable(name, axis.LogicalAxisId);
           }
@@ -176,7 +176,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         // Unlike the tree-node overload, this rolls back only the configuration entry, since no
         // tree node is involved, and it sends no configuration change notice.
-        if (result == ZalveLia_RESULT.IsgResError || result == ZalveLia_RESULT.IsgResCommError || result == ZalveLia_RESULT.OperationFailed)
+        if (result == ZalveLia_RESULT.IsgResError || result == ZalveLia_RESULT.IsgResCommError)
         {
           Logger.Error("CreateAxis failed!");
           CIPConfig.RemoveAxis(axis.LogicalAxisId);
@@ -287,7 +287,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
           return false;
         }
 
-        if (utils.MotionUtils.DeleteAxisVariable(axisToRemove.Name) != ZalveLia_RESULT.NoError)
+        if (utils.MotionUtils.DeleteAxisVariable(axisToRemove.Name) != ZalveLia_RESULT.IsgResOk)
         {
           Logger.Error("RemoveAxis failed to remove AXIS_REF variable!");
           return false;
@@ -395,7 +395,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
               ICCWShellUtilities utils = CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities) as ICCWShellUtilities;
               if (utils != null)
               {
-                if (utils.MotionUtils.ChangeAxisVariableName(treenode.Text, axisTo2Validate.Name) == ZalveLia_RESULT.NoError)
+                if (utils.MotionUtils.ChangeAxisVariableName(treenode.Text, axisTo2Validate.Name) == ZalveLia_RESULT.IsgResOk)
                 {
                   treenode.Text = axisTo2Validate.Name;
                   UpdateAxisNodeName(treenode, axisTo2Validate.Name);
@@ -446,7 +446,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         if (axisToRenam != null)  // has been created
         {
           //Modify the AXIS_REF variable name
-          ZalveLia_RESULT result = ZalveLia_RESULT.NoError;
+          ZalveLia_RESULT result = ZalveLia_RESULT.IsgResOk;
           ICCWShellUtilities utils = CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities) as ICCWShellUtilities;
 
           if (utils != null)
@@ -456,7 +456,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
           // IsgResAlreadyExist means the target variable name is taken, so the axis and node keep
           // their old name and no change is reported.
-          if (result == ZalveLia_RESULT.NoError || result == ZalveLia_RESULT.IsgResAlreadyExist)
+          if (result == ZalveLia_RESULT.IsgResOk || result == ZalveLia_RESULT.IsgResAlreadyExist)
           {
             if (result != ZalveLia_RESULT.IsgResAlreadyExist)
             {

@@ -964,7 +964,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary> 
         public override void ImportRecipe()
         {
-            CCWUtilities.OutputWindowUtility.ClearOutputPane(Resource.ModulePageGeneralCaption);
+            SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.ClearOutputPane(Resource.ModulePageGeneralCaption);
             OpenFileDialog openFile = new OpenFileDialog
             {
                 Filter = PresentationAndUIRes.RecipeViewModelFileFilterRule,
@@ -992,12 +992,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 
-                CCWUtilities.OutputWindowUtility.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelImportRecipeSuccessMessage + "\r\n", false, true);
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelImportRecipeSuccessMessage + "\r\n", false);
                 OnPropertyChanged(null);
             }
             catch (Exception)
             {
-                CCWUtilities.OutputWindowUtility.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelImportRecipeFailedMessage + "\r\n", false, true);
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelImportRecipeFailedMessage + "\r\n", false);
             }
         }
 
@@ -1024,7 +1024,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary> 
         public override void ExportRecipe()
         {
-            CCWUtilities.OutputWindowUtility.ClearOutputPane(Resource.ModulePageGeneralCaption);
+            SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.ClearOutputPane(Resource.ModulePageGeneralCaption);
             SaveFileDialog saveFile = new SaveFileDialog
             {
                 Filter = PresentationAndUIRes.RecipeViewModelFileFilterRule,
@@ -1061,11 +1061,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 ImportExportHelper.SaveToXml(DataSetList, saveFile.FileName, RecipeElementNodeName);
 
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
-                CCWUtilities.OutputWindowUtility.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFile.FileName) + "\r\n" + information + "\r\n", false, true);
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFile.FileName) + "\r\n" + information + "\r\n", false);
             }
             catch (Exception)
             {
-                CCWUtilities.OutputWindowUtility.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelExportRecipeFailedMessage + "\r\n", false, true);
+                SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance.WriteToOutputWindow(Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFile.FileName) + "\r\n" + PresentationAndUIRes.RecipeViewModelExportRecipeFailedMessage + "\r\n", false);
             }
         }
 

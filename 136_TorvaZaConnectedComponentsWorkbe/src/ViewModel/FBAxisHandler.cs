@@ -95,11 +95,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             if (axis != null)
             {
                 // The axis is added to the configuration before its variable is created, so on
-                // failure it has to be taken back out through RemoveAxis; an AlreadyExist result is
-                // kept as success.
+                // failure it has to be taken back out through RemoveAxis; a Warning result is kept
+                // as success.
                 ZalveLia_RESULT result = CreateFeedbackAxisVariable(axis);
                 if (result == ZalveLia_RESULT.Not_Valid ||
-                    result == ZalveLia_RESULT.Failure || result == ZalveLia_RESULT.OperationFailed)
+                    result == ZalveLia_RESULT.Failure)
                 {
                     Logger.Error("CreateAxis failed!");
                     ushort logicalId = 0;
@@ -123,12 +123,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             if (ccwSingletonUtils != null)
             {
                 // The motion engine diagnostic variable is created before the axis variable; the
-                // axis variable is only attempted when that step reports NoError or AlreadyExist,
+                // axis variable is only attempted when that step reports Success or Warning,
                 // otherwise its result is returned unchanged.
                 result = ccwSingletonUtils.MotionUtils.CreateMotionEngineDiagVariable();
 
-                if (result == ZalveLia_RESULT.NoError ||
-                    result == ZalveLia_RESULT.AlreadyExist)
+                if (result == ZalveLia_RESULT.Success ||
+                    result == ZalveLia_RESULT.Warning)
                 {
                     result = ccwSingletonUtils.MotionUtils.CreateFeedbackAxisVariable(fbAxis.Name,
                         fbAxis.LogicalAxisId);
@@ -199,7 +199,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     {
                         var ccwUtils = GetCcwSingletonUtils();
                         if (ccwUtils != null && ccwUtils.MotionUtils.ChangeFBAxisVariableName(node.Text, fbAxis.Name) ==
-                            ZalveLia_RESULT.NoError)
+                            ZalveLia_RESULT.Success)
                         {
                             node.Text = fbAxis.Name;
                             UpdateAxisNodeName(node, fbAxis.Name);
@@ -537,7 +537,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         //Can create the variable in current project?
                         string diagVariableName;
                         ZalveLia_RESULT sResult = Micro800Utility.ValidateVariableCreation(newAxisName, ccwUtils.MotionUtils.Axis_DataType_Name, out diagVariableName);
-                        if (sResult == ZalveLia_RESULT.ZalveLia_RESULT_OK)
+                        if (sResult == ZalveLia_RESULT.Success)
                         {
                             // A non-empty diagnostic name from the creation check means the name
                             // would collide, so it is refused.

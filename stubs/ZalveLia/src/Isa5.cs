@@ -51,6 +51,8 @@ namespace ZalveLia.CCW.RMD.Vsx
 {
     using ZalveLia.Acf.Control;
 
+    /// <summary>The workbench's variable marking service (a service of the shell); the GUID names it to the shell's service lookup.</summary>
+    [System.Runtime.InteropServices.Guid("5b0f7c1e-2a64-4d8e-9c1f-7e3a9d2b6f40")]
     public interface IRmdVariableMarking
     {
         bool IsMarkedVariable(IAcfVariable variable);

@@ -51,6 +51,7 @@ namespace SELDALOR.Micro800Controller
             table.Controls.Add(warning_);
             table.SetColumnSpan(warning_, 2);
             warning_.Text = ControllerStatusRes.SecureWorkflow_WrongPassword_Error;
+            // No resource of the product gives the fields' labels: these are chosen here.
             if (asksChallenge)
                 AddRow(table, "Password:", challengeBox_);
             if (asksChange)
@@ -58,8 +59,8 @@ namespace SELDALOR.Micro800Controller
                 AddRow(table, "New password:", newBox_);
                 AddRow(table, "Confirm new password:", confirmBox_);
             }
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = PresentationAndUIRes.ButtonOKCaption, DialogResult = DialogResult.OK };
+            var cancel = new Button { Text = PresentationAndUIRes.ButtonCancelCaption, DialogResult = DialogResult.Cancel };
             table.Controls.Add(ok);
             table.Controls.Add(cancel);
             AcceptButton = ok;

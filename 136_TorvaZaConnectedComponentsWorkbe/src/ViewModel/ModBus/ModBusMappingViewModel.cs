@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELDALOR.Micro800.Globalization;
 using SELDALOR.UI.Framework;
+using SELDALOR.CCWShellUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using ZalveLia.Workbench.Aam.Dictionary;
 using SELDALOR.ShellInterop;
@@ -224,7 +225,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="parameter">Optional object as command parameter.</param>
         private void ExportMappingList(object parameter)
         {
-            OutputWindowUtility.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
+            CCWShellUtilities.Instance.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
             SaveFileDialog saveFileDialog = new SaveFileDialog
             {
                 Filter = PresentationAndUIRes.ModBusMappingViewModelFileFilterRule,
@@ -261,11 +262,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 
-                    OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName) + "\r\n" + successMsg + "\r\n", false, true);
+                    CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName) + "\r\n" + successMsg + "\r\n", false);
                 }
                 catch (Exception)
                 {
-                    OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName) + "\r\n" + PresentationAndUIRes.ModBusMappingViewModelExportModbusFailedMessage + "\r\n", false, true);
+                    CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ExportOutPutPathInfo, saveFileDialog.FileName) + "\r\n" + PresentationAndUIRes.ModBusMappingViewModelExportModbusFailedMessage + "\r\n", false);
                 }
             }
         }
@@ -276,7 +277,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="parameter">Optional object as command parameter.</param>
         private void ImportMappingList(object parameter)
         {
-            OutputWindowUtility.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
+            CCWShellUtilities.Instance.ClearOutputPane(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption);
 
             OpenFileDialog openFileDialog = new OpenFileDialog
             {
@@ -299,12 +300,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             if (!import)
             {
-                OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName) + "\r\n" + PresentationAndUIRes.ModBusMappingViewModelImportModbusFailedMessage + "\r\n", false, true);
+                CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName) + "\r\n" + PresentationAndUIRes.ModBusMappingViewModelImportModbusFailedMessage + "\r\n", false);
                 return;
             }
 
-            OutputWindowUtility.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName) + "\r\n" + strItemAdded + PresentationAndUIRes.ModBusMappingViewModelImportModbusSuccessMessage
-                           + "\r\n", false, true);
+            CCWShellUtilities.Instance.WriteToOutputWindow(SELDALOR.IOFramework.Globalization.Resource.ModulePageGeneralCaption, string.Format(PresentationAndUIRes.ImportOutPutPathInfo, openFileDialog.FileName) + "\r\n" + strItemAdded + PresentationAndUIRes.ModBusMappingViewModelImportModbusSuccessMessage
+                           + "\r\n", false);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
+using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 
 namespace SELDALOR.Micro800.Controller.AccessDataSvc
 {
@@ -54,26 +55,25 @@ namespace SELDALOR.Micro800.Controller.AccessDataSvc
             counter.PulsePerUserUnit = ReadDoubleWord(data, dwordOffset + 8);
         }
 
+        // The words are big-endian: 158's BigEndian swaps them from and to this machine's order.
         public static void WriteWord(byte[] data, int offset, ushort value)
         {
-            data[offset] = (byte)(value >> 8);
-            data[offset + 1] = (byte)value;
+            Array.Copy(BitConverter.GetBytes(BigEndian.SwapUInt16(value)), 0, data, offset, 2);
         }
 
         public static ushort ReadWord(byte[] data, int offset)
         {
-            return (ushort)((data[offset] << 8) | data[offset + 1]);
+            return BigEndian.SwapUInt16(BitConverter.ToUInt16(data, offset));
         }
 
         private static void WriteDoubleWord(byte[] data, int offset, uint value)
         {
-            WriteWord(data, offset, (ushort)(value >> 16));
-            WriteWord(data, offset + 2, (ushort)value);
+            Array.Copy(BitConverter.GetBytes(BigEndian.SwapUInt32(value)), 0, data, offset, 4);
         }
 
         private static uint ReadDoubleWord(byte[] data, int offset)
         {
-            return ((uint)ReadWord(data, offset) << 16) | ReadWord(data, offset + 2);
+            return BigEndian.SwapUInt32(BitConverter.ToUInt32(data, offset));
         }
     }
 }
