@@ -216,10 +216,29 @@ namespace SELDALOR.CCWShellUtilities
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.DatalogCompileStatus, passed);
         }
 
-        /// <summary>The memory usage last computed by the build, or an empty one.</summary>
+        /// <summary>
+        /// The controller's memory as the project holds it: the limits of its target (custom fields DeviceCodeLimit
+        /// and DeviceDataLimit) and the reservations the memory page stored (temporary variables, run-mode change).
+        /// What the code and data take is given only by the compiler (the compiled image info holds its CRC, date and
+        /// version): those amounts stay not valid.
+        /// </summary>
         public static MemoryUsage CalcMicro800MemoryUsage()
         {
-            return CCWBridgeManager.Instance.GetValue(MemoryUsageKey) as MemoryUsage ?? new MemoryUsage();
+            var target = GetMicro800Target();
+            MemoryUsage stored = CCWBridgeManager.Instance.GetValue(MemoryUsageKey) as MemoryUsage;
+            uint codeLimit, dataLimit;
+            var usage = new MemoryUsage
+            {
+                MaxAvailableUserMemory = uint.TryParse(GetTargetCustomField(target, MemoryUsage.DeviceCodeLimit), out codeLimit) ? codeLimit : 0,
+                MaxAvailableMemoryForData = uint.TryParse(GetTargetCustomField(target, MemoryUsage.DeviceDataLimit), out dataLimit) ? dataLimit : 0,
+                TemporaryVariablesSize = stored == null ? 0 : stored.TemporaryVariablesSize,
+            };
+            object reserved = CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.TargetRMCMemoryUtilization);
+            if (reserved is uint)
+            {
+                usage.RunModeChangeReservedSpaceSize = (uint)reserved;
+            }
+            return usage;
         }
 
         public static void SetMicro800MemoryUsage(MemoryUsage usage)

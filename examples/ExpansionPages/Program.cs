@@ -66,12 +66,12 @@ namespace ExpansionPages
                     BitConverter.ToString((byte[])rtd.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName), 0, 4));
             }
 
-            // The OF4 channel 0 page (UI Automation providers too). Stored configuration: channel 0 at
-            // 4-20mA, raw data, that range's default clamps; the page takes the last output range.
+            // The OF4 channel 0 page (UI Automation providers too). Stored configuration: channel 0 enabled at
+            // 4-20mA, raw data, that range's default clamps; the user picks the last output range.
             UIAutomation.UIAutomationHost.Install();
             IIOModule analogOut = new OF4PageMgr().Modules.Single();
             var outStored = (byte[])analogOut.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
-            outStored[1] = 0x02;
+            outStored[1] = 0x82;
             BitConverter.GetBytes((short)-29822).CopyTo(outStored, 6);
             BitConverter.GetBytes((short)29086).CopyTo(outStored, 8);
             var of4Mgr = new OF4PageMgr(IOModuleManagerCreator.GetIOModuleManagerInstance(), analogOut);
@@ -82,7 +82,8 @@ namespace ExpansionPages
                 form.Show();
                 Application.DoEvents();
                 var range = (ComboBox)of4Page.Controls.Find("cmbMinMaxOutputValue", true).Single();
-                range.SelectedIndex = range.Items.Count - 1;
+                if (range.Enabled) // a user picks only in a control that is not greyed
+                    range.SelectedIndex = range.Items.Count - 1;
                 Application.DoEvents();
                 Console.WriteLine("{0} channel 0 output range {1}: {2}", of4Mgr.CatalogName, range.SelectedItem,
                     BitConverter.ToString((byte[])analogOut.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName), 0, 10));
@@ -102,12 +103,13 @@ namespace ExpansionPages
             Console.WriteLine("{0} pages: {1}; {2} pages: {3}", if4.CatalogName, string.Join(", ", if4.PageInfoInstances.Values.Select(p => p.DisplayName)),
                 of4.CatalogName, string.Join(", ", of4.PageInfoInstances.Values.Select(p => p.DisplayName)));
             // The IF4 channel pages' custom controls are UI Automation providers: under Mono the
-            // stand-in answers for UI Automation. Stored configuration: channel 0 at 4-20mA, raw data,
-            // that range's default alarms; the page takes 0-10V.
+            // stand-in answers for UI Automation. Stored configuration: channel 0 enabled at 4-20mA, raw data,
+            // that range's default alarms; the user picks 0-10V.
             UIAutomation.UIAutomationHost.Install();
             IIOModule analog = new IF4PageMgr().Modules.Single();
             var stored = (byte[])analog.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
             stored[0] = 0x20;
+            stored[1] = 0x80;
             BitConverter.GetBytes((short)32767).CopyTo(stored, 10);
             BitConverter.GetBytes((short)29086).CopyTo(stored, 18);
             BitConverter.GetBytes((short)-32768).CopyTo(stored, 26);
@@ -120,7 +122,8 @@ namespace ExpansionPages
                 form.Show();
                 Application.DoEvents();
                 var range = (ComboBox)if4Page.Controls.Find("cmbInputRange", true).Single();
-                range.SelectedIndex = 3;
+                if (range.Enabled)
+                    range.SelectedIndex = 3;
                 Application.DoEvents();
                 if (args.Length > 1)
                 {

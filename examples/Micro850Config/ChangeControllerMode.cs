@@ -26,6 +26,7 @@ static class ChangeControllerMode
         var dte = (Dte)CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.ApplicationObject);
         ShellHost.Instance.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
         CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
+        CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.IAcfServiceProviderElement, project);
 
         var info = (DeviceInfo)DeviceInfo.Instance;
         info.Initialize(CIPProductID.ABPLCProductID("2080-LC30-24QWB", 128, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));

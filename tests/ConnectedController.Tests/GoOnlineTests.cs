@@ -28,6 +28,9 @@ namespace ConnectedController.Tests
             var modes = new List<ControllerMode>();
             var online = new List<bool>();
             controller.ControllerStateChanged += (s, e) => modes.Add(((IControllerStateChange)e).CurrentControllerMode);
+            // The module keeper (124) hands the controller's state changes on to the module editors.
+            var keeperModes = new List<ControllerMode>();
+            new SELDALOR.IOFramework.ModuleKeeper().ControllerStateChanged += (s, e) => keeperModes.Add(e.CurrentControllerMode);
             controller.IsOnlineChanged += (s, e) => online.Add(controller.IsOnline);
             controller.SetSelectedPath(@"AB_ETH-1\127.0.0.2");
             PipeTransaction setPath = new SetCIPPathTransaction(@"AB_ETH-1\127.0.0.2");
@@ -44,6 +47,7 @@ namespace ConnectedController.Tests
                 Assert.Equal(ControllerMode.Run, controller.GetCurrentControllerMode());
                 Assert.True(controller.ProgramMode());
                 Assert.Equal(ControllerMode.Program, controller.GetCurrentControllerMode());
+                Assert.Equal(modes, keeperModes);
 
                 // the transaction manager (060) takes the next stream once going online has ended
                 controller.GoOffline();

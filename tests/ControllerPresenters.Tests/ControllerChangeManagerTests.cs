@@ -7,6 +7,8 @@ using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using VsShellHost;
 using Xunit;
+using ZalveLia.Acf;
+using ZalveLia.Acf.Control;
 using ZalveLia.Acf.Core.Authoring;
 
 // Both test classes share the one DeviceInfo of the process.
@@ -21,7 +23,11 @@ namespace ControllerPresenters.Tests
         public void Micro830_converted_to_Micro850_keeps_the_serial_port_and_reports_no_error()
         {
             string folder = Micro850.NewFolder();
-            var resource = ShellProject.Open(new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln")));
+            var project = new AcfCamProject("Controller", Path.Combine(folder, "Controller.ccwsln"));
+            var resource = ShellProject.Open(project);
+            // The project hands out the workbench's services, and its task structure is what the change carries over.
+            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.IAcfServiceProviderElement, project);
+            var program = resource.Add(new AcfPou("Main"));
             ShellHost.Instance.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsStatusbar), new Statusbar());
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.Resource, resource);
             var dte = (Dte)CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.ApplicationObject);
@@ -31,10 +37,12 @@ namespace ControllerPresenters.Tests
             Assert.Null(info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP));
             info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).BaudRate = 19200;
             ControllerChangeManager.Instance.BackupConfiguration("Micro850");
+            resource.Remove(program); // the new controller's configuration starts without it
             info.Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
             ControllerChangeManager.Instance.ConvertConfiguration();
 
             Assert.Equal(19200u, info.FindObject<SerialPortObject>(SuperTDBConstants.GUID_SerialPort).BaudRate);
+            Assert.Contains(resource.GetCollectionsItems<IAcfElement>(), (IAcfElement e) => e.Name == "Main");
             Assert.NotNull(info.FindObject<TCPIPObject>(SuperTDBConstants.GUID_TCPIP));
             string output = string.Concat(((DteToolWindows)dte.ToolWindows).DteOutputWindow.OutputWindowPanes.Cast<DteOutputWindowPane>().Select(p => p.Text));
             Assert.NotEmpty(output);

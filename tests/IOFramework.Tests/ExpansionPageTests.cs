@@ -81,10 +81,11 @@ namespace IOFramework.Tests
         {
             UIAutomation.UIAutomationHost.Install();
             IIOModule module = new IF4PageMgr().Modules.Single();
-            // The module's stored configuration (the profile's is all zeros, no range): channel 0 at
+            // The module's stored configuration (the profile's is all zeros, no range): channel 0 enabled at
             // 4-20mA, raw data, with that range's default alarms HH, H, LL and L.
             var stored = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
             stored[0] = 0x20;
+            stored[1] = 0x80;
             BitConverter.GetBytes((short)32767).CopyTo(stored, 10);
             BitConverter.GetBytes((short)29086).CopyTo(stored, 18);
             BitConverter.GetBytes((short)-32768).CopyTo(stored, 26);
@@ -99,6 +100,7 @@ namespace IOFramework.Tests
                 Application.DoEvents();
                 var range = (ComboBox)page.Controls.Find("cmbInputRange", true).Single();
                 Assert.Equal(1, range.SelectedIndex);
+                Assert.True(range.Enabled);
                 range.SelectedIndex = 3;
                 Application.DoEvents();
             }

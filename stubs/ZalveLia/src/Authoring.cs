@@ -184,8 +184,8 @@ namespace ZalveLia.Acf.Core.Authoring
         }
     }
 
-    /// <summary>A controller project stored in one document; it holds configurations.</summary>
-    public class AcfCamProject : AcfElement, IAcfCamProject, IAcfDocument
+    /// <summary>A controller project stored in one document; it holds configurations and hands out the shell's services.</summary>
+    public class AcfCamProject : AcfElement, IAcfCamProject, IAcfDocument, IAcfServiceProviderElement
     {
         public AcfCamProject(string name, string moniker) : base(name)
         {
@@ -208,6 +208,11 @@ namespace ZalveLia.Acf.Core.Authoring
         }
 
         public ZalveLia.Acf.Fieldbus.Monitor.IAcfOnlineSessionManager OnlineSessionManager { get; private set; }
+
+        public object GetService(Type serviceType)
+        {
+            return ZalveLia.VisualStudio.Util.VsServiceUtils.GetGlobalService(serviceType);
+        }
     }
 }
 

@@ -1,7 +1,8 @@
 // Stand-in for the ZalveLia workbench's import/export service (namespaces ZalveLia.Acf,
 // ZalveLia.ZalveLia5.Core.DistributedComponents, ZalveLia.ZalveLia5.Workbench.ImportExport). The real service
 // writes a project's task structure to an archive; here the element tree under the provider is written to a
-// plain text file (one line an element: depth and name) and read back under the provider.
+// plain text file (one line an element: depth and name) and read back under the provider: an element missing
+// there is added, one that stands there already is kept (the file holds only names).
 namespace ZalveLia.Acf
 {
     /// <summary>A project element that also hands out the workbench's services.</summary>
@@ -42,6 +43,7 @@ namespace ZalveLia.ZalveLia5.Core.DistributedComponents
     {
         public void Export(string path, IAcfServiceProviderElement provider, ImportExportOptions options, object state)
         {
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
             var lines = new List<string>();
             foreach (var child in provider.GetCollectionsItems<IAcfElement>())
             {
@@ -57,6 +59,7 @@ namespace ZalveLia.ZalveLia5.Core.DistributedComponents
 
         public void Import(string path, IAcfServiceProviderElement provider, ImportExportOptions options, object state)
         {
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
             var root = provider as AcfElement;
             if (root == null || !File.Exists(path))
             {
@@ -67,16 +70,9 @@ namespace ZalveLia.ZalveLia5.Core.DistributedComponents
             {
                 int tab = line.IndexOf('\t');
                 int depth = int.Parse(line.Substring(0, tab));
-                var element = new AcfElement(line.Substring(tab + 1));
+                string name = line.Substring(tab + 1);
                 AcfElement parent = parents[depth];
-                if (depth == 0 && options != null && options.OverwriteDuplicatesConfigurationOrResource)
-                {
-                    foreach (var same in parent.GetCollectionsItems<IAcfElement>().Where(e => e.Name == element.Name))
-                    {
-                        parent.Remove(same);
-                    }
-                }
-                parent.Add(element);
+                AcfElement element = parent.GetCollectionsItems<AcfElement>().FirstOrDefault(e => e.Name == name) ?? parent.Add(new AcfElement(name));
                 parents.RemoveRange(depth + 1, parents.Count - depth - 1);
                 parents.Add(element);
             }

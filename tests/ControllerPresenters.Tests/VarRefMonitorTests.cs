@@ -8,7 +8,7 @@ using ZalveLia.Acf.Control;
 using ZalveLia.CCW.RMD.Vsx;
 using ZalveLia.ZalveLia5.Control;
 
-namespace ControllerData.Tests
+namespace ControllerPresenters.Tests
 {
     // VarRefMonitor (044) counts the references that consumers (the Modbus map, data logs, recipes) report to its
     // instance and keeps the user variables of the project open in the shell marked while they are referenced,
@@ -18,8 +18,7 @@ namespace ControllerData.Tests
         [Fact]
         public void Monitor_keeps_a_user_variable_marked_while_references_remain()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ControllerData.Tests." + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = Micro850.NewFolder();
             var resource = ShellProject.Open(new SELDALOR.Vsx.Micro800CamLibrary("Controller", Path.Combine(folder, "Controller.ccwsln")));
             var marking = new RmdVariableMarking();
             ShellHost.Instance.Add(typeof(IRmdVariableMarking), marking);
