@@ -137,24 +137,14 @@ namespace SELDALOR.CCWShellUtilities
             return target != null && target.CustomFields != null && target.CustomFields.TryGetValue(field, out value) ? value : null;
         }
 
-        private static IIsa5ResourceImageInfo GetImageInfo(bool previous)
-        {
-            var provider = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SIsa5CompiledImageInfoProvider)) as IIsa5CompiledImageInfoProvider;
-            if (provider == null)
-            {
-                return null;
-            }
-            return previous ? provider.GetPreviousLocalCompiledImageInfo(GetMicro800Resource()) : provider.GetLocalCompiledImageInfo(GetMicro800Resource());
-        }
-
         public static IIsa5ResourceImageInfo GetPreviousCompiledImageInfo()
         {
-            return GetImageInfo(true);
+            return TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.AcfUtil.GetPreviousCompiledImageInfo();
         }
 
         public static IIsa5ResourceImageInfo GetCompiledImageInfo()
         {
-            return GetImageInfo(false);
+            return TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.AcfUtil.GetCompiledImageInfo();
         }
 
         public static bool VariableExistsInResource(string name)
@@ -226,10 +216,29 @@ namespace SELDALOR.CCWShellUtilities
             CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.DatalogCompileStatus, passed);
         }
 
-        /// <summary>The memory usage last computed by the build, or an empty one.</summary>
+        /// <summary>
+        /// The controller's memory as the project holds it: the limits of its target (custom fields DeviceCodeLimit
+        /// and DeviceDataLimit) and the reservations the memory page stored (temporary variables, run-mode change).
+        /// What the code and data take is given only by the compiler (the compiled image info holds its CRC, date and
+        /// version): those amounts stay not valid.
+        /// </summary>
         public static MemoryUsage CalcMicro800MemoryUsage()
         {
-            return CCWBridgeManager.Instance.GetValue(MemoryUsageKey) as MemoryUsage ?? new MemoryUsage();
+            var target = GetMicro800Target();
+            MemoryUsage stored = CCWBridgeManager.Instance.GetValue(MemoryUsageKey) as MemoryUsage;
+            uint codeLimit, dataLimit;
+            var usage = new MemoryUsage
+            {
+                MaxAvailableUserMemory = uint.TryParse(GetTargetCustomField(target, MemoryUsage.DeviceCodeLimit), out codeLimit) ? codeLimit : 0,
+                MaxAvailableMemoryForData = uint.TryParse(GetTargetCustomField(target, MemoryUsage.DeviceDataLimit), out dataLimit) ? dataLimit : 0,
+                TemporaryVariablesSize = stored == null ? 0 : stored.TemporaryVariablesSize,
+            };
+            object reserved = CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.TargetRMCMemoryUtilization);
+            if (reserved is uint)
+            {
+                usage.RunModeChangeReservedSpaceSize = (uint)reserved;
+            }
+            return usage;
         }
 
         public static void SetMicro800MemoryUsage(MemoryUsage usage)

@@ -13,6 +13,9 @@ namespace IOFramework.Tests
 {
     public class ExpansionPageTests
     {
+        // The shell is there first, as in the workbench: it hands the SDK its stand-in for WPF before anything asks.
+        private readonly VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
+
         /// <summary>
         /// The IQ16 page manager loads its module profile, lists its pages and shows its input page in
         /// a form; a new off-to-on time lands in the configuration data its module's accessor holds.
@@ -78,10 +81,11 @@ namespace IOFramework.Tests
         {
             UIAutomation.UIAutomationHost.Install();
             IIOModule module = new IF4PageMgr().Modules.Single();
-            // The module's stored configuration (the profile's is all zeros, no range): channel 0 at
+            // The module's stored configuration (the profile's is all zeros, no range): channel 0 enabled at
             // 4-20mA, raw data, with that range's default alarms HH, H, LL and L.
             var stored = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
             stored[0] = 0x20;
+            stored[1] = 0x80;
             BitConverter.GetBytes((short)32767).CopyTo(stored, 10);
             BitConverter.GetBytes((short)29086).CopyTo(stored, 18);
             BitConverter.GetBytes((short)-32768).CopyTo(stored, 26);
@@ -96,6 +100,7 @@ namespace IOFramework.Tests
                 Application.DoEvents();
                 var range = (ComboBox)page.Controls.Find("cmbInputRange", true).Single();
                 Assert.Equal(1, range.SelectedIndex);
+                Assert.True(range.Enabled);
                 range.SelectedIndex = 3;
                 Application.DoEvents();
             }
