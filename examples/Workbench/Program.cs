@@ -1,6 +1,6 @@
 // Plays the workbench host for the controller-side libraries: builds a project in the workbench stand-in,
 // names its variables through AcfUtil, reads a help topic by its key and parses catalog attributes; prints the
-// product version, an IXL password packet, a change relayed by the event listener and a catalog registration.
+// product version, an IXL password packet and a change relayed by the event listener.
 using System;
 using System.Xml.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;
@@ -44,8 +44,6 @@ class Program
         listener.Register(owner);
         owner.Raise("IsOnline");
         listener.Unregister(owner);
-
-        new SELDALOR.CatalogService.CcwCatalogServiceAttribute(typeof(SampleCatalog), 300).Register(new ConsoleRegistration());
     }
 }
 
@@ -57,9 +55,4 @@ class Notifier : System.ComponentModel.INotifyPropertyChanged
     {
         PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
     }
-}
-
-[System.Runtime.InteropServices.Guid("6F1D2A4E-0C1B-4E8A-9B57-3C2D1E0F4A11")]
-class SampleCatalog
-{
 }
