@@ -32,7 +32,6 @@ using SELDALOR.CatalogPackage;
 using SELDALOR.CatalogService;
 using SELDALOR.PVC.vsx;
 using SELDALOR.ZalveLiaBuildErrorManager;
-using Microsoft.VisualStudio.Shell.Interop;
 using TORLELIX.Vsx;
 using VsShellHost;
 using ZalveLia.Acf.Core.Authoring;
@@ -59,17 +58,7 @@ class Program
         {
             // the shell: a solution open with an empty relay project, the host's relay profiles, the packages registered
             // with it and the relay package sited
-            Dte dte = new Dte();
-            dte.Solution.Open(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shellpackages-example-catalog", "Project1.sln"));
-            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
-            AcfSolution solution = new AcfSolution(dte.Solution.FullName);
-            AcfProject relayProject = new AcfProject(new BELMEMEXLibrary());
-            solution.Projects.Add(relayProject);
-            ShellHost.Instance.Add(typeof(IAcfSolution), solution);
-            ShellHost.Instance.Add(typeof(TORLELIX.ModelInterface.IDeviceProfileManager), new BelmemexRelaySimulator.DeviceProfileManager(new BelmemexRelaySimulator.DeviceMetaData()));
-            foreach (Type package in new[] { typeof(SELDALOR.DeviceManager.SeldaLorDeviceManagerPackage), typeof(PvcVsxPackage), typeof(BELMEMEXPackage) })
-                LocalRegistry.Register(package);
-            ((IVsPackage)new BELMEMEXPackage()).SetSite(ShellHost.Instance);
+            AcfProject relayProject = ShellPackagesHost.OpenRelaySolution();
             IPVcLocalServices bridge = StartPanelPackages();
 
             Form form = new Form { Text = "Device toolbox", Size = new Size(320, 480) };
@@ -133,16 +122,7 @@ class Program
 
     static BRIROTO.DataModel.INode Drives()
     {
-        Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
-        // the drive connections' id creators where the data model looks for them (below the working folder under Mono)
-        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-        System.IO.Directory.CreateDirectory(folder);
-        string creators = typeof(BRIROTO.StdDrive.StdDriveConnections.DpiCommConnection).Assembly.Location;
-        System.IO.File.Copy(creators, folder + System.IO.Path.GetFileName(creators), true);
-        BRIROTO.DataModel.ObjectCatalog.GetAllNewDevices();
-        var connection = new BRIROTO.Comm.FenleRo.FenleRoCommConnection();
-        connection.Open(@"AB_ETH-1\127.0.0.2");
-        var met = new BRIROTO.DataModel.UseComm.CommNodeCreator().CreateNode(new BRIROTO.BasicObjects.LongTaskData(null), null, connection, Guid.Empty, BRIROTO.DataModel.ForceReloadOptions.DoNotForce);
+        var met = ShellPackagesHost.MeetDrive();
         Console.WriteLine("Met online: " + (met.ResultInfo.IsSuccess ? met.ResponseData.Name : met.ResultInfo.ErrorMessage.WholeMessage));
         foreach (IDeviceCatalogItem item in new SELDALOR.DeviceManager.UdcCatalogService().GetCatalogItems())
             Console.WriteLine("Drive catalog: " + item.Name);
@@ -151,30 +131,11 @@ class Program
 
     static void ImportDno(BRIROTO.DataModel.INode met)
     {
-        // the drive's database as the product writes it, then port 0's user streams as the .dno reader reads them
-        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shellpackages-example-dno");
-        if (System.IO.Directory.Exists(folder)) System.IO.Directory.Delete(folder, true);
-        Console.WriteLine("Database written: " + new BRIROTO.StdDrive.StdDriveConnections.DdbFileConnection().ExportToDdbFile(folder, met).IsSuccess);
-        string path = System.IO.Path.Combine(folder, "drive.dno");
-        System.IO.File.Move(System.IO.Directory.GetFiles(folder, "*.ddb", System.IO.SearchOption.AllDirectories).Single(), path);
-        using (var root = ElnoVan.MfcStorage.OpenStorageFile(path, ElnoVan.MfcStorageFlags.Write))
-        using (var port = root.OpenStorage("RADrvDBMgr", ElnoVan.MfcStorageFlags.Write).OpenStorage("Port0", ElnoVan.MfcStorageFlags.Write))
-        {
-            var parameters = met.PrimaryModule.Data_GetValue<BRIROTO.StdDrive.DSI.IDsiParameters>().Parameters.Values;
-            using (var writer = new System.IO.BinaryWriter(port.CreateStream("UserParameterData", ElnoVan.MfcStorageFlags.Write)))
-                foreach (string text in new[] { parameters.Count.ToString() }.Concat(parameters.Select(p => string.Format("{0};0;{1:X};Alias;Comment", p.Number, p.Number == 2 ? 250 : 0))))
-                    ElnoVan.MfcSerializeHelpers.WriteBstr(writer, text);
-            using (var writer = new System.IO.BinaryWriter(port.CreateStream("UserProjectData", ElnoVan.MfcStorageFlags.Write)))
-                foreach (string text in new[] { "1", "@", "@", "Driver Assembly Data:00000001", "User Defined Text: Imported", "0", "", "0" })
-                    ElnoVan.MfcSerializeHelpers.WriteBstr(writer, text);
-            root.Commit();
-        }
+        // the drive's database as the product writes it, with port 0's user streams as the .dno reader reads them
+        string path = ShellPackagesHost.MakeDeviceFile(met, 2, 250);
         // the shell's solution with the drive project, and the workbench's style manager
         var library = new SELDALOR.DeviceManager.MelvizaCamLibrary();
-        var project = new ZalveLia.Acf.Core.Authoring.AcfProject(library);
-        var solution = new ZalveLia.Acf.Core.Authoring.AcfSolution(System.IO.Path.Combine(folder, "Project1.sln"));
-        solution.Projects.Add(project);
-        ShellHost.Instance.Add(typeof(ZalveLia.Acf.Core.Authoring.IAcfSolution), solution);
+        var project = ShellPackagesHost.OpenSolution(library, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), "Project1.sln"));
         ShellHost.Instance.Add(typeof(ZalveLia.Acf.Core.Authoring.IAcfStyleManager), new ZalveLia.Acf.Core.Authoring.AcfStyleManager());
         new SELDALOR.DeviceManager.UdcCatalogService().CreateFromObject(new System.IO.FileInfo(path), typeof(SELDALOR.DeviceManager.MelvizaCamLibrary));
         foreach (SELDALOR.DeviceManager.RADeviceNode node in project.FindTreeNode(library).Nodes)

@@ -32,7 +32,7 @@ namespace VsShellHost
             return command;
         }
 
-        /// <summary>Runs the named command with its arguments; as in the shell, a name it doesn't have is refused.</summary>
+        /// <summary>Records the named command with its arguments (its handler is the shell's); as in the shell, a name it doesn't have is refused.</summary>
         public void Execute(string name, string args)
         {
             if (!m_Commands.Exists(c => c.Name == name))
@@ -44,10 +44,10 @@ namespace VsShellHost
         public object AddCommandBar(string Name, vsCommandBarType Type, object CommandBarParent, int Position) { throw new NotSupportedException(); }
         public Command AddNamedCommand(AddIn AddInInstance, string Name, string ButtonText, string Tooltip, bool MSOButton, int Bitmap, ref object[] ContextUIGUIDs, int vsCommandDisabledFlagsValue) { throw new NotSupportedException(); }
         public void CommandInfo(object CommandBarControl, out string Guid, out int ID) { throw new NotSupportedException(); }
-        public IEnumerator GetEnumerator() { return m_Commands.GetEnumerator(); }
+        public IEnumerator GetEnumerator() { throw new NotSupportedException(); }
         public void Raise(string Guid, int ID, ref object CustomIn, ref object CustomOut) { throw new NotSupportedException(); }
         public void RemoveCommandBar(object CommandBar) { throw new NotSupportedException(); }
-        public int Count { get { return m_Commands.Count; } }
+        public int Count { get { throw new NotSupportedException(); } }
         public DTE DTE { get { throw new NotSupportedException(); } }
         public DTE Parent { get { throw new NotSupportedException(); } }
     }
@@ -65,8 +65,8 @@ namespace VsShellHost
         public string Guid { get; private set; }
         public int ID { get; private set; }
         public string Name { get; private set; }
-        public string LocalizedName { get { return Name; } }
-        public bool IsAvailable { get { return true; } }
+        public string LocalizedName { get { throw new NotSupportedException(); } }
+        public bool IsAvailable { get { throw new NotSupportedException(); } }
         public object AddControl(object Owner, int Position) { throw new NotSupportedException(); }
         public void Delete() { throw new NotSupportedException(); }
         public object Bindings { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }

@@ -1,7 +1,8 @@
 // Stand-in for the Visual Studio shell's local registry (SLocalRegistry): its roots under HKCU, the user settings under
 // Software\VsShellHost and the configuration under Software\VsShellHost_Config. The shell makes its configuration when
 // it starts from the registration that its packages' attributes write; here the configuration starts empty in each
-// process and Register writes a package's registration into it.
+// process and Register writes a package's registration into it (the context members that the registered packages'
+// attributes read; the others, which nothing here calls, are not supported).
 using System;
 using System.IO;
 using Microsoft.VisualStudio.Shell;
@@ -56,15 +57,15 @@ namespace VsShellHost
             }
 
             public override string CodeBase { get { return m_Package.Assembly.CodeBase; } }
-            public override string ComponentPath { get { return Path.GetDirectoryName(m_Package.Assembly.Location); } }
+            public override string ComponentPath { get { throw new NotSupportedException(); } }
             public override Type ComponentType { get { return m_Package; } }
             public override string InprocServerPath { get { return "mscoree.dll"; } }
             public override TextWriter Log { get { return TextWriter.Null; } }
             public override RegistrationMethod RegistrationMethod { get { return RegistrationMethod.CodeBase; } }
-            public override string RootFolder { get { return ComponentPath; } }
+            public override string RootFolder { get { throw new NotSupportedException(); } }
             public override RegistrationAttribute.Key CreateKey(string name) { return new Key(m_Root.CreateSubKey(name)); }
-            public override string EscapePath(string str) { return str; }
-            public override void RemoveKey(string name) { m_Root.DeleteSubKeyTree(name, false); }
+            public override string EscapePath(string str) { throw new NotSupportedException(); }
+            public override void RemoveKey(string name) { throw new NotSupportedException(); }
             public override void RemoveKeyIfEmpty(string name) { throw new NotSupportedException(); }
             public override void RemoveValue(string keyname, string valuename) { throw new NotSupportedException(); }
         }
@@ -75,7 +76,7 @@ namespace VsShellHost
 
             public Key(RegistryKey key) { m_Key = key; }
             public override void Close() { m_Key.Close(); }
-            public override RegistrationAttribute.Key CreateSubkey(string name) { return new Key(m_Key.CreateSubKey(name)); }
+            public override RegistrationAttribute.Key CreateSubkey(string name) { throw new NotSupportedException(); }
             public override void SetValue(string valueName, object value) { m_Key.SetValue(valueName ?? string.Empty, value); }
         }
     }

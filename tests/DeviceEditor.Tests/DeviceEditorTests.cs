@@ -1,12 +1,8 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using ControllerPresenters.Tests;
 using SELDALOR.IOFramework;
-using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface;
-using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
-using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsFeaturePages;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI;
@@ -19,12 +15,7 @@ namespace DeviceEditor.Tests
         [Fact]
         public void EditorShowsTheControllerTreeAndTheSerialPortPage()
         {
-            VsShellHost.ShellHost shell = VsShellHost.ShellHost.Instance;
-            string folder = Path.Combine(Path.GetTempPath(), "DeviceEditor.Tests." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            CCWSingleton.Instance.AddServiceProvider(CCWSingleton.Provider_CCWBridgeManager, CCWBridgeManager.Instance);
-            CCWBridgeManager.Instance.SetValue(CCWBridgeManagerConstants.MapfilePath, folder);
-            ((DeviceInfo)DeviceInfo.Instance).Initialize(CIPProductID.ABPLCProductID("2080-LC50-24QWB", 136, new MajorMinorRevision("8.1")), "Controller", Path.Combine(folder, "Controller.cfg"));
+            Micro850.OpenConfiguration(Micro850.NewFolder());
             // The Micro800 package creates the module keeper of the controller's plug-in and expansion modules.
             new ModuleKeeper();
 

@@ -1,18 +1,12 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using BelmemexRelaySimulator;
-using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.CatalogPackage;
 using SELDALOR.CatalogService;
-using SELDALOR.DeviceManager;
-using TORLELIX.ModelInterface;
 using TORLELIX.Vsx;
 using TORLELIX.Vsx.Globalization;
-using VsShellHost;
 using ZalveLia.Acf.Core.Authoring;
 using Xunit;
 
@@ -27,26 +21,6 @@ namespace ShellPackages.Tests
     public class CatalogBrowserTests
     {
         private const string Relay = "440C-CR30-22BBB";
-
-        /// <summary>
-        /// The shell: a solution open with an empty relay project, the host's relay profiles, the device manager's, the
-        /// relay's and the panel's packages registered, and the relay package sited.
-        /// </summary>
-        private static IAcfTreeNode OpenShell()
-        {
-            Dte dte = new Dte();
-            dte.Solution.Open(Path.Combine(Path.GetTempPath(), "catalog-tests", "Project1.sln"));
-            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
-            AcfSolution solution = new AcfSolution(dte.Solution.FullName);
-            AcfProject project = new AcfProject(new BELMEMEXLibrary());
-            solution.Projects.Add(project);
-            ShellHost.Instance.Add(typeof(IAcfSolution), solution);
-            ShellHost.Instance.Add(typeof(IDeviceProfileManager), new DeviceProfileManager(new DeviceMetaData()));
-            foreach (Type package in new[] { typeof(SeldaLorDeviceManagerPackage), typeof(BELMEMEXPackage), typeof(SELDALOR.PVC.vsx.PvcVsxPackage) })
-                LocalRegistry.Register(package);
-            ((IVsPackage)new BELMEMEXPackage()).SetSite(ShellHost.Instance);
-            return project.FindTreeNode(project.CamProject);
-        }
 
         /// <summary>The user, when the relay's revision dialog opens: OK on the revision it offers, or Cancel.</summary>
         private static void AnswerRevisionDialog(bool ok)
@@ -67,7 +41,8 @@ namespace ShellPackages.Tests
         [Fact]
         public void ListsTheRegisteredCatalogsAndCreatesTheChosenItem()
         {
-            IAcfTreeNode project = OpenShell();
+            AcfProject relayProject = ShellPackagesHost.OpenRelaySolution();
+            IAcfTreeNode project = relayProject.FindTreeNode(relayProject.CamProject);
             using (Form form = new Form { Size = new Size(300, 500) })
             {
                 DeviceBrowserControl browser = new DeviceBrowserControl(new CcwCatalogManager()) { Dock = DockStyle.Fill };
@@ -88,7 +63,8 @@ namespace ShellPackages.Tests
         [Fact]
         public void TheRelayCatalogAddsOneRelayOnceItsRevisionIsChosen()
         {
-            IAcfTreeNode project = OpenShell();
+            AcfProject relayProject = ShellPackagesHost.OpenRelaySolution();
+            IAcfTreeNode project = relayProject.FindTreeNode(relayProject.CamProject);
             IDeviceCatalog catalog = new CcwCatalogManager().CatalogProviders.Single(c => c.CamType == typeof(BELMEMEXLibrary));
             IDeviceCatalogItem item = catalog.GetCatalogItems().Single();
             Assert.Equal(GeneralRes.BELMEMEXCatalogName, item.Category);

@@ -3,12 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
-using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
-using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.Utilities;
 using BRIROTO.StdDrive.DSI;
-using BRIROTO.StdDrive.StdDriveConnections;
 using SELDALOR.CatalogService;
 using SELDALOR.DeviceManager;
 using VsShellHost;
@@ -28,11 +25,6 @@ namespace ShellPackages.Tests
 
         public SimulatedDrive()
         {
-            Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
-            // the drive connections' id creators (comm, .ddb/.dno files) in the folder the data model scans
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-            Directory.CreateDirectory(folder);
-            File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
             // the catalog files and the drives' pictures as they ship with the data model
             string bin = Path.GetDirectoryName(new Uri(typeof(DeviceManagerTests).Assembly.CodeBase).LocalPath);
             foreach (string file in Directory.GetFiles(Path.Combine(bin, "Config2"), "*.*", SearchOption.AllDirectories))
@@ -41,15 +33,7 @@ namespace ShellPackages.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target, true);
             }
-            // the catalog is loaded first, as the program does at its start
-            ObjectCatalog.GetAllNewDevices();
-            // the drive met over a connection closed again, so its message thread has ended before the forms
-            // are shown: under Mono a second thread reading X events can take the one a scrolling window awaits
-            using (FenleRoCommConnection connection = new FenleRoCommConnection())
-            {
-                Assert.True(connection.Open(@"AB_ETH-1\127.0.0.2").IsSuccess);
-                Created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-            }
+            Created = ShellPackagesHost.MeetDrive();
         }
     }
 
@@ -113,16 +97,6 @@ namespace ShellPackages.Tests
             return shown;
         }
 
-        /// <summary>The shell's solution, with the drive project (the stand-in's solution model).</summary>
-        private static AcfProject ShellProject(MelvizaCamLibrary library)
-        {
-            AcfSolution solution = new AcfSolution("/tmp/shellpackages/Project1.sln");
-            AcfProject project = new AcfProject(library);
-            solution.Projects.Add(project);
-            ShellHost.Instance.Add(typeof(IAcfSolution), solution);
-            return project;
-        }
-
         [Fact]
         public void AMissingDeviceFileGivesItsError()
         {
@@ -134,7 +108,7 @@ namespace ShellPackages.Tests
         public void AFileThatIsNoDriveFileIsAddedToTheProjectAndRefused()
         {
             MelvizaCamLibrary library = new MelvizaCamLibrary();
-            AcfProject project = ShellProject(library);
+            AcfProject project = ShellPackagesHost.OpenSolution(library, "/tmp/shellpackages/Project1.sln");
 
             string path = Path.Combine(Path.GetTempPath(), "drive.dno");
             File.WriteAllText(path, "not a drive file");
@@ -147,54 +121,17 @@ namespace ShellPackages.Tests
         public void ADeviceFileMadeFromTheDriveIsImportedAsItsDeviceNodeWithTheFilesValues()
         {
             MelvizaCamLibrary library = new MelvizaCamLibrary();
-            AcfProject project = ShellProject(library);
+            AcfProject project = ShellPackagesHost.OpenSolution(library, "/tmp/shellpackages/Project1.sln");
             // the workbench's style manager, which takes the device's picture for its node
             ShellHost.Instance.Add(typeof(IAcfStyleManager), new AcfStyleManager());
 
             // no error shown; the drive's node, named as the drive, holds the user value the file gave
-            Assert.Null(Import(MakeDeviceFile(drive.Created.ResponseData, 2, 250)));
+            Assert.Null(Import(ShellPackagesHost.MakeDeviceFile(drive.Created.ResponseData, 2, 250)));
             RADeviceNode node = Assert.IsType<RADeviceNode>(project.FindTreeNode(library).Nodes.Single());
             Assert.Equal(drive.Created.ResponseData.Name + "_1*", node.Caption);
             var read = node.DeviceNodeInfo.RootNode.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters[2].InternalValue.SynchronousRead(MessagePriority.Normal);
             Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.IsSuccess ? null : read.ResultInfo.ErrorMessage.WholeMessage);
             Assert.Equal(250, read.ResponseData.Value_Data.Value);
-        }
-
-        /// <summary>
-        /// A device file of the drive: its drive database as the product writes it, with the user
-        /// streams of port 0 that the device file reader reads added (the given value for the given
-        /// parameter, 0 for the others).
-        /// </summary>
-        private static string MakeDeviceFile(INode met, ushort number, ushort value)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "shellpackages-dno");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            ResultInfo exported = new DdbFileConnection().ExportToDdbFile(folder, met);
-            Assert.True(exported.IsSuccess, exported.IsSuccess ? null : exported.ErrorMessage.WholeMessage);
-            string path = Path.Combine(folder, "drive.dno");
-            File.Move(Directory.GetFiles(folder, "*.ddb", SearchOption.AllDirectories).Single(), path);
-            using (ElnoVan.MfcStorage root = ElnoVan.MfcStorage.OpenStorageFile(path, ElnoVan.MfcStorageFlags.Write))
-            using (ElnoVan.MfcStorage port = root.OpenStorage("RADrvDBMgr", ElnoVan.MfcStorageFlags.Write).OpenStorage("Port0", ElnoVan.MfcStorageFlags.Write))
-            {
-                var parameters = met.PrimaryModule.Data_GetValue<IDsiParameters>().Parameters.Values.OrderBy(p => p.Number).ToList();
-                using (BinaryWriter writer = new BinaryWriter(port.CreateStream("UserParameterData", ElnoVan.MfcStorageFlags.Write)))
-                {
-                    ElnoVan.MfcSerializeHelpers.WriteBstr(writer, parameters.Count.ToString());
-                    foreach (IDsiParameterItem parameter in parameters)
-                        ElnoVan.MfcSerializeHelpers.WriteBstr(writer, string.Format("{0};0;{1:X};{2};{3}", parameter.Number, parameter.Number == number ? value : 0, "Alias", "Comment"));
-                }
-                using (BinaryWriter writer = new BinaryWriter(port.CreateStream("UserProjectData", ElnoVan.MfcStorageFlags.Write)))
-                {
-                    // exchange version, harmony path and aux comm data ("@": none), driver assembly
-                    // (21-character prefix, assembly and port count in hex), user text (19-character
-                    // prefix), quick-start parameters (count and list), access level
-                    foreach (string text in new[] { "1", "@", "@", "Driver Assembly Data:00000001", "User Defined Text: Imported", "0", "", "0" })
-                        ElnoVan.MfcSerializeHelpers.WriteBstr(writer, text);
-                }
-                root.Commit();
-            }
-            return path;
         }
     }
 }
