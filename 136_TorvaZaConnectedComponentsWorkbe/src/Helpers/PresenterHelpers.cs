@@ -110,21 +110,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         }
     }
 
-    /// <summary>The features of the device tree that a controller does not support (none are listed).</summary>
+    /// <summary>The features of the device tree that a controller does not support.</summary>
     public class FeatureStrategyManager
     {
         private static readonly FeatureStrategyManager instance = new FeatureStrategyManager();
-        private readonly Dictionary<string, HashSet<string>> unsupported = new Dictionary<string, HashSet<string>>();
 
         public static FeatureStrategyManager Instance
         {
             get { return instance; }
         }
 
+        /// <summary>No file lists a feature that a controller lacks: every feature of the tree counts as supported.</summary>
         public bool IsFeatureFoundUnsupported(string feature, string uniqueKey)
         {
-            HashSet<string> features;
-            return unsupported.TryGetValue(uniqueKey ?? string.Empty, out features) && features.Contains(feature);
+            return false;
         }
     }
 }

@@ -7,15 +7,12 @@ namespace SELDALOR.IOFramework.Variable.ViewModel
     /// <summary>One I/O variable of a module, as the module's general page lists it.</summary>
     public class VariableViewModel
     {
-        public VariableViewModel(string name, int channel)
+        public VariableViewModel(string name)
         {
             Name = name;
-            Channel = channel;
         }
 
         public string Name { get; private set; }
-
-        public int Channel { get; private set; }
     }
 }
 
@@ -41,7 +38,7 @@ namespace SELDALOR.IOFramework.Variable
             int count = input ? module.NumInputChan : module.NumOutputChan;
             for (int channel = 0; channel < count; channel++)
             {
-                variables.Add(new VariableViewModel(string.Format("IO_P{0}_{1}_{2:D2}", displaySlot, (module.Type == eUPIOAnalogDigital.digital ? "D" : "A") + (input ? "I" : "O"), channel), channel));
+                variables.Add(new VariableViewModel(string.Format("IO_P{0}_{1}_{2:D2}", displaySlot, (module.Type == eUPIOAnalogDigital.digital ? "D" : "A") + (input ? "I" : "O"), channel)));
             }
             return variables;
         }
