@@ -115,8 +115,7 @@ namespace SELDALOR.CCWShellUtilities
 
         public static IAcfPou GetAcfPou(string name)
         {
-            IAcfPouCollectionProvider pous = GetMicro800Resource() as IAcfPouCollectionProvider;
-            return pous == null ? null : pous.Pous.FirstOrDefault(p => p.Name == name);
+            return TorvaZa.ConnectedComponentsWorkbench.CCWUtilities.AcfUtil.GetResourcePous(GetMicro800Resource()).FirstOrDefault(p => p.Name == name);
         }
 
         public static IAcfDataType GetAcfDataType(string name)

@@ -2010,11 +2010,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             return validModbusAddr;
         }
 
-        /// <summary>
-        /// Input check and auto completion for the modubus address
-        /// </summary>
-        /// <param name="mbAddr">The input address</param>
-        /// <param name="autoCompletionAddr">Address can be given from external auto completion method</param>
         /// <summary>The completion of a short address to six digits; the page's six-digit flag asks for the same.</summary>
         public static bool GetAutoCompletionMBAddr(string mbAddr, ref string autoCompletionAddr, bool sixDigitAddress)
         {
@@ -2033,6 +2028,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             return mbVarInfo != null && !mbVarInfo.IsArrayType;
         }
 
+        /// <summary>
+        /// Input check and auto completion for the modubus address
+        /// </summary>
+        /// <param name="mbAddr">The input address</param>
+        /// <param name="autoCompletionAddr">Address can be given from external auto completion method</param>
         public static bool GetAutoCompletionMBAddr(string mbAddr, ref string autoCompletionAddr)
         {
             if (string.IsNullOrEmpty(mbAddr))

@@ -77,15 +77,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             eStopBits2 = ASCII
         }
 
-        /// <summary>
-        /// Com deivers
-        /// </summary>
         /// <summary>The controller presenter's names of drivers (SerialPortObject.id.BHC).</summary>
         public static class id
         {
             public const eComDriver BHC = eComDriver.BHC;
         }
 
+        /// <summary>
+        /// Com deivers
+        /// </summary>
         public enum eComDriver
         {
             DF1 = 162,

@@ -210,6 +210,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
             return acfVar;
         }
 
+        /// <summary>The POUs of the resource.</summary>
+        public static IEnumerable<IAcfPou> GetResourcePous(IAcfResource resource)
+        {
+            IAcfPouCollectionProvider pous = resource as IAcfPouCollectionProvider;
+            return pous == null ? Enumerable.Empty<IAcfPou>() : pous.Pous;
+        }
+
         /// <summary>
         /// Get IAcfVariable according variable full name.
         /// variable: MAIN.std@MAIN--->Local variable.
@@ -221,13 +228,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         /// <param name="variable">Variable name.</param>
         /// <param name="parent">Parent element name.</param>
         /// <returns>IAcfVariable object instance.</returns>
-        /// <summary>The POUs of the resource.</summary>
-        public static IEnumerable<IAcfPou> GetResourcePous(IAcfResource resource)
-        {
-            IAcfPouCollectionProvider pous = resource as IAcfPouCollectionProvider;
-            return pous == null ? Enumerable.Empty<IAcfPou>() : pous.Pous;
-        }
-
         public static IAcfVariable GetIAcfVariable(string variable, string parent = null)
         {
             var acfResource = GetResource();

@@ -157,10 +157,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 			}
 		}
 
-		/// <summary>
-		/// Adds project name to the MruList
-		/// </summary>
-		/// <param name="itemToAdd">Name of project</param>
 		/// <summary>The recent connection paths, newest first, as the connection path page adds them.</summary>
 		public static System.Collections.Generic.List<string> GetRecentConnections()
 		{
@@ -179,6 +175,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 
 		private static readonly System.Collections.Generic.List<string> recentConnections = new System.Collections.Generic.List<string>();
 
+		/// <summary>
+		/// Adds project name to the MruList
+		/// </summary>
+		/// <param name="itemToAdd">Name of project</param>
 		public static void AddToMRUList(string itemToAdd)
 		{
 			if (m_mruList != null && !string.IsNullOrEmpty(itemToAdd))
