@@ -8,7 +8,7 @@ namespace SELDALOR.IOFramework
     /// An IO module loaded from a XAML module profile: the module information of IOModule plus the
     /// profile's location and its feature pages.
     /// </summary>
-    class XAMLIOModule : IOModule, IXAMLIOModule
+    class XAMLIOModule : GenericProfileBasedModule.GenericIOModule, IXAMLIOModule
     {
         private readonly IXamlModule xamlModule_;
 

@@ -163,22 +163,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
     }
 }
 
-namespace SELDALOR.IOFramework.GenericProfileBasedModule
-{
-    /// <summary>A module defined by a generic module profile (installed module support package).</summary>
-    public interface IGenericIOModule : SELDALOR.IOFramework.IIOModule
-    {
-    }
-
-    /// <summary>The base of the modules loaded from a generic module profile.</summary>
-    public abstract class GenericIOModule
-    {
-        public abstract string CatalogName { get; }
-
-        public abstract string VendorName { get; }
-    }
-}
-
 namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInterface
 {
     using System.Linq;
