@@ -210,7 +210,6 @@ namespace BRIROTO.DataModel
                 m_toUpdate_5[(int)MessagePriority.Low] = new Queue<ReadUpdateInfo>();
                 m_toUpdate_5[(int)MessagePriority.Normal] = new Queue<ReadUpdateInfo>();
                 m_toUpdate_5[(int)MessagePriority.High] = new Queue<ReadUpdateInfo>();
-                m_toUpdate_5[(int)MessagePriority.Critical] = new Queue<ReadUpdateInfo>();
 
                 TimeSpan watchdogTime = connection.MessageTimeout;
                 // The watchdog period is the message timeout held between 5 s and 2 min.
@@ -469,9 +468,9 @@ namespace BRIROTO.DataModel
 
             private ConnectionUpdateStep GetStepForPriority_0(MessagePriority priority)
             {
-                // Maps Low=0, Normal=1, High=2 to the flags 4, 2, 1 only if the enum has those
-                // values; the shift gives bit 1 << priority.
-                return (ConnectionUpdateStep)(1 << (int)priority);
+                // This class's levels, as TryPopNextToUpdate_5 takes them: the High queue is the
+                // critical one, Normal the high and Low the normal one (flags 1, 2 and 4).
+                return (ConnectionUpdateStep)(1 << ((int)priority - (int)MessagePriority.High));
             }
 
             /// <summary>
@@ -497,6 +496,8 @@ namespace BRIROTO.DataModel
                 // Also prevents from updating again.
                 if ((info.UpdateStep_5 & ConnectionUpdateStep.ResponsePending) == ConnectionUpdateStep.ResponsePending) return false;
 
+                // A caller's priority onto this class's levels: Critical to High, High to Normal, Normal and Low to Low.
+                priority = (MessagePriority)Math.Min((int)priority + 1, (int)MessagePriority.Low);
                 ConnectionUpdateStep step = GetStepForPriority_0(priority);
 
                 // An item already in this priority's queue is not added twice.

@@ -83,7 +83,7 @@ namespace BRIROTO.GUI.Faults.DsiFaults
         /// Reads every entry of the fault queue from the device, in number order; entries
         /// holding no fault are left out.
         /// </summary>
-        public void RefreshFaults()
+        private void RefreshFaults()
         {
             gridFaults.Rows.Clear();
             if (m_faults.IsNull())

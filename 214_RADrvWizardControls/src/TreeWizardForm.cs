@@ -34,7 +34,7 @@ namespace RADrvWizardControls
             pageTree.AfterSelect += (s, e) => ShowPage(e.Node.Tag as WizardPage);
         }
 
-        public WizardPage CurrentPage { get; private set; }
+        WizardPage CurrentPage { get; set; }
 
         public void AddPage(string title, WizardPage page)
         {
@@ -48,7 +48,7 @@ namespace RADrvWizardControls
         }
 
         /// <summary>Hides the current page and shows the given one (its controls load on first show).</summary>
-        public void ShowPage(WizardPage page)
+        void ShowPage(WizardPage page)
         {
             if (page == null || page == CurrentPage) return;
             CurrentPage?.OnPageUnshow();

@@ -37,7 +37,9 @@ namespace FenleRo.Driver
 
         public ushort BrandCode = 1, CustomCode;
         public byte ProductCode = 0x7E, ConfigCode = 0x01, VersionMajor = 2, VersionMinor = 3;
-        public string ProductText = "Simulated DPI", ConfigText = "480V 4.2A", StatusText = "Stopped";
+        public string ProductText = "Simulated DPI", ConfigText = "480V 4.2A";
+        /// <summary>The status text (identity attribute 6): faulted while the newest fault is active, else stopped.</summary>
+        public string StatusText => Faulted && Faults.Count > 0 ? "Faulted" : "Stopped";
         public uint SerialNumber = 0x0DEC0DE5;
         /// <summary>The display language code (1: English).</summary>
         public byte Language = 1;

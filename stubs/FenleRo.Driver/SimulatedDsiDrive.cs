@@ -30,7 +30,9 @@ namespace FenleRo.Driver
 
         public ushort BrandCode = 1;
         public byte FamilyCode = 0x12, ConfigCode = 0x03, VersionMajor = 1, VersionMinor = 5;
-        public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A", StatusText = "Stopped";
+        public string FamilyText = "Simulated DSI", ConfigText = "240V 1.5A";
+        /// <summary>The status text (identity attribute 6): faulted while the newest fault is active, else stopped.</summary>
+        public string StatusText => Faulted ? "Faulted" : "Stopped";
         public byte Language;
         /// <summary>The support options: the diagnostic object (bit 18); the extended ones (read when bit 23 is set).</summary>
         public ulong SupportOptions = 0x40000, ExtendedSupportOptions;

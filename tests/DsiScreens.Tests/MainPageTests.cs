@@ -41,8 +41,8 @@ namespace DsiScreens.Tests
             timer.Dispose();
         }
 
-        // The main page (024) the catalog names for the drive: its device page over the primary port, and
-        // the page's "..." button opening the extended status (193), its rows fed the drive's status word.
+        // The main page (024) the catalog names for the drive: its device page over the primary port with the drive's
+        // status text, and the page's "..." button opening the extended status (193), its rows fed the drive's status word.
         [Fact]
         public void TheMainPageShowsTheDriveAndOpensItsExtendedStatus()
         {
@@ -61,6 +61,10 @@ namespace DsiScreens.Tests
                 ((IDevicePage)page).CurrentModulePort = mainPage.ModuleList.Single(p => p.IsPrimary);
                 window.Show();
                 Assert.Equal("Simulated DSI", ((IDevicePage)page).DeviceText);
+                // the page's status text (077), as the drive gives it: faulted
+                Control statusText = page.Controls.Find("GUI_StatusText", true).Single();
+                for (int i = 0; i < 100 && statusText.Text.Trim() != "Faulted"; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                Assert.Equal("Faulted", statusText.Text.Trim());
 
                 page.Controls.Find("GUI_StatusExtenderButton", true).OfType<Button>().Single().PerformClick();
                 Application.DoEvents();

@@ -139,7 +139,7 @@ namespace BRIROTO.GUI.Faults.DpiFaults
         /// <summary>
         /// Reads every entry of the fault queue from the device, in instance order.
         /// </summary>
-        public void RefreshFaults()
+        private void RefreshFaults()
         {
             gridFaults.Rows.Clear();
             if (m_faults.IsNull())
