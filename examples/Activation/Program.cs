@@ -27,8 +27,12 @@ namespace ActivationExample
             var service = new ActivationService(null);
             object loader;
             string errMsg;
-            Console.WriteLine("FTAInit: {0} {1}", service.FTAInit(out loader, null, out errMsg), errMsg);
-            Console.WriteLine("Personalized: {0}", service.IsPersonalized());
+            bool initialized = service.FTAInit(out loader, null, out errMsg);
+            Console.WriteLine("FTAInit: {0} {1}", initialized, errMsg);
+            if (initialized)
+            {
+                Console.WriteLine("Personalized: {0}", service.IsPersonalized());
+            }
 
             // As the package does: a failed initialization drops to the standard edition without a licence check.
             bool licensed = loader != null && service.CheckActivation();

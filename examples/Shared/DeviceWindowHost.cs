@@ -9,9 +9,7 @@ using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
-using BRIROTO.DataModel.UseComm;
 using BRIROTO.GUI.IBaseUserControl;
-using BRIROTO.StdDrive.StdDriveConnections;
 
 class DeviceWindowHost : UdcHost
 {
@@ -33,20 +31,12 @@ class DeviceWindowHost : UdcHost
     public override void ToggleReconnectionScreen(TaskEventArgs e, string dialogTitle) { views.ToggleReconnectionScreen(e, dialogTitle); }
     public override ResultInfo CloseAllActionViews(int nViewGroupID, bool deleting) { return views.CloseAllActionViews(nViewGroupID, deleting); }
 
-    // The drive connections' id creator where the data model looks for it, then the catalog, as installed; then the
-    // drive at the address opened over the connection and its node made (null, once told why, where either fails).
+    // The drive at the address met over the connection (null, once told why, where that fails).
     public static INode OpenDrive(string address, FenleRoCommConnection connection)
     {
-        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-        Directory.CreateDirectory(folder);
-        File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
-        ObjectCatalog.GetAllNewDevices();
-
-        ResultInfo open = connection.Open(address);
-        if (!open.IsSuccess) { Console.WriteLine("open: " + open.ErrorMessage.WholeMessage); return null; }
-        var created = new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-        if (!created.ResultInfo.IsSuccess) { Console.WriteLine("node: " + created.ResultInfo.ErrorMessage.WholeMessage); return null; }
-        return created.ResponseData;
+        var met = DriveMeeting.Meet(address, connection);
+        if (!met.ResultInfo.IsSuccess) { Console.WriteLine("open: " + met.ResultInfo.ErrorMessage.WholeMessage); return null; }
+        return met.ResponseData;
     }
 
     public static void Pump()

@@ -70,7 +70,7 @@ class Program
                 tree.ExpandAll();
                 foreach (TreeNode category in tree.Nodes) Print(category, "");
                 tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == TORLELIX.Vsx.Globalization.GeneralRes.BELMEMEXCatalogName).Nodes[0];
-                Application.Idle += AnswerRevisionDialog;
+                ShellPackagesHost.AnswerRevisionDialog(true);
                 typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
                 foreach (IAcfTreeNode node in relayProject.FindTreeNode(relayProject.CamProject).Nodes)
                     Console.WriteLine("Created in project {0}: {1}", relayProject.Name, node.Caption);
@@ -167,17 +167,5 @@ class Program
         public PVcBridgeServicesLocal Local;
 
         public object GetService(Type serviceType) { return serviceType == typeof(SPVcBridgeServicesLocal) ? Local : null; }
-    }
-
-    /// <summary>The user, when the relay's revision dialog opens: keeps the revision it offers and presses OK.</summary>
-    static void AnswerRevisionDialog(object sender, EventArgs e)
-    {
-        BELMEMEXRevisionSelectionWindow dialog = Application.OpenForms.OfType<BELMEMEXRevisionSelectionWindow>().SingleOrDefault();
-        if (dialog == null)
-            return;
-        Application.Idle -= AnswerRevisionDialog;
-        ComboBox revisions = dialog.Controls[0].Controls.OfType<ComboBox>().Single();
-        Console.WriteLine("Revision dialog {0}: {1} chosen", dialog.Text, revisions.SelectedItem);
-        ((Button)dialog.AcceptButton).PerformClick();
     }
 }

@@ -1,6 +1,7 @@
 // Plays the workbench host for the controller-side libraries: builds a project in the workbench stand-in,
-// names its variables through AcfUtil, reads a help topic by its key and parses catalog attributes; prints the
-// product version, an IXL password packet and a change relayed by the event listener.
+// names its variables through AcfUtil, reads a help topic by its key and parses a catalog module's attributes
+// (prints its slot and product code); prints the product version, an IXL password packet and a change relayed by
+// the event listener.
 using System;
 using System.Xml.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWHelpContext;

@@ -56,8 +56,8 @@ namespace FenleRo.Driver
         public readonly List<SimulatedDpiFault> Faults = new List<SimulatedDpiFault>();
         public readonly List<SimulatedDpiFault> Alarms = new List<SimulatedDpiFault>();
         public byte[] IpAddress = { 127, 0, 0, 1 }, SubnetMask = { 255, 0, 0, 0 }, Gateway = { 0, 0, 0, 0 };
-        /// <summary>Whether the newest fault and the newest alarm are still active (command 1 clears them).</summary>
-        public bool Faulted = true, Alarmed = true;
+        /// <summary>Whether the newest fault is still active (command 1 clears it).</summary>
+        public bool Faulted = true;
 
         // A DPI request: the path (2-byte segments, the last with bit 0x80), service, class, instance and
         // attribute (16 bits each), then the service data.
@@ -185,7 +185,7 @@ namespace FenleRo.Driver
         public ushort QueueSize = 8;
 
         // The fault (class 0x13) and alarm (class 0x14) queues. Instance 0: the queue size (2), the command
-        // (3: 1 clears the active one, 2 clears the queue), the trip instance (4, faults only: 1 while the
+        // (3: 1 clears the active fault, 2 clears the queue), the trip instance (4, faults only: 1 while the
         // newest fault is active), an empty data list and the number of recorded entries. An instance is one
         // entry, newest first: its code, source port and device object, text (16), time stamp (8 bytes and a
         // descriptor, 12 in all).
@@ -198,14 +198,13 @@ namespace FenleRo.Driver
                 {
                     if (data.Length < 1) return Error(NotEnoughData);
                     if (data[0] == 2) queue.Clear();
-                    else if (data[0] == 1 && queue == Faults) Faulted = false;
-                    else if (data[0] == 1) Alarmed = false;
-                    else return Error(DataValueOutOfRange);
+                    else if (data[0] != 1) return Error(DataValueOutOfRange);
+                    else if (queue == Faults) Faulted = false;
                     return Reply();
                 }
                 if (write) return Error(ReadOnly);
                 if (attribute == 2) return Reply(BitConverter.GetBytes(QueueSize));
-                if (attribute == tripAttribute) return Reply(BitConverter.GetBytes((ushort)(queue.Count > 0 && (queue == Faults ? Faulted : Alarmed) ? 1 : 0)));
+                if (queue == Faults && attribute == tripAttribute) return Reply(BitConverter.GetBytes((ushort)(queue.Count > 0 && Faulted ? 1 : 0)));
                 int dataListAttribute = tripAttribute == 0 ? 4 : 5;
                 if (attribute == dataListAttribute) return Reply(0, 0);
                 if (attribute == dataListAttribute + 1) return Reply(BitConverter.GetBytes((ushort)queue.Count));

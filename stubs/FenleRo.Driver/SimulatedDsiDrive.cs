@@ -36,10 +36,8 @@ namespace FenleRo.Driver
         public byte Language;
         /// <summary>The support options: the diagnostic object (bit 18); the extended ones (read when bit 23 is set).</summary>
         public ulong SupportOptions = 0x40000, ExtendedSupportOptions;
-        /// <summary>The application program the drive runs: its name, build and code (the checksum sums its bytes).</summary>
-        public string ProgramName = "Main Program";
+        /// <summary>The build of the application program the drive runs.</summary>
         public ushort ProgramBuild = 7;
-        public byte[] Program = { 0x10, 0x20, 0x30 };
         public readonly SortedDictionary<ushort, SimulatedDsiParameter> Parameters = new SortedDictionary<ushort, SimulatedDsiParameter>
         {
             { 1, new SimulatedDsiParameter { Name = "Output Freq", Units = "Hz", Value = 0, Maximum = 5000, ReadOnly = true } },
@@ -154,17 +152,14 @@ namespace FenleRo.Driver
             return Reply(record.ToArray());
         }
 
-        // The application program object (class 0x32, as 005's DpiClass numbers it), instance 1: its checksum (3),
-        // build (4) and name (5).
+        // The application program object (class 0x32, as 005's DpiClass numbers it), instance 1: its build (4).
         byte[] ApplicationProgram(byte service, ushort instance, ushort attribute)
         {
             if (service != 0x01 && service != 0x0E) return Error(ServiceNotValid);
             if (instance != 1) return Error(InstanceNotSupported);
             switch (attribute)
             {
-                case 0x03: return Reply(BitConverter.GetBytes((ushort)Program.Sum(b => b)));
                 case 0x04: return Reply(BitConverter.GetBytes(ProgramBuild));
-                case 0x05: return Reply(Encoding.ASCII.GetBytes(ProgramName));
                 default: return Error(AttributeNotSupported);
             }
         }

@@ -108,24 +108,31 @@ namespace RADrvAPI
                     .Add(52 + 10 * i, Num("Anlg In" + i + " Lo", "V", 0, -10000, 10000, 3))
                     .Add(53 + 10 * i, Enum("Anlg In" + i + " LssActn", 0, "Ignore", "Alarm", "Flt Minor", "FltCoastStop"));
 
+            string[] faultActions = { "Fault", "Stop", "Zero Data", "Hold Last", "Send Flt Cfg" };
+            string[] rates = { "Autodetect", "10Mbps Full", "10Mbps Half", "100Mbps Full", "100Mbps Half" };
             var enet = drive.Port(13, "EtherNet/IP Adapter")
                 .Add(34, new SimulatedParameter { Name = "DLs From Net Act", ReadOnly = true, Max = 16 })
                 .Add(35, new SimulatedParameter { Name = "DLs To Net Act", ReadOnly = true, Max = 16 })
                 .Add(36, Enum("BOOTP", 0, "Disabled", "Enabled"))
-                .Add(37, Enum("Net Addr Src", 1, "Switches", "Parameters", "BOOTP"));
-            // The configured address, subnet mask and gateway from P38 on, the actual ones in P49-P60 (as 033 reads
-            // them: P49, the configured gateway's last byte, is the actual address's first); a module reset sets the
-            // actual ones to the configured ones.
+                .Add(37, Enum("Net Addr Src", 1, "Switches", "Parameters", "BOOTP"))
+                .Add(50, Enum("Net Rate Cfg", 0, rates))
+                .Add(51, new SimulatedParameter { Name = "Net Rate Act", ReadOnly = true, Value = 3, Max = 4, Texts = rates })
+                .Add(52, Enum("Web Enable", 0, "Disabled", "Enabled"))
+                .Add(53, new SimulatedParameter { Name = "Web Features", Bits = true, Texts = new[] { "E-mail Cfg" }, Max = 1 })
+                .Add(54, Enum("Comm Flt Action", 0, faultActions))
+                .Add(55, Enum("Idle Flt Action", 0, faultActions));
+            // The configured address, subnet mask and gateway in P38-P49. 033 reads its actual boxes from P49-P60,
+            // where P49-P55 are the parameters above; read-only actual values stand in P56-P60 (the subnet mask's
+            // last byte and the gateway), and a module reset sets them to the configured ones.
             int[] ip = { 10, 0, 0, 20, 255, 255, 255, 0, 0, 0, 0, 0 };
             string[] ipNames = { "IP Addr ", "Subnet ", "Gateway " };
-            for (int i = 0; i < 11; i++)
-                enet.Add(38 + i, Num(ipNames[i / 4] + "Cfg " + (i % 4 + 1), "", ip[i], 0, 255));
             for (int i = 0; i < 12; i++)
+                enet.Add(38 + i, Num(ipNames[i / 4] + "Cfg " + (i % 4 + 1), "", ip[i], 0, 255));
+            for (int i = 7; i < 12; i++)
                 enet.Add(49 + i, new SimulatedParameter { Name = ipNames[i / 4] + "Act " + (i % 4 + 1), Value = ip[i], Max = 255, ReadOnly = true });
             enet.Reset = () =>
             {
-                int[] configured = Enumerable.Range(38, 12).Select(n => enet.Parameters[n].Value).ToArray();
-                for (int i = 0; i < 12; i++) enet.Parameters[49 + i].Value = configured[i];
+                for (int i = 7; i < 12; i++) enet.Parameters[49 + i].Value = enet.Parameters[38 + i].Value;
             };
             return drive;
         }

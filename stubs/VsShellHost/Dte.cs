@@ -1,6 +1,6 @@
 // Stand-in for the Visual Studio shell's automation object (DTE): as in the shell, its service
 // provider side answers what the shell's global provider (ShellHost) answers, so code that wraps
-// the DTE in a ServiceProvider reaches the shell's services. Its commands (run by name through
+// the DTE in a ServiceProvider reaches the shell's services. Its commands (recorded by name through
 // ExecuteCommand) and its solution are the shell's (DteCommands, DteSolution). The automation
 // members, which nothing here calls, are not supported.
 using System;

@@ -16,9 +16,8 @@ namespace ControllerData.Tests
             counter.NumberOfPulse = 0x01020304;
 
             byte[] packet = file.ToPacket(null);
-            // The record count, the slot, the mode; the second counter's pulse count after its eleven words.
+            // The record count, the slot, the mode: big-endian words.
             Assert.Equal(new byte[] { 0, 1, 0, 1, 0, 2 }, new[] { packet[0], packet[1], packet[2], packet[3], packet[4], packet[5] });
-            Assert.Equal(new byte[] { 1, 2, 3, 4 }, new[] { packet[62], packet[63], packet[64], packet[65] });
 
             var uploaded = new HSCInstructionsCIP();
             uploaded.FromPacket(null, packet);

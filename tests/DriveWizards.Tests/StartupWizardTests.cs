@@ -134,33 +134,39 @@ public class StartupWizardTests
         Assert.Equal(new ParameterID(4, 60, ParameterType.RAParamLong), ParameterID.FromLinkValue(int.Parse(Read(drive, 0, 545))));
     }
 
+    // The page's lists show the adapter's texts; a changed gateway reaches the drive with Finish.
     [Fact]
-    public void EthernetPortPage_EditedIpAddressIsWrittenOnFinish()
+    public void EthernetPortPage_ShowsItsListsAndWritesAnEditedGatewayOnFinish()
     {
         var drive = new DeviceAccess(SimulatedDrive.Pf755());
         var wizard = EthernetPortWizard(drive);
-        var ip = Find(wizard, "parameterIPControl1");
-        Assert.Equal("20", ip.Controls[6].Text);
         Assert.Equal("Parameters", Find(wizard, "AddressConfigSourceCB").Text);
+        var lists = new[] { "rateCB", "webEnableCB", "commFaultActionCB", "idleFauleActionCB" }.Select(name => Find(wizard, name)).ToArray();
+        Assert.Equal(new[] { "Autodetect", "Disabled", "Fault", "Fault" }, lists.Select(list => list.Text));
+        Assert.All(lists, list => Assert.True(list.Enabled));
 
-        ip.Controls[6].Text = "30";
+        var gateway = Find(wizard, "parameterIPControl3");
+        gateway.Controls[0].Text = "10";
+        gateway.Controls[6].Text = "1";
         Assert.True(wizard.Finish());
-        Assert.Equal("30", Read(drive, 13, 41));
-        Assert.Equal("10", Read(drive, 13, 38));
+        Assert.Equal("10", Read(drive, 13, 46));
+        Assert.Equal("1", Read(drive, 13, 49));
     }
 
-    // The page's online panel shows the adapter's actual address; the module reset (its button) applies the page
-    // and the module takes the address configured.
+    // The page's online panel shows the adapter's actual gateway; the module reset (its button) applies the page
+    // and the module takes the gateway configured.
     [Fact]
-    public void EthernetPortPage_ResetModuleTakesTheConfiguredAddress()
+    public void EthernetPortPage_ResetModuleTakesTheConfiguredGateway()
     {
         var wizard = EthernetPortWizard(new DeviceAccess(SimulatedDrive.Pf755()));
-        var actual = Find(wizard, "IPAddressActualTB");
-        Assert.Equal("10.0.0.20", actual.Text.Replace(" ", ""));
+        var actual = Find(wizard, "IPGatewayActualTB");
+        Assert.Equal("0.0.0.0", actual.Text.Replace(" ", ""));
 
-        Find(wizard, "parameterIPControl1").Controls[6].Text = "30";
+        var gateway = Find(wizard, "parameterIPControl3");
+        gateway.Controls[0].Text = "10";
+        gateway.Controls[6].Text = "1";
         ((Button)Find(wizard, "resetModuleButton")).PerformClick();
-        Assert.Equal("10.0.0.30", actual.Text.Replace(" ", ""));
+        Assert.Equal("10.0.0.1", actual.Text.Replace(" ", ""));
         wizard.Close();
     }
 }

@@ -1,14 +1,14 @@
 // Plays the workbench shell for its packages in the shell stand-in (VsShellHost): the solution open with a project,
-// the simulated DSI drive met online, and a device file made from that drive. Linked into the shell packages' tests
-// and example.
+// the simulated DSI drive met online, a device file made from that drive, and the user's answer to the relay's revision
+// dialog. Linked into the shell packages' tests and example.
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BelmemexRelaySimulator;
 using BRIROTO.BasicObjects;
 using BRIROTO.Comm.FenleRo;
 using BRIROTO.DataModel;
-using BRIROTO.DataModel.UseComm;
 using BRIROTO.StdDrive.DSI;
 using BRIROTO.StdDrive.StdDriveConnections;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -46,25 +46,31 @@ internal static class ShellPackagesHost
     }
 
     /// <summary>
-    /// Meets the FenleRo stand-in's simulated DSI drive, with the drive connections' id creators where the data model
-    /// looks for them and the catalog loaded first, as the program does at its start. The connection is closed again,
-    /// so its message thread has ended before forms are shown: under Mono a second thread reading X events can take
-    /// the one a scrolling window awaits.
+    /// Meets the FenleRo stand-in's simulated DSI drive. The connection is closed again, so its message thread has ended
+    /// before forms are shown: under Mono a second thread reading X events can take the one a scrolling window awaits.
     /// </summary>
     public static ResponseMessage<INode> MeetDrive()
     {
         Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.1;AB_ETH-1\127.0.0.2:DSI");
-        // the drive connections' id creators (comm, .ddb/.dno files) in the folder the data model scans (below the
-        // working folder under Mono)
-        string folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Rockwell\MELVIZA\Bin\InitConnection\";
-        Directory.CreateDirectory(folder);
-        File.Copy(typeof(DpiCommConnection).Assembly.Location, folder + Path.GetFileName(typeof(DpiCommConnection).Assembly.Location), true);
-        ObjectCatalog.GetAllNewDevices();
         using (FenleRoCommConnection connection = new FenleRoCommConnection())
+            return DriveMeeting.Meet(@"AB_ETH-1\127.0.0.2", connection);
+    }
+
+    /// <summary>The user, when the relay's revision dialog opens: OK on the revision it offers, or Cancel.</summary>
+    public static void AnswerRevisionDialog(bool ok)
+    {
+        EventHandler answer = null;
+        answer = (s, e) =>
         {
-            connection.Open(@"AB_ETH-1\127.0.0.2");
-            return new CommNodeCreator().CreateNode(new LongTaskData(null), null, connection, Guid.Empty, ForceReloadOptions.DoNotForce);
-        }
+            BELMEMEXRevisionSelectionWindow dialog = Application.OpenForms.OfType<BELMEMEXRevisionSelectionWindow>().SingleOrDefault();
+            if (dialog == null)
+                return;
+            Application.Idle -= answer;
+            ComboBox revisions = dialog.Controls[0].Controls.OfType<ComboBox>().Single();
+            Console.WriteLine("Revision dialog {0}: {1} {2}", dialog.Text, revisions.SelectedItem, ok ? "chosen" : "cancelled");
+            (ok ? dialog.AcceptButton : dialog.CancelButton).PerformClick();
+        };
+        Application.Idle += answer;
     }
 
     /// <summary>

@@ -22,22 +22,6 @@ namespace ShellPackages.Tests
     {
         private const string Relay = "440C-CR30-22BBB";
 
-        /// <summary>The user, when the relay's revision dialog opens: OK on the revision it offers, or Cancel.</summary>
-        private static void AnswerRevisionDialog(bool ok)
-        {
-            EventHandler answer = null;
-            answer = (s, e) =>
-            {
-                BELMEMEXRevisionSelectionWindow dialog = Application.OpenForms.OfType<BELMEMEXRevisionSelectionWindow>().SingleOrDefault();
-                if (dialog != null)
-                {
-                    Application.Idle -= answer;
-                    (ok ? dialog.AcceptButton : dialog.CancelButton).PerformClick();
-                }
-            };
-            Application.Idle += answer;
-        }
-
         [Fact]
         public void ListsTheRegisteredCatalogsAndCreatesTheChosenItem()
         {
@@ -54,7 +38,7 @@ namespace ShellPackages.Tests
                 TreeNode relay = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == GeneralRes.BELMEMEXCatalogName).Nodes.Cast<TreeNode>().Single();
                 Assert.Equal(Relay, relay.Text);
                 tree.SelectedNode = relay;
-                AnswerRevisionDialog(true);
+                ShellPackagesHost.AnswerRevisionDialog(true);
                 typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
                 Assert.Equal(Relay, project.Nodes.Single().Caption);
             }
@@ -70,11 +54,11 @@ namespace ShellPackages.Tests
             Assert.Equal(GeneralRes.BELMEMEXCatalogName, item.Category);
             Assert.Equal(Relay, item.Name);
 
-            AnswerRevisionDialog(false);
+            ShellPackagesHost.AnswerRevisionDialog(false);
             catalog.CreateFromCatalogItem(item);
             Assert.Empty(project.Nodes);
 
-            AnswerRevisionDialog(true);
+            ShellPackagesHost.AnswerRevisionDialog(true);
             catalog.CreateFromCatalogItem(item);
             Assert.Equal(Relay, project.Nodes.Single().Caption);
 

@@ -101,14 +101,14 @@ namespace ShellPackages.Tests
         public void AMissingDeviceFileGivesItsError()
         {
             // the user sees the unexpected-error text; the log keeps the file-not-found message
-            Assert.Contains("An unexpected error occurred.", Import("/tmp/no-such-drive.dno"));
+            Assert.Contains("An unexpected error occurred.", Import(Path.Combine(Path.GetTempPath(), "no-such-drive.dno")));
         }
 
         [Fact]
         public void AFileThatIsNoDriveFileIsAddedToTheProjectAndRefused()
         {
             MelvizaCamLibrary library = new MelvizaCamLibrary();
-            AcfProject project = ShellPackagesHost.OpenSolution(library, "/tmp/shellpackages/Project1.sln");
+            AcfProject project = ShellPackagesHost.OpenSolution(library, Path.Combine(Path.GetTempPath(), "shellpackages", "Project1.sln"));
 
             string path = Path.Combine(Path.GetTempPath(), "drive.dno");
             File.WriteAllText(path, "not a drive file");
@@ -121,7 +121,7 @@ namespace ShellPackages.Tests
         public void ADeviceFileMadeFromTheDriveIsImportedAsItsDeviceNodeWithTheFilesValues()
         {
             MelvizaCamLibrary library = new MelvizaCamLibrary();
-            AcfProject project = ShellPackagesHost.OpenSolution(library, "/tmp/shellpackages/Project1.sln");
+            AcfProject project = ShellPackagesHost.OpenSolution(library, Path.Combine(Path.GetTempPath(), "shellpackages", "Project1.sln"));
             // the workbench's style manager, which takes the device's picture for its node
             ShellHost.Instance.Add(typeof(IAcfStyleManager), new AcfStyleManager());
 
