@@ -6,8 +6,8 @@ namespace BRIROTO.StdDrive.DSI
     public static class DpiClass
     {
         public const byte IdentityObject = 0x01;
-        // Password and DsiApplicationProgram: class numbers that no object of the code base uses (the DPI and DSI
-        // translators, the CIP to DPI class map and the simulated drives use none above 0x30), chosen here.
+        // Password and DsiApplicationProgram: class numbers that no other object of the code base uses (the DPI and
+        // DSI translators and the CIP to DPI class map use none above 0x30), chosen here.
         public const byte Password = 0x31;
         public const byte DsiApplicationProgram = 0x32;
     }

@@ -5,21 +5,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using EnvDTE;
 using HabProImport;
 using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.BuildTask;
 using SELDALOR.CCWShellUtilities;
-using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using VsShellHost;
-using ZalveLia.Acf;
-using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 using SELDALOR.Vsx;
 
 class Program

@@ -14,11 +14,6 @@ using TorvaZa.ConnectedComponentsWorkbench.Micro800Controller;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using VsShellHost;
-using ZalveLia.Acf;
-using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 using static TorvaZa.ConnectedComponentsWorkbench.IXL.IXLConfigStandard;
 
 // Runs the communication server (003) in this process and authenticates to the simulated Micro800
@@ -42,7 +37,7 @@ class ConnectedControllerExample
     static void Main(string[] args)
     {
         string password = args.Length > 0 ? args[0] : "secret";
-        ShellHost shell = ShellHost.Instance;
+        GC.KeepAlive(ShellHost.Instance); // the shell is there first, as in the workbench
         Environment.SetEnvironmentVariable("FENLERO_SIM_DEVICES", @"AB_ETH-1\127.0.0.2:M800");
         string server = typeof(PipeServerHost).Assembly.Location;
         Thread diag = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(server, new string[0]));
@@ -65,7 +60,7 @@ class ConnectedControllerExample
         Console.WriteLine("mode: {0}", client.GetControllerMode());
         Console.WriteLine("to run: {0}, mode: {1}", client.RunMode(), client.GetControllerMode());
         Console.WriteLine("to program: {0}, mode: {1}", client.ProgramMode(), client.GetControllerMode());
-        GoOnline(shell);
+        GoOnline();
         Console.WriteLine("shell utilities found through the singleton: {0}",
             ReferenceEquals(CCWShellUtilities.Instance, CCWSingleton.Instance.GetServiceProvider(CCWSingleton.Provider_CCWShellUtilities)));
         foreach (string name in new[] { "Motor_Speed", "TON", "1st" })
@@ -83,7 +78,7 @@ class ConnectedControllerExample
     // Goes online through the connected controller (072) from this thread as the workbench's UI
     // thread (its context runs the connection manager's requests in place), with the project's
     // controller a Micro850 like the simulated one, open in the shell; then program and run mode.
-    static void GoOnline(ShellHost shell)
+    static void GoOnline()
     {
         SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
         string folder = Path.Combine(Path.GetTempPath(), "ConnectedController");

@@ -10,11 +10,6 @@ using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using VsShellHost;
-using ZalveLia.Acf;
-using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 
 static class ChangeControllerMode
 {

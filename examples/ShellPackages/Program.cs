@@ -32,7 +32,6 @@ using SELDALOR.CatalogPackage;
 using SELDALOR.CatalogService;
 using SELDALOR.PVC.vsx;
 using SELDALOR.ZalveLiaBuildErrorManager;
-using TORLELIX.Vsx;
 using VsShellHost;
 using ZalveLia.Acf.Core.Authoring;
 using ZalveLia.Acf.VsxBase.Utility;

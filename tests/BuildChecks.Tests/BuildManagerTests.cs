@@ -1,23 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using EnvDTE;
 using HabProImport;
 using Microsoft.VisualStudio.Shell.Interop;
 using SELDALOR.BuildTask;
 using SELDALOR.CCWShellUtilities;
 using SELDALOR.Vsx;
-using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
 using VsShellHost;
 using Xunit;
-using ZalveLia.Acf;
-using ZalveLia.Acf.Control;
-using ZalveLia.Acf.Core.Authoring;
-using ZalveLia.ZalveLia5.Control.Iec61131;
-using ZalveLia.ZalveLia5.DeviceManagement;
 
 namespace BuildChecks.Tests
 {

@@ -34,18 +34,20 @@ namespace Sweep.Tests
             public override void RemoveValue(string keyname, string valuename) { }
         }
 
+        [System.Runtime.InteropServices.Guid("6F1C2B8E-0D4A-4C7E-9E51-2B7A3C1D9F40")]
+        private class Catalog { }
+
         [Fact]
         public void RegisterWritesTheCatalogClassAssemblyAndPriorityUnderItsGuidAndUnregisterRemovesIt()
         {
-            CcwCatalogServiceAttribute attribute = new CcwCatalogServiceAttribute(typeof(CatalogServiceTests), 7);
+            CcwCatalogServiceAttribute attribute = new CcwCatalogServiceAttribute(typeof(Catalog), 7);
             MemoryContext context = new MemoryContext();
-            string key = @"CcwCatalogContrib\" + attribute.CatalogTypeGuid.ToString("B");
 
             attribute.Register(context);
 
-            Dictionary<string, object> values = context.Keys[key].Values;
-            Assert.Equal(typeof(CatalogServiceTests).FullName, values["Class"]);
-            Assert.Equal(typeof(CatalogServiceTests).Assembly.FullName, values["Assembly"]);
+            Dictionary<string, object> values = context.Keys[@"CcwCatalogContrib\{6f1c2b8e-0d4a-4c7e-9e51-2b7a3c1d9f40}"].Values;
+            Assert.Equal(typeof(Catalog).FullName, values["Class"]);
+            Assert.Equal(typeof(Catalog).Assembly.FullName, values["Assembly"]);
             Assert.Equal((ushort)7, values["Priority"]);
 
             attribute.Unregister(context);

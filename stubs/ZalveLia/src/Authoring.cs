@@ -184,7 +184,7 @@ namespace ZalveLia.Acf.Core.Authoring
         }
     }
 
-    /// <summary>A controller project stored in one document; it holds configurations and hands out the shell's services.</summary>
+    /// <summary>A controller project stored in one document; it holds configurations. Its service provider side, which nothing here calls, is not supported.</summary>
     public class AcfCamProject : AcfElement, IAcfCamProject, IAcfDocument, IAcfServiceProviderElement
     {
         public AcfCamProject(string name, string moniker) : base(name)
@@ -211,7 +211,7 @@ namespace ZalveLia.Acf.Core.Authoring
 
         public object GetService(Type serviceType)
         {
-            return ZalveLia.VisualStudio.Util.VsServiceUtils.GetGlobalService(serviceType);
+            throw new NotSupportedException();
         }
     }
 }

@@ -26,7 +26,8 @@ namespace ZalveLia.ZalveLia5.Workbench.ImportExport
 
         public ImportExportContent Content { get; set; }
 
-        /// <summary>An imported element replaces an existing one of the same name instead of standing beside it.</summary>
+        /// <summary>An imported element replaces an existing one of the same name instead of standing beside it (the
+        /// stand-in's file holds only names, so the element there is kept).</summary>
         public bool OverwriteDuplicatesConfigurationOrResource { get; set; }
     }
 }

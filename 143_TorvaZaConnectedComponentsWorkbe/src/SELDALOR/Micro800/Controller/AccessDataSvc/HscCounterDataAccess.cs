@@ -55,7 +55,8 @@ namespace SELDALOR.Micro800.Controller.AccessDataSvc
             counter.PulsePerUserUnit = ReadDoubleWord(data, dwordOffset + 8);
         }
 
-        // The words are big-endian: 158's BigEndian swaps them from and to this machine's order.
+        // The words are big-endian: 158's BigEndian swaps them from and to BitConverter's order on a little-endian
+        // machine, as the workbench's are.
         public static void WriteWord(byte[] data, int offset, ushort value)
         {
             Array.Copy(BitConverter.GetBytes(BigEndian.SwapUInt16(value)), 0, data, offset, 2);
