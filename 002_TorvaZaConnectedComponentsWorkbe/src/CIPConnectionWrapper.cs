@@ -301,7 +301,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ConnectedControllerConfigComms
         protected void ProcessPacketType()
         {
             // get count of packets to download
-            byte iPacketCount = GetPacketCount();
+            uint iPacketCount = GetPacketCount();
+
+            // packet offsets are derived from a one-byte transfer number
+            if (iPacketCount > 256)
+            {
+                throw new ArgumentException("File size is not correct.");
+            }
 
             // process transfer packet type
             if (1 == iPacketCount)
@@ -329,7 +335,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ConnectedControllerConfigComms
         /// <summary>
         /// Get count of packets to download
         /// </summary>
-        protected byte GetPacketCount()
+        protected uint GetPacketCount()
         {
             if (0 == MaxPacketSize)
             {
@@ -337,7 +343,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ConnectedControllerConfigComms
             }
 
             // get count of packets to send
-            byte iCount = (byte)(DataSize / MaxPacketSize);
+            uint iCount = DataSize / MaxPacketSize;
             if (DataSize % MaxPacketSize > 0)
             {
                 iCount++;
