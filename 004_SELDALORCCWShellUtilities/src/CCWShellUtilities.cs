@@ -2792,10 +2792,10 @@ namespace SELDALOR.CCWShellUtilities
                     bool isCorrectNodeTypeToOpen = false;
                     if (treeNode != null)
                     {
-                        // A node qualifies when it is a program node, or when a dictionary is
-                        // requested and its node type GUID equals GUID_Dictionary.
+                        // A node qualifies when a program is requested and it is a program node,
+                        // or when a dictionary is requested and its node type GUID equals GUID_Dictionary.
                         isCorrectNodeTypeToOpen = (pouOrDictionary == eType.Dictionary && treeNode.NodeType.Guid.Equals(GUID_Dictionary)) ||
-                            treeNode.NodeType is NodeTypeProgram;
+                            (pouOrDictionary == eType.Pou && treeNode.NodeType is NodeTypeProgram);
 
                         if (isCorrectNodeTypeToOpen)
                         {
