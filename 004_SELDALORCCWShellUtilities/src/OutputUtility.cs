@@ -13,6 +13,7 @@ namespace SELDALOR.CCWShellUtilities
             {
                 // Every message, verbose or not, is written to the output pane first.
                 OutputWindowUtility.Show(OutputPaneTitle, message, ClearOutputPane);
+                ClearOutputPane = false;
                 // Verbose messages go to the output pane only and are never added to the error
                 // list.
                 if (message.GetMessageType() != MessageType.Verbose )
