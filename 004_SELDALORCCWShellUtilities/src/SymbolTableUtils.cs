@@ -171,6 +171,10 @@ namespace SELDALOR.CCWShellUtilities
             if (resource != null)
             {
                vaResolver = new VAResolver(projectPathToUse,resource, out va_resolver_init_error);
+               if (va_resolver_init_error != VAResolverErrorFlag.NO_ERROR)
+               {
+                  VAResolverEnd();
+               }
             }
             else
             {
