@@ -221,8 +221,8 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
 
             // The 2-byte fragment id is added before the CIP bytes, so the payload must leave room
             // for it. For example, with maxFragmentSize 64 a message of up to 62 bytes goes as one
-            // write. The check measures ServiceData, but the bytes sent are data.ToArray().
-            if (data.ServiceData.Length <= maxFragmentSize - 2)  // data that will be transferred in the *Set message includes the 2-byte header for the fragment number, and this data must fit in the maxFragmentSize bytes.
+            // write. The check measures the bytes that are sent, data.ToArray().
+            if (data.ToArray().Length <= maxFragmentSize - 2)  // data that will be transferred in the *Set message includes the 2-byte header for the fragment number, and this data must fit in the maxFragmentSize bytes.
             {
                 CipAccessSendMessageData sendData = new CipAccessSendMessageData();
                 sendData.CipMessageData = data.ToArray();
@@ -283,7 +283,7 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
                     if (logger.IsDebugEnabled)
                     {
                         string responseMessageString = string.Empty;
-                        foreach (byte b in response.ResponseData.MessageData)
+                        foreach (byte b in response.ResponseData.MessageData ?? new byte[0])
                         {
                             responseMessageString += " 0x" + b.ToString("X2", System.Globalization.CultureInfo.InvariantCulture);
                         }
@@ -320,8 +320,8 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
             List<byte> messageData = new List<byte>();
             foreach (byte[] responseData in responses.ResponseData)
             {
-                // Fragments whose reply failed to interpret are stored as null and are left out of
-                // the join.
+                // Fragments whose reply failed to interpret, or that only acknowledge a fragment,
+                // are stored as null and are left out of the join.
                 if (!ReferenceEquals(responseData, null))
                 {
                     messageData.AddRange(responseData);
@@ -333,7 +333,7 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
         }
 
         /// <summary>
-        /// Builds the same fragment writes as FragmentSender without sending them. Every message
+        /// Builds fragment writes of maxFragmentSize bytes each without sending them. Every message
         /// gets MessagePriority.Message regardless of the caller's priority.
         /// </summary>
         public static List<DpiMessage> GetDpiWrappedCipMessages(byte portNumber,
@@ -497,12 +497,13 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
 
         #region --- WriteFullCipMessageSender ---
         /// <summary>
-        /// Sends prebuilt fragment writes as one batch and turns each reply into its raw bytes
-        /// after the DPI header, keeping the 2-byte fragment id.
+        /// Sends prebuilt fragment writes as one batch and keeps the raw bytes after the DPI
+        /// header and the 2-byte fragment id from the reply to the last fragment.
         /// </summary>
         private class FragmentSender : MultiMessage<byte[]>
         {
             private DsiCipAccessDpiTranslator m_owner;
+            private int m_messageCount;
             public ResponseMessage<List<byte[]>> FragmentAndSendMessage(DsiCipAccessDpiTranslator owner,
                                                                         byte portNumber,
                                                                         ushort connectedPort,
@@ -519,11 +520,12 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
                 byte[] cipMessage = data.ToArray();
 
                 int messageLength = cipMessage.Length;
-                // Same splitting as GetDpiWrappedCipMessages: ceil(length / maxFragmentSize)
-                // fragments, with only the last one short.
-                uint maxFragments = (uint)Math.Ceiling((double)messageLength / maxFragmentSize);
+                // Each write also carries the 2-byte fragment id, so fragments hold at most
+                // maxFragmentSize minus 2 bytes, with only the last one short.
+                int payloadSize = maxFragmentSize - 2;
+                uint maxFragments = (uint)Math.Ceiling((double)messageLength / payloadSize);
 
-                // break the message into fragments of maxFragmentSize bytes, or less for the last fragment
+                // break the message into fragments of payloadSize bytes, or less for the last fragment
                 for (ushort fragmentNumber = 0; fragmentNumber < maxFragments; fragmentNumber++)
                 {
                     // load up the fragment id
@@ -534,16 +536,16 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
                     {
                         fragmentedData.FragmentId = 0x8000;
                         fragment = new byte[messageLength];
-                        Array.Copy(cipMessage, fragmentNumber * maxFragmentSize, fragment, 0, messageLength);
+                        Array.Copy(cipMessage, fragmentNumber * payloadSize, fragment, 0, messageLength);
 
                         messageLength = 0;
                     }
                     else
                     {
                         fragmentedData.FragmentId = 0;
-                        fragment = new byte[maxFragmentSize];
-                        Array.Copy(cipMessage, fragmentNumber * maxFragmentSize, fragment, 0, maxFragmentSize);
-                        messageLength -= maxFragmentSize;
+                        fragment = new byte[payloadSize];
+                        Array.Copy(cipMessage, fragmentNumber * payloadSize, fragment, 0, payloadSize);
+                        messageLength -= payloadSize;
                     }
 
                     fragmentedData.CipMessageData = fragment;
@@ -554,6 +556,7 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
                     messages.Add(MessageWriteMessageData(portNumber, connectedPort, fragmentedData, MessagePriority.Message));
                 }
 
+                m_messageCount = messages.Count;
                 return ReadData((CommConnection) owner.Connection, messages, progressTask);
             }
 
@@ -567,18 +570,23 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
                 listIndex = messageSentIndex;
                 int index = 0;
 
-                // On success, index points past the DPI header; the remaining bytes are copied
-                // unparsed.
+                // On success, index points past the DPI header; the fragment id is skipped and the
+                // remaining bytes are copied.
                 ResponseMessage<byte[]> readMessage = m_owner.InterpretBaseDpi<byte[]>(response, null, -1, ref index);
 
-                // Stays null for a failed reply, and WriteFullCipMessage skips nulls when joining.
+                // Stays null for a failed reply or an acknowledgement of an earlier fragment, and
+                // WriteFullCipMessage skips nulls when joining.
                 byte[] messageData = null;
 
-                if (readMessage.ResultInfo.IsSuccess)
+                if (readMessage.ResultInfo.IsSuccess && messageSentIndex == m_messageCount - 1)
                 {
+                    index += 2;  // skip the fragment id
                     int fragmentSize = response.ResponseData.Length - index;
-                    messageData = new byte[fragmentSize];
-                    Array.Copy(response.ResponseData, index, messageData, 0, fragmentSize);
+                    if (fragmentSize > 0)
+                    {
+                        messageData = new byte[fragmentSize];
+                        Array.Copy(response.ResponseData, index, messageData, 0, fragmentSize);
+                    }
                 }
 
                 readMessage.ResponseData = messageData;
