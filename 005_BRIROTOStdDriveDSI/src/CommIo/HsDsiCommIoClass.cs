@@ -487,7 +487,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo
             IHsDsiCommIoClass targetComm = null;
             // A null target or a target without comm data falls through to the branch that lists
             // every non-ignored source datalink against NotApplicable.
-            bool targetHasData = (!ReferenceEquals(target, null)) && target.Data_TryGetValue(out targetComm);
+            bool targetHasData = (!ReferenceEquals(target, null)) && target.Data_TryGetValue(out targetComm) && targetComm.ToDriveHostDatalinks.IsNotNull();
             ModuleDataTable resultTable = new ModuleDataTable(Properties.Resources.Datalinks, CompareTableType.Integrity);
 
             resultTable.Columns.Add(Properties.Resources.Datalink);
