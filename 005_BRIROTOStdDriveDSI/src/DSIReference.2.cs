@@ -844,8 +844,7 @@ namespace BRIROTO.StdDrive.DSI
                 if (canReadParameter)
                 {
                     IDsiDiagnosticItem referenceRequest;
-                    if (module.Data_TryGetValue(out driveNetworkIo)
-                     && diagnosticsValue.Parameters.TryGetValue(localReference, out referenceRequest))
+                    if (diagnosticsValue.Parameters.TryGetValue(localReference, out referenceRequest))
                     {
                         ResultInfo readResult = referenceRequest.OnlineReadFull.SynchronousRead().ResultInfo;
                         if (readResult.IsSuccess)
