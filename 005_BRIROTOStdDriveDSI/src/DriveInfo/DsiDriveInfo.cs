@@ -114,11 +114,18 @@ namespace BRIROTO.StdDrive.DSI.DriveInfo
 		{
 			base.MovedInNodeTree();
 
-			KindredData<DsiInternalValue> data = SpeedReference.Parameter.InternalValue.LastRead;
-			((IDsiPortSelect_Internal)SpeedReference).UpdateValue(data.Value_Data.Value, data.UtcTimeStamp);
+			KindredData<DsiInternalValue> data;
+			if (SpeedReference.IsNotNull())
+			{
+				data = SpeedReference.Parameter.InternalValue.LastRead;
+				((IDsiPortSelect_Internal)SpeedReference).UpdateValue(data.Value_Data.Value, data.UtcTimeStamp);
+			}
 
-			data = StartSource.Parameter.InternalValue.LastRead;
-			((IDsiPortSelect_Internal)StartSource).UpdateValue(data.Value_Data.Value, data.UtcTimeStamp);
+			if (StartSource.IsNotNull())
+			{
+				data = StartSource.Parameter.InternalValue.LastRead;
+				((IDsiPortSelect_Internal)StartSource).UpdateValue(data.Value_Data.Value, data.UtcTimeStamp);
+			}
 		}
 
 		protected override CacheableObject CloneWithoutData()
