@@ -125,6 +125,7 @@ internal class DsiCommand : IDsiCommand
             if (strData.IndexNotOfAny(new char[] { '0', '1' }) == -1)
                 {
                 var val = Convert.ToUInt16(strData, 2);
+                data = new KindredData<DsiNetworkCommands>(DateTime.UtcNow, (DsiNetworkCommands)val, ((DsiNetworkCommands)val).ToString(), (decimal)val);
                 return ResultInfo.GetSuccessResult();
                 }
 
