@@ -98,7 +98,12 @@ namespace BRIROTO.StdDrive.DSI
 		{ throw new NotSupportedException(); }
 
 		public void ReadProgramChecksum(Byte portNumber, Object userToken, MessagePriority priority, Response<UInt16> callback)
-		{ throw new NotSupportedException(); }
+		{
+			ResponseMessage<UInt16> response = new ResponseMessage<UInt16>();
+			response.UserToken = userToken;
+
+			ThreadInvoker.BeginInvoke(callback, response);
+		}
 
 		/// <summary>
 		/// Like the other empty-response reads, this returns a default value with the caller's
