@@ -66,7 +66,7 @@ namespace BRIROTO.StdDrive.DSI
             m_driveLang = DeviceInfo.Language.LastRead.Value_Data;
             m_driveLangPackage = GetLanguageData(m_driveLang, false);
 
-            m_stdDrvLanguage = GetBestLanguage(StdDrvLanguage.None);
+            m_stdDrvLanguage = GetBestLanguage(StdDrvLanguage.None, m_driveLang);
 
             m_guiLang = m_stdDrvLanguage;
             m_guiLangPackage = GetLanguageData(m_guiLang, true);
@@ -85,7 +85,12 @@ namespace BRIROTO.StdDrive.DSI
             [DebuggerStepThrough]
             get { return m_stdDrvLanguage; }
             [DebuggerStepThrough]
-            set { LoadLanguage(value); }
+            set
+            {
+                DisplayLangInit = (InitResult)LoadLanguage(value);
+                if (DisplayLangInit.IsSuccess)
+                    m_stdDrvLanguage = value;
+            }
         }
 
         public InitResult DisplayLangInit { get; private set; }
@@ -314,7 +319,7 @@ namespace BRIROTO.StdDrive.DSI
                 }
             }
 
-            LoadLanguage(m_guiLang, langModules, m_guiLangPackage);
+            DisplayLangInit = LoadLanguage(m_guiLang, langModules, m_guiLangPackage);
             if (m_guiLang == StdDrvLanguage.None)
                 logger.Warn("No Language data for: " + Owner.ModuleID);
         }
