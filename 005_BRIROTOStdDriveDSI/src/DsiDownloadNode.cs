@@ -269,9 +269,10 @@ namespace BRIROTO.StdDrive.DSI
                     downloadPortTasks.MoveNext();
                     if (data.TaskData.ProgressTask.Cancel)
                     {
-                        // A cancel returns an empty response at once, without updating LastWritten
-                        // and without calling the callback.
-                        return new ResponseMessage<Node>();
+                        // A cancel ends the download with the cancel result, without updating
+                        // LastWritten; the callback is still called.
+                        result = ResultInfo.GetCanceledResult();
+                        break;
                     }
                     Module module = ports[port];
                     IDsiDeviceInfo deviceConnection;
