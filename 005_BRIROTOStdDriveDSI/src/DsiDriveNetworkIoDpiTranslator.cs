@@ -138,8 +138,8 @@ namespace BRIROTO.StdDrive.DSI
 			//FeedbackDescriptor
 			desc = (DpiParameterDescriptor)BitConverter.ToUInt32(response.ResponseData, currentIndex + 28);
 			data.FeedbackUnits = OtherEncoding.WestEurope.GetString(response.ResponseData, currentIndex + 48, 4);
-			data.FeedbackMinimum = BitConverter.ToUInt16(response.ResponseData, 36);
-			data.FeedbackMaximum = BitConverter.ToUInt16(response.ResponseData, 32);
+			data.FeedbackMinimum = BitConverter.ToUInt16(response.ResponseData, currentIndex + 36);
+			data.FeedbackMaximum = BitConverter.ToUInt16(response.ResponseData, currentIndex + 32);
 			// No feedback default is read from the reply, so the minimum serves as the default.
 			data.FeedbackDefault = data.FeedbackMinimum;
 
