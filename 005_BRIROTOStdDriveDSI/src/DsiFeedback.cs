@@ -360,6 +360,8 @@ namespace BRIROTO.StdDrive.DSI
                         // Parsing into long lets values above int range reach the range check
                         // below instead of throwing here.
                         long val = Convert.ToInt64(internalString, 16);
+                        if (Descriptor.ParameterType == DsiParameterType.SignedShort && val >= 0 && val <= ushort.MaxValue)
+                            val = (short)val;
                         internalValue = val;
                         signedValue = (int)val;
                     }
@@ -376,6 +378,8 @@ namespace BRIROTO.StdDrive.DSI
                         // parses back.
                         string internalStringProcessed = internalString.Replace(" ", string.Empty);
                         long val = Convert.ToInt64(internalStringProcessed, 2);
+                        if (Descriptor.ParameterType == DsiParameterType.SignedShort && val >= 0 && val <= ushort.MaxValue)
+                            val = (short)val;
                         internalValue = val;
                         signedValue = (int)val;
                     }
