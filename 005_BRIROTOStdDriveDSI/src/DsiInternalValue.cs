@@ -118,18 +118,18 @@ namespace BRIROTO.StdDrive.DSI
             if (DataType == DsiParameterType.SignedShort)
             {
                 short signedValue = (short)m_value;
-                // The sum and products are computed in int, and only the final division is done in
+                // The sum and products are computed in long, and only the final division is done in
                 // double. For example, value 100, offset -10, base 2, mult 5 and div 4 gives
                 // (90*2*5)/4 = 225.0. A divScale of 0 yields infinity or NaN rather than an
                 // exception.
-                double scaledValue = (double)((signedValue + offsetScale) * baseScale * multScale) / (double)divScale;
+                double scaledValue = (double)(((long)signedValue + offsetScale) * baseScale * multScale) / (double)divScale;
 
                 return new DsiScaledValue(scaledValue, DataType, divScale);
             }
             else
             {
                 ushort unsignedValue = (ushort)m_value;
-                double scaledValue = (double)((unsignedValue + offsetScale) * baseScale * multScale) / (double)divScale;
+                double scaledValue = (double)(((long)unsignedValue + offsetScale) * baseScale * multScale) / (double)divScale;
 
                 return new DsiScaledValue(scaledValue, DataType, divScale);
             }
