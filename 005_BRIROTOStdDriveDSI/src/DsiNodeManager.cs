@@ -217,8 +217,8 @@ namespace BRIROTO.StdDrive.DSI
             }
         }
         /// <summary>
-        /// Expects modules in the order LoadModules built them; PrimaryPort is used directly as a
-        /// list index.
+        /// Expects modules in the order LoadModules built them; PrimaryPort is mapped through
+        /// RealPorts to a list index.
         /// </summary>
         public UsbAppFileData SaveModules(IList<MelvizaModuleStoreSection> modules)
         {
@@ -226,13 +226,17 @@ namespace BRIROTO.StdDrive.DSI
             MelvizaModuleStoreSection driveModule;
             MelvizaModuleStoreSection periphModule;
 
-            // PrimaryPort is reset to 0 by the USB-app LoadModules, so here it selects the first
-            // module.
-            driveModule = modules[PrimaryPort];
-            returnModule.Drive = new UsbAppFileModule()
-                                 {
-                                     ID = DsiId.CreateId(((ModuleId)driveModule.ModuleHeader.ModuleID).AllIdParts)
-                                 };
+            // PrimaryPort is reset to 0 by the USB-app LoadModules; the drive is written only when
+            // that port is mapped and its index lies inside the list.
+            int driveIndex;
+            if (RealPorts.TryGetValue(PrimaryPort, out driveIndex) && (modules.Count > driveIndex))
+            {
+                driveModule = modules[driveIndex];
+                returnModule.Drive = new UsbAppFileModule()
+                                     {
+                                         ID = DsiId.CreateId(((ModuleId)driveModule.ModuleHeader.ModuleID).AllIdParts)
+                                     };
+            }
 
             int realIndex;
             // The peripheral is written only when port 2 is mapped and its index lies inside the
