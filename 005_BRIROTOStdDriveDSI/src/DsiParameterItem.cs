@@ -312,6 +312,7 @@ namespace BRIROTO.StdDrive.DSI
                                         }
                                 };
                         }
+                        parseInt = (int)value;
                     }
                     else
                     {
