@@ -249,7 +249,7 @@ namespace BRIROTO.StdDrive.DSI
                 {
                     var splits = scaledString.Split(new char[] { ' ', ',', '|' },
                         StringSplitOptions.RemoveEmptyEntries);
-                    // Each matched option key is OR-ed in, so a repeated name has no extra effect.
+                    // Each matched option's bit is OR-ed in, so a repeated name has no extra effect.
                     scaled = 0;
                     foreach (var str in splits)
                     {
@@ -258,7 +258,7 @@ namespace BRIROTO.StdDrive.DSI
                         {
                             if (string.Equals(str, enumRec.Value, StringComparison.OrdinalIgnoreCase))
                             {
-                                scaled |= enumRec.Key;
+                                scaled |= (ushort)(1 << enumRec.Key);
                                 found = true;
                                 break;
                             }
