@@ -176,15 +176,15 @@ namespace BRIROTO.StdDrive.DSI
 		/// this method, it would be possible to specify a value in Horse Power (hp).</remarks>
 		public string GetPrintedValue (decimal value)
 		{
-			KindredData<DsiInternalValue> internalData;
-			// The decimal overload parses through the internal parser, so its text follows the
-			// internal form even though this is the scaled value.
-			ResultInfo result = m_owner.TryParseInternal (value.ToString (), out internalData);
+			KindredData<DsiScaledValue> scaledData;
+			// The decimal overload parses through the scaled parser, so its text follows the
+			// parameter's scaling rules.
+			ResultInfo result = m_owner.TryParseScaled (value.ToString (), out scaledData);
 			if (!result.IsSuccess)
 			{
 				return string.Empty;
 			}
-			return internalData.Value_String;
+			return scaledData.Value_String;
 		}
 		#endregion
 
