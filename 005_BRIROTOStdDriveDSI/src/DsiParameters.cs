@@ -699,8 +699,13 @@ namespace BRIROTO.StdDrive.DSI
             // writeable before its language is loaded
             StdDrvLanguage l = DeviceInfo.Language.LastRead.Value_Data;
 
-            // The last key of the sorted list is the highest parameter number. This throws if no
-            // parameters were loaded, for example after a boot-mode or no-source initialization.
+            // The last key of the sorted list is the highest parameter number. If no parameters
+            // were loaded, for example after a boot-mode or no-source initialization, there is
+            // nothing to reload.
+            if (m_parameters.Count == 0)
+            {
+                return ResultInfo.GetSuccessResult();
+            }
             ushort max = m_parameters.Keys[m_parameters.Keys.Count -1];
             foreach (DsiParameterItem param in Parameters.Values)
             {
@@ -710,7 +715,7 @@ namespace BRIROTO.StdDrive.DSI
                 }
                 // Progress is the parameter number over the highest number, since the list is
                 // sorted by number. For parameters 1..250, parameter 125 reports 0.5. An empty
-                // list fails one line earlier, when the last key is read.
+                // list returns earlier, before the last key is read.
                 progressTask.UpdateCompletion(1.0 * param.Number / max, string.Format(SettingUpPar(), param.Number));
                 var rslt = param.LoadLanguageData(progressTask);
                 if (!rslt.IsSuccess)
