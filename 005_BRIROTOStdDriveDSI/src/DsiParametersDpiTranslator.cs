@@ -480,8 +480,8 @@ namespace BRIROTO.StdDrive.DSI
             ResultInfo resultInfo = DpiMessage.InterpretBaseDpi(response, 68, ref index);
             if (!resultInfo.IsSuccess)
             {
-                // Returns the result info of the raw response, not the interpreted one.
-                return new ResponseMessage<DpiOfflineFull>(response.ResultInfo);
+                // Returns the interpreted result info, not the one of the raw response.
+                return new ResponseMessage<DpiOfflineFull>(resultInfo);
             }
             byte[] responseData = response.ResponseData;
             DpiOfflineFull offlineFull = new DpiOfflineFull
@@ -557,7 +557,7 @@ namespace BRIROTO.StdDrive.DSI
             ResultInfo resultInfo = DpiMessage.InterpretBaseDpi(response, -1, ref index);
             if (!resultInfo.IsSuccess)
             {
-                return new ResponseMessage<DpiOfflineFull>(response.ResultInfo);
+                return new ResponseMessage<DpiOfflineFull>(resultInfo);
             }
             byte[] responseData = response.ResponseData;
             DpiOfflineFull offlineFull = new DpiOfflineFull
