@@ -67,7 +67,7 @@ namespace BRIROTO.StdDrive.DSI
             unscaledValue = null;
             // Only the divisor is applied before the range check; base, multiplier and offset
             // follow in integer arithmetic.
-            double scaled = m_value * divScale;
+            double scaled = Math.Round(m_value * divScale);
             if ((scaled < Int32.MinValue) ||
                 (scaled > Int32.MaxValue))
             {
