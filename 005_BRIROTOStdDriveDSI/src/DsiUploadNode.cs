@@ -95,9 +95,9 @@ namespace BRIROTO.StdDrive.DSI
                         if (data.TaskData.ProgressTask.Cancel)
                         {
                             // The return passes through the finally block below, so a cancel still
-                            // fires the read event and calls the callback, with the success
-                            // timestamp result rather than the cancel result.
-                            return new ResponseMessage(data.TaskData.UserToken, ResultInfo.GetCanceledResult(), DateTime.UtcNow);
+                            // fires the read event and calls the callback, with the cancel result.
+                            result = ResultInfo.GetCanceledResult();
+                            return new ResponseMessage(data.TaskData.UserToken, result, DateTime.UtcNow);
                         }
                         Module module = ports[uploadPorts[index]];
                         IDsiDeviceInfo deviceConnection;
@@ -254,11 +254,8 @@ namespace BRIROTO.StdDrive.DSI
         /// <returns></returns>
         public ResponseMessage SynchronousRead(MessagePriority priority)
         {
-            // The upload result is discarded, so this always reports success even if the upload
-            // failed or was refused.
-            SynchronousRead(LongTaskData.GetDefault(), DsiUploadDataOptions.ConfigData);
-
-            return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
+            // The upload result is passed back, so a failed or refused upload is reported.
+            return SynchronousRead(LongTaskData.GetDefault(), DsiUploadDataOptions.ConfigData);
         }
 
 
