@@ -220,9 +220,11 @@ namespace BRIROTO.StdDrive.DSI
 
       //Do a check with no progreses aftet upload.
       uint? crcAfter = null;
-      // This checksum read reuses finalResults. Its result goes to the data-read event, but not to
-      // the response, which was built with the module result.
-      finalResults = UploadCrc(uploadData, out crcAfter);
+      // This checksum read's result goes to the data-read event only when the modules uploaded
+      // successfully, and never to the response, which was built with the module result.
+      ResultInfo crcResults = UploadCrc(uploadData, out crcAfter);
+      if (finalResults.IsSuccess)
+        finalResults = crcResults;
       // If the checksum before or after the upload differs, the configuration changed during the
       // read. The stored checksum is then marked invalid. A missing first checksum skips this
       // check.
