@@ -65,7 +65,7 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
             {
                 if (node.ConnectedModule.IsNotNull() && 
                     ! node.ConnectedModule.Data_GetValue<IDsiDeviceInfo>().ExtendedSupportBits.LastRead.Value_Data.HasBit(DsiExtendedSupportBits.IsHsDsiDevice) &&
-                    ! node.ConnectedModule.RefEquals(Owner.Owner))
+                    ! node.ConnectedModule.RefEquals(Owner.Owner.Owner.Owner))
                     return false;
             }
             return true;
