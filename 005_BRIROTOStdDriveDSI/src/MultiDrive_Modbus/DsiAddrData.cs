@@ -211,6 +211,11 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
 
             // Upload the addr comm address data for the drive count and Master comm nodes
             ResultInfo result = m_owner.UploadAddrData_Small(taskData);
+            if (!result.IsSuccess)
+            {
+                // there was a problem uploading the Master comm nodes.
+                return new ResponseMessage(taskData.UserToken, result, DateTime.UtcNow);
+            }
 
             foreach (IDsiDriveModbus drive in drives)
             {
