@@ -344,7 +344,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
                 DriveCount n = (DriveCount)Enum.Parse(typeof(DriveCount), strData);
                 // A name or number that maps to Unknown is not accepted here and is tried again as
                 // a drive total below.
-                if (n != DriveCount.Unknown)
+                if ((n != DriveCount.Unknown) && Enum.IsDefined(typeof(DriveCount), n))
                 {
                     data = GetFullData(n, DateTime.UtcNow);
                     return ResultInfo.GetSuccessResult();
