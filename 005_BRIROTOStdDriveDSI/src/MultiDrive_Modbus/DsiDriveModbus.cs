@@ -345,6 +345,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
             if (Pf520Multidrive.IsNotNull() && Pf520Multidrive.LastRead.Value_Data)
             {
                 result = taskData.TryTask(() => Pf520Multidrive.SynchronousWrite(true, MessagePriority.Low)).ResultInfo;
+                if (!result.IsSuccess) { return result; }
             }
 
             //return success
