@@ -915,8 +915,15 @@ namespace BRIROTO.StdDrive.DSI
         public void UpdateId(DsiId id, DsiNode bufferNode)
         {
             this.m_currentId = id;
-            // A null module would make the call below throw, since it reads its data and node.
+            // A null module has no data or node to read, so the buffer node answers the
+            // config code question instead.
             Module module = bufferNode.SetAt0_BufferTest(this.CurrentId); // It's ok if null
+            if (module.IsNull())
+            {
+                this.UpdateDescriptionAndChangeForIdChange(((IDsiNode)bufferNode).IdHasMultipleConfigCodes(this.CurrentId));
+                return;
+            }
+
             this.UpdateForIdChange(module);
         }
 
