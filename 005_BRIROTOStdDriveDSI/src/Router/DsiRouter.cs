@@ -235,10 +235,15 @@ namespace BRIROTO.StdDrive.DSI.Router
                 // Node-address updates start only after the whole catalog node has been read, so
                 // the sync objects for DeviceNet and ControlNet must have been built by
                 // "NetConfigParameter" and "NetActualParameter" by this point. If either is
-                // missing from the catalog or from the drive's parameters, this call has no object
-                // to act on.
-                m_configByteAddressSync.StartUpdates();
-                m_actualByteAddressSync.StartUpdates();
+                // missing from the catalog or from the drive's parameters, it is not started.
+                if (RefEqualityExtensions.IsNotNull(m_configByteAddressSync))
+                {
+                    m_configByteAddressSync.StartUpdates();
+                }
+                if (RefEqualityExtensions.IsNotNull(m_actualByteAddressSync))
+                {
+                    m_actualByteAddressSync.StartUpdates();
+                }
 
                 // Set the rest of the object fields to defaults so that we can be compared later.
                 m_ipAddress = new IPv4Address(0, 0, 0, 0);
@@ -246,10 +251,11 @@ namespace BRIROTO.StdDrive.DSI.Router
                 m_gatewayAddress = new IPv4Address(0, 0, 0, 0);
                 m_subnetAddress = new IPv4Address(0, 0, 0, 0);
             }
-            else if (Network == NetworkType.EthernetIP)
+            else if (Network == NetworkType.EthernetIP && RefEqualityExtensions.IsNotNull(parameters))
             {
                 // On EtherNet/IP the configured IP, subnet and gateway syncs are started without a
                 // check, so the catalog must supply all three with at least four children each.
+                // Without a parameter collection their octets are null and none is started.
                 // Actual IP, BootP and DHCP are optional and are started only if they were built.
                 m_ipAddressSync.StartUpdates();
                 m_subnetAddressSync.StartUpdates();
@@ -392,11 +398,11 @@ namespace BRIROTO.StdDrive.DSI.Router
         {
             get
             {
-                // The error text is taken from the sync object, and that object is null exactly
-                // when IsIPAddressValid returned false because no sync was built.
+                // The error text is taken from the sync object. When no sync was built there is
+                // no error text.
                 if (!IsIPAddressValid())
                 {
-                    return m_ipAddressSync.AddressError;
+                    return RefEqualityExtensions.IsNotNull(m_ipAddressSync) ? m_ipAddressSync.AddressError : String.Empty;
                 }
                 return String.Empty;
             }
@@ -417,7 +423,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             {
                 if (!IsActualIPAddressValid())
                 {
-                    return m_actualIPAddressSync.AddressError;
+                    return RefEqualityExtensions.IsNotNull(m_actualIPAddressSync) ? m_actualIPAddressSync.AddressError : String.Empty;
                 }
                 return String.Empty;
             }
@@ -676,8 +682,8 @@ namespace BRIROTO.StdDrive.DSI.Router
                                                       out List<ushort> pars)
         {
             IDsiParameters parameters;
-            // Unlike InitializeDsi, this method does not check whether the owner has a parameter
-            // collection, so callers need one to exist.
+            // As in InitializeDsi, a missing parameter collection is tolerated; every octet is
+            // then passed on as null.
             Owner.Data_TryGetValue(out parameters);
 
             ushort b0Param;
@@ -700,25 +706,25 @@ namespace BRIROTO.StdDrive.DSI.Router
             // passed on as null. How the sync handles a null octet is left to
             // IPAddressParameterSync.
             DsiParameterItem b0Item = null;
-            if (parameters.Parameters.TryGetValue(b0Param, out tParam))
+            if (RefEqualityExtensions.IsNotNull(parameters) && parameters.Parameters.TryGetValue(b0Param, out tParam))
             {
                 b0Item = tParam as DsiParameterItem;
             }
 
             DsiParameterItem b1Item = null;
-            if (parameters.Parameters.TryGetValue(b1Param, out tParam))
+            if (RefEqualityExtensions.IsNotNull(parameters) && parameters.Parameters.TryGetValue(b1Param, out tParam))
             {
                 b1Item = tParam as DsiParameterItem;
             }
 
             DsiParameterItem b2Item = null;
-            if (parameters.Parameters.TryGetValue(b2Param, out tParam))
+            if (RefEqualityExtensions.IsNotNull(parameters) && parameters.Parameters.TryGetValue(b2Param, out tParam))
             {
                 b2Item = tParam as DsiParameterItem;
             }
 
             DsiParameterItem b3Item = null;
-            if (parameters.Parameters.TryGetValue(b3Param, out tParam))
+            if (RefEqualityExtensions.IsNotNull(parameters) && parameters.Parameters.TryGetValue(b3Param, out tParam))
             {
                 b3Item = tParam as DsiParameterItem;
             }
