@@ -792,7 +792,10 @@ namespace SELDALOR.ShellInterop
                         {
                             timeoutmessage = PreferencesDialogResources.CommunicationTimeoutRangeMessage;
                         }
-                        CommunicationTimeout = communication_timeout;
+                        else
+                        {
+                            CommunicationTimeout = communication_timeout;
+                        }
                     }
                     else
                     {
