@@ -66,7 +66,9 @@ namespace TORLELIX.SLE.ViewModel
             set
             {
                 _vmPoints = value;
+                branchPoint_ = null;
                 OnPropertyChanged("VMPoints");
+                OnPropertyChanged("BranchPoint");
             }
         }
         public bool BranchPointVisibility
@@ -184,9 +186,8 @@ namespace TORLELIX.SLE.ViewModel
         {
             get
             {
-                // The point is cached on first read. VMPoints[1] is the first bend point. After
-                // VMPoints is rebuilt the cache still holds the earlier point unless it is set
-                // again.
+                // The point is cached on first read. VMPoints[1] is the first bend point. When
+                // VMPoints is rebuilt the cache is cleared and refilled on the next read.
                 if (branchPoint_ == null)
                 {
                     this.branchPoint_ = VMPoints[1];
