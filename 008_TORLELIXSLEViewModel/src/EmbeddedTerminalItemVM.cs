@@ -61,7 +61,7 @@ namespace TORLELIX.SLE.ViewModel
                     // filter stays 0 when this terminal is not selected in any terminal VM.
                     var terminalVM = EditorVM.TerminalVMList.Find(t => t.SelectedItem != null && t.SelectedItem.VMID == VMID);
 
-                    if (terminalVM != null)
+                    if (terminalVM != null && terminalVM.ConnectedFBVM != null)
                     {
                         // Get connected function block's filter if a terminal and a function block connected
                         var muteFbVM = terminalVM.ConnectedFBVM as MuteFunctionBlockVM;
