@@ -296,7 +296,7 @@ namespace TORLELIX.SLE.ViewModel
                     testSrcVM = muteVm.OverrideVm;
                 }
             }
-            else
+            else if (fbVm != null)
             {
                 testSrcVM = fbVm.ParamsConfigVM as TestSrcsWithAdvSettingsVM;
             }
