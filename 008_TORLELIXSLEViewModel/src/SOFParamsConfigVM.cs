@@ -434,13 +434,13 @@ namespace TORLELIX.SLE.ViewModel
 
         /// <summary>
         /// Unhooks the delete handlers so removed blocks no longer call back into this object; a
-        /// selection whose block is null, such as NoneItem, throws here.
+        /// feedback selection whose block is null, such as NoneItem, is skipped.
         /// </summary>
         protected override void Cleanup()
         {
             base.Cleanup();
 
-            if (SelectedFeedback != null)
+            if (SelectedFeedback != null && SelectedFeedback.FunctionBlockVm != null)
             {
                 SelectedFeedback.FunctionBlockVm.DeleteEvent -= FeedbackFunctionBlockVm_DeleteEvent;
             }
