@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Data;
 using TORLELIX.SLE.Interfaces;
 using TORLELIX.SLE.Globalization;
@@ -40,19 +41,24 @@ namespace TORLELIX.SLE.ViewModel
             // The filtered view already holds COM0 and COM1. Any remaining items, such as COM2,
             // are appended after them, so the original order of those remaining items is kept.
             ListCollectionView terminalType = TerminalList.RefreshListByFilter(terminalTypeMask);
+            List<TerminalItemVM> orderedTerminals = new List<TerminalItemVM>();
+            foreach (TerminalItemVM item in terminalType)
+            {
+                orderedTerminals.Add(item);
+            }
 
             //Put COM2 terminal at the end
             foreach (TerminalItemVM item in TerminalList)
             {
                 if (!terminalType.Contains(item))
                 {
-                    terminalType.AddNewItem(item);
+                    orderedTerminals.Add(item);
                 }
             }
 
          
             
-            return terminalType;
+            return new ListCollectionView(orderedTerminals);
 
         }
 
