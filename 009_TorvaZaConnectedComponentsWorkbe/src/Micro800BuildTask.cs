@@ -172,9 +172,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             // Iterates over a copy because relatedPouList grows inside the loop.
             foreach (var item in relatedPouList.ToList())
             {
-                string name = item.Name;
-                // The found block's own name is passed as is, not upper-cased, while it is
-                // compared against upper-cased data type names.
+                string name = item.Name.ToUpper();
+                // The found block's own name is upper-cased, as it is compared against
+                // upper-cased data type names.
                 List<string> udfbNameString = new List<string> { name };
 
                 var relatedList = GetExplicitRelatedUDFB(UDFBList, udfbNameString);
