@@ -34,7 +34,7 @@ namespace SELDALOR.BuildTask
 
         /// <summary>
         /// Filled by ComposeParts in LoadBuildTasks; stays null if composition throws, and BuildAll
-        /// then treats the build as passing.
+        /// then treats the build as failed.
         /// </summary>
         [ImportMany(typeof(ICCWBuildTask))]
         private IEnumerable<ICCWBuildTask> buildTasks;
@@ -78,7 +78,7 @@ namespace SELDALOR.BuildTask
             if (this.buildTasks == null)
             {
                 // With no composed tasks nothing is reported and no summary is printed.
-                return true;
+                return false;
             }
             this.ConfigurationName = configName;
             List<CCWBuildError> results = null;
@@ -140,8 +140,8 @@ namespace SELDALOR.BuildTask
             }
             catch (CompositionException ce)
             {
-                // A composition failure is only logged; buildTasks then stays null and builds
-                // report success with no checks.
+                // A composition failure is logged; buildTasks then stays null and builds
+                // report failure.
                 Logger.Error(ce.ToString());
             }
         }
