@@ -93,6 +93,14 @@ namespace SELDALOR.MSP.PackageInstallMgr
         public MSPPackageInstaller(IMSPFileSystem fileSystem)
         {
             MSPFileSystem = fileSystem;
+
+            SrcPkgHelpInfoList = new List<string>();
+            TargetPkgHelpInfoList = new List<string>();
+
+            TargetPkgUserManualInfoList = new List<PackageUserManualFileInfoCollection>();
+            PackageUserManualInfoCollectionList = new List<PackageUserManualFileInfoCollection>();
+
+            MSPRegisterSystem = new MSPRegisterSystem();
             
             Logger = MSPPkgLogger.GetInstallLogger();
 
@@ -181,13 +189,14 @@ namespace SELDALOR.MSP.PackageInstallMgr
         protected virtual string GetPackageInstallDirectory(string strVendor, string moduleName)
         {
             var strProductInstallPath = MSPRegisterSystem.GetLocalMachinekeyValue(SUBKEY_PACKAGETOLOAD, KEY_PRODUCTPATH);
-            // A missing PRODUCTPATH value only records an issue and returns null, with no throw.
-            // The caller then continues with a null TargetPackageDir.
+            // A missing PRODUCTPATH value records an issue, removes the temp folder and stops the
+            // install before anything is written.
             if (strProductInstallPath == null)
             {
                 AddErrorIssue(string.Format(MSPPackageInstallMgr.ERROR_READ_REGISTERKEY_FAILED, KEY_PRODUCTPATH),                   
                     string.Format(MSPPackageInstallMgr.SOLUTION_READ_PRODUCTPATH_FAILED,KEY_PRODUCTPATH, SUBKEY_PACKAGETOLOAD));
-                return null;
+                DeletePackageTempFolder();
+                throw new MSPPackageException(ErrorIssues);
             }
             var modulesDir = Path.Combine(strProductInstallPath.ToString(), MODULES_TO_LOAD);
             var installDir = Path.Combine(modulesDir, strVendor, moduleName);
