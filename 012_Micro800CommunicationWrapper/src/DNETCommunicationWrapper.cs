@@ -376,7 +376,7 @@ namespace Micro800CommunicationWrapper
         /// <summary>
         /// Only unconnected messages are supported. With the connected type set, this throws inside
         /// DoWork, which raises RunWorkerCompleted with an error and not a cancel, so
-        /// getAttributeResult still becomes true.
+        /// getAttributeResult becomes false.
         /// </summary>
         private OnlineResponseMessage GetCorrespondValue(CommConnection commConnection, uint classCode, uint instanceID, uint attributeID)
         {
@@ -391,12 +391,12 @@ namespace Micro800CommunicationWrapper
         }
 
         /// <summary>
-        /// Only a cancel, which DoWork sets on a failed read, marks the fetch as failed; e.Error is
-        /// not examined.
+        /// A cancel, which DoWork sets on a failed read, or an error thrown in DoWork marks the
+        /// fetch as failed.
         /// </summary>
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            getAttributeResult = !e.Cancelled;
+            getAttributeResult = !e.Cancelled && e.Error == null;
         }
 
         /// <summary>
