@@ -245,8 +245,8 @@ namespace BRIROTO.GUI.ProcessDisplay.DpiProcessDisplay
             this.editControlToolTips.SetToolTip(scaleLabel, string.Format(Resources.ScaleToolTip, m_scaleMin, m_scaleMax));
             this.editControlToolTips.SetToolTip(NumericUpDownScale, string.Format(Resources.ScaleToolTip, m_scaleMin, m_scaleMax));
             // These limits replace the designer range of ±327.67.
-            this.NumericUpDownScale.Minimum = m_scaleMin;
-            this.NumericUpDownScale.Maximum = m_scaleMax;
+            this.NumericUpDownScale.Minimum = (decimal)scaleMin / 100;
+            this.NumericUpDownScale.Maximum = (decimal)scaleMax / 100;
             parameterFilterBox.ShowFullText = true;
         }
 
