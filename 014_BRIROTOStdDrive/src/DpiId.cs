@@ -614,6 +614,21 @@ namespace BRIROTO.StdDrive
             return hostDbs;
         }
 
+        private static List<ValuePair<DpiSiId, IDatabaseSearcher>> GetHostsInMinorRev(IDatabaseSearcher minorRevLevel, DpiId hostId, DpiId idToHost)
+        {
+            List<ValuePair<DpiSiId, IDatabaseSearcher>> hostDbs = new List<ValuePair<DpiSiId, IDatabaseSearcher>>();
+            foreach (var hostIdLevels in GetAllHostIds(minorRevLevel))
+            {
+                DpiId inHostId;
+                if (TryParseHostId(hostIdLevels.Value1, hostIdLevels.Value2, out inHostId) && inHostId == hostId && hostIdLevels.Value2.HasDatabase)
+                {
+                    hostDbs.Add(new ValuePair<DpiSiId, IDatabaseSearcher>(new DpiSiId(idToHost, hostId), hostIdLevels.Value2));
+                }
+            }
+
+            return hostDbs;
+        }
+
         private static List<ValuePair<DpiId, DpiSiId>> GetDatabasesInConfig(IDatabaseSearcher configLevel, DpiId hostId, DpiId idSoFar, bool primaryDatabase, DpiIdType expectedType, bool stopAtFirstDatabase)
         {
             List<ValuePair<DpiId, DpiSiId>> dbIds = new List<ValuePair<DpiId, DpiSiId>>();
@@ -624,10 +639,8 @@ namespace BRIROTO.StdDrive
             {
                 if (TryParseCustomRev(customRevLevel, out customRev))
                 {
-                    // Host entries are collected once per custom revision and then reused for
-                    // every major/minor pair below. idSoFar's own custom revision is replaced by
-                    // the one parsed here.
-                    var hostDbs = GetHostsInCustomRev(customRevLevel, hostId, new DpiId(Math2.Version0, idSoFar.BrandCode, idSoFar.FamilyCode, idSoFar.ConfigCode, idSoFar.CustomCode, customRev));
+                    // Host entries are collected for each major/minor pair below. idSoFar's own
+                    // custom revision is replaced by the one parsed here.
                     foreach (var majorRevLevel in GetAllMajorRevs(customRevLevel))
                     {
                         foreach (var minorRevLevel in GetAllMinorRevs(majorRevLevel))
@@ -684,6 +697,7 @@ namespace BRIROTO.StdDrive
                             }
 
                             //Search all hosts
+                            var hostDbs = GetHostsInMinorRev(minorRevLevel, hostId, normalRev);
                             foreach (var hostIdInRev in hostDbs)
                             {
                                 // A host entry that is not primary is still kept when a standalone
