@@ -458,8 +458,8 @@ namespace BRIROTO.StdDrive
          // The family is written in hexadecimal, while the brand uses its enum name.
          builder.Append(FamilyCode.ToString("X"));
          builder.Append(" ");
-         // Appends the number 186 as decimal text, not a character.
-         builder.Append(186);
+         // Appends character 186 as the version header.
+         builder.Append((char)186);
          builder.Append("=");
          builder.Append(Version.ToString());
          return builder.ToString();
