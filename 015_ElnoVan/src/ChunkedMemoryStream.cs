@@ -195,6 +195,11 @@ namespace ElnoVan
 			// A length that is an exact multiple of 8192 still keeps one more, empty, chunk; 8192
 			// bytes gives two chunks with the last holding 0.
 			long totalChunkCountRequested = (value >> s_chunkBitShift) + 1;
+			if (value > Length)
+			{
+				byte[] lastChunk = m_data.Last.Value[m_data.Last.Value.Count - 1];
+				Array.Clear(lastChunk, m_lastChunkSize, lastChunk.Length - m_lastChunkSize);
+			}
 			m_lastChunkSize = (int)(value & s_chunkMask);
 
 			// The old position must be taken before chunks change, because Position walks the
@@ -219,6 +224,7 @@ namespace ElnoVan
 						block = m_data.Last;
 						m_data.Last.Value.Add(s_Allocator.GetBuffer());
 					}
+					Array.Clear(block.Value[block.Value.Count - 1], 0, block.Value[block.Value.Count - 1].Length);
 				}
 			}
 			else
