@@ -27,9 +27,9 @@ namespace ElnoVan
 			int newWidth = endSize.Width;
 			int newHeight = endSize.Height;
 
-			// The longer side of the source sets the scale; a 400x200 image into 100x100 becomes
+			// The side that fills the target first sets the scale; a 400x200 image into 100x100 becomes
 			// 100x50 drawn at y 25.
-			if (width > height)
+			if (ratio > (double)endSize.Width / (double)endSize.Height)
 			{
 				newHeight = (int)((double)newWidth / ratio);
 			}
@@ -59,8 +59,8 @@ namespace ElnoVan
 		{
 			if (ReferenceEquals(image, null)) return null;
 
-			// The image is re-encoded in its own original format.
-			return image.GetImageSource(image.RawFormat);
+			// The image is re-encoded in its own original format; in-memory bitmaps have none, so they use PNG.
+			return image.GetImageSource(image.RawFormat.Guid == ImageFormat.MemoryBmp.Guid ? ImageFormat.Png : image.RawFormat);
 		}
 
 		public static BitmapImage GetImageSource(this Image image, ImageFormat format)
