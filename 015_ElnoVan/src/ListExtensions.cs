@@ -95,9 +95,9 @@ namespace ElnoVan
                 throw new ArgumentNullException("comparer", "comparer is null");
             }
 
-            // Because of this check, an empty list, or an index equal to Count, throws even when
-            // count is 0.
-            if (index >= list.Count)
+            // An index equal to Count is allowed, so an empty range at the end of the list, or an
+            // empty list, returns the complement of the insertion point.
+            if (index > list.Count)
             {
                 throw new ArgumentOutOfRangeException("index", "index is beyond the bounds of the list");
             }
