@@ -59,10 +59,14 @@ namespace ElnoVan
         /// <param name="collection">Many to one map</param>
         public ManyToOneDictionary(IManyToOneDictionary<TKey, TValue> collection)
         {
-            // Both maps are copied from the source. The key-set collections taken from
-            // collection.ValueKeys are the source's own instances, not new sets.
+            // Both maps are copied from the source. Each key set taken from
+            // collection.ValueKeys is copied into a new set owned by this instance.
             m_valuesForKeys = new Dictionary<TKey, TValue>(collection);
-            m_keysForValues = new Dictionary<TValue, ICollection<TKey>>(collection.ValueKeys);
+            m_keysForValues = new Dictionary<TValue, ICollection<TKey>>();
+            foreach (KeyValuePair<TValue, ICollection<TKey>> pair in collection.ValueKeys)
+            {
+                m_keysForValues.Add(pair.Key, new HashSet<TKey>(pair.Value, m_valuesForKeys.Comparer));
+            }
             m_valueKeyCollection = new ValueKeyCollection(this);
             m_valueCollection = new ValueCollection(this);
         }
@@ -109,7 +113,11 @@ namespace ElnoVan
             IEqualityComparer<TValue> valueComparer)
         {
             m_valuesForKeys = new Dictionary<TKey, TValue>(collection, keyComparer);
-            m_keysForValues = new Dictionary<TValue, ICollection<TKey>>(collection.ValueKeys, valueComparer);
+            m_keysForValues = new Dictionary<TValue, ICollection<TKey>>(valueComparer);
+            foreach (KeyValuePair<TValue, ICollection<TKey>> pair in collection.ValueKeys)
+            {
+                m_keysForValues.Add(pair.Key, new HashSet<TKey>(pair.Value, m_valuesForKeys.Comparer));
+            }
             m_valueKeyCollection = new ValueKeyCollection(this);
             m_valueCollection = new ValueCollection(this);
         }
@@ -162,7 +170,7 @@ namespace ElnoVan
             // The first key for a value creates that value's key set.
             if (!m_keysForValues.TryGetValue(value, out keys))
             {
-                keys = new HashSet<TKey>();
+                keys = new HashSet<TKey>(m_valuesForKeys.Comparer);
                 m_keysForValues[value] = keys;
             }
 
