@@ -92,6 +92,7 @@ namespace ElnoVan
 
 					WhatFound = ComparePart.String;
 					m_index = startAt;
+					subPart.Length = 0;
 				}
 
 				// Separators are tried in the order currency, number, percent. When two of them
@@ -207,9 +208,10 @@ namespace ElnoVan
 
 			int result;
 			var whiteSpaceResult = 0;
-			// The loop stops as soon as either string runs out of tokens. The tail of the longer
-			// string is then judged only by the length check at the end.
-			while (enum1.MoveNext() && enum2.MoveNext())
+			bool more1, more2;
+			// The loop stops as soon as either string runs out of tokens. The string that runs
+			// out of tokens first then sorts first.
+			while ((more1 = enum1.MoveNext()) & (more2 = enum2.MoveNext()))
 			{
 				// The result follows the enum order, so at a mixed position a Number token sorts
 				// before a String token, and any token sorts before whitespace.
@@ -239,6 +241,9 @@ namespace ElnoVan
 					whiteSpaceResult = enum1.Current.CompareTo(enum2.Current);
 				}
 			}
+
+			if (more1 != more2)
+				return more1 ? 1 : -1;
 
 			// If all previous parts were the same and there was whitespace, then the
 			// whitespace difference is the larger one.
