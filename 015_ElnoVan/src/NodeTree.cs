@@ -120,13 +120,13 @@ namespace ElnoVan
 		}
 
 		/// <summary>
-		/// The cycle check runs only when the node moves away from a different non-null parent. A
-		/// node that has no parent yet is attached without the check.
+		/// The cycle check runs whenever the node gets a different parent, including a node that
+		/// has no parent yet.
 		/// </summary>
 		internal void SetNewParent(NodeTree<TKey, TValue> parent, NodeTree<TKey, TValue> root)
 		{
-			// Are we currently a child somewhere else?
-			if (Parent != null && !object.ReferenceEquals(Parent, parent))
+			// Are we moving to a different parent?
+			if (!object.ReferenceEquals(Parent, parent))
 			{
 				// Check for circular references.
 				var tempParent = parent;
@@ -138,11 +138,14 @@ namespace ElnoVan
 					tempParent = tempParent.Parent;
 				}
 
-				// Increment the old parent's modification count.
-				Parent.IncrementModification();
+				if (Parent != null)
+				{
+					// Increment the old parent's modification count.
+					Parent.IncrementModification();
 
-				// Remove our node in the old parent
-				Parent.m_internalNodes.Remove(Key);
+					// Remove our node in the old parent
+					Parent.m_internalNodes.Remove(Key);
+				}
 			}
 
 			// Update to the new parent.
