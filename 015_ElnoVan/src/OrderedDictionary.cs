@@ -373,10 +373,9 @@ namespace ElnoVan
         bool IDictionary.IsReadOnly { get { return false; } }
 
         /// <summary>
-        /// This returns the inner dictionary's key collection, whose order is not tied to the
-        /// insertion order of m_list.
+        /// This returns a copy of the keys in the order of m_list, matching the order of Values.
         /// </summary>
-        ICollection IDictionary.Keys { get { return m_dictionary.Keys; } }
+        ICollection IDictionary.Keys { get { return new List<TKey>(m_keyCollection); } }
 
         void IDictionary.Remove(object key)
         {
@@ -677,7 +676,7 @@ namespace ElnoVan
             public DictionaryEntry Entry { get { return m_entry; } }
             public object Key { get { return m_enumerator.Current.Key; } }
             public object Value { get { return m_enumerator.Current.Value; } }
-            public object Current { get { return m_enumerator.Current; } }
+            public object Current { get { return m_entry; } }
 
             public bool MoveNext()
             {
