@@ -202,7 +202,7 @@ namespace ElnoVan
                 AdjustCapacityForAdd_Unlocked();
 
                 //We insert by shuffling each element from the insertion point that we want up one element
-                int from = GetArrayIndexForPublicIndex_Unlocked(index);
+                int from = index == m_count ? GetArrayIndexForPublicIndex_Unlocked_Unchecked(index) : GetArrayIndexForPublicIndex_Unlocked(index);
                 int to = GetArrayIndexForPublicIndex_Unlocked_Unchecked(m_count);
                 int stop = to;
                 m_modifyIndex++;
@@ -249,8 +249,8 @@ namespace ElnoVan
         /// <value>Gets the element at the specified index.</value>
         public T this[int index]
         {
-            get { return m_array[GetArrayIndexForPublicIndex_Unlocked(index)]; }
-            set { m_array[GetArrayIndexForPublicIndex_Unlocked(index)] = value; }
+            get { lock (m_lockObject) return m_array[GetArrayIndexForPublicIndex_Unlocked(index)]; }
+            set { lock (m_lockObject) m_array[GetArrayIndexForPublicIndex_Unlocked(index)] = value; }
         }
 
         #endregion
@@ -386,7 +386,8 @@ namespace ElnoVan
                     current = m_array[index];
                 }
                 yield return current;
-                index++;
+                if (++index == m_array.Length)
+                    index = 0;
             }
         }
 
