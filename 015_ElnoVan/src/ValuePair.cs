@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace ElnoVan
@@ -43,13 +44,13 @@ namespace ElnoVan
 
         public bool Equals(ValuePair<TVal1, TVal2> other)
         {
-            // Value1.Equals is called on Value1 itself, so a null reference-type Value1 throws
-            // here.
-            if (!Value1.Equals(other.Value1))
+            // The default equality comparer is used, so a null reference-type value compares
+            // without throwing.
+            if (!EqualityComparer<TVal1>.Default.Equals(Value1, other.Value1))
             {
                 return false;
             }
-            return Value2.Equals(other.Value2);
+            return EqualityComparer<TVal2>.Default.Equals(Value2, other.Value2);
         }
     }
 }
