@@ -128,7 +128,14 @@ namespace SELDALOR.BridgedObjects
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                unchecked
+                {
+                    int hash = 17;
+                    hash = (hash * 31) + InterruptInstance.GetHashCode();
+                    hash = (hash * 31) + PouNumber.GetHashCode();
+                    hash = (hash * 31) + (Value == null ? 0 : Value.GetHashCode());
+                    return hash;
+                }
             }
         }
 
