@@ -128,8 +128,12 @@ namespace BRIROTO.GUI.Utilities
 
         protected virtual void OnIsReadOnlyChanged(bool oldValue, bool newValue)
         {
-            // m_textBox and m_listView exist only after the template is applied; changing
-            // IsReadOnly earlier would dereference null.
+            // m_textBox and m_listView exist only after the template is applied; an earlier
+            // change is applied from OnApplyTemplate.
+            if (this.m_textBox == null || this.m_listView == null)
+            {
+                return;
+            }
             if (oldValue != newValue)
             {
                 this.m_textBox.IsReadOnly = newValue;
@@ -213,6 +217,10 @@ namespace BRIROTO.GUI.Utilities
 
         protected virtual void OnSelectedIndexChanged(int oldValue, int newValue)
         {
+            if (this.m_processingUpdate == 0 && this.Items.IsNotNull())
+            {
+                this.Value = (newValue >= 0 && newValue < this.Items.Count) ? this.Items[newValue] : null;
+            }
             this.ProcessUpdate(FocusChangeActions.CloseAll, ValueDataSource.Value);
         }
 
@@ -400,6 +408,11 @@ namespace BRIROTO.GUI.Utilities
             this.m_listView.AddHandler(UIElement.MouseDownEvent, new MouseButtonEventHandler(this.ListView_MouseDown), true);
 
             this.UpdateUnfilteredLists(true, true);
+
+            if (this.IsReadOnly)
+            {
+                this.OnIsReadOnlyChanged(false, true);
+            }
 
             // A Value set before the template existed is shown now; otherwise the box starts
             // empty.
@@ -792,6 +805,14 @@ namespace BRIROTO.GUI.Utilities
                             // Text box strings are searched before list strings, so the first item
                             // whose text box form contains the typed text wins. Example: typing
                             // "an" against text box strings "Bob", "Anna" picks item 1.
+                            // Empty text picks no item; like unmatched text, it becomes the Value as
+                            // typed.
+                            if (string.IsNullOrEmpty(str))
+                            {
+                                dataSourceHasChanged = true;
+                                value = str;
+                                break;
+                            }
                             for (int i = 0; i < this.m_unfilteredStringTextBox.Count; i++)
                             {
                                 if (this.m_unfilteredStringTextBox[i].IndexOf(str, StringComparison.CurrentCultureIgnoreCase) >= 0)
@@ -1012,6 +1033,7 @@ namespace BRIROTO.GUI.Utilities
                 {
                     this.Value = value;
                 }
+                this.SetCurrentValue(SelectedIndexPropery, this.Items.IndexOf(this.Value));
 
             }
             finally
@@ -1021,9 +1043,8 @@ namespace BRIROTO.GUI.Utilities
         }
 
         /// <summary>
-        /// Builds the display strings by letting a hidden ListView apply DisplayMemberPath, so the
-        /// strings match what the visible list would show for the same path. Each flag rebuilds
-        /// only its own list.
+        /// Builds the display strings by reading each item's display member path property, or
+        /// ToString when no path applies. Each flag rebuilds only its own list.
         /// </summary>
         private void UpdateUnfilteredLists(bool updateList, bool updateTextBox)
         {
@@ -1038,7 +1059,7 @@ namespace BRIROTO.GUI.Utilities
                 string s;
                 foreach (object item in this.m_helperListView.Items)
                 {
-                    s = item.ToString();
+                    s = GetDisplayString(item, this.ListDisplayMemberPath);
                     this.m_unfilteredStringsList.Add(s);
                 }
 
@@ -1056,9 +1077,24 @@ namespace BRIROTO.GUI.Utilities
                 this.m_unfilteredStringTextBox.Clear();
                 foreach (object item in this.m_helperListView.Items)
                 {
-                    this.m_unfilteredStringTextBox.Add(item.ToString());
+                    this.m_unfilteredStringTextBox.Add(GetDisplayString(item, this.TextBoxDisplayMemberPath));
                 }
             }
+        }
+
+        private static string GetDisplayString(object item, string path)
+        {
+            if (item.IsNull())
+            {
+                return string.Empty;
+            }
+            PropertyInfo property = string.IsNullOrEmpty(path) ? null : item.GetType().GetProperty(path, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            if (property.IsNull())
+            {
+                return item.ToString();
+            }
+            object value = property.GetValue(item, null);
+            return value.IsNull() ? string.Empty : value.ToString();
         }
 
         private void SetPopupOpen(bool open)
