@@ -251,6 +251,8 @@ namespace BRIROTO.GUI.Utilities
                     PrintDocument printDocument = new PrintDocument();
                     printDocument.PrinterSettings = printDialog.PrinterSettings;
                     printDocument.PrintPage += new PrintPageEventHandler(document_PrintPage);
+                    currentPage = 0;
+                    m_printPages.Clear();
                     printDocument.Print();
                  
                 }
