@@ -246,7 +246,7 @@ namespace BRIROTO.GUI.Utilities
 
 						// A row that does not fit starts a new page; row is not advanced, so that
 						// row is printed again there after the repeated header.
-						if (page.Y + rowHeight >= page.MarginBounds.Height + page.MarginBounds.Top) {
+						if (page.Y > page.MarginBounds.Y + this.HeaderHeight && page.Y + rowHeight >= page.MarginBounds.Height + page.MarginBounds.Top) {
 							printPages.Add(page);
 							PrintPage tempPage;
 							tempPage = new PrintPage {
