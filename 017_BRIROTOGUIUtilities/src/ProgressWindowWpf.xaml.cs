@@ -210,6 +210,8 @@ namespace BRIROTO.GUI.Utilities
 
         private void closeButton_Click(object sender, RoutedEventArgs e)
         {
+            if (Equals(closeButton.Content, Properties.Resources.Button_Cancel))
+                CancelAll_GUI();
             RemoveCompletedItems();
             this.Visibility = Visibility.Hidden;
         }
