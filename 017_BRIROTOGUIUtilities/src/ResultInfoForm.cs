@@ -67,9 +67,17 @@ namespace BRIROTO.GUI.Utilities
                 SetHostChild(pi);
                 retryAbortTask.StartStop += new EventHandler<TaskEventArgs>(retryAbortTask_StartStop);
                 // Apply the task's last event right away. A task that has already started shows
-                // its progress, and one that has already ended closes the dialog before it is
+                // its progress, and one that has already ended closes the dialog once it is
                 // shown.
-                RetryAbortError_GUI(retryAbortTask.LastEvent);
+                TaskEventArgs lastEvent = retryAbortTask.LastEvent;
+                if (lastEvent.IsEnding)
+                {
+                    Shown += (s, a) => RetryAbortError_GUI(lastEvent);
+                }
+                else
+                {
+                    RetryAbortError_GUI(lastEvent);
+                }
             }
         }
 
@@ -83,7 +91,15 @@ namespace BRIROTO.GUI.Utilities
                 ProgressItem pi = new ProgressItem(retryAbortTask);
                 SetHostChild(pi);
                 retryAbortTask.StartStop += new EventHandler<TaskEventArgs>(retryAbortTask_StartStop);
-                RetryAbortError_GUI(retryAbortTask.LastEvent);
+                TaskEventArgs lastEvent = retryAbortTask.LastEvent;
+                if (lastEvent.IsEnding)
+                {
+                    Shown += (s, a) => RetryAbortError_GUI(lastEvent);
+                }
+                else
+                {
+                    RetryAbortError_GUI(lastEvent);
+                }
             }
         }
         
