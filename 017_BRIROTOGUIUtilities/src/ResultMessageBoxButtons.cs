@@ -9,9 +9,9 @@ namespace BRIROTO.GUI.Utilities
 		OK = 0x1,
 		Yes = 0x10,
 		/// <summary>
-		/// Yes and No share the value 0x10, so they cannot be told apart in a combined value.
+		/// Yes and No have distinct values, so they can be told apart in a combined value.
 		/// </summary>
-		No = 0x10,
+		No = 0x10000000,
 		Abort = 0x100,
 		Retry = 0x1000,
 		Continue = 0x10000,
