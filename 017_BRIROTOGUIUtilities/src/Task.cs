@@ -115,7 +115,18 @@ namespace BRIROTO.GUI.Utilities
                Thread.CurrentThread.CurrentCulture = data.CurrentCulture;
                Thread.CurrentThread.CurrentUICulture = data.CurrentUICulture;
 
-               ResponseMessage response = Run();
+               ResponseMessage response;
+               try
+               {
+                  response = Run();
+               }
+               catch (Exception exception)
+               {
+                  if (BRIROTO.GUI.Utilities.TaskManager.logger.IsErrorEnabled)
+                     BRIROTO.GUI.Utilities.TaskManager.logger.Error("Task could not be run", exception);
+
+                  response = GetErrorResponse(exception);
+               }
 
                if (data.Callback.IsNotNull())
                {
