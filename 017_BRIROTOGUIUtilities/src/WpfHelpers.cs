@@ -77,7 +77,7 @@ namespace BRIROTO.GUI.Utilities
 			Dispatcher.BeginInvoke(new Action<MouseEvent>(me =>
 			{
 				DoMouseClick(me);
-				IsHitTestVisible = true;
+				Dispatcher.BeginInvoke(new Action(() => IsHitTestVisible = true), DispatcherPriority.ContextIdle);
 			}), DispatcherPriority.ContextIdle, e);
 		}
 
