@@ -61,9 +61,8 @@ namespace AdcAuditorWizard
             bool isChecked = e.Checked.Value;
             for (int index = 0; index < this.adcSettingsDataGrid.Rows.Count; ++index)
             {
-                // Rows are matched to ports by position, so row order must follow the order of
-                // PortInfo.Values. Init must run before any header click.
-                AdcPortInfo adcPortInfo = this.m_adcInfo.PortInfo.Values[index];
+                // Each row carries its port in its Tag. Init must run before any header click.
+                AdcPortInfo adcPortInfo = (AdcPortInfo)this.adcSettingsDataGrid.Rows[index].Tag;
                 if (isChecked)
                 {
                     adcPortInfo.Usage |= AdcUsageSetting.A_AdcEnabled;
@@ -99,7 +98,7 @@ namespace AdcAuditorWizard
             bool isChecked = e.Checked.Value;
             for (int index = 0; index < this.adcSettingsDataGrid.Rows.Count; ++index)
             {
-                AdcPortInfo adcPortInfo = this.m_adcInfo.PortInfo.Values[index];
+                AdcPortInfo adcPortInfo = (AdcPortInfo)this.adcSettingsDataGrid.Rows[index].Tag;
                 // Port 0 and the safety card are left out of the bulk fail-on-error change. This
                 // is the same set that UpdateHeaderCheckBoxes skips.
                 if (adcPortInfo.PortNumber != 0 && adcPortInfo.PortNumber != this.SafetyCardPort)
@@ -123,7 +122,14 @@ namespace AdcAuditorWizard
         {
             this.m_adcInfo = info;
             // Adds rows rather than replacing them, so a second Init call would leave extra rows.
-            this.adcSettingsDataGrid.Rows.Add(this.m_adcInfo.PortInfo.Count);
+            int offlineCount = 0;
+            foreach (AdcPortInfo adcPortInfo in this.m_adcInfo.PortInfo.Values)
+            {
+                if (adcPortInfo.ExistsOffline)
+                    ++offlineCount;
+            }
+            if (offlineCount > 0)
+                this.adcSettingsDataGrid.Rows.Add(offlineCount);
             this.UpdateGuiForSettings();
         }
 
