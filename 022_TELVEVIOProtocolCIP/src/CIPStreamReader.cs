@@ -143,8 +143,8 @@ namespace TELVEVIO.Protocol.CIP
         }
         /// <summary>
         /// Only STRING2 is decoded: a UInt16 character count followed by count*2 bytes of UTF-16LE.
-        /// Example: count 3 consumes 2+6 bytes. A zero count throws, and the length prefix has
-        /// already been consumed by then.
+        /// Example: count 3 consumes 2+6 bytes. A zero count consumes 2 bytes and gives an
+        /// empty string.
         /// </summary>
         public string ReadString()
         {
@@ -152,7 +152,7 @@ namespace TELVEVIO.Protocol.CIP
             if (StringEncoding == CIP_STRING_ENCODING.STRING2)
             {
                 UInt16 length=this.ReadUInt16();
-                if (length == 0) throw new ArgumentOutOfRangeException();
+                if (length == 0) return string.Empty;
                 Encoding iso = Encoding.Unicode;
                 byte[] buff = new byte[length*2];
                 // Copies by character count times two; BlockCopy throws if fewer bytes remain,
