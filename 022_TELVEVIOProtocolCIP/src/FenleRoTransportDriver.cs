@@ -51,13 +51,16 @@ namespace TELVEVIO.Protocol.CIP
         }
 
         /// <summary>
-        /// Only clears the flag; the connection object is kept and SendCIPMessage still uses it.
+        /// Clears the flag and releases the connection object.
         /// </summary>
         public int Disconnect()
         {
             if (_connection != null)
             {
                 _conncted = false;
+                var disposable = _connection as IDisposable;
+                if (disposable != null) disposable.Dispose();
+                _connection = null;
             }
             return 0;
         }
@@ -79,7 +82,7 @@ namespace TELVEVIO.Protocol.CIP
 
         /// <summary>
         /// In milliseconds as passed to the message; defaults to 10000. The wait in SendCIPMessage
-        /// uses its own fixed 10 s and ignores this value.
+        /// uses this value too.
         /// </summary>
         public uint TimeOut
         {
@@ -172,11 +175,10 @@ namespace TELVEVIO.Protocol.CIP
 
                                                               wait.Set();
                                                           });
-            // Both branches return the same object, so on timeout the caller gets Status -1 unless
-            // the callback has completed; a late callback can still change resp after it is
-            // returned.
-            if (wait.WaitOne(10 * 1000)) return resp;
-            else return resp;
+            // On timeout the caller gets a separate object with Status -1, so a late callback
+            // cannot change what was returned.
+            if (wait.WaitOne((int)Math.Min(TimeOut, (uint)int.MaxValue))) return resp;
+            else return new CIPResponse { ResponseData = null, Status = -1 };
         }
 
     }
