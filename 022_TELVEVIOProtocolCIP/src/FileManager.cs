@@ -153,8 +153,8 @@ namespace TELVEVIO.Protocol.CIP
             uint crc = 0;
             string name = "";
 
-            // The entry returned by FindFirst is never added to names; only the FindNext results
-            // are collected. With one match, the list stays empty.
+            // The entry returned by FindFirst is added to names first; the FindNext results
+            // follow it. With one match, the list holds that one name.
             uint status = FindFirst(option, out pot, out flags, out timestampCreate, out timestampLastAccess, out timestampLastWrite, out fielsize, out uniqueID, out crc, out name);
 
             //Not finished case close and start again
@@ -170,6 +170,12 @@ namespace TELVEVIO.Protocol.CIP
                 {
                     return status;
                 }
+            }
+
+            //Save first name
+            if (status == 0)
+            {
+                names.Add(name);
             }
 
             // The loop has no count limit. It ends only when FindNext returns a non-zero status,
@@ -359,10 +365,14 @@ namespace TELVEVIO.Protocol.CIP
                 status = Internal_Write(handle, (ushort)currentChunkLen,
                     chunk, out bytesWriten);
 
-                // A short write stops the transfer but can still return status 0. The caller
-                // cannot tell a partial write from a full one by the status alone.
+                // A short write stops the transfer and returns an error status, so the caller
+                // can tell a partial write from a full one by the status alone.
                 if (status != 0 || bytesWriten != currentChunkLen)
                 {
+                    if (status == 0)
+                    {
+                        status = FileManagerConstants.Error_General;
+                    }
                     break;
                 }
 
@@ -1409,10 +1419,11 @@ namespace TELVEVIO.Protocol.CIP
                 // Example: if the first chunk has 200 bytes, the next read asks for offset 200.
                 offset = (uint)chunk.Length;
 
-                // The first chunk is not added in this branch; only the fetched chunks go into the
+                // The first chunk is added in this branch before the fetched chunks go into the
                 // list. In the else branch, the first chunk is the whole result.
                 if (total > 0)
                 {
+                    chunks.Add(chunk);
 
                     for (int i = 0; i < total; i++)
                     {
@@ -1426,6 +1437,8 @@ namespace TELVEVIO.Protocol.CIP
                         offset = offset + (uint)chunk.Length;
 
                     }
+
+                    total++;
 
                 }
                 else
