@@ -251,7 +251,7 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             if (rMid1 < sF.Width)
             {
                 int maxLength = Convert.ToInt32(sF.Width);
-                int percentCol = (100 * rMid1) / maxLength;
+                int percentCol = maxLength > 0 ? (100 * rMid1) / maxLength : 0;
                 int newStrLen = (valToPrint.Length * percentCol) / 100;
                 if (newStrLen < 0)
                     newStrLen = 0;
