@@ -82,9 +82,10 @@ namespace JALROTIX.CommonLibrary.Designtime
                             {
                                 XmlElement columnElement = (XmlElement)column;
                                 // A column name in the file that no longer exists in the grid
-                                // makes this indexer return null and throw; the width text must
+                                // is skipped; the width text must
                                 // parse as an integer.
-                                this.Columns[columnElement.Name].Width = Convert.ToInt32(columnElement.InnerText);
+                                if (this.Columns.Contains(columnElement.Name))
+                                    this.Columns[columnElement.Name].Width = Convert.ToInt32(columnElement.InnerText);
                             }
                         }
                     }
