@@ -135,9 +135,10 @@ namespace BRIROTO.GUI.MainPage.DsiMainPage
                 if (isDrive)
                 {
                     GUI_FeedbackText.CurrentModulePort = m_currentModulePort;
-                    // A drive with a sensor gets an auto-sized feedback row. This branch never
-                    // sets the group box Visible again, so after a refresh that hid it the row
-                    // resizes but the controls stay hidden.
+                    GUI_FeedbackText.Visible = true;
+                    GUI_FeedbackGroupBox.Visible = true;
+                    // A drive with a sensor gets an auto-sized feedback row, and the feedback
+                    // controls are shown again after a refresh that hid them.
                     GUI_Sidebar.RowStyles[GUI_Sidebar.GetCellPosition(GUI_FeedbackGroupBox).Row].SizeType = SizeType.AutoSize;
                 }
                 else
