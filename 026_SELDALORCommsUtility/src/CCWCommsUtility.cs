@@ -30,7 +30,7 @@ namespace SELDALOR.CommsUtility
         public string BrowseForDevice()
         {
             // The lookup also replaces commDriverUcmm with a fresh connection object, so every
-            // browse discards the previous one without closing it.
+            // browse closes the previous one first.
             CommBrowser browser = this.GetFenleRoBrowser();
             if (browser == null)
             {
@@ -184,6 +184,7 @@ namespace SELDALOR.CommsUtility
                 // lookup return null.
                 if (browser.ToString() == "BRIROTO.Comm.FenleRo.FenleRoCommBrowser")
                 {
+                    this.CloseUcmmconnection();
                     this.commDriverUcmm = browser.CreateComm();
                     return browser;
                 }
