@@ -199,9 +199,9 @@ namespace SELDALOR.CommsUtility
             {
                 return true;
             }
+            bool acquired = false;
             try
             {
-                connectionLock.EnterWriteLock();
                 // The mutex is acquired on the UI thread because a mutex can only be released by
                 // the thread that owns it, and release is routed back to that thread.
                 uiContext.Send(
@@ -210,9 +210,20 @@ namespace SELDALOR.CommsUtility
                         this.UIThread = Thread.CurrentThread;
                         // Waits at most 10 ms; if another process holds the mutex the request
                         // fails quickly instead of blocking the UI.
-                        hasConnPermission = connectionMutex.WaitOne(WaitOneTimeout);
+                        try
+                        {
+                            acquired = connectionMutex.WaitOne(WaitOneTimeout);
+                        }
+                        catch (AbandonedMutexException)
+                        {
+                            // The wait still gave this thread ownership of the mutex.
+                            logger.Debug("Mutex " + ConnectionMutexName + " - The wait completed because a thread exited without releasing a mutex.");
+                            acquired = true;
+                        }
                     },
                     null);
+                connectionLock.EnterWriteLock();
+                hasConnPermission = acquired;
                 if (hasConnPermission)
                 {
                     // Runs under the write lock, so readers wait until the server start and client
@@ -227,7 +238,10 @@ namespace SELDALOR.CommsUtility
             }
             finally
             {
-                connectionLock.ExitWriteLock();
+                if (connectionLock.IsWriteLockHeld)
+                {
+                    connectionLock.ExitWriteLock();
+                }
             }
             // Read after the write lock is released; taking the read lock while still holding the
             // write lock would throw.
