@@ -287,7 +287,7 @@ namespace BRIROTO.ActionButton
 
         private void TrySetUserControlWithDeviceName()
         {
-            if ((m_actionUserControl != null) && m_actionUserControl is IBaseUserControl)
+            if ((m_actionForm != null) && (m_actionUserControl != null) && m_actionUserControl is IBaseUserControl)
             {
                 m_actionForm.Text = (m_actionUserControl as IBaseUserControl).DisplayTitle;
                 if (DeviceName.Length > 0)
