@@ -55,7 +55,7 @@ namespace SELDALOR.VersionControlFramework
             }
 
             IFileLoader fileLoader = null;
-            foreach (Lazy<IFileLoader, IFileLoaderCapabilities> loader in Loaders)
+            foreach (Lazy<IFileLoader, IFileLoaderCapabilities> loader in Loaders ?? new Lazy<IFileLoader, IFileLoaderCapabilities>[0])
             {
                 // Both category and version must match ignoring case; the first match in catalog
                 // order wins.
