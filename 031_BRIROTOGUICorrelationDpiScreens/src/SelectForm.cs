@@ -67,10 +67,10 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
 			lock (this)
 			{
 				// When the candidate shares the project node's connection, the project node is
-				// compared with itself, so every port is judged against its own configuration.
+				// still compared with the candidate, whose configuration was uploaded.
 				if (ReferenceEquals(m_node.Connection, onlineNode.Connection))
 				{
-					m_portDifferences = m_node.ComparePorts(m_node);
+					m_portDifferences = m_node.ComparePorts(onlineNode);
 				}
 				else
 				{
