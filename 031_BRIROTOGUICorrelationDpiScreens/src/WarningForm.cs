@@ -49,6 +49,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
             Text = Properties.Resources.BootMode;
             PathTextBox.Text = onlineNode.Connection.ConnectionPath;
             m_revisionMismatches.Clear();
+            m_bootPortMismatches.Clear();
             m_ratingMismatches.Clear();
             m_typeMismatches.Clear();
             m_hostTypeMismatches.Clear();
@@ -309,6 +310,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
         private void DetermineDeviceDifferences(IDpiNode projectNode, IDpiNode onlineNode, SortedList<Byte, DpiPortDifference> differences)
         {
             m_revisionMismatches.Clear();
+            m_bootPortMismatches.Clear();
             m_ratingMismatches.Clear();
             m_typeMismatches.Clear();
             m_hostTypeMismatches.Clear();
