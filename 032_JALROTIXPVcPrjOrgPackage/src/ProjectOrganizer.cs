@@ -631,9 +631,12 @@ namespace JALROTIX.PVcPrjOrgPackage
                     {
                         // A label that is empty after trimming, or made only of underscores, gives
                         // equal counts. For example, "__" has 2 matches and a length of 2. The
-                        // rename is then dropped without calling the service.
-                        if (Regex.Matches(e.Label.Trim(), "_").Count == e.Label.Trim().Length)
+                        // rename is then dropped without calling the service, as is a cancelled edit
+                        // (null label), and the node shows its number and name again.
+                        if (e.Label == null || Regex.Matches(e.Label.Trim(), "_").Count == e.Label.Trim().Length)
                         {
+                            selectedNode.Text = screenInfo.DisplayName;
+                            e.CancelEdit = true;
                             return;
                         }
                         // The model and the node are updated before the service call, so a refused
@@ -646,6 +649,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                         {
                             screenInfo.Name = oldScreenName;
                             selectedNode.Text = screenInfo.DisplayName;
+                            e.CancelEdit = true;
                             return;
                         }
                         // The name is cut to 50 characters only after the service accepts it. For
@@ -659,7 +663,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                 {
                     ApplicationInfo appInfo = (ApplicationInfo)selectedNode.Tag;
                     IPVcPrjOrgService PrjOrgService = Package.GetGlobalService(typeof(SPVcPrjOrgService)) as IPVcPrjOrgService;
-                    if (PrjOrgService != null)
+                    if (PrjOrgService != null && e.Label != null)
                     {
                         // The application name is trimmed before renaming, and the node text
                         // changes only when the service reports success.
