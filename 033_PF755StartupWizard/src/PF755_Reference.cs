@@ -769,7 +769,7 @@ namespace PF755_StartupWizard
                     if (x < 0)
                         dCalcdOutput = (System.Math.Sqrt(x / m_LineInputMin) * m_LineInputMin - m_LineInputMin) * m_LineLinearOutputRange / m_LineInputRange + m_LineLinearOutputAtInputMin;
                     else
-                        dCalcdOutput = (System.Math.Sqrt(x / m_LineInputMax) * m_LineInputMax + m_LineInputMax) * m_LineLinearOutputRange / m_LineInputRange + m_LineLinearOutputAtInputMin;
+                        dCalcdOutput = (System.Math.Sqrt(x / m_LineInputMax) * m_LineInputMax - m_LineInputMin) * m_LineLinearOutputRange / m_LineInputRange + m_LineLinearOutputAtInputMin;
 
                     if (dCalcdOutput < m_LineRangeMin)
                         dCalcdOutput = m_LineRangeMin;
