@@ -226,6 +226,7 @@ namespace BRIROTO.GUI.MainPage.MainPage
             if (RefEqualityExtensions.IsNotNull(guiConnButton))
             {
                 // Subscribe to respond respond to command from connect button before it performs a disconnect
+                guiConnButton.OnBeforeDisconnect -= button_OnBeforeDisconnect;
                 guiConnButton.OnBeforeDisconnect += button_OnBeforeDisconnect;
             }
 
@@ -547,11 +548,10 @@ namespace BRIROTO.GUI.MainPage.MainPage
             }
             else if (DeviceRootNode.SavedConnection.LastConnection != null)
             {
-                // The type test is made on the current connection, but the cast is applied to
-                // LastConnection.
+                // The saved connection gives its own display path (its path when it has none).
                 if (DeviceRootNode.Connection is IConnectionDisplay)
                 {
-                    GUI_PathLabel.Text = ((IConnectionDisplay)DeviceRootNode.SavedConnection.LastConnection).ConnectionPathDisplay;
+                    GUI_PathLabel.Text = DeviceRootNode.SavedConnection.LastConnection.ConnectionPathDisplay;
                 }
                 else
                 {
