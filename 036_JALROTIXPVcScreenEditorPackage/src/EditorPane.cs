@@ -116,7 +116,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             }
 
             // subscribe validation events
-            IValidationUIService validationUIService = GetService(typeof(SValidationUIService)) as IValidationUIService;
+            IValidationUIService validationUIService = Package.GetGlobalService(typeof(SValidationUIService)) as IValidationUIService;
             if (validationUIService != null)
             {
                 EventHandler<EventArgs> validationStarted = new EventHandler<EventArgs>(OnValidationStarted);
@@ -460,7 +460,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
             // This lookup must resolve the same way it did in PrivateInit. If it returns null now,
             // the validation handlers stay subscribed.
-            IValidationUIService validationUIService = GetService(typeof(SValidationUIService)) as IValidationUIService;
+            IValidationUIService validationUIService = Package.GetGlobalService(typeof(SValidationUIService)) as IValidationUIService;
             if (validationUIService != null)
             {
                 EventHandler<EventArgs> validationStarted = new EventHandler<EventArgs>(OnValidationStarted);
