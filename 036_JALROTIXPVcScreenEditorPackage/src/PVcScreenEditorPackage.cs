@@ -362,10 +362,13 @@ namespace JALROTIX.PVcScreenEditorPackage
 
                     // Only the number inside the last pair of parentheses is used, and the name
                     // part is ignored. For "X (12)", iStart points just past '(' and the substring
-                    // up to ')' is "12". The text must contain both parentheses with digits
-                    // between them, because the substring and conversion throw otherwise.
+                    // up to ')' is "12". Text without both parentheses and a number between
+                    // them is ignored.
                     int iStart = strLanguage.LastIndexOf('(') + 1;
-                    int iNum = Convert.ToInt32(strLanguage.Substring(iStart, strLanguage.LastIndexOf(')') - iStart));
+                    int iEnd = strLanguage.LastIndexOf(')');
+                    int iNum;
+                    if (iStart == 0 || iEnd < iStart || !int.TryParse(strLanguage.Substring(iStart, iEnd - iStart), out iNum))
+                        return;
                     // The number is cast straight to the enum, so any integer that can be parsed
                     // reaches SetApplicationLanguage.
                     JALROTIX.PVcCommonLibrary.Designtime.Enumerations.EnumLanguage langEnum = (JALROTIX.PVcCommonLibrary.Designtime.Enumerations.EnumLanguage)iNum;
