@@ -296,11 +296,13 @@ namespace JALROTIX.PVcScreenEditorPackage
                     wwwPath += m_MetaObject.SnapshotPath.Replace("/","\\");
                 }
 
-                // The image is loaded from a stream that is closed right after; GDI+ images read
-                // from a stream may need that stream to stay open when they are later drawn.
+                // The image is loaded from a stream and copied into a new bitmap before the stream
+                // is closed; GDI+ images read from a stream may need that stream to stay open when
+                // they are later drawn.
                 using (FileStream stream = new FileStream(wwwPath, FileMode.Open, FileAccess.Read))
+                using (Image loaded = Image.FromStream(stream))
                 {
-                    BackImage = Image.FromStream(stream);
+                    BackImage = new Bitmap(loaded);
                 }
 
                 // The same file is opened again to decide whether OnPaintBackground must composite
@@ -579,7 +581,10 @@ namespace JALROTIX.PVcScreenEditorPackage
             // only for images with alpha.
             if (!this.m_bIsTransparent)
                 return;
-             // A new bitmap and Graphics are created on every paint and are not disposed here.
+             // A new bitmap and Graphics are created on every paint; the previous bitmap and the
+             // Graphics are disposed.
+             if (backgroundCache != null)
+                 backgroundCache.Dispose();
              backgroundCache = new Bitmap(Width, Height);
             Graphics graphics = Graphics.FromImage(backgroundCache);
             Rectangle rc = new Rectangle(0, 0, this.Width, this.Height);
@@ -668,6 +673,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             // Draw the generated background on the supplied graphics.
             Graphics g = e.Graphics;
             g.DrawImage(backgroundCache, 0, 0);
+            graphics.Dispose();
         }
 
         protected override void SetBoundsCore(int x, int y, int width, int height,
