@@ -96,9 +96,9 @@ namespace JALROTIX.PVcScreenEditorPackage
         // These pens are used to draw selection marks around panel
         // device controls.
         // Border pen.
-        static Pen BorderPen;
+        Pen BorderPen;
         // Pen for drawing banner frame indicator
-        static Pen BorderPenBanner;
+        Pen BorderPenBanner;
         /// <summary>
         /// Returned by AdviseSelectionEvents and needed by UnadviseSelectionEvents in Delete. It
         /// stays 0 if the selection monitor service was unavailable.
@@ -276,7 +276,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 m_CurrentZoomLevel = currentAppInfo.PlatformInfo.InitialZoom;
             }
 
-            // The pens are static but recreated by every new editor and disposed in Delete. They
+            // Each editor creates its own pens, which are disposed in Delete. They
             // are only valid between an editor's construction and its Delete.
             BorderPen = new Pen(Color.Crimson, 4F);
             BorderPen.DashStyle = DashStyle.Solid;
@@ -1237,10 +1237,12 @@ namespace JALROTIX.PVcScreenEditorPackage
                 Trace.WriteLine("ShowScreen Method: " + e.Message);
                 Trace.WriteLine(e.StackTrace);
             }
-
-            // Pairs with the SuspendLayout above, so that hiding the old screen and showing the
-            // new one happens in one layout pass.
-            this.ResumeLayout();
+            finally
+            {
+                // Pairs with the SuspendLayout above, so that hiding the old screen and showing the
+                // new one happens in one layout pass.
+                this.ResumeLayout();
+            }
 
             return bRet;
 
