@@ -193,7 +193,7 @@ namespace SELDALOR.CatalogPackage
                     borderPen,
                     new Rectangle(rectClient.X, rectClient.Y + 1, rectClient.Width - 1, rectClient.Height - 2));
             }
-            else
+            else if (rectClient.Width > 0 && rectClient.Height > 0)
             {
                 // Refer to GradientBrush for information about gradient angles.
                 LinearGradientBrush fillBrush = new LinearGradientBrush(rectClient, m_PanelEndColor, m_PanelStartColor, 270);
