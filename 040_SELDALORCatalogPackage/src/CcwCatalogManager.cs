@@ -537,7 +537,7 @@ namespace SELDALOR.CatalogPackage
                         // A missing or unparsable Priority value leaves orderKey at 0, putting
                         // that provider first. A value above 65535 also fails to parse as ushort
                         // and falls back to 0.
-                        ushort.TryParse(subKey.GetValue("Priority").ToString(), out orderKey);
+                        ushort.TryParse(Convert.ToString(subKey.GetValue("Priority")), out orderKey);
                         uint Priority = orderKey;
                         // Priority is the registry value times 10, so providers at priority 3 and
                         // 4 get keys 30 and 40. A colliding provider steps up by one (30, 31,
