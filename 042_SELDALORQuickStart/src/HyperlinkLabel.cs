@@ -71,13 +71,13 @@ namespace SELDALOR.QuickStart
 			}
 
 			/// <summary>
-			/// Well-formed URIs go to the default handler; anything else is treated as a raw help
+			/// Well-formed absolute URIs go to the default handler; anything else is treated as a raw help
 			/// topic name.
 			/// </summary>
 			void hyperl_RequestNavigate(object sender, RequestNavigateEventArgs e)
 			{
 				var uri = e.Uri.OriginalString;
-				if (Uri.IsWellFormedUriString(uri, UriKind.RelativeOrAbsolute))
+				if (Uri.IsWellFormedUriString(uri, UriKind.Absolute))
 				{
 					System.Diagnostics.Process.Start(e.Uri.ToString());
 				}
