@@ -154,6 +154,11 @@ namespace SELDALOR.QuickStart
 			if (shellService != null)
 			{
 				ErrorHandler.ThrowOnFailure(shellService.AdviseShellPropertyChanges(this, out shellCookie));
+				object zombie;
+				if (ErrorHandler.Succeeded(shellService.GetProperty((int)__VSSPROPID.VSSPROPID_Zombie, out zombie)) && zombie is bool && !(bool)zombie)
+				{
+					OnShellPropertyChange((int)__VSSPROPID.VSSPROPID_Zombie, false);
+				}
 			}
 
 			//Update the Parent Window Title
