@@ -72,6 +72,11 @@ namespace SELDALOR.RunModeDownload.VariableMarker
         /// <param name="varName"></param>
         public void UpdateVariableRmdRestrictState(string varName)
         {
+            if (null == this.RmdVariableMarkingSrv)
+            {
+                return;
+            }
+
             IAcfVariable acfVar = AcfUtil.GetIAcfVariable(varName);
             if (acfVar == null)
             {
@@ -258,8 +263,8 @@ namespace SELDALOR.RunModeDownload.VariableMarker
         /// <param name="varName">The variable name</param>
         private void IncrementReferenceCount(string varName)
         {
-            // The lock belongs to this instance, but the list is static and shared by all markers.
-            lock (this._synObj)
+            // The lock is the static list itself, which is shared by all markers.
+            lock (_variableReferenceCounts)
             {
                 string rootVarName = AcfUtil.GetVariableRootName(varName);
 
@@ -282,7 +287,7 @@ namespace SELDALOR.RunModeDownload.VariableMarker
         {
             int refCount = 0;
 
-            lock (this._synObj)
+            lock (_variableReferenceCounts)
             {
                 string rootVarName = AcfUtil.GetVariableRootName(varName);
                 RmdVariableReferenceCount refCnt = FindReferenceCountObj(rootVarName);
@@ -310,7 +315,10 @@ namespace SELDALOR.RunModeDownload.VariableMarker
             {
                 string targetName = AcfUtil.GetVariableRootName(varName);
                 // Only the entry for this root name is removed; other variables keep their counts.
-                _variableReferenceCounts.RemoveAll(refCnt => 0 == string.Compare(refCnt.VariableName, targetName, StringComparison.OrdinalIgnoreCase));
+                lock (_variableReferenceCounts)
+                {
+                    _variableReferenceCounts.RemoveAll(refCnt => 0 == string.Compare(refCnt.VariableName, targetName, StringComparison.OrdinalIgnoreCase));
+                }
             }
         }
 
