@@ -16,7 +16,7 @@ namespace JALROTIX.PVcTagEditorPackage
                                                                                 TypeConverter formattedValueTypeConverter,
                                                                                 DataGridViewDataErrorContexts context)
         {
-            string AccType = (string)OwningRow.Cells["AccType"].Value;
+            string AccType = OwningRow.Index != -1 ? (string)OwningRow.Cells["AccType"].Value : null;
             // Any other access value leaves the cell editable. The test is repeated on every
             // format pass, so it tracks edits to the access column.
             if (AccType == PVcTagEditorPkgStrRes.Read)
@@ -24,7 +24,7 @@ namespace JALROTIX.PVcTagEditorPackage
                 this.ReadOnly = true;
                 cellStyle.BackColor = Color.LightGray;
             }
-            else
+            else if (OwningRow.Index != -1)
             {
                 this.ReadOnly = false;
             }
