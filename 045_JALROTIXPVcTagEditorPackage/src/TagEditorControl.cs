@@ -606,10 +606,10 @@ namespace JALROTIX.PVcTagEditorPackage
             for (int i = 0; i < selectedRows.Count; i++)
             {
                 DataGridViewRow row = selectedRows[i];
-                // A selected new-row placeholder has no bound item, so a null entry can be passed
-                // on here.
+                // A selected new-row placeholder has no bound item; it is skipped.
                 VM.VMExtTag tag = (VM.VMExtTag)row.DataBoundItem;
-                tags.Add(tag);
+                if (tag != null)
+                    tags.Add(tag);
             }
 
             _viewModel.DeleteVMExtTag(tags);
@@ -761,7 +761,8 @@ namespace JALROTIX.PVcTagEditorPackage
             {
                 DataGridViewRow row = selectedRows[i];
                 VM.VMMemTag tag = (VM.VMMemTag)row.DataBoundItem;
-                tags.Add(tag);
+                if (tag != null)
+                    tags.Add(tag);
             }
 
             _viewModel.DeleteVMMemTag(tags);
@@ -1166,6 +1167,10 @@ namespace JALROTIX.PVcTagEditorPackage
                 // holds them in the reverse of the SelectedRows order. Example: with 3 selected
                 // rows, k = 0, 1, 2 reads indexes 2, 1, 0.
                 sel[k] = _extTagsGridView.SelectedRows[i - 1 - k].DataBoundItem as VMExtTag;
+                if (sel[k] == null)
+                {
+                    continue;
+                }
                 // create a mini string
                 string selBuffer = sel[k].ToTabbedString();
                 buffer += selBuffer;
@@ -1209,6 +1214,10 @@ namespace JALROTIX.PVcTagEditorPackage
             {
                 // Same reverse walk over the selected rows as in the external tag copy.
                 sel[k] = _memTagsGridView.SelectedRows[i - 1 - k].DataBoundItem as VMMemTag;
+                if (sel[k] == null)
+                {
+                    continue;
+                }
                 // create a mini string
                 string selBuffer = sel[k].ToTabbedString();
                 buffer += selBuffer;
