@@ -31,7 +31,7 @@ namespace JALROTIX.PVcTagEditorPackage
         /// </summary>
         private TagEditorControl control;
         /// <summary>
-        /// Set while a hide is pending on a worker thread, so repeated OnShow calls start only one;
+        /// Set while a hide is pending on the UI thread, so repeated OnShow calls start only one;
         /// CloseToolWindow clears it after the hide.
         /// </summary>
         private bool m_IsClosing = false;
@@ -345,11 +345,10 @@ namespace JALROTIX.PVcTagEditorPackage
                             if (!m_IsClosing)
                             {
                                 m_IsClosing = true;
-                                // The hide runs on a separate thread, not inside this
-                                // notification; m_IsClosing stops a second thread from starting
+                                // The hide is posted to the UI thread, not run inside this
+                                // notification; m_IsClosing stops a second hide from starting
                                 // before the first one finishes.
-                                Thread thread = new Thread(new ThreadStart(this.CloseToolWindow));
-                                thread.Start();
+                                control.BeginInvoke(new MethodInvoker(this.CloseToolWindow));
                             }
                         }
                     }
@@ -366,7 +365,7 @@ namespace JALROTIX.PVcTagEditorPackage
         #endregion
 
         /// <summary>
-        /// Worker-thread body started from OnShow. Any exception is swallowed; in that case
+        /// Posted to the UI thread from OnShow. Any exception is swallowed; in that case
         /// m_IsClosing stays set, and later OnShow calls start no new hide.
         /// </summary>
         private void CloseToolWindow()
