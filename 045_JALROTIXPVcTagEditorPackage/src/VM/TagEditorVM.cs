@@ -344,6 +344,10 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         public void AddVMExtTag()
         {
             VMExtTag vmTag = CreateExternalTag();
+            if (null == vmTag)
+            {
+                return;
+            }
             _extTags.Add(vmTag);
             _extTagBinding.MoveLast();
             vmTag.TagPropertyChanged += new TagPropertyChangedEventHandler(tag_PropertyChanged);
@@ -688,6 +692,10 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         public void AddVMMemTag()
         {
             VMMemTag vmTag = CreateMemoryTag();
+            if (null == vmTag)
+            {
+                return;
+            }
             _memTags.Add(vmTag);
             _memTagBinding.MoveLast();
             vmTag.TagPropertyChanged += new TagPropertyChangedEventHandler(memTag_PropertyChanged);
@@ -1182,8 +1190,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             extTag.Name = "new tag";
 
             int newlyCreatedTagId = 0;
-            // AddVMExtTag uses the result without a null check, so a failed create here becomes an
-            // error there.
+            // AddVMExtTag checks the result for null, so a failed create here adds no tag there.
             bool result = _tagService.AddExternalTag(extTag, out newlyCreatedTagId);
             VMExtTag vmTag = null;
             if (result)
