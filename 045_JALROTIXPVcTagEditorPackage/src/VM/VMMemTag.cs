@@ -309,6 +309,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
                 object tempInitValue = this.InitialValue;
                 this._initValue = SetValue(this._dtype, this._lastInitValue);
                 this._lastInitValue = tempInitValue;
+                NotifyPropertyChanged("Type");
                 NotifyPropertyChanged("InitialValue");
             }
             else if (propertName == "Retentive")
