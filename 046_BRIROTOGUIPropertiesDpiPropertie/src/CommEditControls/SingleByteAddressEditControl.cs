@@ -253,6 +253,12 @@ namespace BRIROTO.GUI.Properties.DpiProperties.CommEditControls
                 textBoxConfigAddressValue.Text = ((SingleByteAddress)m_router.NetworkNodeAddress.LastRead.Value_Data).ToString();
                 m_selfChange &= ~EditingInfo.NodeAddress;
             }
+
+            // Without an edit there is nothing to protect, so polling resumes now.
+            if (!m_userEditing.IsBitSet(EditingInfo.NodeAddress))
+            {
+                m_updates.ReadUpdates.Add(m_router.NetAddressConfigParameter.ScaledValue);
+            }
         }
 
         private void textBox1_KeyPress(object sender, KeyPressEventArgs e)
@@ -391,6 +397,10 @@ namespace BRIROTO.GUI.Properties.DpiProperties.CommEditControls
 
         public void ClearPendingChanges()
         {
+            if (m_userEditing.IsBitSet(EditingInfo.NodeAddress))
+            {
+                m_updates.ReadUpdates.Add(m_router.NetAddressConfigParameter.ScaledValue);
+            }
             m_userEditing = EditingInfo.None;
         }
 
@@ -406,7 +416,9 @@ namespace BRIROTO.GUI.Properties.DpiProperties.CommEditControls
             {
                 DpiRouterNodeAddress val = new SingleByteAddress(e);
 
-                return m_router.NetworkNodeAddress.SynchronousWrite(val, MessagePriority.Normal).ResultInfo;
+                ResultInfo result = m_router.NetworkNodeAddress.SynchronousWrite(val, MessagePriority.Normal).ResultInfo;
+                m_updates.ReadUpdates.Add(m_router.NetAddressConfigParameter.ScaledValue);
+                return result;
             }
             return ResultInfo.GetSuccessResult();
         }
