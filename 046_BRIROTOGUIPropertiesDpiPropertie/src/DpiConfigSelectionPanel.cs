@@ -982,7 +982,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         private void GUI_AccessLevelComboBox_Enter(object sender, EventArgs e)
         {
             // Offline, polling is left running when the box gets focus.
-            if (ConnectionExtensions.IsWhollyOffline(this.m_DpiPort.Node.Connection))
+            if (ConnectionExtensions.IsWhollyOffline(this.m_DpiPort.Node.Connection) || m_accessLevelPort.IsNull())
             {
                 return;
             }
@@ -1022,6 +1022,8 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 return ResultInfo.GetSuccessResult();
 
             m_userEditing &= ~EditingInfo.AccessLevel;
+            if (m_accessLevelPort.IsNull())
+                return ResultInfo.GetSuccessResult();
             // The selected index is written as the access-level byte. This mirrors the index
             // mapping in LoadAccessLevels.
             ResultInfo ri = m_accessLevelPort.AccessLevel.SynchronousWrite((byte)this.GUI_AccessLevelComboBox.SelectedIndex,
@@ -1044,6 +1046,8 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 return;
             }
 
+            this.GUI_DeviceLanguageComboBox.Visible = true;
+            this.GUI_DeviceLanguageLabel.Visible = true;
             this.GUI_DeviceLanguageComboBox.Items.Clear();
             EnableDeviceLanguage();
 
