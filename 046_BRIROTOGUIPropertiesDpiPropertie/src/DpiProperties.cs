@@ -149,6 +149,10 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                         {
                             m_nvsWrite = dpiParameters.NvsCommandWrite;
                         }
+                        else
+                        {
+                            m_nvsWrite = null;
+                        }
 
                         // Each setup step may add or remove its tab. Together they decide the
                         // final set of tabs.
@@ -175,6 +179,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 // Measured again after the tabs have been rearranged for this device.
                 m_preferredSize = Size;
 
+                printDocument2.PrintPage -= new System.Drawing.Printing.PrintPageEventHandler(this.PrintDocument2_PrintPage);
                 printDocument2.PrintPage += new System.Drawing.Printing.PrintPageEventHandler(this.PrintDocument2_PrintPage);
                 printDialog1.Document = printDocument2;
 
@@ -290,6 +295,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 if (himCopyCatControl1.IsNotNull())
                 {
                     himCopyCatControl1.Initialize(module);
+                    himCopyCatControl1.RemoveMe -= new EventHandler<EventArgs>(himCopyCatControl1_RemoveMe);
                     himCopyCatControl1.RemoveMe += new EventHandler<EventArgs>(himCopyCatControl1_RemoveMe); // hook in to the remove me event
                 }
             }
@@ -318,16 +324,18 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             IDpiDeviceInfoClass dpiDeviceInfo;
             if (module.Data_TryGetValue<IDpiDeviceInfoClass>(out dpiDeviceInfo) && !ReferenceEquals(dpiDeviceInfo, null))
             {
+                // Special case for DPI drives (PowerFlex drives)
+                bool ratingSelectionSupported = dpiDeviceInfo.ExtendedSupportBits.ConstantOptions.IsBitSetUInt64(DpiProductExtendedSupportOptions.DpiRatingSupported);
+
                 // test to see if the control is already instantiated...
-                if (TabPageSetup.Controls.Count > 0)
+                if (TabPageSetup.Controls.Count > 0 && (TabPageSetup.Controls[0] is DpiRatingSelectionPanel) == ratingSelectionSupported)
                 {
                     // reset the control's CurrentModulePort, using the current device, and reinitialize...
                     ((IDpiConfigurationControl)TabPageSetup.Controls[0]).CurrentModulePort = m_currentModulePort;
                 }
                 else
                 {
-                    // Special case for DPI drives (PowerFlex drives)
-                    bool ratingSelectionSupported = dpiDeviceInfo.ExtendedSupportBits.ConstantOptions.IsBitSetUInt64(DpiProductExtendedSupportOptions.DpiRatingSupported);
+                    TabPageSetup.Controls.Clear();
 
                     //instantiate the control... 
                     if (ratingSelectionSupported)
@@ -406,6 +414,8 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             {
                 // Discards the old control before building one for the current network.
                 TabPageCommunications.Controls.Clear();
+                EthernetEdit = null;
+                SBAddress = null;
 
                 if (router.IsNotNull())
                 {
@@ -447,6 +457,11 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 TabControlDeviceProperties.TabPages.Remove(TabPageCommunications);
                 m_tabRightMost = null;
             }
+            else if (!TabControlDeviceProperties.Contains(TabPageCommunications))
+            {
+                TabControlDeviceProperties.TabPages.Add(TabPageCommunications);
+                m_tabRightMost = null;
+            }
         }
 
         /// <summary>
@@ -456,6 +471,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         /// </summary>
         private void SetupTimeTabPage(Module module)
         {
+            TabPageTime.Controls.Clear();
             if (module.Node.Connection.IsConnected && module.Node.Connection.IsOnline)
             {
                 if (module.Data_ContainsKey<IDpiTime>())
@@ -681,7 +697,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             DialogResult result = MessageBoxLocalized.Show(this, Properties.Resources.SetDefaults_Warning,
                 Properties.Resources.SetDefaults_Caption, MessageBoxButtons.OKCancel,
                 MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
-            if (result == DialogResult.OK)
+            if (result == DialogResult.OK && m_nvsWrite != null)
             {
                 // Asynchronous. The result arrives in SetDefaultsCallback on another thread.
                 m_nvsWrite.BeginWrite(NVSWriteCommand.SetDefaults, MessagePriority.High, null, SetDefaultsCallback);
@@ -1179,7 +1195,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                     }
                 }
 
-                if (!result.IsCanceled)
+                if (result.IsSuccess)
                 {
                     ClearPendingChanges();
                 }
