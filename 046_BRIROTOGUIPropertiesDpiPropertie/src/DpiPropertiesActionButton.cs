@@ -51,6 +51,10 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                                 Supported = false;
                             }
                         }
+                        else
+                        {
+                            Supported = false;
+                        }
                     }
                     
                 }
