@@ -46,13 +46,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         var list = m_config.Instances;
 
         //ensure new rows have the correct RowHeaderCell type
-        foreach (System.Windows.Forms.DataGridViewRow row in copyCatDgv.Rows)
-        {
-          if (!(row.HeaderCell is FadeDgvRowHeaderCell))
-          {
-            row.HeaderCell = new FadeDgvRowHeaderCell(copyCatDgv);
-          }
-        }
+        m_invoker.BeginThreadInvoke(new Action(EnsureFadeHeaderCells));
 
         var index = 0;
         var anyValid = false;
@@ -108,6 +102,20 @@ namespace BRIROTO.GUI.Properties.DpiProperties
       finally
       {
         System.Threading.Monitor.Exit(copyCatDgv);
+      }
+    }
+
+    private void EnsureFadeHeaderCells()
+    {
+      //UI thread only
+      if (IsDisposed) return;
+
+      foreach (System.Windows.Forms.DataGridViewRow row in copyCatDgv.Rows)
+      {
+        if (!(row.HeaderCell is FadeDgvRowHeaderCell))
+        {
+          row.HeaderCell = new FadeDgvRowHeaderCell(copyCatDgv);
+        }
       }
     }
 
