@@ -37,9 +37,6 @@ namespace BRIROTO.GUI.Properties.DpiProperties.ImportExport
     /// <returns></returns>
     public bool Initialize(DpiPort port, IUDCHost host)
     {
-      // Import is allowed only while the connection is wholly offline.
-      importButton.Enabled = port.Node.Connection.IsWhollyOffline();
-
       m_port = port;
       m_host = host;
       var dev = port.Node;
@@ -47,6 +44,8 @@ namespace BRIROTO.GUI.Properties.DpiProperties.ImportExport
       {
         return false;
       }
+      // Import is allowed only while the connection is wholly offline.
+      importButton.Enabled = dev.Connection.IsWhollyOffline();
       DataModel.UseFile.NodeCompatibility dataRulesExport;
       DataModel.UseFile.NodeCompatibility envelopeRulesExport;
       DpiImportFile.CanImportExport(port, out dataRulesExport, out envelopeRulesExport);
