@@ -140,7 +140,18 @@ namespace TORLELIX.StateManager
             // executes transactions.
             while (newTransaction)
             {
-                RunToCompletion(transaction);
+                try
+                {
+                    RunToCompletion(transaction);
+                }
+                catch
+                {
+                    lock (lockObject_)
+                    {
+                        running_ = false;
+                    }
+                    throw;
+                }
 
                 // The check for a parked transaction and the clearing of running_ happen under one
                 // lock. Otherwise a Run arriving between them could park a transaction that nobody
