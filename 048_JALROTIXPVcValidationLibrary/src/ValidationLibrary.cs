@@ -520,10 +520,10 @@ namespace JALROTIX.PVcValidationLibrary
                     strRuleToUse = strNameArrayStringRule;
                 }
 
-                // If no segment pattern matched, strRuleToUse is empty. An empty pattern matches
-                // anything with empty groups, so the empty-name branch below ends the loop.
+                // If no segment pattern matched, strRuleToUse is empty and the whole segment is
+                // treated as a plain name, checked against the name pattern and length below.
                 Match match = Regex.Match(tagNames[i], strRuleToUse, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-                string strName = match.Groups["name"].Value;
+                string strName = (strRuleToUse == string.Empty) ? tagNames[i] : match.Groups["name"].Value;
                 // "name" regex groups should always match, but in instances where a string or array rule is used, the match value may be empty. 
                 if (string.IsNullOrEmpty(strName))
                 {
