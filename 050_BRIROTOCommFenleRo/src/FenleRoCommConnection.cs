@@ -693,7 +693,7 @@ namespace BRIROTO.Comm.FenleRo
             ManualResetEvent mre = new ManualResetEvent(false);
 
             // The probe uses whichever protocol is primary. With any other primary type nothing is
-            // sent and the wait below never ends.
+            // sent and the method returns without waiting.
             if (this.PrimaryConnectionType == typeof(PcccMessage).GUID || this.PrimaryConnectionType == typeof(DpiMessage).GUID)
             {
                 PcccMessage pm = new PcccMessage();
@@ -708,6 +708,10 @@ namespace BRIROTO.Comm.FenleRo
                 cm.IOI = CipMessage.CreateIoi((uint)MainClasses.Identity, 1, (uint)IdentityAttributes.VendorId, true);		//this is to read the module's vendor ID
                 cm.Timeout = 3000;
                 this.SendMessage(cm, mre, TestConnectionCallback);
+            }
+            else
+            {
+                return;
             }
             // Blocks without a timeout until the probe's callback arrives. The 3000 ms message
             // timeout bounds how long that takes.
@@ -1000,8 +1004,7 @@ namespace BRIROTO.Comm.FenleRo
                 }
             }
             {
-                // The flag follows the open result. A timeout or failure leaves it false, though
-                // the status callback can still set it later.
+                // The flag follows the open result. A timeout or failure leaves it false.
                 this.IsCipConnected = requestor.IsSuccess;
                 return requestor;
             }
@@ -1028,7 +1031,10 @@ namespace BRIROTO.Comm.FenleRo
             switch (connectionStatus)
             {
                 case NativeMethods.DTL_DEFINES_CONNECTION_STATE.DTL_CONN_ESTABLISHED:
-                    this.IsCipConnected = true;
+                    if (this.ConnectedDtsa != IntPtr.Zero)
+                    {
+                        this.IsCipConnected = true;
+                    }
                     if (logger.IsDebugEnabled)
                     {
                         logger.Debug("Connection Established");
