@@ -105,8 +105,8 @@ namespace JALROTIX.PVcReportViewerLibrary
             }
         }
         /// <summary>
-        /// Builds the whole report. Any exception is caught and dropped, so a failure leaves the
-        /// dialog open with no report and no message.
+        /// Builds the whole report. Any exception is caught and its message is shown, and the
+        /// dialog stays open with no report.
         /// </summary>
         private void PVcReportViewer_Load(object sender, EventArgs e)
         {
@@ -197,8 +197,9 @@ namespace JALROTIX.PVcReportViewerLibrary
                 // Refresh comes last, after all definitions, parameters and handlers are in place.
                 reportViewer1.RefreshReport();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private void InitData()
