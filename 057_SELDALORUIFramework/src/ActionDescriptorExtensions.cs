@@ -12,7 +12,7 @@ namespace SELDALOR.UI.Framework
     internal static class ActionDescriptorExtensions
     {
         /// <summary>
-        /// Static and never pruned: entries hold their components for the lifetime of the process.
+        /// Static; each entry is removed when its component is disposed.
         /// </summary>
         private static Dictionary<Component, Action<bool>> SetEnabledDelegates = new Dictionary<Component, Action<bool>>();
 
@@ -44,6 +44,7 @@ namespace SELDALOR.UI.Framework
                     }
                 };
                 SetEnabledDelegates.Add(component, retVal);
+                component.Disposed += (sender, e) => SetEnabledDelegates.Remove(component);
             }
             else if (component is ToolStripItem)
             {
@@ -64,6 +65,7 @@ namespace SELDALOR.UI.Framework
                         }
                     };
                     SetEnabledDelegates.Add(component, retVal);
+                    component.Disposed += (sender, e) => SetEnabledDelegates.Remove(component);
                 }
             }
             return retVal;
