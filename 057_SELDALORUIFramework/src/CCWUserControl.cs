@@ -115,13 +115,13 @@ namespace SELDALOR.UI.Framework
         }
 
         /// <summary>
-        /// Every presenter is detached here so that none keeps this control alive through its event
-        /// handlers. Presenters is then set to null, which turns all later Add, Remove, Replace and
-        /// Get calls into no-ops.
+        /// Unless the handle is only being recreated, every presenter is detached here so that none
+        /// keeps this control alive through its event handlers. Presenters is then set to null,
+        /// which turns all later Add, Remove, Replace and Get calls into no-ops.
         /// </summary>
         protected override void OnHandleDestroyed(EventArgs e)
         {
-            if (null != this.Presenters)
+            if (null != this.Presenters && !this.RecreatingHandle)
             {
                 foreach (PresenterBase presenter in this.Presenters)
                 {
