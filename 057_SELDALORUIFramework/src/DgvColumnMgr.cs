@@ -93,7 +93,7 @@ namespace SELDALOR.UI.Framework {
           // identity rather than a bare raw value.
           this.Column.ValueType = typeof(IdentifiedValue);
           // Existing rows are retyped here; rows added later are retyped in DGV_RowsAdded.
-          for (int index = 0; index < this.Column.DataGridView.Rows.Count; index++) {
+          for (int index = 0; this.Column.DataGridView != null && index < this.Column.DataGridView.Rows.Count; index++) {
             this.Column.DataGridView[this.Column.Name, index].ValueType = typeof(IdentifiedValue);
           }
           // UpdateValuesLocked looks cells up by column name, so an unnamed column gets a unique
@@ -211,6 +211,9 @@ namespace SELDALOR.UI.Framework {
       // through the descriptor.
       var cell = this.Column.DataGridView[e.ColumnIndex, e.RowIndex];
       var value = cell.Value as IdentifiedValue;
+      if (ReferenceEquals(value, null) && this.PropDesc == null) {
+        return;
+      }
       if (ReferenceEquals(value, null)) {
         value = this.PropDesc.GetWrappedValue(cell.Value, PropDescriptor.GetWrappedValueOption.WrappedValue);
       }
@@ -261,7 +264,9 @@ namespace SELDALOR.UI.Framework {
     /// Render the LabelTextFormat into the manager's label.
     /// </summary>
     protected override void SetLabelText() {
-      this.Column.HeaderText = this.FormattedText;
+      if (this.Column != null) {
+        this.Column.HeaderText = this.FormattedText;
+      }
     }
 
     /// <summary>
