@@ -70,7 +70,7 @@ namespace SELDALOR.UI.Framework
 				}
 
 				this.textWhenCollapsed = value;
-				captionLbl.Text = this.textWhenCollapsed ?? this.text;
+				captionLbl.Text = textOffset + (this.textWhenCollapsed ?? this.text);
 			}
 		}
 
@@ -312,7 +312,7 @@ namespace SELDALOR.UI.Framework
 						break;
 
 					case ExpandChangesOn.FocusChange:
-						if (!Focused)
+						if (!ContainsFocus)
 						{
 							SetIsExpanded(false);
 						}
