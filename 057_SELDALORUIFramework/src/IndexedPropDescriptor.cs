@@ -204,7 +204,7 @@ namespace SELDALOR.UI.Framework
             // A value already in the range is reused so the default is the same object the range
             // holds.
             IdentifiedValue defaultValue = (ValueRange == null) ? null
-                : ValueRange.FirstOrDefault(iv => iv != null && iv.Value.Equals(rawValue));
+                : ValueRange.FirstOrDefault(iv => iv != null && object.Equals(iv.Value, rawValue));
 
             if (defaultValue == null)
             {
