@@ -512,8 +512,8 @@ namespace SELDALOR.UI.Framework
                 }
                 else
                 {
-                    // Clearing routes through the Text override, whose setter ignores assignments.
-                    Text = string.Empty;
+                    // Clearing writes through base.Text because this class's Text setter ignores assignments.
+                    base.Text = string.Empty;
                 }
             }
         }
