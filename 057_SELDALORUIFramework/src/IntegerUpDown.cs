@@ -291,7 +291,19 @@ namespace SELDALOR.UI.Framework
         /// <summary>
         /// Gets the current value of Range.
         /// </summary>
-        double IRangeValueProvider.Value { get { return (double)Value; } }
+        double IRangeValueProvider.Value
+        {
+            get
+            {
+                decimal currentValue = 0;
+                System.Windows.Forms.MethodInvoker valueGetter = () =>
+                {
+                    currentValue = Value;
+                };
+                Invoke(valueGetter);
+                return (double)currentValue;
+            }
+        }
         /// <summary>
         /// Sets Value of the control.
         /// </summary>
