@@ -67,6 +67,10 @@ namespace SELDALOR.UI.Framework
 				// Detaches the presenter's ValueChanged and DataRefreshed handlers so the
 				// presenter stops calling into a disposed manager.
 				ListensToPresenterForValueChanged = false;
+				if (propDesc != null)
+				{
+					propDesc.ValueRangeChanged -= PropDesc_ValueRangeChanged;
+				}
 				components.Dispose();
 			}
 			base.Dispose(disposing);
