@@ -206,7 +206,9 @@ namespace SELDALOR.UI.Framework {
     private void IntegerBox_ValueChanged(object sender, EventArgs e) {
       // A committed value resets the remembered border to the parent's back color, the no-error
       // state.
-      this.av = this.Control.Parent.BackColor;
+      if (this.Control.Parent != null) {
+        this.av = this.Control.Parent.BackColor;
+      }
       // The box's number is converted to the descriptor's raw type, e.g. 7 becomes a byte for a
       // byte property.
       this.value = new IdentifiedValue(this.PropDesc, ((IConvertible)this.IntegerBox.Value).ToType(this.PropDesc.RawValueType, NumberFormatInfo.CurrentInfo));
@@ -286,8 +288,8 @@ namespace SELDALOR.UI.Framework {
 
       // Rectangle grows one pen width on each side of the control: a box at (10,10) sized 80x20
       // gets a border at (9,9) sized 81x21.
-      using (var pen = new Pen(av, penWidth)) {
-        var g = this.Control.Parent.CreateGraphics();
+      using (var pen = new Pen(av, penWidth))
+      using (var g = this.Control.Parent.CreateGraphics()) {
         g.DrawRectangle(pen,
           this.Control.Location.X - penWidth,
           this.Control.Location.Y - penWidth,
@@ -375,6 +377,9 @@ namespace SELDALOR.UI.Framework {
     protected override void SetValueRange(IList<IdentifiedValue> valueRange) {
       // A bounded range lists the minimum first and the maximum second. Anything else gets the
       // full Int32 span, even for wider raw types.
+      if (this.IntegerBox == null) {
+        return;
+      }
       if (valueRange != null && valueRange.Count >= 2 && valueRange[0] != null && valueRange[0].PropDesc.ValueRangeType == RangeType.BoundedNumeric) {
         this.IntegerBox.Minimum = valueRange[0].ToDecimal();
         this.IntegerBox.Maximum = valueRange[1].ToDecimal();
