@@ -415,14 +415,16 @@ namespace SELDALOR.UI.Framework
             this.currentBorderColor = color;
             using (Pen p = new Pen(this.currentBorderColor, LabeledNumericUpDownMgr.penWidth))
             {
-                Graphics g = this.Control.Parent.CreateGraphics();
-                g.DrawRectangle(
-                    p,
-                    this.Control.Location.X - LabeledNumericUpDownMgr.penWidth,
-                    this.Control.Location.Y - LabeledNumericUpDownMgr.penWidth,
-                    this.Control.Width + LabeledNumericUpDownMgr.penWidth,
-                    this.Control.Height + LabeledNumericUpDownMgr.penWidth
-                    );
+                using (Graphics g = this.Control.Parent.CreateGraphics())
+                {
+                    g.DrawRectangle(
+                        p,
+                        this.Control.Location.X - LabeledNumericUpDownMgr.penWidth,
+                        this.Control.Location.Y - LabeledNumericUpDownMgr.penWidth,
+                        this.Control.Width + LabeledNumericUpDownMgr.penWidth,
+                        this.Control.Height + LabeledNumericUpDownMgr.penWidth
+                        );
+                }
             }
         }
 
