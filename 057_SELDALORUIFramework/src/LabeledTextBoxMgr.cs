@@ -241,8 +241,11 @@ namespace SELDALOR.UI.Framework
       /// </summary>
       private void TextBox_TextChanged(object sender, EventArgs e)
       {
-         // Dereferences Control.Parent, so text must not change while the box has no parent.
-         backGroundColor = Control.Parent.BackColor;
+         // Takes the parent's color only when the box has a parent.
+         if (Control.Parent != null)
+         {
+            backGroundColor = Control.Parent.BackColor;
+         }
 
          // If any input pattern fails, the edit is undone by restoring the text saved in KeyPress.
          // The reassignment raises TextChanged again, and SuspendTextChanged keeps that nested
@@ -365,8 +368,10 @@ namespace SELDALOR.UI.Framework
          // height 21.
          using(Pen p = new Pen(backGroundColor, penWidth))
          {
-            Graphics g = Control.Parent.CreateGraphics();
-            g.DrawRectangle(p, Control.Location.X - penWidth, Control.Location.Y - penWidth, Control.Width + penWidth, Control.Height + penWidth);
+            using(Graphics g = Control.Parent.CreateGraphics())
+            {
+               g.DrawRectangle(p, Control.Location.X - penWidth, Control.Location.Y - penWidth, Control.Width + penWidth, Control.Height + penWidth);
+            }
          }
       }
 
