@@ -93,7 +93,7 @@ namespace SELDALOR.UI.Framework
             Margin = new Padding(0);
             ImageAlign = ContentAlignment.MiddleCenter;
             TextAlign = ContentAlignment.MiddleCenter;
-            // Overrides the declared DefaultValue(true) attribute; labels do not select on click
+            // Matches the declared DefaultValue(false) attribute; labels do not select on click
             // unless a caller enables it.
             SelectWhenClicked = false;
             if (overlayRegion != null)
@@ -137,9 +137,8 @@ namespace SELDALOR.UI.Framework
         {
             get
             {
-                // Falls back to the region's category; this throws when no region was ever
-                // assigned.
-                return base.Name == null ? OverlayRegion.Category : base.Name;
+                // Falls back to the region's category when a region has been assigned.
+                return string.IsNullOrEmpty(base.Name) && OverlayRegion != null ? OverlayRegion.Category : base.Name;
             }
             set
             {
@@ -248,7 +247,7 @@ namespace SELDALOR.UI.Framework
         /// </summary>
         /// <value>The flag value.</value>
         [Description("Indicates whether the control should be selected when the mouse is clicked on it.")]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         [Category("Behavior")]
         public bool SelectWhenClicked { get; set; }
 
@@ -522,7 +521,7 @@ namespace SELDALOR.UI.Framework
             {
                 IsSelected = true;
             }
-            else if (e.Button == MouseButtons.Right && this.OverlayRegion.PopulateContextMenu != null)
+            else if (e.Button == MouseButtons.Right && this.OverlayRegion != null && this.OverlayRegion.PopulateContextMenu != null)
             {
                // Prefers the dedicated overlay menu, then the control's own ContextMenuStrip, and
                // only then creates a new strip each time.
