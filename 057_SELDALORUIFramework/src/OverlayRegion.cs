@@ -317,7 +317,7 @@ namespace SELDALOR.UI.Framework
                 result.OffsetRectAspectRatio = d;
             }
 
-            // This path reads Name but not Subcategory, while the XElement constructor reads
+            // This path reads Name and Subcategory, while the XElement constructor reads
             // Subcategory but not Name.
             attr = element.Attribute("Name");
             if (attr != null)
@@ -329,6 +329,12 @@ namespace SELDALOR.UI.Framework
             if (attr != null)
             {
                 result.Category = attr.Value;
+            }
+
+            attr = element.Attribute("Subcategory");
+            if (attr != null)
+            {
+                result.Subcategory = attr.Value;
             }
 
             attr = element.Attribute("Index");
