@@ -118,8 +118,9 @@ namespace SELDALOR.UI.Framework
                 TObj verifiedValue = value;
                 if (value == null && AllowsAllToBeDeselected == false)
                 {
-                    // With nothing to fall back on, radioObjects[0] throws on an empty list.
-                    verifiedValue = DefaultObject != null ? DefaultObject : radioObjects[0];
+                    // With nothing to fall back on, the selection stays empty.
+                    verifiedValue = DefaultObject != null ? DefaultObject :
+                        (radioObjects.Count > 0 ? radioObjects[0] : value);
                 }
 
                 // Setting the current selection again does nothing: no actions run and no event is
