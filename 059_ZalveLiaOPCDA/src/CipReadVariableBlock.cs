@@ -94,12 +94,12 @@ namespace ZalveLia.OPC.DA
                 arraySize = br.ReadLittleEndianUInt32();
             else
                 arraySize = br.ReadUInt32();
-            // Four bytes are consumed on little-endian hosts but two on the other path, which
-            // changes the position of whatever follows.
+            // Four bytes are consumed on both paths, which keeps the position of whatever
+            // follows.
             if (BitConverter.IsLittleEndian)
                 theValue = br.ReadLittleEndianUInt32();
             else
-                theValue = br.ReadUInt16();
+                theValue = br.ReadUInt32();
         }
 
         #endregion
