@@ -58,7 +58,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    return (1);
+                    return (string.Compare(ResourceName, objReferenced.ResourceName) == 0 ? 0 : 1);
                 }
             }
             else
