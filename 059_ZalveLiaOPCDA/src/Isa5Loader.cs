@@ -1404,7 +1404,7 @@ namespace ZalveLia.OPC.DA
                 bool bDuplicateIp_Delete = false;
 				// The same network address in another project keeps the config in the tree but
 				// suppresses its communication threads, so two threads never talk to one target.
-				if (configListLoaded.Contains(netAddress) && !string.Equals((string)configListLoaded[netAddress], ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name, StringComparison.OrdinalIgnoreCase))
+				if (configListLoaded.Contains(netAddress) && !string.Equals((string)configListLoaded[netAddress], theParams.MultipleProject ? ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name : "Root", StringComparison.OrdinalIgnoreCase))
 				{
                     bDuplicateIp_Delete = true;
 					Form1.OPCLog.Error("    Config with same network already exists in project=" + configListLoaded[netAddress] + ", " + 
@@ -2275,7 +2275,7 @@ namespace ZalveLia.OPC.DA
                 List<string> keyToRemove = new List<string>();
                 foreach (string aKey in keys)
                 {
-                    if (aKey.Contains(keyStartWith))
+                    if (aKey.StartsWith(keyStartWith, StringComparison.Ordinal))
                     {
                         keyToRemove.Add(aKey);
                     }
