@@ -850,10 +850,10 @@ namespace ZalveLia.OPC.DA
 
                 if (theIndirectRequest.Quality == EnumQuality.GOOD)
                 {
-                    // The indirect pointer value is converted to a 16-bit number before the offset
-                    // is added. Any pointer value beyond the ushort range makes Convert throw, and
+                    // The indirect pointer value is converted to a 32-bit number before the offset
+                    // is added. Any pointer value beyond the uint range makes Convert throw, and
                     // that exception ends the main loop.
-                    theVaWanted = Convert.ToUInt16(theIndirectRequest.Value);
+                    theVaWanted = Convert.ToUInt32(theIndirectRequest.Value);
                     theVaWanted += ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaOffsetIndirect;
 
                     // Request expirated
