@@ -163,7 +163,7 @@ namespace ZalveLia.OPC.DA {
                         try
                         {
                             // Now connect to logical
-                            ConnectToLogicalModule();
+                            this.targetRunning = ConnectToLogicalModule();
                         }
                         catch (IOException)
                         {
@@ -914,6 +914,7 @@ namespace ZalveLia.OPC.DA {
                 downloadFileInit = new CipDownloadFileInit(longFileName);
                 if (downloadFileInit.SendDownloadFileInit(myNetStream, netRd, notificationID) == false) {
                     fileReadOK = false;
+                    downloadOK = false;
                 }
 
                 if (fileReadOK) {
