@@ -83,7 +83,7 @@ namespace ZalveLia.OPC.DA
                     targetRunning = ConnectToCommunicationChannel();
                     if (targetRunning)
                     {
-                        ConnectToLogicalModule();
+                        targetRunning = ConnectToLogicalModule();
                     }
 
                     if (myCmgThread.ClientToServerMaxSize > 0)
@@ -115,6 +115,9 @@ namespace ZalveLia.OPC.DA
                                 }
                                 tmpAnswer.Quality = EnumQuality.BAD | EnumQuality.BAD_OUT_OF_SERVICE;
                                 GiveAnAnswerToOpcServer(rq, tmpAnswer);
+                                rq.Result = (unchecked((EnumResultCode)0x80040005));
+                                rq.Complete();
+                                this.opcRequestVarList.RemoveAt(0);
                             }
                             else if (rq.IsaTransactionType == EtcpRequestCode.IsaDownloadNetworkConf)
                             {
@@ -184,6 +187,7 @@ namespace ZalveLia.OPC.DA
                                     catch (Exception ex)
                                     {
                                         Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", Could not set a breakpoint", ex);
+                                        rq.Result = (unchecked((EnumResultCode)0x80040005));
                                         OpcCrashDump.CreateMiniDump(ToString() + "1");
                                     }
                                 }
