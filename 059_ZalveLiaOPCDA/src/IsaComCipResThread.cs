@@ -459,6 +459,9 @@ namespace ZalveLia.OPC.DA
                 bad = GetValueFromCache(nextRequest);
                 bad.Quality = EnumQuality.BAD | EnumQuality.OUT_OF_SERVICE;
                 GiveAnAnswerToOpcServer(nextRequest, bad);
+                nextRequest.Result = unchecked((EnumResultCode)0x80040005);
+                nextRequest.Complete();
+                opcRequestVarList.RemoveAt(0);
                 return;
             }
             ReadWriteRequest nextWriteVariable = null;
@@ -584,7 +587,7 @@ namespace ZalveLia.OPC.DA
             {
                 try
                 {
-                    if (entryError != true)
+                    if ((entryError != true) && (errorSent == false))
                     {
                         ICollection cN = onlyOneInstanceRequestList.Values;
                         foreach (ReadWriteRequest onVar in cN)
@@ -1170,6 +1173,7 @@ namespace ZalveLia.OPC.DA
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", e);
+                    result = unchecked((EnumResultCode)0x80040005);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "3");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -1227,7 +1231,7 @@ namespace ZalveLia.OPC.DA
                                     result = unchecked((EnumResultCode)0x80040005);
                                 }
                             }
-                            if ((isErrorOccured == false) && (PutResourceToRealTimeMode() == false))	// Put back in real time mode
+                            if (PutResourceToRealTimeMode() == false)	// Put back in real time mode
                             {
                                 isErrorOccured = true;
                                 Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", PutResourceToRealTimeMode ERROR");
@@ -1539,11 +1543,11 @@ namespace ZalveLia.OPC.DA
                             else
                             {
                                 ushort count = getBreakList.BreakpointCountInList;
-                                if (count == 0)
+                                if (count == 0 && countBreakPoints == 0)
                                 {
                                     breakpointList = "No Breakpoint";
                                 }
-                                else
+                                else if (countBreakPoints == 0)
                                 {
                                     breakpointList = "";	// reset the breakpoint list
                                 }
@@ -2329,7 +2333,7 @@ namespace ZalveLia.OPC.DA
             {
                 Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD PROJECT ERROR, file not found:" + orderFileName);
             }
-            bool incruststationFilesDownloaded = !downloadDescriptorRead;
+            bool incruststationFilesDownloaded = pouAllocSent && !downloadDescriptorRead;
             if (pouAllocSent == true)
             {
                 if (downloadDescriptorRead == true)
@@ -2443,6 +2447,11 @@ namespace ZalveLia.OPC.DA
             string subString = moduleName + "_SymbolsTarget.xtc";
             myFileDirectory += subString;
             System.IO.FileInfo theFile = new System.IO.FileInfo(myFileDirectory);
+            if (theFile.Exists == false)
+            {
+                Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD SYMBOL ERROR, file not found:" + myFileDirectory);
+                return false;
+            }
             CipDownloadOptionalModuleInit download = new CipDownloadOptionalModuleInit();
             if (download.SendDownloadOptionalModuleInit(myNetStream, netRd, (uint)theFile.Length,
                 notificationID) == false)
@@ -3876,7 +3885,7 @@ namespace ZalveLia.OPC.DA
                     {
                         try
                         {
-                            ConnectToLogicalModule();
+                            targetRunning = ConnectToLogicalModule();
                         }
                         catch (System.IO.IOException)
                         {
@@ -3904,6 +3913,7 @@ namespace ZalveLia.OPC.DA
                             nextRequest = opcRequestVarList[0];
                             // manage the command
                             ExecuteIsaRequest(nextRequest);
+                            nextRequest = null;
                             totalRequestCount++;
                         }
                         else if (opcReadRequestVarList.Count > 0)
@@ -4448,7 +4458,7 @@ namespace ZalveLia.OPC.DA
                             newLockList.Add(myGetLockList.NextLock, 0);
                         }
                         countLocks = (ushort)(countLocks + myGetLockList.LockCountInList);
-                        breakposToAsk = (ushort)(myGetLockList.LockTotalCount - myGetLockList.LockCountInList);
+                        breakposToAsk = (myGetLockList.LockCountInList == 0 || myGetLockList.LockTotalCount <= countLocks) ? (ushort)0 : (ushort)(myGetLockList.LockTotalCount - countLocks);
                     }
                 }
             }
