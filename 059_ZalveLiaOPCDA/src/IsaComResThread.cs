@@ -397,6 +397,9 @@ namespace ZalveLia.OPC.DA
 			// check if the target is still running
 			if(this.IsReadyToExecute(nextRequest)==false)
 			{
+				nextRequest.Result = EnumResultCode.E_FAIL;
+				nextRequest.Complete();
+				this.opcRequestVarList.RemoveAt(0);
 				return ;
 			}
 
@@ -431,7 +434,8 @@ namespace ZalveLia.OPC.DA
 				(packetToSendSize <= (clientToServerMaxSize-13)) )
 			{
 				nextRequest = (IsaRequest)this.opcRequestVarList[countInPacket];
-				if(nextRequest.IsaTransactionType != EtcpRequestCode.IsaWrite)
+				if((nextRequest.IsaTransactionType != EtcpRequestCode.IsaWrite) ||
+					((packetToSendSize + this.GetVariableBlockSize(nextRequest)) > (clientToServerMaxSize-13)))
 				{
 					break;
 				}
@@ -522,7 +526,7 @@ namespace ZalveLia.OPC.DA
 					OpcCrashDump.CreateMiniDump(this.ToString() + "1");
 				}
 			}
-			if(valueOutOfRange==false)
+			if((valueOutOfRange==false) && (theRequestIsInError==false))
 			{
 				// update the cache
 				lock(this.ReadAnswerCache.AcquireLock())
@@ -1092,6 +1096,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(resultString, EnumQuality.BAD, DateTime.UtcNow);
 					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not freeze HOT data", exc);
+					opcResult = EnumResultCode.E_FAIL;
 					OpcCrashDump.CreateMiniDump(this.ToString() + "3");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1145,15 +1150,12 @@ namespace ZalveLia.OPC.DA
 									opcResult = EnumResultCode.E_FAIL;
 								}
 							}
-							if(transactionSucceed==false)
+							if(this.PutResourceToRealTimeMode()==false)
 							{
-								if(this.PutResourceToRealTimeMode()==false)
-								{
-									transactionSucceed = true;
-									Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
-										", PutResourceToRealTimeMode ERROR");
-									opcResult = EnumResultCode.E_FAIL;
-								}
+								transactionSucceed = true;
+								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+									", PutResourceToRealTimeMode ERROR");
+								opcResult = EnumResultCode.E_FAIL;
 							}
 						}
 						else
@@ -1332,13 +1334,13 @@ namespace ZalveLia.OPC.DA
 							else
 							{
 								ushort bpCountInList = theBreakList.BreakpointCountInList;
-								// reset the list for each answer
-								if(bpCountInList==0)
+								// reset the list with the first answer
+								if(bpCountInList==0 && beginIndexNext==0)
 								{
 									//put a value to breakpointList
 									breakpointList = "No Breakpoint";
 								}
-								else
+								else if(beginIndexNext==0)
 								{
 									breakpointList = "";
 								}
@@ -2096,7 +2098,7 @@ namespace ZalveLia.OPC.DA
 				Form1.OPCLog.Warn("IsaComResThread: DOWNLOAD PROJECT ERROR, file not found:" + dwlOrderFileName);
 			}
 
-			bool hasFinishedPouLoad = (readingPouFileOk==false);
+			bool hasFinishedPouLoad = isAllocated && (readingPouFileOk==false);
 
 			if(isAllocated == true)
 			{
@@ -2239,7 +2241,11 @@ namespace ZalveLia.OPC.DA
 
 			// send optional module INIT order
 			EtcpDownloadOptionalModuleInit theOptModInitMsg = new EtcpDownloadOptionalModuleInit();
-			if(theOptModInitMsg.SendDownloadOptionalModuleInit(myNetStream, netRd, (uint)fileInfo.Length, this.notificationID) == false)
+			if(fileInfo.Exists == false)
+			{
+				// nothing to send, the missing file is reported below
+			}
+			else if(theOptModInitMsg.SendDownloadOptionalModuleInit(myNetStream, netRd, (uint)fileInfo.Length, this.notificationID) == false)
 			{
 				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 					", DownloadSymbolTable : INIT ERROR: " + theOptModInitMsg.RetCheck);
@@ -3474,7 +3480,7 @@ namespace ZalveLia.OPC.DA
 				{
 					if(targetRunning == true)
 					{
-						ConnectToLogicalModule();
+						targetRunning = ConnectToLogicalModule();
 					}
 
 					timeStamp = DateTime.UtcNow;
@@ -4036,7 +4042,7 @@ namespace ZalveLia.OPC.DA
 						lockCountInList--;
 					}
 					beginIndexNext += this.myGetLockList.LockCountInList;
-					lockCountNext = (ushort)(this.myGetLockList.LockTotalCount-this.myGetLockList.LockCountInList);
+					lockCountNext = (this.myGetLockList.LockCountInList==0 || this.myGetLockList.LockTotalCount<=beginIndexNext) ? (ushort)0 : (ushort)(this.myGetLockList.LockTotalCount-beginIndexNext);
 				}
 			}
 			// now check that variable are lock or not
