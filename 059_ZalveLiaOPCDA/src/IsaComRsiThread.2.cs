@@ -698,7 +698,7 @@ namespace ZalveLia.OPC.DA
                             }
 
                             // Restart resource in real time mode
-                            if ((commError == false) && (PutResourceToRealTimeMode(resourceNumber) == false))
+                            if (PutResourceToRealTimeMode(resourceNumber) == false)
                             {
                                 commError = true;
                                 Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -739,8 +739,8 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (System.Exception ex)
                 {
-                    // The exception path sets a BAD value and writes a minidump, but it leaves the
-                    // result as it was set before the exception.
+                    // The exception path sets a BAD value, writes a minidump and returns the
+                    // failure code.
                     string errorStr = "Exception Occured";
 
                     theRequest.Value = new ValueQT(
@@ -749,6 +749,7 @@ namespace ZalveLia.OPC.DA
                                    DateTime.UtcNow);
 
                     Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", ex);
+                    result = (EnumResultCode)(unchecked((int)0x80040005));
                     OpcCrashDump.CreateMiniDump("" + this.ToString() + "5");
                 }
                 // IDLE is reset after success, failure or exception alike, but only when the
