@@ -77,14 +77,13 @@ namespace ZalveLia.OPC.DA
 							// get how many breakpoints are contained in the packet
 							ushort remainingBreakpointCountInThePacket =
 								debugGetBreakListRequest.BreakpointCountInList;
-							// Each packet replaces the string rather than appending to it, so when
-							// several packets are read only the entries of the last one remain in
-							// breakpointsList.
-							if (remainingBreakpointCountInThePacket == 0)
+							// Only the first packet resets the string; later packets append to it,
+							// so the entries of all packets remain in breakpointsList.
+							if (remainingBreakpointCountInThePacket == 0 && connectionNumber == 0)
 							{
 								breakpointsList = "No Breakpoint";
 							}
-							else
+							else if (connectionNumber == 0)
 							{
 								breakpointsList = "";
 							}
