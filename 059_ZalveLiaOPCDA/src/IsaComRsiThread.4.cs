@@ -339,6 +339,7 @@ namespace ZalveLia.OPC.DA
                 {
                     Form1.OPCLog.Error("isaComRsiThread: Could not set password", ex);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "9");
+                    res = EnumResultCode.E_FAIL;
                 }
             }
             return res;
@@ -572,7 +573,7 @@ namespace ZalveLia.OPC.DA
                 Form1.OPCLog.Warn("isaComRsiThread: DOWNLOAD PROJECT ERROR, file not found:" + downloadOrderName);
             }
 
-            bool notDownloaded = !downloadPOU;
+            bool notDownloaded = programAllocated && !downloadPOU;
             if (programAllocated)
             {
                 if (downloadPOU)
@@ -719,7 +720,11 @@ namespace ZalveLia.OPC.DA
 
             //prepare sending as soon as you map design info from xtc file
             RsiDownloadOptionalModuleInit initSender = new RsiDownloadOptionalModuleInit();
-            if (!initSender.SendDownloadOptionalModuleInit(this.myRsiStream, this.netRd, (UInt32)f.Length, resourceNumber, rsiChannel))
+            if (!f.Exists)
+            {
+                // nothing to send, the missing file is reported below
+            }
+            else if (!initSender.SendDownloadOptionalModuleInit(this.myRsiStream, this.netRd, (UInt32)f.Length, resourceNumber, rsiChannel))
             {
                 Form1.OPCLog.Error("isaComRsiThread: DownloadSymbolTable : INIT ERROR: " + initSender.RetCheck);
             }
