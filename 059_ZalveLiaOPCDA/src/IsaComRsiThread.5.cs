@@ -86,6 +86,7 @@ namespace ZalveLia.OPC.DA
                 if (!myRsiUploadInitReq.SendDownloadFileInit(myRsiStream, netRd, destResNumber, rsiChannel))
                 {
                     isError = true;
+                    retValue = false;
                 }
 
                 // NO ERROR
