@@ -230,9 +230,13 @@ namespace ZalveLia.OPC.DA
 									theResReadRequestList = 
 										(ReadRequestList)this.resourceReadRequestQueues[r.ResNumber];
 
-									// Index 0 is read even when this resource's queue is empty,
+									// A resource whose queue is empty is skipped,
 									// because gotRequests only says that some resource had
 									// requests.
+									if (theResReadRequestList.Count == 0)
+									{
+										continue;
+									}
 									ReadWriteRequest tmpReadRequest = theResReadRequestList[0];
 									//We found a reservation request, Set lock flag and CleanUP
 									if (tmpReadRequest.VA == 0xFAFAFAFA)
