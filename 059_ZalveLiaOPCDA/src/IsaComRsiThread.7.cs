@@ -243,8 +243,10 @@ namespace ZalveLia.OPC.DA
 			RsiResourceGetInfo myRessourceGetInfo;
 			foreach(ResourceDescriptor resD in this.resourceInProject)
 			{
-				// The cast assumes every project resource has a channel entry, which
-				// ConnectToLogicalModule adds only on a successful connect.
+				// ConnectToLogicalModule adds a channel entry only on a successful connect,
+				// so resources without one are skipped.
+				if (!resourceRsiChannels.Contains(resD.ResNumber))
+					continue;
 				channel = (ushort) resourceRsiChannels[resD.ResNumber];
 				// update state of each resource in the table 
 				myResourceState = new RsiResourceGetState();
@@ -496,9 +498,9 @@ namespace ZalveLia.OPC.DA
 				    
 				// next
 				lockStartRank += myGetLockList.LockCountInList;
-				// This is the total minus the size of the last page only, not minus everything
-				// read so far. For example, a total of 100 with a page of 40 leaves 60 to read.
-				remainingToRead  = (ushort) (myGetLockList.LockTotalCount - myGetLockList.LockCountInList);
+				// This is the total minus everything read so far. An empty page ends the loop.
+				// For example, a total of 100 after pages of 40 and 40 leaves 20 to read.
+				remainingToRead  = (myGetLockList.LockCountInList == 0 || myGetLockList.LockTotalCount <= lockStartRank) ? (ushort)0 : (ushort) (myGetLockList.LockTotalCount - lockStartRank);
 			}
 
 			ICollection readRequestCollection = this.readAnswerCache.Collection;
