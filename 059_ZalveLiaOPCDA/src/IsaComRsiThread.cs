@@ -849,9 +849,8 @@ namespace ZalveLia.OPC.DA
                 }
                 myVar.VA = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarVa;
 
-                // EnterValueToWriteInRequest is called for every variable, and only the last call
-                // sets badConfig. A bad value earlier in the batch can be hidden by a good one
-                // after it.
+                // EnterValueToWriteInRequest is called for every variable, and a bad value anywhere
+                // in the batch sets badConfig.
                 badConfig = EnterValueToWriteInRequest(myRequest, myVar, writeRequestedVariable);
 
                 if (writeRequestedVariable.Contains(myVar.VA) != true)
@@ -878,7 +877,8 @@ namespace ZalveLia.OPC.DA
                     myRequest = (IsaRequest)opcRequestVarList[variableCountInPacket];
 
                     if ((myRequest.IsaTransactionType != EtcpRequestCode.IsaWrite) ||
-                        (sourceResource != ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb))
+                        (sourceResource != ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb) ||
+                        ((sizeOfWriteRequest + GetVariableBlockSize(myRequest)) > (clientToServerMaxSize - 13)))
                     {
                         break;//We read the same resource in for each queue
                     }
@@ -896,7 +896,7 @@ namespace ZalveLia.OPC.DA
                         }
                         myVar.VA = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarVa;
 
-                        badConfig = EnterValueToWriteInRequest(myRequest, myVar, writeRequestedVariable);
+                        badConfig = EnterValueToWriteInRequest(myRequest, myVar, writeRequestedVariable) || badConfig;
 
                         if (writeRequestedVariable.Contains(myVar.VA) != true)
                         {
@@ -932,6 +932,7 @@ namespace ZalveLia.OPC.DA
                     {
                         Form1.OPCLog.Error("isaComRsiThread :  Res:" + sourceResource + ", ExecuteWriteRequest : WRITE ERROR with the target: "
                             + myWriteRequest.RetCheck);
+                        serverErrorExcp = true;
                     }
                 }
                 bool lockTaken = false;
@@ -986,7 +987,7 @@ namespace ZalveLia.OPC.DA
                         System.Threading.Monitor.Exit(this.opcRequestVarList.AcquireLock());
                 }
 
-                if (badConfig == false)
+                if ((badConfig == false) && (serverErrorExcp == false))
                 {
                     bool lockTaken_ = false;
 
@@ -1051,6 +1052,12 @@ namespace ZalveLia.OPC.DA
                 writeRequestCount += 1;
                 // The write counters are updated even when the send failed or badConfig was set.
                 writeVariableCount += (uint)variableCountInPacket;
+            }
+            else
+            {
+                myRequest.Result = unchecked((EnumResultCode)((int)0x80040005L));
+                myRequest.Complete();
+                opcRequestVarList.RemoveAt(0);
             }
         }
 
