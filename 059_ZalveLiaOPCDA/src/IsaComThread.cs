@@ -891,6 +891,8 @@ namespace ZalveLia.OPC.DA
                         taskName = "IXD";
                     else
                         taskName = (string)resNumberToName[myEvent.taskID];
+                    if (taskName == null)
+                        taskName = myEvent.taskID.ToString();
                     theString += taskName.PadRight(theEventDescriptor.ModuleMaxSize - taskName.Length);
                     theString += " - ";
                     theString += "0x";
