@@ -82,13 +82,13 @@ namespace ZalveLia.OPC.DA
 
           // Returns true when the request was completed on the spot (CommandStatus answer or
           // unroutable), not when it was queued; i_req_sent counts those.
-          if (AddRequestToComList(request)) {
+          if (request.PropertyId == 0 && AddRequestToComList(request)) {
             Form1.OPCLog.Debug("HandleReadRequests, Request has not been sent to any Thread");
             i_req_sent++;
           }
 
-          // Property reads are handled locally from the address-space element after routing. A
-          // request with a non-zero PropertyId may therefore also have been queued above.
+          // Property reads are handled locally from the address-space element. A request with a
+          // non-zero PropertyId is not routed to any queue above.
           if (request.PropertyId != 0) {
             // read the properties
             ZalveLiaDaAddressSpaceElement IsaDaTag;
@@ -99,6 +99,7 @@ namespace ZalveLia.OPC.DA
               IsaDaTag.GetPropertyValue(request);
             else
               request.Result = unchecked((EnumResultCode)0x80040005);
+            request.Complete();
           }
           Form1.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, Processing Request #{1} - DONE",
            Key, i);
