@@ -305,10 +305,11 @@ namespace ZalveLia.OPC.DA
         return -1;
       else if (String.Compare(this.ConfigName, rd.ConfigName, StringComparison.OrdinalIgnoreCase) == 0)
       {
-        // Never returns 0: two entries with equal names both compare as greater, so sorting gives
-        // no stable order among them.
+        // Returns 0 when both names are equal, so such entries compare as equal.
         if (String.Compare(this.resName, rd.resName, StringComparison.OrdinalIgnoreCase) < 0) 
           return -1;
+        else if (String.Compare(this.resName, rd.resName, StringComparison.OrdinalIgnoreCase) == 0)
+          return 0;
         else
           return 1;
       }
