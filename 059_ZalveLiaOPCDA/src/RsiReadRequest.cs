@@ -278,6 +278,13 @@ namespace ZalveLia.OPC.DA
                 {
                     rsiStatus = RsiError.Rsi_Err_RxBadAnswerCode;
                     Form1.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
+                    // Skip the body and checksum so the stream stays aligned
+                    brNet.ReadBytes((int)(messageLength - RsiCommonHeader.BITSIZE));
+                    foreach (ReadWriteRequest req in theCacheList)
+                    {
+                        req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+                    }
+                    return false;
                 }
 
                 // Get the message body
@@ -336,13 +343,19 @@ namespace ZalveLia.OPC.DA
                     i = bodyBr.ReadUInt16();
                 }
                 messageLengthReceive += 2;
-                // The received count replaces the requested one, but decoding still follows the
-                // request list.
+                // The received count replaces the requested one, and a mismatch stops decoding.
                 if (txNumberOfVariable != i)
                 {
                     Form1.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
                     rsiStatus = RsiError.Rsi_Err_RxBadVarCount;
                     txNumberOfVariable = i;
+                    // Consume the trailing checksum so the stream stays aligned
+                    brNet.ReadUInt32();
+                    foreach (ReadWriteRequest req in theCacheList)
+                    {
+                        req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+                    }
+                    return false;
                 }
 
                 //  Loop for variable list
@@ -586,6 +599,11 @@ namespace ZalveLia.OPC.DA
 				{
 					rsiStatus = RsiError.Rsi_Err_RxBadAnswerSize;
 					Form1.OPCLog.Error("ReadRequest : Message length mismatch, TX="+messageLength+", RX="+messageLengthReceive);
+					returnResult = false;
+					foreach (ReadWriteRequest req in theCacheList)
+					{
+						req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+					}
 				}
             }
             catch (System.TimeoutException ex)
