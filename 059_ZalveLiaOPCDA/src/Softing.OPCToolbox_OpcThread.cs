@@ -83,10 +83,10 @@ namespace ZalveLia.OPC.DA {
                             changeIP = true;
                         }
                     }
-                    // The result of ConnectToLogicalModule is ignored, so a failed start dialog or
-                    // password check still runs the request loop with targetRunning true.
+                    // A failed start dialog or password check clears targetRunning, so queued
+                    // requests are answered as out of service.
                     if (targetRunning) {
-                        ConnectToLogicalModule();
+                        targetRunning = ConnectToLogicalModule();
                     }
                     // The configured size replaces the one trimmed by 50 in
                     // ConnectToLogicalModule, because this runs after that call; a value of zero
@@ -104,10 +104,8 @@ namespace ZalveLia.OPC.DA {
                         if (opcRequestVarList.Count > 0) {
                             numberOfRequest++;
                             theRequest = opcRequestVarList[0];
-                            // With no target, nothing is removed from the list here. The loop
-                            // condition keeps spinning while Count is non-zero, so
-                            // GiveAnAnswerToOpcServer is relied on to take the request off the
-                            // list.
+                            // With no target, the request is answered as out of service and
+                            // removed from the list, so the loop ends once the list is empty.
                             if (targetRunning == false) {
                                 ReadWriteRequest theReadWrite;
                                 if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
@@ -117,6 +115,9 @@ namespace ZalveLia.OPC.DA {
                                 }
                                 theReadWrite.Quality = EnumQuality.BAD_OUT_OF_SERVICE;
                                 GiveAnAnswerToOpcServer(theRequest, theReadWrite);
+                                theRequest.Result = EnumResultCode.E_FAIL;
+                                theRequest.Complete();
+                                opcRequestVarList.RemoveAt(0);
                             } else {
                                 if (theRequest.IsaTransactionType == EtcpRequestCode.IsaDownloadNetworkConf) {
                                     if (DownloadNetworkTable(theRequest))
@@ -167,6 +168,7 @@ namespace ZalveLia.OPC.DA {
                                         catch (Exception e)
                                         {
                                             Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", Could not set a breakpoint", e);
+                                            theRequest.Result = EnumResultCode.E_FAIL;
                                             OpcCrashDump.CreateMiniDump(this.ToString() + "1");//just catch
                                         }
                                     }
