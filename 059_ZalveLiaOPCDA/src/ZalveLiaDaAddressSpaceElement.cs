@@ -298,7 +298,7 @@ namespace ZalveLia.OPC.DA
                 {
                     IsaDaAddressSpaceRoot root = (IsaDaAddressSpaceRoot)Application.Instance.DaAddressSpaceRoot;
                     // The parent is the ItemId up to its last dot, e.g. X.Y.3 gives X.Y.
-                    ZalveLiaDaAddressSpaceElement pElt = FindDaAddressSpaceElementData(this.ItemId.Substring(0, this.ItemId.LastIndexOf(".")), Application.Instance.DaAddressSpaceRoot.GetChildren()) as ZalveLiaDaAddressSpaceElement;
+                    ZalveLiaDaAddressSpaceElement pElt = FindDaAddressSpaceElementData(this.ItemId.Substring(0, Math.Max(0, this.ItemId.LastIndexOf("."))), Application.Instance.DaAddressSpaceRoot.GetChildren()) as ZalveLiaDaAddressSpaceElement;
                     bool found = false;
                     int index = this.ItemId.LastIndexOf(".");
                     if (index > 0)
@@ -325,7 +325,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 string _number2 = this.ItemId.Substring(this.ItemId.LastIndexOf("_") + 1);
                                 isNumber = Byte.TryParse(_number2, out __number);
-                                if (isNumber)
+                                if (isNumber && root.BooleanType != null)
                                 {
                                     this.isBitField = true;
                                     if (!pElt.isSubstituted)
