@@ -177,7 +177,7 @@ namespace ZalveLia.OPC.DA
                         }
                         if (targetRunning)
                         {
-                            ConnectToLogicalModule();
+                            targetRunning = ConnectToLogicalModule();
                         }
                         time1 = DateTime.UtcNow;
                         //==================
@@ -646,6 +646,8 @@ namespace ZalveLia.OPC.DA
                 uint customCommand = 0;
                 uint[] arg = new uint[4];
 
+                try
+                {
                 if (args.Contains("C="))
                 {
                     args = args.Remove(0, args.IndexOf("=")+1);
@@ -675,6 +677,17 @@ namespace ZalveLia.OPC.DA
                             i++;
                         }
                     }
+                }
+                }
+                catch (Exception e)
+                {
+                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Custom command arguments invalid: " + e.Message);
+                    theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
+                    theRequest.Result = oleNotRunning;
+                    opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
+                    theRequest.Complete();
+                    opcRequestVarList.RemoveAt(0);
+                    return;
                 }
                 if (myCommand.SendCustomCommand(myNetStream, netRd, customCommand, arg, notificationID))
                 {
@@ -909,6 +922,7 @@ namespace ZalveLia.OPC.DA
                 if (!diFile.SendDownloadFileInit(myNetStream, netRd, notificationID))
                 {
                     fileSuccess = true;
+                    dirSuccess = false;
                 }
                 if (!fileSuccess)
                 {
