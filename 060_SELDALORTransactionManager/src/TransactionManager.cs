@@ -114,7 +114,18 @@ namespace SELDALOR.TransactionManager
 
             while (keepLooping)
             {
-                RunToCompletion(transaction);
+                try
+                {
+                    RunToCompletion(transaction);
+                }
+                catch
+                {
+                    lock (lockObject_)
+                    {
+                        running_ = false;
+                    }
+                    throw;
+                }
                 lock (lockObject_)
                 {
                     // A preemption may arrive after the last transaction of a stream finished, so
