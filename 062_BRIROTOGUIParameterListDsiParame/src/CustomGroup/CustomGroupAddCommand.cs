@@ -124,6 +124,11 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList.CustomGroup
                             }
                         }
                     }
+
+                    if (!executeReturnValue)
+                    {
+                        break;
+                    }
                 }
             }
 
