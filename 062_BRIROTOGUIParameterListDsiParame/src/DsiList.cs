@@ -306,7 +306,7 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList
 
 			// An offline node on a host that can select nodes allows custom groups. So does a node
 			// with no connected module, or one whose module reports NV access restriction.
-			if (host.SupportBits.HasBit(IBaseUserControl.UDCHostSupportBits.NodeSelectable) &&
+			if ((host.IsNull() || host.SupportBits.HasBit(IBaseUserControl.UDCHostSupportBits.NodeSelectable)) &&
 				fileGroups.Node.Connection.IsWhollyOffline())
 			{
 				return true;
