@@ -352,6 +352,10 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                         {
                         return new ResultInfo(CommonStrings.NotANumberError(internalString));
                         }
+                    else
+                        {
+                        iVal = (int)dVal;
+                        }
                     break;
                 case DpiParStrFormat.Hexadecimal:
                     try
@@ -359,6 +363,8 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                         // Parsing through Int64 lets text longer than 16 bits get as far as the
                         // width check below, instead of failing as not a number.
                         var cValue = Convert.ToInt64(internalString, 16);
+                        if (Descriptor.ParameterType == DsiParameterType.SignedShort && cValue >= 0 && cValue <= ushort.MaxValue)
+                            cValue = (short)cValue;
                         dVal = (double)cValue;
                         iVal = (int)cValue;
                         }
@@ -374,6 +380,8 @@ internal class DsiReference : IDsiReference, IDsiParameterItem
                         // back.
                         var strData = internalString.Replace(" ", string.Empty);
                         var cValue = Convert.ToInt64(strData, 2);
+                        if (Descriptor.ParameterType == DsiParameterType.SignedShort && cValue >= 0 && cValue <= ushort.MaxValue)
+                            cValue = (short)cValue;
                         dVal = (double)cValue;
                         iVal = (int)cValue;
                         }
