@@ -144,10 +144,9 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
 
         public ResponseMessage<byte[]> WriteFullCipMessage(byte portNumber, bool virtualPort, ushort connectedPort, ushort maxFragmentSize, CipAccessCipMessage data, MessagePriority priority)
         {
-            // The whole message fits in one fragment only if the service data leaves room for the
-            // two-byte fragment id. For example, a size of 64 allows up to 62 bytes of service
-            // data.
-            if (data.CipServiceData.Length <= (maxFragmentSize - 2)) //Subtract the 2 bytes for the fragment number
+            // The whole message fits in one fragment only if the bytes sent leave room for the
+            // two-byte fragment id. For example, a size of 64 allows up to 62 bytes of message.
+            if (data.ToArray().Length <= (maxFragmentSize - 2)) //Subtract the 2 bytes for the fragment number
             {
                 CipAccessSendMessageData sendData = new CipAccessSendMessageData();
                 sendData.CipMessageData = data.ToArray();
@@ -201,9 +200,8 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                         if (logger.IsDebugEnabled)
                         {
                             string str = string.Empty;
-                            // MessageData can be null here when a fragment had no payload, and
-                            // foreach would then throw while building the debug text.
-                            foreach (byte b in response.ResponseData.MessageData)
+                            // MessageData can be null here when a fragment had no payload.
+                            foreach (byte b in response.ResponseData.MessageData ?? new byte[0])
                             {
                                 str += " 0x" + b.ToString("X2", System.Globalization.CultureInfo.InvariantCulture);
                             }
@@ -234,8 +232,8 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                     List<byte> toReturn = new List<byte>();
                     foreach (byte[] b in response.ResponseData)
                     {
-                        // A failed fragment interpretation leaves a null entry, which is left out
-                        // of the joined result.
+                        // A failed fragment interpretation, or a reply that only acknowledges a
+                        // fragment, leaves a null entry, which is left out of the joined result.
                         if (!ReferenceEquals(b, null))
                         {
                             toReturn.AddRange(b);
@@ -247,7 +245,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
         }
 
         /// <summary>
-        /// Builds the same fragments as FragmentSender but only returns them without sending. Every
+        /// Builds fragments and only returns them without sending. Every
         /// fragment but the last is exactly maxFragmentSize bytes. For example, 10 bytes at size 4
         /// give ids 0x0000, 0x0001 and 0x8002 carrying 4, 4 and 2 bytes.
         /// </summary>
@@ -287,12 +285,13 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
         }
 
         /// <summary>
-        /// Sends a prebuilt list of write-data fragments and turns each raw reply into its payload
-        /// bytes after the base header.
+        /// Sends a prebuilt list of write-data fragments and keeps the payload bytes after the base
+        /// header and the fragment id of the reply to the last fragment.
         /// </summary>
         private class FragmentSender : MultiMessage<byte[]>
         {
             DpiCipAccessDpiTranslator m_owner = null;
+            int m_messageCount;
             public ResponseMessage<List<byte[]>> FragmentAndSendMessage(DpiCipAccessDpiTranslator owner, byte portNumber, bool virtualPort, ushort connectedPort, ushort maxFragmentSize, CipAccessCipMessage data, ProgressTask progressTask)
             {
                 m_owner = owner;
@@ -301,7 +300,10 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                 List<OnlineMessage> messagesToSend = new List<OnlineMessage>();
                 byte[] cipSourceData = data.ToArray();
                 int bytesLeft = cipSourceData.Length;
-                uint totalPackets = (uint)Math.Ceiling((double)cipSourceData.Length / (double)maxFragmentSize);
+                // Each write also carries the two-byte fragment id, so a fragment holds at most
+                // maxFragmentSize minus 2 bytes.
+                int payloadSize = maxFragmentSize - 2;
+                uint totalPackets = (uint)Math.Ceiling((double)cipSourceData.Length / (double)payloadSize);
                 for (ushort fragmentIndex = 0; fragmentIndex < totalPackets; fragmentIndex++)
                 {
                     CipAccessSendMessageData sendData = new CipAccessSendMessageData();
@@ -310,17 +312,17 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                     {
                         sendData.FragmentId = 0x8000;
                         buffer = new byte[bytesLeft];
-                        Array.Copy(cipSourceData, fragmentIndex * maxFragmentSize, buffer, 0, bytesLeft);
+                        Array.Copy(cipSourceData, fragmentIndex * payloadSize, buffer, 0, bytesLeft);
                         sendData.CipMessageData = buffer;
                         bytesLeft = 0;
                     }
                     else
                     {
                         sendData.FragmentId = 0;
-                        buffer = new byte[maxFragmentSize];
-                        Array.Copy(cipSourceData, fragmentIndex * maxFragmentSize, buffer, 0, maxFragmentSize);
+                        buffer = new byte[payloadSize];
+                        Array.Copy(cipSourceData, fragmentIndex * payloadSize, buffer, 0, payloadSize);
                         sendData.CipMessageData = buffer;
-                        bytesLeft -= (maxFragmentSize);
+                        bytesLeft -= (payloadSize);
                     }
                     sendData.FragmentId += fragmentIndex;
 
@@ -336,6 +338,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                     messagesToSend.Add(DpiCipAccessDpiTranslator.MessageWriteMessageData(portNumber, virtualPort, connectedPort, sendData, MessagePriority.System));
                 }
                 #endregion
+                m_messageCount = messagesToSend.Count;
                 return ReadData(owner.Connection, messagesToSend, progressTask);
             }
 
@@ -347,11 +350,16 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                 int readOffset = 0;
                 ResponseMessage<byte[]> toReturn = m_owner.InterpretBaseDpi<byte[]>(response, null, -1, ref readOffset);
                 byte[] returnBytes = null;
-                if (toReturn.ResultInfo.IsSuccess)
+                // Only the reply to the last fragment carries the answer, after its fragment id.
+                if (toReturn.ResultInfo.IsSuccess && messageSentIndex == m_messageCount - 1)
                 {
+                    readOffset += 2;
                     int numBytes = response.ResponseData.Length - readOffset;
-                    returnBytes = new byte[numBytes];
-                    Array.Copy(response.ResponseData, readOffset, returnBytes, 0, numBytes);
+                    if (numBytes > 0)
+                    {
+                        returnBytes = new byte[numBytes];
+                        Array.Copy(response.ResponseData, readOffset, returnBytes, 0, numBytes);
+                    }
                 }
                 toReturn.ResponseData = returnBytes;
                 return toReturn;

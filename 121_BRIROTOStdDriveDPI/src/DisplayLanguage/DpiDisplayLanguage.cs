@@ -102,7 +102,8 @@ namespace BRIROTO.StdDrive.DPI.DisplayLanguage
             }
             set
             {
-                LoadLanguage(value);
+                if (LoadLanguage(value).IsSuccess)
+                    m_stdDrvLanguage = value;
             }
         }
 

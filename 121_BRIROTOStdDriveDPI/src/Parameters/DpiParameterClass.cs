@@ -962,7 +962,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 DisabledText = resp.ResponseData.TrimNullWhite();
             }
             // The last key is the highest parameter number because the list is sorted; it scales
-            // progress, so parameter 50 of 200 shows 25%. An empty table would throw here.
+            // progress, so parameter 50 of 200 shows 25%. An empty table has nothing to reload.
+            if (this.m_Parameters.Count == 0)
+            {
+                return ResultInfo.GetSuccessResult();
+            }
             ushort max = this.m_Parameters.Keys[this.m_Parameters.Count - 1];
             foreach (DpiParameterInstance par in this.Parameters.Values)
             {

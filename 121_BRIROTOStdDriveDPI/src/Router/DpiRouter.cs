@@ -453,7 +453,7 @@ namespace BRIROTO.StdDrive.DPI.Router
                     // offline address edits stay in step with the drive parameters.
                     if (Node.Connection.IsWhollyOffline())
                     {
-                        if (Network == NetworkType.EthernetIP && HasSyncInfo)
+                        if (Network == NetworkType.EthernetIP && HasSyncInfo && parameters.IsNotNull())
                         {
                             // This assumes every sync object implied by HasSyncInfo exists. With
                             // DHCP support, HasSyncInfo checks only m_dhcpSync, so a missing
@@ -684,8 +684,8 @@ namespace BRIROTO.StdDrive.DPI.Router
         private IPAddressParameterSync ParseIPAddress(XmlNodeList childNodes, Func<DpiIPv4Address, ResultInfo> callback)
         {
             IDpiParameterClass parameters;
-            // Unlike InitializeDpi, this does not check parameters for null, so the owner must
-            // provide a parameter class whenever an address element is present.
+            // As in InitializeDpi, a missing parameter class is tolerated; every octet is then
+            // passed as null.
             Owner.Data_TryGetValue(out parameters);
 
             byte param1;
@@ -702,19 +702,19 @@ namespace BRIROTO.StdDrive.DPI.Router
             DpiParameterInstance part1 = null;
             DpiParameterInstance part2 = null;
             DpiParameterInstance part3 = null;
-            if (parameters.Parameters.TryGetValue(param1, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param1, out d))
             {
                 part0 = d as DpiParameterInstance;
             }
-            if (parameters.Parameters.TryGetValue(param2, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param2, out d))
             {
                 part1 = d as DpiParameterInstance;
             }
-            if (parameters.Parameters.TryGetValue(param3, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param3, out d))
             {
                 part2 = d as DpiParameterInstance;
             }
-            if (parameters.Parameters.TryGetValue(param4, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param4, out d))
             {
                 part3 = d as DpiParameterInstance;
             }
