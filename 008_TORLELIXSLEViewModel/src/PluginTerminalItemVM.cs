@@ -40,7 +40,7 @@ namespace TORLELIX.SLE.ViewModel
                 byte debounceValue = 0;
                 // Matches by VMID, so the terminal view that selected this exact item is found.
                 TerminalVMBase terminalVm = EditorVM.TerminalVMList.Find(t => (t.SelectedItem != null) && (t.SelectedItem.VMID == VMID));
-                if (terminalVm != null)
+                if (terminalVm != null && terminalVm.ConnectedFBVM != null)
                 {
                     // Mute blocks keep one filter per terminal in the muting config; other blocks
                     // have a single input filter in their SMF parameters.
