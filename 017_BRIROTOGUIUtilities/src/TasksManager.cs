@@ -196,7 +196,18 @@ namespace BRIROTO.GUI.Utilities
                 Thread.CurrentThread.CurrentUICulture = data.CurrentUICulture;
 
                 // Run the task
-                var resp = Run();
+                ResponseMessage<TRet> resp;
+                try
+                {
+                    resp = Run();
+                }
+                catch (Exception exception)
+                {
+                    if (BRIROTO.GUI.Utilities.TaskManager.logger.IsErrorEnabled)
+                        BRIROTO.GUI.Utilities.TaskManager.logger.Error("Task could not be run", exception);
+
+                    resp = (ResponseMessage<TRet>)GetErrorResponse(exception);
+                }
                 // With no callback the response is built and then dropped. The task still runs to
                 // completion.
                 if (data.Callback.IsNotNull())
