@@ -1317,7 +1317,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         // EVENTS
         private void GUI_AccessLevelComboBox_Enter(object sender, EventArgs e)
         {
-            if (this.m_DpiPort.Node.IsWhollyOffline())
+            if (this.m_DpiPort.Node.IsWhollyOffline() || m_accessLevelPort.IsNull())
             {   // for an OFFline connection, we do not want to refresh our internal cache with
                 // device values. This is because we are providing the user an editable cache
                 return;
@@ -1366,6 +1366,10 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             }
             // lose the bit because the write was completed
             m_userEditing &= ~EditingInfo.AccessLevel;
+            if (m_accessLevelPort.IsNull())
+            {
+                return ResultInfo.GetSuccessResult();
+            }
 
             // The selected index is written directly as the level, matching the index-to-level
             // rule in LoadAccessLevels.
@@ -1393,6 +1397,8 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 return;
             }
 
+            GUI_DeviceLanguageComboBox.Visible = true;
+            GUI_DeviceLanguageLabel.Visible = true;
             GUI_DeviceLanguageComboBox.Items.Clear();
             // This is called with an empty list, so the language box starts disabled until the
             // supported list arrives.

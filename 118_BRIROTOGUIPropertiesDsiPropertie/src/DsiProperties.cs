@@ -449,8 +449,8 @@ namespace BRIROTO.GUI.Properties.DsiProperties
 
                 SetupCommunicationsTabPage();
 
-                // Handler is added on every port assignment, so assigning more than once adds it
-                // again.
+                // Removed before it is added, so assigning more than once keeps one handler.
+                printDocument2.PrintPage -= new PrintPageEventHandler(printDocument2_PrintPage);
                 printDocument2.PrintPage += new PrintPageEventHandler(printDocument2_PrintPage);
 
                 printDialog1.Document = printDocument2;
@@ -1245,6 +1245,8 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                     GUI_DeviceLanguageLabel.Visible = false;
                     return;
                 }
+                GUI_DeviceLanguageComboBox.Visible = true;
+                GUI_DeviceLanguageLabel.Visible = true;
 
                 IEnumerable<StdDrvLanguage> availableLanguages = m_devLang.Language.AvailableLanguages;
                 StdDrvLanguage currentLang = m_devLang.Language.LastRead.Value_Data;
@@ -1755,6 +1757,8 @@ namespace BRIROTO.GUI.Properties.DsiProperties
             else
             {
                 tabPageCommunications.Controls.Clear();
+                EthernetEdit = null;
+                SBAddress = null;
                 if (null != router)
                 {
                     switch (router.Network)
@@ -1781,6 +1785,13 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                             break;
                     }
                 }
+            }
+
+            // Removed for an earlier module without a router: a new editor's tab is shown again.
+            if (tabPageCommunications.Controls.Count > 0 && !TabControlDeviceProperties.Contains(tabPageCommunications))
+            {
+                TabControlDeviceProperties.TabPages.Add(tabPageCommunications);
+                m_tabRightMost = null;
             }
 
             // With no router or an unsupported network the tab is removed and the cached tab edge
@@ -2104,8 +2115,9 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                         result = PromptForApplyChanges(changeText, Changes);
                     }
                 }
-                // Edit flags are cleared after apply or discard, but not after cancel.
-                if (!result.IsCanceled)
+                // Edit flags are cleared after apply or discard, but not after cancel or a failed
+                // apply.
+                if (result.IsSuccess)
                 {
                     ClearPendingChanges();
                 }

@@ -181,6 +181,13 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
             {
                 textBoxConfigAddressValue.Text = m_router.SingleByteAddress.ToString();
             }
+
+            // Without an edit there is nothing to protect, so device updates are hooked again now.
+            if (!m_userEditing.IsBitSetUInt32(EditingInfo.NodeAddress))
+            {
+                m_router.OnSingleByteChanged -= m_router_OnSingleByteChanged;
+                m_router.OnSingleByteChanged += m_router_OnSingleByteChanged;
+            }
         }
 
 
@@ -303,6 +310,11 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
 
         public void ClearPendingChanges()
         {
+            if (m_userEditing.IsBitSetUInt32(EditingInfo.NodeAddress))
+            {
+                m_router.OnSingleByteChanged -= m_router_OnSingleByteChanged;
+                m_router.OnSingleByteChanged += m_router_OnSingleByteChanged;
+            }
             m_userEditing = EditingInfo.None;
         }
 
