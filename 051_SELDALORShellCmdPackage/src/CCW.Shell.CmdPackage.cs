@@ -389,6 +389,11 @@ namespace SELDALOR.Shell.CmdPackage {
             IVsSolution solutionService = GetGlobalService(typeof(IVsSolution)) as IVsSolution;
             solutionService.AdviseSolutionEvents(this, out m_uSolutionEventCookie);
 
+            object zombie;
+            if (shellService != null && ErrorHandler.Succeeded(shellService.GetProperty((int)__VSSPROPID.VSSPROPID_Zombie, out zombie)) && zombie is bool && !(bool)zombie)
+            {
+                OnShellPropertyChange((int)__VSSPROPID.VSSPROPID_Zombie, false);
+            }
         }
         #endregion
 
