@@ -111,7 +111,7 @@ namespace SELDALOR.UI.Framework {
       // Without a range transform every row shares one list, bound at column level; per-cell
       // sources are cleared first so they do not override the column's list.
       if (this.IndexedPropDesc.ValueRangeXfm == null) {
-        for (var index = 0; index < this.Column.DataGridView.Rows.Count; index++) {
+        for (var index = 0; this.Column.DataGridView != null && index < this.Column.DataGridView.Rows.Count; index++) {
           var cell = this.Column.DataGridView[this.Column.Name, index] as DataGridViewComboBoxCell;
           if (cell != null) {
             cell.DisplayMember = null;
@@ -128,7 +128,7 @@ namespace SELDALOR.UI.Framework {
       else {
         // With a transform each row may have its own list, so each cell is bound to the range for
         // its row index.
-        for (var index = 0; index < this.Column.DataGridView.Rows.Count; index++) {
+        for (var index = 0; this.Column.DataGridView != null && index < this.Column.DataGridView.Rows.Count; index++) {
           var cell = this.Column.DataGridView[this.Column.Name, index] as DataGridViewComboBoxCell;
           if (cell != null) {
             var valueRange = this.IndexedPropDesc.GetValueRange(index);

@@ -114,7 +114,7 @@ namespace SELDALOR.UI.Framework
         //***************************************************************************
         protected override void SetLabelText()
         {
-            if (DataGridCtrl.TopLeftHeaderCell != null)
+            if (DataGridCtrl != null && DataGridCtrl.TopLeftHeaderCell != null)
             {
                 // The label text goes in the top-left corner cell, since row headers have no
                 // column header.
