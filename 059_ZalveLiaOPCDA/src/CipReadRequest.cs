@@ -279,10 +279,15 @@ namespace ZalveLia.OPC.DA
                         // Else the command code must be 81
                         if (rxHeader.CommandCode != NORMAL_READ_ANS)
                         {
-                            // A wrong answer code is only logged and flagged; decoding still goes
-                            // on, and the method can still return true.
+                            // A wrong answer code is skipped to its end and fails every variable.
                             etcpStatus	= EtcpError.Etcp_Err_RxBadAnswerCode;
                             Form1.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
+                            br.ReadBytes((int)(messageLength - messageLengthReceive));
+                            foreach (ReadWriteRequest req in theCacheList)
+                            {
+                                req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+                            }
+                            return false;
                         }
 
                         // Message decoding and storing in the final cache of the message received
@@ -300,10 +305,15 @@ namespace ZalveLia.OPC.DA
                         {
                             Form1.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
                             etcpStatus	= EtcpError.Etcp_Err_RxBadVarCount;
-                            // On a count mismatch the field takes the received count, but the loop
-                            // below still walks the request list, so the reply is read as if it
-                            // held one entry per requested variable.
+                            // On a count mismatch the field takes the received count, the rest of
+                            // the reply is skipped and every variable fails.
                             txNumberOfVariable = i;
+                            br.ReadBytes((int)(messageLength - messageLengthReceive));
+                            foreach (ReadWriteRequest req in theCacheList)
+                            {
+                                req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+                            }
+                            return false;
                         }
 
                         //  Loop for variable list
@@ -516,6 +526,11 @@ namespace ZalveLia.OPC.DA
                         {
                             etcpStatus	= EtcpError.Etcp_Err_RxBadAnswerSize;
                             Form1.OPCLog.Error("ReadRequest : Message length mismatch, TX=" + messageLength + ", RX=" + messageLengthReceive);
+                            foreach (ReadWriteRequest req in theCacheList)
+                            {
+                                req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
+                            }
+                            return false;
                         }
 
                         result = true;

@@ -443,6 +443,8 @@ namespace ZalveLia.OPC.DA
                         etcpStatus = EtcpError.Etcp_Err_RxGenericError;
 
                         quality = Softing.OPCToolbox.EnumQuality.OPC_QUALITY_DEVICE_FAILURE;
+                        foreach (ReadWriteRequest item in values)
+                            item.Quality = quality;
                         return false;
                     }
 

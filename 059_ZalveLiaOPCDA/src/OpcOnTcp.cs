@@ -582,7 +582,7 @@ namespace ZalveLia.OPC.DA
 			if (BitConverter.IsLittleEndian) {
 				this.theValue = br.ReadLittleEndianUInt32 ();
 			} else {
-				this.theValue = br.ReadUInt16();
+				this.theValue = br.ReadUInt32();
 			}
 		}
 
