@@ -122,6 +122,11 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList.CustomGroup
                             }
                         }
                     }
+
+                    if (!executeReturnValue)
+                    {
+                        break;
+                    }
                 }
             }
 
