@@ -701,7 +701,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
         {
             get
             {
-                return (double)Value;
+                // Value parses the edit text, so it is read on the UI thread.
+                decimal value = 0;
+                this.Invoke((MethodInvoker)(() =>
+                {
+                    value = Value;
+                }));
+                return (double)value;
             }
         }
 
