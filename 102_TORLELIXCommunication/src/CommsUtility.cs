@@ -68,8 +68,10 @@ namespace TORLELIX.Communication
                 // other browser in the list is skipped.
                 if (String.Equals(commBrowser.ToString(), "BRIROTO.Comm.FenleRo.FenleRoCommBrowser", StringComparison.Ordinal))
                 {
-                    // Each call creates a new connection and replaces the field, so the connection
-                    // later opened and closed is the one from the most recent lookup.
+                    // Each call closes the previous connection, creates a new one and replaces the
+                    // field, so the connection later opened and closed is the one from the most
+                    // recent lookup.
+                    CloseUcmmconnection();
                     commDriverUcmm_ = commBrowser.CreateComm();
 
                     return commBrowser;
