@@ -204,6 +204,7 @@ namespace BRIROTO.GUI.MainPage.DpiMainPage
 				else
 				{
 					GUI_FeedbackText.CurrentModulePort = m_currentModulePort;
+					GUI_FeedbackText.Visible = true;
 					GUI_FeedbackGroupBox.Visible = true;
 				}
 			}
