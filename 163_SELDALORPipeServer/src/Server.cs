@@ -214,6 +214,8 @@ namespace SELDALOR.PipeServer
             else
             {
               Logger.DebugFormat("Initial connection status received from comm connection to: {0}.", CommDriver.ConnectionPath);
+              if (ConnectionStatus != ConnectionStatus.Established)
+                bRetval = false;
             } // if..else
           } // if
         }
