@@ -246,5 +246,42 @@ namespace DsiDrive.Tests
                 Assert.Equal(100, after.ResponseData);
             }
         }
+
+        // A download or an upload the user has cancelled still answers its caller, with the cancel result.
+        [Fact]
+        public void ACancelledDownloadOrUploadAnswersWithTheCancel()
+        {
+            var node = Assert.IsType<DsiNode>(OnlineNode(SimulatedDsiDrive.Path));
+            foreach (var start in new Action<LongTaskData, Response>[] {
+                (task, callback) => node.DownloadNode.BeginWrite(task, callback),
+                (task, callback) => node.UploadNode.BeginRead(task, DsiUploadDataOptions.ConfigData, callback) })
+            {
+                var taskData = new LongTaskData("token");
+                taskData.ProgressTask.Cancel = true;
+                ResponseMessage answer = null;
+                var done = new System.Threading.ManualResetEvent(false);
+                start(taskData, r => { answer = r; done.Set(); });
+                Assert.True(done.WaitOne(30000));
+                Assert.True(answer.ResultInfo.IsCanceled);
+                Assert.Equal("token", answer.UserToken);
+            }
+        }
+
+        // A value typed for a parameter keeps its number: internal text with an exponent, and a display value with
+        // two decimals unscaled for the drive.
+        [Fact]
+        public void AValueTypedForAParameterKeepsItsNumber()
+        {
+            var parameters = OnlineNode(SimulatedDsiDrive.Path).PrimaryModule.Data_GetValue<IDsiParameters>().Parameters;
+            KindredData<DsiInternalValue> typed;
+            Assert.True(parameters[2].InternalValue.TryParse("25E1", out typed).IsSuccess);
+            Assert.Equal(250, typed.Value_Data.Value);
+
+            DsiScaledValue scaled;
+            Assert.True(new DsiScaledValue(0, DsiParameterType.UnsignedShort, 100).TryCreateFromString("1.15", System.Globalization.CultureInfo.InvariantCulture, out scaled).IsSuccess);
+            DsiInternalValue raw;
+            Assert.True(scaled.TryUnscaleValue(1, 1, 100, 0, out raw).IsSuccess);
+            Assert.Equal(115, raw.Value);
+        }
     }
 }
