@@ -27,5 +27,20 @@ namespace OpcDa.Tests
         Assert.Equal(Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE, r.Value.Quality);
       }
     }
+
+    [Fact]
+    public void Write_WhileTheResourceIsNotRunning_FailsAndReadsComeBackWithTheResource()
+    {
+      using (var server = new ServerFixture())
+      {
+        server.ReadUntil("cfg1.res1.v_dint", x => x.Value.Quality == Softing.OPCToolbox.EnumQuality.GOOD);
+        server.Target.ResourceState = 7;   // never started
+        server.ReadUntil("cfg1.res1.v_dint", x => x.Value.Quality != Softing.OPCToolbox.EnumQuality.GOOD);
+        Assert.NotEqual(Softing.OPCToolbox.EnumResultCode.S_OK, server.Opc.Write("cfg1.res1.v_dint", "5").Result);
+        server.Target.ResourceState = 5;   // started
+        var r = server.ReadUntil("cfg1.res1.v_dint", x => x.Value.Quality == Softing.OPCToolbox.EnumQuality.GOOD);
+        Assert.Equal(Softing.OPCToolbox.EnumQuality.GOOD, r.Value.Quality);
+      }
+    }
   }
 }

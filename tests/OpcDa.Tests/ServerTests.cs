@@ -82,6 +82,22 @@ namespace OpcDa.Tests
     }
 
     [Fact]
+    public void ReadProperty_IsAnsweredFromTheItem()
+    {
+      DaItemResult r = f.Opc.Read(new[] { "cfg1.res1.v_dint" }, 101)[0];
+      Assert.Equal(EnumResultCode.S_OK, r.Result);
+      Assert.Equal("description", r.Value.Data);
+    }
+
+    [Fact]
+    public void CustomCommand_WithTooManyArguments_IsRefusedAndTheConfigStillAnswers()
+    {
+      DaItemResult r = f.Opc.Write("cfg1.ConfigManagement.customcommand", "C=1,A=1,B=2,C=3,D=4,E=5");
+      Assert.Equal(unchecked((int)0x80040005), (int)r.Result);
+      Assert.Equal(true, f.Opc.Read(new[] { "cfg1.ConfigManagement.targetalive" })[0].Value.Data);
+    }
+
+    [Fact]
     public void Read_RejectsUnknownItemsBranchesAndBitsOutOfRange()
     {
       DaItemResult[] r = f.Opc.Read(new[] { "nosuch.item", "cfg1.res1", "cfg1.res1.v_int.16", "cfg1.res1.v_real.1" });
