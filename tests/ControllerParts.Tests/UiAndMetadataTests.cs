@@ -34,6 +34,27 @@ namespace ControllerParts.Tests
         }
 
         [Fact]
+        public void GroupBoxThatCollapsesOnFocusStaysOpenWhileItsContentIsFocused()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            using (var form = new Form())
+            {
+                var box = new ExpandableGroupBox { Text = "Ports", Collapses = ExpandableGroupBox.ExpandChangesOn.FocusChange };
+                var address = new TextBox();
+                box.Content.Controls.Add(address);
+                form.Controls.Add(box);
+                form.Show();
+                Application.DoEvents();
+
+                box.IsExpanded = true;
+                address.Focus();
+                Application.DoEvents();
+                Assert.True(box.IsExpanded);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void HscPlugInSupportValueGivesTheMode()
         {
             var feedback = new HSCSupportedModeParser("3");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
 using BRIROTO.GUI.Utilities;
@@ -53,6 +54,38 @@ namespace DriveBase.Tests
             TaskRegular task = null;
             task = manager.CreateTask(data => { manager.CancelTask(); return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow); }, null, null, "Canceled");
             Assert.True(task.Run().ResultInfo.IsCanceled);
+        }
+
+        [Fact]
+        public void BeginWhileRunningGivesItsCallbackTheError()
+        {
+            // A task begun again while it runs cannot restart; the callback gets that error on the
+            // Begin thread instead of the exception ending the process.
+            var manager = new TaskManager(null, LongTaskOptions.None, "Twice");
+            ResponseMessage plain = null;
+            ResponseMessage<int> typed = null;
+            TaskRegular task = null;
+            TaskRet<int, int> typedTask = null;
+            task = manager.CreateTask(data =>
+            {
+                var done = new ManualResetEvent(false);
+                task.Begin(null, r => { plain = r; done.Set(); });
+                done.WaitOne(10000);
+                return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
+            }, null, null, "Plain");
+            typedTask = manager.CreateTask<int, int>((data, value) =>
+            {
+                var done = new ManualResetEvent(false);
+                typedTask.Begin(null, r => { typed = r; done.Set(); });
+                done.WaitOne(10000);
+                return new ResponseMessage<int>(data.UserToken, ResultInfo.GetSuccessResult(), value, DateTime.UtcNow);
+            }, 7, title: "Typed");
+
+            Assert.True(task.Run().ResultInfo.IsSuccess);
+            Assert.True(typedTask.Run().ResultInfo.IsSuccess);
+
+            Assert.IsType<InvalidOperationException>(Assert.IsType<ExceptionResult>(plain?.ResultInfo).Exception);
+            Assert.IsType<InvalidOperationException>(Assert.IsType<ExceptionResult>(typed?.ResultInfo).Exception);
         }
     
         [Fact]
