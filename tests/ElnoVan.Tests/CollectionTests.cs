@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ElnoVan;
 using Xunit;
 
@@ -38,6 +39,34 @@ namespace ElnoVan.Tests
             Assert.Equal(-1, queue.IndexOf(1));
             Assert.True(queue.Remove(5));
             Assert.Equal(2, queue.IndexOf(6));
+        }
+
+        [Fact]
+        public void RandomAccessQueue_EnumeratesToTheItemInTheLastSlotAndTakesAnItemAtTheEnd()
+        {
+            var queue = new RandomAccessQueue<int>(4);
+            for (int i = 1; i <= 4; i++)
+                queue.Enqueue(i);
+            queue.Dequeue();
+            queue.Enqueue(5);
+
+            // 2 3 4 5, with 5 in the array's last slot: the queue's own enumerator stops there
+            // (TakeWhile walks it, and bounds it).
+            Assert.Equal(new[] { 2, 3, 4, 5 }, queue.TakeWhile((item, i) => i < 6));
+
+            var empty = new RandomAccessQueue<int>();
+            empty.Insert(0, 7);
+            Assert.Equal(new[] { 7 }, empty);
+        }
+
+        [Fact]
+        public void BinarySearch_InAnEmptyListOrRangeGivesTheInsertionPoint()
+        {
+            IList<int> none = new List<int>();
+            Assert.Equal(~0, none.BinarySearch(5));
+
+            IList<int> list = new List<int> { 1, 3 };
+            Assert.Equal(~2, list.BinarySearch(2, 0, 5, (a, b) => a.CompareTo(b)));
         }
 
         [Fact]

@@ -31,5 +31,13 @@ namespace ElnoVan.Tests
             Assert.True("a2".TryParseHex(out b));
             Assert.Equal(0xA2, b);
         }
+
+        [Fact]
+        public void NaturalStringComparer_SortsTheStringWithFewerTokensFirst()
+        {
+            // As long as each other, with equal tokens until "a01" runs out.
+            Assert.True(NaturalStringComparer.InvariantInstance.Compare("a01", "a1b") < 0);
+            Assert.True(NaturalStringComparer.InvariantInstance.Compare("a1b", "a01") > 0);
+        }
     }
 }
