@@ -58,6 +58,33 @@ namespace DriveGui1.Tests
             Assert.Empty(host.Views);
         }
 
+        // A button supported only while it has a port, as a device part derives its support from the port.
+        class PortButton : PropertiesActionButton
+        {
+            public PortButton() { m_typeofUserControl = typeof(PortView); }
+            public override ModulePort CurrentModulePort
+            {
+                get { return base.CurrentModulePort; }
+                set { Supported = value != null; base.CurrentModulePort = value; }
+            }
+        }
+
+        [Fact]
+        public void ADeviceNameSetAfterThePortWentUnsupportedWithTheFormOpenIsTaken()
+        {
+            var host = new TestHost();
+            var button = new PortButton { UDCHost = host, CurrentModulePort = new ModulePort(0, true, null, null, host), DeviceName = "Drive1" };
+            var timer = new Timer { Interval = 50 };
+            // the port goes unsupported while the modal form is open, which closes it
+            timer.Tick += (s, e) => { timer.Stop(); button.CurrentModulePort = null; };
+            timer.Start();
+            button.PerformClick();
+            timer.Dispose();
+
+            button.DeviceName = "Drive2";
+            Assert.Equal("Drive2", button.DeviceName);
+        }
+
         [Fact]
         public void HostManagedViewIsAskedFromHostWithPersistenceFlag()
         {

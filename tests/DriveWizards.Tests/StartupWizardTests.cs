@@ -134,6 +134,28 @@ public class StartupWizardTests
         Assert.Equal(new ParameterID(4, 60, ParameterType.RAParamLong), ParameterID.FromLinkValue(int.Parse(Read(drive, 0, 545))));
     }
 
+    // A current input (0-20 mA) with square root: the graph starts at the speed low (0 Hz) at 0 mA.
+    [Fact]
+    public void ReferencePage_SquareRootCurrentInputGraphStartsAtTheSpeedLow()
+    {
+        var drive = new DeviceAccess(SimulatedDrive.Pf755());
+        drive.SetParameterValue(new ParameterID(4, 45, ParameterType.RAParamLong), 2);
+        drive.SetParameterValue(new ParameterID(4, 46, ParameterType.RAParamLong), 2);
+        var wizard = ReferenceWizard(drive);
+        var selector = (ComboBox)Find(wizard, "P_1SpeedRefParamIndir");
+
+        foreach (var item in selector.Items)
+            if (item.ToString().StartsWith("Port 4: 60 ")) selector.SelectedItem = item;
+        Application.DoEvents();
+
+        Assert.Equal("Current", Find(wizard, "P6AnalogTypeValLabel").Text);
+        Control page = Find(wizard, "P6RefInputGraph");
+        while (!(page is PF755_Reference)) page = page.Parent;
+        Assert.Equal(0.0, ((PF755_Reference)page).LineEquation(0), 6);
+        Assert.Equal(60.0, ((PF755_Reference)page).LineEquation(5), 6);
+        wizard.Close();
+    }
+
     // The page's lists show the adapter's texts; a changed gateway reaches the drive with Finish.
     [Fact]
     public void EthernetPortPage_ShowsItsListsAndWritesAnEditedGatewayOnFinish()
