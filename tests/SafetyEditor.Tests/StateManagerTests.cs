@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using BelmemexRelaySimulator;
 using TORLELIX.ModelInterface.Common;
 using TORLELIX.ModelInterface.Comms;
+using SELDALOR.TransactionManager;
 using TORLELIX.StateManager;
 using Xunit;
 
@@ -56,6 +58,29 @@ namespace SafetyEditor.Tests
             Assert.False(manager.InProgress);
             Assert.Equal(UserAction.None, manager.CurrentUserAction);
             Assert.False(session.IsConnected);
+        }
+
+        private class Step : ITransaction
+        {
+            public Action OnExecute = () => { };
+            public int Runs;
+            public bool CheckPreconditions() { return true; }
+            public void TakeCorrectiveAction() { }
+            public void Execute() { Runs++; OnExecute(); }
+            public bool CheckPostconditions() { return true; }
+            public void HandleFailureStates() { }
+            public ITransaction Next() { return null; }
+        }
+
+        [Fact]
+        public void ATransactionThatThrowsLetsTheNextRunExecute()
+        {
+            var manager = new TORLELIX.StateManager.TransactionManager();
+            Assert.Throws<InvalidOperationException>(() => manager.Run(new Step { OnExecute = () => { throw new InvalidOperationException(); } }));
+
+            Step next = new Step();
+            manager.Run(next);
+            Assert.Equal(1, next.Runs);
         }
     }
 }

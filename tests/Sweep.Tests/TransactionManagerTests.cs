@@ -71,5 +71,17 @@ namespace Sweep.Tests
 
             Assert.Equal(new[] { "A.pre", "A.pre", "A.run", "C.pre", "C.pre", "C.run", "C.post", "C.next" }, log_);
         }
+
+        [Fact]
+        public void AStreamThatThrowsLetsTheNextRunExecute()
+        {
+            TransactionManager manager = new TransactionManager();
+            Step failing = new Step("A", log_) { OnExecute = () => { throw new InvalidOperationException(); } };
+
+            Assert.Throws<InvalidOperationException>(() => manager.Run(failing));
+            manager.Run(new Step("B", log_));
+
+            Assert.Equal(new[] { "A.pre", "A.pre", "A.run", "B.pre", "B.pre", "B.run", "B.post", "B.next" }, log_);
+        }
     }
 }
