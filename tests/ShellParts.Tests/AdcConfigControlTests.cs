@@ -54,6 +54,32 @@ namespace ShellParts.Tests
             Assert.Equal(true, header.IsChecked);
         }
 
+        // A port with no device offline gets no row, and a header click leaves its flags alone.
+        [Fact]
+        public void HeaderClickLeavesAPortMissingOfflineAlone()
+        {
+            AdcInfo info = ThreePorts();
+            info.PortInfo.Add(2, new AdcPortInfo { PortNumber = 2, ExistsOffline = false });
+            var control = new AdcConfigControl { SafetyCardPort = 5, Dock = DockStyle.Fill };
+            control.Init(info);
+            var grid = (DataGridView)control.Controls.Find("adcSettingsDataGrid", true)[0];
+            Assert.Equal(3, grid.Rows.Count);
+            using (var form = new Form { Size = new Size(400, 250) })
+            using (var bitmap = new Bitmap(400, 250))
+            {
+                form.Controls.Add(control);
+                form.Show();
+                grid.DrawToBitmap(bitmap, new Rectangle(0, 0, 400, 250));
+                int middle = grid.GetCellDisplayRectangle(1, -1, false).Height / 2;
+                var click = new DataGridViewCellMouseEventArgs(1, -1, 8, middle, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                typeof(DataGridViewCell).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid.Columns[1].HeaderCell, new object[] { click });
+            }
+
+            Assert.Equal(AdcUsageSetting.None, info.PortInfo[2].Usage);
+            Assert.Equal(AdcUsageSetting.A_AdcEnabled, info.PortInfo[4].Usage);
+            Assert.Equal(AdcUsageSetting.A_AdcEnabled | AdcUsageSetting.B_AdcFailOnError, info.PortInfo[5].Usage);
+        }
+
         [Fact]
         public void CheckingPortsSetsTheirFlagsAndTheHeaderFollows()
         {

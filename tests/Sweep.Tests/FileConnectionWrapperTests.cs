@@ -41,5 +41,19 @@ namespace Sweep.Tests
             Assert.Equal(new byte[] { 0, 0x04, 0x10, 0x20, 0x30, 0x40, 0x50, (byte)checksum, (byte)(checksum >> 8) },
                 new Download(file, 8).Packet(0));
         }
+
+        // The transfer number is one byte: a file of 256 packets ends with packet 255 as the last, a longer one is refused.
+        [Fact]
+        public void DownloadOf256PacketsEndsWithTheLastAndALongerFileIsRefused()
+        {
+            byte[] file = new byte[1024];
+            for (int i = 0; i < file.Length; i++)
+            {
+                file[i] = 1;
+            }
+
+            Assert.Equal(new byte[] { 255, 0x02, 1, 1, 1, 1, 0x00, 0xFC }, new Download(file, 4).Packet(255));
+            Assert.Throws<ArgumentException>(() => new Download(new byte[1025], 4).Packet(0));
+        }
     }
 }
