@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using JALROTIX.CommonLibrary.Runtime.ApplicationManager;
+using JALROTIX.CommonLibrary.Runtime.SystemInfo;
 using JALROTIX.CommonLibrary.Runtime.TagManager;
 using JALROTIX.PVcAlarmPackage.VM;
 using JALROTIX.PVcBridgePackage.Interfaces;
@@ -63,6 +65,32 @@ namespace PanelDesigner.Tests
             }
             Assert.Equal(tagId, Listed(tagPackage.FindToolWindow(typeof(JALROTIX.PVcTagEditorPackage.TagEditorToolWindow), 0, false).Window).OfType<VMExtTag>().Single().GetTagId());
             Assert.Equal(alarmId, Listed(alarmPackage.FindToolWindow(typeof(JALROTIX.PVcAlarmPackage.AlarmToolWindow), 0, false).Window).OfType<VMAlarmConfigSpec>().Single().Id);
+        }
+
+        [Fact]
+        public void ScreenRenameLeftWithEscapeKeepsTheNodesNumberAndName()
+        {
+            ShellHost shell = ShellHost.Instance;
+            shell.Add(typeof(SPVcBridgeServices), BridgeTests.OpenBridge());
+            var globalData = new JALROTIX.PVcBridgePackage.PVcBridgePackagePackage();
+            shell.Add(typeof(SPVcGlobalDataService), globalData);
+            Assert.Equal(0, ((IVsPackage)new PVcPrjOrgPackagePackage()).SetSite(shell));
+            using (var form = new Form())
+            {
+                var organizer = new ProjectOrganizer(null);
+                form.Controls.Add(organizer);
+                organizer.InitApplicationNode(new ApplicationInfo(new PVcApplication(globalData) { Name = "App", Platform = PlatformList.FindPlatform("2711C-T10C") }));
+                organizer.InitScreenNode(new List<ScreenInfo> { new ScreenInfo { Id = 1, ScreenNum = 1, Name = "Main" } });
+                form.Show();
+                TreeView tree = ValidationUITests.Find<TreeView>(form);
+                TreeNode screen = tree.Nodes[0].Nodes["Screens"].Nodes[0];
+                tree.SelectedNode = screen;
+                screen.BeginEdit();
+                // Nothing typed: the edit ends with no label, as Escape ends it.
+                screen.EndEdit(false);
+
+                Assert.Equal("1 - Main", screen.Text);
+            }
         }
 
         /// <summary>The items that the grids of a tool window's control list.</summary>

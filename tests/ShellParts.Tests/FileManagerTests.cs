@@ -139,5 +139,30 @@ namespace ShellParts.Tests
 
             Assert.NotEqual(0, manager.Delete("unknown.csv"));
         }
+
+        [Fact]
+        public void ChunkThatTheControllerTakesOnlyPartlyFailsTheWrite()
+        {
+            var controller = new ControllerFiles();
+            controller.Replies.Enqueue(new CIPResponse { Status = 0, ResponseData = BitConverter.GetBytes((ushort)100) });
+
+            Assert.Equal(FileManagerConstants.Error_General, new FileManager(controller).WriteFile(7, new byte[640]));
+            Assert.Single(controller.Requests);
+        }
+
+        [Fact]
+        public void DirectoryListingSentInTwoChunksIsReadWhole()
+        {
+            var controller = new ControllerFiles();
+            foreach (string chunk in new[] { "\x01\0<Dir><Folder>2024</Folder>", "\0\0<File><Name>a.txt</Name></File></Dir>" })
+                controller.Replies.Enqueue(new CIPResponse { Status = 0, ResponseData = Encoding.ASCII.GetBytes(chunk) });
+            string[] folders, files;
+
+            Assert.Equal(0, new FileManager(controller).DirectoryService(7, out folders, out files));
+
+            Assert.Equal(new[] { "2024" }, folders);
+            Assert.Equal(new[] { "a.txt" }, files);
+            Assert.Equal(BitConverter.GetBytes(7u).Concat(BitConverter.GetBytes(26u)), controller.Requests[1].Item5);
+        }
     }
 }
