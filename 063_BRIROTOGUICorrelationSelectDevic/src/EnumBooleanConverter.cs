@@ -37,8 +37,10 @@ namespace BRIROTO.GUI.Correlation.SelectDevice
             if (parameterString == null)
                 return System.Windows.DependencyProperty.UnsetValue;
 
-            // Called for both check and uncheck, so an unchecked button also writes its value; the
-            // Selection follows whichever button raised it last.
+            // Called for both check and uncheck; only a checked button writes its value, so the
+            // Selection follows whichever button was checked last.
+            if (!true.Equals(value))
+                return Binding.DoNothing;
             return Enum.Parse(targetType, parameterString);
         }
 
