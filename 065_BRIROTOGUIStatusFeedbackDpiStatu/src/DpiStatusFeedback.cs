@@ -215,6 +215,11 @@ namespace BRIROTO.GUI.StatusFeedback.DpiStatusFeedback
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && (m_updates != null))
+            {
+                m_updates.StopUpdates();
+                m_updates.Update -= M_Updates_Update;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
