@@ -100,9 +100,9 @@ namespace JALROTIX.PVcSettingsPackage.Communication
         public static int GetDevicesNum()
         {
             // This parses the writer's copy of the configuration, not _curConfig. If there is no
-            // DeviceList, arr is null and Count throws.
+            // DeviceList, the count is zero.
             JArray arr = GetJArrayOfDevices(JObject.Parse(CommsConfigWriter.CurCommsconfig));
-            int devicesNum = arr.Count;
+            int devicesNum = arr != null ? arr.Count : 0;
             return devicesNum;
         }
 
@@ -112,7 +112,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication
             string curDevStr = string.Empty;
             JArray arr = GetJArrayOfDevices(JObject.Parse(CommsConfigWriter.CurCommsconfig));
             // An index out of range gives an empty string rather than an exception.
-            if (index >= 0 && index < arr.Count)
+            if (arr != null && index >= 0 && index < arr.Count)
             {
                 // Each DeviceList entry wraps the device object under a "Device" property.
                 JObject jobj = (JObject)arr[index]["Device"];
