@@ -67,7 +67,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication
                 int devPropIndex = _custProperty.PropPath.IndexOf("CustomDeviceProperties");
                 modulePropPath = modulePropPath.Substring(devPropIndex);
                 var moduleProp = CommsConfigReader.GetJTokenByPathNoJArray(devContent, modulePropPath);
-                string moduleStr = moduleProp.ToString();
+                string moduleStr = null != moduleProp ? moduleProp.ToString() : "";
                 CommsConfigReader.RemoveDoubleQuotationFromJsonValue(ref moduleStr);
 
                 //slot
@@ -76,13 +76,13 @@ namespace JALROTIX.PVcSettingsPackage.Communication
                     var moduleArr = moduleProp as JArray;
                     for (int i = 0; i < moduleArr.Count; i++)
                     {
-                        // Entries without an "SLCModule" object get no row, which shifts the
-                        // row-to-entry positions used by CellValueChanged and Delete.
+                        // Entries without an "SLCModule" object get an empty row with no Tag, so
+                        // row N still stands for entry N in CellValueChanged and Delete.
                         var moduleContent = (JObject)moduleArr[i]["SLCModule"];
+                        int rowIdx = _propDataGrid.Rows.Add();
                         if (null != moduleContent)
                         {
                             var strContent = moduleContent.ToString();
-                            int rowIdx = _propDataGrid.Rows.Add();
                             var newRow = _propDataGrid.Rows[rowIdx] as DataGridViewRow;
                             foreach (var subProp in subProperties)
                             {
