@@ -2917,10 +2917,10 @@ namespace JALROTIX.PVcSettingsPackage
 
                             if (addrList.Count > 0)
                             {
-                                // After sorting, addrList[0] is the smallest address. For example,
-                                // addresses 5, 2, 9 reject any MaxNode below 2.
+                                // After sorting, the last entry is the largest address. For example,
+                                // addresses 5, 2, 9 reject any MaxNode below 9.
                                 addrList.Sort();
-                                if (uMaxnode < addrList[0])
+                                if (uMaxnode < addrList[addrList.Count - 1])
                                 {
                                     string strMessage = PVcSettingsPkgStrRes.MaxNodeSmallerThanControllerAddressMessage;
                                     System.Windows.MessageBox.Show(strMessage, PVcSettingsPkgStrRes.Warning, System.Windows.MessageBoxButton.OK,
