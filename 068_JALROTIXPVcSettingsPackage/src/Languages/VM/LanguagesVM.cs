@@ -250,7 +250,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                 // Get the selected language for starting the application.
                 EnumLanguage startupLang = new EnumLanguage();
                 // The return value is ignored; if the startup language is not a terminal language
-                // the first one is used, which throws when the list is empty.
+                // the first one is used, when there is one.
                 m_LocaleSvc.GetStartupLanguage(out startupLang);
                 {
                     var terminalLangList = from item in m_TerminalLanguageList
@@ -260,7 +260,7 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                     {
                         m_StartupAppLang = terminalLangList.First();
                     }
-                    else
+                    else if (m_TerminalLanguageList.Count > 0)
                     {
                         m_StartupAppLang = m_TerminalLanguageList[0];
                     }
@@ -273,16 +273,19 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
             {
                 m_Text1Lang = EnumLanguage.en_US;
             }
-            else
+            else if (m_TerminalLanguageList.Count > 0)
             {
                 m_Text1Lang = m_TerminalLanguageList[0].LangId;
             }
             m_Text2Lang = m_Text1Lang;
 
             m_TextList = new BindingList<VMTextRecord>();
-            RefreshTextList();
-            // Leaves the filter on Text2Lang, the state the other update methods restore.
-            m_LocaleSvc.SetLanguageFilter(m_Text2Lang);
+            if (m_LocaleSvc != null)
+            {
+                RefreshTextList();
+                // Leaves the filter on Text2Lang, the state the other update methods restore.
+                m_LocaleSvc.SetLanguageFilter(m_Text2Lang);
+            }
         }
 
         /// <summary>
