@@ -455,7 +455,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 System.Windows.Forms.Clipboard.SetText(builder.ToString(), System.Windows.Forms.TextDataFormat.UnicodeText);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
         /// <summary>
         /// Parses clipboard text back into one string per line for pasting into a single column.
