@@ -377,7 +377,7 @@ namespace JALROTIX.PVcSettingsPackage
         private void m_UserGridView_SelectionChanged(object sender, EventArgs e)
         {
             // disable delete user button if no user is selected or designer user is selected or all users are selected
-            if (m_UserGridView.SelectedRows.Count >= 2)
+            if (m_UserGridView.SelectedRows.Count >= 2 && !m_UserGridView.SelectedRows.Contains(m_UserGridView.Rows[0]))
             {
                 m_DeleteUsersButton.Enabled = true;
             }
