@@ -395,11 +395,11 @@ namespace JALROTIX.PVcSettingsPackage
 
             if (this.SettingsTreeView != null)
             {
-                // SelectedItem is cast without a null check, so this relies on a node being
-                // selected whenever the edit commands are queried.
+                // SelectedItem is null when no node is selected, and then the command reports
+                // false.
                 TreeViewModel treeview = (TreeViewModel)this.SettingsTreeView.SelectedItem;
 
-                if (treeview.key == TreeViewModel.items.Languages)
+                if (treeview != null && treeview.key == TreeViewModel.items.Languages)
                 {
 
                     // The languages editor is normally created when its node is selected. This
