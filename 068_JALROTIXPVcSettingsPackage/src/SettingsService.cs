@@ -340,7 +340,7 @@ namespace JALROTIX.PVcSettingsPackage
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
                 // Only the first device entry is used. Its position in the devices array decides
                 // the default controller.
-                JToken token = devicesJArr[0];
+                JToken token = (devicesJArr.Count > 0) ? devicesJArr[0] : null;
                 if (token != null)
                 {
                     JToken controllerNameToken = token["Device"]["Name"];
