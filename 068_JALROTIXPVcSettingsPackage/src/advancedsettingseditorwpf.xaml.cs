@@ -349,7 +349,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.NetworkDevName = (m_SetNetDeviceNameChkBox.IsChecked.Value ? "" : null);
@@ -371,7 +375,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.USBIPAddress = (m_SetUSBIPAddrChkBox.IsChecked.Value ? "" : null);
@@ -393,7 +401,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.USBIPSubnet = (m_SetUSBSubnetMaskChkBox.IsChecked.Value ? "" : null);
@@ -415,7 +427,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.USBIPDefaultGateway = (m_SetUSBDefaultGatewayChkBox.IsChecked.Value ? "" : null);
@@ -436,7 +452,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert false
                 vm_RunTimeSettingService.StaticIPDhcp = (m_SetEthernetUseDHCPChkBox.IsChecked.Value ? (bool?)false : null);
@@ -458,7 +478,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.StaticIPAddress = (m_SetEthernetIPAddrChkBox.IsChecked.Value ? "" : null);
@@ -480,7 +504,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.StaticIPSubnet = (m_SetEthernetSubnetMaskChkBox.IsChecked.Value ? "" : null);
@@ -502,7 +530,11 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 return;
             }
-            if (!m_Initializing)
+            if (!m_Initializing && m_Service == null)
+            {
+                UpdateUI();
+            }
+            else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert ""
                 vm_RunTimeSettingService.StaticIPDefaultGateway = (m_SetEthernetDefaultGatewayChkBox.IsChecked.Value ? "" : null);
