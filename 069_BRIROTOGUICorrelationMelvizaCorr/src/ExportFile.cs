@@ -56,6 +56,11 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
                 fileFormat.Append(item.ExportFileExtension);
                 fileFormat.Append('|');
             }
+            if (exportData.Count == 0)
+            {
+                MessageBox.Show(Win32WindowWrapper.CurrentProcessWindow, "No file format can export this data.");
+                return;
+            }
             // Drops the trailing '|' separator.
             fileFormat.Length--;
 
