@@ -32,7 +32,7 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
             List<FileImportExport> possibleLegalExtensions = new List<FileImportExport>();
             foreach (FileImportExport importItem in importData)
             {
-                if (importItem.ImportFileExtension.Contains(extension))
+                if (MatchesExtension(importItem.ImportFileExtension, extension))
                 {
                     possibleLegalExtensions.Add(importItem);
                 }
@@ -59,6 +59,18 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
                 return -1;
             }
             return importData.IndexOf(possibleLegalExtensions[window.listBox1.SelectedIndex]);
+        }
+
+        private static bool MatchesExtension(string extensions, string extension)
+        {
+            foreach (string token in extensions.Split(new[] { ';', ',', '|', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (("." + token.Trim().TrimStart('*', '.')).EndsWith(extension, StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }
