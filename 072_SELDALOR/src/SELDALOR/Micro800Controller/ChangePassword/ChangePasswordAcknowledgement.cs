@@ -52,7 +52,7 @@ namespace SELDALOR.Micro800Controller.ChangePassword
             // Guarded so that repeated calls mark the acknowledgement only once.
             if (!this.CorrectiveActionTaken)
             {
-                this.Manager.Acknowledged = true;
+                this.Manager.Acknowledged = this.PromptForAck();
 
                 this.CorrectiveActionTaken = true;
             }
@@ -83,7 +83,7 @@ namespace SELDALOR.Micro800Controller.ChangePassword
         }
 
         /// <summary>
-        /// Not called anywhere in this class.
+        /// Prompts the user to acknowledge the result of the operation.
         /// </summary>
         private Boolean PromptForAck()
         {
