@@ -68,8 +68,8 @@ namespace SELDALOR.Micro800Controller.ChangePassword
             // Acts once per instance; later calls leave Manager.Preapproved as it is.
             if (false == CorrectiveActionTaken)
             {
-                // Preapproval is set here without showing a prompt to the user.
-                Manager.Preapproved = true;
+                // Preapproval is set from the user's answer to the prompt.
+                Manager.Preapproved = PromptForPreapproval();
                 CorrectiveActionTaken = true;
             }
         }
