@@ -161,8 +161,7 @@ namespace SELDALOR.Micro800Controller.ChangePassword
                 try
                 {
                     Monitor.Enter(this.stateLock_, ref lockTaken);
-                    // Returns 0 outside an in-progress state; since every state shown reports
-                    // InProgress false, this yields 0 with these states.
+                    // Returns 0 outside an in-progress state.
                     ret = this.state_.InProgress ? this.currentUserAction_ : 0;
                 }
                 finally
@@ -257,10 +256,13 @@ namespace SELDALOR.Micro800Controller.ChangePassword
 
                 stateInst = this.state_.GetType();
 
-                // Only the workflow flags are reset; state_ itself is not replaced here.
+                // The state, operation, user action and workflow flags are all reset.
                 if (stateInst != typeof(Idle))
                 {
                     ChangePasswordWorkflowManager.logger_.Debug("Returning to Idle");
+                    this.state_ = new Idle(this);
+                    this.operation_ = eVerbs.Stop;
+                    this.currentUserAction_ = 0;
                     this.Reset();
                 }
             }
@@ -361,6 +363,8 @@ namespace SELDALOR.Micro800Controller.ChangePassword
                         logger_.DebugFormat("{0} user action restarting.", userActionToLog);
 
                         this.operation_ = eVerbs.Go;
+
+                        this.ResetInternal();
                     }
                     else
                     {
@@ -568,7 +572,7 @@ namespace SELDALOR.Micro800Controller.ChangePassword
 
             public ChangePasswordWorkflowManager Manager { get; private set; }
 
-            public bool InProgress { get { return (false); } }
+            public bool InProgress { get { return (true); } }
 
             public IState NextState()
             {
@@ -640,7 +644,7 @@ namespace SELDALOR.Micro800Controller.ChangePassword
 
             public ChangePasswordWorkflowManager Manager { get; private set; }
 
-            public bool InProgress { get { return (false); } }
+            public bool InProgress { get { return (true); } }
 
             public IState NextState()
             {
