@@ -132,6 +132,7 @@ namespace SELDALOR.Micro800Controller
                         if (isChangeRemoteProgram)  //In remote mode or in fault mode
                         {
                             Manager.SetControllerToProgram();
+                            Manager.UpdateControllerStatus(true);
                         }
                         else if (isHardProgramViaFault)  //In hard program mode but in fault
                         {
@@ -142,6 +143,7 @@ namespace SELDALOR.Micro800Controller
                     {
                         // user cancelled, so we need to mark the action as no longer successful
                         UserCancelled = true;
+                        isChangeRemoteProgram = false;
 
 		                logger_.DebugFormat("Execute the action: User cancelled, go offline.");
 
