@@ -454,7 +454,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         if (HorizontalScrollBar.Value + HorizontalScrollBar.SmallChange <= HorizontalScrollBar.Maximum)
                         {
                             HorizontalScrollBar.Value += HorizontalScrollBar.SmallChange;
-                            SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_LINEDOWN, HorizontalScrollBar.Handle);
+                            SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                         }
                     }));
                     break;
@@ -465,7 +465,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             HorizontalScrollBar.Value += HorizontalScrollBar.LargeChange;
                         }
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_PAGEDOWN, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.SmallDecrement:
@@ -475,7 +475,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             HorizontalScrollBar.Value -= HorizontalScrollBar.SmallChange;
                         }
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_LINEUP, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeDecrement:
@@ -485,7 +485,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             HorizontalScrollBar.Value -= HorizontalScrollBar.LargeChange;
                         }
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_PAGEUP, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
             }
@@ -499,7 +499,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             VerticalScrollBar.Value += VerticalScrollBar.SmallChange;
                         }
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_LINEDOWN, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeIncrement:
@@ -508,7 +508,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         if (VerticalScrollBar.Value + VerticalScrollBar.LargeChange <= VerticalScrollBar.Maximum)
                         {
                             VerticalScrollBar.Value += VerticalScrollBar.LargeChange;
-                            SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_PAGEDOWN, VerticalScrollBar.Handle);
+                            SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                         }
                     }));
                     break;
@@ -519,7 +519,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             VerticalScrollBar.Value -= VerticalScrollBar.SmallChange;
                         }
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_LINEUP, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeDecrement:
@@ -529,7 +529,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                         {
                             VerticalScrollBar.Value -= VerticalScrollBar.LargeChange;
                         }
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_PAGEUP, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
             }
