@@ -270,14 +270,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
                 throw new ElementNotEnabledException();
             }
 
-            foreach (DataGridViewCell cell in _grid.SelectedCells)
+            _grid.Invoke((MethodInvoker)(() =>
             {
-                cell.Selected = false;
-            }
-            foreach (DataGridViewRow row in _grid.SelectedRows)
-            {
-                row.Selected = false;
-            }
+                foreach (DataGridViewCell cell in _grid.SelectedCells)
+                {
+                    cell.Selected = false;
+                }
+                foreach (DataGridViewRow row in _grid.SelectedRows)
+                {
+                    row.Selected = false;
+                }
+            }));
 
             if (!((ISelectionItemProvider)this).IsSelected)
             {
@@ -304,7 +307,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
         {
             _grid.Invoke((MethodInvoker)(() =>
             {
-                while (!_row.Displayed)
+                if (!_row.Displayed)
                 {
                     _grid.FirstDisplayedScrollingRowIndex = _row.Index;
                 }
