@@ -207,14 +207,15 @@ namespace JALROTIX.PVcBridgePackage.Services
                             return false;
                         }
                     }
+                    ok = true;
                 }
             }
             catch (Exception)
             {
             }
 
-            // With zero recipes ok is still false, because it is only set inside the loop, so an
-            // empty list and a failure look the same to the caller.
+            // With zero recipes ok is true once the enumeration succeeds, so an empty list is
+            // not reported as a failure.
             return ok;
         }
 
@@ -416,13 +417,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                             return false;
                         }
                     }
+                    ok = true;
                 }
             }
             catch (Exception)
             {
             }
 
-            // With zero ingredients ok stays false, since it is only set inside the loop, just as
+            // With zero ingredients ok is true once the enumeration succeeds, just as
             // in GetRecipes.
             return ok;
         }
@@ -641,13 +643,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                             return false;
                         }
                     }
+                    ok = true;
                 }
             }
             catch (Exception)
             {
             }
 
-            // With zero datasets ok stays false, since it is only set inside the loop.
+            // With zero datasets ok is true once the enumeration succeeds.
             return ok;
         }
 
