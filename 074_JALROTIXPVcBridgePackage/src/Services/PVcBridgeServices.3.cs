@@ -127,7 +127,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             string url = @"/Applications/" + m_AppId.ToString() +
                          @"/Screens/" + screenId.ToString();
             // The payload is two parallel JSON arrays, names then values, e.g.
-            // [["AbsWidth","AbsHeight","AbsX","AbsY"][w,h,x,y]]. Position i in the names list must
+            // [["AbsWidth","AbsHeight","AbsX","AbsY"],[w,h,x,y]]. Position i in the names list must
             // match position i in the values list.
             StringBuilder propertyValue = new StringBuilder();
             propertyValue.Append(@"[[");
@@ -145,7 +145,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             propNameList.Add(propName);
 
             propertyValue.Append(ConvertCommaSeparatedString<string>(propNameList));
-            propertyValue.Append(@"][");
+            propertyValue.Append(@"],[");
 
             List<Object> objectList = new List<object>();
 
