@@ -284,6 +284,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 o = JObject.Parse(getPropResult);
                 JArray valBlock = (JArray)o["valBlock"];
+                bool bFound = false;
                 for (int i = 0; i < valBlock.Count; i++)
                 {
                     JArray item = (JArray)valBlock[i];
@@ -296,11 +297,16 @@ namespace JALROTIX.PVcBridgePackage.Services
                         // devList[i] gives the matching id.
                         appId = devList[i].Id;
                         m_AppId = appId;
+                        bFound = true;
                     }
                 }
 
-                // If no name matched, m_AppId keeps its previous value, so READY is sent to
-                // whichever application was current before and appId is still returned as 0.
+                // If no name matched, the open fails and m_AppId keeps its previous value.
+                if (!bFound)
+                {
+                    return false;
+                }
+
                 result = SetRTEApplicationStatus(m_AppId, ApplicationStatusEnum.READY);
                 if (!result)
                 {
@@ -340,8 +346,12 @@ namespace JALROTIX.PVcBridgePackage.Services
                 // The location must be set before the Save property, since the engine picks its
                 // load behaviour from AppSaveToLocation.
                 strRequest = "[[\"AppSaveToLocation\"],[\"" + ((int)AppSaveLocationEnum.FLASH).ToString() + "\"]]";
-                // This reply is not checked; the Save below is sent regardless.
+                // If the engine rejects the location, the Save below is not sent.
                 strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                if (IsResponseError(strResult))
+                {
+                    return false;
+                }
 
                 // Null and empty both send an empty Save value, which per the summary saves to the
                 // previously saved location.
@@ -358,9 +368,8 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
 
-                // Neither SETPROPERTY reply is checked, so any reachable bridge service yields
-                // true even if the save failed.
-                result = true;
+                // The save succeeds only when the engine accepts the Save property.
+                result = !IsResponseError(strResult);
             }
             return result;
         }
