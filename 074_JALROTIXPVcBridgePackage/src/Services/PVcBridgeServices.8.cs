@@ -87,9 +87,9 @@ namespace JALROTIX.PVcBridgePackage.Services
                         }
                         else
                         {
-                            // Values that are not IFormattable, such as bool, go in through
-                            // ToString unquoted, so true is sent as True.
-                            propValueStr = propValue.ToString();
+                            // Values that are not IFormattable, such as bool, go in unquoted;
+                            // a bool is sent as the JSON literal true or false.
+                            propValueStr = (propValue is bool) ? ((bool)propValue ? "true" : "false") : propValue.ToString();
                         }
                         dataSb.Append(propValueStr);
                     }
