@@ -41,8 +41,8 @@ namespace BRIROTO.DataModel
         }
 
         /// <summary>
-        /// Passing null unlinks from the current compatible base and clears both child links on
-        /// that base. compatibleOnly sets only the compatible pair of links.
+        /// Passing null unlinks from the current compatible base and clears the child links on
+        /// that base that point to this object. compatibleOnly sets only the compatible pair of links.
         /// </summary>
         internal virtual void SetBaseCache(CacheableObject baseCache, bool compatibleOnly)
         {
@@ -55,8 +55,14 @@ namespace BRIROTO.DataModel
                     return;
                 }
 
-                m_compatibleBaseCache.m_childCache = null;
-                m_compatibleBaseCache.m_compatibleChildCache = null;
+                if (ReferenceEquals(m_compatibleBaseCache.m_childCache, this))
+                {
+                    m_compatibleBaseCache.m_childCache = null;
+                }
+                if (ReferenceEquals(m_compatibleBaseCache.m_compatibleChildCache, this))
+                {
+                    m_compatibleBaseCache.m_compatibleChildCache = null;
+                }
                 m_baseCache = null;
                 m_compatibleBaseCache = null;
                 return;
@@ -201,6 +207,11 @@ namespace BRIROTO.DataModel
                 if (!ReferenceEquals(InternalChildCache, null))
                 {
                     InternalChildCache.SetBaseCache(null, false);
+                }
+                if (!ReferenceEquals(m_compatibleChildCache, null)
+                    && ReferenceEquals(m_compatibleChildCache.m_compatibleBaseCache, this))
+                {
+                    m_compatibleChildCache.SetBaseCache(null, false);
                 }
             }
             finally
