@@ -10,7 +10,7 @@ namespace BRIROTO.DataModel.ConfigXml
 {
     /// <summary>
     /// Process-wide holder of the common settings file; its fields stay filled after the first
-    /// parse and are not cleared.
+    /// parse and are cleared only before the file is parsed again.
     /// </summary>
     internal static class CommonDataFileData
     {
@@ -37,6 +37,9 @@ namespace BRIROTO.DataModel.ConfigXml
                 {
                     ConfigFileData data = ConfigFileData.GetConfigFileData(CatalogPathInfo.ConfigDirectory + 
                         "\\DataModelInfo.iux").ResponseData;
+                    m_NativeSaveDataV1 = default(ValuePair<Guid, CacheableObjectData>);
+                    m_NativeSaveDataV2 = null;
+                    m_RequiredModuleData.Clear();
                     TryParse(data, allData);
                 }
             }
@@ -144,8 +147,7 @@ namespace BRIROTO.DataModel.ConfigXml
             {
                 return typeResult.ResultInfo;
             }
-            // Required entries are appended and never checked for duplicates, so parsing the file
-            // again adds them a second time.
+            // Required entries are appended and never checked for duplicates.
             m_RequiredModuleData.Add(new ValuePair<Guid, CacheableObjectData>(data.DataGuid, new CacheableObjectData(typeResult.ResponseData, xmlNode)));
             return ResultInfo.GetSuccessResult();
         }
