@@ -85,9 +85,12 @@ namespace BRIROTO.DataModel.ConfigXml
                 // two assemblies gets two cache entries.
                 string key = TypeAssemblyKey;
                 Type t;
-                if (m_Types.TryGetValue(key, out t))
+                lock (m_Types)
                 {
-                    return new ResponseMessage<Type>(t, DateTime.MinValue);
+                    if (m_Types.TryGetValue(key, out t))
+                    {
+                        return new ResponseMessage<Type>(t, DateTime.MinValue);
+                    }
                 }
 
                 var response = CreateType();
@@ -98,7 +101,7 @@ namespace BRIROTO.DataModel.ConfigXml
                 else
                 {
                     t = response.ResponseData;
-                    m_Types[key] = t;
+                    lock (m_Types) { m_Types[key] = t; }
                     return new ResponseMessage<Type>(t, DateTime.MinValue);
                 }
             }
@@ -124,8 +127,8 @@ namespace BRIROTO.DataModel.ConfigXml
                 return new ResponseMessage<object>(t);
             }
             ICatalogObject o;
-            // Only the object cache is locked. The type and assembly dictionaries are read and
-            // written outside any lock.
+            // This lock guards only the object cache. The type and assembly dictionaries take
+            // their own locks.
             lock (m_CachedObjects)
             {
                 if (m_CachedObjects.TryGetValue(t.ResponseData, out o))
@@ -186,9 +189,12 @@ namespace BRIROTO.DataModel.ConfigXml
         private ResponseMessage<Assembly> GetAssembly()
         {
             Assembly a;
-            if (m_Assemblies.TryGetValue(Assembly, out a))
+            lock (m_Assemblies)
             {
-                return new ResponseMessage<Assembly>(a, DateTime.MinValue);
+                if (m_Assemblies.TryGetValue(Assembly, out a))
+                {
+                    return new ResponseMessage<Assembly>(a, DateTime.MinValue);
+                }
             }
             bool hasGoodPath = true;
             // Invalid characters would make the Path calls below throw. Instead, such a string
@@ -258,7 +264,7 @@ namespace BRIROTO.DataModel.ConfigXml
             }
             // Only successful loads are cached. Failures return from the catch block before
             // reaching this line.
-            m_Assemblies[Assembly] = a;
+            lock (m_Assemblies) { m_Assemblies[Assembly] = a; }
             return new ResponseMessage<Assembly>(a, DateTime.MinValue);
         }
 
