@@ -191,7 +191,12 @@ namespace BRIROTO.DataModel
                 }
 
                 // The path is opened only on a new connection; a reused one is already connected.
-                connection.Open(this.ConnectionPath);
+                ResultInfo openResult = connection.Open(this.ConnectionPath);
+                if (!openResult.IsSuccess)
+                {
+                    connection.Dispose();
+                    return new ResponseMessage<INode>(openResult);
+                }
             }
 
             if (taskData.OwnerTask.IsNotNull())
