@@ -360,9 +360,9 @@ namespace BRIROTO.DataModel
             {
                 FileInfo info = new FileInfo(FilePath);
                 Directory.CreateDirectory(info.DirectoryName);
-                // OpenOrCreate does not truncate the file. A shorter write leaves the old trailing
+                // Create truncates an existing file, so a shorter write leaves no old trailing
                 // bytes of the file in place.
-                using (FileStream fs = info.Open(FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                using (FileStream fs = info.Open(FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     fs.Write(arr, 0, arr.Length);
                 }
