@@ -966,17 +966,18 @@ namespace BRIROTO.DataModel
 
     void SendAllModuleDataInitialized()
     {
-      // Fires only when the count is exactly zero. The decrement below moves it to -1, so a later
-      // call cannot save, dispose and notify a second time.
-      int count = m_initInfo.m_dataToInit;
-      if (count == 0)
+      // Fires only when the count is exactly zero. The exchange below moves it to -1 atomically, so
+      // a later call cannot save, dispose and notify a second time.
+      ModuleInitInfo initInfo = m_initInfo;
+      if (initInfo.IsNull())
+        return;
+      if (Interlocked.CompareExchange(ref initInfo.m_dataToInit, -1, 0) == 0)
       {
-        m_initInfo.m_dataToInit--;
         // The package is saved only when the combined data result succeeds. It is always disposed,
         // and m_initInfo becomes null, which marks the module as fully initialized.
         if (DataInitResult.IsSuccess)
-          m_initInfo.Save();
-        m_initInfo.Dispose();
+          initInfo.Save();
+        initInfo.Dispose();
         m_initInfo = null;
 
         foreach (ModuleData moduleData in Data.Values_NoInitialize)
