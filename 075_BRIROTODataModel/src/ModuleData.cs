@@ -301,6 +301,8 @@ namespace BRIROTO.DataModel
 				return null;
 
 			MelvizaModuleDataStore dataStore = thisObj.SaveConfigData( options );
+			if( dataStore.IsNull() )
+				return null;
 			dataStore.DataGuid = this.DataGuid;
 			// This may take more processing than necessary but it doesn't get used too heavily
 			dataStore.ModuleID = new UnknownId( this.Owner.ModuleID.AllIdParts );
