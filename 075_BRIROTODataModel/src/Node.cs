@@ -328,6 +328,11 @@ namespace BRIROTO.DataModel
 		{
 			lock (this)
 			{
+				if (ReferenceEquals(value ?? Connection_Unconnected.Instance, m_connection))
+				{
+					return;
+				}
+
 				// The previous connection's use is released before the new one is counted.
 				RemoveConnectionUse(true);
 
