@@ -73,11 +73,9 @@ namespace BRIROTO.DataModel
                             if (cur.NodeData != null)
                             {
                                 // A level whose node file failed to parse adds nothing. Its
-                                // children are still pushed because the skip comes before the
-                                // child loop.
-                                if (!cur.NodeData.ParseResult.IsSuccess)
-                                    continue;
-                                m_nodesData.AddRange(cur.NodeData.GetAllData());
+                                // children are still pushed.
+                                if (cur.NodeData.ParseResult.IsSuccess)
+                                    m_nodesData.AddRange(cur.NodeData.GetAllData());
                             }
                             foreach (ConfigDbLevelInfo child in cur.Children.Values)
                             {
@@ -492,9 +490,9 @@ namespace BRIROTO.DataModel
             try
             {
                 TypeInfo storedTypeInfo = new TypeInfo(storedObject.Type, storedObject.Assembly);
-                object toLoad = storedTypeInfo.GetObject();
+                ResponseMessage<object> toLoad = storedTypeInfo.GetObject();
 
-                return new ResponseMessage<object>(toLoad, DateTime.MinValue);
+                return new ResponseMessage<object>(null, toLoad.ResultInfo, toLoad.ResponseData, DateTime.MinValue);
             }
             catch (Exception exc)
             {
