@@ -66,6 +66,7 @@ namespace BRIROTO.DataModel.Package
                     throw new Exception("Unable to parse path to Module from file: " + pathStr);
                 ModuleStore.NodePath.Clear();
                 ModuleStore.NodePath.AddRange(pathList);
+                handled = true;
             }
         }
 
