@@ -205,8 +205,8 @@ namespace BRIROTO.DataModel.Package
         {
             try
             {
-                PackageDir dbDir;
-                if(!StorePackage.Root.SubDirectories.TryGetValue("DatabaseData", out dbDir))
+                var dbDir = StorePackage.GetDirectory(SubFolder + "/DatabaseData");
+                if(dbDir.IsNull())
                     return;
 
                 foreach(var databaseDir in dbDir.SubDirectories.Values)
