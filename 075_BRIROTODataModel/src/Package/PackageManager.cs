@@ -477,7 +477,7 @@ namespace BRIROTO.DataModel.Package
 			lock(s_openPackages)
 			{
 				PackageData packageData;
-				if(m_packageData.Path != null && s_openPackages.TryGetValue(m_packageData.Path, out packageData))
+				if(m_packageData.Path != null && s_openPackages.TryGetValue(m_packageData.Path, out packageData) && packageData == m_packageData)
 				{
 					if(Interlocked.Decrement(ref packageData.RefCount) == 0)
 					{
