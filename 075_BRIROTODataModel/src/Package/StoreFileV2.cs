@@ -345,6 +345,7 @@ namespace BRIROTO.DataModel.Package
 
                 // The same buffer is reused for the payload; writing again from position zero
                 // replaces the earlier content.
+                memStream.SetLength(0);
                 memStream.Position = 0;
 
                 toWriter = StorePackage.GetSubPartWriter(memStream);
