@@ -186,42 +186,45 @@ namespace BRIROTO.DataModel.Package
 		{
 			string[] pathParts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-			PackageDir parent = Root;
-			PackageDir child;
-
-			int ii = 0;
-			for(; ii < pathParts.Length - 1; ++ii)
+			lock(Lock)
 			{
-				string name = pathParts[ii];
-				if(!parent.SubDirectories.TryGetValue(name, out child))
+				PackageDir parent = Root;
+				PackageDir child;
+
+				int ii = 0;
+				for(; ii < pathParts.Length - 1; ++ii)
+				{
+					string name = pathParts[ii];
+					if(!parent.SubDirectories.TryGetValue(name, out child))
+					{
+						return;
+					}
+					parent = child;
+				}
+
+				// If the file is not recorded in the tree nothing changes, and folder cleanup only
+				// runs after a real removal.
+				string fileName = pathParts[ii];
+
+				if(!parent.Files.Remove(fileName))
 				{
 					return;
 				}
-				parent = child;
-			}
 
-			// If the file is not recorded in the tree nothing changes, and folder cleanup only
-			// runs after a real removal.
-			string fileName = pathParts[ii];
-
-			if(!parent.Files.Remove(fileName))
-			{
-				return;
-			}
-
-			//-----------------------------------------------------------------
-			// Cleanup empty directories
-
-			child = parent;
-			parent = parent.Parent;
-			// Walks upward removing each folder left with no files and no subfolders, stopping at
-			// the first non-empty one; the root has no parent, so it is never removed.
-			while(parent.IsNotNull() && child.Files.Count == 0 && child.SubDirectories.Count == 0)
-			{
-				parent.SubDirectories.Remove(child.Name);
+				//-----------------------------------------------------------------
+				// Cleanup empty directories
 
 				child = parent;
 				parent = parent.Parent;
+				// Walks upward removing each folder left with no files and no subfolders, stopping at
+				// the first non-empty one; the root has no parent, so it is never removed.
+				while(parent.IsNotNull() && child.Files.Count == 0 && child.SubDirectories.Count == 0)
+				{
+					parent.SubDirectories.Remove(child.Name);
+
+					child = parent;
+					parent = parent.Parent;
+				}
 			}
 		}
 
