@@ -140,7 +140,7 @@ namespace BRIROTO.DataModel.Package
         internal void LoadData(ModuleDataStoreSectionV2 inputStore, bool mergeData)
         {
             // Copy if old or empty
-            if(!mergeData || HeaderStore.IsNull() || HeaderStore.Store.SavedVersion < inputStore.HeaderStore.Store.SavedVersion)
+            if(inputStore.HeaderStore.IsNotNull() && (!mergeData || HeaderStore.IsNull() || HeaderStore.Store.SavedVersion < inputStore.HeaderStore.Store.SavedVersion))
                 HeaderStore = inputStore.HeaderStore;
 
             if (!mergeData)
