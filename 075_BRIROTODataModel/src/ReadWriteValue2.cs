@@ -281,6 +281,7 @@ namespace BRIROTO.DataModel
 		private ResponseMessage<KindredData<TData>> InternalWrite(KindredData<TData> data, TExtraData extraData, 
 			object userToken, Response<KindredData<TData>> callback)
 		{
+			LastRead = data;
 			var resPonse = new ResponseMessage<KindredData<TData>>(userToken, ResultInfo.GetSuccessResult(), data, data.UtcTimeStamp);
 			ThreadInvoker.BeginInvoke(new Action<ResponseMessage<KindredData<TData>>, Response<KindredData<TData>>, DataChangingInfo>(OnWriteDone), resPonse, callback,
 				new DataChangingInfo(new DataChangingDatum(data, this, true, ResultInfo.GetSuccessResult())));
