@@ -423,7 +423,7 @@ namespace BRIROTO.DataModel
 
         internal void BasicMergeInStore(ModuleDataSection store)
         {
-            if (this.ConfigData || this.HeaderStore.IsNull() || store.HeaderStore.SavedVersion > this.HeaderStore.SavedVersion)
+            if (store.HeaderStore.IsNotNull() && (this.ConfigData || this.HeaderStore.IsNull() || store.HeaderStore.SavedVersion > this.HeaderStore.SavedVersion))
                 this.HeaderStore = store.HeaderStore;
             ModuleDataStoreFile currentStore;
             foreach (Guid guid in store.m_data.Keys)
