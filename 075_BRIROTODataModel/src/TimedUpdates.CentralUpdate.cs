@@ -688,17 +688,17 @@ namespace BRIROTO.DataModel
                     // Listeners are copied under the lock and called after it is released, so
                     // handlers never run while s_7_eventSourceLock is held.
                     updatesInstances = new List<TimedUpdates>(updatesList.TimedUpdates_7.Keys);
+                }
 
-                    if (!e.FullRefresh)
-                    {
-                        // Full refreshes carry no per-item results, so the connection's pending
-                        // state is not touched by them.
-                        CentralUpdate.TryGetExistingConnectionInfo_3(eventSource.Connection, out info);
-                    }
-                    else
-                    {
-                        info = null;
-                    }
+                if (!e.FullRefresh)
+                {
+                    // Full refreshes carry no per-item results, so the connection's pending
+                    // state is not touched by them.
+                    CentralUpdate.TryGetExistingConnectionInfo_3(((IEventSource)sender).Connection, out info);
+                }
+                else
+                {
+                    info = null;
                 }
 
                 // The connection clears ResponsePending before instances react, so an invalidation
