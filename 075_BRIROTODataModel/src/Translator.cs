@@ -51,22 +51,27 @@ namespace BRIROTO.DataModel
         /// </summary>
         static void RegisterTranslator(Translator translator)
         {
+            bool added = false;
             lock (s_connectionWorking)
             {
                 if (!s_connectionWorking.ContainsKey(translator.Connection))
                 {
                     s_connectionWorking.Add(translator.Connection, TranslatorStatus.Open);
+                    added = true;
                     // The handler is attached only once per connection because it sits inside the
                     // ContainsKey check, so status changes are not reported twice.
                     translator.Connection.Status.EventSource.DataRead += new EventHandler<DataChangingInfo>(
                         ConnectionStatusChangedAsync);
-
-                    // We pass in the last read information.  There may be errors already passed and missed due to
-                    // the fact that there hadn't been any subscribers when their events were fired.
-                    ConnectionStatusChanged(null, new DataChangingInfo(new DataChangingDatum(
-                        translator.Connection.Status.LastRead,
-                        translator.Connection.Status, ResultInfo.GetSuccessResult())));
                 }
+            }
+
+            if (added)
+            {
+                // We pass in the last read information.  There may be errors already passed and missed due to
+                // the fact that there hadn't been any subscribers when their events were fired.
+                ConnectionStatusChanged(null, new DataChangingInfo(new DataChangingDatum(
+                    translator.Connection.Status.LastRead,
+                    translator.Connection.Status, ResultInfo.GetSuccessResult())));
             }
         }
 
