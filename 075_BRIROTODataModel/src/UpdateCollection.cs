@@ -468,11 +468,12 @@ namespace BRIROTO.DataModel
          lock (SyncRoot)
          {
             m_timedUpdate_0.CheckDisposed_0();
-            if (m_updateList_2.Remove(item))
+            LastUpdateInfo removed;
+            if (m_updateList_2.TryGetValue(item, out removed) && m_updateList_2.Remove(item))
             {
-               // A fresh info object is passed on here, so its UpdatedInInterval_2 is false and
-               // the interval count is not decremented for the removed item.
-               OnItemRemoved_2Unlocked(new LastUpdateInfo(item));
+               // The stored info object is passed on here, so the interval count is decremented
+               // if the removed item was counted.
+               OnItemRemoved_2Unlocked(removed);
                return true;
             }
             return false;
@@ -529,8 +530,9 @@ namespace BRIROTO.DataModel
             foreach (TData val in newValues)
             {
                LastUpdateInfo info;
-               // If newValues contains the same reference twice, the second match misses here and
-               // a new info is made; adding it under the same key then fails.
+               // If newValues contains the same reference twice, only the first is kept.
+               if (m_updateList_2.ContainsKey(val))
+                  continue;
                if (previousItems.TryGetValue(val, out info))
                {
                   previousItems.Remove(val);
@@ -634,10 +636,12 @@ namespace BRIROTO.DataModel
                   throw new System.ArgumentNullException("item", "Cannot add null to collection");
 
                LastUpdateInfo lastUpdate = m_updateList_2.Values[index];
+               if (!object.ReferenceEquals(lastUpdate.UpdateValue_2, value) && m_updateList_2.ContainsKey(value))
+                  throw new System.InvalidOperationException("Cannot insert an item that already exists in the collection");
                LastUpdateInfo newValue = new LastUpdateInfo(value);
-               // The old key is used as the index here, so any entry stored under the new value is
-               // left as it is.
-               m_updateList_2[lastUpdate.UpdateValue_2] = newValue;
+               // The entry at the index is replaced by one keyed by the new value.
+               m_updateList_2.RemoveAt(index);
+               m_updateList_2.Insert(index, new KeyValuePair<TData, LastUpdateInfo>(value, newValue));
 
                // The old item is reported as removed before the new one is reported as added, so
                // the interval count is adjusted in that order.
