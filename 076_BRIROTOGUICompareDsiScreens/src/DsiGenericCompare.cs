@@ -55,6 +55,8 @@ namespace BRIROTO.GUI.Compare.DsiScreens
 			{
 				// add the table label
 				MainTableLayoutPanel.RowCount += 2;
+				while (MainTableLayoutPanel.RowStyles.Count < MainTableLayoutPanel.RowCount)
+					MainTableLayoutPanel.RowStyles.Add(new RowStyle());
 				Label nl = new Label() { AutoSize = true, Text = table.TableName };
 				MainTableLayoutPanel.Controls.Add(nl, 0, MainTableLayoutPanel.RowCount - 2);
 				MainTableLayoutPanel.RowStyles[MainTableLayoutPanel.RowCount - 2].SizeType = SizeType.AutoSize;
