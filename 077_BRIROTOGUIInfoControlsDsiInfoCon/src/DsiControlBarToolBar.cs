@@ -217,7 +217,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
             // update.
             if (forward != m_directionFlipper.ShowingSideA) // Change the icon if changed from what is shown.
             {
-                m_directionFlipper.Flip(forward ? FlipType.SideAToSideB : FlipType.SideBToSideA);
+                m_directionFlipper.Flip(forward ? FlipType.SideBToSideA : FlipType.SideAToSideB);
             }
         }
         #endregion
@@ -356,6 +356,8 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
             if(disposing)
             {
                 ControlChangeEvent.Remove(ControlChangeRequest);
+                m_updates.StopUpdates();
+                m_updates.Update -= StatusBits_DataChanged;
                 if (m_refSelect != null)
                 {
                     m_refSelect.Dispose();
