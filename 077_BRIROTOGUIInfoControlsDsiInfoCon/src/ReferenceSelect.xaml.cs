@@ -188,7 +188,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls {
 
                 if (r.ResultInfo.IsSuccess) {
                     UpdateSliderValue();
-                    flipper.Flip(FlipType.SideB);
+                    flipper.Flip(FlipType.SideA);
                 }
                 else {
                     TaskManager.ShowIfError(r.ResultInfo, Win32WindowWrapper.CurrentProcessWindow);
@@ -198,7 +198,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls {
 
         private void cancelButton_Click(object sender, RoutedEventArgs e) {
             UpdateSliderValue();
-            flipper.Flip(FlipType.SideB);
+            flipper.Flip(FlipType.SideA);
         }
     }
 }
