@@ -97,6 +97,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
 
 					if (IsBootMode)
 					{
+						m_updates.StopUpdates();
 						if (m_CurrentModule.Node.Connection.IsOnline && m_CurrentModule.Node.Connection.IsConnected)
 						{
 							this.Visible = true;
@@ -154,6 +155,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
 
 		private void UpdateStatusText(TimedUpdateEventArgs e)
 		{
+			if (m_currentStatus == null) { return; }
 			// Once the status is attached to the unconnected connection, the label is cleared.
 			if (object.ReferenceEquals(this.m_currentStatus.EventSource.Connection, Connection_Unconnected.Instance))
 			{
