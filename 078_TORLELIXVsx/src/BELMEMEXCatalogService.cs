@@ -263,7 +263,8 @@ namespace TORLELIX.Vsx
 
 
         /// <summary>
-        /// This method calls CreateNewProject() to create an actual 440C_CR30 project
+        /// This method returns a matching project already in the solution; otherwise it calls
+        /// CreateNewProject() to create an actual 440C_CR30 project
         /// and then returns the matching IAcfProject found in the current solution.
         /// 
         /// </summary>
@@ -274,6 +275,12 @@ namespace TORLELIX.Vsx
         {
             if (item == null || solution == null)
                 return null;
+
+            IAcfProject matchingProject = GetExistAcfProject(item, solution);
+            if (matchingProject != null)
+            {
+                return matchingProject;
+            }
 
             try
             {
