@@ -97,6 +97,8 @@ namespace BRIROTO.GUI.Time.DpiTime
          // With no time data or no timers, the control stays static and no updates are started.
          if (m_time == null || m_time.Timers.Count < 1)
          {
+            buttonMatchToPCTime.Enabled = false;
+            buttonSetDeviceTime.Enabled = false;
             return;
          }
 
@@ -105,6 +107,15 @@ namespace BRIROTO.GUI.Time.DpiTime
          if (m_time.PredefinedTimer.IsNotNull())
          {
             IDpiTimer timer = m_time.PredefinedTimer;
+
+            for (int i = 0; i < m_time.Timers.Count; i++)
+            {
+               if (ReferenceEquals(m_time.Timers[i], timer))
+               {
+                  m_timerIndex = (ushort)i;
+                  break;
+               }
+            }
 
             // The last known write state is applied before listening, so the buttons are correct
             // before the first change arrives.
@@ -121,8 +132,8 @@ namespace BRIROTO.GUI.Time.DpiTime
       {
          foreach (TimedUpdateInfo info in e.CurrentUpdates)
          {
-            // Only updates for the selected timer's value are forwarded; m_timerIndex is never
-            // assigned here, so it stays 0 and selects the first timer.
+            // Only updates for the selected timer's value are forwarded; m_timerIndex is set in
+            // OnLoad to the predefined timer's position.
             if (ReferenceEquals(info.DataSource, m_time.Timers[m_timerIndex].TimerValue))
             {
                // TimedUpdates raises this off the UI thread, so the text box update is marshalled
