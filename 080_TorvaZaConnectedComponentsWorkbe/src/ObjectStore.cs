@@ -210,7 +210,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
             VerifyIsOpen();
             IControllerManifestEntry controller = null;
 
-            if (IsPackageOpen)
+            if (IsOpen)
             {
                 controller = Manifest.GetController(controllerID);
             }
