@@ -33,6 +33,7 @@ namespace BRIROTO.GUI.DpiWizards
           return;
         }
 
+        module = value.Module as Module;
         if (value.Module is DpiPort)
         {
           module = (value.Module as DpiPort).DefaultModule;
