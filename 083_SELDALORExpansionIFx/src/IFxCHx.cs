@@ -2127,9 +2127,9 @@ namespace SELDALOR.Expansion.IFx
         {
             if (mgr_ != null && mgr_.DefaultConfigData != null)
             {
-                // The default word is always read from offset 0, not from this channel's
-                // ConfigWordOffset. The alarm defaults are read from this channel's own offsets.
-                this.ConfigWord = BitConverter.ToUInt16(mgr_.DefaultConfigData, 0);
+                // The default word is read from this channel's ConfigWordOffset. The alarm
+                // defaults are read from this channel's own offsets.
+                this.ConfigWord = BitConverter.ToUInt16(mgr_.DefaultConfigData, ConfigWordOffset);
                 this.HHAlarm = BitConverter.ToInt16(mgr_.DefaultConfigData, HHAlarmOffset);
                 this.HAlarm = BitConverter.ToInt16(mgr_.DefaultConfigData, HAlarmOffset);
                 this.LAlarm = BitConverter.ToInt16(mgr_.DefaultConfigData, LAlarmOffset);
