@@ -262,6 +262,7 @@ namespace BRIROTO.GUI.ParameterEditor.DsiParameterEditor
                 // Declared out here because ConvertToInternal assigns it only on success.
                 KindredData<DsiInternalValue> newIntVal;
 
+                Valid = false;
                 long intVal = ConvertCheckBoxesToValue();
                 // The check-box value is passed as a decimal string, because
                 // InternalValue.TryParse takes text, not a number.
@@ -282,6 +283,7 @@ namespace BRIROTO.GUI.ParameterEditor.DsiParameterEditor
                 }
 
                 SetCurrentInternalValueData(newIntVal);
+                Valid = true;
                 string successString = ApplyBaseFormattingToInternalValue(currentInternalValData);
 
                 // This text change does not re-enter the text path, because the guard is still set
