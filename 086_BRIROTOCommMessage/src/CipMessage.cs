@@ -343,8 +343,8 @@ namespace BRIROTO.Comm.Message
                 return false;
             }
 
-            // An attribute segment straight after the class segment is rejected, so a
-            // class.attribute path with no instance fails to parse.
+            // An attribute segment straight after the class segment ends the path, so a
+            // class.attribute path with no instance is accepted.
             switch (type)
             {
                 case LogicalType.InstanceID:
@@ -353,6 +353,10 @@ namespace BRIROTO.Comm.Message
                         break;
                     }
                 case LogicalType.AttributeID:
+                    {
+                        attributeNumber = data;
+                        return true;
+                    }
                 default:
                     {
                         // Rewinds the index so the caller can try to parse these segments another
