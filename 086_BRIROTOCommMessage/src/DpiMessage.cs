@@ -353,9 +353,8 @@ namespace BRIROTO.Comm.Message
             if (bytesPerCharacter == 1)
             {
                 bytes.AddRange(BitConverter.GetBytes(bytesPerCharacter));
-                // The 1-byte form writes the character count as its length field, while the 2-byte
-                // and 4-byte forms write a byte count. TryGetStringN multiplies the length by the
-                // character size, so only the 1-byte form reads back as written.
+                // Every form writes the character count as its length field. TryGetStringN
+                // multiplies the length by the character size, so each form reads back as written.
                 bytes.AddRange(BitConverter.GetBytes((ushort)value.Length));
                 bytes.AddRange(OtherEncoding.WestEurope.GetBytes(value));
                 return bytes.ToArray();
@@ -364,9 +363,8 @@ namespace BRIROTO.Comm.Message
             if (bytesPerCharacter == 2)
             {
                 bytes.AddRange(BitConverter.GetBytes(bytesPerCharacter));
-                // The ushort cast wraps long strings; for example 40000 characters at 2 bytes each
-                // gives 80000, which wraps to 14464.
-                bytes.AddRange(BitConverter.GetBytes((ushort)(value.Length * bytesPerCharacter)));
+                // The ushort cast wraps strings longer than 65535 characters.
+                bytes.AddRange(BitConverter.GetBytes((ushort)value.Length));
                 bytes.AddRange(OtherEncoding.UCS2.GetBytes(value));
                 return bytes.ToArray();
             }
@@ -374,9 +372,9 @@ namespace BRIROTO.Comm.Message
             if (bytesPerCharacter == 4)
             {
                 bytes.AddRange(BitConverter.GetBytes(bytesPerCharacter));
-                // value.Length counts UTF-16 code units, so a surrogate pair counts as 2 here,
-                // although UTF-32 encodes it as one 4-byte character.
-                bytes.AddRange(BitConverter.GetBytes((ushort)(value.Length * bytesPerCharacter)));
+                // The count comes from the UTF-32 byte count, so a surrogate pair counts as one
+                // 4-byte character.
+                bytes.AddRange(BitConverter.GetBytes((ushort)(Encoding.UTF32.GetByteCount(value) / bytesPerCharacter)));
                 bytes.AddRange(Encoding.UTF32.GetBytes(value));
                 return bytes.ToArray();
             }
