@@ -1958,9 +1958,9 @@ namespace BRIROTO.Comm.FenleRo
                 case NativeMethods.FenleRoPcccError.PCCCEXT19:
                 case NativeMethods.FenleRoPcccError.PCCCEXT1A:
                 case NativeMethods.FenleRoPcccError.PCCCEXT1B:
-                    // For 0x2xx, STS is 0x0F and EXT STS = iostatus − 0x200. Example: 0x20B → EXT
+                    // For 0x2xx, STS is 0xF0 and EXT STS = iostatus − 0x200. Example: 0x20B → EXT
                     // 0x0B.
-                    return new PcccResultInfo(0x0f, (Byte)(iostatus - 0x200), pcccMessage);
+                    return new PcccResultInfo(0xF0, (Byte)(iostatus - 0x200), pcccMessage);
 
                 // some other uknown error
                 default:

@@ -61,7 +61,7 @@ namespace BRIROTO.Comm.Message
                 case 0xC0: errorText.Append(Resources.PcccError_Sts_C0); break;
                 case 0xD0: errorText.Append(Resources.PcccError_Sts_D0); break;
 
-                case 0x0F: // Extended Status
+                case 0xF0: // Extended Status
                     switch (ExtendedStatus)
                     {
                         case 0x01: errorText.Append(Resources.PcccError_ExtSts0F_01); break;
@@ -100,8 +100,8 @@ namespace BRIROTO.Comm.Message
                         case 0x1E: errorText.Append(Resources.PcccError_ExtSts0F_1E); break;
                         case 0x1F: errorText.Append(Resources.PcccError_ExtSts0F_1F); break;
 
-                        // For example, status 0x0F with extended status 0x25 is shown through the
-                        // grouping text as "0x0F" and "0x25".
+                        // For example, status 0xF0 with extended status 0x25 is shown through the
+                        // grouping text as "0xF0" and "0x25".
                         default: errorText.Append(string.Format(CultureInfo.InvariantCulture, Resources.PcccError_Grouping, "0x" + Status.ToString("X2", CultureInfo.InvariantCulture), "0x" + ExtendedStatus.ToString("X2", CultureInfo.InvariantCulture))); break;
                     }
                     break;
