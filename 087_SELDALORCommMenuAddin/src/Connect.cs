@@ -111,12 +111,10 @@ namespace SELDALOR.CommMenuAddin
             CommandBar toolsPopup = (CommandBar)commandBars["Tools"];
             CommandBarControl toolsPopupControl = (CommandBarControl)toolsPopup.Parent;
             int toolsIndex = toolsPopupControl.Index;
-            // The menu right after Tools is taken over rather than a new one created; its caption
-            // and tooltip are overwritten, so whatever popup sits at that position is reused. If
-            // no control exists at Tools index plus one, or it is not a popup, the indexer or the
-            // cast throws.
+            // A new temporary popup is inserted on the main menu bar right after Tools, leaving
+            // any menu already at that position untouched.
             int commIndex = toolsIndex + 1;
-            CommandBarControl commPopupControl = menuBar.Controls[commIndex];
+            CommandBarControl commPopupControl = menuBar.Controls.Add(MsoControlType.msoControlPopup, System.Type.Missing, System.Type.Missing, commIndex, true);
             commCommandBarPopup = (CommandBarPopup)commPopupControl;
             commCommandBarPopup.Caption = Resources.Communications;
             commCommandBarPopup.TooltipText = Resources.CommunicationsToolTip;
