@@ -59,10 +59,12 @@ namespace BRIROTO.GUI.DsiWizards
                         Supported = false;
                         return;
                     }
+				} else {
+					Supported = false;
+					return;
 				}
 
-                // When the module is not a Module, the module field keeps its previous value, and
-                // that value is what is passed to HasWizards.
+                // Only a supported Module reaches this point, and it is what is passed to HasWizards.
                 try
                 {
                     Supported = ((IWizardBrowser2) m_wizardBrowser).HasWizards(module, UdcHostAppType.BeltTension, UDCHost);
@@ -84,9 +86,9 @@ namespace BRIROTO.GUI.DsiWizards
 			// Launch wizard browser		
 			if ((m_wizardBrowser as IWizardBrowser2).IsNotNull()) {
 
-				// Despite its name, this flag is true for a disconnected drive when the host
-				// supports the online emulator; it selects the copy-and-approve path below.
-				bool loadedNodeIsOnline = !module.Node.Connection.IsConnected && UDCHost.SupportBits.IsBitSetUInt32(UDCHostSupportBits.SupportsOnlineEmulator);
+				// This flag is true for a connected drive when the host supports the online
+				// emulator; it selects the copy-and-approve path below.
+				bool loadedNodeIsOnline = module.Node.Connection.IsConnected && UDCHost.SupportBits.IsBitSetUInt32(UDCHostSupportBits.SupportsOnlineEmulator);
 				bool loadedNodeIsOffline = module.Node.Connection.IsWhollyOffline() && UDCHost.SupportBits.HasBit(UDCHostSupportBits.SupportsOfflineEmulator) && ((IDsiNode)(object)module.Node).IsMultiDrive;
 
 				Module moduleToModify = module;
