@@ -167,7 +167,10 @@ namespace BRIROTO.GUI.Compare
             if (dataGridViewTarget.Visible)
             {
                 if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
-                    dataGridViewTarget.FirstDisplayedScrollingRowIndex = dataGridViewSource.FirstDisplayedScrollingRowIndex;
+                {
+                    if (dataGridViewTarget.RowCount > dataGridViewSource.FirstDisplayedScrollingRowIndex)
+                        dataGridViewTarget.FirstDisplayedScrollingRowIndex = dataGridViewSource.FirstDisplayedScrollingRowIndex;
+                }
                 else
                     dataGridViewTarget.FirstDisplayedScrollingColumnIndex = dataGridViewSource.FirstDisplayedScrollingColumnIndex;
             }
@@ -209,7 +212,10 @@ namespace BRIROTO.GUI.Compare
             if (dataGridViewSource.Visible)
             {
                 if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
-                    dataGridViewSource.FirstDisplayedScrollingRowIndex = dataGridViewTarget.FirstDisplayedScrollingRowIndex;
+                {
+                    if (dataGridViewSource.RowCount > dataGridViewTarget.FirstDisplayedScrollingRowIndex)
+                        dataGridViewSource.FirstDisplayedScrollingRowIndex = dataGridViewTarget.FirstDisplayedScrollingRowIndex;
+                }
                 else
                     dataGridViewSource.FirstDisplayedScrollingColumnIndex = dataGridViewTarget.FirstDisplayedScrollingColumnIndex;
             }
