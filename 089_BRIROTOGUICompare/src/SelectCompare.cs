@@ -112,8 +112,8 @@ namespace BRIROTO.GUI.Compare
         public SelectCompare(CompareOptions defaultSelection, CompareType excludeCompare)
             : this(defaultSelection)
         {
-            // An excluded type is hidden and disabled, but if it is Default it is still the
-            // preselected choice and can be returned.
+            // An excluded type is hidden and disabled; if it is Default, another available type
+            // becomes the preselected choice.
             if ((excludeCompare & CompareType.File) == CompareType.File)
             {
                 CT_CompareToFile.Visible = false;
@@ -124,12 +124,28 @@ namespace BRIROTO.GUI.Compare
             {
                 CT_CompareToDefault.Visible = false;
                 CT_CompareToDefault.Enabled = false;
+                CT_CompareToDefault.Checked = false;
+                m_compareOptions.SelectedCompareType = CompareType.None;
             }
 
             if ((excludeCompare & CompareType.Online) == CompareType.Online)
             {
                 CT_CompareToOnline.Visible = false;
                 CT_CompareToOnline.Enabled = false;
+            }
+
+            if ((excludeCompare & CompareType.Default) == CompareType.Default)
+            {
+                if (CT_CompareToOnline.Enabled)
+                {
+                    CT_CompareToOnline.Checked = true;
+                    m_compareOptions.SelectedCompareType = CompareType.Online;
+                }
+                else if (CT_CompareToFile.Enabled)
+                {
+                    CT_CompareToFile.Checked = true;
+                    m_compareOptions.SelectedCompareType = CompareType.File;
+                }
             }
         }
 
