@@ -1568,7 +1568,7 @@ namespace SELDALOR.Expansion.OF4
             // Restore Default button is disable when the device is not attached, so here the mgr_ will not be null.
             if ( mgr_ != null && mgr_.DefaultConfigData != null )
             {   
-                ConfigWord    = BitConverter.ToUInt16( mgr_.DefaultConfigData, 0 );
+                ConfigWord    = BitConverter.ToUInt16( mgr_.DefaultConfigData, ConfigWordOffset );
                 HighClampValue= BitConverter.ToInt16( mgr_.DefaultConfigData, HighClampOffset );
                 LowClampValue = BitConverter.ToInt16( mgr_.DefaultConfigData, LowClampOffset );
             }
