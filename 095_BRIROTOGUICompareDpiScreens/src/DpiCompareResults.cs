@@ -76,27 +76,29 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                 IDpiDeviceInfoClass device;
                 foreach (DpiPort port in CurrentSourcePort.Node.Ports.Values)
                 {
-                    port.DefaultModule.Data_TryGetValue(out device);
+                    string sourceDescription = port.DefaultModule.Data_TryGetValue(out device) && !ReferenceEquals(device, null)
+                        ? device.DeviceDescription : Resources.UnknownDeviceType;
                     ports.Add(port.Number);
-                    deviceTypes.Add(port.Number, new ValuePair<string, string>(device.DeviceDescription, ""));
+                    deviceTypes.Add(port.Number, new ValuePair<string, string>(sourceDescription, ""));
                 }
                 if (!ReferenceEquals(TargetNode, null))
                 {
                     IDpiDeviceInfoClass dev;
                     foreach (DpiPort port in TargetNode.Ports.Values)
                     {
-                        port.DefaultModule.Data_TryGetValue(out dev);
+                        string targetDescription = port.DefaultModule.Data_TryGetValue(out dev) && !ReferenceEquals(dev, null)
+                            ? dev.DeviceDescription : Resources.UnknownDeviceType;
                         // Port lists from the two nodes are merged by number. A port found only on
                         // the target gets an empty source description. A port found on both gets
                         // both descriptions.
                         if (deviceTypes.ContainsKey(port.Number))
                         {
-                            deviceTypes[port.Number] = new ValuePair<string, string>(deviceTypes[port.Number].Value1, dev.DeviceDescription);
+                            deviceTypes[port.Number] = new ValuePair<string, string>(deviceTypes[port.Number].Value1, targetDescription);
                         }
                         else
                         {
                             ports.Add(port.Number);
-                            deviceTypes.Add(port.Number, new ValuePair<string, string>("", dev.DeviceDescription));
+                            deviceTypes.Add(port.Number, new ValuePair<string, string>("", targetDescription));
                         }
                     }
                 }
