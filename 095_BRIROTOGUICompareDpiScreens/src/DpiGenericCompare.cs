@@ -50,6 +50,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                 // Each table takes two panel rows: its title label at index RowCount - 2 and its
                 // grid at RowCount - 1. For example, the third table uses rows 4 and 5.
                 MainTableLayoutPanel.RowCount += 2;
+                while (MainTableLayoutPanel.RowStyles.Count < MainTableLayoutPanel.RowCount) MainTableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
                 Label tableName = new Label { AutoSize = true, Text = table.TableName };
                 MainTableLayoutPanel.Controls.Add(tableName, 0, MainTableLayoutPanel.RowCount - 2);
                 MainTableLayoutPanel.RowStyles[MainTableLayoutPanel.RowCount - 2].SizeType = SizeType.AutoSize;
