@@ -173,6 +173,8 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
             // Reset so a later loss of control is reported again.
             m_controlLost = false;
             ResponseMessage response = m_control.StartControl(new TimeSpan(0, 0, 5));
+            if (!m_control.Controlling)
+                return response;
             // Reference ranges are read asynchronously; the toolbar is enabled only in the
             // callback, so it cannot be used with stale ranges.
             m_controlBar.Owner.RefFdbkDefinition.BeginRead(MessagePriority.Background, null,
