@@ -120,9 +120,9 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
                 hideIfPrimary = value;
                 if (HideIfPrimary)
                 {
-                    // This reads m_CurrentModulePort, so setting the property to true before a
-                    // port is assigned throws a null reference.
-                    if (m_CurrentModulePort.Module != null)
+                    // This reads m_CurrentModulePort; until a port is assigned the label is hidden,
+                    // and assigning a port applies the rule again.
+                    if (m_CurrentModulePort != null && m_CurrentModulePort.Module != null)
                     {
                         if (m_CurrentModulePort.IsPrimary)
                         {
