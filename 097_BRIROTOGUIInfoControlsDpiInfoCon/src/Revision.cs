@@ -50,13 +50,12 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
 
 
                 m_WorkingModule = null;
-                // Unlike Port, this setter does not check the cast result, so a port whose module
-                // is not a DpiPort throws here.
-                if (m_CurrentDpiPort.Real != null)
+                // A port whose module is not a DpiPort leaves no working module.
+                if (m_CurrentDpiPort != null && m_CurrentDpiPort.Real != null)
                 {
                     m_WorkingModule = m_CurrentDpiPort.Real;
                 }
-                else if (m_CurrentDpiPort.Virtual != null)
+                else if (m_CurrentDpiPort != null && m_CurrentDpiPort.Virtual != null)
                 {
                     m_WorkingModule = m_CurrentDpiPort.Virtual;
                 }
