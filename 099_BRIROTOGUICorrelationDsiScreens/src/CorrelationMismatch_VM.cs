@@ -354,7 +354,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             {
                 // The device was already read once, so reuse the cached snapshot rather than
                 // uploading again.
-                m_offlineNode.LoadConfigData(m_onlineConfigData, LoadConfigOptions.ConfigData | LoadConfigOptions.Cache);
+                m_onlineNode.LoadConfigData(m_onlineConfigData, LoadConfigOptions.ConfigData | LoadConfigOptions.Cache);
             }
 
             // Load up the required value data.
