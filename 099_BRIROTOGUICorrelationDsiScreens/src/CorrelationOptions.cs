@@ -311,7 +311,14 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 {
                     // The event is raised right away only when the device already matches the
                     // project.
-                    this.FireCorrelationAction();
+                    if (this.InvokeRequired)
+                    {
+                        this.Invoke(new Action(FireCorrelationAction));
+                    }
+                    else
+                    {
+                        this.FireCorrelationAction();
+                    }
                 }
                 // This is set after any successful read, even on a mismatch, so the buttons can
                 // reuse the data.
