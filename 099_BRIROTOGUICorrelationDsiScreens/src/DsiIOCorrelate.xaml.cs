@@ -143,17 +143,22 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
       {
          // Read-only access overrides ContinueEnabled from Initialize, and the info text and icon
          // are replaced to match.
-         this.btnContinue.IsEnabled = !hostReadOnly;
+         bool continueAllowed = this.m_data == null || this.m_data.ContinueEnabled;
+         this.btnContinue.IsEnabled = !hostReadOnly && continueAllowed;
 
          if (hostReadOnly)
          {
             this.imgInfo.Source = Properties.Resources.Warning.GetImageSource();
             this.txtInfo.Text = Properties.Resources.IoConfigNeither_ControllerHardRun;
          }
-         else
+         else if (continueAllowed)
          {
             this.imgInfo.Source = Properties.Resources.info.GetImageSource();
             this.txtInfo.Text = Properties.Resources.IoConfigContinueEnabled;
+         }
+         else
+         {
+            this.imgInfo.Source = Properties.Resources.Warning.GetImageSource();
          }
       }
 
