@@ -194,10 +194,14 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                ixPort++;
             }
          }
+         catch (Exception error)
+         {
+            this.m_data.Result = new ExceptionResult(error);
+         }
          finally
          {
             // Raised in finally so the host is notified on success, cancel, failure and exception
-            // alike; an exception still propagates afterwards.
+            // alike; an exception is recorded in Result before the host is notified.
             EventHandler handler = this.OnActionComplete;
 
             if (handler.IsNotNull())
