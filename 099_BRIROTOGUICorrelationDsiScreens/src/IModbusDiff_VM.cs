@@ -312,12 +312,13 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             IDsiCommModbus offlineComm1;
             IDsiCommModbus onlineComm1;
 
-            m_offlineNode.PrimaryModule.Data_TryGetValue(out offlineComm1);
-            m_onlineNode.PrimaryModule.Data_TryGetValue(out onlineComm1);
+            if (!m_offlineNode.PrimaryModule.Data_TryGetValue(out offlineComm1)
+                || !m_onlineNode.PrimaryModule.Data_TryGetValue(out onlineComm1))
+                return;
 
             // The drive's addressing is copied into the project as a saved configuration dataset,
-            // then loaded into the offline data. Both nodes must provide Modbus comm data here,
-            // since the TryGetValue results are not checked.
+            // then loaded into the offline data. Nothing is copied unless both nodes provide
+            // Modbus comm data.
             var ds = onlineComm1.ModbusAddrData.SaveConfigData(SaveConfigOptions.None);
             offlineComm1.ModbusAddrData.LoadConfigData(ds, LoadConfigOptions.None);
         }
