@@ -127,7 +127,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
 				var dialogResult = warningForm.ShowDialog();
 				// ShowDialog returns a nullable bool, so closing the window (null) is treated the
 				// same as pressing No (false): both cancel the download.
-				if (!dialogResult == true)
+				if (dialogResult != true)
 					return ResultInfo.GetCanceledResult();
 			}
 
@@ -271,7 +271,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
 								var summaryForm = new UploadSummaryWindow();
 								summaryForm.Init(diffInfo, udcHost);
 								var dialogResult = summaryForm.ShowDialog();
-								if (!dialogResult == true)
+								if (dialogResult != true)
 									return ResultInfo.GetCanceledResult();
 							}
 						}
