@@ -181,8 +181,8 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             m_ignoredSlaves = new List<IDsiParameterItem>();
 
             //grab the object with the data
-            if (!m_offlineNode.PrimaryModule.Data_TryGetValue(out IDsiCommModbus offlineMaster) || offlineMaster.ModbusMaster.IsNull()) { return false; }
-            if (!m_onlineNode.PrimaryModule.Data_TryGetValue(out IDsiCommModbus onlineMaster) || onlineMaster.ModbusMaster.IsNull()) { return false; }
+            if (m_offlineNode.ConnectedModule.IsNull() || !m_offlineNode.ConnectedModule.Data_TryGetValue(out IDsiCommModbus offlineMaster) || offlineMaster.ModbusMaster.IsNull()) { return false; }
+            if (m_onlineNode.ConnectedModule.IsNull() || !m_onlineNode.ConnectedModule.Data_TryGetValue(out IDsiCommModbus onlineMaster) || onlineMaster.ModbusMaster.IsNull()) { return false; }
 
             var om = offlineMaster.ModbusMaster;
             var om2 = onlineMaster.ModbusMaster;
