@@ -142,7 +142,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens {
     protected override void entireDeviceImage_Click(object sender, EventArgs e) {
       // The warning dialog is shown only when the offline view is not a separate application;
       // cancelling it stops the upload before the base handler runs.
-      if (!UDCHost.SupportBits.IsBitSetUInt64(UDCHostSupportBits.UsesSeparateOfflineApp)) {
+      if (UDCHost.IsNotNull() && !UDCHost.SupportBits.IsBitSetUInt64(UDCHostSupportBits.UsesSeparateOfflineApp)) {
         UploadWarningForm w = new UploadWarningForm(m_node, m_selectionData.OnlineNode);
         if (w.RequiresShow()) {
           System.Windows.Forms.DialogResult result = w.ShowDialog(this);
