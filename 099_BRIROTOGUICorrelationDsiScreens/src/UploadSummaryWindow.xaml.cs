@@ -178,7 +178,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
          }
 
          // Do NetAddr
-         if (useNetworkAddressCheckBox.IsChecked == false)
+         if (useNetworkAddressCheckBox.IsChecked == false && m_info.ContainsNetworkAddressDiffs == true)
          {
             IDsiRouter projectRouter = m_info.OtherNode.GetPort(m_info.OtherCommModulePort).Data_GetValue<IDsiRouter>();
             IDsiRouter onlineRouter = m_info.ProjectNode.ConnectedModule.Data_GetValue<IDsiRouter>();
