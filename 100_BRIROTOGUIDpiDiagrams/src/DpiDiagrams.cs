@@ -58,7 +58,14 @@ namespace BRIROTO.GUI.DpiDiagrams
                     wizardBrowser.GetDiagramsForm(dpiPort.DefaultModule, UdcHostAppType.DPI, out diaForm);
                 }
                 //Launch Diagram Form
+                Control[] oldControls = new Control[this.Controls.Count];
+                this.Controls.CopyTo(oldControls, 0);
                 this.Controls.Clear();
+                foreach (Control oldControl in oldControls)
+                {
+                    if (oldControl != diaForm)
+                        oldControl.Dispose();
+                }
                 // diaForm stays null when the module is not a DpiPort or the browser supplies no
                 // form, leaving the page empty after the clear.
                 if (diaForm != null)
