@@ -209,7 +209,7 @@ namespace TORLELIX.Communication
 
                 // Only a two byte reply is accepted; any other length falls through to error
                 // handling.
-                if (response.ResultInfo.IsSuccess
+                if (response != null && response.ResultInfo.IsSuccess
                     && response.ResponseData != null && response.ResponseData.Length == RevisionBytesCount)
                 {
                     // Low byte is Firmware for major version number and 
@@ -220,8 +220,8 @@ namespace TORLELIX.Communication
                     return nError;
                 }
 
-                // SendUcmmMessage returns null on an exception or a lost connection, so response
-                // is dereferenced here without a check.
+                // SendUcmmMessage returns null on an exception or a lost connection; that case is
+                // reported with the fallback status.
                 nError = (int)ProcessResultInfo(response);
             }
 
@@ -238,7 +238,7 @@ namespace TORLELIX.Communication
                 OnlineResponseMessage response = SendUcmmMessage(commDriver, 0x0E, AuthenticationObjClassCode,
                     InstanceNumber, (uint)AuthenticationConsts.State);
 
-                if (response.ResultInfo.IsSuccess
+                if (response != null && response.ResultInfo.IsSuccess
                     && response.ResponseData != null)
                 {
                     // Only a first byte equal to 0x01 counts as protected; any other value leaves
@@ -290,6 +290,11 @@ namespace TORLELIX.Communication
             // 255 is the fallback when the result is neither a CIP nor an FenleRo result, so
             // callers still see a non-zero error.
             var generalStatus = (uint)byte.MaxValue;
+            if (response == null)
+            {
+                Logger.DebugFormat("SendMessage failed, no response");
+                return generalStatus;
+            }
             if (response.ResultInfo is CipResultInfo)
             {
                 CipResultInfo resultInfo = response.ResultInfo as CipResultInfo;
