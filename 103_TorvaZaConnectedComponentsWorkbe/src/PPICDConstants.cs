@@ -711,8 +711,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// <returns></returns>
         public static bool IsUPMMRTC(ushort physicalID)
         {
-            // The range 1 to 31 covers both the memory and the RTC IDs, including the
-            // real-time-clock IDs 2 and 3.
+            // The range 1 to 31 covers both the memory and the RTC IDs, including IDs 2 and 3.
             return 1 <= physicalID && physicalID <= 31;
         }
 
@@ -835,8 +834,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// <returns></returns>
         public static bool IsUPMemory(ushort physicalID)
         {
-            // This excludes both 2 and 3, the IDs that IsUPRealTimeClock accepts.
-            return (IsUPMMRTC(physicalID) && !IsUPRealTimeClock(physicalID));
+            // This excludes only 3, the real-time clock, and keeps 2, the memory backup module with RTC.
+            return (IsUPMMRTC(physicalID) && (0x0003 != physicalID));
         }
 
 
@@ -847,7 +846,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         /// <returns></returns>
         public static bool IsUPMMOrMMRTC(ushort physicalID)
         {
-            // Unlike IsUPMemory, this keeps ID 2 and drops only ID 3.
+            // Like IsUPMemory, this keeps ID 2 and drops only ID 3.
             return (IsUPMMRTC(physicalID) && (0x0003 != physicalID));
         }
 
