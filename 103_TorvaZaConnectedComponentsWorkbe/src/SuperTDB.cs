@@ -1352,13 +1352,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 				}
 				else if (!m_MotionTDBInitialized && ProductID != null && ProductID.Name != null && MotionTDBConfigs != null)
 				{
-					// Each entry's RevisionException must be a comma list of numbers; ushort.Parse
-					// throws on an empty or non-numeric item, so an entry without exceptions
-					// breaks the scan.
+					// Each entry's RevisionException is a comma list of numbers, possibly empty or
+					// missing; ushort.Parse throws on a non-numeric item, which breaks the scan.
 					foreach (var motionTDB in MotionTDBConfigs)
 					{
 						var revException = motionTDB.RevisionException;
-						string[] tempExceptions = revException.Split(',');
+						string[] tempExceptions = (revException ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 						List<ushort> exceptions = (from n in tempExceptions select ushort.Parse(n)).ToList();
 
 						// The first config whose Target equals the controller name and whose
