@@ -33,10 +33,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
 
             foreach (var id in trimPotIDList)
             {
-                // First throws when no ID matches, so the null check below never catches a source
+                // The source lookup gives null when no ID matches, so the null check below skips a source
                 // that lacks that trim pot.
                 TrimPotData destTrimpot = destTrimPotConfig.TrimPots.First(tpData => tpData.ID == id);
-                TrimPotData srcTrimPot = srcTrimPotConfig.TrimPots.First(tpData => tpData.ID == id);
+                TrimPotData srcTrimPot = srcTrimPotConfig?.TrimPots.FirstOrDefault(tpData => tpData.ID == id);
                                        
                 if (destTrimpot != null && srcTrimPot != null)
                 {
