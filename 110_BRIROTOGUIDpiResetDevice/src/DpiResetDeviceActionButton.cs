@@ -57,7 +57,7 @@ namespace BRIROTO.GUI.DpiResetDevice
 
                     Module realModule = dpiPort.Real;
                     IDpiDeviceInfoClass dDIClass = dpiPort.DefaultModule.Data_GetValue<IDpiDeviceInfoClass>();
-                    if (dDIClass.SupportBits.LastRead.Value_Data.IsBitSetUInt64(DpiProductSupportOptions.Reset))
+                    if (!dDIClass.SupportBits.LastRead.Value_Data.IsBitSetUInt64(DpiProductSupportOptions.Reset))
                     {
                         Supported = false;
                         return;
