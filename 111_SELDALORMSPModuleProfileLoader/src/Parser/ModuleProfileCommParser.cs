@@ -1435,9 +1435,10 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             this.GetSpecTagValue(xeChannel, nodeName_Value, true, ref channelValue, true);
             this.GetSpecTagValue(xeChannel, nodeName_OffsetPosition, true, ref channelOffsetPosition, true);
 
-            // Because the out overload resets values, a missing ReadOnly node makes the channel
-            // writable (false), even though channelReadonly starts as true.
-            this.GetSpecTagValue(xeChannel, nodeName_ReadOnly, true, out channelReadonly, true);
+            // The out overload resets values, so ReadOnly is read only when its node exists, and a
+            // missing ReadOnly node keeps the channel read-only (true).
+            if (this.GetElementNodeWithNamespace(xeChannel, nodeName_ReadOnly) != null)
+                this.GetSpecTagValue(xeChannel, nodeName_ReadOnly, true, out channelReadonly, true);
             this.GetSpecTagValue(xeChannel, nodeName_Monitored, true, out channelMonitoring, true);
 
             // Get DataType
@@ -1835,8 +1836,8 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             // get all helpTopic node
             var helpTopicNodes = this.GetHelpTopics(moduleInfoRoot);
             // Every HelpTopicID node must have an ID attribute. A missing HelpTopicIDs section
-            // makes the query source null.
-            return (from helpTopicNode in helpTopicNodes
+            // gives an empty list.
+            return (from helpTopicNode in helpTopicNodes ?? Enumerable.Empty<XElement>()
                     select
                         helpTopicNode.Attribute(attrName_ID).Value).ToList();
         }
@@ -1879,7 +1880,7 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             // get all feature nodes
             var featurePageNodes = this.GetFeaturePageLayouts(moduleInfoRoot);
             // Every FeaturePageID node must have an ID attribute.
-            return (from featurePageNode in featurePageNodes
+            return (from featurePageNode in featurePageNodes ?? Enumerable.Empty<XElement>()
                     select
                         featurePageNode.Attribute(attrName_ID).Value).ToList();
         }
@@ -1922,7 +1923,7 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             // get all configuration data nodes
             var configNodes = this.GetConfigDataDef(moduleInfoRoot);
             // Every ConfigDataID node must have an ID attribute.
-            return (from configNodeNode in configNodes
+            return (from configNodeNode in configNodes ?? Enumerable.Empty<XElement>()
                     select
                         configNodeNode.Attribute(attrName_ID).Value).ToList();
         }
