@@ -34,10 +34,11 @@ namespace BRIROTO.GUI.DpiDeviceLogix
                     if (value.Module is DpiPort)
                     {
                         DpiPort dpiPort = value.Module as DpiPort;
-                        IDpiDeviceInfoClass devInfo = dpiPort.DefaultModule.Data_GetValue<IDpiDeviceInfoClass>();
+                        IDpiDeviceInfoClass devInfo = (dpiPort.DefaultModule != null && dpiPort.DefaultModule.Data_ContainsKey<IDpiDeviceInfoClass>())
+                            ? dpiPort.DefaultModule.Data_GetValue<IDpiDeviceInfoClass>() : null;
                         // Devices whose support bits mark them as not applicable to this
                         // connection never get a handler, so the button stays unsupported.
-                        if (EnumHelper.IsBitSetUInt64((Enum) devInfo.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.NotApplicableToConnection))
+                        if (devInfo != null && EnumHelper.IsBitSetUInt64((Enum) devInfo.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.NotApplicableToConnection))
                         {
                             this.Supported = false;
                         }
