@@ -213,6 +213,8 @@ namespace SELDALOR.RunModeDownload.StateMachine
             if (fireEvent)
             {
                 this.Logger.Debug("Firing InProgressChanged event.");
+                EventHandler handler = InProgressChanged;
+                if (handler != null) handler(this, EventArgs.Empty);
             }
 
             return (updated);
