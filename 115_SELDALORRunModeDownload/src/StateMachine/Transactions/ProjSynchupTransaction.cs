@@ -222,8 +222,8 @@ namespace SELDALOR.RunModeDownload.StateMachine.Transactions
             if (!actionCancelled)
             {
                 RmdOperationMonitor.Instance.IsExecuteUploadDownlodByEnterRmc = true;
-                // The transaction is resumed only after a successful finish; after a cancel it
-                // stays suspended.
+                // The transaction is resumed here after a successful finish; after a cancel it is
+                // resumed once the flags below are updated.
                 if (Manager.IsTransactionSuspended(this))
                 {
                     Manager.ResumeTransaction(false);
@@ -237,6 +237,11 @@ namespace SELDALOR.RunModeDownload.StateMachine.Transactions
                 // The value stored here comes from IsDownloadSucceeded, which reads whether the
                 // resource has started.
                 _synchupActionWithError = IsDownloadSucceeded();
+            }
+
+            if (actionCancelled && Manager.IsTransactionSuspended(this))
+            {
+                Manager.ResumeTransaction(false);
             }
         }
 
@@ -263,14 +268,16 @@ namespace SELDALOR.RunModeDownload.StateMachine.Transactions
         public override void Execute()
         {
             bool tempSynchupActionInProgress = false;
+            bool tempSynchupActionCancelled = false;
             lock (_syncroObj)
             {
                 tempSynchupActionInProgress = _synchupActionInProgress;
+                tempSynchupActionCancelled = _synchupActionCancelled;
             }
 
             // The dialog is shown only when run-mode change is unavailable and no synch-up action
-            // is running, so a resumed call does not ask again.
-            if (!IsRmcAvailable && !tempSynchupActionInProgress)
+            // is running or was cancelled, so a resumed call does not ask again.
+            if (!IsRmcAvailable && !tempSynchupActionInProgress && !tempSynchupActionCancelled)
             {
                 // invoke the synchup options selection dialog first
                 ProjOutSynchOption option = this.ShowProjOutSynchOptionDialog();
