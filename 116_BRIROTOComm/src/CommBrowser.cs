@@ -95,9 +95,9 @@ namespace BRIROTO.Comm{
             //keep only the leading part of each key
             Dictionary<string, BrowserItemDependency> localDependencyList = new Dictionary<string, BrowserItemDependency>();
             foreach (var key in dependencyDictionary.Keys){
-                // Keys shorter than 12 characters make Remove throw; keys sharing their first 12
+                // Keys of 12 characters or fewer are kept whole; keys sharing their first 12
                 // characters collapse to one entry, and the first one enumerated wins.
-                string internalKey = key.Remove(12);
+                string internalKey = key.Length > 12 ? key.Remove(12) : key;
                 if(!localDependencyList.ContainsKey(internalKey))
                     localDependencyList.Add(internalKey, dependencyDictionary[key]);
             }
