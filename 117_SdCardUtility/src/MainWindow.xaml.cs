@@ -86,6 +86,7 @@ namespace SdCardUtility
 
 			if (!GetFirmwareInfo())
 			{
+				TransferBtn.IsEnabled = false;
 				FirmwareSelectorVisibility(1);
 				return;
 			}
