@@ -111,18 +111,22 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
                 // apply clears the flags.
                 m_selfChange = EditingInfo.All;
 
+                // Handlers are removed from the previous router before LoadRouterInfo subscribes
+                // again, so a router is not subscribed twice and a replaced router no longer
+                // calls into this control.
+                if (m_router.IsNotNull())
+                {
+                    m_router.OnBootPChanged -= m_router_OnDHCPBootPChanged;
+                    m_router.OnDHCPChanged -= m_router_OnDHCPBootPChanged;
+                    m_router.OnIPChanged -= m_router_OnIPChanged;
+                    m_router.OnSubnetChanged -= m_router_OnSubnetChanged;
+                    m_router.OnGatewayChanged -= m_router_OnGatewayChanged;
+                }
+
                 m_CurrentModule = value;
                 if (m_CurrentModule.IsNotNull())
                 {
                     m_CurrentModule.Data_TryGetValue(out m_router);
-                    // Handlers are removed before LoadRouterInfo subscribes them again, so a
-                    // router is not subscribed twice when the same module is set again. The DHCP
-                    // event is not removed here; LoadDHCPBootP subscribes to OnDHCPChanged and not
-                    // OnBootPChanged when DHCP is supported.
-                    m_router.OnBootPChanged -= m_router_OnDHCPBootPChanged;
-                    m_router.OnIPChanged -= m_router_OnIPChanged;
-                    m_router.OnSubnetChanged -= m_router_OnSubnetChanged;
-                    m_router.OnGatewayChanged -= m_router_OnGatewayChanged;
                 }
 
                 // This runs after m_userEditing is reset, so the apply button starts disabled
@@ -570,9 +574,9 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
             // notifications raised by the writes do not mark fields as edited again. The finally
             // block in ApplyClick_Thread clears them.
             this.m_selfChange = EditingInfo.All;
-            // The apply runs through ThreadInvoker rather than on the UI thread. Errors are shown
-            // through m_mainInvoker.
-            ThreadInvoker.BeginInvoke(new Action(ApplyClick_Thread));
+            // The apply runs through m_mainInvoker on the UI thread, because it reads and updates
+            // the controls. Errors are shown through m_mainInvoker.
+            m_mainInvoker.BeginThreadInvoke(new Action(ApplyClick_Thread));
         }
 
         private void ApplyClick_Thread()
