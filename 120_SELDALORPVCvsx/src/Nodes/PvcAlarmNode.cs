@@ -122,6 +122,7 @@ namespace SELDALOR.PVC.vsx.Nodes
         {
             if (e.PropertyName == "Name")
             {
+                this.m_Name = ((PvcAlarmNodeProperties)sender).Name;
                 this.Refresh();
             }
 
