@@ -568,7 +568,10 @@ namespace SELDALOR.PVC.vsx.Nodes
                         pvcPrjOrgService.GetCurrentApplicationInfo(out appInfo);
 
                         // Any catalog name not listed below keeps the default node GUID.
-                        pvcNodeGuid = GetPVcNodeGuid(appInfo.PlatformDisplayName);
+                        if (appInfo != null)
+                        {
+                            pvcNodeGuid = GetPVcNodeGuid(appInfo.PlatformDisplayName);
+                        }
                     }
                     else
                     {
