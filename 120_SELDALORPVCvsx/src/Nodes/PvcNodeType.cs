@@ -548,12 +548,13 @@ namespace SELDALOR.PVC.vsx.Nodes
             var screens = acfNode.Nodes.Single(
                 x => x.GetType().ToString() == typeof(PvcScreensNode).ToString());
 
-            // Single throws unless exactly one screen has the startup number. For example, startup
-            // number 0 with no screen 0 throws.
-            var startupscreenNode = screens.Nodes.Single(
+            // The first screen with the startup number is used. If no screen has it, the screen
+            // hierarchy is not updated.
+            var startupscreenNode = screens.Nodes.FirstOrDefault(
                 x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == startupScreen);
 
-            prjOrgService.UpdateNodeHierarchy(PVcNodeHierarchy.PVcScreenNode, startupscreenNode.Hierarchy as IVsHierarchy, startupscreenNode.ItemId);
+            if (startupscreenNode != null)
+              prjOrgService.UpdateNodeHierarchy(PVcNodeHierarchy.PVcScreenNode, startupscreenNode.Hierarchy as IVsHierarchy, startupscreenNode.ItemId);
             pvcProperties.StartupScreen = startupScreen;
 
             // Both refreshes run so the project tree shows the rebuilt children.
