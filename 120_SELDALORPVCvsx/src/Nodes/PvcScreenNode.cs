@@ -287,9 +287,10 @@ namespace SELDALOR.PVC.vsx.Nodes
 
       public override string GetEditLabel()
       {
-         // Returns the whole "<number> - <label>" string, not only the editable part.
+         // Returns only the editable label part after the "<number> - " prefix.
          string orgName = Name;
-         string name = orgName;
+         int iSeparator = orgName.IndexOf(" - ");
+         string name = (iSeparator >= 0) ? orgName.Substring(iSeparator + 3) : orgName;
 
          return name;
       }
