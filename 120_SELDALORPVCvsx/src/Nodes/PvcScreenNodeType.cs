@@ -136,7 +136,8 @@ namespace SELDALOR.PVC.vsx.Nodes
                 return;
 
             // Remove selected ScreenNode.
-            acfNode.Parent.RemoveChild(acfNode);
+            IAcfTreeNode parentNode = acfNode.Parent;
+            parentNode.RemoveChild(acfNode);
 
             // Update Startup screen
             List<ScreenInfo> screenInfoList;
@@ -149,14 +150,14 @@ namespace SELDALOR.PVC.vsx.Nodes
             if (result)
             {
                 // If startup screen, is same as deleting screen.
-                if (acfNode.Parent is PvcScreensNode)
+                if (parentNode is PvcScreensNode)
                 {
                     string screensNodeName = ShellAndIFRes.Screens;
-                    ((PvcScreensNode)acfNode.Parent).SetEditLabel(screensNodeName);
+                    ((PvcScreensNode)parentNode).SetEditLabel(screensNodeName);
 
                     // Single throws unless exactly one remaining child carries the startup number.
                     // The cast also throws if any child's tag is not PvcScreenNodeProperties.
-                    IAcfTreeNode screenNode = ((PvcScreensNode)acfNode.Parent).Nodes.
+                    IAcfTreeNode screenNode = ((PvcScreensNode)parentNode).Nodes.
                         Single(x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == startupScreenNumber);
 
                     PvcPrjOrgService.UpdateNodeHierarchy(PVcNodeHierarchy.II_STARTUPSCRN,
@@ -164,8 +165,8 @@ namespace SELDALOR.PVC.vsx.Nodes
                 }
             }
 
-            acfNode.Refresh();
-            acfNode.RefreshChildren();
+            parentNode.Refresh();
+            parentNode.RefreshChildren();
         }
 
         /// <summary>
