@@ -283,7 +283,7 @@ namespace SELDALOR.PVC.vsx.Nodes
                     return -1;
                 else
                     // ...and y is not null, compare the screen numbers.
-                    return y.ScreenNum.CompareTo(x.ScreenNum);
+                    return x.ScreenNum.CompareTo(y.ScreenNum);
             }
         }
 
@@ -463,10 +463,10 @@ namespace SELDALOR.PVC.vsx.Nodes
 
 			if (acfScreenNode.Nodes.Count > 0)
 			{
-				// Single throws if no child or several children have the previous number, for
-				// example a previous value of 0 with no screen 0.
-				IAcfTreeNode startupScreenNode = acfScreenNode.Nodes.Single(x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == prevStartupScreenNum);
-				PvcScreenNodeProperties startupScreenNodeProp = startupScreenNode.Selection.Tag as PvcScreenNodeProperties;
+				// No child may have the previous number, for example a previous value of 0 with
+				// no screen 0. The previous node is then skipped.
+				IAcfTreeNode startupScreenNode = acfScreenNode.Nodes.SingleOrDefault(x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == prevStartupScreenNum);
+				PvcScreenNodeProperties startupScreenNodeProp = startupScreenNode != null ? startupScreenNode.Selection.Tag as PvcScreenNodeProperties : null;
 				if (startupScreenNodeProp != null)
 				{
 					// Assigning the same name back triggers the property setter so the node's
