@@ -522,7 +522,16 @@ namespace SELDALOR.PVC.vsx
 
                 // No valid Drag data..simply return
                 if (strSourceData.Length < 1) return;
-                String clipBoardData = TranslateDropData(strSourceData);
+                String clipBoardData;
+                try
+                {
+                    clipBoardData = TranslateDropData(strSourceData);
+                }
+                catch (XmlException)
+                {
+                    MessageBox.Show(Globalization.ShellAndIFRes.PvcControlNoDropDataMessage);
+                    return;
+                }
 
                 // Set the data into the clipboard   
                 Clipboard.SetDataObject(clipBoardData);
@@ -546,7 +555,7 @@ namespace SELDALOR.PVC.vsx
             XmlDocument xmlDoc = new XmlDocument();
             // No resolver, so external entities and DTDs in the dropped text are not fetched.
             xmlDoc.XmlResolver = null;
-            // Throws XmlException on text that is not XML; the caller does not catch it.
+            // Throws XmlException on text that is not XML; the caller catches it.
             xmlDoc.LoadXml(strSourceData);
 
 
