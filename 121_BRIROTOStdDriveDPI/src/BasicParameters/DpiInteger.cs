@@ -47,7 +47,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
 
          CustomDecimal scaledValue = new CustomDecimal(longValue);
          decimal outValue;
-         scaledValue.ResetScaling(DpiParameterExtensions.GetDecimalPlaces(descriptor), out outValue);
+         outValue = scaledValue.SetScaling(DpiParameterExtensions.GetDecimalPlaces(descriptor)).m_value;
          return new DpiInteger(outValue, DpiParameterExtensions.ParameterType(descriptor), isSigned);
       }
 
