@@ -33,8 +33,8 @@ namespace BRIROTO.StdDrive.DPI.CommIo
         public p.IDpiParameterInstance DatalinkActual { get; private set; }
 
         /// <summary>
-        /// The parameter is dereferenced below even when null, so an unbacked instance needs a
-        /// non-null parameter object whose LastRead can be read.
+        /// The parameter may be null, in which case the instance is unbacked and its size is
+        /// kept locally.
         /// </summary>
         public DpiSiControllerIoSizeValue(IDpiSiDatalinks owner
             , p.IDpiParameterInstanceEnum parameter, p.IDpiParameterInstance datalinkActual)
@@ -46,10 +46,15 @@ namespace BRIROTO.StdDrive.DPI.CommIo
             // ones are served locally.
             this.IsConfigParameterBacked = parameter.IsNotNull();
 
-            // Seeds LastRead from the parameter's last known value and timestamp, so LastRead is
-            // set before any read or write.
-            var lr = parameter.InternalValue.LastRead;
-            this.UpdateValue(lr.Value_Data.GetUIntToWrite(), lr.UtcTimeStamp);
+            // Seeds LastRead from the parameter's last known value and timestamp (or a default
+            // value when unbacked), so LastRead is set before any read or write.
+            if (this.IsConfigParameterBacked)
+            {
+                var lr = parameter.InternalValue.LastRead;
+                this.UpdateValue(lr.Value_Data.GetUIntToWrite(), lr.UtcTimeStamp);
+            }
+            else
+                this.UpdateValue(default(uint), DateTime.UtcNow);
         }
 
         /// <summary>
