@@ -40,8 +40,8 @@ namespace BRIROTO.StdDrive.DPI.CommIo
          else
             {
             // Each of these attributes is required. A missing one makes the indexer return null,
-            // and reading .Value then throws. IsSupported is never set to true in this
-            // constructor.
+            // and reading .Value then throws. IsSupported is set to true once every member is
+            // built.
             ToDriveA = CreatePeerIoValue(node.Attributes["ToDriveA"].Value, true);
             ToDriveB = CreatePeerIoValue(node.Attributes["ToDriveB"].Value, true);
             ToNetworkA = CreatePeerIoValue(node.Attributes["ToNetworkA"].Value, false);
@@ -62,6 +62,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
                {
                ToDriveReferenceAdjust = CreateParInst(attr.Value);
                }
+            IsSupported = true;
             }
          }
 
