@@ -118,7 +118,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
             if (response.ResultInfo.IsSuccess && Owner.TorrozaDatalinkSize == 0)
             {
                 //This is SOLELY for 32 bit parameters.
-                IDpiBasicParameterItem param = GetParameter((uint)returnValue);
+                IDpiBasicParameterItem param = GetParameter(returnValue.Value_Data);
                 if (param.IsNotNull() && param.Descriptor.GetDataSize() == 4)
                 {
                     // The partner slot is the next index when this is the first of the set and the
@@ -296,7 +296,9 @@ namespace BRIROTO.StdDrive.DPI.CommIo
                     CommonStrings.OutOfRangeError(data.ToString(), 1.ToString(), max.ToString())));
             }
             IDpiParameterInstance retParam;
-            // Zero is not special-cased here: it passes only if the table contains key 0.
+            // Zero means disabled and is always accepted.
+            if (data == 0)
+                return new ValidateResponse<uint>(data);
             if (!Parameter.Owner.Parameters.TryGetValue((ushort)data, out retParam))
             {
                 return new ValidateResponse<uint>(new ValidateResultInfo(ValidateResult.InvalidValue,
