@@ -137,7 +137,7 @@ namespace BRIROTO.StdDrive.DPI.Config
             {
                 return value.ToString();
             }
-            return ((StdDrvLanguage)(byte)value).ToString();
+            return ((DpiConfigCommands)(byte)value).ToString();
         }
         #endregion
 
