@@ -225,11 +225,12 @@ namespace BRIROTO.StdDrive.DPI.Config {
 		/// </summary>
 		/// <returns>An XML object that contains the downloadable data.</returns>
 		public MelvizaModuleDataStore SaveDefinitionData() {
-			// Instances[0] throws when the list is empty, for example when the object is
-			// unsupported.
+			// An empty list, for example when the object is unsupported, saves a descriptor of
+			// None.
+			List<IDpiConfigInstance> instances = Instances;
 			DpiConfigDefinitionData data = new DpiConfigDefinitionData() {
 				Descriptor = Descriptor,
-				Inst1Desc = Instances[0].Descriptor,
+				Inst1Desc = instances.Count > 0 ? instances[0].Descriptor : DpiConfigInstanceDescriptor.None,
 				OrderDependantInfo = OrderDependantBlocks
 			};
 			return data;
