@@ -72,9 +72,11 @@ namespace BRIROTO.StdDrive.DPI.Config
 			// OrderDependantBlocks.
 			DpiConfigClassDescriptor classDescriptor = 0;
 
-			// Only the first header block is checked here, while ReadNumberOfBlocks can fall back
-			// to the first sub data store when HeaderBlock1 is null.
-			if (portInfo.ResponseData.ParsedData.HeaderBlock1.NumberOfBlocks > 0)
+			// The first header block is checked, falling back to the first sub data store when
+			// HeaderBlock1 is null, as ReadNumberOfBlocks does.
+			if ((portInfo.ResponseData.ParsedData.HeaderBlock1 != null ?
+				portInfo.ResponseData.ParsedData.HeaderBlock1.NumberOfBlocks :
+				portInfo.ResponseData.ParsedData.SubDataStores[0].HeaderBlock1.NumberOfBlocks) > 0)
 			{
 				classDescriptor = DpiConfigClassDescriptor.OrderDependantBlocks;
 			}
