@@ -103,10 +103,11 @@ namespace BRIROTO.StdDrive.DPI.Config
 		/////////////////////////////////////////////////////////////////////////////
 		public DpiConfigDataPiece(DpiMessage message)
 		{
-			// Data stays null when the message has no service data, which GetDataForBlock and
-			// ToString do not guard against.
+			// Data is empty when the message has no service data.
 			if (message.ServiceData != null)
 				Data = new ReadOnlyCollection<byte>(new List<byte>(message.ServiceData));
+			else
+				Data = new ReadOnlyCollection<byte>(new List<byte>());
 
 			Location = (DpiConfigId)message;
 		}
