@@ -375,14 +375,28 @@ namespace BRIROTO.StdDrive.DPI.Config
             if (writeResponse.ResultInfo.IsSuccess)
             {
                 ResponseMessage<DpiConfigParsedData> dataParsed = Owner.Owner.ConfigHelper.TryParseDataBlocks(writeResponse.ResponseData);
-                // Here HeaderBlock1 is used with no null check, unlike the read path.
+                // As on the read path, the name comes from the first header block or, for a full
+                // multi-port device, from the first sub-store.
                 if (dataParsed.ResultInfo.IsSuccess)
                 {
-                    ((DpiNameValue)m_owner.Name).SetLastRead(dataParsed.ResponseData.HeaderBlock1.Name, writeResponse.ReceiveTimeStamp);
-                    readData = new DataChangingInfo(new List<DataChangingDatum>(readData.UpdateData)
+                    bool changed = false;
+                    if (dataParsed.ResponseData.HeaderBlock1.IsNotNull())
+                    {
+                        ((DpiNameValue)m_owner.Name).SetLastRead(dataParsed.ResponseData.HeaderBlock1.Name, writeResponse.ReceiveTimeStamp);
+                        changed = true;
+                    }
+                    else if (dataParsed.ResponseData.SubDataStores.Count > 0 && dataParsed.ResponseData.SubDataStores[0].HeaderBlock1.IsNotNull())
+                    {
+                        ((DpiNameValue)m_owner.Name).SetLastRead(dataParsed.ResponseData.SubDataStores[0].HeaderBlock1.Name, writeResponse.ReceiveTimeStamp);
+                        changed = true;
+                    }
+                    if (changed)
+                    {
+                        readData = new DataChangingInfo(new List<DataChangingDatum>(readData.UpdateData)
                     {
                         new DataChangingDatum(m_owner.Name.LastRead, m_owner.Name, true, writeResponse.ResultInfo)
                     });
+                    }
                 }
             }
             base.OnWriteDone(writeResponse, callback, readData);
