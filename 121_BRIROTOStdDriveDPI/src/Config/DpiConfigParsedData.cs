@@ -57,8 +57,7 @@ namespace BRIROTO.StdDrive.DPI.Config
          // HasConfigData is fixed here from the count passed in and feeds the DualPort and
          // NodeLoad checks in UpdateLoadType, so it has to be set before that call.
          HasConfigData = (configData.Count > 0);
-         // This constructor never assigns ConfigData, so the property stays null for instances
-         // built this way.
+         ConfigData = new ReadOnlyCollection<DpiConfigDataPiece>(m_configData);
          UpdateLoadType();
       }
       
@@ -323,11 +322,10 @@ namespace BRIROTO.StdDrive.DPI.Config
          ret.HeaderBlock2 = headerTwo.ResponseData;
          ret.UtcTimeStamp = DateTime.UtcNow;
 
-         if (!isPartialRead)
          {
-            // On a full read the header's own block count limits the store. On a partial read the
-            // caller's count is used, even if the header asks for more.
-            numberOfBlocks = ret.HeaderBlock1.NumberOfBlocks;
+            // The header's own block count limits the store. On a partial read the caller's count
+            // is used if the header asks for more.
+            numberOfBlocks = Math.Min(numberOfBlocks, ret.HeaderBlock1.NumberOfBlocks);
          }
 
          if ((headerTwo.ResponseData.SourceType == DpiConfigSourceType.NodeLoadData))
@@ -558,8 +556,7 @@ namespace BRIROTO.StdDrive.DPI.Config
       public bool Contains(DpiConfigId configId)
       {
          // Binary search assumes m_configData is sorted by location under
-         // DpiConfigPartLocationComparer; the order comes from how the blocks were read and is not
-         // sorted here.
+         // DpiConfigPartLocationComparer; the list is sorted that way when the blocks are parsed.
          int num = m_configData.BinarySearch(new DpiConfigDataPiece(configId, new List<byte>(), string.Empty, string.Empty), new DpiConfigPartLocationComparer());
          return (num >= 0);
       }
@@ -653,7 +650,7 @@ namespace BRIROTO.StdDrive.DPI.Config
             }
 
             m_configData.Clear();
-            m_configData.AddRange(pieces);
+            m_configData.AddRange(pieces.OrderBy(p => p, new DpiConfigPartLocationComparer()));
             ConfigData = new ReadOnlyCollection<DpiConfigDataPiece>(m_configData);
          }
          return ret;
