@@ -462,6 +462,8 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
                 // the whole revision read.
                 if (!(buildResponse.ResultInfo is DpiResultInfo))
                 {
+                    retVal = new ResponseMessage<KindredData<Version>>(buildResponse);
+                    retVal.UserToken = userToken;
                     retVal.ResultInfo.ErrorMessage.Header = String.Format(Resources.CantGetFlashBuildNum_Header, m_owner.m_owner.m_owner.Port.Number, m_owner.FlashObjectInstance);
                     return retVal;
                 }
