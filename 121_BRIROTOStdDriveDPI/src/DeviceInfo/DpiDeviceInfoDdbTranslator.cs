@@ -192,8 +192,9 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
         /// </summary>
         public void ReadSupportBits(byte portNumber, bool virtualPort, object userToken, BRIROTO.BasicObjects.MessagePriority priority, BRIROTO.BasicObjects.Response<DpiProductSupportOptions> callback)
         {
+            bool virtualFilePresent;
             // parse the DDB file for port information
-            ResponseMessage<IDdbPortInfo> parseResult = DdbFileConnection.ParseDdbPort(portNumber);
+            ResponseMessage<IDdbPortInfo> parseResult = ParseDdbPort(portNumber, virtualPort, out virtualFilePresent);
             ResponseMessage<DpiProductSupportOptions> dpiProductSupportOptions;
             if (!parseResult.ResultInfo.IsSuccess)
             {
