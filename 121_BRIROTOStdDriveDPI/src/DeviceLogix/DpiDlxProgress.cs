@@ -170,6 +170,12 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
 
             resetEvent.WaitOne();
 
+            // Clear this task's data so the next Show can open a new window.
+            if (ReferenceEquals(TaskData, o))
+            {
+                TaskData = null;
+            }
+
             return new ResponseMessage(null, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
 
