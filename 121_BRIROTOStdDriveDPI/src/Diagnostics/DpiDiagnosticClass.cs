@@ -399,8 +399,12 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
 
       {
         ResultInfo myResult;
-        // Takes the highest key as the divisor so progress reaches 1.0 on the last item. The list
-        // must not be empty here: with no items, Keys[-1] throws.
+        // Takes the highest key as the divisor so progress reaches 1.0 on the last item. With no
+        // items there is nothing to reload.
+        if (m_diagnostics.Count == 0)
+        {
+          return ResultInfo.GetSuccessResult();
+        }
         ushort maxInstance = m_diagnostics.Keys[m_diagnostics.Count - 1];
         foreach (DpiDiagnosticInstance item in Items.Values)
         {
