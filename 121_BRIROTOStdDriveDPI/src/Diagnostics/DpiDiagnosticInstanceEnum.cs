@@ -132,6 +132,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
             {
                 if (DpiDiagnosticClass.logger.IsWarnEnabled == true)
                     DpiDiagnosticClass.logger.Warn("Min-Max of Diagnostic is beyond what a value-enum can get enumerations for");
+                min = Math.Min(Math.Max(min, 0m), 255m);
+                max = Math.Min(Math.Max(max, 0m), 255m);
             }
 
             ResponseMessage<List<KeyValuePair<byte, string>>> message;
