@@ -308,11 +308,15 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
         {
             Int32 offsetToData = 0;
 
-            // The base status is not checked before the strings are parsed. Only a later string
-            // failure overrides it, so a base error still travels out through
-            // baseResult.ResultInfo.
+            // The base status is checked before the strings are parsed, so a base error is
+            // returned as it is. A later string failure overrides a successful base status
+            // through baseResult.ResultInfo.
             ResponseMessage<UInt16> baseResult = InterpretBaseDpi<UInt16>(response, userToken, -1, ref offsetToData);
             InternationalDiagnosticText idtRead = new InternationalDiagnosticText();
+            if (!baseResult.ResultInfo.IsSuccess)
+            {
+                return new ResponseMessage<InternationalDiagnosticText>(userToken, baseResult.ResultInfo);
+            }
 
             Byte[] data = response.ResponseData;
             ResponseMessage<String> nameRead = DpiCommTranslator.PullOutStringN(data, ref offsetToData);
