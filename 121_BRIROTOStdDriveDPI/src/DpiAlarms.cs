@@ -164,7 +164,7 @@ namespace BRIROTO.StdDrive.DPI
             return new DpiAlarmsDefinitionData() 
             { 
                 NumberOfAlarms = (UInt16)m_alarms.Count,
-                AlarmDataList = new Dictionary<ushort, DpiParameterType>(this.AlarmDataList)
+                AlarmDataList = this.AlarmDataList != null ? new Dictionary<ushort, DpiParameterType>(this.AlarmDataList) : new Dictionary<ushort, DpiParameterType>()
             };
         }
         #endregion
