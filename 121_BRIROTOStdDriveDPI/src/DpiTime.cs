@@ -142,14 +142,14 @@ namespace BRIROTO.StdDrive.DPI
       if (data.StandardMonth > 0 && data.StandardMonth < 13 && DpiTimeZoneData.ContainsValidData(data))
       {
         DateTime standardDate = new DateTime(current.Year, data.StandardMonth, 1, data.StandardHour, data.StandardMinute, data.StandardSecond);
-        // The date starts on the first day of the month, moves forward Week × 7 days, then shifts
-        // by the difference between the actual and target weekday.
+        // The date starts on the first day of the month, moves forward Week × 7 days, then steps
+        // back 1 to 7 days to the target weekday, so week 1 is the month's first such weekday.
         standardDate = standardDate.AddDays(data.StandardWeek * 7);
-        standardDate = standardDate.AddDays((int)standardDate.DayOfWeek - data.StandardDayOfWeek);
+        standardDate = standardDate.AddDays((data.StandardDayOfWeek - (int)standardDate.DayOfWeek + 7) % 7 - 7);
 
         DateTime daylightDatePassed = new DateTime(current.Year, data.DaylightMonth, 1, data.DaylightHour, data.DaylightMinute, data.DaylightSecond);
         daylightDatePassed = daylightDatePassed.AddDays(data.DaylightWeek * 7);
-        daylightDatePassed = daylightDatePassed.AddDays((int)daylightDatePassed.DayOfWeek - data.DaylightDayOfWeek);
+        daylightDatePassed = daylightDatePassed.AddDays((data.DaylightDayOfWeek - (int)daylightDatePassed.DayOfWeek + 7) % 7 - 7);
 
         // If daylight time begins after standard time in the calendar year, the daylight period
         // wraps the year end. The daylight bias is then added outside the interval between the two
