@@ -100,7 +100,7 @@ namespace BRIROTO.StdDrive.DPI
         public void WriteTimeCommandWrite(byte portNumber, bool virtualPort, byte data, object userToken, MessagePriority priority,
                                          Response<byte> clientCallback)
         {
-            SendMessage<byte>(userToken, null, clientCallback, WriteTimeCommandWriteHandler,
+            SendMessage<byte>(userToken, data, clientCallback, WriteTimeCommandWriteHandler,
                                MessageWriteTimeCommandWrite(portNumber, virtualPort, data, priority));
         }
 
@@ -463,7 +463,7 @@ namespace BRIROTO.StdDrive.DPI
         public void WriteCustomTimeZoneData(byte portNumber, bool virtualPort, DpiTimeZoneData data, object userToken, MessagePriority priority,
                                                Response<DpiTimeZoneData> clientCallback)
         {
-            SendMessage<DpiTimeZoneData>(userToken, null, clientCallback, WriteCustomTimeZoneDataHandler,
+            SendMessage<DpiTimeZoneData>(userToken, data, clientCallback, WriteCustomTimeZoneDataHandler,
                                 MessageWriteCustomTimeZoneData(portNumber, virtualPort, data, priority));
         }
 
