@@ -54,9 +54,9 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
             }
 
             // The custom file is stored with the other files under key 1000 but is not reported in
-            // the count, so one is taken off when that key is present. This check always looks at
-            // the non-virtual file data, even when the count came from the virtual data.
-            if (getPortRes.ResponseData.FileGroupElementData.FileData.ContainsKey(CUSTOM))
+            // the count, so one is taken off when that key is present. This check looks at the
+            // same file data that the count came from.
+            if ((hasVirtualData ? getPortRes.ResponseData.VirtualFileGroupElementData : getPortRes.ResponseData.FileGroupElementData).FileData.ContainsKey(CUSTOM))
             {
                 resData--;
             }
