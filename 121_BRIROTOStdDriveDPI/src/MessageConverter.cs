@@ -221,6 +221,8 @@ namespace BRIROTO.StdDrive.DPI
             // The casts below are safe only because the range checks above rejected oversized
             // values.
             byte dpiClassNumber = CipToDpiClass((byte)classNumber, out isVirtual);
+            if (dpiClassNumber == 0) // class has no DPI equivalent
+                return false;
 
             // Called before the router check, so a routed message still needs a Get or Set service
             // number.
