@@ -619,8 +619,11 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
                 return new ResultInfo( new ResultInfoErrorText( Resources.UnableToParse, String.Format( Resources.NotValidNumber, strData ) ) );
             }
 
-            // The decimal copy is a conversion of the float and may show float rounding.
-            data = new KindredData<float>( DateTime.UtcNow, val, val.ToString(), val, (decimal)val );
+            // The decimal copy is a conversion of the float and may show float rounding. Values
+            // outside the decimal range, along with NaN and infinity, keep 0 instead.
+            decimal m = 0;
+            if( (double)val < (double)decimal.MaxValue && (double)val > (double)decimal.MinValue ) m = (decimal)val;
+            data = new KindredData<float>( DateTime.UtcNow, val, val.ToString(), val, m );
 
             return ResultInfo.GetSuccessResult();
         }
