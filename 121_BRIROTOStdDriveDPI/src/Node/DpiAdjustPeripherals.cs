@@ -395,9 +395,8 @@ namespace BRIROTO.StdDrive.DPI.Node
                             return ResultInfo.GetSuccessResult();
                         }
 
-                        // Succeeds even when the new port cannot be built, in which case the port
-                        // has no entry in toChange.
-                        return ResultInfo.GetSuccessResult();
+                        // Fails when the new port cannot be built.
+                        return newMSet.ResultInfo;
                     }
                 }
             }
