@@ -138,7 +138,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                 ReferenceAndFeedbackInformation command = null;
 
                 IDpiNetworkIo network;
-                if (Owner.PrimaryModule.Data_TryGetValue<IDpiNetworkIo>(out network))
+                if (Owner.PrimaryModule != null && Owner.PrimaryModule.Data_TryGetValue<IDpiNetworkIo>(out network))
                 {
                     if (network.IsSupported == true)
                     {
