@@ -192,10 +192,10 @@ namespace BRIROTO.StdDrive.DPI.Node
                             new ResultInfoErrorText(
                                 Properties.Resources.NoRefFdbk_Header,
                                 Properties.Resources.NoRefFdbk_Message));
+                        return response;
                     }
 
-                    // This response replaces the one built above, including any error result set
-                    // there.
+                    // This response replaces the one built above.
                     response = m_owner.Translator.WriteControlTimeout(timeout);
                     if (response.ResultInfo.IsSuccess == false)
                     {
@@ -250,7 +250,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     // and still inside the lock.
                     if (callback != null)
                     {
-                        callback(response);
+                        callback(new ResponseMessage(userToken, response.ResultInfo, response.ReceiveTimeStamp));
                     }
                 }
 
