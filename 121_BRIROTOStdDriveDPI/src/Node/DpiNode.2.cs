@@ -1271,7 +1271,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
             if( firstRating.Supported )
             {
-                if( firstRating.RatingCode.LastRead.Value_Data != secondRating.RatingCode.LastRead || firstRating.ActiveRatingOptions.LastRead.Value_Data != secondRating.ActiveRatingOptions.LastRead.Value_Data )
+                if( firstRating.RatingCode.LastRead.Value_Data != secondRating.RatingCode.LastRead.Value_Data || firstRating.ActiveRatingOptions.LastRead.Value_Data != secondRating.ActiveRatingOptions.LastRead.Value_Data )
                 {
                     retVal |= DpiPortDifference.Rating;
                 }
@@ -1676,6 +1676,12 @@ namespace BRIROTO.StdDrive.DPI.Node
                 foreach( var port in Ports.Values )
                 {
                     moduleDefaultDb.Add( port.DefaultModule, port.Number );
+                    // A virtual module beside a real one is found by its port as well, for a
+                    // loaded port that keeps only the virtual module.
+                    if( port.Real != null && port.Virtual != null )
+                    {
+                        moduleDefaultDb.Add( port.Virtual, port.Number );
+                    }
                 }
 
                 foreach( var pair in config.Ports )
@@ -1769,9 +1775,9 @@ namespace BRIROTO.StdDrive.DPI.Node
                         if( mustReload )
                         {
                             // This lookup uses the port layout from before the load, because
-                            // UpdatePorts has not run yet. Its result is the port the module came
-                            // from.
-                            portInfo.OriginalPort = moduleDefaultDb[GetPort( portInfo.Port ).DefaultModule];
+                            // UpdatePorts has not run yet. Its result is the port the loaded
+                            // module came from.
+                            portInfo.OriginalPort = moduleDefaultDb[port.DefaultModule];
                         }
                         adjuster.GetStringText( portInfo, this, strings );
                     }
@@ -1810,12 +1816,15 @@ namespace BRIROTO.StdDrive.DPI.Node
                             portInfo.ID.Value2 = null;
                         }
 
-                        Element_Remove( this, pair.Key );
+                        if( mods.SubElements.Count == 0 )
+                        {
+                            Element_Remove( this, pair.Key );
+                        }
                         adjuster.GetStringText( portInfo, this, strings );
 
                         if( primary )
                         {
-                            if( virtual1 )
+                            if( virtual1 && SubElements.ContainsKey( pair.Key ) )
                             {
                                 Element_Remove( this, pair.Key );
                             }
