@@ -32,8 +32,8 @@ namespace BRIROTO.StdDrive.DPI.Node
         }
 
         /// <summary>
-        /// When the file needs port correction, every requested port is read as record 255, so the
-        /// port argument only shows in the invalid-port message.
+        /// When the file needs port correction, port 0 is read as record 255, and the invalid-port
+        /// message shows the corrected port.
         /// </summary>
         public ResponseMessage<DpiId> GetId(byte port, bool virtualPort)
         {
@@ -284,12 +284,12 @@ namespace BRIROTO.StdDrive.DPI.Node
         #endregion
 
         /// <summary>
-        /// Returns record 255 for every port when the connection asks for correction; subclasses
+        /// Returns record 255 for port 0 when the connection asks for correction; subclasses
         /// may override to keep the port.
         /// </summary>
         protected virtual byte GetCorrectedPort(byte port)
         {
-            if (DdbFileConnection.NeedsToCorrectPort)
+            if (DdbFileConnection.NeedsToCorrectPort && port == 0)
             {
                 return 255;
             }
