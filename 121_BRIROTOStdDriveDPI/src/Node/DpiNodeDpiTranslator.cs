@@ -237,6 +237,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     if (!info.IsSuccess)
                     {
                         var errorMessage = new ResultInfoErrorText (null, Resources.CantGetCustomCode, response.ResultInfo.ErrorMessage);
+                        return new ResponseMessage<DpiId> (new ResultInfo (response.ResultInfo, errorMessage));
                     }
                     custom = BitConverter.ToUInt16 (response.ResponseData, dataPosition);
 
