@@ -529,6 +529,8 @@ namespace BRIROTO.StdDrive.DPI.Node
 								}
 
 								result = this.AddPeripheralToPort(ref tempPeriph, dummyBlockedPort, currentIndex, DpiPortLocked.PhysicallyBlocked);
+								if (!result.IsSuccess)
+									break;
 							}
 						}
 
@@ -755,9 +757,9 @@ namespace BRIROTO.StdDrive.DPI.Node
 				if (portInfo.PortLocked == DpiPortLocked.PrimaryAdjustment || portInfo.PortLocked == DpiPortLocked.HostPort || portInfo.ID.Value1 == null && portInfo.ID.Value2 == null)
 					continue;
 
-				// The code looks for a device that does not list portToClear among its allowed
-				// ports, and moves it there.
-				if (portInfo.AvailablePorts.ContainsKey(portToClear))
+				// The code looks for a device that lists portToClear among its allowed ports, and
+				// moves it there.
+				if (portInfo.AvailablePorts == null || !portInfo.AvailablePorts.ContainsKey(portToClear))
 					continue;
 
 				return this.MovePeripheralToPort(ref toAdjust, portInfo, portToClear, DpiPortLocked.AdjustedOnce);
@@ -906,8 +908,8 @@ namespace BRIROTO.StdDrive.DPI.Node
 							// A non-zero version on Value2 means the first match already fits. A
 							// zero version means no fixed match, so every database in the config
 							// is scanned and the highest version is taken.
-							if (((ModuleId)result.Value2).Version != noVersion)
-								continue;
+							if (((ModuleId)result.Value2).Version == noVersion)
+							{
 
 							// This is a pass through config, look for largest Rev
 							var New = DpiId.GetAllDatabasesInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible);
@@ -946,6 +948,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 								result = selectedSi;
 							else if (hasResultVirtual)
 								result = selectedVirtual;
+							}
 						}
 						else
 						{
@@ -1306,7 +1309,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
 			IList<byte> useCodes = null;
 			// devInfoClass is only assigned when Data_TryGetValue above succeeds.
-			if (compatibleFamilies)
+			if (compatibleFamilies && devInfoClass != null)
                 useCodes = devInfoClass.CompatibleFamilyCodes; 
 
             List<DpiExactDevice> related = toAdjust.WorkingNode.GetRelatedIDs(modId,useCodes,toAdjust.WorkingNode.PrimaryModule.ModuleID as DpiId);
@@ -1339,7 +1342,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 				OriginalPort = port,
 				CopyDataFromOriginal = false,
 				PortLocked = DpiPortLocked.PrimaryAdjustment,
-				ID = new ValuePair<DpiId, DpiSiId>((DpiId)replacement.Real.ModuleID, (DpiSiId)replacement.Virtual.ModuleID),
+				ID = new ValuePair<DpiId, DpiSiId>(replacement.Real == null ? null : (DpiId)replacement.Real.ModuleID, replacement.Virtual == null ? null : (DpiSiId)replacement.Virtual.ModuleID),
 				OwnerPort = -1
 			};
 
@@ -1430,8 +1433,11 @@ namespace BRIROTO.StdDrive.DPI.Node
 
 			if (!isHost)
 			{
-				// The indexer throws if the port is not among the replacement's allowed ports. For
-				// a host replacement the quantity check is skipped.
+				// A replacement that is not allowed at the port is refused. For a host replacement
+				// these checks are skipped.
+				if (portInfo.AvailablePorts == null || !portInfo.AvailablePorts.ContainsKey(port))
+					return new ResultInfo(new ResultInfoErrorText(Resources.CantChange_Header, string.Format(Resources.UnableToAdd, portInfo.Description), null, new string[] { Resources.CantChange_Solution1 }));
+
 				if (this.WillDeviceExceedQuantityLimit(portInfo.AvailablePorts[port], toAdjust))
 					return new ResultInfo(new ResultInfoErrorText(Resources.CantChange_Header, Resources.CantExceedQuantityLimit, null, new string[] { Resources.CantChange_Solution1 }));
 			}
@@ -1871,6 +1877,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 				{
 					// This device may no longer be valid due to slot limiting, remove it and correct other peripherals
 					devInfo = this.DoRemove(toAdjust, kvp.Key);
+					this.SetAvailablePorts(devInfo, toAdjust.WorkingNode.PrimaryModule);
 					this.AddPeriphBackIn(ref toAdjust, devInfo);
 
 					this.RecursiveCheckExistingPeripheralsWithNewRating(ref toAdjust, primaryPortNumber, selectedRating, peripheralPorts);
@@ -1891,6 +1898,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 					continue;
 
 				devInfo = this.DoRemove(toAdjust, kvp.Key);
+				this.SetAvailablePorts(devInfo, toAdjust.WorkingNode.PrimaryModule);
 				this.AddPeriphBackIn(ref toAdjust, devInfo);
 
 				this.RecursiveCheckExistingPeripheralsWithNewRating(ref toAdjust, primaryPortNumber, selectedRating, peripheralPorts);
