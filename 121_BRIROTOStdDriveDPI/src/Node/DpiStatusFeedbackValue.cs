@@ -107,9 +107,11 @@ namespace BRIROTO.StdDrive.DPI.Node
             List<DataChangingDatum> changes = new List<DataChangingDatum>();
             // Changes caused in the network I/O values are collected and put ahead of this value's
             // own changes, so they are reported in a single change notification.
-            if ((readResponse.ResultInfo.IsSuccess == true) && (m_owner.PrimaryModule != null))
+            IDpiNetworkIo network;
+            if ((readResponse.ResultInfo.IsSuccess == true) && (m_owner.PrimaryModule != null)
+                && m_owner.PrimaryModule.Data_TryGetValue<IDpiNetworkIo>(out network) && (network != null))
             {
-                ((DpiNetworkIo)m_owner.PrimaryModule.Data_GetValue<IDpiNetworkIo>()).UpdateLastRead(readResponse.ResponseData.Value_Data, readResponse.ReceiveTimeStamp, changes);
+                ((DpiNetworkIo)network).UpdateLastRead(readResponse.ResponseData.Value_Data, readResponse.ReceiveTimeStamp, changes);
             }
 
             changes.AddRange(readData.UpdateData);
