@@ -97,7 +97,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         {
             // On a successful write, the internal values of every IConfigModuleData on the owning
             // module are reset, so cached data reflects the drive's new stored state.
-            if (CanWrite().CanWork == CanWork.Yes)
+            if (writeResponse.ResultInfo.IsSuccess && CanWrite().CanWork == CanWork.Yes)
             {
                 System.Collections.Generic.List<IConfigModuleData> moduleData;
                 m_owner.Owner.Data_GetAllOfInterface(out moduleData);
