@@ -903,12 +903,12 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 		}
 
 		/// <summary>
-		/// Runs in this order: default link, name and units, basics. Cancellation is checked after
+		/// Runs in this order: basics, name and units, default link. Cancellation is checked after
 		/// each step, even one that failed, so a cancel is reported in place of that step's error.
 		/// </summary>
 		protected internal virtual ResultInfo Initialize(ItemInitializeInfo itemInfo)
 		{
-			ResultInfo Result = InitializeDefaultLink(itemInfo);
+			ResultInfo Result = InitializeBasics(itemInfo);
 
 			if (itemInfo.ProgressTask.Cancel)
 			{
@@ -932,7 +932,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 				return Result;
 			}
 
-			Result = InitializeBasics(itemInfo);
+			Result = InitializeDefaultLink(itemInfo);
 
 			if (itemInfo.ProgressTask.Cancel)
 			{
