@@ -99,7 +99,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // The mask is read from the device when no bit definition data was stored, or when
                 // an old (pre-Version1) store is being rebuilt from a live connection. Otherwise
                 // the stored mask is used.
-                if (ReferenceEquals(defData, null) || (((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection))
+                if (ReferenceEquals(defData, null) || (!itemInfo.FullData.IsNull() && ((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection))
                 {
                     var response = InternalOwner.Translator.ReadBitEnumMask(InternalOwner.Port.Number, InternalOwner.IsVirtualDevice, Number);
                     if (!response.ResultInfo.IsSuccess)
