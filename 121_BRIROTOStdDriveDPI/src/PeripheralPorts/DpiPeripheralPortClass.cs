@@ -530,7 +530,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
                     // The international strings option selects which translator request reads the
                     // choice count.
-                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.SupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
+                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.ExtendedSupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
                     {
                         choiceCount = selection.Translator.ReadInternationalNumberOfChoices(0, false, UserSetSelectionInstance);
                     }
@@ -605,7 +605,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
                 {
                     ResponseMessage<SelectionChoice> choice;
 
-                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.SupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
+                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.ExtendedSupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
                     {
                         // The choice index is cast to byte, so only indices 0 to 255 can be
                         // addressed.
@@ -742,7 +742,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
             {
                 ResponseMessage<ushort> choiceCount;
 
-                if (EnumHelper.IsBitSetUInt64(DeviceInfo.SupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
+                if (EnumHelper.IsBitSetUInt64(DeviceInfo.ExtendedSupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
                 {
                     choiceCount = selection.Translator.ReadInternationalNumberOfChoices(0, false, AccessLevelSelectionInstance);
                 }
@@ -815,7 +815,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
                 {
                     ResponseMessage<SelectionChoice> choice;
 
-                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.SupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
+                    if (EnumHelper.IsBitSetUInt64(DeviceInfo.ExtendedSupportBits.ConstantOptions, DpiProductExtendedSupportOptions.InternationalStrings))
                     {
                         choice = selection.Translator.ReadInternationalChoice(0, false, AccessLevelSelectionInstance, (byte)i);
                     }
