@@ -115,8 +115,12 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
                .Append(import.ImportFileExtension).Append('|');
             allExtensions.Append('*').Append(import.ImportFileExtension).Append(';');
          }
-         // Drops the trailing separator from each list; if no importer is left, both builders are
-         // empty and setting Length to -1 throws.
+         if (m_importData.Count == 0)
+         {
+            MessageBox.Show(Win32WindowWrapper.CurrentProcessWindow, "No file format can import this data.");
+            return;
+         }
+         // Drops the trailing separator from each list.
          filters.Length -= 1;
          allExtensions.Length -= 1;
          // The combined entry is first, so dialog filter index 1 means all types and index 2

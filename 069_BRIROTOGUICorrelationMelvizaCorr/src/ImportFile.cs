@@ -63,6 +63,11 @@ namespace BRIROTO.GUI.Correlation.MelvizaCorrelation
                 allSupportedTypes.Append(item.ImportFileExtension);
                 allSupportedTypes.Append(';');
             }
+            if (importData.Count == 0)
+            {
+                MessageBox.Show(Win32WindowWrapper.CurrentProcessWindow, "No file format can import this data.");
+                return;
+            }
             fileFormat.Length--;
             allSupportedTypes.Length--;
             // The filter reads "All Supported Types|*.a;*.b|descA|*.a|descB|*.b". The combined

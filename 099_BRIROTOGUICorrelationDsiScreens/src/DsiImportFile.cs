@@ -94,8 +94,12 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 individualTypes.Append(fileImportExport.ImportFileExtensionDescription).Append("|*").Append(fileImportExport.ImportFileExtension).Append('|');
                 allTypes.Append('*').Append(fileImportExport.ImportFileExtension).Append(';');
             }
-            // Trims the trailing '|' and ';' separators. If no importer remains, Length -= 1 on an
-            // empty builder throws.
+            if (m_importData.Count == 0)
+            {
+                MessageBox.Show(Win32WindowWrapper.CurrentProcessWindow, "No file format can import this data.");
+                return;
+            }
+            // Trims the trailing '|' and ';' separators.
             individualTypes.Length -= 1;
             allTypes.Length -= 1;
 
