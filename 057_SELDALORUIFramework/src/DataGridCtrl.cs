@@ -370,7 +370,7 @@ namespace SELDALOR.UI.Framework
                         if (HorizontalScrollBar.Value + HorizontalScrollBar.SmallChange <= HorizontalScrollBar.Maximum)
                         {
                             HorizontalScrollBar.Value += HorizontalScrollBar.SmallChange;
-                            SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_LINERIGHT, HorizontalScrollBar.Handle);
+                            SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                         }
                     }));
                     break;
@@ -379,7 +379,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (HorizontalScrollBar.Value + HorizontalScrollBar.LargeChange <= HorizontalScrollBar.Maximum)
                             HorizontalScrollBar.Value += HorizontalScrollBar.LargeChange;
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_PAGERIGTH, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.SmallDecrement:
@@ -387,7 +387,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (HorizontalScrollBar.Value - HorizontalScrollBar.SmallChange >= HorizontalScrollBar.Minimum)
                             HorizontalScrollBar.Value -= HorizontalScrollBar.SmallChange;
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_LINELEFT, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeDecrement:
@@ -395,7 +395,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (HorizontalScrollBar.Value - HorizontalScrollBar.LargeChange >= HorizontalScrollBar.Minimum)
                             HorizontalScrollBar.Value -= HorizontalScrollBar.LargeChange;
-                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_PAGELEFT, HorizontalScrollBar.Handle);
+                        SendMessage(Handle, WM_HSCROLL, (IntPtr)SB_ENDSCROLL, HorizontalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.NoAmount:
@@ -409,7 +409,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (VerticalScrollBar.Value + VerticalScrollBar.SmallChange <= VerticalScrollBar.Maximum)
                             VerticalScrollBar.Value += VerticalScrollBar.SmallChange;
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_LINEDOWN, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeIncrement:
@@ -418,7 +418,7 @@ namespace SELDALOR.UI.Framework
                         if (VerticalScrollBar.Value + VerticalScrollBar.LargeChange <= VerticalScrollBar.Maximum)
                         {
                             VerticalScrollBar.Value += VerticalScrollBar.LargeChange;
-                            SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_PAGEDOWN, VerticalScrollBar.Handle);
+                            SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                         }
                     }));
                     break;
@@ -427,7 +427,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (VerticalScrollBar.Value - VerticalScrollBar.SmallChange >= VerticalScrollBar.Minimum)
                             VerticalScrollBar.Value -= VerticalScrollBar.SmallChange;
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_LINEUP, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.LargeDecrement:
@@ -435,7 +435,7 @@ namespace SELDALOR.UI.Framework
                     {
                         if (VerticalScrollBar.Value - VerticalScrollBar.LargeChange >= VerticalScrollBar.Minimum)
                             VerticalScrollBar.Value -= VerticalScrollBar.LargeChange;
-                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_PAGEUP, VerticalScrollBar.Handle);
+                        SendMessage(Handle, WM_VSCROLL, (IntPtr)SB_ENDSCROLL, VerticalScrollBar.Handle);
                     }));
                     break;
                 case ScrollAmount.NoAmount:
