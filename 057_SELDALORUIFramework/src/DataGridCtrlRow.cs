@@ -270,14 +270,17 @@ namespace SELDALOR.UI.Framework
                 throw new ElementNotEnabledException();
             }
 
-            foreach (DataGridViewCell cell in _grid.SelectedCells)
+            _grid.Invoke((MethodInvoker)(() =>
             {
-                cell.Selected = false;
-            }
-            foreach (DataGridViewRow row in _grid.SelectedRows)
-            {
-                row.Selected = false;
-            }
+                foreach (DataGridViewCell cell in _grid.SelectedCells)
+                {
+                    cell.Selected = false;
+                }
+                foreach (DataGridViewRow row in _grid.SelectedRows)
+                {
+                    row.Selected = false;
+                }
+            }));
 
             if (!((ISelectionItemProvider)this).IsSelected)
             {
