@@ -307,7 +307,7 @@ namespace SELDALOR.UI.Framework
         {
             _grid.Invoke((MethodInvoker)(() =>
             {
-                while (!_row.Displayed)
+                if (!_row.Displayed)
                 {
                     _grid.FirstDisplayedScrollingRowIndex = _row.Index;
                 }
