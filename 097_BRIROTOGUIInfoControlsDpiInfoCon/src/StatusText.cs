@@ -115,11 +115,12 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
                 {
                     m_currentStatus = data.StatusText;
 
-                    // A module in boot mode never starts the status timer; it only shows the boot
+                    // A module in boot mode stops the status timer; it only shows the boot
                     // text, in red, while connected.
                     bool isInBootMode = EnumHelper.IsBitSetUInt64(data.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.DeviceInBootMode);
                     if (isInBootMode)
                     {
+                        m_updates.StopUpdates();
                         if (m_WorkingModule.Node.Connection.IsOnline && m_WorkingModule.Node.Connection.IsConnected)
                         {
                             this.Visible = true;
