@@ -186,6 +186,7 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
 
         private void UpdateStatusText(TimedUpdateEventArgs e)
         {
+            if (m_currentStatus == null) { return; }
             // The shared unconnected instance means no connection exists at all, so the label is
             // cleared.
             if (ReferenceEquals(m_WorkingModule.Node.Connection, Connection_Unconnected.Instance))
