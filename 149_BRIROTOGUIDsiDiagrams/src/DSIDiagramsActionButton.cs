@@ -43,12 +43,10 @@ namespace BRIROTO.GUI.DsiDiagrams
                     return;
                 }
 
-                // For a non-Module port these checks are skipped and the field keeps whatever
-                // module was set before.
-                if (value.Module is Module)
+                // For a non-Module port these checks are skipped and the field is cleared.
+                module = value.Module as Module;
+                if (module != null)
                 {
-                    module = value.Module as Module;
-
                     // Modules lacking DSI parameters are not of the supported drive family.
                     if (module.Data_ContainsKey<IDsiParameters>())
                     {
