@@ -2372,7 +2372,7 @@ namespace JALROTIX.PVcSettingsPackage
             if (ctrlrIPValList.Count > 0)
             {
               ctrlrIPValList.Sort();
-              if (nodeVal < ctrlrIPValList[0])
+              if (nodeVal < ctrlrIPValList[ctrlrIPValList.Count - 1])
               {
                 string message = PVcSettingsPkgStrRes.MaxNodeSmallerThanControllerAddressMessage;
                 MessageBox.Show(message, PVcSettingsPkgStrRes.Warning, MessageBoxButtons.OK,
