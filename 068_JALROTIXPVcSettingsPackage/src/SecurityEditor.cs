@@ -473,7 +473,8 @@ namespace JALROTIX.PVcSettingsPackage
 
 		private void m_UserGridView_SelectionChanged(object sender, EventArgs e)
 		{
-			if (m_UserGridView.SelectedRows.Count >= 2)
+			if (m_UserGridView.SelectedRows.Count >= 2
+				&& !m_UserGridView.SelectedRows.Contains(m_UserGridView.Rows[0]))
 			{
 				m_DeleteUsersButton.Enabled = true;
 			}
