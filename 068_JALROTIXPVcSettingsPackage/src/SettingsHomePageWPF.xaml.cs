@@ -456,7 +456,7 @@ namespace JALROTIX.PVcSettingsPackage
             if (this.SettingsTreeView != null)
             {
                 TreeViewModel treeview = (TreeViewModel)this.SettingsTreeView.SelectedItem;
-                if (treeview.key == TreeViewModel.items.Languages)
+                if (treeview != null && treeview.key == TreeViewModel.items.Languages)
                 {
 
                     if (m_LanguagesEditorWPF != null)
@@ -510,7 +510,7 @@ namespace JALROTIX.PVcSettingsPackage
             if (this.SettingsTreeView != null)
             {
                 TreeViewModel treeview = (TreeViewModel)this.SettingsTreeView.SelectedItem;
-                if (treeview.key == TreeViewModel.items.Languages)
+                if (treeview != null && treeview.key == TreeViewModel.items.Languages)
                 {
                     if (m_LanguagesEditorWPF != null)
                     {
