@@ -268,7 +268,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -299,7 +299,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -340,7 +340,7 @@ namespace JALROTIX.PVcSettingsPackage
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
                 // Only the first device entry is used. Its position in the devices array decides
                 // the default controller.
-                JToken token = (devicesJArr.Count > 0) ? devicesJArr[0] : null;
+                JToken token = (devicesJArr != null && devicesJArr.Count > 0) ? devicesJArr[0] : null;
                 if (token != null)
                 {
                     JToken controllerNameToken = token["Device"]["Name"];
@@ -374,7 +374,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -426,7 +426,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -483,7 +483,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -533,7 +533,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
@@ -573,7 +573,7 @@ namespace JALROTIX.PVcSettingsPackage
             {
                 JObject commsJObj = JObject.Parse(commsconfig);
                 JArray devicesJArr = CommsConfigReader.GetJArrayOfDevices(commsJObj);
-                foreach (JToken token in devicesJArr)
+                foreach (JToken token in devicesJArr ?? new JArray())
                 {
                     if (token != null)
                     {
