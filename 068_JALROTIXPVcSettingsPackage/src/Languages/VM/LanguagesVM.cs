@@ -387,11 +387,17 @@ namespace JALROTIX.PVcSettingsPackage.Languages.VM
                     }
                 }
 
-                // Deferred query, evaluated against the list after edits; First() throws if every
-                // language was removed.
+                // With no terminal language left there is none to fall back to below.
+                if (m_TerminalLanguageList.Count == 0)
+                {
+                    dlg.Dispose();
+                    return;
+                }
+
+                // Deferred query, evaluated against the list after edits.
                 var terminalLangList = m_TerminalLanguageList.OrderBy(item => item.DisplayName);
                 var terminalLang2 = from item in m_TerminalLanguageList
-                                    where item.LangId == originalStartupAppLang.LangId
+                                    where originalStartupAppLang != null && item.LangId == originalStartupAppLang.LangId
                                     select item;
                 if ((terminalLang2 == null) ||
                     (terminalLang2.Count() == 0))
