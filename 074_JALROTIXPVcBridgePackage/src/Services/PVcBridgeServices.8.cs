@@ -133,8 +133,9 @@ namespace JALROTIX.PVcBridgePackage.Services
                 }
                 else
                 {
-                    // A null propValue throws here, unlike SetProperty, which sends null.
-                    strRet = propValue.ToString();
+                    // A null propValue throws here, unlike SetProperty, which sends null. A bool
+                    // is sent as the JSON literal true or false.
+                    strRet = (propValue is bool) ? ((bool)propValue ? "true" : "false") : propValue.ToString();
                 }
 
                 return strRet;
