@@ -112,6 +112,7 @@ namespace SELDALOR.PVC.vsx.Nodes
             // are notified.
             if (e.PropertyName == "Name")
             {
+                m_Name = ((PvcRecipeNodeProperties)sender).Name;
                 Refresh();
             }
             NotifyPropertyChanged(e.PropertyName);

@@ -126,6 +126,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 			// still forwarded to this node's listeners.
 			if (e.PropertyName == "Name")
 			{
+				m_Name = ((PvcScreensNodeProperties)sender).Name;
 				Refresh();
 			}
 			

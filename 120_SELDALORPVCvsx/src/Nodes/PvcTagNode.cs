@@ -128,6 +128,7 @@ namespace SELDALOR.PVC.vsx.Nodes
          // to this node's listeners.
          if (e.PropertyName == "Name")
          {
+            m_Name = ((PvcTagNodeProperties)sender).Name;
             Refresh();
          }
          NotifyPropertyChanged(e.PropertyName);
