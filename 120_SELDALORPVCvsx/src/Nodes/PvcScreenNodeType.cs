@@ -155,12 +155,14 @@ namespace SELDALOR.PVC.vsx.Nodes
                     string screensNodeName = ShellAndIFRes.Screens;
                     ((PvcScreensNode)parentNode).SetEditLabel(screensNodeName);
 
-                    // Single throws unless exactly one remaining child carries the startup number.
-                    // The cast also throws if any child's tag is not PvcScreenNodeProperties.
+                    // The first remaining child with the startup number is used. If none has it,
+                    // the hierarchy is not updated. The cast throws if any child's tag is not
+                    // PvcScreenNodeProperties.
                     IAcfTreeNode screenNode = ((PvcScreensNode)parentNode).Nodes.
-                        Single(x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == startupScreenNumber);
+                        FirstOrDefault(x => ((PvcScreenNodeProperties)x.Selection.Tag).ScreenNum == startupScreenNumber);
 
-                    PvcPrjOrgService.UpdateNodeHierarchy(PVcNodeHierarchy.II_STARTUPSCRN,
+                    if (screenNode != null)
+                        PvcPrjOrgService.UpdateNodeHierarchy(PVcNodeHierarchy.II_STARTUPSCRN,
                 		 screenNode.Hierarchy as IVsHierarchy, screenNode.ItemId);
                 }
             }
