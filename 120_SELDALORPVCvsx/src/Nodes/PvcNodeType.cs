@@ -482,8 +482,11 @@ namespace SELDALOR.PVC.vsx.Nodes
               ApplicationInfo appInfo;
               prjOrgService.GetCurrentApplicationInfo(out appInfo);
 
-              pvcnode.CatalogName = appInfo.PlatformDisplayName;
-              pvcProperties.CatalogName = appInfo.PlatformDisplayName;
+              if (appInfo != null)
+              {
+                pvcnode.CatalogName = appInfo.PlatformDisplayName;
+                pvcProperties.CatalogName = appInfo.PlatformDisplayName;
+              }
               ret = true;
             }
 
