@@ -211,6 +211,7 @@ namespace BRIROTO.DataModel
                 LoadCoreData(new XmlReaderEx(reader));
                 reader.Close();
 
+                stream.SetLength(0);
                 stream.Position = 0;
                 writer = StorePackage.GetStandardWriter(stream);
                 toCopy.SaveData(writer);
