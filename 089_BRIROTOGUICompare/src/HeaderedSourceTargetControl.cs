@@ -257,7 +257,10 @@ namespace BRIROTO.GUI.Compare
             if (dataGridViewTargetHeader.Visible)
             {
                 if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
-                    dataGridViewTargetHeader.FirstDisplayedScrollingRowIndex = dataGridViewSourceHeader.FirstDisplayedScrollingRowIndex;
+                {
+                    if (dataGridViewTargetHeader.RowCount > dataGridViewSourceHeader.FirstDisplayedScrollingRowIndex)
+                        dataGridViewTargetHeader.FirstDisplayedScrollingRowIndex = dataGridViewSourceHeader.FirstDisplayedScrollingRowIndex;
+                }
                 else
                     dataGridViewTargetHeader.FirstDisplayedScrollingColumnIndex = dataGridViewSourceHeader.FirstDisplayedScrollingColumnIndex;
             }
@@ -299,7 +302,10 @@ namespace BRIROTO.GUI.Compare
             if (dataGridViewSourceHeader.Visible)
             {
                 if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
-                    dataGridViewSourceHeader.FirstDisplayedScrollingRowIndex = dataGridViewTargetHeader.FirstDisplayedScrollingRowIndex;
+                {
+                    if (dataGridViewSourceHeader.RowCount > dataGridViewTargetHeader.FirstDisplayedScrollingRowIndex)
+                        dataGridViewSourceHeader.FirstDisplayedScrollingRowIndex = dataGridViewTargetHeader.FirstDisplayedScrollingRowIndex;
+                }
                 else
                     dataGridViewSourceHeader.FirstDisplayedScrollingColumnIndex = dataGridViewTargetHeader.FirstDisplayedScrollingColumnIndex;
             }
