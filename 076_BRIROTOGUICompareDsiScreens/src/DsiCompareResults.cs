@@ -96,7 +96,8 @@ namespace BRIROTO.GUI.Compare.DsiScreens
 
                 foreach (Module port in SourceNode.Ports.Values)
                 {
-                    port.Data_TryGetValue(out deviceInfo);
+                    if (!port.Data_TryGetValue(out deviceInfo) || deviceInfo == null)
+                        continue;
 
                     ports.Add(deviceInfo.Port);
                     portDescriptions.Add(deviceInfo.Port, new ValuePair<string, string>(deviceInfo.DeviceDescription, ""));
@@ -106,7 +107,8 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                 {
                     foreach (Module port in TargetNode.Ports.Values)
                     {
-                        port.Data_TryGetValue(out deviceInfo);
+                        if (!port.Data_TryGetValue(out deviceInfo) || deviceInfo == null)
+                            continue;
 
                         // A port the source already has keeps its source description and takes the
                         // target description as its second value. It is not added to the list
