@@ -61,9 +61,16 @@ namespace BRIROTO.GUI.DsiDiagrams
                     }
                 }
 
-                // Old content is removed before adding, so a port change never leaves a stale
-                // diagram form behind.
+                // Old content is removed and disposed before adding, so a port change never leaves a
+                // stale diagram form behind.
+                Control[] oldControls = new Control[Controls.Count];
+                Controls.CopyTo(oldControls, 0);
                 Controls.Clear();
+                foreach (Control oldControl in oldControls)
+                {
+                    if (oldControl != form)
+                        oldControl.Dispose();
+                }
                 if (form != null)
                 {
                     // A form must stop being top-level before it can be added as a child control,
