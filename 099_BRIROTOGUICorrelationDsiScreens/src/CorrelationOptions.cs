@@ -153,9 +153,9 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 {
                     UploadSummaryWindow diffWindow = new UploadSummaryWindow();
                     diffWindow.Init(uploadSummary, _udcHost);
-                    // If the summary dialog returns false, nothing is pushed to the base cache,
+                    // Unless the summary dialog returns true, nothing is pushed to the base cache,
                     // but the event is still raised.
-                    if (diffWindow.ShowDialog() == false)
+                    if (diffWindow.ShowDialog() != true)
                     {
                         this.FireCorrelationAction();
                         return;

@@ -320,9 +320,9 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 {
                     UploadSummaryWindow usw = new UploadSummaryWindow();
                     usw.Init(comparison, host);
-                    // ShowDialog returns bool?, and only an explicit false cancels the import. A
-                    // null result goes ahead.
-                    if (usw.ShowDialog() == false)
+                    // ShowDialog returns bool?, and only true goes ahead; closing the window (null)
+                    // cancels the import like false.
+                    if (usw.ShowDialog() != true)
                     {
                         return;
                     }
