@@ -1040,7 +1040,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                 // A single choice leaves nothing to change, so the box stays disabled.
                 if (GUI_PortComboBox.Items.Count > 1)
                 {
-                    GUI_PortComboBox.Enabled = true;
+                    GUI_PortComboBox.Enabled = !EnumHelper.IsBitSetUInt32(CurrentModulePort.UdcHost.SupportBits, UDCHostSupportBits.SupportReadOnlyProperties);
                 }
                 else
                 {
@@ -1400,9 +1400,9 @@ namespace BRIROTO.GUI.Properties.DsiProperties
 
         private void GUI_ElectronicKeyingComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Runs before the self-change check, so clearing the box raises this with a null item
-            // and the unbox throws.
-            m_currentKeying = ((KeyValuePair<int, string>)GUI_ElectronicKeyingComboBox.SelectedItem).Key;
+            // Runs before the self-change check; clearing the box raises this with a null item,
+            // which leaves no current keying.
+            m_currentKeying = (GUI_ElectronicKeyingComboBox.SelectedItem == null) ? (int?)null : ((KeyValuePair<int, string>)GUI_ElectronicKeyingComboBox.SelectedItem).Key;
             if ((m_selfChange & EditingInfo.ElectronicKeying) != EditingInfo.None)
             {
                 return;
@@ -1457,12 +1457,13 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                 return ResultInfo.GetSuccessResult();
             }
 
-            // A failed set puts the edit back as pending; the result is still reported as success.
+            // A failed set puts the edit back as pending and is reported as not successful.
             bool SetResult = (CurrentModulePort.UdcHost as BRIROTO.GUI.IBaseUserControl.IUDCHost2).SetCurrentKeyingID(CurrentModulePort.SortSlot, (int)m_currentKeying);
             if (!SetResult)
             {
                 m_userEditing |= EditingInfo.ElectronicKeying;
                 EnableApplyButton();
+                return ResultInfo.GetCanceledResult();
             }
             return ResultInfo.GetSuccessResult();
         }
@@ -1733,7 +1734,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
 
             IDsiRouter router;
             m_CurrentModule.Data_TryGetValue(out router);
-            if (tabPageCommunications.Controls.Count == 0)
+            if ((tabPageCommunications.Controls.Count == 0) || (null == router))
             {
                 recreateCommunications = false;
             }
@@ -1759,6 +1760,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                 tabPageCommunications.Controls.Clear();
                 EthernetEdit = null;
                 SBAddress = null;
+                m_commConfigControl = null;
                 if (null != router)
                 {
                     switch (router.Network)
