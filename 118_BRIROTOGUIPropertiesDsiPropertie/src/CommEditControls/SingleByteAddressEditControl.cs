@@ -49,16 +49,19 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
                 m_userEditing = EditingInfo.None;
                 m_selfChange = EditingInfo.NodeAddress;
 
+                // Unhooks the previous router before LoadRouterInfo hooks again, so reassigning
+                // leaves one handler per event and a replaced router no longer calls in.
+                if (m_router.IsNotNull())
+                {
+                    m_router.OnSingleByteChanged -= m_router_OnSingleByteChanged;
+                    m_router.OnActualByteChanged -= m_router_OnActualByteChanged;
+                }
+
                 m_CurrentModule = value;
 
                 if (m_CurrentModule.IsNotNull())
                 {
                     m_CurrentModule.Data_TryGetValue(out m_router);
-
-                    // Unhooks before LoadRouterInfo hooks again, so reassigning the same module
-                    // leaves one handler per event instead of stacking duplicates.
-                    m_router.OnSingleByteChanged -= m_router_OnSingleByteChanged;
-                    m_router.OnActualByteChanged -= m_router_OnActualByteChanged;
 
                     // The actual address is shown only while the link is both connected and
                     // online; at other times the device has no address to report.
@@ -203,10 +206,9 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
             if (!String.IsNullOrEmpty(textBoxConfigAddressValue.Text))
             {
                 byte address;
-                // A failed parse leaves address at 0, and 0 is written.
-                byte.TryParse(textBoxConfigAddressValue.Text, out address);
-
-                m_router.SingleByteAddress = address;
+                // A failed parse writes nothing.
+                if (byte.TryParse(textBoxConfigAddressValue.Text, out address))
+                    m_router.SingleByteAddress = address;
             }
 
              // The handler goes back on whether or not a value was written, so device updates
@@ -249,9 +251,9 @@ namespace BRIROTO.GUI.Properties.DsiProperties.CommEditControls
             // trigger while the write is in progress.
             m_selfChange = EditingInfo.NodeAddress;
 
-            // Runs off the UI thread; errors are shown back on the main thread through
-            // m_mainInvoker.
-            ThreadInvoker.BeginInvoke(new Action(ApplyClick_Thread));
+            // Posted to the UI thread, which owns the controls it reads and updates; errors are
+            // shown through m_mainInvoker.
+            m_mainInvoker.BeginThreadInvoke(new Action(ApplyClick_Thread));
         }
 
         private void ApplyClick_Thread()
