@@ -126,12 +126,14 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             // The range to ask the drive for comes from the internal minimum and maximum.
             var minVal = m_InternalMinimum.ActiveOfflineValue.Value_Integer;
             var maxVal = m_InternalMaximum.ActiveOfflineValue.Value_Integer;
-            // Out-of-range limits are only logged; the byte casts below still go ahead with the
-            // truncated values.
+            // Out-of-range limits are logged and clamped to 0..255, so the byte casts below cannot
+            // overflow.
             if (minVal < 0 || minVal > 255 || maxVal < 0 || maxVal > 255)
             {
                 if (DpiParameterClass.logger.IsWarnEnabled)
                     DpiParameterClass.logger.Warn("Min-Max of parameter is beyond what a value-enum can get enumerations for");
+                minVal = Math.Min(Math.Max(minVal, 0m), 255m);
+                maxVal = Math.Min(Math.Max(maxVal, 0m), 255m);
             }
 
             ResponseMessage<List<KeyValuePair<byte, string>>> resp;
