@@ -98,9 +98,10 @@ namespace BRIROTO.StdDrive.DPI.Node
             // under the same lock that OnWriteDone uses.
             lock (this)
             {
-                if (m_owner.PrimaryModule != null)
+                IDpiNetworkIo network;
+                if (m_owner.PrimaryModule != null && m_owner.PrimaryModule.Data_TryGetValue<IDpiNetworkIo>(out network))
                 {
-                    ((DpiNetworkIo)m_owner.PrimaryModule.Data_GetValue<IDpiNetworkIo>()).UpdateLastWritten(data);
+                    ((DpiNetworkIo)network).UpdateLastWritten(data);
                 }
             }
 
@@ -196,9 +197,10 @@ namespace BRIROTO.StdDrive.DPI.Node
             {
                 if (writeResponse.ResultInfo.IsSuccess == true)
                 {
-                    if (m_owner.PrimaryModule != null)
+                    IDpiNetworkIo network;
+                    if (m_owner.PrimaryModule != null && m_owner.PrimaryModule.Data_TryGetValue<IDpiNetworkIo>(out network))
                     {
-                        ((DpiNetworkIo)m_owner.PrimaryModule.Data_GetValue<IDpiNetworkIo>()).UpdateLastWritten(writeResponse.ResponseData.Value_Data);
+                        ((DpiNetworkIo)network).UpdateLastWritten(writeResponse.ResponseData.Value_Data);
                     }
                 }
                 else
