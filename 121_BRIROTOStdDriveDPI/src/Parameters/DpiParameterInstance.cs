@@ -955,7 +955,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 				// and the file opened online, we want to use the translator to get the 
 				// values because this combination of versions use different data
 				// for the default link.
-				if ((InternalOwner.IsVirtualDevice && ((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection)
+				if ((InternalOwner.IsVirtualDevice && !itemInfo.FullData.IsNull() && ((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection)
 					|| itemInfo.DbFromSaved == false)
 				{
 					ResponseMessage<LinkDefault> linkResponse = InternalOwner.Translator.ReadDpiLinkDefault(
