@@ -119,12 +119,17 @@ namespace BRIROTO.StdDrive.DPI.Config
 				else
 				{
 					// With no stored name, the name is taken from header block one of the parsed
-					// data; if parsing fails, the name is left unchanged.
+					// data or, for a full multi-port device, of its first sub-store; if parsing
+					// fails, the name is left unchanged.
 					ResponseMessage<DpiConfigParsedData> responseMessage = DpiConfigParsedData.TryParseDataBlocks(data.Data, 0,
 					                                                                       data.Data.Blocks.Count, false);
-					if (responseMessage.ResultInfo.IsSuccess)
+					if (responseMessage.ResultInfo.IsSuccess && responseMessage.ResponseData.HeaderBlock1.IsNotNull())
 					{
 						m_name.SetLastRead(responseMessage.ResponseData.HeaderBlock1.Name, utcTimeStamp);
+					}
+					else if (responseMessage.ResultInfo.IsSuccess && responseMessage.ResponseData.SubDataStores.Count > 0 && responseMessage.ResponseData.SubDataStores[0].HeaderBlock1.IsNotNull())
+					{
+						m_name.SetLastRead(responseMessage.ResponseData.SubDataStores[0].HeaderBlock1.Name, utcTimeStamp);
 					}
 				}
 			}
