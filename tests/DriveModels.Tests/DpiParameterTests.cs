@@ -47,5 +47,14 @@ namespace DriveModels.Tests
             ResultInfo result = shown.TryUnscaleValue(1, 1, 2, 0, 0, out back);
             Assert.False(result.IsSuccess);
         }
+
+        [Fact]
+        public void NetworkBitsWithTwoDecimalPlacesReadAsTheShownValue()
+        {
+            // A reference word of 1234 on a two-decimal Int16 reference is the shown value 12.34.
+            var twoDecimals = DpiParameterDescriptor.DataTypeBit1 | DpiParameterDescriptor.DataTypeBit2
+                | DpiParameterDescriptor.SignType | DpiParameterDescriptor.DecimalPlaceBit1;
+            Assert.Equal(12.34m, DpiInteger.GetScaledValue(1234u, twoDecimals).Value);
+        }
     }
 }

@@ -23,5 +23,15 @@ namespace DriveModels.Tests
             Assert.False(DpiTimerValueData.ContainsValidData(clock));
             Assert.Equal(new System.DateTime(), clock.GetAsDateTime());
         }
+
+        [Fact]
+        public void DaylightTimeStartsOnTheRulesSunday()
+        {
+            // UTC-5, one daylight hour from the second Sunday of March to the first Sunday of November, 2:00.
+            var rule = new DpiTimeZoneData(300, 11, 0, 1, 2, 0, 0, -60, 3, 0, 2, 2, 0, 0);
+            // 1 March 2026 is a Sunday, so daylight time began on 8 March.
+            var clock = new DpiTimerValueData(DpiTimerType.RealTimeClock, 0, 0, 0, 12, 10, 3, 2026);
+            Assert.Equal(new System.DateTime(2026, 3, 10, 8, 0, 0), BRIROTO.StdDrive.DPI.DpiTime.AdjustForTimeZone(clock, rule));
+        }
     }
 }
