@@ -89,5 +89,26 @@ namespace DriveBase.Tests
             Assert.Equal("Drive", text);
             Assert.Equal(bytes.Length, index);
         }
+
+        [Fact]
+        public void PcccExtendedStatusGivesItsText()
+        {
+            var result = new PcccResultInfo(0xF0, 0x01);
+            Assert.Equal("A field has an illegal value.", result.ErrorMessage.Message);
+            Assert.Equal("STSF0EXTSTS01.htm", result.HelpTopic);
+        }
+
+        [Fact]
+        public void WideStringNRoundTrips()
+        {
+            // A non-Latin character takes the 2-byte form; its length field counts characters.
+            byte[] bytes = DpiMessage.StringNToBytes("\u03A9mega", 0);
+            Assert.Equal(5, BitConverter.ToUInt16(bytes, 2));
+            int index = 0;
+            string text;
+            Assert.True(DpiMessage.TryGetStringN(bytes, ref index, out text));
+            Assert.Equal("\u03A9mega", text);
+            Assert.Equal(bytes.Length, index);
+        }
     }
 }
