@@ -90,5 +90,13 @@ namespace PanelDesigner.Tests
             Assert.True(screens.GetScreens(out all));
             Assert.DoesNotContain(all, d => d.Id == id);
         }
+
+        [Fact]
+        public void OpeningAnApplicationTheEngineDoesNotHoldFails()
+        {
+            IPVcApplicationManager apps = StartBridge();
+            int appId;
+            Assert.False(apps.OpenExistingApplication("NoSuchApplication", out appId));
+        }
     }
 }

@@ -130,5 +130,23 @@ namespace PanelDesigner.Tests
             // The port the panel uses comes from the channel's port name, DH485 naming no connection.
             Assert.Equal("DHX2", CommsConfigReader.GetValueByPropertyName("CHMIPort", CommsConfigReader.CurCommsConfig));
         }
+
+        [Fact]
+        public void DefaultControllerOfAConfigurationWithEveryControllerDeletedIsEmpty()
+        {
+            ShellHost shell = ShellHost.Instance;
+            shell.Add(typeof(SPVcBridgeServices), BridgeTests.StartBridge());
+            Assert.Equal(0, ((IVsPackage)new PVcSettingsPackagePackage()).SetSite(shell));
+            var settings = (ISettingsService)Package.GetGlobalService(typeof(SSettingsService));
+            CommsConfigWriter.ResetComms();
+            settings.InitializeDefaultComms("df1");
+            JObject config = JObject.Parse(CommsConfigWriter.CurCommsconfig);
+            CommsConfigReader.GetJArrayOfDevices(config).RemoveAll();
+            CommsConfigWriter.CurCommsconfig = config.ToString(Formatting.None);
+
+            string name;
+            settings.GetDefaultControllerName(out name);
+            Assert.Equal(string.Empty, name);
+        }
     }
 }
