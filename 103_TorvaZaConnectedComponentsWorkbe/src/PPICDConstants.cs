@@ -835,7 +835,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         public static bool IsUPMemory(ushort physicalID)
         {
             // This excludes only 3, the real-time clock, and keeps 2, the memory backup module with RTC.
-            return (IsUPMMRTC(physicalID) && (0x0003 != physicalID));
+            return IsUPMMOrMMRTC(physicalID);
         }
 
 
