@@ -25,14 +25,22 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
         public override void SaveData(XmlWriter writer)
         {
-            // Only access level texts are written; user-set texts are loaded but never saved here,
-            // so a save and reload drops them.
+            // Access level texts and user-set texts are each written in their own element.
             if (AccessLevelSelections.Count > 0)
             {
                 writer.WriteStartElement(XmlAccessLevelSelections);
                 foreach (var a in AccessLevelSelections)
                 {
                     SaveSelection(writer, a);
+                }
+                writer.WriteEndElement();
+            }
+            if (UserSetSelections.Count > 0)
+            {
+                writer.WriteStartElement(XmlUserSetSelections);
+                foreach (var u in UserSetSelections)
+                {
+                    SaveSelection(writer, u);
                 }
                 writer.WriteEndElement();
             }
