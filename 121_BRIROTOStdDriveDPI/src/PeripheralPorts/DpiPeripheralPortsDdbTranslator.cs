@@ -362,9 +362,13 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
                 return new ResponseMessage<UInt16>(ddbPort);
             }
 
-            // The indexer requires the instance to be a key and throws if it is not.
+            // An instance that is not a key reports zero drivers, just as
             // ReadInstanceCompatibleDriversList checks ContainsKey and returns an empty array
             // instead.
+            if (!ddbPort.ResponseData.CompatibleDriversData.compatibleDrivers.ContainsKey(instance))
+            {
+                return new ResponseMessage<ushort>(ddbPort, (UInt16)0);
+            }
             List<SDriverInfo> compatibleDrivers = ddbPort.ResponseData.CompatibleDriversData.compatibleDrivers[instance];
             return new ResponseMessage<ushort>(ddbPort, (UInt16)compatibleDrivers.Count());
         }
