@@ -1077,9 +1077,10 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
                     {
                         var paramsList = new List<UInt16>();
 
-                        // The loop stops while 2 bytes remain beyond the offset, so the last word
-                        // in the buffer is never added to the list.
-                        while (response.ResponseData.Count() > (offset + 2))
+                        // The count word is skipped; the loop then runs while at least 2 bytes
+                        // remain, so the last word in the buffer is added to the list.
+                        offset += 2;
+                        while (response.ResponseData.Count() >= (offset + 2))
                         {
                             paramsList.Add(BitConverter.ToUInt16(response.ResponseData, offset));
                             offset += 2;
