@@ -96,8 +96,8 @@ namespace BRIROTO.StdDrive.DPI.ProcessDisplay
         public void Initialize()
         {
             // Bar graph position is reported as supported only when the ProcessDisplayBarGraph bit
-            // is clear in the constant options, so the check is negated.
-            SupportsBarGraphPosition = !m_owner.DeviceInfo.SupportBits.ConstantOptions.IsBitSetUInt64(
+            // is set in the constant options.
+            SupportsBarGraphPosition = m_owner.DeviceInfo.SupportBits.ConstantOptions.IsBitSetUInt64(
                 DpiProductSupportOptions.ProcessDisplayBarGraph);
         }
         #region Data Available Anytime
