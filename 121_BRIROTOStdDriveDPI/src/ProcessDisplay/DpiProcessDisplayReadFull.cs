@@ -65,13 +65,13 @@ namespace BRIROTO.StdDrive.DPI.ProcessDisplay
                 data = new DpiProcessDisplayFullAllInfo();
                 data.CustomTextString = string.Empty;
             }
-            // The parameter list comes from the device owner. A missing parameter class is not
-            // checked before its Parameters are used.
+            // The parameter list comes from the device owner. A missing parameter class ends
+            // validation with an out-of-range error.
             IDpiParameterClass paramClass;
             m_owner.m_owner.Owner.Data_TryGetValue(out paramClass);
             // The parameter number must be one the device defines; otherwise validation ends with
             // an out-of-range error.
-            if (!paramClass.Parameters.ContainsKey(data.ParameterNumber))
+            if (paramClass == null || !paramClass.Parameters.ContainsKey(data.ParameterNumber))
             {
                 return new ValidateResponse<DpiProcessDisplayFullAllInfo>(new ValidateResultInfo(
                     ValidateResult.ErrorTerm,
