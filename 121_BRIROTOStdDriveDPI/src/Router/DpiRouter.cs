@@ -428,16 +428,14 @@ namespace BRIROTO.StdDrive.DPI.Router
                     }
 
 
-                    // For EthernetIP with DHCP support, sync depends only on the DHCP sync object,
-                    // and the address checks above are replaced. Without DHCP support, it checks
-                    // m_networkNodeAddress, which the constructor always creates, and not
-                    // m_nodeAddressSync.
+                    // For EthernetIP, sync needs the node, subnet and gateway sync objects. With
+                    // DHCP support, it also needs the DHCP sync object.
                     if (Network == NetworkType.EthernetIP)
                     {
-                        HasSyncInfo = (m_networkNodeAddress.IsNotNull() && m_subnetAddressSync.IsNotNull() && m_gatewayAddressSync.IsNotNull());
+                        HasSyncInfo = (m_nodeAddressSync.IsNotNull() && m_subnetAddressSync.IsNotNull() && m_gatewayAddressSync.IsNotNull());
                         if (supportsDHCPAndSwitchesActive)
                         {
-                            HasSyncInfo = m_dhcpSync.IsNotNull();
+                            HasSyncInfo = HasSyncInfo && m_dhcpSync.IsNotNull();
                         }
                     }
                     else if (Network == NetworkType.ControlNet || Network == NetworkType.DeviceNet)
@@ -455,9 +453,7 @@ namespace BRIROTO.StdDrive.DPI.Router
                     {
                         if (Network == NetworkType.EthernetIP && HasSyncInfo && parameters.IsNotNull())
                         {
-                            // This assumes every sync object implied by HasSyncInfo exists. With
-                            // DHCP support, HasSyncInfo checks only m_dhcpSync, so a missing
-                            // IPAddress, Gateway or Subnet element would make these calls throw.
+                            // This assumes every sync object implied by HasSyncInfo exists.
                             m_nodeAddressSync.StartUpdates();
                             m_gatewayAddressSync.StartUpdates();
                             m_subnetAddressSync.StartUpdates();
