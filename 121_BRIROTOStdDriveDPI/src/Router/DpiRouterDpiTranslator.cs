@@ -432,16 +432,15 @@ namespace BRIROTO.StdDrive.DPI.Router
       {
          OnlineResponseMessage responseMessage = SendSynchronous(MessageWriteBootPEnable(portNumber, virtualPort, (byte)data, priority));
          responseMessage.UserToken = data;
-         // The write reply is decoded with the byte-read interpreter rather than
-         // InterpretBasicWrite, so what comes back depends on the reply payload and not on the
-         // token set above.
-         return InterpretReadBootPEnable(responseMessage, null);
+         // The write reply is decoded with InterpretBasicWrite, so what comes back is the token
+         // set above.
+         return InterpretBasicWrite<BootPSelection>(responseMessage, null);
       }
 
       public void WriteBootPEnable(byte portNumber, bool virtualPort, BootPSelection data, object userToken, MessagePriority priority, Response<BootPSelection> clientCallback)
       {
-         // The async write goes through BasicWriteHandler, unlike the synchronous overload above,
-         // so the two overloads decode their replies by different paths.
+         // The async write goes through BasicWriteHandler, so both overloads decode their replies
+         // as basic writes.
          SendMessage(userToken, data, clientCallback, BasicWriteHandler, MessageWriteBootPEnable(portNumber, virtualPort, (byte)data, priority));
       }
       
@@ -510,8 +509,8 @@ namespace BRIROTO.StdDrive.DPI.Router
        {
           OnlineResponseMessage responseMessage = SendSynchronous(MessageWriteDHCPEnable(portNumber, virtualPort, data, priority));
           responseMessage.UserToken = data;
-          // As with BootP, the synchronous DHCP write decodes its reply as a byte read.
-          return InterpretByteRead(responseMessage, null);
+          // As with BootP, the synchronous DHCP write decodes its reply as a basic write.
+          return InterpretBasicWrite<byte>(responseMessage, null);
        }
 
        public void WriteDHCPEnable(byte portNumber, bool virtualPort, byte data, object userToken, MessagePriority priority, Response<byte> clientCallback)
