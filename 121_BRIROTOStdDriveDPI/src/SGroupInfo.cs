@@ -30,10 +30,10 @@ namespace BRIROTO.StdDrive.DPI
         {
 
             strRawGroupInfoData = strGroupInfoData;
-            // Needs eleven non-empty fields; the group text must not be empty or later fields
+            // Needs eleven fields; an empty group text keeps its place so later fields do not
             // shift.
-            string[] dlxTmp = strRawGroupInfoData.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            if (dlxTmp.Count() <= 0)
+            string[] dlxTmp = strRawGroupInfoData.Split(new char[] { ';' }, StringSplitOptions.None);
+            if (dlxTmp.Count() < 11)
             { return; }
             nStructureVersion = Int32.Parse(dlxTmp[0]);
             nObjectClassSupport = Int32.Parse(dlxTmp[1]);
