@@ -321,10 +321,10 @@ namespace BRIROTO.StdDrive.DPI
         //**
         public bool SetUserParameterData(string strUserParameterData)
         {
-            // Expects "number;source;hexvalue;alias;comment". Empty fields are dropped, so an
-            // empty alias moves the comment into the alias and the comment read throws.
-            string[] strUserParameterDataArray = strUserParameterData.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            if (strUserParameterDataArray.Count() <= 0)
+            // Expects "number;source;hexvalue;alias;comment". Empty fields are kept, so an
+            // empty alias or comment stays in its own position.
+            string[] strUserParameterDataArray = strUserParameterData.Split(new char[] { ';' }, StringSplitOptions.None);
+            if (strUserParameterDataArray.All(string.IsNullOrEmpty))
             { return false; }
             //** The parameter number is only checked for its format, as we are already in the right section of the file. **//
             Int32.Parse(strUserParameterDataArray[0]);
