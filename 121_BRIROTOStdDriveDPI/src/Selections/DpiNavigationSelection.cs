@@ -201,10 +201,9 @@ namespace BRIROTO.StdDrive.DPI.Selections
             {
                 ret.ResponseData = new SelectionChoice();
 
-                // Unlike ReadChoice, the 16 text bytes here are rendered by BitConverter.ToString
-                // as dash-separated hex pairs, for example "41-42-...", rather than decoded as
-                // characters.
-                ret.ResponseData.ChoiceText = BitConverter.ToString(response.ResponseData, responseIndex,16);
+                // As in ReadChoice, the 16 text bytes are decoded as characters.
+                ret.ResponseData.ChoiceText = OtherEncoding.WestEurope.GetString(response.ResponseData, responseIndex,
+                                                                                 16);
                 ret.ResponseData.ChoiceValue = BitConverter.ToUInt16(response.ResponseData, responseIndex + 16);
             }
             return ret;
