@@ -65,7 +65,7 @@ namespace BRIROTO.StdDrive.DPI
             // zeroText position stands for empty text.
             String[] parts = extendedData.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (parts.Length <= 0)
+            if (parts.Length < 4)
                 return false;
 
             int parmNumber = int.Parse(parts[0]);
@@ -105,6 +105,7 @@ namespace BRIROTO.StdDrive.DPI
 
             if (parts.Length > 0)
             {
+                Array.Resize(ref parts, Math.Max(parts.Length, 6));
                 int.TryParse(parts[0], out nBaseParameters);
                 int.TryParse(parts[1], out nPortAParameters);
                 int.TryParse(parts[2], out nPortBParameters);
