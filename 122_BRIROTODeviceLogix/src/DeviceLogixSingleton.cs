@@ -266,6 +266,7 @@ namespace BRIROTO.DeviceLogix
             }
             m_threadData.ResetEvent.Close();
             m_threadData.ResetEvent = null;
+            GC.SuppressFinalize(this);
         }
 
         // **********************************
@@ -1061,7 +1062,7 @@ namespace BRIROTO.DeviceLogix
                 }
 
                 // Now load the editor data in
-                if (!LoadProgramDataFromClient(vp.Key, Plugins[vp.Key].ClientInfo.DeviceLogixHlpData))
+                if (!LoadProgramDataFromClient(vp.Key, hlpData))
                 {
                     vp.Response =
                         new ResultInfo(new ResultInfoErrorText(Resources.CantDownloadDlxProgram_Header,
