@@ -11,36 +11,39 @@ namespace BRIROTO.DeviceLogix
     public interface IEnumString
     {
         /// <summary>
-        /// Clones this instance.
-        /// </summary>
-        /// <param name="ppEnum">The pp enum.</param>
-        void Clone(
-        out IEnumString ppEnum);
-
-        /// <summary>
         /// Fetches the specified number of items in the enumeration sequence.
         /// </summary>
         /// <param name="celt">The celt.</param>
         /// <param name="rgelt">The RGELT.</param>
         /// <param name="pceltFetched">The pcelt fetched.</param>
         /// <returns>HResult</returns>
+        [PreserveSig]
         int Next(
         uint celt,
-        string[] rgelt,
+        [Out, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 0)] string[] rgelt,
         out uint pceltFetched);
-
-        /// <summary>
-        /// Resets the enumeration sequence to the beginning.
-        /// </summary>
-        /// <returns>HResult</returns>
-        int Reset();
 
         /// <summary>
         /// Skips the specified number of elements in the enumeration sequence.
         /// </summary>
         /// <param name="celt">The celt.</param>
         /// <returns>HResult</returns>
+        [PreserveSig]
         int Skip(
             uint celt);
+
+        /// <summary>
+        /// Resets the enumeration sequence to the beginning.
+        /// </summary>
+        /// <returns>HResult</returns>
+        [PreserveSig]
+        int Reset();
+
+        /// <summary>
+        /// Clones this instance.
+        /// </summary>
+        /// <param name="ppEnum">The pp enum.</param>
+        void Clone(
+        out IEnumString ppEnum);
     }
 }
