@@ -18,6 +18,7 @@ namespace BRIROTO.DeviceLogix
         /// </summary>
         /// <param name="pClassID">The P class ID.</param>
         /// <returns>HResult</returns>
+        [PreserveSig]
         int GetClassID(out Guid pClassID);
     }
 }
