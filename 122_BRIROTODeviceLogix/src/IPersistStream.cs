@@ -23,6 +23,7 @@ namespace BRIROTO.DeviceLogix
         /// The IsDirty method determines whether an object has changed since it was last saved.
         /// </summary>
         /// <returns>The IsDirty method returns S_OK if the object has changed since it was last saved. Returns S_FALSE if the object has not changed since it was last saved.</returns>
+        [PreserveSig]
         int IsDirty();
 
         /// <summary>
