@@ -100,7 +100,7 @@ namespace TORLELIX.SLE.View
                     {
                         DragScroll(DragDirection.Right);
                     }
-                    else
+                    else if (mousePosition.Y >= dragScrollMargin_ && mousePosition.Y <= (RenderSize.Height - dragScrollMargin_))
                     {
                         cancelTimer = true;
                     }
