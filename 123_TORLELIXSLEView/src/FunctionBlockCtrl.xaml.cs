@@ -241,8 +241,8 @@ namespace TORLELIX.SLE.View
                 InputPinsList.Add(pin);
 
                 // Anchor points are recomputed after each added pin, only for the standard lane,
-                // and Editor must be resolvable then.
-                if (FunctionLane == SafetyFunctionLane.Standard)
+                // and only once the control is loaded under an editor.
+                if (FunctionLane == SafetyFunctionLane.Standard && IsLoaded && Editor != null)
                 {
                     UpdateAnchorPoints(Editor);
                 }
