@@ -273,9 +273,17 @@ namespace TORLELIX.SLE.View
                 for (int startRow = destinationRow; startRow >= newTargetsCount; startRow--)
                 {
                     Func<UIElement, bool> predicate =
-                        (e) => (Grid.GetRow(e) == startRow && Grid.GetColumn(e) == columnIndex);
+                        (e) => (Grid.GetRow(e) == startRow && (Grid.GetColumn(e) == columnIndex ||
+                            (columnIndex == SMFColumnIndex && GetStackpanelList(Grid.GetColumn(e)) != null)));
 
-                    RemoveContentFromGrid<FunctionTargetCtrl>(grid, predicate);
+                    if (columnIndex == SMFColumnIndex)
+                    {
+                        RemoveContentFromGrid<StackPanel>(grid, predicate);
+                    }
+                    else
+                    {
+                        RemoveContentFromGrid<FunctionTargetCtrl>(grid, predicate);
+                    }
                 }
 
                 // Only the SMF lane shrinks the row count. The other lanes drop their target
