@@ -29,10 +29,10 @@ namespace TORLELIX.SLE.View
             set { SetValue(HasSelectValueProperty, value); }
         }
         /// <summary>
-        /// Registered under the name "HasSelectValue", which differs from the CLR property name
-        /// HasSelectedValue. Bindings written against the property name go through the wrapper.
+        /// Registered under the name "HasSelectedValue", matching the CLR property name
+        /// HasSelectedValue, so triggers and bindings resolve to this property.
         /// </summary>
-        public static readonly DependencyProperty HasSelectValueProperty = DependencyProperty.Register("HasSelectValue",
+        public static readonly DependencyProperty HasSelectValueProperty = DependencyProperty.Register("HasSelectedValue",
                                                                                                          typeof(bool),
                                                                                                          typeof(TextCustomizableCombobox),
                                                                                                          new UIPropertyMetadata(false)
