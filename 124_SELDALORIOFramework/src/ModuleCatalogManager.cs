@@ -181,13 +181,13 @@ namespace SELDALOR.IOFramework
             if (null != this.allModules
                 && this.allModules.Count > 0)
             {
-                // With upModuleID set, modules match on UP ID plus vendor; otherwise they match on
+                // With upModuleID set and nonzero, modules match on UP ID plus vendor; otherwise they match on
                 // vendor, product type and product code. Among matches, the last default revision
                 // in sorted order is taken.
                 retModule =
                     this.allModules
                     .LastOrDefault(x => 
-                        (upModuleID != null 
+                        ((upModuleID != null && upModuleID != 0)
                          ? (((x.UpModuleID == upModuleID) 
                             && (x.VendorID == vendorID))
                             && x.IsDefaultRevision)
@@ -201,7 +201,7 @@ namespace SELDALOR.IOFramework
                      retModule =
                          this.allModules
                          .LastOrDefault(x => 
-                             (upModuleID != null ? 
+                             ((upModuleID != null && upModuleID != 0) ? 
                              ((x.UpModuleID == upModuleID) && (x.VendorID == vendorID)) :
                              ((x.VendorID == vendorID) && (x.ProductType == prodType)
                             && (x.ProductCode == prodCode))));
@@ -230,7 +230,7 @@ namespace SELDALOR.IOFramework
                 return null;
             }
 
-            // Unlike the overload above, an upModuleID of 0 is treated like null here. Only the UP
+            // As in the overload above, an upModuleID of 0 is treated like null here. Only the UP
             // branch checks revision: the high byte is the major revision, for example 0x0305 >> 8
             // & 0xff = 3. The product branch ignores the revision.
             IEnumerable<IIOModule> queryModules =
