@@ -197,9 +197,18 @@ namespace SELDALOR.IOFramework
                 UserControl userCtrl = configPage_ as UserControl;
                 if (userCtrl != null)
                 {
-                    // Disposing the old page removes it from the layout panel, but configPage_
-                    // keeps pointing at it until a new page is found.
+                    // Disposing the old page removes it from the layout panel.
                     userCtrl.Dispose();
+                }
+            }
+
+            for (int i = tlpModuleControl.Controls.Count - 1; i >= 0; i--)
+            {
+                Control oldCtrl = tlpModuleControl.Controls[i];
+                if (oldCtrl is DefaultControl)
+                {
+                    tlpModuleControl.Controls.Remove(oldCtrl);
+                    oldCtrl.Dispose();
                 }
             }
 
@@ -207,7 +216,9 @@ namespace SELDALOR.IOFramework
 
             if (page == null)
             {
-                // No page was found, so configPage_ and the page manager stay as they were.
+                // No page was found, so configPage_ and the page manager are cleared.
+                configPage_ = null;
+                this.ModuleConfigPageMgr = null;
                 configCtrl = new DefaultControl(module.CatalogName);
             }
             else
