@@ -383,7 +383,7 @@ namespace SELDALOR.IOFramework
 
             List<string> paths = new List<string>();
 
-            string[] targetFiles = Directory.GetFiles(filePath, "*.xml", SearchOption.AllDirectories);
+            string[] targetFiles = Directory.GetFiles(filePath, "*.xml", SearchOption.TopDirectoryOnly);
             foreach (string file in targetFiles)
             {
                 try
