@@ -686,7 +686,7 @@ namespace SELDALOR.IOFramework
       {
         CatalogName = this.CatalogName,
         VenderID = this.VendorID,
-        UPModuleID = (ushort)this.UpModuleID,
+        UPModuleID = (ushort)this.UpModuleID.GetValueOrDefault(),
         ProductCode = this.ProdCode,
         ProductType = this.ProdType,
         DataAccessor = this.DataAccessor,
