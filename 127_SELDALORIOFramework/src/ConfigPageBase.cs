@@ -629,9 +629,9 @@ namespace SELDALOR.IOFramework
             // unlocked.
             base.OnLoad(e);
 
-            // This requires mgr_ to be set. It applies the same online-or-RMD rule once when the
+            // Without mgr_ the page is treated as offline. It applies the same online-or-RMD rule once when the
             // page first loads, because no state change event may arrive before the page is shown.
-            UpdateCtrlEnableState(mgr_.IsOnline || SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsInRmd());
+            UpdateCtrlEnableState((null != mgr_ && mgr_.IsOnline) || SELDALOR.RunModeDownload.RmdFacade.GetRmdStatusQuerier().IsInRmd());
         }
 
         #endregion        
