@@ -126,9 +126,8 @@ namespace SELDALOR.IOFramework
 
             resMgr = InitializeResourceManager();
 
-            // The return value is discarded here, so dataConvtor is only set if the override
-            // assigns it itself. The other constructor does not call this method at all.
-            InitializeDataConvertor();
+            // The return value is stored in dataConvtor unless it is null.
+            dataConvtor = InitializeDataConvertor() ?? dataConvtor;
 
             SetDefaultPage();
 
@@ -165,6 +164,7 @@ namespace SELDALOR.IOFramework
             InitializeSeriesRevisionList();
 
             resMgr = InitializeResourceManager();
+            dataConvtor = InitializeDataConvertor() ?? dataConvtor;
             if (module != null)
             {
                 // The module's own revision and slot override the profile default once the profile
@@ -187,7 +187,7 @@ namespace SELDALOR.IOFramework
             }
 
             // Stored last, so nothing called earlier in this constructor can use moduleMgr or
-            // ioModule_. The revision handler dereferences moduleMgr without a null check.
+            // ioModule_. The revision handler does nothing while moduleMgr is null.
             this.moduleMgr = moduleMgr;
             this.ioModule_ = module;
         }
@@ -197,7 +197,7 @@ namespace SELDALOR.IOFramework
         #region Event Handler
         protected void GeneralPage_ModuleRevisionChanged(object sender, ModuleRevChangedEventArgs e)
         {
-            if (e != null)
+            if (e != null && moduleMgr != null)
             {
                 // This local hides the field of the same name. The field stays unchanged here; the
                 // converted or profile data only reaches listeners through the new data accessor
@@ -408,8 +408,7 @@ namespace SELDALOR.IOFramework
         }
 
         /// <summary>
-        /// Everything before the last backslash. A path with no backslash makes LastIndexOf return
-        /// -1, and Substring then throws.
+        /// Everything before the last backslash. A path with no backslash gives an empty string.
         /// </summary>
         private String GetProfileParentPath()
         {
@@ -419,6 +418,10 @@ namespace SELDALOR.IOFramework
             }
 
             Int32 lastIndexOfPath = moduleProfilePath.LastIndexOf('\\');
+            if (lastIndexOfPath < 0)
+            {
+                return string.Empty;
+            }
 
             return moduleProfilePath.Substring(0, lastIndexOfPath);
         }
@@ -538,8 +541,8 @@ namespace SELDALOR.IOFramework
         #endregion
 
         /// <summary>
-        /// The accessor's stored block wins. The fallback shares the defConfigData array itself
-        /// rather than a copy, so later masked edits change the defaults too.
+        /// The accessor's stored block wins. The fallback is a copy of the defConfigData array,
+        /// so later masked edits do not change the defaults.
         /// </summary>
         protected virtual void InitializeConfigurationData()
         {            
@@ -549,7 +552,7 @@ namespace SELDALOR.IOFramework
             }
             if (configurationData == null)
             {
-                configurationData = this.DefaultConfigData;
+                configurationData = this.DefaultConfigData != null ? (byte[])this.DefaultConfigData.Clone() : null;
             }
         }
         #endregion
