@@ -332,13 +332,8 @@ namespace SELDALOR.IOFramework
             curBaudRate = baudRate;
 
             MajorMinorRevision revision = new MajorMinorRevision(majorRev, minorRev);
-            // The revision label is written only for series strings shorter than two characters,
-            // and then it shows the major revision alone; otherwise it keeps the text set in the
-            // designer.
-            if (series.Length < 2)
-            {
-                lblRevisionValue.Text = revision.MajorRev.ToString();
-            }
+            // The revision label shows the major and minor revision as major.minor.
+            lblRevisionValue.Text = string.Format("{0}.{1}", revision.MajorRev, minorRev);
             lblSeriesValue.Text = curSeriesValue;
 
             // Prompts stay off until the loaded values are in place. The combo boxes are filled
