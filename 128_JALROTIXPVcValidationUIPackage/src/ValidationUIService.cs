@@ -251,8 +251,8 @@ namespace JALROTIX.PVcValidationUIPackage
 
 		/// <summary>
 		/// Adds communication and tag checks to the runtime messages and shows them;
-		/// ValidationComplete fires on every exit except the early return when reading external
-		/// tags fails.
+		/// ValidationComplete fires on every exit, including the early return when reading
+		/// external tags fails.
 		/// </summary>
 		private void OnRuntimeValidationComplete(object sender, EventArgs args)
 		{
@@ -319,8 +319,11 @@ namespace JALROTIX.PVcValidationUIPackage
                                 retVal = bridgeTagManagerService.GetExternalTags(out tagList);
                                 if (retVal == false)
                                 {
-                                    // This return skips SetValidationResults and also skips firing
-                                    // ValidationComplete, so subscribers get no completion event.
+                                    // Without external tags, the messages found so far are shown
+                                    // and ValidationComplete is fired before returning.
+                                    IValidationUIService uiService = this;
+                                    uiService.SetValidationResults(valMsgList);
+                                    m_PVcValidationUIPackageEventPublisher.FireValidationCompleteEvent();
                                     return;
                                 }
 
