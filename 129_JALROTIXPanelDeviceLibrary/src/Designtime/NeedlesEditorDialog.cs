@@ -926,7 +926,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime
             // add new one to m_Needles list
             Needle nTemp1 = new Needle();
             // The new row is a copy of the row at copyFromIndex, inserted directly after it in
-            // both lists at the same index.
+            // both lists. In the flag list the grid index is mapped past Delete entries first.
             this.CopyToDestination(m_Needles[copyFromIndex], ref nTemp1,
                                    true, false);
             m_Needles.Insert(copyFromIndex + 1, nTemp1);
@@ -938,7 +938,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime
             // The flag copy is marked Add so the caller knows it must be created. Its Id is null,
             // so deleting it later removes it entirely.
             nTemp2.Flag = JALROTIX.PVcCommonLibrary.Designtime.Enumerations.EditFlagEnum.Add;
-            m_NeedlesWithFlag.Insert(copyFromIndex + 1, nTemp2);
+            m_NeedlesWithFlag.Insert(GetPositionInListWithFlag(copyFromIndex) + 1, nTemp2);
         }
 
         /// <summary>
