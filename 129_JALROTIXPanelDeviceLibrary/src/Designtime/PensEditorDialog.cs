@@ -510,7 +510,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime
             var penWithFlag = new TrendPen();
             this.CopyToDestination(this.m_Pens[copyFromIndex], ref penWithFlag, true, false);
             penWithFlag.Flag = EditFlagEnum.New;
-            this.m_PensWithFlag.Insert(copyFromIndex + 1, penWithFlag);
+            this.m_PensWithFlag.Insert(this.GetPositionInListWithFlag(copyFromIndex) + 1, penWithFlag);
         }
 
         /// <summary>
