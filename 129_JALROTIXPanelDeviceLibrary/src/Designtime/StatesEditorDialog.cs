@@ -1575,7 +1575,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime
                         }                  
                     }        
                 }
-                else if (e.KeyCode == Keys.Insert) //Insert
+                else if (e.KeyCode == Keys.Insert && m_hasAddDelete) //Insert
                 {
                     InsertRow();
                 }
