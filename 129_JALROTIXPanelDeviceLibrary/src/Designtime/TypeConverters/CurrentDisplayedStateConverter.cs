@@ -39,8 +39,9 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters
 
             // Numbering starts at 1, so three state items give 1, 2, 3; no states give an empty
             // list.
-            for (UInt32 i = 1; i <= _objStates.Items.Count; i++)
-                _states.Add(i);
+            if (_objStates != null)
+                for (UInt32 i = 1; i <= _objStates.Items.Count; i++)
+                    _states.Add(i);
 
             return new StandardValuesCollection(_states);
         }
