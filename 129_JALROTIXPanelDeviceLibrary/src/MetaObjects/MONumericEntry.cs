@@ -127,6 +127,8 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
                     // Goes through the MinVal setter, so that setter's own checks and prompts run
                     // before the maximum is stored.
                     MinVal = 0;
+                    if (m_MinVal < 0)
+                        return;
                 }
 
                 if (!SetValue<double>(ref m_MaxVal, value, "MaxVal"))
@@ -317,6 +319,16 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
             {
                 // Changing the keypad type also changes which properties CheckPropertiesDependency
                 // marks read-only, so the grid is refreshed.
+                // Asked only on a user's edit (UpdateRuntime set), not while stored values are
+                // loaded or an undo is applied.
+                if (UpdateRuntime && value == EnumKeypadType.IntegerKeypad && m_NumericKeypadType != EnumKeypadType.IntegerKeypad && m_MinVal < 0 && m_MaxVal > 2147483647)
+                {
+                    if (MessageBox.Show(PVcPanelDeviceLibStrRes.NumericEntryModifyMaxVal, PVcPanelDeviceLibStrRes.Confirm, MessageBoxButtons.YesNo) == DialogResult.No)
+                    {
+                        return;
+                    }
+                    MaxVal = 2147483647;
+                }
                 if (!SetValue<EnumKeypadType>(ref m_NumericKeypadType, value, "NumericKeypadType"))
                 {
                     throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);
