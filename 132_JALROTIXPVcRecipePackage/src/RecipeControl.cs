@@ -762,7 +762,7 @@ namespace JALROTIX.PVcRecipePackage
                 if (frame != null)
                 {
                     object frameType;
-                    if (!ErrorHandler.Failed(frame.GetProperty((int)(__VSFPROPID.VSFPROPID_Type), out frameType)))
+                    if (!ErrorHandler.Failed(frame.GetProperty((int)(__VSFPROPID.VSFPROPID_DocView), out frameType)))
                     {
                         RecipeToolWindow curType = frameType as RecipeToolWindow;
                         if (curType != null)
