@@ -281,9 +281,12 @@ namespace JALROTIX.PVcRecipePackage
                     }
                     break;
                 default:
-                    // No null check here, unlike InitializeViewModel, so this throws if the
-                    // WinForms editor was never created.
-                    RecipeControlWinform.InvalidateText(true);
+                    // Checked like InitializeViewModel, as the WinForms editor may not have
+                    // been created.
+                    if (this.RecipeControlWinform != null)
+                    {
+                        RecipeControlWinform.InvalidateText(true);
+                    }
                     break;
             }
         }
