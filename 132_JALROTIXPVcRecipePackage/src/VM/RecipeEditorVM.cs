@@ -490,7 +490,8 @@ namespace JALROTIX.PVcRecipePackage.VM
             _hasRecipe = false;
             RecipeName = "";
             RecipeFileName = "";
-            RecipeStatusTag = "";
+            _recipeStatusTag = "";
+            NotifyPropertyChanged("RecipeStatusTag");
 
             _ingredients.Clear();
             // Freeing every slot lets the next recipe's datasets reuse them from slot 0.
