@@ -153,9 +153,8 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 
 					if (HasValidMinError(value) == false)
 					{
-						// Reassigning Value runs its setter again to reclamp and resend the value
-						// against the new limit.
-						Value = Value;
+						// Reclamp and resend the stored value against the new limit.
+						ReapplyValueLimits();
 					}
 					OnPropertyChanged("MinValue");
 				}
@@ -180,7 +179,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 
 					if (HasValidMaxError(value) == false)
 					{
-						Value = Value;
+						ReapplyValueLimits();
 					}
 					OnPropertyChanged("MaxValue");
 				}
@@ -385,6 +384,30 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 				case "MaxValue":
 					break;
 			}
+		}
+
+		/// <summary>
+		/// Reclamp the stored value against the current limits and resend it, without rescaling
+		/// </summary>
+		private void ReapplyValueLimits()
+		{
+			if (Model.DataType == 0)
+			{
+				Value = Value;
+				return;
+			}
+			int value = Model.Value;
+			if (value > this.MaxValue)
+			{
+				value = this.MaxValue;
+			}
+			else if (value < this.MinValue)
+			{
+				value = this.MinValue;
+			}
+			Model.Value = value;
+			this.Parent.SelectedDataset.SetDatasetValue(this, value);
+			OnPropertyChanged("Value");
 		}
 
 		public bool SetRuntimeProperty(string name, object value)
