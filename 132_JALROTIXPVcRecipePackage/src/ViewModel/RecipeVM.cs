@@ -148,9 +148,9 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 			set
 			{
 				_Model.StatusTag = value;
-				// An empty or null tag is stored locally but never sent to the runtime, so
-				// clearing it leaves the runtime's previous tag in place.
-				if(!string .IsNullOrEmpty(value))
+				// A null tag is stored locally but never sent to the runtime. An empty tag is
+				// sent so the runtime's previous tag is cleared.
+				if(value != null)
 				{
 					SetRuntimeProperty("StatusTag", _Model.StatusTag);
 				}
@@ -414,11 +414,11 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 				// ContainsMultipleDatasets.
 				_ContainsMultipleDatasets = false;
 			}
-			// Reselects the first dataset only when nothing is selected. Deleting the selected
-			// dataset does not by itself clear SelectedDataset.
-			if (SelectedDataset == null)
+			// Reselects the first dataset when nothing is selected or the selected dataset was
+			// deleted.
+			if (SelectedDataset == null || SelectedDataset == dataset)
 			{
-				SelectedDataset = _datasetList[0];
+				SelectedDataset = _datasetList.Count > 0 ? _datasetList[0] : null;
 			}
 
 
@@ -531,7 +531,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 				RecipeVM recipeVM = new RecipeVM(Parent, recipe);
 
 				//Add ingredients
-				for (int i = (Ingredients.Count - recipe.IngredientCount); i != 0; i--)
+				for (int i = (Ingredients.Count - recipe.IngredientCount); i > 0; i--)
 				{
 					int id = 0;
 					RecipeManager.AddIngredient(recipe.Id, out id);
@@ -711,7 +711,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 				if(count > 0)
 				{
 					//Cause recipe summary view to refresh
-					recipe._ingredients = QueryIngredients();
+					recipe._ingredients = recipe.QueryIngredients();
 					recipe.OnPropertyChanged("Ingredients");
 					recipe.AddIngredientCommand.UpdateCommandStatus();
 					recipe.DeleteIngredientCommand.UpdateCommandStatus();
