@@ -301,12 +301,15 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
             // if the insgredient type if numerical, the value must be legal
             if (ingredient.DataType == IngredientDataType.Numeric)
             {
-                // double.TryParse reports failure through its return value, which is discarded
-                // here, so text such as "abc" reaches the final return null.
+                // double.TryParse reports failure through its return value, so text such as
+                // "abc" is reported as an illegal value.
                 try
                 {
                     double value = 0;
-                    double.TryParse(ingredient.Value, out value);
+                    if (!double.TryParse(ingredient.Value, out value))
+                    {
+                        return PVcRecipePkgStrRes.IllegalDatasetValue;
+                    }
                 }
                 catch (Exception)
                 {
