@@ -439,7 +439,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 		/// </returns>
 		private bool canExecuteCopyRecipeCommand(object parameter)
 		{
-			// Copy shares the recipe limit check, though Paste itself does not check the limit.
+			// Copy shares the recipe limit check with Add and Paste.
 			if (_recipes.Count < RecipeValidator.MAX_RECIPE_NUMBER)
             {
                 return true;
@@ -457,7 +457,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 		/// </returns>
 		private bool canExecutePasteRecipeCommand(object parameter)
 		{
-			if( _copyRecipeSource != null)
+			if( _copyRecipeSource != null && _recipes.Count < RecipeValidator.MAX_RECIPE_NUMBER)
 			{
 				return true;
             }
@@ -582,14 +582,15 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 		/// <param name="parameter">The parameter.</param>
 		private void executePasteRecipeCommand(object parameter)
 		{            
-			if (_copyRecipeSource != null)
+			if (_copyRecipeSource != null && _recipes.Count < RecipeValidator.MAX_RECIPE_NUMBER)
 			{
                 // create a clone recipe
                 RecipeVM clonedRecipeVM = _copyRecipeSource.Clone();
                 // add the parent
                 clonedRecipeVM.Parent = this;
-                // Paste does not check MAX_RECIPE_NUMBER, so repeated pastes can exceed it.
+                // Paste stops at MAX_RECIPE_NUMBER and refreshes command status afterwards.
                 this._recipes.Add(clonedRecipeVM);
+                this.UpdateAllCommandStatus();
 
                 this.OnPropertyChanged("Recipes");
 			}
