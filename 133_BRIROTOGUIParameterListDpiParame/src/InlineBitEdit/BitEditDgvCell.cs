@@ -10,6 +10,8 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.InlineBitEdit
 
     public class BitEditDgvCell : DataGridViewComboBoxCell
     {
+        private DataGridView scrollGrid;
+
         public BitEditDgvCell()
         {
         }
@@ -96,6 +98,11 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.InlineBitEdit
         protected override void OnDataGridViewChanged()
         {
             base.OnDataGridViewChanged();
+            if (scrollGrid != null)
+            {
+                scrollGrid.Scroll -= new ScrollEventHandler(DataGridView_Scroll);
+            }
+            scrollGrid = DataGridView;
             if (DataGridView.IsNotNull())
             {
                 DataGridView.Scroll += new ScrollEventHandler(DataGridView_Scroll);
