@@ -44,8 +44,9 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.LinkEdit
 
         protected override object GetValue(int rowIndex)
         {
-            // Always hands back a string. This throws if the stored value is null.
-            return base.GetValue(rowIndex).ToString();
+            // Hands back a string, or null if no value is stored yet.
+            object value = base.GetValue(rowIndex);
+            return value == null ? null : value.ToString();
         }
 
         public override Type EditType
