@@ -108,7 +108,7 @@ namespace BRIROTO.DataModel.UseFile {
 			if (pathChars.Overlaps(System.IO.Path.GetInvalidPathChars())) {
 				return new ValidateResponse<string>(new ValidateResultInfo(ValidateResult.PathIllegalChars,new ResultInfoErrorText()));
 			}
-			if (pathChars.Overlaps(System.IO.Path.GetInvalidFileNameChars())) {
+			if (new System.Collections.Generic.HashSet<char>(System.IO.Path.GetFileName(path)).Overlaps(System.IO.Path.GetInvalidFileNameChars())) {
 				return new ValidateResponse<string>(new ValidateResultInfo(ValidateResult.PathIllegalChars,new ResultInfoErrorText()));
 			}
 			if (!System.IO.File.Exists(path)) {
