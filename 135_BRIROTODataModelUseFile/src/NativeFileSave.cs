@@ -84,7 +84,7 @@ namespace BRIROTO.DataModel.UseFile {
 							if (logger.IsErrorEnabled) {
 								logger.Error("Exception", ex);
 							}
-							return null;
+							throw;
 						}
 					} else {
 						data = null;
@@ -157,6 +157,7 @@ namespace BRIROTO.DataModel.UseFile {
 				if (logger.IsErrorEnabled) {
 					logger.Error("Exception", ex);
 				}
+				throw;
 			}
 		}
 
