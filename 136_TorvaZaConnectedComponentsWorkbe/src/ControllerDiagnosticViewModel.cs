@@ -281,7 +281,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             get
             {
-                if (StartupViewModel != null && StartupViewModel.IsMemoryModulePresent)
+                if (offlineSystemStatus != null && StartupViewModel != null && StartupViewModel.IsMemoryModulePresent)
                 {
                     // The result of GetLoadOnPowerUpSetting is compared as localized text, so this
                     // works only while both sides use the same EnumExtender description for
@@ -292,9 +292,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     }
                     else
                     {
-                        // offlineSystemStatus is not null-checked here. OfflineLoadMemoryValue
-                        // returns NotAvailableContent when it is null, and that text differs from
-                        // the LoadNothing description, so a null status reaches this line.
+                        // offlineSystemStatus is null-checked in the outer condition, so a null
+                        // status returns NotAvailableContent before this line.
                         if (!offlineSystemStatus.IgnoreEthernetSettings)
                         {
                             // The logic here is inverted: IgnoreEthernetSettings false maps to the
