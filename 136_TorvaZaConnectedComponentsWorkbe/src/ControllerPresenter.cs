@@ -1438,10 +1438,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         protected override void Dispose(bool isDisposing)
         {
-            // The base call receives the isDisposed field, not the isDisposing argument, so the
-            // base sees false on the first call and true on any later one. The unsubscribe block
+            // The base call receives the isDisposing argument. The unsubscribe block
             // below still runs only once, guarded by isDisposed.
-            base.Dispose(isDisposed);
+            base.Dispose(isDisposing);
 
             if (!isDisposed)
             {
