@@ -251,9 +251,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public override void ChangeValue(IdentifiedValue value, object initiator)
         {
             Utility.VerifyParamNotNull(value, "value");
-            // DF1ModeProp has no branch, so a mode change goes only to the base and never reaches
-            // the driver here.
-            if (value.PropDesc == StationAddressProp)
+            // Each DF1 descriptor writes its value to the driver before the base is called.
+            if (value.PropDesc == DF1ModeProp)
+            {
+                DF1Driver.DF1Mode = (eDF1Mode)value.Value;
+                ChangedCIPObject = DF1Driver;
+            }
+            else if (value.PropDesc == StationAddressProp)
             {
                 // The cast throws InvalidCastException unless the boxed value is exactly UInt16; a
                 // boxed int of the same number still fails.
