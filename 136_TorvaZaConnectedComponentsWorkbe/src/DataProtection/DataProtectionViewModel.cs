@@ -59,13 +59,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         }
 
         /// <summary>
-        /// This overload ignores ccwShellUtils, so CCWShellUtilities stays null and
-        /// AddVariableinCollection logs and returns before adding anything.
+        /// This overload stores ccwShellUtils as CCWShellUtilities, which
+        /// AddVariableinCollection requires before adding anything.
         /// </summary>
         public DataProtectionViewModel(IDeviceInfo deviceInfo, ConnectedController connectedController, ICCWShellUtilities ccwShellUtils)
             : base(deviceInfo, connectedController)
         {
-
+            CCWShellUtilities = ccwShellUtils;
         }
 
         private DataProtectionConfig DataProtectionConfig
