@@ -981,8 +981,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // The zero-based position of the deleted variable is kept so that whatever slides
                 // into that slot gets selected. For example, deleting Index 3 of 5 selects the
-                // item renumbered to 3. Deleting the last item leaves the selection on the removed
-                // object.
+                // item renumbered to 3. Deleting the last item selects the new last item, or
+                // nothing when the list is empty.
                 int selectedIndex = SelectedVariable.Index;
                 selectedIndex--;
 
@@ -1001,6 +1001,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 VariableList = VariableList.OrderBy(x => x.Index).ToObservableCollection();
                 if (SelectedDataSet != null && SelectedDataSet.DLGRCP_VarVA.Count > selectedIndex)
                     SelectedVariable = SelectedDataSet.DLGRCP_VarVA[selectedIndex];
+                else if (SelectedDataSet != null)
+                    SelectedVariable = SelectedDataSet.DLGRCP_VarVA.LastOrDefault();
                 this.OnPropertyChanged();
             }
         }
@@ -1025,12 +1027,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             try
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-                // The current sets and variables are cleared before the file is read. If the
-                // import then fails, the editor is left with whatever was imported up to that
-                // point, not the old setup.
+                // The file is read into a separate collection first. The current sets and
+                // variables are cleared only after it was read, so a failed import keeps the old
+                // setup.
+                ObservableCollection<DLGRCP_Set> importedSets = new ObservableCollection<DLGRCP_Set>();
+                ImportExportHelper.ImportDatalogRecipeDataSet(importedSets, openFileDialog.FileName, DataLogElementNodeName);
                 this.ClearDatasetAndVariable();
-
-                ImportExportHelper.ImportDatalogRecipeDataSet(DataSetList, openFileDialog.FileName, DataLogElementNodeName);
+                foreach (DLGRCP_Set importedSet in importedSets)
+                {
+                    DataSetList.Add(importedSet);
+                }
                 SetDefaultSelectedDataset();
                 // The cursor reset sits inside the try, so it does not run on the failure path.
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
