@@ -123,8 +123,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public ManageDatalogViewModel()
         {
-            // Only the design-time constructor subscribes here; the runtime constructor does not,
-            // yet CleanUp always unsubscribes, which is harmless when no handler was added.
+            // Both constructors subscribe to the memory module change; CleanUp unsubscribes.
             this.InitializeCommands();
             this.IsMemoryModuleObjectChanged += OnMemoryModuleObjectChanged;
         }
@@ -143,6 +142,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Assigned after the commands exist, so any handler fired by setting the memory module
             // finds the commands and the failed-files collection ready.
             MemoryModule = memObj;
+            this.IsMemoryModuleObjectChanged += OnMemoryModuleObjectChanged;
         }
 
         /// <summary>
@@ -915,8 +915,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             try
             {
                 this.DisposeThreads();
-                // Removing a handler that was never added has no effect, so this is harmless after
-                // the runtime constructor.
+                // Removing a handler that was never added has no effect, so this is harmless even
+                // when no handler was added.
                 this.IsMemoryModuleObjectChanged -= this.OnMemoryModuleObjectChanged;
             }
             catch (Exception ex)
