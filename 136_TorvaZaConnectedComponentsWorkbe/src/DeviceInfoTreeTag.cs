@@ -51,8 +51,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         public override int GetHashCode()
         {
-            // Hash stays per-instance, so tags that compare equal can still hash differently.
-            return base.GetHashCode();
+            // Hash uses the same fields as Equals, so tags that compare equal hash the same.
+            return Category.GetHashCode() ^ (HelpTopic == null ? 0 : HelpTopic.GetHashCode());
         }
     }
 
