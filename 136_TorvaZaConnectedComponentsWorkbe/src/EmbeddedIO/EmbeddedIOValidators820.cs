@@ -39,7 +39,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			try
 			{
 				// Byte.Parse throws on text that is not a number, and that exception is caught
-				// below. So non-numeric input yields null (valid) rather than an error message.
+				// below. So non-numeric input yields the filter error message.
 				PPICDConstants.MICRO820_InputDebounceFilter filterValue = (PPICDConstants.MICRO820_InputDebounceFilter)Byte.Parse(value.ToString());
 
 				// Rejects byte values with no named enum member. The message shows the Default and
@@ -52,6 +52,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			catch (Exception e)
 			{
 				Logger.Error(e.Message);
+				errorString = string.Format(SELDALOR.Micro800.Globalization.PresentationAndUIRes.EmbeddedIOInputFilterError, PPICDConstants.MICRO820_InputDebounceFilter.Default, PPICDConstants.MICRO820_InputDebounceFilter.Value_7);
 			}
 
 			return errorString;
