@@ -146,8 +146,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			 if (DeviceInfoInstance != null && DeviceInfoInstance.Controller.IsMicro820())
 			 {
 				 // 0xFFFF is passed through as the instance argument of FindObject. If the lookup
-				 // fails, the element fields keep their previous values, and Initialize still runs
-				 // with them.
+				 // fails, the element fields keep their previous values, and Initialize runs with
+				 // them only when a data element is present.
 				 IOConfig ioConfig = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_IOConfig, 0xFFFF) as IOConfig;
 				 if (ioConfig != null)
 				 {
@@ -158,7 +158,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 					 m_embeddedIODataElement = m_embeddedIOObj.DataElement as EmbeddedIODataElement820;
 				 }
 
-				Initialize();
+				if (m_embeddedIODataElement != null)
+					Initialize();
 			 }
 		 }
 
