@@ -139,7 +139,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             foreach (KeyValuePair<float, InputFilterConfigurationElement.eInputFilter> kvp in dicDc)
             {
                 string displayStr = string.Empty;
-                if (kvp.Value.ToString().EndsWith("ms"))
+                // The DC choices from 1 ms up are the millisecond ones. Their names have aliases, so
+                // the enum text does not tell the unit.
+                if (kvp.Value >= InputFilterConfigurationElement.eInputFilter.e1ms_DC)
                 {
                     displayStr = string.Format(PresentationAndUIRes.InputDebounceFilter_DC_ms, string.Format(culture, "{0}", kvp.Key));
                 }
@@ -254,7 +256,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // Capped at 16 latches, the bit positions used within the latch Mask and State
                 // values.
-                int numberOfLatches = Math.Min(DeviceInfoInstance.Controller.NumberOfEmbeddedInputs, 16);
+                int numberOfLatches = DeviceInfoInstance.Controller != null ? Math.Min(DeviceInfoInstance.Controller.NumberOfEmbeddedInputs, 16) : 0;
 
                 for (int index = 0; index < numberOfLatches; index++)
                 {
@@ -367,12 +369,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             get
             {
                 // Throws NullReferenceException if the latch element does not exist; only the
-                // State setter creates it.
+                // Mask and State setters create it.
                 return BitMath.BitIsSet(EmbeddedIODataElement.InputLatch.Mask, Index);
             }
 
             set
             {
+                EnsureLatchGroupExists();
                 EmbeddedIODataElement.InputLatch.Mask = BitMath.SetBit(EmbeddedIODataElement.InputLatch.Mask, Index, value);
                 NotifyPropertyChanged("Mask");
             }
