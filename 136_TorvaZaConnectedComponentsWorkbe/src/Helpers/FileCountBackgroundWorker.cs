@@ -107,6 +107,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 ReportProgress(0);
                 FileCount = 0;
+                SearchFileNames = new List<FileParameters>();
                 _fileManagementObject = new FileManagementObject(new TELVEVIO.Protocol.CIP.PipeTransportDriver());
                 _fileManagementObject.Mount();
                 // Searching only proceeds when online, at least one date is chosen, and the folder
