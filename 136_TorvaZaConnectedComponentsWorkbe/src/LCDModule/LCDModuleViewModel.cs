@@ -699,7 +699,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private void UpdateSelectedBacklightMode(bool backOn, bool backTime)
         {
             // Reverses SetBacklightMode: both bits mean AlwaysOn, BACKON alone means Interval,
-            // neither means AlwaysOff; BACKTIME without BACKON leaves the previous mode.
+            // BACKON clear means AlwaysOff whatever BACKTIME holds.
             IsTimeIntervalSelected = false;
 
             if (backOn && backTime)
@@ -717,7 +717,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            if (!backTime)
+            if (!backOn)
             {
                 _selectedBacklightMode = BacklightMode.AlwaysOff;
             }
