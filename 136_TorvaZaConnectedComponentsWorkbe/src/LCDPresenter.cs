@@ -302,10 +302,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             }
             else if (value.PropDesc == PushButtonKeyReadEnableProp)
             {
-                // No null check is made here, unlike the LCD-present branch. A bool from the menu
-                // converts to 1 or 0.
-                LCDObj.PButtonActive = Convert.ToUInt16(value.Value);
-                ChangedCIPObject = LCDObj;
+                // A bool from the menu converts to 1 or 0.
+                if (LCDObj != null)
+                {
+                    LCDObj.PButtonActive = Convert.ToUInt16(value.Value);
+                    ChangedCIPObject = LCDObj;
+                }
             }
 
             // The base class runs for every change, including ones where no LCD object was
