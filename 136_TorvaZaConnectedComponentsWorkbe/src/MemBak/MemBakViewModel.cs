@@ -325,9 +325,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Reads the project's own universal port configuration. A null result makes the method
             // return false, but only after the retry loop below has run.
             UniversalPortConfig upConfig = DeviceInfo.Instance.FindObject<UniversalPortConfig>(SuperTDBConstants.GUID_UPConfig);
-            // Asked while offline, or when the upload fails, this returns null, and the next line
-            // then throws.
+            // Asked while offline, or when the upload fails, this returns null, and the method
+            // then returns false.
             UPAutoConfig downloadedUPConfig = GetUploadUpConfigObject();
+            if (null == downloadedUPConfig || null == downloadedUPConfig.Modules[RtcModuleTargetSlot])
+            {
+                return false;
+            }
 
             UPModuleConfig ctrlModuleConfig = downloadedUPConfig.Modules[RtcModuleTargetSlot];
             string ctrlModuleName = IOModuleManager.Instance.GetIOModuleName(ctrlModuleConfig.ModuleID, ctrlModuleConfig.VendorID, ctrlModuleConfig.Revision) ?? PresentationAndUIRes.UPM2080Unknown;
@@ -344,6 +348,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // Uploads again on each pass, so the slot 0 entry checked below comes from the
                 // latest upload.
                 downloadedUPConfig = GetUploadUpConfigObject();
+                if (null == downloadedUPConfig || null == downloadedUPConfig.Modules[RtcModuleTargetSlot])
+                {
+                    return false;
+                }
                 ctrlModuleConfig = downloadedUPConfig.Modules[RtcModuleTargetSlot];
                 ctrlModuleName = IOModuleManager.Instance.GetIOModuleName(ctrlModuleConfig.ModuleID, ctrlModuleConfig.VendorID, ctrlModuleConfig.Revision) ?? PresentationAndUIRes.UPM2080Unknown;
             }
