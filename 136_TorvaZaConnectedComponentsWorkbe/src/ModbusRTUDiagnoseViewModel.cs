@@ -292,6 +292,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             NotifyPropertyChanged("OtherErrors");
             NotifyPropertyChanged("UnitAddress");
             NotifyPropertyChanged("IsDiagnoseValueEnable");
+            NotifyPropertyChanged("ResetButtonStatus");
         }
 
 		protected override void ControllerIsOnlineChanged(object sender, EventArgs e)
