@@ -246,7 +246,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         }
         /// <summary>
         /// Raises change notices only for the values that UpdateCipMotionStatusObject replaces.
-        /// AxisState, AxisMovement and the error properties are not raised here.
+        /// AxisState, AxisMovement and the error properties are raised here as well.
         /// </summary>
         private void Refresh()
         {
@@ -256,6 +256,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             OnPropertyChanged("CommandVelocity");
             OnPropertyChanged("TargetVelocity");
             OnPropertyChanged("AxisHomed");
+            OnPropertyChanged("AxisState");
+            OnPropertyChanged("AxisMovement");
+            OnPropertyChanged("IsAxisError");
+            OnPropertyChanged("AxisErrorDescription");
 
             if (motionPTOFBAxisStatusMonitorVm_ != null)
             {
