@@ -237,8 +237,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     break;
             }
             // CreateValueValidator returns null for unknown property names, so an unrecognised
-            // name reaches Validate on a null reference here.
-            return CreateValueValidator(_pto, propertyName).Validate();
+            // name gives no error here.
+            var validator = CreateValueValidator(_pto, propertyName);
+            return validator == null ? null : validator.Validate();
         }
 
         public static string ValidateIEC61131Name(string name)
