@@ -267,7 +267,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     else
                     {
                         // if the Plugin is unknown then check if it is of type Generic IO Module.
-                        this.majorRev = (ushort)upConfig.Modules[zeroBasedIndex].UPModule.ModuleRev;
+                        this.majorRev = upConfig.Modules[zeroBasedIndex].UPModule != null ? (ushort)upConfig.Modules[zeroBasedIndex].UPModule.ModuleRev : (ushort)0;
 
                         string resultVersion;
                         IIOModule IOModule = SELDALOR.IOFramework.IOModuleManager.Instance.GetIOModule(this.catalogVendorID, this.catalogModuleID, this.majorRev, out resultVersion);
