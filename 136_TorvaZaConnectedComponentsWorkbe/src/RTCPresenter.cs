@@ -428,7 +428,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             if (initiator != this) {
                 if (value.PropDesc == IsAutoUpdatingProp) {
                     IsAutoUpdating = (bool)value.Value;
-                } else if (value.PropDesc == IsRTCEnabledProp) {
+                } else if (value.PropDesc == IsRTCEnabledProp && RealTimeClock != null) {
                     RealTimeClock.RTCEnable = (bool)value.Value;
                     // Turning the clock on clips the stored date and time, presumably into the
                     // range the device accepts.
@@ -438,10 +438,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     // This marks the clock object as modified so the base presenter treats it as
                     // pending configuration.
                     ChangedCIPObject = RealTimeClock;
-                } else if (value.PropDesc == DateTimeProp) {
+                } else if (value.PropDesc == DateTimeProp && RealTimeClock != null) {
                     RealTimeClock.DateTime = (DateTime)value.Value;
                     ChangedCIPObject = RealTimeClock;
-                } else if (value.PropDesc == IsSummerTimeProp) {
+                } else if (value.PropDesc == IsSummerTimeProp && RealTimeClock != null) {
                     RealTimeClock.SummerTime = (bool)value.Value;
                     ChangedCIPObject = RealTimeClock;
                 }
