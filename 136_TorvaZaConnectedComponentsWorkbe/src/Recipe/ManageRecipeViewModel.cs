@@ -334,6 +334,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             this.InitializeCommands();
             this.MemoryModule = memObj;
             this.InitializeSearchCollection();
+            this.IsMemoryModuleObjectChanged += new EventHandler(OnMemoryModuleObjectChanged);
         }
         #endregion
 
