@@ -911,7 +911,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 }
 
                 // If the search runs past the ends (below 1 or above 10) and finds no set, the
-                // selection is left as it was, still pointing at the removed set.
+                // first remaining set is selected, or none when the list is empty. The selected
+                // variable belonged to the removed set, so it is cleared.
                 if (DataSetList.Any(x => dataSetToSelect.Equals((int)x.ID)))
                 {
                     DLGRCP_Set datasetToSelect = DataSetList.Where(x => dataSetToSelect.Equals((int)x.ID)).First();
@@ -919,6 +920,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     {
                         SelectedDataSet = datasetToSelect;
                     }
+                }
+                else
+                {
+                    SelectedDataSet = DataSetList.FirstOrDefault();
+                    SelectedVariable = null;
                 }
             }
 
