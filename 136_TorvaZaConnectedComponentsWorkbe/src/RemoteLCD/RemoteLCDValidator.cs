@@ -213,6 +213,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         errors.Add(string.Format(PresentationAndUIRes.RemoteLCD_ExceedMaxNumberOfLCDVariablesMessage, tagAliasCount, SuperTDB.Instance.MaxLCDVariable));
                     }
 
+                    hasChanges = removedVariables.Count > 0;
                     foreach (string message in removedVariables)
                     {
                         warnings.Add(string.Format(PresentationAndUIRes.RemoteLCD_RemoveComplexLCDVariablesMessage, message));
