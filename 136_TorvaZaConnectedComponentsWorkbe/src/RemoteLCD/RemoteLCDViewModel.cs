@@ -362,6 +362,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             try
             {
+                IsAutoUpdating = false;
             }
             finally
             {
