@@ -300,9 +300,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             DataBitsProp = new PropDescriptor<SerialPortObject.eDataBits>(this)
             {
                 Text = PresentationAndUIRes.SerialPortDataBitsCaption,
-                ValueRangeType = RangeType.Mapped,
-                RawDefaultValue = SerialPortObject.DataBits
+                ValueRangeType = RangeType.Mapped
             };
+            if (SerialPortObject != null)
+            {
+                DataBitsProp.RawDefaultValue = SerialPortObject.DataBits;
+            }
 
             DataBitsProp.SetMappedValueRange(
                 SerialPortObject.eDataBits.eDataBits7, PresentationAndUIRes.SerialPortEDataBitsAsciiRangeValue,
@@ -313,9 +316,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             StopBitsProp = new PropDescriptor<SerialPortObject.eStopBits>(this)
             {
                 Text = PresentationAndUIRes.SerialPortStopBitsCaption,
-                ValueRangeType = RangeType.Mapped,
-                RawDefaultValue = SerialPortObject.StopBits
+                ValueRangeType = RangeType.Mapped
             };
+            if (SerialPortObject != null)
+            {
+                StopBitsProp.RawDefaultValue = SerialPortObject.StopBits;
+            }
 
             StopBitsProp.SetMappedValueRange(
                 SerialPortObject.eStopBits.eStopBits1, PresentationAndUIRes.SerialPortEStopBits1StopBitRangeValue,
