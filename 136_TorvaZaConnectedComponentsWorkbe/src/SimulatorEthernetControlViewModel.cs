@@ -93,9 +93,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             set
             {
                 uint address = Utility.ConvertIPStringToUINT(value);
-                // This setter reads TcpIPOnlineObject without a null check, so it requires an
-                // uploaded object.
-                if (TcpIPOnlineObject.InterfaceConfiguration.IPAddress == address)
+                // This setter changes nothing when no TCP/IP object has been uploaded.
+                if (TcpIPOnlineObject == null || TcpIPOnlineObject.InterfaceConfiguration.IPAddress == address)
                 {
                     return;
                 }
@@ -119,7 +118,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             set
             {
                 uint subnetMask = Utility.ConvertIPStringToUINT(value);
-                if (TcpIPOnlineObject.InterfaceConfiguration == null || TcpIPOnlineObject.InterfaceConfiguration.NetworkMask == subnetMask)
+                if (TcpIPOnlineObject == null || TcpIPOnlineObject.InterfaceConfiguration == null || TcpIPOnlineObject.InterfaceConfiguration.NetworkMask == subnetMask)
                 {
                     return;
                 }
@@ -142,7 +141,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             set
             {
                 uint gatewayAddress = Utility.ConvertIPStringToUINT(value);
-                if (TcpIPOnlineObject.InterfaceConfiguration == null || TcpIPOnlineObject.InterfaceConfiguration.GatewayAddress == gatewayAddress)
+                if (TcpIPOnlineObject == null || TcpIPOnlineObject.InterfaceConfiguration == null || TcpIPOnlineObject.InterfaceConfiguration.GatewayAddress == gatewayAddress)
                 {
                     return;
                 }
