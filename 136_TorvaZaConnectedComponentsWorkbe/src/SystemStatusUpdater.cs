@@ -426,6 +426,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             try {
                 if (this.ConnectedControllerInstance != null) {
                     // finally makes sure base.CleanUp runs even if unsubscribing throws.
+                    this.IsAutoUpdating = false;
                     this.ConnectedControllerInstance.SystemStatusChanged -= ControllerSystemStatusChanged;
                 }
             }
