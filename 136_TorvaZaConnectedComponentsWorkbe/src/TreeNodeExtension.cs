@@ -22,7 +22,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // Dispatches to the tag's own Equals override, so the subclass of me.Tag decides
                 // which fields matter.
-                if (me.Tag.Equals(other.Tag) == false)
+                if (object.Equals(me.Tag, other.Tag) == false)
                     return false;
 
                 int count = me.Nodes.Count;
