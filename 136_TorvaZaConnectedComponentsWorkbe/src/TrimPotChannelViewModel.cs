@@ -337,8 +337,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			trimPotObject = (DevDataModel.DeviceInfo.Instance.FindObject(DevMetadata.SuperTDBConstants.GUID_TrimPot, (ushort)0xFFFF) as DevDataModel.TrimPot);
 
             // While online and not uploading, the live values are read from the controller. They
-            // are copied into the stored object only when its entries still line up ID for ID, so
-            // the index-wise copy below pairs matching entries.
+            // are copied into the stored object only when its entries still line up ID for ID, and
+            // each entry takes the value of the uploaded entry with the same ID.
             if (ConnectedControllerInstance.IsOnline && (ConnectedControllerInstance.Uploading == false))
 			{
 				DevDataModel.TrimPot uploadTrimPotObject = new DevDataModel.TrimPot();
@@ -349,7 +349,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 					//there is a the need to update
 					for (int trimpotObjectIndex = 0; trimpotObjectIndex < trimPotObject.TrimPots.Count; trimpotObjectIndex++)
 					{
-						trimPotObject.TrimPots[trimpotObjectIndex].Value = uploadTrimPotObject.TrimPots[trimpotObjectIndex].Value;
+						var storedTrimPotData = trimPotObject.TrimPots[trimpotObjectIndex];
+						storedTrimPotData.Value = uploadTrimPotObject.TrimPots.First(x => x.ID == storedTrimPotData.ID).Value;
 					}
 				}
 			}
@@ -373,11 +374,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 					(uint)ChannelNumber
 				);
 
-				// First with a predicate throws if this slot has entries but none carries this
-				// channel's ID.
+				// Yields null if this slot has entries but none carries this channel's ID.
 				if (tpDataEnum.Count() > 0)
 				{
-					trimPotDataObject = tpDataEnum.First(tp => (tp.ID == trimpotid));
+					trimPotDataObject = tpDataEnum.FirstOrDefault(tp => (tp.ID == trimpotid));
 
 					return;
 				}
