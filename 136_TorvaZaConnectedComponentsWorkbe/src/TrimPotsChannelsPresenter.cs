@@ -252,9 +252,8 @@ using PresentationAndUIRes = SELDALOR.Micro800.Globalization.PresentationAndUIRe
                 return null;
             }
 
-            // First throws InvalidOperationException when no pot in this slot has the ID; it does
-            // not return null.
-            return this.trimPotDatas.First(tp => tp.ID == id);
+            // FirstOrDefault returns null when no pot in this slot has the ID.
+            return this.trimPotDatas.FirstOrDefault(tp => tp.ID == id);
         }
 
         private ushort GetTrimPotID(ushort index)
