@@ -251,11 +251,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (null == _universalPortConfig)
                 {
                     _universalPortConfig = _deviceInfoProxy.FindObjectUniversalPortConfig();
-                    this.UpdatePropDescriptors();
-                    // Lazy load. The first read after a reset fetches the config, resizes the
-                    // indexed descriptors to the new slot count and raises a data refresh. This is
-                    // why reading this property can fire events and reenter NumSlots.
-                    OnDataRefreshed(EventArgs.Empty);
+                    if (null != _universalPortConfig)
+                    {
+                        this.UpdatePropDescriptors();
+                        // Lazy load. The first read after a reset fetches the config, resizes the
+                        // indexed descriptors to the new slot count and raises a data refresh. This is
+                        // why reading this property can fire events and reenter NumSlots.
+                        OnDataRefreshed(EventArgs.Empty);
+                    }
                 }
 
                 // Once disposed, this returns null even though the cached config is kept. Every
