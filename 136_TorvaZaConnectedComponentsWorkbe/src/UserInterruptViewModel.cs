@@ -278,12 +278,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             this.ConfigObj.UpdatePrograms(Micro800Utility.GetMicro800Resource());
 
-            // Finds entries whose program no longer exists; only the first is deleted per change
-            // because deleting alters InterruptList and would break the enumeration.
-            foreach (InterruptEntry p in this.ConfigObj.InterruptList.Select(entry => new { entry, pou = this.ConfigObj.PouList.Find(data => data.PouNumber == entry.PouNumber) }).Where(a => a.pou == null).Select(a => a.entry))
+            // Finds entries whose program no longer exists; the matches are copied first because
+            // deleting alters InterruptList and would break the enumeration.
+            foreach (InterruptEntry p in this.ConfigObj.InterruptList.Select(entry => new { entry, pou = this.ConfigObj.PouList.Find(data => data.PouNumber == entry.PouNumber) }).Where(a => a.pou == null).Select(a => a.entry).ToList())
             {
                 this.DeleteInterruptFromModel(p.InterruptInstance, p);
-                return;
             }
         }
 
