@@ -189,9 +189,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 }
 
                 // Every read of this list resets the selection to the first entry, the "-1"
-                // placeholder, without going through the setter, so SourceAxis is not rebuilt and
-                // no change notification is raised.
-                this.axisLogicalID = this.availableAxes[0].RealValue;
+                // placeholder, through the setter, so SourceAxis is rebuilt and a change
+                // notification is raised when the selection differs.
+                this.AxisLogicalID = this.availableAxes[0].RealValue;
                 return this.availableAxes;
             }
         }
@@ -282,14 +282,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return null;
             }
 
-            // Only feedback and embedded PTO ids resolve to an axis; any other numeric id leaves
-            // the result null. An id with no matching configured axis also gives null from
+            // Feedback ids resolve to a feedback axis; any other numeric id is looked up among the
+            // motion axes. An id with no matching configured axis gives null from
             // FirstOrDefault.
             if (PPICDConstants.IsFeedbackAxis(axisLogicalID))
             {
                 returnAxis = this.FBMotionObj.ConfiguredFBAxis.FirstOrDefault(axis => axis.LogicalAxisId == axisLogicalID);
             }
-            else if (PPICDConstants.IsEmbededPTOAxis(axisLogicalID))
+            else
             {
                 returnAxis = this.MotionObj.ConfiguredAxis.FirstOrDefault(axis => axis.LogicalAxisId == axisLogicalID);
             }
