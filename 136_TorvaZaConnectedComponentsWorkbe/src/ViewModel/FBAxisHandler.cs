@@ -283,7 +283,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                             else
                             {
                                 fbAxis.Name = "FBAxis_" + fbAxis.LogicalAxisId.ToString(CultureInfo.InvariantCulture);
-                                ccwUtils.MotionUtils.CreateAxisVariable(fbAxis.Name, fbAxis.LogicalAxisId);
+                                ccwUtils.MotionUtils.CreateFeedbackAxisVariable(fbAxis.Name, fbAxis.LogicalAxisId);
                             }
                         }
                     }
