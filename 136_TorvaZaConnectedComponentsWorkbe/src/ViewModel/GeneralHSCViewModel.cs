@@ -54,10 +54,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private HscVMEntry _currentHscEntry = new HscVMEntry(); // Points to the current entry that the combo box is pointing at.
 
         /// <summary>
-        /// This field is static, so every instance shares one working mode; constructing a view
-        /// model for one slot overwrites the mode seen by view models of other slots.
+        /// Each instance keeps its own working mode, so view models of different slots do not
+        /// overwrite each other's mode.
         /// </summary>
-        private static eMotionHscMode _currentWorkingMode = eMotionHscMode.UserDefineFBModeWithPulseTrain; // Current working mode of the HSC, which will be defined by the current selected ViewModel.
+        private eMotionHscMode _currentWorkingMode = eMotionHscMode.UserDefineFBModeWithPulseTrain; // Current working mode of the HSC, which will be defined by the current selected ViewModel.
 
         /// <summary>
         /// Use this to check if the InputFilter should be listening for changes or not
@@ -84,12 +84,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             Slot = slot;
             InitializeViewModel();
             InitializeHscEntries();
-            // A stored instruction mode is replaced by the feedback axis mode when this controller
-            // does not support the instruction mode, so the combo box is never asked to select an
-            // entry that was not created.
+            // A stored instruction mode is replaced by the feedback axis mode (or the user-defined
+            // block mode on Micro820) when this controller does not support the instruction mode,
+            // so the combo box is never asked to select an entry that was not created.
             if (GetInitializeWorkingMode() == eMotionHscMode.HSCInstructionMode && !SuperTDB.Instance.IsHscInstructionModeSupported)
             {
-                _currentWorkingMode = eMotionHscMode.MotionHSCModeWithPulseTrain;
+                _currentWorkingMode = SuperTDB.Instance.IsMicro820 ? eMotionHscMode.UserDefineFBModeWithPulseTrain : eMotionHscMode.MotionHSCModeWithPulseTrain;
             }
             else
             {
@@ -161,6 +161,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 {
                     _currentHscEntry = value;
                     NotifyPropertyChanged("CurrentHscEntry");
+                    // The working mode must follow the entry before the filters, port configuration,
+                    // axis availability and the mode flags below are updated, since all of them read
+                    // it.
+                    UpdateWorkingMode();
                     // Filters are cleared only when the newly chosen mode uses them and only after
                     // construction, so a stored configuration is not wiped on load.
                     if (IsInputFilterEnabled && _isCompletedInitialize)
@@ -172,10 +176,6 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         OnPropertyChanged("InputFilterBValue");
                         OnPropertyChanged("InputFilterZValue");
                     }
-                    // The working mode must follow the entry before the port configuration, axis
-                    // availability and the mode flags below are updated, since all of them read
-                    // it.
-                    UpdateWorkingMode();
                     if (_isCompletedInitialize)
                     {
                         UpdateUPConfigHscMode();
@@ -678,7 +678,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             }
             else
             {
-                if (MotionHscVM != null && MotionHscVM.MotHscFile.CanAddFBAxis)
+                if (MotionHscVM != null && _hscMotionEntry != null && MotionHscVM.MotHscFile.CanAddFBAxis)
                 {
                     _hscMotionEntry.IsComboBoxItemEnabled = true;
                 }
