@@ -63,8 +63,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public HscInstructionViewModel(int slot)
             : base()
         {
-            // The revision is read only in this constructor; the one taking device info leaves it
-            // at 0, so IsRevisionTwo is false there.
+            // The revision is read in both constructors.
             UpdateHscInstructionInfo(slot);
             UpdateUPRevision(slot);
             SetEnableDirtyMonitor(true);
@@ -84,6 +83,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             DeviceInfoInstance = deviceInfo as DeviceInfo;
             ConnectedControllerInstance = connectedController;
             UpdateHscInstructionInfo(slot);
+            UpdateUPRevision(slot);
         }
 
         #region public property
