@@ -337,6 +337,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (axis == null)
                 {
                     Logger.Error("Null Feedback Axis should not be monitored!");
+                    monitoringAxis_ = null;
+                    IsAutoUpdating = false;
+                    return;
                 }
                 monitoringAxis_ = axis;
                 // Only the logical ID is set here; the status values are still those of the
@@ -392,14 +395,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         }
 
         /// <summary>
-        /// Raises only the position, velocity and unit properties; movement, error and state
-        /// bindings are not notified here.
+        /// Raises the position, velocity, unit, movement, error and state properties.
         /// </summary>
         private void Refresh()
         {
             OnPropertyChanged("UserPositionStatusUnit");
             OnPropertyChanged("ActualPosition");
             OnPropertyChanged("ActualVelocity");
+            OnPropertyChanged("AxisMovement");
+            OnPropertyChanged("IsAxisError");
+            OnPropertyChanged("AxisErrorDescription");
+            OnPropertyChanged("AxisState");
             if (motionPTOFBAxisStatusMonitorVm_ != null)
             {
                 motionPTOFBAxisStatusMonitorVm_.Refresh();
