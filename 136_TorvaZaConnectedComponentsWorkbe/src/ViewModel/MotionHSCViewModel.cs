@@ -92,15 +92,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         #endregion
 
+        private MotionHSCApplicationCIP motHscFile;
+
         public MotionHSCApplicationCIP MotHscFile
         {
             get
             {
-                return GetDeviceInfo().FindObject<MotionHSCApplicationCIP>(SuperTDBConstants.GUID_MotionHSCApplicationCIP);
+                return this.motHscFile ?? GetDeviceInfo().FindObject<MotionHSCApplicationCIP>(SuperTDBConstants.GUID_MotionHSCApplicationCIP);
             }
             set
             {
-                this.MotHscFile = value;
+                this.motHscFile = value;
             }
         }
 
