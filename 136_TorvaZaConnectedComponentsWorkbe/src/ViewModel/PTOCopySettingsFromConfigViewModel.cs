@@ -46,7 +46,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 this.currentPTOAxis.PairingInfoChanged += new EventHandler(UpdateFBAxisParingInfo);
             }
             // The copy source starts as the default axis, matching the default entry listed first.
-            this.sourceAxis = CreateDefaultAxis();
+            this.sourceAxis = this.currentPTOAxis != null ? CreateDefaultAxis() : null;
         }
 
         public PTOCopySettingsFromConfigViewModel(IDeviceInfo deviceInfo, SELDALOR.Micro800Controller.ConnectedController connectedController
@@ -58,7 +58,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 this.currentPTOAxis.PairingInfoChanged += new EventHandler(UpdateFBAxisParingInfo);
             }
-            this.sourceAxis = CreateDefaultAxis();
+            this.sourceAxis = this.currentPTOAxis != null ? CreateDefaultAxis() : null;
         }
 
         public List<DisplayValue> AvailablePTOAxies
