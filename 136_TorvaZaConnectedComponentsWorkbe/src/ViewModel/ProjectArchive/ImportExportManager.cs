@@ -100,8 +100,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     // state, not the last saved one.
                     SolutionItemsUtil.SaveProject();
                     var destinationFolderName = Path.GetFileNameWithoutExtension(pathToExport);
-                    // The archive's parent folder doubles as the staging area, so the staged copy
-                    // sits beside the archive and is named after it.
+                    // The archive's parent folder is used to resolve name clashes; the staged copy
+                    // is made under the system temp folder.
                     tempFolderPath = Path.GetDirectoryName(pathToExport);
 
                     if (File.Exists(pathToExport))
@@ -129,7 +129,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
                     // From here tempFolderPath names only the staging copy, so the finally block
                     // removes just that copy, after success or failure.
-                    tempFolderPath = Path.Combine(tempFolderPath, destinationFolderName);
+                    tempFolderPath = Path.Combine(Path.GetTempPath(),
+                        destinationFolderName + _separator + Guid.NewGuid().ToString("N"));
                     IO.DirectoryCopy(solutionPath, tempFolderPath, true);
 
                     if (!includeRevisions)
