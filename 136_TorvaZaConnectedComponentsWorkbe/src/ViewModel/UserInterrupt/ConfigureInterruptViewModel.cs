@@ -691,6 +691,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
+            var storedEntry = new Micro800InterruptData.InterruptEntry();
+            InterruptEntry.CopyTo(storedEntry);
+
             InterruptEntry.InterruptInstance = SelectedInterruptType.Number;
             InterruptEntry.InterruptType = SelectedInterruptType.Name;
 
@@ -725,7 +728,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // The project is marked for a rebuild only when the stored entry actually differs,
                 // or when a new entry is added below. Re-applying identical settings does not
                 // invalidate the build.
-                if (!InterruptEntry.Equals(tempEntry))
+                if (!InterruptEntry.Equals(ReferenceEquals(tempEntry, InterruptEntry) ? storedEntry : tempEntry))
                 {
                     Micro800Utility.CleanMicro800Project(false);
                 }
