@@ -68,6 +68,10 @@ namespace TORLELIX.PipeBase
                 // stop if Additional status is non-zero
                 if (status != 0)
                 {
+                    if (null == tran.ErrorObject)
+                    {
+                        GeneralStatus = status;
+                    }
                     break;
                 }
             }
