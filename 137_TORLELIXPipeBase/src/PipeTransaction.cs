@@ -148,10 +148,14 @@ namespace TORLELIX.PipeBase
             {
                 // Four extended CIP status codes
                 byte[] converted = new byte[4];
-                // Convert.ToByte throws OverflowException if any entry is above 255. Each entry
+                // An entry above 255 cannot be translated and gives E_FAIL. Each entry
                 // must hold a single byte.
                 for (int i = 0; i < 4; i++)
                 {
+                    if (AdditionalStatus[i] > byte.MaxValue)
+                    {
+                        return E_FAIL;
+                    }
                     // Byte order follows the machine's endianness. On little-endian, {0x05, 0x00,
                     // 0x00, 0x80} gives 0x80000005. Any count other than 0 or 4 gives E_FAIL.
                     converted[i] = Convert.ToByte(AdditionalStatus[i]);
