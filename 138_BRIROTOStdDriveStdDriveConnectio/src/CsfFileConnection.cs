@@ -175,6 +175,10 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             }
 
             ICsfPortInfo csfPortInfo = portInfo.ResponseData;
+            if (csfPortInfo.ParsedData == null)
+            {
+                return new ResponseMessage<INode>(new ResultInfo(new ResultInfoErrorText(string.Empty, My.Resources.Resources.ErrorInPortInitialization)));
+            }
             // lets check to see if the host port corresponds to a legacy product that has been converted to DSI, or is still a dpi product
             ModuleId moduleId = csfPortInfo.ParsedData.HeaderBlock1.DeviceId;
             // The DSI id is built from the DPI id's version, brand, family and config codes so the
@@ -518,6 +522,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     byte[] helpData = new byte[portInfo.VirtualDualInfo.DeviceLogixSize];
                     Array.Copy(m_dataArray, ptrIndex, helpData, 0, portInfo.VirtualDualInfo.DeviceLogixSize);
                     ptrIndex = ptrIndex + portInfo.VirtualDualInfo.DeviceLogixSize;
+                    ptr = ptr + portInfo.VirtualDualInfo.DeviceLogixSize;
 
                     portInfo.VirtualDualInfo.DeviceLogixHlpData = helpData;
                 }
