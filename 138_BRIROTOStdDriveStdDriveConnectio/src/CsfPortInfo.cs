@@ -97,13 +97,14 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                                 ret.ResponseData.Add(parameter.Location.InstanceNumber, (uint)System.BitConverter.ToUInt16(paramValues, 0));
                                 break;
                             }
-                        // A 3 byte value is read as 4 bytes from a 3 byte array, which throws;
+                        // A 3 byte value is zero-padded to 4 bytes before it is read;
                         // other lengths are skipped without an entry.
                         case 4:
                         case 3:
                             {
-
-                                ret.ResponseData.Add(parameter.Location.InstanceNumber, System.BitConverter.ToUInt32(paramValues, 0));
+                                byte[] value4 = new byte[4];
+                                System.Array.Copy(paramValues, value4, paramValues.Length);
+                                ret.ResponseData.Add(parameter.Location.InstanceNumber, System.BitConverter.ToUInt32(value4, 0));
                                 break;
                             }
                     }
