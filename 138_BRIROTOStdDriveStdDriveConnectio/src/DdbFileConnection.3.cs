@@ -253,7 +253,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     }
                     using (MfcStorage port255Storage = CreatePortStorage(255, storage.ResponseData.Value2))
                     {
-                        SavePortToStorage(port255Storage, portInfo.ResponseData);
+                        result = SavePortToStorage(port255Storage, portInfo.ResponseData);
 
                         port255Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                     }
@@ -266,7 +266,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 {
                     using (MfcStorage port255Storage = CreatePortStorage(255, storage.ResponseData.Value2))
                     {
-                        SavePortToStorage(port255Storage, portInfo.ResponseData);
+                        result = SavePortToStorage(port255Storage, portInfo.ResponseData);
 
                         port255Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                     }
@@ -286,7 +286,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     {
                         using (MfcStorage port0Storage = CreatePortStorage(0, storage.ResponseData.Value2))
                         {
-                            SavePortToStorage(port0Storage, portInfo.ResponseData);
+                            result = SavePortToStorage(port0Storage, portInfo.ResponseData);
 
                             port0Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                         }
@@ -297,7 +297,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
                         using (MfcStorage port255Storage = CreatePortStorage(255, storage.ResponseData.Value2))
                         {
-                            SavePortToStorage(port255Storage, portInfo.ResponseData);
+                            result = SavePortToStorage(port255Storage, portInfo.ResponseData);
 
                             port255Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                         }
@@ -313,7 +313,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     {
                         using (MfcStorage port255Storage = CreatePortStorage(255, storage.ResponseData.Value2))
                         {
-                            SavePortToStorage(port255Storage, portInfo.ResponseData);
+                            result = SavePortToStorage(port255Storage, portInfo.ResponseData);
 
                             port255Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                         }
@@ -327,7 +327,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     {
                         using (MfcStorage port0Storage = CreatePortStorage(0, storage.ResponseData.Value2))
                         {
-                            SavePortToStorage(port0Storage, portInfo.ResponseData);
+                            result = SavePortToStorage(port0Storage, portInfo.ResponseData);
 
                             port0Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                         }
@@ -436,7 +436,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
                     using (MfcStorage port255Storage = CreatePortStorage(255, storage.ResponseData.Value2))
                     {
-                        SavePortToStorage(port255Storage, portInfo.ResponseData);
+                        result = SavePortToStorage(port255Storage, portInfo.ResponseData);
 
                         port255Storage.Commit(CommitFlags.STGC_ONLYIFCURRENT);
                     }
