@@ -144,6 +144,10 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
          try
          {
+            lock(this)
+            {
+               m_portsInfo.Clear();
+            }
             if (null != m_StorageDBMgr)
             {
                m_StorageDBMgr.Dispose();
