@@ -183,7 +183,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                         streamData.AccessLevels = accessLevels;
                         //strlen comparision is needed here, because for files created as 5.01.30.010 (BB 5.01.21) 
                         // 5.01.25 is > than  5.01.21, need ot add this so that old files dont generate errors
-                        if (strFileVersion.CompareTo("5.01.25") > 0)
+                        if (IsFileVersionAfter(strFileVersion, "5.01.25"))
                         {
                             streamData.SI_DriverCode = Int32.Parse(MfcSerializeHelpers.ReadBstr(binReader));
                         }
@@ -201,6 +201,33 @@ namespace BRIROTO.StdDrive.StdDriveConnections
             }
 
             return new ResponseMessage<Stream_SchemaLevel>(streamData, DateTime.UtcNow);
+        }
+
+        /// <summary>
+        /// Compares dotted versions part by part as numbers. A version with a different number of
+        /// parts, such as the four-part versions of old builds, is not treated as later.
+        /// </summary>
+        private static bool IsFileVersionAfter(string strFileVersion, string strReference)
+        {
+            string[] fileParts = strFileVersion.Split('.');
+            string[] refParts = strReference.Split('.');
+            if (fileParts.Length != refParts.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < fileParts.Length; i++)
+            {
+                int filePart, refPart;
+                if (!int.TryParse(fileParts[i], out filePart) || !int.TryParse(refParts[i], out refPart))
+                {
+                    return string.CompareOrdinal(strFileVersion, strReference) > 0;
+                }
+                if (filePart != refPart)
+                {
+                    return filePart > refPart;
+                }
+            }
+            return false;
         }
 
         /// <summary>
