@@ -172,7 +172,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 }
 
                 UsbAppFileData data;
-                using (Stream stream = File.Open(filePath, FileMode.Open))
+                using (Stream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     if (ReferenceEquals(stream, null))
                     {
