@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BRIROTO.BasicObjects;
 
 namespace BRIROTO.DataModel
@@ -127,10 +128,9 @@ namespace BRIROTO.DataModel
         {
             IPv4Address next = current;
 
-            // 256 used entries is taken to mean every value of the last octet is used, and the
-            // start address is then returned even if it is in use. Duplicates in the used list
-            // count toward this total.
-            if (used.Count == byte.MaxValue + 1)
+            // When every value of the last octet is used, the start address is returned even
+            // though it is in use.
+            if (used.Count >= byte.MaxValue + 1 && AllLastOctetsUsed(next, used))
             {
                 // Stop if there are no more addresses available.
             }
@@ -154,6 +154,26 @@ namespace BRIROTO.DataModel
         }
 
         /// <summary>
+        /// Checks whether every last-octet value of the given address is in the used list.
+        /// </summary>
+        private static bool AllLastOctetsUsed(IPv4Address address, List<IPv4Address> used)
+        {
+            IPv4Address probe = address;
+            bool allUsed = true;
+            for (int i = 0; i <= byte.MaxValue; i++)
+            {
+                if (!used.Contains(probe))
+                {
+                    allUsed = false;
+                }
+
+                probe.IPAddressByte3++;
+            }
+
+            return allUsed;
+        }
+
+        /// <summary>
         /// Gets the next available single byte address.
         /// </summary>
         /// <param name="current">current value in search</param>
@@ -170,8 +190,8 @@ namespace BRIROTO.DataModel
             int availablerange = (max - min) + 1;
 
             // If the range is full, the start value is returned unchanged even though it is used.
-            // The count also includes duplicates and values outside the range.
-            if (used.Count >= availablerange)
+            // Only distinct values inside the range are counted.
+            if (used.Where(u => u >= min && u <= max).Distinct().Count() >= availablerange)
             {
                 // Stop if there are no more addresses available.
             }
@@ -192,10 +212,8 @@ namespace BRIROTO.DataModel
                         next = min;
                     }
 
-                    // If the used values are all different and all inside the range, the count
-                    // check above guarantees a free value, so the recursion ends. Duplicates or
-                    // values outside the range can keep every in-range value used, and the
-                    // recursion then never ends.
+                    // The count check above guarantees a free value inside the range, so the
+                    // recursion ends.
                     return GetNextAvailableSingleByteAddress(next, used, min, max);
                 }
             }
