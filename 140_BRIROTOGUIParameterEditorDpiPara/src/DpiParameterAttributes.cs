@@ -109,6 +109,14 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             // not touched.
             if (m_parameterItem.Descriptor.IsBitSetUInt32(DpiParameterDescriptor.Extended))
             {
+                checkBoxNotWritableIOActive.Visible = true;
+                checkBoxUsesRatingTableObject.Visible = true;
+                checkBoxDatalinkOut.Visible = true;
+                checkBoxDatalinkIn.Visible = true;
+                checkBoxDigitalIndirectSelector.Visible = true;
+                checkBoxParameterReferences.Visible = true;
+                checkBoxWritableReferencedParameters.Visible = true;
+                checkBoxAllowsDisableSelection.Visible = true;
                 checkBoxNotWritableIOActive.Checked = m_parameterItem.ExtendedDescriptor.IsBitSetUInt32(DpiParameterExtendedDescriptor.NotWritableIOActive);
                 checkBoxUsesRatingTableObject.Checked =
                     m_parameterItem.ExtendedDescriptor.IsBitSetUInt32(DpiParameterExtendedDescriptor.NotUsesRatingTableObject);
@@ -127,9 +135,8 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             }
             else
             {
-                // This branch only hides the boxes. It leaves their Checked state and never makes
-                // them visible again, so a control reused for a later parameter keeps whatever
-                // visibility and state this path left.
+                // This branch only hides the boxes. It leaves their Checked state; the branch above
+                // makes them visible again when a later parameter has the Extended bit set.
                 checkBoxNotWritableIOActive.Visible = false;
                 checkBoxUsesRatingTableObject.Visible = false;
                 checkBoxDatalinkOut.Visible = false;
