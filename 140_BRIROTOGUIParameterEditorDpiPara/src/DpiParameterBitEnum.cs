@@ -72,7 +72,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 {
                     // Box i owns mask 1 << i, so AvailableBits is indexed by that mask and not by
                     // i. For bit 3 the index is 8.
-                    isEnabled = !value && itemBit.AvailableBits[1 << i];
+                    isEnabled = !value && (object.ReferenceEquals(itemBit, null) || itemBit.AvailableBits[1 << i]);
 
                     m_checkboxes[i].Enabled = isEnabled;
                     m_labels[i].Enabled = isEnabled;
@@ -111,6 +111,18 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             set
             {
                 m_item = value;
+                foreach (CheckBox oldCheckbox in m_checkboxes)
+                {
+                    tableLayoutPanel2.Controls.Remove(oldCheckbox);
+                    oldCheckbox.Dispose();
+                }
+                foreach (Label oldLabel in m_labels)
+                {
+                    tableLayoutPanel2.Controls.Remove(oldLabel);
+                    oldLabel.Dispose();
+                }
+                m_checkboxes.Clear();
+                m_labels.Clear();
                 SetupDisplay();
             }
         }
