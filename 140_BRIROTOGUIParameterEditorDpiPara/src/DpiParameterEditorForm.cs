@@ -100,7 +100,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor {
 				paramValueEdit.EditControl = new DpiParameterScaledNumber();
 			}
 
-			if(control.IsNull()) {
+			if(paramValueEdit.EditControl.IsNull()) {
 				return;
 			}
 
