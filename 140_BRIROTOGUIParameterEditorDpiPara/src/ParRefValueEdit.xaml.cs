@@ -519,7 +519,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 {
                     Value = 0,
                     IsDisabled = true,
-                    FullText = m_item.GetTextForZero().Trim(),
+                    FullText = (m_item.GetTextForZero() ?? 0.ToString()).Trim(),
                     TextEditDisplay = "-",
                 };
                 // A disabled current value maps to this entry whatever its numeric Value.
