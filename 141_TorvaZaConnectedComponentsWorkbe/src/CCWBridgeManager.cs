@@ -94,6 +94,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWSingletons
       IBridgedObject bridgedObj = null;
 
       lock_.EnterWriteLock();
+      try
+      {
 
       // An existing entry is updated in place so its subscribers are kept. A new key gets a cached
       // object that starts with no subscribers.
@@ -110,8 +112,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWSingletons
         // the handlers run under that lock.
         bridgedObj.Object = value;
       }
-
-      lock_.ExitWriteLock();
+      }
+      finally
+      {
+        lock_.ExitWriteLock();
+      }
     }
 
     //---------------------------------------------------------------|
@@ -184,12 +189,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWSingletons
     private IBridgedObject GetBridgedObject(string key)
     //---------------------------------------------------------------|
     {
-      lock (lock_)
+      lock_.EnterReadLock();
+      try
       {
         if (dataDict_.ContainsKey(key))
         {
           return dataDict_[key];
         }
+      }
+      finally
+      {
+        lock_.ExitReadLock();
       }
 
       return null;
