@@ -293,6 +293,11 @@ namespace BRIROTO.GUI.PortVerification.DpiPortVerification
         /// </summary>
         void PortAcceptCommandCallback(ResponseMessage<KindredData<PortBitFlags>> response)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke((Action<ResponseMessage<KindredData<PortBitFlags>>>)PortAcceptCommandCallback, response);
+                return;
+            }
             if (response.ResultInfo.IsSuccess)
             {
                 DialogResult = DialogResult.OK;
