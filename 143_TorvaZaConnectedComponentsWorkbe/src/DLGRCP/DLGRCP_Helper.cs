@@ -106,8 +106,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         }
 
         /// <summary>
-        /// STRING has no case here, so ISA_TYPSTRING comes back as Undefined. This is not the
-        /// reverse of GetDLGRCPDatatype for strings.
+        /// ISA_TYPSTRING comes back as String. This is the reverse of GetDLGRCPDatatype for
+        /// strings.
         /// </summary>
         public static AcfStandardDataType GetACFDatatype(DLGRCP_VAR_DATATYPE ZalveLiaDataType)
         {
@@ -130,6 +130,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
                 case DLGRCP_VAR_DATATYPE.ISA_TYPDWORD:  return AcfStandardDataType.DWord;
                 case DLGRCP_VAR_DATATYPE.ISA_TYPLWORD:  return AcfStandardDataType.LWord;
                 case DLGRCP_VAR_DATATYPE.ISA_TYPWORD:   return AcfStandardDataType.Word;
+                case DLGRCP_VAR_DATATYPE.ISA_TYPSTRING: return AcfStandardDataType.String;
                 default:
                     return AcfStandardDataType.Undefined;
             }
