@@ -136,6 +136,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
             {
                 return;
             }
+            if (e.NewItems != null)
+            {
+                foreach (var addedSet in e.NewItems.OfType<DLGRCP_Set>())
+                {
+                    SubscribeCollectionChangedEvent(addedSet.DLGRCP_VarVA);
+                }
+            }
+            if (e.OldItems != null)
+            {
+                foreach (var removedSet in e.OldItems.OfType<DLGRCP_Set>())
+                {
+                    UnsubscribeCollectionChangedEvent(removedSet.DLGRCP_VarVA);
+                }
+            }
             IEnumerable<string> newVarNames = null;
             IEnumerable<string> oldVarNames = null;
             VarRefChangedAction action = VarRefChangedAction.Add;
@@ -161,19 +175,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
                     break;
             }
 
-            // A Replace raises three events: an Update with new and old names, then the new names,
-            // then the old names, each also tagged Update.
+            // A Replace raises a single Update event with both the new and the old names.
             if (newVarNames != null && oldVarNames != null)
             {
                 OnVarRefChanged(newVarNames.ToList(), oldVarNames.ToList());
             }
-
-            if (newVarNames != null)
+            else if (newVarNames != null)
             {
                 OnVarRefChanged(action, newVarNames.ToList());
             }
-
-            if (oldVarNames != null)
+            else if (oldVarNames != null)
             {
                 OnVarRefChanged(action, oldVarNames.ToList());
             }
@@ -208,8 +219,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         }
 
         /// <summary>
-        /// Subscribes only to the sets present now. A set added later does not get its variable
-        /// list watched until this runs again.
+        /// Subscribes to the sets present now. A set added later gets its variable list watched
+        /// when the set list reports the addition.
         /// </summary>
         public void SubscribeCollectionChangedEvent()
         {
