@@ -648,15 +648,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// <returns>True if download is successful</returns>
         public bool SetMajorErrorHalt(byte majorErrorHalt)
         {
-            SystemStatus sysStatus = this.AdHocUploadSystemStatus();
+            SystemStatus sysStatus;
+            if (!AdHocUploadSystemStatus(out sysStatus))
+            {
+                return false;
+            }
 
             // The status is read from the controller first, so only MajorErrorHalted differs in
-            // what is written back. A failed upload writes a default status.
+            // what is written back.
             sysStatus.MajorErrorHalted = majorErrorHalt;
 
-            AdHocDownloadSystemStatus(sysStatus);
-            // Always reports true, whatever the download returned.
-            return true;
+            return AdHocDownloadSystemStatus(sysStatus);
             }
 
         public void AfterImport(string persistenceFilename)
