@@ -237,14 +237,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             m_DebounceGroupNumber = reader.ReadByte();
 
             // The debounce list is resized whenever its length differs from the count read. The
-            // calibration list is resized only when it is too short, so any extra entries stay and
-            // are written again by ToPacket.
+            // calibration list is resized the same way, so ToPacket writes exactly the count read.
             if (inputDebounces.Count != m_DebounceGroupNumber)
             {
                 ResetInputGroups(1, m_DebounceGroupNumber);
             }
 
-            if (inputCalibrations.Count < m_CalibrationGroupNumber)
+            if (inputCalibrations.Count != m_CalibrationGroupNumber)
             {
                 ResetInputGroups(2, m_CalibrationGroupNumber);
             }
