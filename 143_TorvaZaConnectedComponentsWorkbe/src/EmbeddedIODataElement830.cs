@@ -35,7 +35,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			else
 			{
 				// With no controller known, one latch group and no filter groups are assumed.
-				this.NumberOfInputLatchConfigurationGroups = 1;
+				this.m_NumberOfInputLatchConfigurationGroups = 1;
+				this.inputLatch_ = new InputLatchConfigurationElement( 0, 0 );
 				this.NumberOfInputFilterConfigurationGroups = 0;
 			}
 		}
@@ -272,8 +273,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			{
 				if( m_NumberOfInputFilterConfigurationGroups != value )
 				{
-					m_NumberOfInputFilterConfigurationGroups = value;
-					this.ResetInputGroups( (int)eEmbeddedGroupsID.eFilter, value );
+					if( this.ResetInputGroups( (int)eEmbeddedGroupsID.eFilter, value ) )
+					{
+						m_NumberOfInputFilterConfigurationGroups = value;
+					}
 				}
 			}
 		}
