@@ -402,7 +402,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
                         // Scanning downward, this ends on the lowest shifted module, and the new
                         // module goes before it.
-                        if (this.expansionIOConfigs_[i].GetSlotID() - 1 <= newSlotID)
+                        if (this.expansionIOConfigs_[i].GetSlotID() - 1 >= newSlotID)
                         {
                             lastModuleIndex = i;
                         }
