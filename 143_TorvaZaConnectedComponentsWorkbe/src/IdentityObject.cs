@@ -252,7 +252,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                     int lessLength = productname_.Length;
                     // Trailing zero padding is stripped before decoding, so a zero-padded name
                     // compares equal to the same unpadded name.
-                    while (productname_[lessLength - 1] == 0)
+                    while (lessLength > 0 && productname_[lessLength - 1] == 0)
                     {
                         lessLength--;
                     }
