@@ -381,6 +381,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 errType = InvalidMBAddr.InvalidFormat;
                 return false;
             }
+            catch (FormatException exp)
+            {
+                Logger.ErrorFormat(exp.Message);
+                errType = InvalidMBAddr.InvalidFormat;
+                return false;
+            }
 
             ModbusServerRegisterType RegType = MappingUtility.GetRegisterTypeFromMBAddr(modbusAddress);
             bool isValidReg = IsValidRegType(RegType);
