@@ -72,9 +72,8 @@ public class RemoteLCDConfig : CIPFile
        {
             return serialPortForRemoteLCD;
        }
-        // Setting true only adds bit 10 and keeps the other bits. Setting false replaces the whole
-        // word with bit 6 alone, so the colour, mode and serial bits are all cleared, not just bit
-        // 10.
+        // Setting true only adds bit 10 and keeps the other bits. Setting false clears bit 10 alone
+        // and keeps the other bits.
         set
         {
             serialPortForRemoteLCD = value;
@@ -84,7 +83,7 @@ public class RemoteLCDConfig : CIPFile
             }
             else
             {
-                ControlWord = CUSTOMIZED_BOOT_MSG_ENABLE;
+                ControlWord = (UInt16)(ControlWord & ~SERIALPORT_FOR_REMOTE_LCD_ENABLE);
             }
         }
     }
