@@ -256,18 +256,18 @@ namespace SELDALOR.Micro800.Motion
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapSingle(assignedAxis[index].Pto.MaximumJerk)), currentByte, 4);
                     currentByte = (MotionTDB._EmergencyStop._StopType.WordOffset + axisOffset) * BytePerWord;
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.EmergencyStopStopType))), currentByte, MotionTDB._EmergencyStop._StopType.BitOffset, MotionTDB._EmergencyStop._StopType.BitLength);
-                    currentByte = (MotionTDB.PTOS[index]._HomeSenEn.WordOffset + axisOffset) * BytePerWord;
-                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeSenEn))), currentByte, MotionTDB.PTOS[index]._HomeSenEn.BitOffset, MotionTDB.PTOS[index]._HomeSenEn.BitLength);
-                    currentByte = (MotionTDB.PTOS[index]._HomeMarkEn.WordOffset + axisOffset) * BytePerWord;
-                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeMarkEn))), currentByte, MotionTDB.PTOS[index]._HomeMarkEn.BitOffset, MotionTDB.PTOS[index]._HomeMarkEn.BitLength);
+                    currentByte = (tDB_PTO._HomeSenEn.WordOffset + axisOffset) * BytePerWord;
+                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeSenEn))), currentByte, tDB_PTO._HomeSenEn.BitOffset, tDB_PTO._HomeSenEn.BitLength);
+                    currentByte = (tDB_PTO._HomeMarkEn.WordOffset + axisOffset) * BytePerWord;
+                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeMarkEn))), currentByte, tDB_PTO._HomeMarkEn.BitOffset, tDB_PTO._HomeMarkEn.BitLength);
                     currentByte = (MotionTDB._HomeDirection.WordOffset + axisOffset) * BytePerWord;
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeDirection))), currentByte, MotionTDB._HomeDirection.BitOffset, MotionTDB._HomeDirection.BitLength);
                     currentByte = (MotionTDB._ActivationLevel._HomeSen.WordOffset + axisOffset) * BytePerWord;
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.ActivationLevelHomeSen))), currentByte, MotionTDB._ActivationLevel._HomeSen.BitOffset, MotionTDB._ActivationLevel._HomeSen.BitLength);
                     currentByte = (MotionTDB._ActivationLevel._HomeMark.WordOffset + axisOffset) * BytePerWord;
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.ActivationLevelHomeMark))), currentByte, MotionTDB._ActivationLevel._HomeMark.BitOffset, MotionTDB._ActivationLevel._HomeMark.BitLength);
-                    currentByte = (MotionTDB.PTOS[0]._HomeMarkPort.WordOffset + axisOffset) * BytePerWord;
-                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeMarkPort))), currentByte, MotionTDB.PTOS[0]._HomeMarkPort.BitOffset, MotionTDB.PTOS[0]._HomeMarkPort.BitLength);
+                    currentByte = (tDB_PTO._HomeMarkPort.WordOffset + axisOffset) * BytePerWord;
+                    WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapUInt16(Convert.ToUInt16(assignedAxis[index].Pto.HomeMarkPort))), currentByte, tDB_PTO._HomeMarkPort.BitOffset, tDB_PTO._HomeMarkPort.BitLength);
                     currentByte = (MotionTDB._EmergencyStop._EOffsetVelocity.WordOffset + axisOffset) * BytePerWord;
                     WriteToBit(data, BitConverter.GetBytes(BigEndian.SwapSingle(assignedAxis[index].Pto.EmergencyStopEOffsetVelocity)), currentByte, 4);
                     currentByte = (MotionTDB._EmergencyStop._Decelaration.WordOffset + axisOffset) * BytePerWord;
@@ -294,7 +294,7 @@ namespace SELDALOR.Micro800.Motion
         public override void FromPacket(ICIPServiceCommand cmd, byte[] data)
         {
             UInt16 axisNum = BigEndian.SwapUInt16(BitConverter.ToUInt16(data, 0));
-            string mcCfgVersion = string.Format("{0}.{1}", data[2], data[3]);
+            string mcCfgVersion = string.Format("{0}.{1}", data[3], data[2]);
             UInt16 mcEngInterval = BigEndian.SwapUInt16(BitConverter.ToUInt16(data, 4));
             if (axisNum > MotionTDB.PTOS.Count)
             {
@@ -319,26 +319,27 @@ namespace SELDALOR.Micro800.Motion
                 {
                     newElement.ChangePTOChannel(tempPto.MotionPtoId.ToString());
                 }
-                currentByte = (MotionTDB.PTOS[i]._ServoOnEn.WordOffset + axisOffset) * BytePerWord;				// Not on M100
-                tempPto.ServoOnEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._ServoOnEn.BitOffset, MotionTDB.PTOS[i]._ServoOnEn.BitLength);
+                MotionTDB.PTO tDB_PTO = MotionTDB.PTOS.FirstOrDefault(pto => pto.ID == tempPto.MotionPtoId.ToString()) ?? MotionTDB.PTOS[i];
+                currentByte = (tDB_PTO._ServoOnEn.WordOffset + axisOffset) * BytePerWord;				// Not on M100
+                tempPto.ServoOnEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._ServoOnEn.BitOffset, tDB_PTO._ServoOnEn.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._ServoOn.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelServoOn = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._ServoOn.BitOffset, MotionTDB._ActivationLevel._ServoOn.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._ServoOnPort.WordOffset + axisOffset) * BytePerWord;
-                tempPto.ServoOnPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._ServoOnPort.BitOffset, MotionTDB.PTOS[i]._ServoOnPort.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._ServoReadyEn.WordOffset + axisOffset) * BytePerWord;				// Not on M100
-                tempPto.ServoReadyEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._ServoReadyEn.BitOffset, MotionTDB.PTOS[i]._ServoReadyEn.BitLength);
+                currentByte = (tDB_PTO._ServoOnPort.WordOffset + axisOffset) * BytePerWord;
+                tempPto.ServoOnPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._ServoOnPort.BitOffset, tDB_PTO._ServoOnPort.BitLength);
+                currentByte = (tDB_PTO._ServoReadyEn.WordOffset + axisOffset) * BytePerWord;				// Not on M100
+                tempPto.ServoReadyEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._ServoReadyEn.BitOffset, tDB_PTO._ServoReadyEn.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._ServoReady.WordOffset + axisOffset) * BytePerWord;					// Not on M100
                 tempPto.ActivationLevelServoReady = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._ServoReady.BitOffset, MotionTDB._ActivationLevel._ServoReady.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._ServoReadyPort.WordOffset + axisOffset) * BytePerWord;				// Not on M100
-                tempPto.ServoReadyPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._ServoReadyPort.BitOffset, MotionTDB.PTOS[i]._ServoReadyPort.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._InPosEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.InPosEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._InPosEn.BitOffset, MotionTDB.PTOS[i]._InPosEn.BitLength);
+                currentByte = (tDB_PTO._ServoReadyPort.WordOffset + axisOffset) * BytePerWord;				// Not on M100
+                tempPto.ServoReadyPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._ServoReadyPort.BitOffset, tDB_PTO._ServoReadyPort.BitLength);
+                currentByte = (tDB_PTO._InPosEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.InPosEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._InPosEn.BitOffset, tDB_PTO._InPosEn.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._InPosition.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelInPosition = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._InPosition.BitOffset, MotionTDB._ActivationLevel._InPosition.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._InPosPort.WordOffset + axisOffset) * BytePerWord;
-                tempPto.InPosPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._InPosPort.BitOffset, MotionTDB.PTOS[i]._InPosPort.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._TouchProEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.TouchProEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._TouchProEn.BitOffset, MotionTDB.PTOS[i]._TouchProEn.BitLength);
+                currentByte = (tDB_PTO._InPosPort.WordOffset + axisOffset) * BytePerWord;
+                tempPto.InPosPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._InPosPort.BitOffset, tDB_PTO._InPosPort.BitLength);
+                currentByte = (tDB_PTO._TouchProEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.TouchProEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._TouchProEn.BitOffset, tDB_PTO._TouchProEn.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._TouchProb.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelTouchProb = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._TouchProb.BitOffset, MotionTDB._ActivationLevel._TouchProb.BitLength);
                 currentByte = (MotionTDB._UserPositionUnit.WordOffset + axisOffset) * BytePerWord;
@@ -353,10 +354,10 @@ namespace SELDALOR.Micro800.Motion
                 tempPto.StepsPerRev = BigEndian.SwapSingle(BitConverter.ToSingle(data, currentByte));
                 currentByte = (MotionTDB._TravelPerRev.WordOffset + axisOffset) * BytePerWord;
                 tempPto.TravelPerRev = BigEndian.SwapSingle(BitConverter.ToSingle(data, currentByte));
-                currentByte = (MotionTDB.PTOS[i]._UpperLimEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.UpperLimEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._UpperLimEn.BitOffset, MotionTDB.PTOS[i]._UpperLimEn.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._LowerLimEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.LowerLimEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._LowerLimEn.BitOffset, MotionTDB.PTOS[i]._LowerLimEn.BitLength);
+                currentByte = (tDB_PTO._UpperLimEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.UpperLimEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._UpperLimEn.BitOffset, tDB_PTO._UpperLimEn.BitLength);
+                currentByte = (tDB_PTO._LowerLimEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.LowerLimEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._LowerLimEn.BitOffset, tDB_PTO._LowerLimEn.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._UpperLimit.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelUpperLimit = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._UpperLimit.BitOffset, MotionTDB._ActivationLevel._UpperLimit.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._LowerLimit.WordOffset + axisOffset) * BytePerWord;
@@ -383,18 +384,18 @@ namespace SELDALOR.Micro800.Motion
                 tempPto.MaximumJerk = BigEndian.SwapSingle(BitConverter.ToSingle(data, currentByte));
                 currentByte = (MotionTDB._EmergencyStop._StopType.WordOffset + axisOffset) * BytePerWord;
                 tempPto.EmergencyStopStopType = (EmergencyStopType)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._EmergencyStop._StopType.BitOffset, MotionTDB._EmergencyStop._StopType.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._HomeSenEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.HomeSenEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._HomeSenEn.BitOffset, MotionTDB.PTOS[i]._HomeSenEn.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._HomeMarkEn.WordOffset + axisOffset) * BytePerWord;
-                tempPto.HomeMarkEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._HomeMarkEn.BitOffset, MotionTDB.PTOS[i]._HomeMarkEn.BitLength);
+                currentByte = (tDB_PTO._HomeSenEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.HomeSenEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._HomeSenEn.BitOffset, tDB_PTO._HomeSenEn.BitLength);
+                currentByte = (tDB_PTO._HomeMarkEn.WordOffset + axisOffset) * BytePerWord;
+                tempPto.HomeMarkEn = (UseSelection)ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._HomeMarkEn.BitOffset, tDB_PTO._HomeMarkEn.BitLength);
                 currentByte = (MotionTDB._HomeDirection.WordOffset + axisOffset) * BytePerWord;
                 tempPto.HomeDirection = (HomeDirectionMode)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._HomeDirection.BitOffset, MotionTDB._HomeDirection.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._HomeSen.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelHomeSen = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._HomeSen.BitOffset, MotionTDB._ActivationLevel._HomeSen.BitLength);
                 currentByte = (MotionTDB._ActivationLevel._HomeMark.WordOffset + axisOffset) * BytePerWord;
                 tempPto.ActivationLevelHomeMark = (ActiveLevel)ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB._ActivationLevel._HomeMark.BitOffset, MotionTDB._ActivationLevel._HomeMark.BitLength);
-                currentByte = (MotionTDB.PTOS[i]._HomeMarkPort.WordOffset + axisOffset) * BytePerWord;
-                tempPto.HomeMarkPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), MotionTDB.PTOS[i]._HomeMarkPort.BitOffset, MotionTDB.PTOS[i]._HomeMarkPort.BitLength);
+                currentByte = (tDB_PTO._HomeMarkPort.WordOffset + axisOffset) * BytePerWord;
+                tempPto.HomeMarkPort = ReadFromBit(BitConverter.ToUInt16(data, currentByte), tDB_PTO._HomeMarkPort.BitOffset, tDB_PTO._HomeMarkPort.BitLength);
                 currentByte = (MotionTDB._EmergencyStop._EOffsetVelocity.WordOffset + axisOffset) * BytePerWord;
                 tempPto.EmergencyStopEOffsetVelocity = BigEndian.SwapSingle(BitConverter.ToSingle(data, currentByte));
                 currentByte = (MotionTDB._EmergencyStop._Decelaration.WordOffset + axisOffset) * BytePerWord;
