@@ -62,8 +62,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // The pattern needs one or more digits and nothing else, so empty text, signs and
             // decimal points such as "-5" or "1.5" skip the numeric branch.
             Regex regexNumOnly = new Regex("^\\d+$");
-            string xStringVal = xValue.ToString();
-            string yStringVal = yValue.ToString();
+            string xStringVal = xValue == null ? string.Empty : xValue.ToString();
+            string yStringVal = yValue == null ? string.Empty : yValue.ToString();
 
             // Values are compared as numbers only when both are digit-only text, so 19 sorts after
             // 2. As text, "19" would come before "2". A digit value paired with a non-digit value
@@ -94,11 +94,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             }
             else if (yValue is IComparable)
             {
-                valueComparison = ((IComparable)yValue).CompareTo(xValue);
+                valueComparison = -((IComparable)yValue).CompareTo(xValue);
             }
-            else if (!xValue.Equals(yValue))
+            else if (!object.Equals(xValue, yValue))
             {
-                valueComparison = xValue.ToString().CompareTo(yValue.ToString());
+                valueComparison = xStringVal.CompareTo(yStringVal);
             }
 
             // For 19 against 2 the result is 1 ascending and -1 descending.
