@@ -95,9 +95,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		/// <param name="slot">Slot logic : Min UP Slot + index</param>
 		public void RemoveCIPObject(IUPModule iUP, int slot)
 		{
-			// The trim-pot object is assumed to be present; there is no null check before removal.
+			// Nothing is removed if there is no trim-pot object.
 			TrimPot trimPotCIP = this.GetTrimPortCIPObject();
-			trimPotCIP.RemoveTrimPotData(slot);
+			trimPotCIP?.RemoveTrimPotData(slot);
 		}
 	}
 }
