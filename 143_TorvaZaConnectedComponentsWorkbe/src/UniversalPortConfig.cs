@@ -62,8 +62,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             if (numberOfUP > 5)
             { throw new ArgumentException(); }
 
-            // A new instance always starts with zero ports, so this test only skips the allocation
-            // when zero is asked for; every created slot starts empty with the invalid module ID.
+            // A new instance always starts with zero ports and an empty slot array, so this test only
+            // skips the reallocation when zero is asked for; every created slot starts empty with the invalid module ID.
+            m_Modules = new UPModuleConfig[0];
             if (m_NumberOfUP != numberOfUP)
             {
                 if (numberOfUP == 0)
