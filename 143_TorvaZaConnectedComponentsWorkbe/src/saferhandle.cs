@@ -42,7 +42,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             {
                 // Only a zero pointer counts as invalid, so the runtime skips ReleaseHandle for a
                 // failed open.
-                return this.handle.ToInt32() == 0;
+                return this.handle == IntPtr.Zero;
             }
         }
 
