@@ -62,12 +62,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
             #region Got the resource we need
             IAcfResource currentResource = resource;
-            // The names are compared without regard to case; the loop stops only when a resource
-            // with this name is found.
+            // The names are compared without regard to case; the loop stops when a resource
+            // with this name is found or no further resource description can be read.
             while (!String.Equals(stResDescription.szResourceName, currentResource.Name, StringComparison.OrdinalIgnoreCase))
             {
                 this.resHandle = new SafeResHandle(HabProInvoke.hplcGetNextRes(this.resHandle.Handle));
                 returnFlag = HabProInvoke.asGetResDescription(this.resHandle.Handle, ref stResDescription);
+                if (!returnFlag)
+                {
+                    System.Console.WriteLine(SELDALOR.Micro800.Globalization.DataAndMetadataRes.MBMappingCanNotGetHandleMessage);
+                    return;
+                }
             }
             #endregion
 
