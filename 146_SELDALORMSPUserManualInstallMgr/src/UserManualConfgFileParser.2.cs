@@ -60,15 +60,13 @@ namespace SELDALOR.MSP.UserManualInstallMgr
                                 return false;
                         }
                         string baseXpath = this.BuildLocalManualPath();
-                        // Title and culture are placed inside single-quoted XPath literals; a
-                        // value containing an apostrophe gives an invalid expression, and
-                        // SelectNodes then throws.
-                        string fullXpath = string.Format("{0}[{1}='{2}'][{3}='{4}']",
+                        // Title and culture are written as quoted XPath string literals.
+                        string fullXpath = string.Format("{0}[{1}={2}][{3}={4}]",
                                 baseXpath,
                                 xmlTitleName,
-                                title,
+                                ToXPathLiteral(title),
                                 xmlCultureName,
-                                culture);
+                                ToXPathLiteral(culture));
                         XmlNodeList nodeList = this.Document.DocumentElement.SelectNodes(fullXpath);
                         if (nodeList.Count != 0)
                         {
@@ -78,6 +76,20 @@ namespace SELDALOR.MSP.UserManualInstallMgr
                         {
                                 return false;
                         }
+                }
+
+                private static string ToXPathLiteral(string value)
+                {
+                        value = value ?? string.Empty;
+                        if (value.IndexOf('\'') < 0)
+                        {
+                                return "'" + value + "'";
+                        }
+                        if (value.IndexOf('"') < 0)
+                        {
+                                return "\"" + value + "\"";
+                        }
+                        return "concat('" + value.Replace("'", "',\"'\",'") + "')";
                 }
 
                 public int GetNodeIndex(PackageUserManualFileInfoCollection manualInfo)
