@@ -74,9 +74,11 @@ namespace SELDALOR.MSP.UserManualInstallMgr
         public bool RemoveManual(int index)
         {
             // load system config file.
-            this.LoadConfigFile();
-            // The result of LoadConfigFile is ignored here, so removal works on whatever Document
-            // holds after the attempt.
+            if (!this.LoadConfigFile())
+            {
+                return false;
+            }
+            // Removal works only on a Document that was just loaded successfully.
             XmlElement xEmtRootElement = this.Document.DocumentElement;
             // if no content can be removed.
             if (xEmtRootElement == null || !xEmtRootElement.HasChildNodes)
