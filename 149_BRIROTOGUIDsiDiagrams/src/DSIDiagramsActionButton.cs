@@ -69,9 +69,10 @@ namespace BRIROTO.GUI.DsiDiagrams
 
                 try
                 {
-                    // This cast assumes the tool implements the extended interface; a missing tool
+                    // A tool without the extended interface reports unsupported; a missing tool
                     // file reports unsupported instead of throwing.
-                    Supported = ((IWizardBrowser2)m_wizardBrowser).HasDiagrams((module), UdcHostAppType.REX_MELVIZA_INSTALL, this.UDCHost);
+                    IWizardBrowser2 wizardBrowser2 = m_wizardBrowser as IWizardBrowser2;
+                    Supported = wizardBrowser2 != null && wizardBrowser2.HasDiagrams((module), UdcHostAppType.REX_MELVIZA_INSTALL, this.UDCHost);
                     if (Supported)
                     {
                         // The page type is set only when diagrams exist, so the framework creates
