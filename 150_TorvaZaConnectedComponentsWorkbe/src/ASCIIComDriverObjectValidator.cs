@@ -32,8 +32,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
         }
 
         /// <summary>
-        /// The loops trust NumTermiChars and NumAppendChars as counts, so the range checks above
-        /// each loop report a bad count but do not stop the loop from indexing with it.
+        /// The loops use NumTermiChars and NumAppendChars as counts, bounded by the array lengths,
+        /// so the range checks above each loop report a bad count without the loop indexing past the array.
         /// </summary>
         protected override void DoValidate(ASCIIComDriverObject objectToValidate, object currentTarget, string key, ValidationResults valResults)
         {
@@ -44,7 +44,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "NumTermiChars", objectToValidate.NumTermiChars, 2, 0);
 
             // TermiChars
-            for (int index = 0; index < objectToValidate.NumTermiChars; index++)
+            for (int index = 0; index < objectToValidate.NumTermiChars && index < objectToValidate.TermiChars.Length; index++)
             {
                 // Runs once per declared terminator, so a count of 0 checks nothing and a count of
                 // 2 checks entries 0 and 1.
@@ -55,10 +55,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "NumAppendChars", objectToValidate.NumAppendChars, 2, 0);
 
             // AppendChars
-            for (int index = 0; index < objectToValidate.NumAppendChars; index++)
+            for (int index = 0; index < objectToValidate.NumAppendChars && index < objectToValidate.AppendChars.Length; index++)
             {
                 // Same pattern as the terminator loop: only the first NumAppendChars entries are
-                // checked, whatever the array length.
+                // checked, up to the array length.
                 ValidateRange(valResults, currentTarget, String.Format("AppendChars[{0}]", index), objectToValidate.AppendChars[index], 255, 0);
             }
 
