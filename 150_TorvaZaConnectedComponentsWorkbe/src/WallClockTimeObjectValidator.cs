@@ -43,8 +43,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "UTCHour", objectToValidate.UTCHour, 23u, 0u);
             ValidateRange(valResults, currentTarget, "UTCMintue", objectToValidate.UTCMinute, 59u, 0u);
             ValidateRange(valResults, currentTarget, "UTCSecond", objectToValidate.UTCSecond, 59u, 0u);
-            // The sub-second field allows 0 to 999.
-            ValidateRange(valResults, currentTarget, "UTCUSSecond", objectToValidate.UTCUSecond, 999u, 0u);
+            // The sub-second field allows 0 to 999999.
+            ValidateRange(valResults, currentTarget, "UTCUSSecond", objectToValidate.UTCUSecond, 999999u, 0u);
 
             // Local time
             ValidateRange(valResults, currentTarget, "CurrentLocalTime", objectToValidate.CurrentLocalTime, 253402300799999L, 0L);
@@ -55,7 +55,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "LocalHour", objectToValidate.LocalHour, 23u, 0u);
             ValidateRange(valResults, currentTarget, "LocalMintue", objectToValidate.LocalMinute, 59u, 0u);
             ValidateRange(valResults, currentTarget, "LocalSecond", objectToValidate.LocalSecond, 59u, 0u);
-            ValidateRange(valResults, currentTarget, "LocalUSSecond", objectToValidate.LocalUSecond, 999u, 0u);
+            ValidateRange(valResults, currentTarget, "LocalUSSecond", objectToValidate.LocalUSecond, 999999u, 0u);
         }
     }
 }
