@@ -70,6 +70,7 @@ namespace BRIROTO.GUI.MainPage.DpiMainPage
         public DpiMainPage(IUDCHost iUDCHost)
         {
             this.iUDCHost = iUDCHost;
+            UdcHost = iUDCHost;
             m_ConnectButton = new ConnectButton ();
             m_TitleLabel = new Label ();
             m_ConnectedLabel = new Connected ();
