@@ -80,7 +80,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 				{
 					// Reads the user's display count on each query; zero or a negative value falls
 					// back to six.
-					int count = (int)key.GetValue("MRUListItemCount", maxMruItemsToDisplay);
+					int count = (key != null) ? (int)key.GetValue("MRUListItemCount", maxMruItemsToDisplay) : maxMruItemsToDisplay;
 					if (count > 0)
 						m_MruItemsToDisplay = count;
 				}
