@@ -84,7 +84,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
     /// <returns></returns>
     private static string GetNextProjectName(string path, string suffix, bool isSuffix, int currentSuffix) 
     {
-        string compositeFormat = path + suffix;
+        string compositeFormat = path.Replace("{", "{{").Replace("}", "}}") + suffix;
         // Without a numeric suffix the search starts at 1; with one it starts one past it, so A_3
         // is followed by A_4 even if A_1 is free.
         int index = (isSuffix) ? currentSuffix + 1 : 1;
