@@ -63,9 +63,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         internal static IEnumerable<IAcfProject> GetCCWProjects()
         {
             IAcfSolution acfSolution = SolutionItemsUtil.GetAcfSolution();
+            if (acfSolution == null)
+                return Enumerable.Empty<IAcfProject>();
             // Projects are matched by the full type name of their CamProject, so renaming that
-            // type silently drops all projects. Calling this with no open solution throws, since
-            // GetAcfSolution can return null.
+            // type silently drops all projects. With no open solution an empty collection is
+            // returned, since GetAcfSolution can return null.
             IEnumerable<IAcfProject> ccwProjects = acfSolution.Projects.Where(prj => prj.CamProject.GetType().ToString() == "SELDALOR.Vsx.Micro800CamLibrary");
 
             return ccwProjects;
