@@ -28,8 +28,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Utilities
 
             XmlRootAttribute xRoot = new XmlRootAttribute();
             // The root name is taken from the element, so an element with any name can be read as
-            // T; its namespace goes into the name string.
-            xRoot.ElementName = element.Name.ToString();
+            // T; its namespace is set as the root namespace.
+            xRoot.ElementName = element.Name.LocalName;
+            xRoot.Namespace = element.Name.NamespaceName;
             xRoot.IsNullable = true;
 
             XmlSerializer serializer = new XmlSerializer(objectType, xRoot);
