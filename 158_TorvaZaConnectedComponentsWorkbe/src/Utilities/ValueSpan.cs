@@ -133,10 +133,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Utilities
         /// </returns>
         public override int GetHashCode()
         {
-            // A null Min or Max throws here, even though Equals accepts null bounds.
-            long mHC = Min.GetHashCode();
+            // A null Min or Max hashes as zero, since Equals accepts null bounds.
+            long mHC = ReferenceEquals(Min, null) ? 0 : Min.GetHashCode();
             long iMHC = IncludeMin.GetHashCode();
-            long xHC = Max.GetHashCode();
+            long xHC = ReferenceEquals(Max, null) ? 0 : Max.GetHashCode();
             long iXHC = IncludeMax.GetHashCode();
 
             // The four hash codes are widened to long before shifting so the shifted bits are not
