@@ -719,7 +719,10 @@ namespace SELDALOR.DeviceManager
             }
 
             // Close the action view and remove it from the dictionary.
-            ((IVsWindowFrame)av.ActionToolWindow.Frame).CloseFrame(CloseFrameFlags);
+            if (av.ActionToolWindow != null && av.ActionToolWindow.Frame != null)
+            {
+                ((IVsWindowFrame)av.ActionToolWindow.Frame).CloseFrame(CloseFrameFlags);
+            }
 
             m_actionViewItems.Remove(nViewID);
 
