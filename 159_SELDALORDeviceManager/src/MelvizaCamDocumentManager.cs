@@ -34,12 +34,12 @@ namespace SELDALOR.DeviceManager
             m_hostServiceProvider = host;
             // Libraries are cached by full path, so each file maps to one document instance while
             // it stays open.
-            m_libraries = new Dictionary<string, MelvizaCamLibrary>(500);
+            m_libraries = new Dictionary<string, MelvizaCamLibrary>(500, StringComparer.OrdinalIgnoreCase);
         }
 
         /// <summary>
-        /// The cache key is the case-sensitive full path, so the same file under a different casing
-        /// gets a second document. The lowered string is not used.
+        /// The cache key is the full path compared without regard to case, so the same file under a
+        /// different casing reuses its document. The lowered string is not used.
         /// </summary>
         private MelvizaCamLibrary GetProject(FileInfo file)
         {
