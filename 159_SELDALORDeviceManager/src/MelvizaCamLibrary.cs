@@ -191,6 +191,7 @@ namespace SELDALOR.DeviceManager
             if (!projectInfo.Name.Equals(this.Name, StringComparison.OrdinalIgnoreCase))
                 this.Name = projectInfo.Name;
             this.SaveProject(file, true);
+            this.m_fileInfo = file;
         }
         #region IAcfControllerDeviceInfoCollectionProvider members
         public IAcfCollection<IAcfDeviceNode> DevicesNodes
@@ -414,8 +415,7 @@ namespace SELDALOR.DeviceManager
 
         /// <summary>
         /// Overwrites the project file with one device file name per line, using each node's file
-        /// name plus the native extension, with no directory. Any error is swallowed, which can
-        /// leave the file truncated.
+        /// name plus the native extension, with no directory. Any error is passed on to the caller.
         /// </summary>
         internal void UpdateDeviceManifest(FileInfo projectFile, ProjectOwnedRADeviceNodes projectOwnedRADeviceNodes)
         {
@@ -452,6 +452,7 @@ namespace SELDALOR.DeviceManager
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -518,8 +519,8 @@ namespace SELDALOR.DeviceManager
         }
 
         /// <summary>
-        /// This returns the first project whose CamProject is exactly MelvizaCamLibrary, not
-        /// necessarily this instance. It fails if the solution service is unavailable.
+        /// This returns the project whose CamProject is this instance. It fails if the solution
+        /// service is unavailable.
         /// </summary>
         private IAcfProject GetProjectToUse()
         {
@@ -532,7 +533,7 @@ namespace SELDALOR.DeviceManager
             IAcfProject proj;
             foreach (IAcfProject prj in projList)
             {
-                if (prj.CamProject.GetType() == typeof(MelvizaCamLibrary))
+                if (Object.ReferenceEquals(prj.CamProject, this))
                 {
                     proj = prj;
                     return proj;
