@@ -277,9 +277,9 @@ namespace SELDALOR.DeviceManager
 
         private void RootNode_DirtyChanged(object sender, DirtyEventArgs e)
         {
-            // The event is compared against the effective Dirty, which includes the online state.
-            // An online device therefore ignores events that report dirty.
-            if (!m_bSaving && this.Dirty != e.IsDirty)
+            // The event is compared against the stored flag rather than the effective Dirty,
+            // so the node's state is kept even while the device is online.
+            if (!m_bSaving && m_dirty != e.IsDirty)
             {
                 Dirty = e.IsDirty;
             }
