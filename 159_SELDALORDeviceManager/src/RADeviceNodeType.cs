@@ -166,8 +166,8 @@ namespace SELDALOR.DeviceManager
 		/// <summary>
 		/// Chooses between two manifests. When both exist with equal UTC write times, the second
 		/// manifest is read. Otherwise the first one wins, and if only one exists, that one is
-		/// read. The second manifest is always deleted afterwards when present, so the next project
-		/// open goes straight to the first manifest.
+		/// read. The second manifest is deleted afterwards when it was read without error and the
+		/// first manifest exists, so the next project open goes straight to the first manifest.
 		/// </summary>
 		private FileInfo[] GetUsedRADeviceFilesFromOldVersions(FileInfo v1Manifest, FileInfo v2Manifest)
 		{
@@ -224,11 +224,12 @@ namespace SELDALOR.DeviceManager
 			}
 			catch
 			{
+				return fileInfos.ToArray();
 			}
 
-			// The delete runs even when reading failed, so the second manifest is never read
-			// twice.
-			if (v2Manifest.Exists)
+			// The delete runs only after a successful read and only when the first manifest exists,
+			// so a manifest that could not be read, or the only one, is kept for the next open.
+			if (v2Manifest.Exists && v1Manifest.Exists)
 				v2Manifest.Delete();
 
 			return fileInfos.ToArray();
