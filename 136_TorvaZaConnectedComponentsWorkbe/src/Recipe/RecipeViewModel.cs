@@ -941,6 +941,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // The zero-based position of the previous variable, kept so that after renumbering
                 // the variable that takes the deleted one's place is selected. For example,
                 // deleting index 3 of 5 selects the new item at position 2, whose Index is 3.
+                // Deleting the last item selects the new last item, or nothing when none is left.
                 int tempVariableIndex = SelectedVariable.Index;
                 tempVariableIndex--;
                 SelectedDataSet.DLGRCP_VarVA.Remove(SelectedVariable);
@@ -959,6 +960,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (SelectedDataSet != null && SelectedDataSet.DLGRCP_VarVA.Count > tempVariableIndex)
                 {
                     SelectedVariable = SelectedDataSet.DLGRCP_VarVA[tempVariableIndex];
+                }
+                else if (SelectedDataSet != null)
+                {
+                    SelectedVariable = SelectedDataSet.DLGRCP_VarVA.LastOrDefault();
                 }
 
                 OnPropertyChanged(null);
@@ -987,12 +992,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
-                // Clears the existing data before reading the file. If the import throws, the
-                // editor stays empty and only the failure is written to the output window.
+                // The file is read into a separate collection first. The existing data is cleared
+                // only after it was read, so a failed import keeps it and only the failure is
+                // written to the output window.
+                ObservableCollection<DLGRCP_Set> importedSets = new ObservableCollection<DLGRCP_Set>();
+                ImportExportHelper.ImportDatalogRecipeDataSet(importedSets, openFile.FileName, RecipeElementNodeName);
                 this.ClearDatasetAndVariable();
 
                 // Fills DataSetList in place, so the existing change subscriptions stay attached.
-                ImportExportHelper.ImportDatalogRecipeDataSet(DataSetList, openFile.FileName, RecipeElementNodeName);
+                foreach (DLGRCP_Set importedSet in importedSets)
+                {
+                    DataSetList.Add(importedSet);
+                }
 
                 this.SetDefaultSelectedDataset();
 
