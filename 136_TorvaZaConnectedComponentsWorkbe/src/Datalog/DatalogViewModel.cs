@@ -946,7 +946,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Whether the deleted set was the last tab must be captured before removal, because
             // afterwards its position no longer exists. A last tab selects its lower neighbour;
             // any other tab selects the next higher ID. If nothing is found, for example when the
-            // list becomes empty, the old set stays as SelectedDataSet.
+            // list becomes empty, the first remaining set or none is selected, and the selected
+            // variable of the removed set is cleared.
             bool isLastElement = IsSelectedElementLast(toDelete);
             DataSetList.Remove(toDelete);
             int dataSetToSelect = -1;
@@ -967,6 +968,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     {
                         this.SelectedDataSet = selectedItem;
                     }
+                }
+                else
+                {
+                    this.SelectedDataSet = DataSetList.FirstOrDefault();
+                    this.SelectedVariable = null;
                 }
             }
             OnPropertyChanged();
