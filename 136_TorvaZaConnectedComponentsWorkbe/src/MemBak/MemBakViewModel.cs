@@ -296,9 +296,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         //to have 2080-MEMBAK-RTC in the name chosen by user if the user has changed the module from 2080-MEMBAK-RTC to 2080-MEMBAK in IOC.
                         System.Threading.Thread.Sleep(100);
                         ++moduleInfoAttemptsCount;//to guarded against infinite loop
-                        // Uploads a fresh config on every pass. This upload is not null-checked,
-                        // so going offline during the loop throws here.
-                        UPModuleConfig newCtrlModuleConfig = GetUploadUpConfigObject().Modules[RtcModuleTargetSlot];
+                        // Uploads a fresh config on every pass. A failed upload or an empty slot 0
+                        // gives the empty message, as at the start.
+                        UPAutoConfig newUPConfig = GetUploadUpConfigObject();
+                        if (null == newUPConfig || null == newUPConfig.Modules[RtcModuleTargetSlot])
+                        {
+                            return string.Empty;
+                        }
+                        UPModuleConfig newCtrlModuleConfig = newUPConfig.Modules[RtcModuleTargetSlot];
                         ctrlModuleName = IOModuleManager.Instance.GetIOModuleName(newCtrlModuleConfig.ModuleID, newCtrlModuleConfig.VendorID, newCtrlModuleConfig.Revision) ?? PresentationAndUIRes.UPM2080Unknown;
                     }
 
