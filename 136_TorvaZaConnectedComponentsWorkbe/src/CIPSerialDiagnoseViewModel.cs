@@ -79,6 +79,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // IsDiagnoseValueEnable is raised with the counters so that bound controls enable and
             // disable together with the values.
             NotifyPropertyChanged("IsDiagnoseValueEnable");
+            NotifyPropertyChanged("ResetButtonStatus");
         }
 
         /// <summary>
