@@ -88,9 +88,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         }
                     }
                 }
-                // Every read of the list resets the selection field to the default entry, without
-                // raising a change notification.
-                this.axisLogicalID = this.availablePTOAxies[0].RealValue;
+                // Every read of the list resets the selection to the default entry, through the
+                // setter, so the source axis is rebuilt when the selection differs.
+                this.AxisLogicalID = this.availablePTOAxies[0].RealValue;
                 return this.availablePTOAxies;
             }
         }
@@ -203,7 +203,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // parsing.
             if (logicalID.Equals(PTOCopySettingsFromConfigViewModel.defaultValue, StringComparison.Ordinal))
             {
-                return this.CreateDefaultAxis();
+                return this.currentPTOAxis != null ? this.CreateDefaultAxis() : null;
             }
 
             ushort axisLogicalID;
