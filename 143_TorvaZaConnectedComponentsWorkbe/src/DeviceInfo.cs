@@ -720,7 +720,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// <returns>Boolean constant indicates whether update is successful or not</returns>
         public bool UpdateSystemStatus()
         {
-            SystemStatus sysStatus = this.AdHocUploadSystemStatus();
+            SystemStatus sysStatus;
+            if (!AdHocUploadSystemStatus(out sysStatus))
+            {
+                return false;
+            }
             this.SetObject(sysStatus);
 
             return true;
