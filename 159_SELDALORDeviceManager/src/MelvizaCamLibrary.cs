@@ -203,8 +203,8 @@ namespace SELDALOR.DeviceManager
         }
 
         /// <summary>
-        /// If several projects qualify, the last matching one wins, whereas GetProjectToUse takes
-        /// the first. Only direct children of the project node are scanned.
+        /// The project whose CamProject is this instance is used. Only direct children of the
+        /// project node are scanned.
         /// </summary>
         private IAcfCollection<IAcfDeviceNode> GetDeviceNodes()
         {
@@ -219,8 +219,7 @@ namespace SELDALOR.DeviceManager
             IAcfProject proj = null;
             foreach (IAcfProject prj in projList)
             {
-                // This is an exact type match, so subclasses of MelvizaCamLibrary are not picked up.
-                if (prj.CamProject.GetType() == typeof(MelvizaCamLibrary))
+                if (Object.ReferenceEquals(prj.CamProject, this))
                 {
                     proj = prj;
                 }
