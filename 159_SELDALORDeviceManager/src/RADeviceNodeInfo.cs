@@ -217,7 +217,7 @@ namespace SELDALOR.DeviceManager
                     m_rootNode.DirtyChanged += RootNode_DirtyChanged;
                     // While saving, the node's dirty state is not copied, so a save in progress
                     // does not flip the flag back.
-                    if (!m_bSaving && this.Dirty != m_rootNode.IsDirty)
+                    if (!m_bSaving && m_dirty != m_rootNode.IsDirty)
                     {                        
                             Dirty = m_rootNode.IsDirty;
                     }
