@@ -1200,14 +1200,14 @@ namespace SELDALOR.CCWShellUtilities
         public IEnumerable<IAcfResource> GetResources(Microsoft.VisualStudio.Shell.ServiceProvider sp)
         {
             IEnumerable<IAcfConfiguration> configurations = GetConfigurations(sp);
-            // Only the first configuration is used. The result is null when no controller project
+            // Only the first configuration is used. The result is empty when no controller project
             // or configuration exists.
             IAcfConfiguration conf = configurations != null ? configurations.FirstOrDefault() : null;
             if (conf != null)
             {
                 return conf.GetCollectionsItems<IAcfResource>();
             }
-            return null;
+            return Enumerable.Empty<IAcfResource>();
         }
 
         public IAcfResource GetResource()
@@ -1254,6 +1254,7 @@ namespace SELDALOR.CCWShellUtilities
             //Get all CAM projects by type: Micro800CamLibrary
             Type libType = TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWBridgeManager.Instance.GetValue(CCWBridgeManagerConstants.Micro800CamLibraryType) as Type;
             IAcfSolution acfSolution = (IAcfSolution)sp.GetService(typeof(IAcfSolution));
+            if (acfSolution == null) return Enumerable.Empty<IAcfProject>();
             // Projects are filtered lazily by their CAM project type, so the filter runs again on
             // each enumeration.
             IEnumerable<IAcfProject> projects = (acfSolution.Projects.Where(prj => prj.CamProject.GetType().IsAssignableFrom(libType)));
