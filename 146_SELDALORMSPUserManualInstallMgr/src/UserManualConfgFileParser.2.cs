@@ -106,14 +106,14 @@ namespace SELDALOR.MSP.UserManualInstallMgr
                         // Matches only on the first culture entry of the collection: its first
                         // menu text, title and file name. The collection needs at least one entry
                         // with a menu text, or the indexing throws.
-                        string fullXpath = string.Format("{0}[{1}='{2}'][{3}='{4}'][{5}='{6}']",
+                        string fullXpath = string.Format("{0}[{1}={2}][{3}={4}][{5}={6}]",
                                 baseXpath,
                                 xmlMenuTextsName + "/" + xmlStringName + "[1]",
-                                manualInfo.UserManualInfoList[0].MenuTexts[0],
+                                ToXPathLiteral(manualInfo.UserManualInfoList[0].MenuTexts[0]),
                                 xmlTitleName,
-                                manualInfo.UserManualInfoList[0].FileTitle,
+                                ToXPathLiteral(manualInfo.UserManualInfoList[0].FileTitle),
                                 xmlFileName,
-                                manualInfo.UserManualInfoList[0].FileName);
+                                ToXPathLiteral(manualInfo.UserManualInfoList[0].FileName));
                         XmlNodeList nodeList = this.Document.DocumentElement.SelectNodes(fullXpath);
                         // Among several matching manuals, only the first in document order is
                         // used.
