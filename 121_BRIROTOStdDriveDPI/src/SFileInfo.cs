@@ -30,11 +30,11 @@ namespace BRIROTO.StdDrive.DPI
         public SFileInfo(String strFileInfoData)
         {
             strRawFileInfoData = strFileInfoData;
-            // Needs all ten fields non-empty; empty fields are dropped and shift the later
-            // indexes.
-            string[] strFileInfoValues = strRawFileInfoData.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            // An empty record leaves every field at its default.
-            if (strFileInfoValues.Count() <= 0)
+            // Needs ten fields; an empty file text keeps its place so later fields do not
+            // shift.
+            string[] strFileInfoValues = strRawFileInfoData.Split(new char[] { ';' }, StringSplitOptions.None);
+            // A record with fewer fields leaves every field at its default.
+            if (strFileInfoValues.Count() < 10)
             { return; }
             nStructureVersion = Int32.Parse(strFileInfoValues[0]);
             nObjectClassSupport = Int32.Parse(strFileInfoValues[1]);
