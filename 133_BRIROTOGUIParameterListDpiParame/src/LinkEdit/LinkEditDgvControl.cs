@@ -15,6 +15,8 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.LinkEdit
     /// </summary>
     public class LinkEditDgvCell : DataGridViewComboBoxCell
     {
+        private DataGridView scrollGrid;
+
         public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
         {
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
@@ -76,10 +78,15 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.LinkEdit
         protected override void OnDataGridViewChanged()
         {
             base.OnDataGridViewChanged();
+            if (scrollGrid != null)
+            {
+                scrollGrid.Scroll -= new ScrollEventHandler(DataGridView_Scroll);
+            }
+            scrollGrid = this.DataGridView;
             if (this.DataGridView.IsNotNull())
             {
-                // Subscribes on every change of grid, and never unsubscribes, so that scrolling
-                // closes any open drop-down.
+                // Subscribes to the grid the cell is now in, so that scrolling closes any open
+                // drop-down.
                 this.DataGridView.Scroll += new ScrollEventHandler(DataGridView_Scroll);
             }
         }
