@@ -13,6 +13,8 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList.InlineBitEdit
 	/// </summary>
 	public class BitEditDgvCell : DataGridViewComboBoxCell
 	{
+		private DataGridView scrollGrid;
+
 		public BitEditDgvCell ()
 		{
 		}
@@ -90,10 +92,14 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList.InlineBitEdit
         {
             base.OnDataGridViewChanged();
 
+            if (scrollGrid != null)
+            {
+                scrollGrid.Scroll -= new ScrollEventHandler(DataGridView_Scroll);
+            }
+            scrollGrid = this.DataGridView;
             if (this.DataGridView.IsNotNull())
             {
-                // Subscribes on every grid change and never unsubscribes, so each reassignment
-                // adds another scroll handler.
+                // The handler moves with the cell: it is taken off the grid the cell left.
                 this.DataGridView.Scroll += new ScrollEventHandler(DataGridView_Scroll);
             }
         }
