@@ -118,6 +118,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
         public override void Close()
         {
             m_isConnected = false;
+            m_portsInfo.Clear();
 
 
             // Close may run more than once (Open failure, then Dispose); the null check makes
