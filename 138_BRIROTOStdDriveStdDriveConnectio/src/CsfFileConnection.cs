@@ -82,7 +82,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 // The stream stays open until Close so the file is held for the life of the
                 // connection; the connected flag is set before loading so a failed load still runs
                 // the Close path.
-                m_fileStream = File.Open(path, FileMode.Open);
+                m_fileStream = File.Open(path, FileMode.Open, FileAccess.Read);
                 m_isConnected = true;
 
                 //Validate FileStream was opened
