@@ -60,9 +60,9 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     return new ResultInfo(
                         new ResultInfoErrorText(string.Empty, string.Format(My.Resources.Resources.FileNotExist, path)));
                 }
-                // File.Open with only a mode opens for read and write with no sharing. The stream
-                // stays open until Close, so the file cannot be opened elsewhere while connected.
-                m_fileStream = File.Open(path, FileMode.Open);
+                // The file is opened for reading with no sharing. The stream stays open until
+                // Close, so the file cannot be opened elsewhere while connected.
+                m_fileStream = File.Open(path, FileMode.Open, FileAccess.Read);
                 // Set before loading; if loading throws, the catch calls Close, which clears it
                 // and disposes the stream.
                 m_isConnected = true;
