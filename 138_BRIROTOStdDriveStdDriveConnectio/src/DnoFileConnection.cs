@@ -86,6 +86,15 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
         #region Public Methods
 
+        public override void Close()
+        {
+            lock (this)
+            {
+                m_portsInfo.Clear();
+            }
+            base.Close();
+        }
+
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods")]
         public void CopyDdbPortToDnoPort(IDdbPortInfo ddbPort, IDnoPortInfo dnoPort)
         {
