@@ -186,7 +186,9 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             lock (this)
                m_currentTask = CurrentTask.None;
 			
-            ErrorForCurrentValue = ResultInfo.GetSuccessResult(); /* cannot be invalid at this point */
+            ErrorForCurrentValue = (m_value == null)
+               ? new ResultInfo(new ResultInfoErrorText(Properties.Resources.Invalid_Value, String.Empty))
+               : ResultInfo.GetSuccessResult(); /* invalid only when there is no value */
          }
       }
 		
