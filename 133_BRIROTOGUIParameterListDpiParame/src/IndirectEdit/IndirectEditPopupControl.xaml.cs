@@ -509,7 +509,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 {
                     Value = 0,
                     IsDisabled = true,
-                    FullText = m_item.GetTextForZero().Trim(),
+                    FullText = (m_item.GetTextForZero() ?? ((int)0).ToString()).Trim(),
                     TextEditDisplay = "-"
                 };
                 // A disabled current value selects the disabled entry, since port 0 in the list
