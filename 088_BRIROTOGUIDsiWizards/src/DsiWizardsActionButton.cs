@@ -67,7 +67,7 @@ namespace BRIROTO.GUI.DsiWizards
                 // Only a supported Module reaches this point, and it is what is passed to HasWizards.
                 try
                 {
-                    Supported = ((IWizardBrowser2) m_wizardBrowser).HasWizards(module, UdcHostAppType.BeltTension, UDCHost);
+                    Supported = (m_wizardBrowser as IWizardBrowser2).IsNotNull() && ((IWizardBrowser2) m_wizardBrowser).HasWizards(module, UdcHostAppType.BeltTension, UDCHost);
                 }
                 catch (FileNotFoundException fileNotFound)
                 {
