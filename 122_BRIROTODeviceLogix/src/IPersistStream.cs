@@ -17,6 +17,7 @@ namespace BRIROTO.DeviceLogix
         /// </summary>
         /// <param name="pClassID">The P class ID.</param>
         /// <returns>HResult</returns>
+        [PreserveSig]
         new int GetClassID(out System.Guid pClassID);
 
         /// <summary>
