@@ -54,7 +54,7 @@ namespace SELDALOR.PipeBase
         /// <summary>
         /// Four additional status entries are taken as the little-endian bytes of one value; for
         /// example 0x05,0x00,0x04,0x80 gives 0x80040005 on a little-endian host. Any entry above
-        /// 255 makes Convert.ToByte throw OverflowException.
+        /// 255 cannot be translated and gives 0x80040005.
         /// </summary>
         public uint GetHResult()
         {
@@ -67,6 +67,10 @@ namespace SELDALOR.PipeBase
                 byte[] vsErrnoBytes = new byte[4];
                 for (int i = 0; i < 4; i++)
                 {
+                    if (AdditionalStatus[i] > byte.MaxValue)
+                    {
+                        return 0x80040005;
+                    }
                     vsErrnoBytes[i] = Convert.ToByte(AdditionalStatus[i]);
                 }
                 uint vsErrno = BitConverter.ToUInt32(vsErrnoBytes, 0);
