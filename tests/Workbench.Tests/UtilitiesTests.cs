@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Linq;
+using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using Xunit;
 
@@ -44,6 +46,15 @@ namespace Workbench.Tests
             Assert.Equal(new[] { "RTD2" }, bOnly);
             Assert.Equal(new[] { "OF2", "TC2" }, common);
             Assert.Throws<ArgumentNullException>(() => new[] { 1 }.IndexOfFirst(null));
+        }
+
+        [Fact]
+        public void Next_project_name_is_found_in_a_destination_folder_whose_name_holds_braces()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "Projects {old}");
+            Directory.CreateDirectory(Path.Combine(folder, "A_1"));
+
+            Assert.Equal("A_2", ProjectNameGenerator.NextAvailableProjectName("A", folder, null));
         }
     }
 }
