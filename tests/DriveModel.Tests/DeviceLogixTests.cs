@@ -69,6 +69,18 @@ namespace DriveModel.Tests
         }
 
         [Fact]
+        public void TheLogicPassedToDownloadIsTheLogicDownloaded()
+        {
+            var client = new Client { Hlp = new byte[] { 9, 8, 7 } };
+            using (var plugin = new DeviceLogixPlugin(client))
+            {
+                var logic = new byte[] { 1, 2, 3, 4, 5 };
+                Assert.True(plugin.DownloadDeviceLogixHlpData(logic).IsSuccess);
+                Assert.Equal(logic, plugin.GetDeviceLogixHlpData(true).ResponseData);
+            }
+        }
+
+        [Fact]
         public void OfflineTheDrivesOwnLogicIsCompared()
         {
             var client = new Client { Hlp = new byte[] { 9, 8, 7 }, Online = false };

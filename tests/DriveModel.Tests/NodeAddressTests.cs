@@ -31,5 +31,17 @@ namespace DriveModel.Tests
             };
             Assert.Equal((byte)0, NodeAddress.GetNextAvailableSingleByteAddress(NodeAddress.DeviceNetNodeTypeGuid, 62, 0, 63, used));
         }
+
+        [Fact]
+        public void AFullSubnetGivesBackTheStartAddressWhenOtherSubnetsAreUsedToo()
+        {
+            // every address of 10.0.0.x is taken, and one of 10.0.1.x
+            var used = new List<NodeAddress>();
+            for (int i = 0; i <= 255; i++)
+                used.Add(new NodeAddress(NodeAddress.EthernetIPNodeTypeGuid, new IPv4Address(10, 0, 0, (byte)i)));
+            used.Add(new NodeAddress(NodeAddress.EthernetIPNodeTypeGuid, new IPv4Address(10, 0, 1, 1)));
+            var next = NodeAddress.GetNextAvailableIPAddress(new IPv4Address(10, 0, 0, 5), used);
+            Assert.Equal(new IPv4Address(10, 0, 0, 5), next);
+        }
     }
 }

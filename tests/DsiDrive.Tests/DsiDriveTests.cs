@@ -206,6 +206,16 @@ namespace DsiDrive.Tests
             File.Delete(file);
         }
 
+        // A file's full path, as a saved connection holds it, passes the file connection's check.
+        [Fact]
+        public void AFullFilePathIsValid()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            using (var connection = new BRIROTO.DataModel.NativeFileConnection.NativeFileConnectionV1())
+                Assert.True(connection.ValidatePath(file).ResultInfo.IsSuccess);
+            File.Delete(file);
+        }
+
         // The parameters' translator, created by its type name as the catalog creates it.
         static IDsiParametersTranslator ParameterTranslator(FenleRoCommConnection connection)
         {

@@ -133,5 +133,32 @@ namespace ShellPackages.Tests
             Assert.True(read.ResultInfo.IsSuccess, read.ResultInfo.IsSuccess ? null : read.ResultInfo.ErrorMessage.WholeMessage);
             Assert.Equal(250, read.ResponseData.Value_Data.Value);
         }
+
+        [Fact]
+        public void ASaveAfterSaveAsWritesTheDeviceListToTheFileSavedAs()
+        {
+            MelvizaCamLibrary library = new MelvizaCamLibrary();
+            ShellPackagesHost.OpenSolution(library, Path.Combine(Path.GetTempPath(), "shellpackages", "Project1.sln"));
+            string folder = Path.Combine(Path.GetTempPath(), "shellpackages-saveas");
+            FileInfo loaded = new FileInfo(Path.Combine(folder, "Project1", "Project1.melviza"));
+            FileInfo savedAs = new FileInfo(Path.Combine(folder, "Project2", "Project2.melviza"));
+            Directory.CreateDirectory(loaded.DirectoryName);
+            Directory.CreateDirectory(savedAs.DirectoryName);
+            library.Load(loaded);
+
+            // under the shell's main window, which the save's uploads are shown over
+            using (Form shell = new Form { Text = "Shell" })
+            {
+                shell.Show();
+                library.SaveAs(savedAs);
+                File.Delete(loaded.FullName);
+                File.Delete(savedAs.FullName);
+                library.Save();
+            }
+
+            // the device list goes to the file saved as; the file first loaded is not written again
+            Assert.True(File.Exists(savedAs.FullName));
+            Assert.False(File.Exists(loaded.FullName));
+        }
     }
 }
