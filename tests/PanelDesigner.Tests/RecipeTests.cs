@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALROTIX.CommonLibrary.Runtime.RecipeManager;
+using JALROTIX.PVcBridgePackage.Interfaces.PVcRecipeManager;
 using JALROTIX.PVcBridgePackage.Services;
 using JALROTIX.PVcRecipePackage.ViewModel;
 using Xunit;
@@ -27,6 +28,37 @@ namespace PanelDesigner.Tests
             List<IngredientVM> ingredients = read.QueryIngredients();
             Assert.Equal(2, ingredients.Count);
             Assert.Equal(2, ingredients.Select(i => i.Name).Distinct().Count(n => !string.IsNullOrEmpty(n)));
+        }
+
+        [Fact]
+        public void ClearedStatusTagReadsBackEmpty()
+        {
+            PVcBridgeServices bridge = BridgeTests.StartBridge();
+            var editor = new RecipeViewModel(bridge, bridge);
+            var created = new RecipeVM(editor, editor.CreateRecipe());
+            created.StatusTag = "Tag1";
+            created.StatusTag = "";
+
+            var reread = new RecipeViewModel(bridge, bridge);
+            Assert.True(reread.LoadRuntimeData());
+            Assert.Equal("", reread.Recipes.Single().StatusTag);
+        }
+
+        [Fact]
+        public void DeletingTheSelectedDatasetSelectsOneThatRemains()
+        {
+            PVcBridgeServices bridge = BridgeTests.StartBridge();
+            var editor = new RecipeViewModel(bridge, bridge);
+            Recipe recipe = editor.CreateRecipe();
+            int id;
+            Assert.True(((IPVcRecipeManager)bridge).AddDataset(recipe.Id, out id));
+            Assert.True(((IPVcRecipeManager)bridge).AddDataset(recipe.Id, out id));
+            var vm = new RecipeVM(editor, recipe);
+            DatasetVM last = vm.GetDatasetList().Last();
+            vm.SelectedDataset = last;
+
+            Assert.True(vm.DeleteDataset(last));
+            Assert.Contains(vm.SelectedDataset, vm.GetDatasetList());
         }
     }
 }

@@ -154,6 +154,14 @@ namespace PipeServer.Tests
         }
 
         [Fact]
+        public void HResultOfAStatusAboveAByteIsTheUntranslatedCode()
+        {
+            PipeTransaction txn = new GetCIPPathTransaction();
+            txn.AdditionalStatus = new List<uint> { 0, 0, 0, 0x80000001 };
+            Assert.Equal(0x80040005u, txn.GetHResult());
+        }
+
+        [Fact]
         public void KillWithoutServerFails()
         {
             Assert.Equal("Fail to kill communication service!", Run("-kill").Trim());
