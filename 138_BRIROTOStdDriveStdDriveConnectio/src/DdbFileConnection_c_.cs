@@ -209,25 +209,16 @@ namespace BRIROTO.StdDrive.StdDriveConnections
         /// </summary>
         private static bool IsFileVersionAfter(string strFileVersion, string strReference)
         {
-            string[] fileParts = strFileVersion.Split('.');
-            string[] refParts = strReference.Split('.');
-            if (fileParts.Length != refParts.Length)
+            if (strFileVersion.Split('.').Length != strReference.Split('.').Length)
             {
                 return false;
             }
-            for (int i = 0; i < fileParts.Length; i++)
+            Version fileVersion, referenceVersion;
+            if (Version.TryParse(strFileVersion, out fileVersion) && Version.TryParse(strReference, out referenceVersion))
             {
-                int filePart, refPart;
-                if (!int.TryParse(fileParts[i], out filePart) || !int.TryParse(refParts[i], out refPart))
-                {
-                    return string.CompareOrdinal(strFileVersion, strReference) > 0;
-                }
-                if (filePart != refPart)
-                {
-                    return filePart > refPart;
-                }
+                return fileVersion > referenceVersion;
             }
-            return false;
+            return string.CompareOrdinal(strFileVersion, strReference) > 0;
         }
 
         /// <summary>

@@ -233,15 +233,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 				else
 				{
 					//INT or REAL type					
-					value = value * this.Parent.SelectedDataset.ScaleFactorGet;
-					if (value > this.MaxValue)
-					{
-						value = this.MaxValue;
-					}
-					else if (value < this.MinValue)
-					{
-						value = this.MinValue;
-					}
+					value = ClampToLimits(value * this.Parent.SelectedDataset.ScaleFactorGet);
 				}
 
 				Model.Value = value;
@@ -391,23 +383,27 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
 		/// </summary>
 		private void ReapplyValueLimits()
 		{
-			if (Model.DataType == 0)
-			{
-				Value = Value;
-				return;
-			}
-			int value = Model.Value;
-			if (value > this.MaxValue)
-			{
-				value = this.MaxValue;
-			}
-			else if (value < this.MinValue)
-			{
-				value = this.MinValue;
-			}
+			// A BIT value is kept as it is, as the Value setter keeps it.
+			int value = Model.DataType == 0 ? Model.Value : ClampToLimits(Model.Value);
 			Model.Value = value;
 			this.Parent.SelectedDataset.SetDatasetValue(this, value);
 			OnPropertyChanged("Value");
+		}
+
+		/// <summary>
+		/// The value held within MinValue and MaxValue
+		/// </summary>
+		private int ClampToLimits(int value)
+		{
+			if (value > this.MaxValue)
+			{
+				return this.MaxValue;
+			}
+			if (value < this.MinValue)
+			{
+				return this.MinValue;
+			}
+			return value;
 		}
 
 		public bool SetRuntimeProperty(string name, object value)
