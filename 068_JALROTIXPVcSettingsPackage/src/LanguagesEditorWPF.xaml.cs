@@ -407,7 +407,8 @@ namespace JALROTIX.PVcSettingsPackage
         /// <summary>
         /// Writes the selected cells as tab-separated columns and CRLF-separated rows, each value
         /// wrapped in double quotes with inner quotes doubled. Two cells "a" and "b" in one row,
-        /// then "c" in the next, give "a"&lt;tab&gt;"b"&lt;CRLF&gt;"c".
+        /// then "c" in the next, give "a"&lt;tab&gt;"b"&lt;CRLF&gt;"c". A clipboard failure is passed on,
+        /// so Cut clears no cell.
         /// </summary>
         private void CopySelectedCellsToClipboard()
         {
@@ -451,11 +452,7 @@ namespace JALROTIX.PVcSettingsPackage
                 builder.Append("\"");
             }
 
-            try
-            {
-                System.Windows.Forms.Clipboard.SetText(builder.ToString(), System.Windows.Forms.TextDataFormat.UnicodeText);
-            }
-            catch (Exception) { throw; }
+            System.Windows.Forms.Clipboard.SetText(builder.ToString(), System.Windows.Forms.TextDataFormat.UnicodeText);
         }
         /// <summary>
         /// Parses clipboard text back into one string per line for pasting into a single column.

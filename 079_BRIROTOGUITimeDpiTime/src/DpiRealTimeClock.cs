@@ -108,14 +108,9 @@ namespace BRIROTO.GUI.Time.DpiTime
          {
             IDpiTimer timer = m_time.PredefinedTimer;
 
-            for (int i = 0; i < m_time.Timers.Count; i++)
-            {
-               if (ReferenceEquals(m_time.Timers[i], timer))
-               {
-                  m_timerIndex = (ushort)i;
-                  break;
-               }
-            }
+            int timerIndex = m_time.Timers.IndexOf(timer);
+            if (timerIndex >= 0)
+               m_timerIndex = (ushort)timerIndex;
 
             // The last known write state is applied before listening, so the buttons are correct
             // before the first change arrives.

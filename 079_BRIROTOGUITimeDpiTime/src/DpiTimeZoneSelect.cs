@@ -63,27 +63,19 @@ namespace BRIROTO.GUI.Time.DpiTime
 			m_ctrlStdMonthComboBox.SelectedIndex = customTimeZone.StandardMonth;
 			// The day-of-week list holds 7 entries, so the value must be 0 to 6.
 			m_ctrlStdDayOfWeekComboBox.SelectedIndex = customTimeZone.StandardDayOfWeek;
-			// Clamping takes two steps: values below 1 are raised to 1, then values above 5 are
-			// capped. For example, 0 becomes 1 and 7 becomes 5.
+			// Each value is clamped into its spin range before it is assigned. For example, week
+			// 0 becomes 1 and 7 becomes 5.
 			m_ctrlStdWeekSpinButton.Value = customTimeZone.StandardWeek >= 1 ? (customTimeZone.StandardWeek > 5 ? 5 : customTimeZone.StandardWeek) : 1;
-			m_ctrlStdWeekSpinButton.Value = customTimeZone.StandardWeek > 5 ? 5 : m_ctrlStdWeekSpinButton.Value;
 			m_ctrlStdHourSpinButton.Value = customTimeZone.StandardHour >= 0 ? (customTimeZone.StandardHour > 23 ? 23 : customTimeZone.StandardHour) : 0;
-			m_ctrlStdHourSpinButton.Value = customTimeZone.StandardHour > 23 ? 23 : m_ctrlStdHourSpinButton.Value;
 			m_ctrlStdMinuteSpinButton.Value = customTimeZone.StandardMinute >= 0 ? (customTimeZone.StandardMinute > 59 ? 59 : customTimeZone.StandardMinute) : 0;
-			m_ctrlStdMinuteSpinButton.Value = customTimeZone.StandardMinute > 59 ? 59 : m_ctrlStdMinuteSpinButton.Value;
 			m_ctrlStdSecondSpinButton.Value = customTimeZone.StandardSecond >= 0 ? (customTimeZone.StandardSecond > 59 ? 59 : customTimeZone.StandardSecond) : 0;
-			m_ctrlStdSecondSpinButton.Value = customTimeZone.StandardSecond > 59 ? 59 : m_ctrlStdSecondSpinButton.Value;
 			m_ctrlDstBiasSpinButton.Value = customTimeZone.DaylightBias;
 			m_ctrlDstMonthComboBox.SelectedIndex = customTimeZone.DaylightMonth;
 			m_ctrlDstDayOfWeekComboBox.SelectedIndex = customTimeZone.DaylightDayOfWeek;
 			m_ctrlDstWeekSpinButton.Value = customTimeZone.DaylightWeek >= 1 ? (customTimeZone.DaylightWeek > 5 ? 5 : customTimeZone.DaylightWeek) : 1;
-			m_ctrlDstWeekSpinButton.Value = customTimeZone.DaylightWeek > 5 ? 5 : m_ctrlDstWeekSpinButton.Value;
 			m_ctrlDstHourSpinButton.Value = customTimeZone.DaylightHour >= 0 ? (customTimeZone.DaylightHour > 23 ? 23 : customTimeZone.DaylightHour) : 0;
-			m_ctrlDstHourSpinButton.Value = customTimeZone.DaylightHour > 23 ? 23 : m_ctrlDstHourSpinButton.Value;
 			m_ctrlDstMinuteSpinButton.Value = customTimeZone.DaylightMinute >= 0 ? (customTimeZone.DaylightMinute > 59 ? 59 : customTimeZone.DaylightMinute) : 0;
-			m_ctrlDstMinuteSpinButton.Value = customTimeZone.DaylightMinute > 59 ? 59 : m_ctrlDstMinuteSpinButton.Value;
 			m_ctrlDstSecondSpinButton.Value = customTimeZone.DaylightSecond >= 0 ? (customTimeZone.DaylightSecond > 59 ? 59 : customTimeZone.DaylightSecond) : 0;
-			m_ctrlDstSecondSpinButton.Value = customTimeZone.DaylightSecond > 59 ? 59 : m_ctrlDstSecondSpinButton.Value;
 
 			// Populate the timezone combo box.
 			foreach (IDpiTimeZone updzone in timeZones)

@@ -268,8 +268,8 @@ namespace TORLELIX.SLE.View
                 
 
 
-                // Rows are cleared from the last grid row down to the new count, and only in the
-                // given column.
+                // Rows are cleared from the last grid row down to the new count, in the given
+                // column; for the SMF lane, in every lane column, since the rows themselves go.
                 for (int startRow = destinationRow; startRow >= newTargetsCount; startRow--)
                 {
                     Func<UIElement, bool> predicate =

@@ -333,7 +333,7 @@ namespace SELDALOR.IOFramework
 
             MajorMinorRevision revision = new MajorMinorRevision(majorRev, minorRev);
             // The revision label shows the major and minor revision as major.minor.
-            lblRevisionValue.Text = string.Format("{0}.{1}", revision.MajorRev, minorRev);
+            lblRevisionValue.Text = revision.ToString();
             lblSeriesValue.Text = curSeriesValue;
 
             // Prompts stay off until the loaded values are in place. The combo boxes are filled

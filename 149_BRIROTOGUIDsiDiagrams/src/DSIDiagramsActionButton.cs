@@ -69,10 +69,12 @@ namespace BRIROTO.GUI.DsiDiagrams
 
                 try
                 {
-                    // A tool without the extended interface reports unsupported; a missing tool
-                    // file reports unsupported instead of throwing.
+                    // A tool without the extended interface is asked through the base interface,
+                    // as the page does; a missing tool file reports unsupported instead of throwing.
                     IWizardBrowser2 wizardBrowser2 = m_wizardBrowser as IWizardBrowser2;
-                    Supported = wizardBrowser2 != null && wizardBrowser2.HasDiagrams((module), UdcHostAppType.REX_MELVIZA_INSTALL, this.UDCHost);
+                    Supported = wizardBrowser2 != null
+                        ? wizardBrowser2.HasDiagrams((module), UdcHostAppType.REX_MELVIZA_INSTALL, this.UDCHost)
+                        : m_wizardBrowser.HasDiagrams(module, UdcHostAppType.REX_MELVIZA_INSTALL);
                     if (Supported)
                     {
                         // The page type is set only when diagrams exist, so the framework creates

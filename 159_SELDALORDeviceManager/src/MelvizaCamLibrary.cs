@@ -210,21 +210,8 @@ namespace SELDALOR.DeviceManager
         {
             AcfCollection<IAcfDeviceNode> result = new AcfCollection<IAcfDeviceNode>();
 
-            // Get the solution.
-            Object obj = Package.GetGlobalService(typeof(IAcfSolution));
-            IAcfSolution acfSoln = obj as IAcfSolution;
-
             // Get the current project.
-            IList<IAcfProject> projList = acfSoln.Projects;
-            IAcfProject proj = null;
-            foreach (IAcfProject prj in projList)
-            {
-                if (Object.ReferenceEquals(prj.CamProject, this))
-                {
-                    proj = prj;
-                }
-            }
-
+            IAcfProject proj = GetProjectToUse();
             if (proj == null)
             {
                 return result;

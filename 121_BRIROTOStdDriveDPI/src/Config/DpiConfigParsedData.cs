@@ -322,11 +322,9 @@ namespace BRIROTO.StdDrive.DPI.Config
          ret.HeaderBlock2 = headerTwo.ResponseData;
          ret.UtcTimeStamp = DateTime.UtcNow;
 
-         {
-            // The header's own block count limits the store. On a partial read the caller's count
-            // is used if the header asks for more.
-            numberOfBlocks = Math.Min(numberOfBlocks, ret.HeaderBlock1.NumberOfBlocks);
-         }
+         // The header's own block count limits the store. On a partial read the caller's count
+         // is used if the header asks for more.
+         numberOfBlocks = Math.Min(numberOfBlocks, ret.HeaderBlock1.NumberOfBlocks);
 
          if ((headerTwo.ResponseData.SourceType == DpiConfigSourceType.NodeLoadData))
          {

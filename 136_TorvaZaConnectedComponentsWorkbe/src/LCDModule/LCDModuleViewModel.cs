@@ -717,10 +717,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 return;
             }
 
-            if (!backOn)
-            {
-                _selectedBacklightMode = BacklightMode.AlwaysOff;
-            }
+            _selectedBacklightMode = BacklightMode.AlwaysOff;
         }
 
     /// <summary>
