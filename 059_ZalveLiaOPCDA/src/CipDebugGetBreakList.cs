@@ -118,13 +118,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendDebugGetBreakList : Timeout ", io);
+                OpcForm.OPCLog.Error("SendDebugGetBreakList : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendDebugGetBreakList : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDebugGetBreakList : Exception ", ex);
                 throw;
             }
             finally

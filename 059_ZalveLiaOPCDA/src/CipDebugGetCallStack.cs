@@ -111,13 +111,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugGetCallStack : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendDebugGetCallStack : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugGetCallStack : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDebugGetCallStack : Exception ", ex);
 				throw;
 			}
 			finally 

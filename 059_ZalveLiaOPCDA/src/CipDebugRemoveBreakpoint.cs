@@ -46,13 +46,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugRemoveBreakpoint : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveBreakpoint : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendDebugRemoveBreakpoint : Exception ", ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveBreakpoint : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();

@@ -54,13 +54,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugSetBreakpoint : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Exception ", exp);
                 throw;
             }
             finally

@@ -50,13 +50,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugSetSfcBreakpoint : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDebugSetSfcBreakpoint : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugSetSfcBreakpoint : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDebugSetSfcBreakpoint : Exception ", exp);
                 throw;
             }
             finally

@@ -37,14 +37,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadAbort : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadAbort : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadAbort : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadAbort : Exception ", e);
                 throw;
             }
             finally

@@ -60,13 +60,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendDownloadConfigPacket : Timeout ", io);
+                OpcForm.OPCLog.Error("SendDownloadConfigPacket : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
                 throw;
             }
             finally

@@ -46,13 +46,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadFileDelete : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendDownloadFileDelete : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadFileDelete : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadFileDelete : Exception ", e);
                 throw;
             }
             finally

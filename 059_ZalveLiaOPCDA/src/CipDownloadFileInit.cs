@@ -65,13 +65,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadFileInit : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDownloadFileInit : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadFileInit : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDownloadFileInit : Exception ", exp);
                 throw;
             }
             finally

@@ -68,11 +68,11 @@ namespace ZalveLia.OPC.DA
 
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadFilePacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadFilePacket : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadFilePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadFilePacket : Exception ", e);
                 throw;
             } finally {
                 Dispose();

@@ -71,13 +71,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendDownloadOptionalModuleInit : Timeout ", io);
+                OpcForm.OPCLog.Error("SendDownloadOptionalModuleInit : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendDownloadOptionalModuleInit : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadOptionalModuleInit : Exception ", ex);
                 throw;
             }
             finally

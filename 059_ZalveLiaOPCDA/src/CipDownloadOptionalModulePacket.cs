@@ -79,13 +79,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDownloadOptionalModulePacket : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDownloadOptionalModulePacket : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadOptionalModulePacket : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadOptionalModulePacket : Exception ", ex);
 				throw;
 			}
 			finally 

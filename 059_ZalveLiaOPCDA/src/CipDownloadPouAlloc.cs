@@ -50,13 +50,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ioEx)
 			{
 				etcpStatus	= EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPouAlloc : Timeout ", ioEx);
+                OpcForm.OPCLog.Error("SendDownloadPouAlloc : Timeout ", ioEx);
 				throw;
 			}
 			catch(System.Exception ex)
 			{
 				etcpStatus	= EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPouAlloc : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadPouAlloc : Exception ", ex);
 				throw;
 			}
 			finally

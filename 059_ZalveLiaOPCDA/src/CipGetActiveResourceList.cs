@@ -91,13 +91,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendGetActiveResourceList : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendGetActiveResourceList : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendGetActiveResourceList : Exception ", e);
+                OpcForm.OPCLog.Error("SendGetActiveResourceList : Exception ", e);
                 throw;
             }
             finally

@@ -94,13 +94,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendGetEventList : Timeout ", e);
+        OpcForm.OPCLog.Error("SendGetEventList : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;        
-        Form1.OPCLog.Error("SendGetEventList : Exception ", e);
+        OpcForm.OPCLog.Error("SendGetEventList : Exception ", e);
         throw;
       }
       finally

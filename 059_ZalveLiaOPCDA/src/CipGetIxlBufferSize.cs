@@ -60,13 +60,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendGetIxlBufferSize : Timeout ", io);
+                OpcForm.OPCLog.Error("SendGetIxlBufferSize : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendGetIxlBufferSize : Exception ", ex);
+                OpcForm.OPCLog.Error("SendGetIxlBufferSize : Exception ", ex);
                 throw;
             }
             finally

@@ -62,13 +62,13 @@ namespace ZalveLia.OPC.DA
       catch (System.IO.IOException ioex)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendGetSystemInfo : Timeout ", ioex);
+        OpcForm.OPCLog.Error("SendGetSystemInfo : Timeout ", ioex);
         throw;
       }
       catch (Exception ex)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;
-        Form1.OPCLog.Error("SendGetSystemInfo : Exception ", ex);
+        OpcForm.OPCLog.Error("SendGetSystemInfo : Exception ", ex);
         throw;
       }
       finally

@@ -76,14 +76,14 @@ namespace ZalveLia.OPC.DA
         // rethrown.
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendHotRestartBackup : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendHotRestartBackup : Timeout ", theIoException);
         throw;
       }
       catch (System.Exception theException)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;
 
-        Form1.OPCLog.Error("SendHotRestartBackup : Exception ", theException);
+        OpcForm.OPCLog.Error("SendHotRestartBackup : Exception ", theException);
         throw;
       }
       finally

@@ -69,13 +69,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendHotRestartCheck : Timeout ", io);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendHotRestartCheck : Exception ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Exception ", ex);
                 throw;
             }
             finally

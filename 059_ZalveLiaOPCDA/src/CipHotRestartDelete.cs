@@ -65,13 +65,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartDelete : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartDelete : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartDelete : Exception ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartDelete : Exception ", ex);
                 throw;
             }
             finally

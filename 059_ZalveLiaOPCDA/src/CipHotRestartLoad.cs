@@ -63,13 +63,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendHotRestartLoad : Timeout ", io);
+                OpcForm.OPCLog.Error("SendHotRestartLoad : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendHotRestartLoad : Exception ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartLoad : Exception ", ex);
                 throw;
             }
             finally

@@ -54,13 +54,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartSave : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartSave : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartSave : Exception ", e);
+                OpcForm.OPCLog.Error("SendHotRestartSave : Exception ", e);
                 throw;
             }
             finally

@@ -91,14 +91,14 @@ namespace ZalveLia.OPC.DA
 	      // rethrown.
 	      etcpStatus = EtcpError.Etcp_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendIoUnlock : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendIoUnlock : Timeout ", theIoException);
 	      throw;
       }
       catch (System.Exception theException)
       {
 	      etcpStatus = EtcpError.Etcp_Err_SystemException;
 
-        Form1.OPCLog.Error("SendIoUnlock : Exception ", theException);
+        OpcForm.OPCLog.Error("SendIoUnlock : Exception ", theException);
         throw;
       }
       finally

@@ -79,7 +79,7 @@ namespace ZalveLia.OPC.DA
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendResourceLaunch : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendResourceLaunch : Timeout ", theIoException);
         // The error is logged and recorded in etcpStatus, then rethrown, so callers still have to
         // catch it.
         throw;
@@ -88,7 +88,7 @@ namespace ZalveLia.OPC.DA
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;
 
-        Form1.OPCLog.Error("SendResourceLaunch : Exception ", theException);
+        OpcForm.OPCLog.Error("SendResourceLaunch : Exception ", theException);
         throw;
       }
       finally

@@ -55,13 +55,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoLockEnh : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendIoLockEnh : Exception ", exp);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Exception ", exp);
                 throw;
             }
             finally

@@ -119,13 +119,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendLockGetList : Timeout ", e);
+                OpcForm.OPCLog.Error("SendLockGetList : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendLockGetList : Exception ", e);
+                OpcForm.OPCLog.Error("SendLockGetList : Exception ", e);
                 throw;
             }
             finally

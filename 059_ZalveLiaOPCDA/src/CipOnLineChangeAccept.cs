@@ -75,13 +75,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException ioe)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeAccept : Timeout ", ioe);
+                OpcForm.OPCLog.Error("SendOnLineChangeAccept : Timeout ", ioe);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeAccept : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeAccept : Exception ", e);
                 throw;
             }
             finally

@@ -42,13 +42,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeClean : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangeClean : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeClean : Exception ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangeClean : Exception ", ex);
                 throw;
             }
             finally

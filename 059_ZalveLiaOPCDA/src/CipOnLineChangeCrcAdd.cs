@@ -49,13 +49,13 @@ namespace ZalveLia.OPC.DA
       catch (System.IO.IOException ioex)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", ioex);
+        OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", ioex);
         throw;
       }
       catch (Exception ex)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;
-        Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", ex);
+        OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", ex);
         throw;
       }
       finally

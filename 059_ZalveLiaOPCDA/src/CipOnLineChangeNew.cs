@@ -103,7 +103,7 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeNew : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Timeout ", e);
                 throw;
 
             }
@@ -111,7 +111,7 @@ namespace ZalveLia.OPC.DA
             {
                 //connection lost
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeNew : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Exception ", e);
                 throw;
             }
             finally

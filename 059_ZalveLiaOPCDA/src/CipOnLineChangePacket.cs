@@ -49,13 +49,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
                 throw;
             }
             finally

@@ -57,7 +57,7 @@ namespace ZalveLia.OPC.DA
       catch (System.IO.IOException ioex)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendPasswordChange : Timeout ", ioex);
+        OpcForm.OPCLog.Error("SendPasswordChange : Timeout ", ioex);
         throw;
       }
       catch (Exception ex)
@@ -65,7 +65,7 @@ namespace ZalveLia.OPC.DA
         // Any error other than an IOException, including a null password, is reported as a system
         // exception and rethrown.
         etcpStatus = EtcpError.Etcp_Err_SystemException;
-        Form1.OPCLog.Error("SendPasswordChange : Exception ", ex);
+        OpcForm.OPCLog.Error("SendPasswordChange : Exception ", ex);
         throw;
       }
       finally

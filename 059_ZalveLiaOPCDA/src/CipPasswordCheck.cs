@@ -68,14 +68,14 @@ namespace ZalveLia.OPC.DA
 			{
 				// Failures are recorded in etcpStatus with EtcpError values.
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendPasswordCheck : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendPasswordCheck : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendPasswordCheck : Exception " , ex);
+				OpcForm.OPCLog.Error("SendPasswordCheck : Exception " , ex);
 				throw;
 			}
 			finally

@@ -164,7 +164,7 @@ namespace ZalveLia.OPC.DA
 			// to write the request and to decode the reply, so the two orders match as long as the
 			// table is not changed in between.
 			theCacheList	= theRequestList.Values;
-			Form1.OPCLog.Debug("Send Read Request, number of read:" + txNumberOfVariable);
+			OpcForm.OPCLog.Debug("Send Read Request, number of read:" + txNumberOfVariable);
 
 
 			// Value calculation (Byte array size)
@@ -244,7 +244,7 @@ namespace ZalveLia.OPC.DA
                     // No integrity yet, but dummy 0xAA
                     integrityFlag = 0xAA;
                     bw.Write(integrityFlag);
-                    Form1.OPCLog.Debug("Read Request: TX message, size = " + messageLength);
+                    OpcForm.OPCLog.Debug("Read Request: TX message, size = " + messageLength);
 
                     // The br argument is replaced here by the reader that SendIXLMessage returns,
                     // so the reader the caller passed in is never used to read.
@@ -281,7 +281,7 @@ namespace ZalveLia.OPC.DA
                         {
                             // A wrong answer code is skipped to its end and fails every variable.
                             etcpStatus	= EtcpError.Etcp_Err_RxBadAnswerCode;
-                            Form1.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
+                            OpcForm.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
                             br.ReadBytes((int)(messageLength - messageLengthReceive));
                             foreach (ReadWriteRequest req in theCacheList)
                             {
@@ -303,7 +303,7 @@ namespace ZalveLia.OPC.DA
                         messageLengthReceive += 2;
                         if (txNumberOfVariable != i)
                         {
-                            Form1.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
+                            OpcForm.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
                             etcpStatus	= EtcpError.Etcp_Err_RxBadVarCount;
                             // On a count mismatch the field takes the received count, the rest of
                             // the reply is skipped and every variable fails.
@@ -346,7 +346,7 @@ namespace ZalveLia.OPC.DA
                             // the request uses.
                             if(req.Type != rxVarBlock.VariableType)
                             {
-                                Form1.OPCLog.Error("READ answer contains bad variable type, TX=" + req.Type + ", RX=" + rxVarBlock.VariableType );
+                                OpcForm.OPCLog.Error("READ answer contains bad variable type, TX=" + req.Type + ", RX=" + rxVarBlock.VariableType );
                             }
 
                             // Quality is set to GOOD before the value is read; an unknown type
@@ -518,14 +518,14 @@ namespace ZalveLia.OPC.DA
                         integrityFlag	= br.ReadByte();
                         messageLengthReceive += 1;
 
-                        Form1.OPCLog.Debug("Read Request: RX OVER, unlocked cache, size = " + messageLengthReceive);
+                        OpcForm.OPCLog.Debug("Read Request: RX OVER, unlocked cache, size = " + messageLengthReceive);
 
 
                         // Check message length
                         if (messageLengthReceive != messageLength)
                         {
                             etcpStatus	= EtcpError.Etcp_Err_RxBadAnswerSize;
-                            Form1.OPCLog.Error("ReadRequest : Message length mismatch, TX=" + messageLength + ", RX=" + messageLengthReceive);
+                            OpcForm.OPCLog.Error("ReadRequest : Message length mismatch, TX=" + messageLength + ", RX=" + messageLengthReceive);
                             foreach (ReadWriteRequest req in theCacheList)
                             {
                                 req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
@@ -540,7 +540,7 @@ namespace ZalveLia.OPC.DA
 					    // A failed send is reported as a timeout and returns false, but the
 					    // qualities of the variables are left unchanged.
 					    etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                        Form1.OPCLog.Error("Unable to send Message to Device");
+                        OpcForm.OPCLog.Error("Unable to send Message to Device");
 				    }
                 }
                 catch (System.IO.IOException ioEx)
@@ -560,7 +560,7 @@ namespace ZalveLia.OPC.DA
                         lastVA = req.VA;
                         i_count2++;
                     }
-                    Form1.OPCLog.Error("ReadRequest : IOException:" + ioEx.GetHashCode()
+                    OpcForm.OPCLog.Error("ReadRequest : IOException:" + ioEx.GetHashCode()
                         + ", Var count:" + i_count2
                         + ", First VA:" + firstVA + ", Last VA:" + lastVA);
                     throw;
@@ -580,7 +580,7 @@ namespace ZalveLia.OPC.DA
                         lastVA = req.VA;
                         i_count++;
                     }
-                    Form1.OPCLog.Error("ReadRequest : Exception:" + e.GetHashCode()
+                    OpcForm.OPCLog.Error("ReadRequest : Exception:" + e.GetHashCode()
                         + ", Var count:" + i_count 
                         + ", First VA:" + firstVA + ", Last VA:" + lastVA);
                     throw;
@@ -596,7 +596,7 @@ namespace ZalveLia.OPC.DA
                     br = null;
                 }
             }
-            Form1.OPCLog.Debug("Read Request End");
+            OpcForm.OPCLog.Debug("Read Request End");
 			return result;
 		}
 	}

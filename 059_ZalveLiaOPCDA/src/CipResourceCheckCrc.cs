@@ -47,13 +47,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceCheckCrc : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceCheckCrc : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceCheckCrc : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceCheckCrc : Exception ", ex);
 				throw;
 			}
 			finally 

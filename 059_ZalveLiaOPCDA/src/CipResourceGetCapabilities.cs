@@ -122,13 +122,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendResourceGetCapabilities : Timeout ", e);
+        OpcForm.OPCLog.Error("SendResourceGetCapabilities : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;        
-        Form1.OPCLog.Error("SendResourceGetCapabilities : Exception ", e);
+        OpcForm.OPCLog.Error("SendResourceGetCapabilities : Exception ", e);
         throw;
       }
       finally

@@ -146,13 +146,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendResourceGetInfo : Timeout ", io);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendResourceGetInfo : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Exception ", ex);
                 throw;
             }
             finally

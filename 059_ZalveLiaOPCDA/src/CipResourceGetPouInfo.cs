@@ -180,13 +180,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetPouInfo : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendResourceGetPouInfo : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetPouInfo : Exception ", exp);
+                OpcForm.OPCLog.Error("SendResourceGetPouInfo : Exception ", exp);
                 throw;
             }
             finally

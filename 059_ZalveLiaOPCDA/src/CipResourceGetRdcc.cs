@@ -44,13 +44,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetRdcc : Timeout ", e);
+                OpcForm.OPCLog.Error("SendResourceGetRdcc : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetRdcc : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceGetRdcc : Exception ", e);
                 throw;
             }
             finally

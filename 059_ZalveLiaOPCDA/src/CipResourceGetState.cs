@@ -43,13 +43,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceGetState : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceGetState : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetState : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetState : Exception ", ex);
 				throw;
 			}
 			finally 

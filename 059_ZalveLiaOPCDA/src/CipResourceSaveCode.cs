@@ -56,13 +56,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceSaveCode : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendResourceSaveCode : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceSaveCode : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceSaveCode : Exception ", ex);
 				throw;
 			}
 			finally 

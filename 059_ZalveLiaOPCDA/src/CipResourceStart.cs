@@ -35,13 +35,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceStart : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceStart : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendResourceStart : Exception ", ex);
+				OpcForm.OPCLog.Error("SendResourceStart : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();

@@ -38,13 +38,13 @@ namespace ZalveLia.OPC.DA
         // Any IOException is recorded as a timeout. The status is set before the rethrow so the
         // caller can read it after catching.
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendStorageCleanup : Timeout ", ioex);
+        OpcForm.OPCLog.Error("SendStorageCleanup : Timeout ", ioex);
         throw;
       }
       catch (Exception ex)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;
-        Form1.OPCLog.Error("SendStorageCleanup : Exception ", ex);
+        OpcForm.OPCLog.Error("SendStorageCleanup : Exception ", ex);
         throw;
       }
       finally

@@ -40,13 +40,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendTerminateResource : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendTerminateResource : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendTerminateResource : Exception ", e);
+                OpcForm.OPCLog.Error("SendTerminateResource : Exception ", e);
                 throw;
             }
             finally

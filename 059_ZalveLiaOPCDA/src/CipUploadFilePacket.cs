@@ -122,13 +122,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendUploadFilePacket : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendUploadFilePacket : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendUploadFilePacket : Exception ", ex);
+				OpcForm.OPCLog.Error("SendUploadFilePacket : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();

@@ -146,14 +146,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendCustomCommand : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendCustomCommand : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendCustomCommand : Exception " , ex);
+				OpcForm.OPCLog.Error("SendCustomCommand : Exception " , ex);
 				throw;
 			}
 			finally

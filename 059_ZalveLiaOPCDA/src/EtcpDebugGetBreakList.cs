@@ -150,13 +150,13 @@ namespace ZalveLia.OPC.DA
 			catch (System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugGetBreakList : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDebugGetBreakList : Timeout ", ex);
 				throw;
 			}
 			catch (Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException ;
-				Form1.OPCLog.Error("SendDebugGetBreakList : Exception ",ex );
+				OpcForm.OPCLog.Error("SendDebugGetBreakList : Exception ",ex );
 				throw;
 			}
 			finally

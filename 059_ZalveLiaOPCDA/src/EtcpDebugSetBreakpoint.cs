@@ -42,13 +42,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugSetBreakpoint : Exception ", e);
+                OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Exception ", e);
                 throw;
             }
             finally

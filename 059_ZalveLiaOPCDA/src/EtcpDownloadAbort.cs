@@ -42,13 +42,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadAbort : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDownloadAbort : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadAbort : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDownloadAbort : Exception ", exp);
                 throw;
             }
             finally

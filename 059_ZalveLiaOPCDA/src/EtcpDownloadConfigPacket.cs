@@ -51,13 +51,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadConfigPacket : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendDownloadConfigPacket : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
 				throw;
 			}
 			finally 

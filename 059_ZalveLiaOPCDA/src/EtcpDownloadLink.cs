@@ -79,13 +79,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadLink : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDownloadLink : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadLink : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDownloadLink : Exception ", exp);
                 throw;
             }
             finally

@@ -77,13 +77,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPouPacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadPouPacket : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPouPacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadPouPacket : Exception ", e);
                 throw;
             }
             finally

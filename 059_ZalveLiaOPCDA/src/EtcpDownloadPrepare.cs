@@ -70,13 +70,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException ioe)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPrepare : Timeout ", ioe);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Timeout ", ioe);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPrepare : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Exception ", e);
                 throw;
             }
             finally

@@ -85,13 +85,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendGetActiveResourceList : Timeout ", e);
+                OpcForm.OPCLog.Error("SendGetActiveResourceList : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendGetActiveResourceList : Exception ", e);
+                OpcForm.OPCLog.Error("SendGetActiveResourceList : Exception ", e);
                 throw;
             }
             finally

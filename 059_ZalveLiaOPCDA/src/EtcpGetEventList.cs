@@ -80,13 +80,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;             // report the error
-                Form1.OPCLog.Error("SendGetEventList : Timeout ", io);
+                OpcForm.OPCLog.Error("SendGetEventList : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;     // report the error
-                Form1.OPCLog.Error("SendGetEventList : Exception ", ex);
+                OpcForm.OPCLog.Error("SendGetEventList : Exception ", ex);
                 throw;
             }
             finally

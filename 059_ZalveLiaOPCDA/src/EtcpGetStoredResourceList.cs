@@ -105,13 +105,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException ioe)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendGetStoredResourceList : Timeout ", ioe);
+                OpcForm.OPCLog.Error("SendGetStoredResourceList : Timeout ", ioe);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
+                OpcForm.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
                 throw;
             }
             finally

@@ -49,14 +49,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendHotRestartBackup : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendHotRestartBackup : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendHotRestartBackup : Exception " , ex);
+				OpcForm.OPCLog.Error("SendHotRestartBackup : Exception " , ex);
 				throw;
 			}
 			finally

@@ -77,13 +77,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException ioe)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartCheck : Timeout ", ioe);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Timeout ", ioe);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartCheck : Exception ", e);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Exception ", e);
                 throw;
             }
             finally

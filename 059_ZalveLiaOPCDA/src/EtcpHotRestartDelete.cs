@@ -64,13 +64,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartDelete : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendHotRestartDelete : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartDelete : Exception ", exp);
+                OpcForm.OPCLog.Error("SendHotRestartDelete : Exception ", exp);
                 throw;
             }
             finally

@@ -56,13 +56,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartRestore : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartRestore : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartRestore : Exception ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartRestore : Exception ", ex);
                 throw;
             }
             finally

@@ -49,14 +49,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoUnlock : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoUnlock : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendIoUnlock : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoUnlock : Exception ", e);
                 throw;
             }
             finally

@@ -69,14 +69,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceLaunch : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendResourceLaunch : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendResourceLaunch : Exception " , ex);
+				OpcForm.OPCLog.Error("SendResourceLaunch : Exception " , ex);
 				throw;
 			}
 			finally

@@ -47,13 +47,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoLockEnh : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendIoLockEnh : Exception ", ex);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Exception ", ex);
 				throw;
 			}
 			finally 

@@ -28,13 +28,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeClean : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeClean : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeClean : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeClean : Exception ", e);
                 throw;
             }
             finally

@@ -59,14 +59,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", e);
                 throw;
             }
             finally

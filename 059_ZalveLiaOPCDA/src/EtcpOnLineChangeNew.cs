@@ -84,7 +84,7 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeNew : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Timeout ", ex);
                 // The status is recorded and logged, then the exception is rethrown, so callers
                 // see both the status field and the exception.
                 throw;
@@ -92,7 +92,7 @@ namespace ZalveLia.OPC.DA
             catch (Exception ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeNew : Exception ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Exception ", ex);
                 throw;
             }
             finally

@@ -51,13 +51,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Timeout ", ex);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
                 throw;
             }
             finally

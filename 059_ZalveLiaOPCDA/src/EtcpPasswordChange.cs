@@ -56,13 +56,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendPasswordChange : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendPasswordChange : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendPasswordChange : Exception ", ex);
+                OpcForm.OPCLog.Error("SendPasswordChange : Exception ", ex);
 				throw;
 			}
 			finally 

@@ -42,13 +42,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendResourceCheckCrc : Timeout ", e);
+        OpcForm.OPCLog.Error("SendResourceCheckCrc : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;        
-        Form1.OPCLog.Error("SendResourceCheckCrc : Exception ", e);
+        OpcForm.OPCLog.Error("SendResourceCheckCrc : Exception ", e);
         throw;
       }
       finally

@@ -102,13 +102,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetCapabilities : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendResourceGetCapabilities : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetCapabilities : Exception ", exp);
+                OpcForm.OPCLog.Error("SendResourceGetCapabilities : Exception ", exp);
 
                 throw;
             }

@@ -123,13 +123,13 @@ namespace ZalveLia.OPC.DA
                 // An IOException from the stream is reported as a timeout; the status is set
                 // before the rethrow so callers can inspect it.
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetInfo : Timeout ", ioe);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Timeout ", ioe);
                 throw;
             }
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetInfo : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Exception ", e);
                 throw;
             }
             finally

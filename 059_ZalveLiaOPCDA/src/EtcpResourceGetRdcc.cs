@@ -48,13 +48,13 @@ namespace ZalveLia.OPC.DA
 			    catch (IOException ex)
 			{
 				etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetRdcc : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetRdcc : Timeout ", ex);
 				throw;
             }
 			catch (Exception ex) 
 			{
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetRdcc : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetRdcc : Exception ", ex);
 				throw;
 			}
 			finally 

@@ -44,13 +44,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         etcpStatus = EtcpError.Etcp_Err_TimeOut;
-        Form1.OPCLog.Error("SendResourceGetState : Timeout ", e);
+        OpcForm.OPCLog.Error("SendResourceGetState : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         etcpStatus = EtcpError.Etcp_Err_SystemException;        
-        Form1.OPCLog.Error("SendResourceGetState : Exception ", e);
+        OpcForm.OPCLog.Error("SendResourceGetState : Exception ", e);
         throw;
       }
       finally

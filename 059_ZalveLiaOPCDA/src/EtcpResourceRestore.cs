@@ -27,11 +27,11 @@ namespace ZalveLia.OPC.DA
                 return returnResult;
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceRestore : Timeout ", e);
+                OpcForm.OPCLog.Error("SendResourceRestore : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceRestore : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceRestore : Exception ", e);
                 throw;
             } finally {
                 Dispose();

@@ -23,11 +23,11 @@ namespace ZalveLia.OPC.DA
                 return returnResult;
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceStart : Timeout ", e);
+                OpcForm.OPCLog.Error("SendResourceStart : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceStart : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceStart : Exception ", e);
                 throw;
             } finally {
                 Dispose();

@@ -39,13 +39,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException ex)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendStorageCleanup : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendStorageCleanup : Timeout ", ex);
                 throw;
             }
             catch (Exception ex) 
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendStorageCleanup : Exception ", ex);
+                OpcForm.OPCLog.Error("SendStorageCleanup : Exception ", ex);
                 throw;
             }
             finally 

@@ -55,14 +55,14 @@ namespace ZalveLia.OPC.DA
 			{
 				// Etcp requests record failure in etcpStatus, not rsiStatus.
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendTerminateResource : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendTerminateResource : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendTerminateResource : Exception " , ex);
+				OpcForm.OPCLog.Error("SendTerminateResource : Exception " , ex);
 				throw;
 			}
 			finally

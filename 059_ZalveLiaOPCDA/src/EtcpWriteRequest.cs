@@ -409,7 +409,7 @@ namespace ZalveLia.OPC.DA
                     // return fail for any items
                     foreach (ReadWriteRequest item in values)
                     {
-                        Form1.OPCLog.Debug("WRITE error BAD DATA TYPE for item VA:" + item.VA);
+                        OpcForm.OPCLog.Debug("WRITE error BAD DATA TYPE for item VA:" + item.VA);
                         item.Quality = Softing.OPCToolbox.EnumQuality.OPC_QUALITY_CONFIG_ERROR;
                     }
                     etcpStatus = EtcpError.Etcp_Err_BadParameter;
@@ -433,7 +433,7 @@ namespace ZalveLia.OPC.DA
                     // check for generic msg proc answer
                     if (rxHeader.CommandCode == GENERIC_MSG_PROC_ANS)
                     {
-                        Form1.OPCLog.Error("WRITE returned an error");
+                        OpcForm.OPCLog.Error("WRITE returned an error");
 
                         // read in the error message
                         EtcpGenericAnswerBody txErrorMessage = new EtcpGenericAnswerBody();
@@ -477,7 +477,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     // When the send fails the items keep their previous quality.
-                    Form1.OPCLog.ErrorFormat("Unable to send message to device");
+                    OpcForm.OPCLog.ErrorFormat("Unable to send message to device");
                     etcpStatus = EtcpError.Etcp_Err_TimeOut;
                     quality = Softing.OPCToolbox.EnumQuality.OPC_QUALITY_DEVICE_FAILURE;
                     return false;
@@ -486,7 +486,7 @@ namespace ZalveLia.OPC.DA
             catch (IOException ioe)
             {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("WriteRequest : Timeout IOException", ioe);
+                OpcForm.OPCLog.Error("WriteRequest : Timeout IOException", ioe);
                 // On exceptions the items are marked with communication failure before the rethrow
                 // so the callback sees a definite state.
                 foreach (ReadWriteRequest item in values)
@@ -496,7 +496,7 @@ namespace ZalveLia.OPC.DA
             catch (Exception e)
             {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("WriteRequest : Exception ", e);
+                OpcForm.OPCLog.Error("WriteRequest : Exception ", e);
                 foreach (ReadWriteRequest item in values)
                     item.Quality = Softing.OPCToolbox.EnumQuality.OPC_QUALITY_COMM_FAILURE;
                 throw;

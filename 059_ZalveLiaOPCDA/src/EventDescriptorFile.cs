@@ -144,10 +144,10 @@ namespace ZalveLia.OPC.DA
                 // "...\\1036".
                 string aCulturePath = currentProcessPath + "\\" + theCultureCode.ToString();
                 // Use default directory (ie English culture) when translation not found
-                if (!System.IO.Directory.Exists(aCulturePath)) { Form1.OPCLog.Warn("GetDescriptorFilePath : Culture directory not found : " + aCulturePath); return currentProcessPath; }
+                if (!System.IO.Directory.Exists(aCulturePath)) { OpcForm.OPCLog.Warn("GetDescriptorFilePath : Culture directory not found : " + aCulturePath); return currentProcessPath; }
                 return aCulturePath;
             }
-            catch (Exception ex) { Form1.OPCLog.Error("GetDescriptorFilePath : Exception : " + ex.ToString()); }
+            catch (Exception ex) { OpcForm.OPCLog.Error("GetDescriptorFilePath : Exception : " + ex.ToString()); }
             // Reached only after an exception; the empty path makes the read fail cleanly.
             return "";
         }
@@ -162,7 +162,7 @@ namespace ZalveLia.OPC.DA
             {
                 string aFileDescriptor = systemEventPath + "\\hdtsmsgen.err";
                 FileInfo theFileInfo = new FileInfo(aFileDescriptor);
-                if (!theFileInfo.Exists) { Form1.OPCLog.Error("EventDescriptorFile:, File not found:" + aFileDescriptor); return false; }
+                if (!theFileInfo.Exists) { OpcForm.OPCLog.Error("EventDescriptorFile:, File not found:" + aFileDescriptor); return false; }
                 LogTheCultureCode(theCultureCode, aFileDescriptor);
                 StreamReader srThread = theFileInfo.OpenText();
                 string theEventDefinition = srThread.ReadLine();
@@ -197,7 +197,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("EventDescriptorFile: Generic Exception :" + ex.ToString());
+                OpcForm.OPCLog.Error("EventDescriptorFile: Generic Exception :" + ex.ToString());
                 // A crash dump is written for any parse error, which includes a malformed hex
                 // field or a line shorter than 11 characters.
                 OpcCrashDump.CreateMiniDump(this.ToString());
@@ -267,7 +267,7 @@ namespace ZalveLia.OPC.DA
             }
             theMessage += ", File : ";
             theMessage += theDescriptorFile;
-            Form1.OPCLog.Info(theMessage);
+            OpcForm.OPCLog.Info(theMessage);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace ZalveLia.OPC.DA
         }
         catch (Exception ex)
         {
-          Form1.OPCLog.Error("IDeviceConnect: SendIXLMessage failed", ex);
+          OpcForm.OPCLog.Error("IDeviceConnect: SendIXLMessage failed", ex);
           if (link != null)
           {
             link.Close();

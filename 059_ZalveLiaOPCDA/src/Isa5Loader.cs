@@ -450,7 +450,7 @@ namespace ZalveLia.OPC.DA
 			// thread, so the list is emptied before every project.
 			rsiConfigList.Clear();
 
-			Form1.OPCLog.Info("CreateZalveLiaProjectsTree");
+			OpcForm.OPCLog.Info("CreateZalveLiaProjectsTree");
 
 			// Get the handle of the root object
 			DaAddressSpaceRoot daRoot = Softing.OPCToolbox.Server.Application.Instance.DaAddressSpaceRoot;
@@ -503,7 +503,7 @@ namespace ZalveLia.OPC.DA
 			}
 
 			// Read project 'config file' and create final corresponding ZalveLia DA Address space 
-			Form1.OPCLog.Info("Project's path:" + projectPath);
+			OpcForm.OPCLog.Info("Project's path:" + projectPath);
 			// TargetType picks the file variant: 0 = simulator (.xws), 2 = C target (.xcc), and
 			// any other value = .xtc. The same rule picks the symbol table files further down.
 			string configFile = projectPath + PTH_NWCONF;
@@ -515,7 +515,7 @@ namespace ZalveLia.OPC.DA
 			{
 				configFile = projectPath + PTH_NWCONF_C;
 			}
-			Form1.OPCLog.Info("    Open:" + configFile);
+			OpcForm.OPCLog.Info("    Open:" + configFile);
 			if (File.Exists(configFile))
 			{
 				// A broken config file is logged and dumped instead of rethrown, so the server
@@ -527,13 +527,13 @@ namespace ZalveLia.OPC.DA
 				}
 				catch (Exception ex)
 				{
-					Form1.OPCLog.Error("Exception in LoadNetworkConfigFile:" + configFile, ex);
+					OpcForm.OPCLog.Error("Exception in LoadNetworkConfigFile:" + configFile, ex);
 					OpcCrashDump.CreateMiniDump(this.ToString() + "1");
 				}
 			}///if File.Exists
 			else
 			{
-				Form1.OPCLog.Error("Unable to find file:" + configFile + ", this project won't be loaded.");
+				OpcForm.OPCLog.Error("Unable to find file:" + configFile + ", this project won't be loaded.");
 			}
 
 			// Create the read manager thread of each RSI config
@@ -956,7 +956,7 @@ namespace ZalveLia.OPC.DA
 															}
 															else
 															{
-																Form1.OPCLog.Error("Two RSI network with the same name (" + driverName + ") appears in the project, all OPC resource was linked to the first one.");
+																OpcForm.OPCLog.Error("Two RSI network with the same name (" + driverName + ") appears in the project, all OPC resource was linked to the first one.");
 															}
 														}
 
@@ -968,7 +968,7 @@ namespace ZalveLia.OPC.DA
 										}
 										else
 										{
-											Form1.OPCLog.Error("No configuration in project");
+											OpcForm.OPCLog.Error("No configuration in project");
 										}
 									}///if Seek configuration	
 								}
@@ -1086,7 +1086,7 @@ namespace ZalveLia.OPC.DA
 																}
 																else
 																{
-																	Form1.OPCLog.Info("An ISARSI connection exist in the compiled file but the parameter of the connection is corrupted. " +
+																	OpcForm.OPCLog.Info("An ISARSI connection exist in the compiled file but the parameter of the connection is corrupted. " +
 																				"Baudrate = " + resDescriptor.RsiParameter.baudrate);
 																	// When the target is simulator, still loads the resource.
 																	if (theParams.TargetType == 0) // Simulator
@@ -1124,7 +1124,7 @@ namespace ZalveLia.OPC.DA
 											{
 												if ((string)resourceWithNetwork[resourceName] == "NONET")
 												{
-													Form1.OPCLog.Error("Resource : " + resourceName + " has no network");
+													OpcForm.OPCLog.Error("Resource : " + resourceName + " has no network");
 
 												}
 											}
@@ -1132,7 +1132,7 @@ namespace ZalveLia.OPC.DA
 										}
 										else 
 										{
-											Form1.OPCLog.Error("No resource in project");
+											OpcForm.OPCLog.Error("No resource in project");
 										}
 								
 										// Sorting relies on ResourceDescriptor implementing
@@ -1181,7 +1181,7 @@ namespace ZalveLia.OPC.DA
 												// symbol read.
 												if (File.Exists(path) == false)
 												{
-													Form1.OPCLog.Warn("No symbol table found for resource : " + resource.ResName + ", this resource will not be considered, symbol table file : " + sybPath);
+													OpcForm.OPCLog.Warn("No symbol table found for resource : " + resource.ResName + ", this resource will not be considered, symbol table file : " + sybPath);
 												}
 
 												//--------------------------------------------------
@@ -1202,7 +1202,7 @@ namespace ZalveLia.OPC.DA
 			}
 
 			myStream.Close(); // close file as a stream
-			Form1.OPCLog.Debug("CreateZalveLiaProjectsTree Done, all OPC item created in OPC Tree");
+			OpcForm.OPCLog.Debug("CreateZalveLiaProjectsTree Done, all OPC item created in OPC Tree");
 		}///LoadNetworkConfigFile
 
 
@@ -1224,7 +1224,7 @@ namespace ZalveLia.OPC.DA
 			//--------------------------------------------------
 			if (System.IO.File.Exists(filePath) == false)
 			{
-                Form1.OPCLog.Info("LoadSymbolComplementFile : File not found : " + filePath);
+                OpcForm.OPCLog.Info("LoadSymbolComplementFile : File not found : " + filePath);
 				return false;
 			}
 
@@ -1299,7 +1299,7 @@ namespace ZalveLia.OPC.DA
 			}
 			catch (Exception)
 			{
-                Form1.OPCLog.Error("LoadSymbolComplementFile : Exception : " + filePath);
+                OpcForm.OPCLog.Error("LoadSymbolComplementFile : Exception : " + filePath);
 				// A partly filled table is emptied, so substitution never uses half-parsed data.
 				theSymbols.Clear();			
                 OpcCrashDump.CreateMiniDump(this.ToString() + "2");
@@ -1333,23 +1333,23 @@ namespace ZalveLia.OPC.DA
 			//--------------------------------------------------
 			if (aConfigResource.DriverName.StartsWith("ETCP"))
 			{
-				Form1.OPCLog.Info("    Primary IP address:" + aConfigResource.IpAddress);
+				OpcForm.OPCLog.Info("    Primary IP address:" + aConfigResource.IpAddress);
 				if (aConfigResource.IpSecondary.Length > 0)
 				{
-					Form1.OPCLog.Info("    Secondary IP address:" + aConfigResource.IpSecondary);
+					OpcForm.OPCLog.Info("    Secondary IP address:" + aConfigResource.IpSecondary);
 				}
 				else
 				{
-					Form1.OPCLog.Info("    No Secondary IP address");
+					OpcForm.OPCLog.Info("    No Secondary IP address");
 				}
 			}
 			else if (aConfigResource.DriverName.StartsWith(IDeviceConnect.GetDriverName))
 			{
-				Form1.OPCLog.Info("    Connection Path:" + IDeviceConnect.GetDriverName );
+				OpcForm.OPCLog.Info("    Connection Path:" + IDeviceConnect.GetDriverName );
 			}
 			else
 			{
-				Form1.OPCLog.Info("    RSI port:" + aConfigResource.RsiParameter.port);
+				OpcForm.OPCLog.Info("    RSI port:" + aConfigResource.RsiParameter.port);
 			}
 
 			// Search for existing branch in OPC Tree
@@ -1407,7 +1407,7 @@ namespace ZalveLia.OPC.DA
 				if (configListLoaded.Contains(netAddress) && !string.Equals((string)configListLoaded[netAddress], theParams.MultipleProject ? ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name : "Root", StringComparison.OrdinalIgnoreCase))
 				{
                     bDuplicateIp_Delete = true;
-					Form1.OPCLog.Error("    Config with same network already exists in project=" + configListLoaded[netAddress] + ", " + 
+					OpcForm.OPCLog.Error("    Config with same network already exists in project=" + configListLoaded[netAddress] + ", " + 
 						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
 									 " but communication problems can occurs.");
 				}
@@ -1415,19 +1415,19 @@ namespace ZalveLia.OPC.DA
 				// usual for them.
 				if (secondaryIpAddressListLoaded.Contains(netAddress))
 				{
-					Form1.OPCLog.Error("    Config IP address already used as secondary address=" + configListLoaded[netAddress] + ", " + 
+					OpcForm.OPCLog.Error("    Config IP address already used as secondary address=" + configListLoaded[netAddress] + ", " + 
 						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
 						" but communication problems can occurs.");
 				}
 				if ((aConfigResource.IpSecondary.Length > 0) && (configListLoaded.Contains(aConfigResource.IpSecondary)))
 				{
-					Form1.OPCLog.Error("    Secondary IP address already used as network address=" + configListLoaded[netAddress] + ", " + 
+					OpcForm.OPCLog.Error("    Secondary IP address already used as network address=" + configListLoaded[netAddress] + ", " + 
 						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
 						" but communication problems can occurs.");
 				}
 				if ((aConfigResource.IpSecondary.Length > 0) && (string.Equals(aConfigResource.IpSecondary, aConfigResource.IpAddress, StringComparison.OrdinalIgnoreCase)))
 				{
-					Form1.OPCLog.Warn("    Secondary IP address same as primary address=" + configListLoaded[netAddress] + ", " + 
+					OpcForm.OPCLog.Warn("    Secondary IP address same as primary address=" + configListLoaded[netAddress] + ", " + 
 						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
 						" but communication problems can occurs.");
 				}
@@ -1667,7 +1667,7 @@ namespace ZalveLia.OPC.DA
 						}
 						catch (Exception ex)
 						{
-							Form1.OPCLog.Error("Exception in ReadSymbolTableOfResource, SymbolTable=" + symbolTablePath + ", resource=" + existingResource.Name + "Exception=", ex);
+							OpcForm.OPCLog.Error("Exception in ReadSymbolTableOfResource, SymbolTable=" + symbolTablePath + ", resource=" + existingResource.Name + "Exception=", ex);
                             OpcCrashDump.CreateMiniDump(this.ToString() + "3");
 						}
 					}///if File.Exists
@@ -1745,7 +1745,7 @@ namespace ZalveLia.OPC.DA
 						}
 						if (!commaAdded)
 						{
-							Form1.OPCLog.Error("Unable to find resource. Resource Number=" + aConfigResource.ResNumber);
+							OpcForm.OPCLog.Error("Unable to find resource. Resource Number=" + aConfigResource.ResNumber);
 						}
                     }
                     else if (aConfigResource.DriverName.StartsWith(IDeviceConnect.GetDriverName))
@@ -1770,7 +1770,7 @@ namespace ZalveLia.OPC.DA
                         // This branch is reached only for drivers that match none of the known
                         // prefixes. The message names the resource that holds the key, which is
                         // this resource itself.
-                        Form1.OPCLog.Error("Resource: " + resId + " not loaded. Another resource have the same connection: " + resourceListLoaded[resourceKey]);
+                        OpcForm.OPCLog.Error("Resource: " + resId + " not loaded. Another resource have the same connection: " + resourceListLoaded[resourceKey]);
                     }
 
 				}///if resourceListLoaded
@@ -1778,15 +1778,15 @@ namespace ZalveLia.OPC.DA
 				{
 					if (aConfigResource.DriverName.StartsWith("ETCP"))
 					{
-						Form1.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", IP:" + aConfigResource.IpAddress + ", ResNumber" + aConfigResource.ResNumber); 
+						OpcForm.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", IP:" + aConfigResource.IpAddress + ", ResNumber" + aConfigResource.ResNumber); 
 					}
 					else if (aConfigResource.DriverName.StartsWith("ISARSI"))
 					{
-						Form1.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", PORT:" + aConfigResource.RsiParameter.port + ", ResNumber" + aConfigResource.ResNumber); 
+						OpcForm.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", PORT:" + aConfigResource.RsiParameter.port + ", ResNumber" + aConfigResource.ResNumber); 
 					}
 					else if (aConfigResource.DriverName.StartsWith(IDeviceConnect.GetDriverName))
 					{
-                        Form1.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", CustomDriver Connection Param, ResNumber" + aConfigResource.ResNumber); 
+                        OpcForm.OPCLog.Error("    Resource already exist:" + aConfigResource.ResName + ", CustomDriver Connection Param, ResNumber" + aConfigResource.ResNumber); 
 					}
 				}
 
@@ -2385,15 +2385,15 @@ namespace ZalveLia.OPC.DA
                 // Release the Stream
                 pLibFile.Close();	// close file oepn as a binary
 
-                Form1.OPCLog.Info("        Reading Symbol table of resource : " + resourceName + ", File : " + theResourceInfo.SymbolTablePath);
-				Form1.OPCLog.Info("        Resource target name : "+ targetName);
+                OpcForm.OPCLog.Info("        Reading Symbol table of resource : " + resourceName + ", File : " + theResourceInfo.SymbolTablePath);
+				OpcForm.OPCLog.Info("        Resource target name : "+ targetName);
 				if (isTargetBigEndian)
 				{
-					Form1.OPCLog.Info("        Target is big endian");
+					OpcForm.OPCLog.Info("        Target is big endian");
 				}
 				else
 				{
-					Form1.OPCLog.Info("        Target is little endian");
+					OpcForm.OPCLog.Info("        Target is little endian");
 				}
 
 				// The binary header at the start of the file is read again as text. Lines before
@@ -2445,7 +2445,7 @@ namespace ZalveLia.OPC.DA
 			    // Close the file symbol table file.
 			    symbolTableFile.Close();
 
-                Form1.OPCLog.Info("        End reading Symbol table of resource : " + resourceName);
+                OpcForm.OPCLog.Info("        End reading Symbol table of resource : " + resourceName);
 
 				// Find variables deleted
 				var totalLeafCount = lastAddedLeafCount + lastUpdatedLeafCount;
@@ -2454,7 +2454,7 @@ namespace ZalveLia.OPC.DA
 				{
 					deletedLeafCount = totalLeafCount - updatedLeafCount;
 				}
-                Form1.OPCLog.Info("Variable added = " + addedLeafCount + ", Variable disabled = " + deletedLeafCount + ", Variable updated = " + updatedLeafCount + ", FB count = " + isaProFBinstanceTableList.Count + ", Types count = " + isaProTypeTableList.Count + ", POU count = " + isaProPOUTableList.Count);
+                OpcForm.OPCLog.Info("Variable added = " + addedLeafCount + ", Variable disabled = " + deletedLeafCount + ", Variable updated = " + updatedLeafCount + ", FB count = " + isaProFBinstanceTableList.Count + ", Types count = " + isaProTypeTableList.Count + ", POU count = " + isaProPOUTableList.Count);
 
 				// Update scan counters
 				theResourceInfo.AddedBranchCount = addedBranchCount;
@@ -2467,7 +2467,7 @@ namespace ZalveLia.OPC.DA
 			{
 			    // Any parse error ends the read of this resource. Variables read before the bad
 			    // line stay in the tree, and the scan counters are not stored.
-			    Form1.OPCLog.Error("        Error in ReadSymbolTableOfResource, line:" + line + ex.ToString());
+			    OpcForm.OPCLog.Error("        Error in ReadSymbolTableOfResource, line:" + line + ex.ToString());
                 OpcCrashDump.CreateMiniDump(this.ToString() + "4");
 			}
 		}///ReadSymbolTableOfResource
@@ -2512,25 +2512,25 @@ namespace ZalveLia.OPC.DA
 				// MainSection
 				if (string.Compare(sLine, TX_SECTION_MAIN) == 0)
 				{
-					Form1.OPCLog.Debug("        Beginning Read [MAIN] section");
+					OpcForm.OPCLog.Debug("        Beginning Read [MAIN] section");
 					eSTS = SymbolTableSection.MAIN;
 				}
 					// PouSection
 				else if (string.Compare(sLine, TX_SECTION_POU) == 0)
 				{
-					Form1.OPCLog.Debug("        Beginning Read [POU] section");
+					OpcForm.OPCLog.Debug("        Beginning Read [POU] section");
 					eSTS = SymbolTableSection.POU;
 				}
 					// TypeSection
 				else if (string.Compare(sLine, TX_SECTION_TYPE) == 0)
 				{
-					Form1.OPCLog.Debug("        Beginning Read [TYPE] section");
+					OpcForm.OPCLog.Debug("        Beginning Read [TYPE] section");
 					eSTS = SymbolTableSection.TYPE;
 				}
 					// VariableSection
 				else if (string.Compare(sLine, TX_SECTION_VAR) == 0)
 				{
-					Form1.OPCLog.Debug("        Beginning Read [VARIABLE] section");
+					OpcForm.OPCLog.Debug("        Beginning Read [VARIABLE] section");
 					eSTS = SymbolTableSection.VARIABLE;
 				}
 				else
@@ -2621,7 +2621,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Error("Error: POU already exist, Index: " + pouNumber);
+					OpcForm.OPCLog.Error("Error: POU already exist, Index: " + pouNumber);
 				}
 			}
 		}///LoadPOUSection
@@ -2786,7 +2786,7 @@ namespace ZalveLia.OPC.DA
 					}///if
 					else
 					{
-						Form1.OPCLog.Error("Error: Type already exist, Index: " + idTypeIndex);
+						OpcForm.OPCLog.Error("Error: Type already exist, Index: " + idTypeIndex);
 					}
 				}///if
 				else if (sLine[0] == 'F' && lastTypeAdded >= 0)
@@ -3431,7 +3431,7 @@ namespace ZalveLia.OPC.DA
                         // the indirect base.
                         plcVariable.IsaVarVaOffsetIndirect = arrayVariable.IsaVarVaOffsetIndirect + size_of_var;
 						string itemName = (arrayVariable.ItemId + "." + plcVariable.Name);
-						Form1.OPCLog.Info("Substituted Array Element : "+ itemName);
+						OpcForm.OPCLog.Info("Substituted Array Element : "+ itemName);
                     }
                     plcVariable.IsaVarVaIndirect = arrayVariable.IsaVarVaIndirect;
 
@@ -3475,11 +3475,11 @@ namespace ZalveLia.OPC.DA
                     plcVariable.IsaVarObjectType = (IsaProType)isaProTypeTableList[(int)arrayVariable.IsaVarObjectType.ArrayIXLType];
 					if (plcVariable.IsaVarObjectType == null)
 					{
-						Form1.OPCLog.Error("IsaVarObjectType is null, Type:"+arrayVariable.IsaVarObjectType.ArrayIXLType);
+						OpcForm.OPCLog.Error("IsaVarObjectType is null, Type:"+arrayVariable.IsaVarObjectType.ArrayIXLType);
 					}
 					else if (IsVariableSimpleInitField(plcVariable, EnumAccessRights.READWRITEABLE, true))
                     {
-						Form1.OPCLog.Debug("CreateAVariableDimension: Item : "+ arrayVariable.ItemId + "." +plcVariable.Name+ " has VA = " + plcVariable.IsaVarVa + " has offset = "+plcVariable.IsaVarVaOffsetIndirect);
+						OpcForm.OPCLog.Debug("CreateAVariableDimension: Item : "+ arrayVariable.ItemId + "." +plcVariable.Name+ " has VA = " + plcVariable.IsaVarVa + " has offset = "+plcVariable.IsaVarVaOffsetIndirect);
 
 						if (plcVariable.IsaVarIXLSimpleType == IsaVariableIXLSimpleType.IsaString && arrayVariable.IsaVarObjectType.ArrayNbElements > 0)
 						{
@@ -3553,7 +3553,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Warn("Unusual Function Block construct : "+newStrucVariable.ItemId);
+					OpcForm.OPCLog.Warn("Unusual Function Block construct : "+newStrucVariable.ItemId);
 				}
 			}
 
@@ -3711,14 +3711,14 @@ namespace ZalveLia.OPC.DA
                     plcVariable.IsaVarVaOffsetIndirect = newStrucVariable.IsaVarVaOffsetIndirect + aField.VAOffset;
 					
 					string		itemName = (newStrucVariable.ItemId + "." + plcVariable.Name);						
-					Form1.OPCLog.Info("Substituted Structure Element : "+itemName);
+					OpcForm.OPCLog.Info("Substituted Structure Element : "+itemName);
                 }
 
                 // Simple fields are added directly. Arrays and structures recurse, and withOffset
                 // passes the read-only rule down to array elements.
                 if (IsVariableSimpleInitField(plcVariable, EnumAccessRights.READWRITEABLE, true))
                 {
-					Form1.OPCLog.Debug("CreateStructureVariable: Item : "+ newStrucVariable.ItemId + "." +plcVariable.Name+ " has VA = " + plcVariable.IsaVarVa + " has offset = "+plcVariable.IsaVarVaOffsetIndirect);
+					OpcForm.OPCLog.Debug("CreateStructureVariable: Item : "+ newStrucVariable.ItemId + "." +plcVariable.Name+ " has VA = " + plcVariable.IsaVarVa + " has offset = "+plcVariable.IsaVarVaOffsetIndirect);
                     if (plcVariable.IsaVarIXLSimpleType == IsaVariableIXLSimpleType.IsaString && aField.FieldStringSize > 0)
                     {
                         // FieldStringSize is the declared length, so the +3 rule applies. Example:
@@ -3934,11 +3934,11 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (System.Data.OleDb.OleDbException Err1)
                 {
-                    Form1.OPCLog.Error("GetConfigPassword of " + nameConfig + ": OleDbException:",Err1);
+                    OpcForm.OPCLog.Error("GetConfigPassword of " + nameConfig + ": OleDbException:",Err1);
                 }
                 catch (System.InvalidCastException Err2)
                 {
-                    Form1.OPCLog.Error("GetConfigPassword of " + nameConfig + ": InvalidCastException:", Err2);
+                    OpcForm.OPCLog.Error("GetConfigPassword of " + nameConfig + ": InvalidCastException:", Err2);
                 }
                 finally
                 {
@@ -3947,7 +3947,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception err)
             {
-                Form1.OPCLog.Error("GetConfigPassword of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
+                OpcForm.OPCLog.Error("GetConfigPassword of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
                 OpcCrashDump.CreateMiniDump(this.ToString() + "5");
             }
 
@@ -3999,11 +3999,11 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (System.Data.OleDb.OleDbException Err1)
                     {
-                        Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": OleDbException:", Err1);
+                        OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": OleDbException:", Err1);
                     }
                     catch (System.InvalidCastException Err2)
                     {
-                        Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": InvalidCastException:", Err2);
+                        OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": InvalidCastException:", Err2);
                     }
                     finally
                     {
@@ -4013,7 +4013,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception err)
             {
-                Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
+                OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
                 OpcCrashDump.CreateMiniDump(this.ToString() + "6");
             }
 
@@ -4063,15 +4063,15 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (System.Data.OleDb.OleDbException Err1)
                     {
-                        Form1.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": OleDbException:", Err1);
+                        OpcForm.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": OleDbException:", Err1);
                     }
                     catch (System.InvalidCastException Err2)
                     {
-                        Form1.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": InvalidCastException:", Err2);
+                        OpcForm.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": InvalidCastException:", Err2);
                     }
                     catch (Exception err)
                     {
-                        Form1.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
+                        OpcForm.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
                         OpcCrashDump.CreateMiniDump(this.ToString() + "7");
                     }
                     finally
@@ -4082,7 +4082,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception err)
             {
-                Form1.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
+                OpcForm.OPCLog.Error("GetTargetMemoryModel of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
                 OpcCrashDump.CreateMiniDump(this.ToString() + "8");
             }
 
@@ -4141,11 +4141,11 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (System.Data.OleDb.OleDbException Err1)
                     {
-                        Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": OleDbException:", Err1);
+                        OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": OleDbException:", Err1);
                     }
                     catch (System.InvalidCastException Err2)
                     {
-                        Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": InvalidCastException:", Err2);
+                        OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": InvalidCastException:", Err2);
                     }
                     finally
                     {
@@ -4155,7 +4155,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception err)
             {
-                Form1.OPCLog.Error("GetTargetEndian of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
+                OpcForm.OPCLog.Error("GetTargetEndian of " + nameConfig + ": Generic error, make sure Microsoft.Jet.OLEDB is registered", err);
                 OpcCrashDump.CreateMiniDump(this.ToString() + "6");
             }
 
@@ -4316,13 +4316,13 @@ namespace ZalveLia.OPC.DA
                             // indirect base and marks the field's own VA with uint.MaxValue.
                             variableField.IsaVarVaIndirect = variableField.IsaVarVa;
                             variableField.IsaVarVa = uint.MaxValue; // for indirect variables
-							Form1.OPCLog.Info("SubstituteSymbolData : typVA : "+itemName);
+							OpcForm.OPCLog.Info("SubstituteSymbolData : typVA : "+itemName);
                         }
                         else
                         {
                             variableField.IsaVarVa = foundDataField.IsaVarVa;
 
-							Form1.OPCLog.Info("SubstituteSymbolData : typSimple : "+itemName);
+							OpcForm.OPCLog.Info("SubstituteSymbolData : typSimple : "+itemName);
                         }
 
                         // Get rest of information
@@ -4343,7 +4343,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception ex)
             {
-				Form1.OPCLog.Error("SubstituteSymbolData Exception: "+ex.Message);
+				OpcForm.OPCLog.Error("SubstituteSymbolData Exception: "+ex.Message);
                 // Rethrown, so a bad complement entry ends the read of the whole symbol table.
                 throw;
             }

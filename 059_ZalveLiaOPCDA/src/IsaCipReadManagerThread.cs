@@ -93,7 +93,7 @@ namespace ZalveLia.OPC.DA
 		/// </summary>
 		protected override void Run()
 		{
-            Form1.OPCLog.Debug("IsaCipReadManagerThread: STARTED,  resNumber:" + this.resourceNumber);
+            OpcForm.OPCLog.Debug("IsaCipReadManagerThread: STARTED,  resNumber:" + this.resourceNumber);
 
 			// Wait for the StopThread method to finish
 			opcRequestVarList.MutexThreadEnd.WaitOne();
@@ -147,7 +147,7 @@ namespace ZalveLia.OPC.DA
                   this.myReadRequestCache.CacheInUsage = true;
                 
                   if (this.myReadRequestCache.CacheIsInvalid && !this.myReadRequestCache.CacheInvalidityAck) {
-                    Form1.OPCLog.Info("IsaCipReadManagerThread: RES:" + resourceNumber + ", Acknowledging cache invalidation");
+                    OpcForm.OPCLog.Info("IsaCipReadManagerThread: RES:" + resourceNumber + ", Acknowledging cache invalidation");
                     
                     // Need to wait for the communication thread to acknowledge the invalidation
                     this.myReadRequestCache.CacheInvalidityAck = true;
@@ -163,7 +163,7 @@ namespace ZalveLia.OPC.DA
 
                         if (waitClientFirstRequest == true)
                         {
-                            Form1.OPCLog.Debug("IsaCipReadManagerThread: RES:" + this.resourceNumber + ", list of variable not empty, count=" + opcRequestVarList.Count);
+                            OpcForm.OPCLog.Debug("IsaCipReadManagerThread: RES:" + this.resourceNumber + ", list of variable not empty, count=" + opcRequestVarList.Count);
                             waitClientFirstRequest = false;
                         }
 
@@ -186,7 +186,7 @@ namespace ZalveLia.OPC.DA
                             // Process is too slow, it cannot update what is requested
                             if (notifyProcessOverloading)
                             {
-                                Form1.OPCLog.Error("IsaCipReadManagerThread: Res:" + this.resourceNumber + ", Exceeding polling rate capacity, cache size = "
+                                OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + this.resourceNumber + ", Exceeding polling rate capacity, cache size = "
                                     + this.myReadRequestCache.CacheSize() + ", requests count = " + opcRequestVarList.Count + ", variableRegistered = " + variableRegistered);
 
                                 lock (opcRequestVarList.AcquireLock())
@@ -290,7 +290,7 @@ namespace ZalveLia.OPC.DA
                                  aRequest = opcRequestVarList[0];
                                  uint vaWanted = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarVa;
 
-                                 Form1.OPCLog.Debug("IsaCipReadManagerThread: Read request VA :" + vaWanted);
+                                 OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Read request VA :" + vaWanted);
                                  
                                   // Loop over that code when the request source
                                   // is an IsaVarIndirect
@@ -313,7 +313,7 @@ namespace ZalveLia.OPC.DA
 									  {
 										aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ElementOriginalType);
 										aReqResult.Quality = EnumQuality.BAD_CONFIG_ERROR;
-										Form1.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
+										OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
 											+ ", Read of VA=0, Item: " + aRequest.AddressSpaceElement.ItemId 
 											+ ", BitField Type: " + aReqResult.Type.ToString());
 									  }
@@ -321,7 +321,7 @@ namespace ZalveLia.OPC.DA
 									  {
 										  aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarIXLSimpleType);
 										  aReqResult.Quality = EnumQuality.BAD_CONFIG_ERROR;
-										  Form1.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
+										  OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
 											+ ", Read of VA=0, Item: " + aRequest.AddressSpaceElement.ItemId 
 											+ ", Type: " + aReqResult.Type.ToString());
 									  }
@@ -354,7 +354,7 @@ namespace ZalveLia.OPC.DA
                                           if (timeDiffFromCache.TotalMilliseconds > this.readExpirationTime.TotalMilliseconds ||
                                             timeDiffFromFuture.TotalMilliseconds > this.readExpirationTime.TotalMilliseconds)
                                           {
-                                            Form1.OPCLog.Debug("IsaCipReadManagerThread: Cache expired:" + aRequest.AddressSpaceElement.ItemId + ", Cache Timestamp=" + aReqResult.Timestamp + "(" + aReqResult.Timestamp.Millisecond + " ms)");
+                                            OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Cache expired:" + aRequest.AddressSpaceElement.ItemId + ", Cache Timestamp=" + aReqResult.Timestamp + "(" + aReqResult.Timestamp.Millisecond + " ms)");
                                             // The pending flag is set on the cached entry so that
                                             // later requests for the same VA do not queue
                                             // duplicates until the communication thread clears it.
@@ -364,13 +364,13 @@ namespace ZalveLia.OPC.DA
                                           }
                                           else
                                           {
-                                            Form1.OPCLog.Debug("IsaCipReadManagerThread: Cache NOT expired:" + aRequest.AddressSpaceElement.ItemId + ", Cache Timestamp=" + aReqResult.Timestamp + "(" + aReqResult.Timestamp.Millisecond + " ms)");
+                                            OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Cache NOT expired:" + aRequest.AddressSpaceElement.ItemId + ", Cache Timestamp=" + aReqResult.Timestamp + "(" + aReqResult.Timestamp.Millisecond + " ms)");
                                           }
                                       }
                                       else
                                       {
                                           // Do nothing, request in progress
-                                          Form1.OPCLog.Debug("IsaCipReadManagerThread: Request Pending:" + aRequest.AddressSpaceElement.ItemId);
+                                          OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Request Pending:" + aRequest.AddressSpaceElement.ItemId);
                                       }
                                   }
                                   else
@@ -393,7 +393,7 @@ namespace ZalveLia.OPC.DA
 
                                       aReqResult1.VA = vaWanted;
 
-                                      ILog theOpcLog = Form1.OPCLog;
+                                      ILog theOpcLog = OpcForm.OPCLog;
 
                                       theOpcLog.Debug("IsaCIpReadManagerThread: Adding in cache :" + aRequest.AddressSpaceElement.ItemId + ", VA = " + vaWanted);
 
@@ -445,7 +445,7 @@ namespace ZalveLia.OPC.DA
                                   // Take the timestamp of the when was send the first request
                                   if (opcRequestVarList.Count == 1)
                                   {
-                                      Form1.OPCLog.Debug("IsaCipReadManagerThread: RES:"
+                                      OpcForm.OPCLog.Debug("IsaCipReadManagerThread: RES:"
                                           + this.resourceNumber + ", list of variable processed completly");
                                       waitClientFirstRequest = true;
                                   }
@@ -507,7 +507,7 @@ namespace ZalveLia.OPC.DA
                                             this.myOutReadRequestQueue.Add(lockRequest);
                                         }
 
-                                        Form1.OPCLog.Debug("IsaCipReadManagerThread: Lock Cache expired:" + aRequest.AddressSpaceElement.ItemId
+                                        OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Lock Cache expired:" + aRequest.AddressSpaceElement.ItemId
                                           + ", LockRequestTime=" + this.myOutReadRequestQueue.LockTimestamp);
                                     }
 
@@ -730,7 +730,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                ILog theOpcLog = Form1.OPCLog;
+                                ILog theOpcLog = OpcForm.OPCLog;
 
                                 theOpcLog.Error("IsaCipReadManagerThread: This Request is unknown:" +
                                     aRequest.AddressSpaceElement.ItemId + "  Type=" + aRequest.TransactionType);
@@ -777,7 +777,7 @@ namespace ZalveLia.OPC.DA
 			}
 			catch (Exception e) 
 			{
-				 Form1.OPCLog.Error("IsaCipReadManagerThread: Res:" + this.resourceNumber + " Exception:",e);
+				 OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + this.resourceNumber + " Exception:",e);
 				 OpcCrashDump.CreateMiniDump(this.ToString());
 			}
 			finally
@@ -790,7 +790,7 @@ namespace ZalveLia.OPC.DA
 
 				if (commThreadGot == false)
 				{
-					Form1.OPCLog.Error("IsaCipReadManagerThread: COM Thread Res:" + this.myInputListOfOthersRequest.IsaTargetResNb 
+					OpcForm.OPCLog.Error("IsaCipReadManagerThread: COM Thread Res:" + this.myInputListOfOthersRequest.IsaTargetResNb 
 						+ " not cleaned before exiting");
 
 					// Ok, 5000 milliseconds elapsed, abort the thread to avoid destructor failure
@@ -798,7 +798,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Debug("IsaCipReadManagerThread: COM Thread Res:" + this.myInputListOfOthersRequest.IsaTargetResNb 
+					OpcForm.OPCLog.Debug("IsaCipReadManagerThread: COM Thread Res:" + this.myInputListOfOthersRequest.IsaTargetResNb 
 						+ " stopped successfully");
 
 					// free the mutex
@@ -809,7 +809,7 @@ namespace ZalveLia.OPC.DA
 				// mutex.
 				opcRequestVarList.MutexThreadEnd.ReleaseMutex();
 
-				Form1.OPCLog.Debug("IsaCipReadManagerThread: STOPPED,  resNumber:" + this.resourceNumber);
+				OpcForm.OPCLog.Debug("IsaCipReadManagerThread: STOPPED,  resNumber:" + this.resourceNumber);
  			}
 		} // RUN
 
@@ -1011,7 +1011,7 @@ namespace ZalveLia.OPC.DA
                 // This is the share of cached variables still queued at the quietest moment of the
                 // last minute. For example, 30 pending out of 200 gives 15 %.
                 float percentCapacityNotDone = readRequestPendingCount * 100f / this.myReadRequestCache.CacheSize();
-				Form1.OPCLog.Warn("Exceeding target communication capacity, not done=" + percentCapacityNotDone + "%");
+				OpcForm.OPCLog.Warn("Exceeding target communication capacity, not done=" + percentCapacityNotDone + "%");
 			}
 
 			// Data Exchange cycle time fix
@@ -1074,7 +1074,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", VM cycle time = "
+                    OpcForm.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", VM cycle time = "
                            + vmCycleTime.TotalMilliseconds + " (ms) (Default, requesting true value)");
                 }
             }
@@ -1134,7 +1134,7 @@ namespace ZalveLia.OPC.DA
             if (tempNewReadExpirationTime.TotalMilliseconds != this.readExpirationTime.TotalMilliseconds)
             {
                 this.readExpirationTime = tempNewReadExpirationTime;
-                Form1.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", Read Expiration Time = " 
+                OpcForm.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", Read Expiration Time = " 
                     + readExpirationTime.TotalMilliseconds + " (ms)");
             }
         }
@@ -1174,7 +1174,7 @@ namespace ZalveLia.OPC.DA
             if (tempNewLockExpirationTime.TotalMilliseconds != this.lockExpirationTime.TotalMilliseconds)
             {
                 this.lockExpirationTime = tempNewLockExpirationTime;
-                Form1.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", Lock Expiration Time = " 
+                OpcForm.OPCLog.Info("IsaCipReadManagerThread: Res:" + resourceNumber + ", Lock Expiration Time = " 
                     + lockExpirationTime.TotalMilliseconds + " (ms)");
             }
         }

@@ -137,7 +137,7 @@ namespace ZalveLia.OPC.DA {
         // min and max when running this application.
         //-------------------------------------------------------------
 		protected override void Run() {
-            Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + hostName + ", STARTED");
+            OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + hostName + ", STARTED");
             opcRequestVarList.MutexThreadEnd.WaitOne();
             IsaRequest tempIsaRequest = null;
             int cmptrVarSent = 0;
@@ -200,7 +200,7 @@ namespace ZalveLia.OPC.DA {
                                             {
                                                 if (this.usingSecondaryIP == true)
                                                 {
-                                                    Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + 
+                                                    OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + 
                                                         ", Connected target (secondary IP) is no longer ACTIVE");
                                                     if (this.ConnectToSecondaryIP == false)
                                                     {
@@ -209,7 +209,7 @@ namespace ZalveLia.OPC.DA {
                                                 }
                                                 else
                                                 {
-                                                    Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName +
+                                                    OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName +
                                                         ", Connected target (primary IP) is no longer ACTIVE");
                                                     needToChangeIPAddress = true;
                                                 }
@@ -221,7 +221,7 @@ namespace ZalveLia.OPC.DA {
                                 CipResourceGetRdcc theSimulateFrame = new CipResourceGetRdcc();
                                 if (theSimulateFrame.SendResourceGetRdcc(myNetStream, netRd, notificationID) == false)
                                 {
-                                    Form1.OPCLog.Error("Failure to Get Response for Resource Get RDCC, timeout, throwing Exception for Cleanup ");
+                                    OpcForm.OPCLog.Error("Failure to Get Response for Resource Get RDCC, timeout, throwing Exception for Cleanup ");
                                     throw new System.Net.Sockets.SocketException();
                                 }
                             }
@@ -245,9 +245,9 @@ namespace ZalveLia.OPC.DA {
                     } catch (ThreadAbortException exc) {
                         exc.GetHashCode();
                         this.opcRequestVarList.StopThread = true;
-                        Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Aborted Thread Occured");
+                        OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Aborted Thread Occured");
                     } catch (System.Net.Sockets.SocketException exc) {
-                        Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", SocketException :" + exc.ToString());
+                        OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", SocketException :" + exc.ToString());
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
                             if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
@@ -273,7 +273,7 @@ namespace ZalveLia.OPC.DA {
                         }
                     } catch (IOException exc) {
                         exc.GetHashCode();
-                        Form1.OPCLog.Error("IsaComCipCmgThread: Catching IOException: " + exc.Message);
+                        OpcForm.OPCLog.Error("IsaComCipCmgThread: Catching IOException: " + exc.Message);
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
                             if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
@@ -298,7 +298,7 @@ namespace ZalveLia.OPC.DA {
                             needToChangeIPAddress = true;
                         }
                     } catch (Exception exc) {
-                        Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Generic Exception :" + exc.ToString());
+                        OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Generic Exception :" + exc.ToString());
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
                             if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
@@ -326,12 +326,12 @@ namespace ZalveLia.OPC.DA {
                     } finally {
                         if (!this.opcRequestVarList.StopThread) {
                             if (!this.TargetRunning) {
-                                Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Connection lost");
+                                OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Connection lost");
                             }
                             // Between sleeps, see if should change IP address
                             if (needToChangeIPAddress)
                             {
-                                Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + 
+                                OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + 
                                     ", Will change IP address");
                                 if (this.usingSecondaryIP)
                                 {
@@ -367,10 +367,10 @@ namespace ZalveLia.OPC.DA {
             		}
 				}
             } catch (Exception exc) {
-                Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Exception outside of the main loop:" + exc.ToString());
+                OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Exception outside of the main loop:" + exc.ToString());
             } finally {
                 this.opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-                Form1.OPCLog.Debug("IsaComCipCmgThread: IP:" + this.hostName + ", STOPPED");
+                OpcForm.OPCLog.Debug("IsaComCipCmgThread: IP:" + this.hostName + ", STOPPED");
             }
         }
 
@@ -381,11 +381,11 @@ namespace ZalveLia.OPC.DA {
                 this.myRxConnect = new CipConnectAnswerFrame();
                 return (this.IDeviceConnect.IsConnected());
             } catch (SocketException exc) {
-                Form1.OPCLog.Info ("GetTcpCommunicationChannel: SocketException :"+exc.ToString());
+                OpcForm.OPCLog.Info ("GetTcpCommunicationChannel: SocketException :"+exc.ToString());
                 string theException = exc.Message;
                 return (false);
             } catch (Exception exc) {
-                Form1.OPCLog.Info ("GetTcpCommunicationChannel: Exception :"+exc.ToString());
+                OpcForm.OPCLog.Info ("GetTcpCommunicationChannel: Exception :"+exc.ToString());
                 string theException = exc.Message;
                 return (false);
             }
@@ -396,9 +396,9 @@ namespace ZalveLia.OPC.DA {
             //----- Start Dialog
             retVal = SendCipStartDialogRequest(myNetStream, netRd, resourceNumber, myRxConnect.DialogVersion);
             if (retVal) {
-                Form1.OPCLog.Info("IsaComCipCmgThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + this.hostName);
+                OpcForm.OPCLog.Info("IsaComCipCmgThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + this.hostName);
             } else {
-                Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", START DIALOG ERROR: " + retCheck);
+                OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", START DIALOG ERROR: " + retCheck);
                 return (false);
             }
             // optional Check password, defined in StartDialogRequest message in standard
@@ -406,22 +406,22 @@ namespace ZalveLia.OPC.DA {
                 // No answer expected besides target staying alive
                 CipPasswordCheck myCustomPasswordFrame = new CipPasswordCheck();
                 if (myCustomPasswordFrame.SendPasswordCheck(myNetStream, netRd, this.password, notificationID) == false) {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + " Target is password protected, password set ERROR");
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + " Target is password protected, password set ERROR");
                     return (false);
                 } else {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + " Target is password protected, password set OK");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + " Target is password protected, password set OK");
                 }
             } else {
-                Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + " Target is NOT password protected");
+                OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + " Target is NOT password protected");
             }
             //----- Get Resource RDCC
             CipResourceGetRdcc myResourceGetRdccFrame = new CipResourceGetRdcc();
             if (myResourceGetRdccFrame.SendResourceGetRdcc(myNetStream, netRd, notificationID) == false) {
-                Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Get resource RDCC ERROR: " + myResourceGetRdccFrame.RetCheck);
+                OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Get resource RDCC ERROR: " + myResourceGetRdccFrame.RetCheck);
                 return (false);
             }
             this.targetRdcc = (uint)myResourceGetRdccFrame.ResourceRdcc;
-            Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Target RDCC = " + targetRdcc);
+            OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Target RDCC = " + targetRdcc);
 
             //----- Test initial failover, will return right message if
             //        RDCC is greater than 6
@@ -435,7 +435,7 @@ namespace ZalveLia.OPC.DA {
                 if (theSendFailoverCommand.SendCustomCommand(myNetStream, netRd,
                     customCommand, theDataToSend, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Failover status: " +
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Failover status: " +
                         theSendFailoverCommand.ReturnCodeString);
                 }
                 
@@ -448,13 +448,13 @@ namespace ZalveLia.OPC.DA {
                 CipGetIxlBufferSize myGetIxlBufferSizeFrame = new CipGetIxlBufferSize();
                 if (myGetIxlBufferSizeFrame.SendGetIxlBufferSize(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: GetIxlBufferSize ERROR: " + myGetIxlBufferSizeFrame.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: GetIxlBufferSize ERROR: " + myGetIxlBufferSizeFrame.RetCheck);
                     return (false);
                 }
                 serverToClientMaxSize = myGetIxlBufferSizeFrame.ServerToClientBufferSize;
                 clientToServerMaxSize = myGetIxlBufferSizeFrame.ClientToServerBufferSize;
             }
-            Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + 
+            OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + 
                 ", Target buffer size server to client = " + 
                 serverToClientMaxSize + ", client to server = " + 
                 clientToServerMaxSize);
@@ -480,7 +480,7 @@ namespace ZalveLia.OPC.DA {
                 {
                     if (this.isSecondaryIP == false)
                     {
-                        Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                        OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                             this.hostName + ", Cannot change redundancy, no secondary address");
                     }
                     else
@@ -488,13 +488,13 @@ namespace ZalveLia.OPC.DA {
                         if ((Boolean)((ValueData)theRequest.Value).Data)
                         {
                             this.RedondancyEnabled = true;
-                            Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                            OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                                 this.hostName + ", Redundancy enabled");
                         }
                         else
                         {
                             this.RedondancyEnabled = false;
-                            Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                            OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                                 this.hostName + ", Redundancy disabled");
                         }
                     }
@@ -518,7 +518,7 @@ namespace ZalveLia.OPC.DA {
                 {
                     if (this.isSecondaryIP == false)
                     {
-                        Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                        OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                             this.hostName + ", Cannot force secondary IP, no secondary address");
                     }
                     else
@@ -526,13 +526,13 @@ namespace ZalveLia.OPC.DA {
                         if ((Boolean)((ValueData)theRequest.Value).Data)
                         {
                             this.ConnectToSecondaryIP = true;
-                            Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                            OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                                 this.hostName + ", Forcing secondary IP");
                         }
                         else
                         {
                             this.ConnectToSecondaryIP = false;
-                            Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" +
+                            OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
                                 this.hostName + ", Stop forcing secondary IP");
                         }
                     }
@@ -599,7 +599,7 @@ namespace ZalveLia.OPC.DA {
                 string activeResList;
                 if (myCipGetActiveResList.SendGetActiveResourceList(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET ACTIVE RESOURCE LIST ERRRO: " + myCipGetActiveResList.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET ACTIVE RESOURCE LIST ERRRO: " + myCipGetActiveResList.RetCheck);
                 } else {
                     activeResList = "";
                     for (ushort j = myCipGetActiveResList.ActiveResourceCount; j > 0; j--) {
@@ -621,7 +621,7 @@ namespace ZalveLia.OPC.DA {
                 string storedResList;
                 if (myCipGetStoredResList.SendGetStoredResourceList(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET STORED RESOURCE LIST ERROR: " + myCipGetStoredResList.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET STORED RESOURCE LIST ERROR: " + myCipGetStoredResList.RetCheck);
                 } else {
                     storedResList = "";
                     for (ushort j = myCipGetStoredResList.StoredResourceCount; j > 0; j--) {
@@ -639,7 +639,7 @@ namespace ZalveLia.OPC.DA {
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetSystemEvents) {
                 if (GetAndFormatSystemEvents(theRequest)) {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Got and format System Events successfully");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Got and format System Events successfully");
                     string eventList;
                     eventList = "";
                     theRequest.Value = new ValueQT(eventList, EnumQuality.GOOD, DateTime.UtcNow);
@@ -682,13 +682,13 @@ namespace ZalveLia.OPC.DA {
                 if (this.lastCustomCommandResults.SendCustomCommand(myNetStream, netRd,
                     customCommandNb, customCommandData, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipCmgThread, Sent custom command successfully.");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread, Sent custom command successfully.");
                     string result;
                     result = "";
                     theRequest.Value = new ValueQT(result, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread, Sent custom command fails.");
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread, Sent custom command fails.");
                     theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.E_FAIL;
                 }
@@ -704,11 +704,11 @@ namespace ZalveLia.OPC.DA {
                 if (myLaunchResourceFrame.SendLaunchResource(myNetStream, netRd, resToLaunch,
                     theWorkingDirectory, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Launched kernel");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Launched kernel");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
                         ", LAUNCH RESOURCE ERROR: " + myLaunchResourceFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.E_FAIL;
@@ -729,11 +729,11 @@ namespace ZalveLia.OPC.DA {
                 if (myTerminateResourceFrame.SendTerminateResource(myNetStream, netRd,
                     resToKill, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Terminate resource");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Terminate resource");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
                         ", TERMINATE RESOURCE ERROR: " + myTerminateResourceFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.E_FAIL;
@@ -750,12 +750,12 @@ namespace ZalveLia.OPC.DA {
                         theRequest.Value = new ValueQT(theDownloadFile, EnumQuality.GOOD, DateTime.UtcNow);
                         theRequest.Result = EnumResultCode.S_OK;
                     } else {
-                        Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Download User Files ERROR");
+                        OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Download User Files ERROR");
                         theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                         theRequest.Result = EnumResultCode.E_FAIL;
                     }
                 } else {
-                    Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + ", Downloaded User Files ERROR, target too old");
+                    OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + ", Downloaded User Files ERROR, target too old");
                     theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.E_FAIL;
                 }
@@ -767,11 +767,11 @@ namespace ZalveLia.OPC.DA {
                 CipStorageCleanup myStorageCleanupFrame = new CipStorageCleanup();
                 if (myStorageCleanupFrame.SendStorageCleanup(myNetStream, netRd, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Resource Storage Cleanup");
+                    OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Resource Storage Cleanup");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
                         ", Resource Storage Cleanup ERROR: " +
                         myStorageCleanupFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
@@ -788,7 +788,7 @@ namespace ZalveLia.OPC.DA {
                 {
                     theRequest.Value = new ValueQT(myGetCrcFrame.ResourceCrc, EnumQuality.GOOD, DateTime.UtcNow);
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
                         ", Resource Get Info ERROR: " +
                         myGetCrcFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
@@ -805,7 +805,7 @@ namespace ZalveLia.OPC.DA {
                 {
                     theRequest.Value = new ValueQT(myGetVersionFrame.CompileVersion, EnumQuality.GOOD, DateTime.UtcNow);
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Resource Get Info ERROR: " + myGetVersionFrame.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Resource Get Info ERROR: " + myGetVersionFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE; 
@@ -828,7 +828,7 @@ namespace ZalveLia.OPC.DA {
                     DateTime newDate = new DateTime(tempLong);
                     theRequest.Value = new ValueQT(newDate, EnumQuality.GOOD, DateTime.UtcNow);
                 } else {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName +
                         ", Resource Get Info ERROR: " + myGetDateFrame.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 }
@@ -839,7 +839,7 @@ namespace ZalveLia.OPC.DA {
             }
 
             else {
-                Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
+                OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + 
                     ", This Request is unknown:" +
                     theRequest.AddressSpaceElement.ItemId + 
                     "  Type=" + theRequest.TransactionType);
@@ -883,7 +883,7 @@ namespace ZalveLia.OPC.DA {
                 if (File.Exists(totalFile)) {
                     onlyFile = totalFile;
                 } else {
-                    Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + ", DOWNLOAD USER FILE , file or directory not found:" + totalFile);
+                    OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + this.hostName + ", DOWNLOAD USER FILE , file or directory not found:" + totalFile);
                     // Skip it
                     return (true);
                 }
@@ -894,7 +894,7 @@ namespace ZalveLia.OPC.DA {
                 filePaths = Directory.GetFiles(totalFile);
                 // Check for problems eg. no directory, no files in dir
                 if (filePaths.Length == 0) {
-                    Form1.OPCLog.Warn("IsaComCipCmgThread: IP:" + 
+                    OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" + 
                         this.hostName + ", DOWNLOAD USER FILE,  no file found in directory:" +
                         onlyDir);
                     downloadOK = true;
@@ -948,7 +948,7 @@ namespace ZalveLia.OPC.DA {
                         {
                             remainderCount = 0;     // Exit loop
                             fileReadOK = false;
-                            Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", DOWNLOAD USER FILE PACKET ERROR: " +
+                            OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", DOWNLOAD USER FILE PACKET ERROR: " +
                                 downloadFilePacket.RetCheck);
                         }
                         else
@@ -963,7 +963,7 @@ namespace ZalveLia.OPC.DA {
 
 
                     if (downloadOK) {
-                        Form1.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Download User File successfully, File=" +
+                        OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Download User File successfully, File=" +
                             longFileName);
                     }
                 }
@@ -974,7 +974,7 @@ namespace ZalveLia.OPC.DA {
         private bool GetAndFormatSystemEvents(IsaRequest theRequest) {
             if (myEventDescriptor != null) {
                 if (!myEventDescriptor.FileOK) {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: GET EVENT LIST ERROR: No event descriptor file loaded");
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: GET EVENT LIST ERROR: No event descriptor file loaded");
                     return (false);
                 }
             } else {
@@ -985,7 +985,7 @@ namespace ZalveLia.OPC.DA {
             do {
                 if (myEventListFrame.SendGetEventList(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET EVENT LIST ERROR: " + myEventListFrame.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", GET EVENT LIST ERROR: " + myEventListFrame.RetCheck);
                     return (false);
                 }
             } while (myEventListFrame.EventCountRemaining > 0);

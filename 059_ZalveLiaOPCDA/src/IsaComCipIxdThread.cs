@@ -59,7 +59,7 @@ namespace ZalveLia.OPC.DA
         #region PRIVATE METHODS
         protected override void Run()
         {
-            Form1.OPCLog.Info("IsaComCipIxdThread: STARTED, " +
+            OpcForm.OPCLog.Info("IsaComCipIxdThread: STARTED, " +
                                           ", IP:" + hostName);
             this.opcRequestVarList.MutexThreadEnd.WaitOne();
 
@@ -125,7 +125,7 @@ namespace ZalveLia.OPC.DA
                                 {
                                     rq.Value = new ValueQT(null, EnumQuality.GOOD,
                                                                     System.DateTime.UtcNow);
-                                    Form1.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting table successfully, hostName:" + hostName);
+                                    OpcForm.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting table successfully, hostName:" + hostName);
                                     rq.Result = EnumResultCode.S_OK;
                                 }
                                 else
@@ -173,12 +173,12 @@ namespace ZalveLia.OPC.DA
                                                                                       theOldPassword,
                                                                                       notificationID))
                                             {
-                                                Form1.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", CHANGE PASSWORD OK");
+                                                OpcForm.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", CHANGE PASSWORD OK");
                                                 rq.Result = EnumResultCode.S_OK;
                                             }
                                             else
                                             {
-                                                Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", CHANGE PASSWORD ERROR: " +
+                                                OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", CHANGE PASSWORD ERROR: " +
                                                                    etcpPasswordChange.RetCheck);
                                                 rq.Result = (unchecked((EnumResultCode)0x80040005));
                                             }
@@ -186,7 +186,7 @@ namespace ZalveLia.OPC.DA
                                     }
                                     catch (Exception ex)
                                     {
-                                        Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", Could not set a breakpoint", ex);
+                                        OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", Could not set a breakpoint", ex);
                                         rq.Result = (unchecked((EnumResultCode)0x80040005));
                                         OpcCrashDump.CreateMiniDump(ToString() + "1");
                                     }
@@ -204,12 +204,12 @@ namespace ZalveLia.OPC.DA
 
                                 if (etcpPasswordChk.SendPasswordCheck(myNetStream, netRd, theTypedPassword, notificationID))
                                 {
-                                    Form1.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", CHECK PASSWORD OK");
+                                    OpcForm.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", CHECK PASSWORD OK");
                                     rq.Result = EnumResultCode.S_OK;
                                 }
                                 else
                                 {
-                                    Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", CHECK PASSWORD ERROR: " +
+                                    OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", CHECK PASSWORD ERROR: " +
                                                        etcpPasswordChk.RetCheck);
                                     rq.Result = (unchecked((EnumResultCode)0x80040005));
                                 }
@@ -220,7 +220,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                Form1.OPCLog.Error("IsaComCipIxdThread: This Request is unknown:" +
+                                OpcForm.OPCLog.Error("IsaComCipIxdThread: This Request is unknown:" +
                                                                    rq.AddressSpaceElement.ItemId + "  Type=" + rq.TransactionType);
                                 rq.Result = EnumResultCode.S_OK;
                                 rq.Complete();
@@ -242,7 +242,7 @@ namespace ZalveLia.OPC.DA
                             etcpPasswordChk.SendPasswordCheck(myNetStream, netRd, password, notificationID);
                             if (etcpPasswordChk.EtcpStatus == EtcpError.Etcp_Err_TimeOut)
                             {
-                                Form1.OPCLog.Error("Failure to Get Response for Password Check, timeout, throwing exception for cleanup ");
+                                OpcForm.OPCLog.Error("Failure to Get Response for Password Check, timeout, throwing exception for cleanup ");
                                 throw new SocketException();
                             }
                             passwordCheckStart = DateTime.UtcNow;
@@ -256,7 +256,7 @@ namespace ZalveLia.OPC.DA
                              !switchIPaddress &&
                               (this.targetRunning || this.opcRequestVarList.Count != 0));
 
-                    Form1.OPCLog.Info("IsaComCipIxdThread: STOPPING,  server IP:" + hostName);
+                    OpcForm.OPCLog.Info("IsaComCipIxdThread: STOPPING,  server IP:" + hostName);
                     if (this.targetRunning)
                     {
                         SendCipStopDialogRequest(myNetStream, netRd);
@@ -266,11 +266,11 @@ namespace ZalveLia.OPC.DA
                 {
                     this.opcRequestVarList.StopThread = true;
                     int toto = e.GetHashCode();
-                    Form1.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", Aborted Thread Occured");
+                    OpcForm.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + ", Aborted Thread Occured");
                 }
                 catch (SocketException ex)
                 {
-                    Form1.OPCLog.Error("IsaComCipIxdThread: SocketException :" + ex.ToString());
+                    OpcForm.OPCLog.Error("IsaComCipIxdThread: SocketException :" + ex.ToString());
                     if (rq != null)
                     {
                         ReadWriteRequest tmpAnswer;
@@ -297,7 +297,7 @@ namespace ZalveLia.OPC.DA
                 catch(IOException e)
                 {
                     int toto = e.GetHashCode();
-                    Form1.OPCLog.Info("IsaComCipIxdThread: Catching IOException");
+                    OpcForm.OPCLog.Info("IsaComCipIxdThread: Catching IOException");
                     if (rq != null)
                     {
                         ReadWriteRequest tmpAnswer;
@@ -322,7 +322,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("IsaComCipIxdThread: Generic Exception :" + e.ToString());
+                    OpcForm.OPCLog.Error("IsaComCipIxdThread: Generic Exception :" + e.ToString());
                     if (rq != null)
                     {
                         ReadWriteRequest tmpAnswer;
@@ -353,12 +353,12 @@ namespace ZalveLia.OPC.DA
                     {
                         if (!this.TargetRunning)
                         {
-                            Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", Connection lost");
+                            OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", Connection lost");
                         }
 
                         if (switchIPaddress)
                         {
-                            Form1.OPCLog.Warn("IsaComCipIxdThread: IP:" + hostName + ", Will change IP address");
+                            OpcForm.OPCLog.Warn("IsaComCipIxdThread: IP:" + hostName + ", Will change IP address");
                             if (this.usingSecondaryIP)
                             {
                                 this.hostName = this.primaryIP;
@@ -397,7 +397,7 @@ namespace ZalveLia.OPC.DA
                 }
             }//STOP THREAD+END
             this.opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-            Form1.OPCLog.Debug("IsaComCipIxdThread: STOPPED,  server IP:" + hostName);
+            OpcForm.OPCLog.Debug("IsaComCipIxdThread: STOPPED,  server IP:" + hostName);
         }
 
         #region miscellaneous
@@ -412,13 +412,13 @@ namespace ZalveLia.OPC.DA
             }
             catch (SocketException ex)
             {
-                Form1.OPCLog.Info("IsaComCipIxdThread: SocketException :" + ex.ToString());
+                OpcForm.OPCLog.Info("IsaComCipIxdThread: SocketException :" + ex.ToString());
                 string toto = ex.Message;
                 return (false);
             }
             catch (Exception ex)
             {
-                Form1.OPCLog.Info("IsaComCipIxdThread: Exception :" + ex.ToString());
+                OpcForm.OPCLog.Info("IsaComCipIxdThread: Exception :" + ex.ToString());
                 string toto = ex.Message;
                 return (false);
             }
@@ -428,11 +428,11 @@ namespace ZalveLia.OPC.DA
         {
             if (SendCipStartDialogRequest(myNetStream, netRd, this.resourceNumber, myRxConnect.DialogVersion))
             {
-                Form1.OPCLog.Info("IsaComCipIxdThread: START DIALOG DONE,  resNumber:" + this.resourceNumber + " server IP:" + hostName);
+                OpcForm.OPCLog.Info("IsaComCipIxdThread: START DIALOG DONE,  resNumber:" + this.resourceNumber + " server IP:" + hostName);
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
+                OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
                 return (false);
             }
             if (password.Length != 0)
@@ -441,17 +441,17 @@ namespace ZalveLia.OPC.DA
 
                 if (etcpPasswordChk.SendPasswordCheck(myNetStream, netRd, password, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + " Target is password protected, password set OK");
+                    OpcForm.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + " Target is password protected, password set OK");
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Password set on target FAILURE");
+                    OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Password set on target FAILURE");
                     return (false);
                 }
             }
             else
             {
-                Form1.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + " Target is NOT Password protected");
+                OpcForm.OPCLog.Info("IsaComCipIxdThread: IP:" + hostName + " Target is NOT Password protected");
             }
 
             //adjust max size
@@ -467,9 +467,9 @@ namespace ZalveLia.OPC.DA
         {
             //check if we have the redrstd2005 installed
             //if not, we DO NOT download the network routing
-            if (!Form1.opcRedistributableInstalled)
+            if (!OpcForm.opcRedistributableInstalled)
             {
-                Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Res:" + resourceNumber +
                                    ", Cannot Download NetRouting, OPC Foundation redistributable not installed");
                 return (false);
             }
@@ -477,7 +477,7 @@ namespace ZalveLia.OPC.DA
             //check target mode
             if (myCmgThread.TargetMode != 1)
             {
-                Form1.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipIxdThread: IP:" + hostName + " Res:" + resourceNumber +
                                    ", Cannot Download NetRouting, Target is not in TIC code mode");
                 return (false);
             }
@@ -485,7 +485,7 @@ namespace ZalveLia.OPC.DA
             //Exit any old previous download
             CipDownloadAbort downloadExit = new CipDownloadAbort();
             downloadExit.SendDownloadAbort(this.myNetStream, netRd, this.notificationID);
-            Form1.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting ABORT sent, hostName:" + hostName);
+            OpcForm.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting ABORT sent, hostName:" + hostName);
 
 
             //compute the file path of the NetRouting table file
@@ -510,18 +510,18 @@ namespace ZalveLia.OPC.DA
             {
                 if (!downloadPrepare.SendDownloadPrepare(this.myNetStream, netRd, (uint)fileSize.Length, notificationID))
                 {
-                    Form1.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + downloadPrepare.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + downloadPrepare.RetCheck);
                 }
                 else
                 {
                     //prepare has been successful
                     atLeastOnePacketOK = true;
-                    Form1.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting PREPARE sent, hostName:" + hostName);
+                    OpcForm.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting PREPARE sent, hostName:" + hostName);
                 }
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCipIxdThread: DOWNLOAD ROUTING TABLE ERROR, net file not found:" + fileProjName);
+                OpcForm.OPCLog.Error("IsaComCipIxdThread: DOWNLOAD ROUTING TABLE ERROR, net file not found:" + fileProjName);
             }
 
             //send the packets
@@ -564,13 +564,13 @@ namespace ZalveLia.OPC.DA
                     {
                         packetRemaining = 0;
                         error = true;
-                        Form1.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + downloadPacket.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + downloadPacket.RetCheck);
                     }
                     else
                     {
                         packetRemaining -= packetSize;
                         packetStartOffset += packetSize;
-                        Form1.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting PACKET sent, hostName:" + hostName);
+                        OpcForm.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting PACKET sent, hostName:" + hostName);
                         myCmgThread.CurrentDownloadedProjectFilePercent = ((float)packetStartOffset / ((float)fileSize.Length)) * 100;
                     }
 
@@ -588,13 +588,13 @@ namespace ZalveLia.OPC.DA
                 {
                     if (downloadLink.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : Project target name: "
+                        OpcForm.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : Project target name: "
                                            + myCmgThread.TargetName
                                            + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + downloadLink.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComCipIxdThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + downloadLink.RetCheck);
                     }
                 }
                 else

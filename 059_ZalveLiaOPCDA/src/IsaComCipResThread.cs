@@ -233,7 +233,7 @@ namespace ZalveLia.OPC.DA
                     break;
 
                 default:
-                    Form1.OPCLog.Error("IsaComCipResThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId +
+                    OpcForm.OPCLog.Error("IsaComCipResThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId +
                         "  Type=" + theRequest.TransactionType);
                     break;
             }
@@ -346,7 +346,7 @@ namespace ZalveLia.OPC.DA
                                 if (!onlyOneInstanceRequestList.Contains(theReadVariable.VA))
                                     // We take only one instance variable
                                 {
-                                    Form1.OPCLog.Debug("IsaComCipResThread: Reading VA :" + theReadVariable.VA);
+                                    OpcForm.OPCLog.Debug("IsaComCipResThread: Reading VA :" + theReadVariable.VA);
                                     onlyOneInstanceRequestList.Add(theReadVariable.VA, theReadVariable);
                                 }
 
@@ -394,12 +394,12 @@ namespace ZalveLia.OPC.DA
                 {
                     if (Enum.IsDefined(typeof(IsaReturnedCheck), myReadRequest.RetCheck) == true)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread thread : READ ERROR (no exception) with the target: IP:" + hostName +
+                        OpcForm.OPCLog.Error("IsaComCipResThread thread : READ ERROR (no exception) with the target: IP:" + hostName +
                             " Res:" + resourceNumber + " VA:" + theFirstVA + ", RC: " + myReadRequest.RetCheck);
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread thread : READ ERROR (no exception) with the target: IP:" + hostName +
+                        OpcForm.OPCLog.Error("IsaComCipResThread thread : READ ERROR (no exception) with the target: IP:" + hostName +
                             " Res:" + resourceNumber + " VA:" + theFirstVA + ", UNKNOWN RC = " + (byte)myReadRequest.RetCheck);
                     }
                     resourceState = IsaResourceState.IsaResStateNotRunning;
@@ -422,7 +422,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if (ReadAnswerCache.IsInCacheVA(k.VA) == true)
                     {
-                        Form1.OPCLog.Debug("IsaComCipResThread: Updating cache at VA :" + k.VA);
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: Updating cache at VA :" + k.VA);
                         nextRequest = (ReadWriteRequest)ReadAnswerCache[k.VA];
                         nextRequest.Value = k.Value;
                         nextRequest.Quality = k.Quality;
@@ -538,11 +538,11 @@ namespace ZalveLia.OPC.DA
                 {
                     writeWithoutAnswerSupported = true;
                 }
-                Form1.OPCLog.Debug("IsaComCipResThread: WRITE count : " + onlyOneInstanceRequestList.Count);
+                OpcForm.OPCLog.Debug("IsaComCipResThread: WRITE count : " + onlyOneInstanceRequestList.Count);
                 if (myWriteRequest.SendRequest(myNetStream, netRd, onlyOneInstanceRequestList, writeWithoutAnswerSupported)
                     == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", ExecuteWriteRequest : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", ExecuteWriteRequest : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                     errorSent = true;
                 }
             } /* if error while writing */
@@ -562,11 +562,11 @@ namespace ZalveLia.OPC.DA
                         if (entryError)
                         {
                             nextWriteVariable.Quality = EnumQuality.BAD | EnumQuality.CONFIG_ERROR;
-                            Form1.OPCLog.Error("IsaComCipResThread, IP:" + hostName + " Res:" + resourceNumber + ", WRITE BAD_CONFIG_ERROR");
+                            OpcForm.OPCLog.Error("IsaComCipResThread, IP:" + hostName + " Res:" + resourceNumber + ", WRITE BAD_CONFIG_ERROR");
                             nextRequest.Result = unchecked((EnumResultCode)0xC0040004);	// BAD_TYPE
                         }
                         nextRequest.Value = new ValueQT(((ValueData)nextRequest.Value).Data, nextWriteVariable.Quality, DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComCipResThread: WRITE updated for item:" + nextRequest.AddressSpaceElement.ItemId
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: WRITE updated for item:" + nextRequest.AddressSpaceElement.ItemId
                         + " value=" + ((ValueData)nextRequest.Value).Data + " quality=" + nextWriteVariable.Quality);
                         // Write could not be executed
                         if (errorSent)
@@ -579,7 +579,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: Exception while answering OPC", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: Exception while answering OPC", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "1");
                 }
             }// End lock for opcRequestVarList
@@ -604,7 +604,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                Form1.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" +
+                                OpcForm.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" +
                                     onVar.VA);
                                 onVar.Quality = EnumQuality.GOOD | EnumQuality.NON_SPECIFIC;
                                 if (onVar.Size < 4)
@@ -618,7 +618,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: Exception while updating cache", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: Exception while updating cache", e);
                 }
             }// End lock for ReadAnswerCache
             writeRequestCount++;
@@ -643,12 +643,12 @@ namespace ZalveLia.OPC.DA
                     }
                     if (ReadAnswerCache.CacheInvalidityAck == true)
                     {
-                        Form1.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
+                        OpcForm.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
                     }
                     else
                     {
                         executeReload = false;
-                        Form1.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
+                        OpcForm.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
                     }
                 }
                 if (executeReload == true)
@@ -667,7 +667,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Symbols Reloaded successfully");
+                    OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Symbols Reloaded successfully");
                 }
                 else
                 {
@@ -676,7 +676,7 @@ namespace ZalveLia.OPC.DA
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0x80040005);
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Symbols Reload Error");
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Symbols Reload Error");
                 }
             }
             else
@@ -707,7 +707,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.BAD,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", LOCK ERROR: " + l.RetCheck);
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", LOCK ERROR: " + l.RetCheck);
                             result = unchecked((EnumResultCode)0x80040005);
                         }
                         else
@@ -715,7 +715,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
+                            OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                     else
@@ -726,7 +726,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.BAD,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", LOCK ERROR: "
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", LOCK ERROR: "
                                + l.RetCheck);
                             result = unchecked((EnumResultCode)0x80040005);
                         }
@@ -735,7 +735,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
+                            OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                 }
@@ -750,7 +750,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.BAD,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UNLOCK ERROR:"
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UNLOCK ERROR:"
                                + u.RetCheck);
                             result = unchecked((EnumResultCode)0x80040005);
                         }
@@ -759,7 +759,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
+                            OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                     else
@@ -770,7 +770,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.BAD,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UNLOCK ERROR: "
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UNLOCK ERROR: "
                                + u.RetCheck);
                             result = unchecked((EnumResultCode)0x80040005);
                         }
@@ -779,7 +779,7 @@ namespace ZalveLia.OPC.DA
                             theRequest.Value = new ValueQT(doItLock,
                                 EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                                 DateTime.UtcNow);
-                            Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
+                            OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                 }
@@ -799,7 +799,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(statValue,
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                    DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: Average Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
+                OpcForm.OPCLog.Debug("IsaComCipResThread: Average Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMaxTime)
             {
@@ -807,7 +807,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(statMaxValue,
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                    DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: Max Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
+                OpcForm.OPCLog.Debug("IsaComCipResThread: Max Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommNumber)
             {
@@ -816,7 +816,7 @@ namespace ZalveLia.OPC.DA
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC, DateTime.UtcNow);
                 theRequest.Value = stats;
                 theRequest.AddressSpaceElement.ValueChanged(stats); // Force the refresh
-                Form1.OPCLog.Debug("IsaComCipResThread: COMM Number Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
+                OpcForm.OPCLog.Debug("IsaComCipResThread: COMM Number Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMinTime)
             {
@@ -824,14 +824,14 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(statValue,
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                    DateTime.UtcNow);
-               Form1.OPCLog.Debug("IsaComCipResThread: Min Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
+               OpcForm.OPCLog.Debug("IsaComCipResThread: Min Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaScheduledOthersRequestsPending)
             {
                 theRequest.Value = new ValueQT(opcRequestVarList.Count,
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                    DateTime.UtcNow);
-                Form1.OPCLog.Debug ("IsaComCipResThread: Min Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
+                OpcForm.OPCLog.Debug ("IsaComCipResThread: Min Time Request Answered, IP:" + hostName + ", Res:" + resourceNumber);
              }
          }
 
@@ -852,7 +852,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT((byte)rs.ResourceState,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource RUNNING STATE ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource RUNNING STATE ERROR: "
                         + rs.RetCheck);
                 }
                 else
@@ -860,7 +860,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT((byte)rs.ResourceState,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource Running State successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource Running State successfully");
                     resourceState = rs.ResourceState;
                 }
             }
@@ -880,7 +880,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(resourceCrcMismatch,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Is resource CRC mismatch Request Answered");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Is resource CRC mismatch Request Answered");
             }
         }
 
@@ -891,7 +891,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(resCapabilities,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Capabilities successfully");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Capabilities successfully");
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
         }
@@ -907,7 +907,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
                         + ri.RetCheck);
                     return;
                 }
@@ -991,7 +991,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(myText,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
             }
         }
 
@@ -1005,14 +1005,14 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(0,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
                         + ri.RetCheck);
                     return;
                 }
                 theRequest.Value = new ValueQT((uint)ri.ResourceCrc,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
             }
         }
 
@@ -1026,7 +1026,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(DateTime.UtcNow,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
                         + ri.RetCheck);
                     return;
                 }
@@ -1034,7 +1034,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(theDate,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
             }
         }
 
@@ -1048,14 +1048,14 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(0,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: "
                         + ri.RetCheck);
                     return;
                 }
                 theRequest.Value = new ValueQT((uint)ri.CompileVersion,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
             }
         }
 
@@ -1072,7 +1072,7 @@ namespace ZalveLia.OPC.DA
                     if (pouInfo.SendResourceGetPouInfo(myNetStream, netRd,
                         resourceNumber, pouNumber, notificationID) == false)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get POU INFO ERROR: " + pouInfo.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get POU INFO ERROR: " + pouInfo.RetCheck);
                         myText = "Message Error";
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.BAD,
@@ -1090,7 +1090,7 @@ namespace ZalveLia.OPC.DA
                         }
                         else
                         {
-                            Form1.OPCLog.Debug("IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+                            OpcForm.OPCLog.Debug("IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
                                 ", Invalid Resource Name");
                         }
                         myText = "POU" + pouNumber +
@@ -1099,7 +1099,7 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Get Pou Info successfully");
+                        OpcForm.OPCLog.Debug("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Get Pou Info successfully");
                     }
                 }
                 catch (Exception e) // We might have an addressSpace element which is not bound, so we got some NullReference exception
@@ -1109,7 +1109,7 @@ namespace ZalveLia.OPC.DA
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0x80040005);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Could not get POU info", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Could not get POU info", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "2");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -1133,7 +1133,7 @@ namespace ZalveLia.OPC.DA
                     if (hrBackup.SendHotRestartBackup(myNetStream, netRd, notificationID) == false)
                     {
                         isErrorOccured = true;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SendHotRestartBackup ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SendHotRestartBackup ERROR: "
                             + hrBackup.RetCheck);
                         result = unchecked((EnumResultCode)0x80040005);
                     }
@@ -1144,7 +1144,7 @@ namespace ZalveLia.OPC.DA
                         if (hrSave.SendHotRestartSave(myNetStream, netRd, filename, notificationID) == false)
                         {
                             isErrorOccured = true;
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SendHotRestartSave ERROR: "
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SendHotRestartSave ERROR: "
                                 + hrSave.RetCheck);
                             result = unchecked((EnumResultCode)0x80040005);
                         }
@@ -1155,14 +1155,14 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Freeze HOT target data to " + filename + " successfully");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Freeze HOT target data to " + filename + " successfully");
                     }
                     else
                     {
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Freeze HOT target data");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Freeze HOT target data");
                         result = unchecked((EnumResultCode)0x80040005);
                     }
                 }
@@ -1172,7 +1172,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", e);
                     result = unchecked((EnumResultCode)0x80040005);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "3");
                 }
@@ -1201,7 +1201,7 @@ namespace ZalveLia.OPC.DA
                     if (hrLoad.SendHotRestartLoad(myNetStream, netRd, filename, notificationID) == false)
                     {
                         isErrorOccured = true;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipHotRestartLoad ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipHotRestartLoad ERROR: "
                             + hrLoad.RetCheck);
                         result = unchecked((EnumResultCode)0x80040005);
                     }
@@ -1214,7 +1214,7 @@ namespace ZalveLia.OPC.DA
                                 == false)
                             {
                                 isErrorOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipHotRestartCheck ERROR: "
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipHotRestartCheck ERROR: "
                                     + hrCheck.RetCheck);
                                 result = unchecked((EnumResultCode)0x80040005);
                             }
@@ -1226,7 +1226,7 @@ namespace ZalveLia.OPC.DA
                                     true, notificationID) == false)
                                 {
                                     isErrorOccured = true;
-                                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", EtcpHotRestartRestore ERROR: "
+                                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", EtcpHotRestartRestore ERROR: "
                                         + hrRestore.RetCheck);
                                     result = unchecked((EnumResultCode)0x80040005);
                                 }
@@ -1234,14 +1234,14 @@ namespace ZalveLia.OPC.DA
                             if (PutResourceToRealTimeMode() == false)	// Put back in real time mode
                             {
                                 isErrorOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", PutResourceToRealTimeMode ERROR");
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", PutResourceToRealTimeMode ERROR");
                                 result = unchecked((EnumResultCode)0x80040005);
                             }
                         }
                         else
                         {
                             isErrorOccured = true;
-                            Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", PutResourceToFrozenMode ERROR");
+                            OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", PutResourceToFrozenMode ERROR");
                             result = unchecked((EnumResultCode)0x80040005);
                         }
                     }
@@ -1251,14 +1251,14 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Restored HOT target data from " + filename + " successfully");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Restored HOT target data from " + filename + " successfully");
                     }
                     else
                     {
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Restore HOT target data");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Restore HOT target data");
                         result = unchecked((EnumResultCode)0x80040005);
                     }
                 }
@@ -1269,7 +1269,7 @@ namespace ZalveLia.OPC.DA
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0x80040005);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "4");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -1320,7 +1320,7 @@ namespace ZalveLia.OPC.DA
             if (lastCustomCommandResults.SendCustomCommand(myNetStream, netRd, myCommand, myInfo, notificationID)
                 == true)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + ", Sent Resource CustomCommand successfully");
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + ", Sent Resource CustomCommand successfully");
                 string myText = "";
                 theRequest.Value = new ValueQT(myText,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
@@ -1328,7 +1328,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Resource CustomCommand ERROR: "
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Resource CustomCommand ERROR: "
                     + lastCustomCommandResults.RetCheck);
                 theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                     EnumQuality.BAD,
@@ -1382,7 +1382,7 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download a project successfully");
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download a project successfully");
                         result = EnumResultCode.S_OK;
                     }
                     else
@@ -1390,7 +1390,7 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
                         result = unchecked((EnumResultCode)0xC0040004);
                     }
                 }
@@ -1419,7 +1419,7 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(myText,
                             EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download a project modification successfully");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download a project modification successfully");
                         result = EnumResultCode.S_OK;
                     }
                     else
@@ -1427,7 +1427,7 @@ namespace ZalveLia.OPC.DA
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD MODIFICATION");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD MODIFICATION");
                         result = unchecked((EnumResultCode)0xC0040004);
                     }
                 }
@@ -1454,7 +1454,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Download a project modification and a request for download Agreement successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Download a project modification and a request for download Agreement successfully");
                     result = EnumResultCode.S_OK;
                 }
                 else
@@ -1462,7 +1462,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComResTIsaComCipResThreadhread: IP:" + hostName + " R:" + resourceNumber + ", Could not download the project modification and get the download Agreement");
+                    OpcForm.OPCLog.Error("IsaComResTIsaComCipResThreadhread: IP:" + hostName + " R:" + resourceNumber + ", Could not download the project modification and get the download Agreement");
                     result = unchecked((EnumResultCode)0xC0040004);
                 }
             }
@@ -1488,14 +1488,14 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download Symbol Table successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download Symbol Table successfully");
                 }
                 else
                 {
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD symbol table");
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD symbol table");
                     result = unchecked((EnumResultCode)0x80040005);
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -1534,7 +1534,7 @@ namespace ZalveLia.OPC.DA
                         {
                             if (getBreakList.SendDebugGetBreakList(myNetStream, netRd, countBreakPoints, numberBreakpoints, notificationID) == false)
                             {
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Get BREAKPOINT LIST ERROR: "
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", Get BREAKPOINT LIST ERROR: "
                                     + getBreakList.RetCheck);
                                 numberBreakInList = 0;
                                 isErrorOccured = true;
@@ -1576,7 +1576,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)// Element not bound?? Null reference
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get BREAKPOINT LIST ERROR", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get BREAKPOINT LIST ERROR", e);
                     isErrorOccured = true;
                     result = unchecked((EnumResultCode)0x80040005);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "5");
@@ -1585,11 +1585,11 @@ namespace ZalveLia.OPC.DA
                 {
                     if (isErrorOccured == true)
                     {
-                        Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Breakpoint List ERROR");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Breakpoint List ERROR");
                     }
                     else
                     {
-                        Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Breakpoint List successfully");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Breakpoint List successfully");
                     }
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -1609,7 +1609,7 @@ namespace ZalveLia.OPC.DA
                    EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                    DateTime.UtcNow);
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
-                Form1.OPCLog.Debug("IsaComCipResThread: GetResourceBreakpointList Answered, IP:" + hostName + ", Res:" + resourceNumber);
+                OpcForm.OPCLog.Debug("IsaComCipResThread: GetResourceBreakpointList Answered, IP:" + hostName + ", Res:" + resourceNumber);
             }
             else
             {
@@ -1696,7 +1696,7 @@ namespace ZalveLia.OPC.DA
                     if (myWriteRequest.SendRequest(myNetStream, netRd, myWriteList, writeWithoutAnswerSupported)
                         == false)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", ExecuteSetCycleTime : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", ExecuteSetCycleTime : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                         theRequest.Value = new ValueQT((int)myCycleTime,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
@@ -1732,7 +1732,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if (getCallStack.SendDebugGetCallStack(myNetStream, netRd, countEntry, notificationID) == false)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get CALL STACK ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get CALL STACK ERROR: "
                             + getCallStack.RetCheck);
                         numberEntryInList = 0;
                         isErrorOccured = true;
@@ -1783,7 +1783,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(CallStackDetails,
                            EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                            DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Call Stack successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Call Stack successfully");
                 }
                 return EnumResultCode.S_OK;
             }
@@ -1817,7 +1817,7 @@ namespace ZalveLia.OPC.DA
                             CipDebugSetBreakpoint setBreak = new CipDebugSetBreakpoint();
                             if (setBreak.SendDebugSetBreakpoint(myNetStream, netRd, breakpoint, notificationID) == false)
                             {
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SET BREAKPOINT ERROR: "
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SET BREAKPOINT ERROR: "
                                     + setBreak.RetCheck);
                                 isErrorOccured = true;
                                 result = unchecked((EnumResultCode)0x80040005);
@@ -1831,7 +1831,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)// Element not bound?? Null reference
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SET BREAKPOINT ERROR", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", SET BREAKPOINT ERROR", e);
                     isErrorOccured = true;
                     result = unchecked((EnumResultCode)0x80040005);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "6");
@@ -1849,7 +1849,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Set Resource Breakpoint successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Set Resource Breakpoint successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
@@ -1892,14 +1892,14 @@ namespace ZalveLia.OPC.DA
                             if (removeBreak.SendDebugRemoveBreakpoint(myNetStream, netRd, breakpoint, notificationID)
                                 == false)
                             {
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", REMOVE BREAKPOINT ERROR: "
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", REMOVE BREAKPOINT ERROR: "
                                     + removeBreak.RetCheck);
                                 isErrorOccured = true;
                                 result = unchecked((EnumResultCode)0x80040005);
                             }
                             else
                             {
-                                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Remove Resource Breakpoint successfully");
+                                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Remove Resource Breakpoint successfully");
                             }
                         }
                     }
@@ -1911,7 +1911,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e) // Element not bound?? Null reference
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", REMOVE BREAKPOINT ERROR", e);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", REMOVE BREAKPOINT ERROR", e);
                     result = unchecked((EnumResultCode)0x80040005);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "7");
                 }
@@ -1928,7 +1928,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Remove Resource Breakpoint successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Remove Resource Breakpoint successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
@@ -1950,7 +1950,7 @@ namespace ZalveLia.OPC.DA
                 IsaStepCommand step = (IsaStepCommand)((ValueData)theRequest.Value).Data;
                 if (executeStep.SendDebugExecuteStepCommand(myNetStream, netRd, step, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", EXECUTE STEP COMMAND ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", EXECUTE STEP COMMAND ERROR: "
                         + executeStep.RetCheck);
                     string myText = "Error";
                     theRequest.Value = new ValueQT(myText,
@@ -1964,7 +1964,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(myText,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Execute Step Command successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Execute Step Command successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
@@ -1985,14 +1985,14 @@ namespace ZalveLia.OPC.DA
                 CipResourceSaveCode rsave = new CipResourceSaveCode();
                 if (rsave.SendResourceSaveCode(myNetStream, netRd, notificationID, theResponse) == false)
                 {
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code Error: "
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code Error: "
                         + rsave.RetCheck);
                     isErrorOccured = true;
                 }
             }
             catch (Exception e) // Element not bound?? Null reference
             {
-                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code Error", e);
+                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code Error", e);
                 isErrorOccured = true;
                 result = unchecked((EnumResultCode)0x80040005);
                 OpcCrashDump.CreateMiniDump(this.ToString() + "6");
@@ -2011,7 +2011,7 @@ namespace ZalveLia.OPC.DA
                 theRequest.Value = new ValueQT(myText,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
-                Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code successfully");
+                OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " R:" + resourceNumber + ", Save Resource Code successfully");
             }
             opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             return result;
@@ -2028,7 +2028,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", RESTORE RESOURCE ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", RESTORE RESOURCE ERROR: "
                         + rrestore.RetCheck);
                     result = unchecked((EnumResultCode)0x80040005);
                 }
@@ -2037,13 +2037,13 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Restore Resource successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Restore Resource successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
             else
             {
-                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", RESTORE RESOURCE NOT DONE, RESOURCE NOT RUNNING");
+                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", RESTORE RESOURCE NOT DONE, RESOURCE NOT RUNNING");
                 result = unchecked((EnumResultCode)0x80040005);
             }
             if (result == EnumResultCode.S_OK)
@@ -2052,12 +2052,12 @@ namespace ZalveLia.OPC.DA
                 CipResourceGetState rs = new CipResourceGetState();
                 if (rs.SendResourceGetState(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
                 }
                 else
                 {
                     resourceState = rs.ResourceState;
-                    Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Restore Command) Resource State = " +
+                    OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Restore Command) Resource State = " +
                         resourceState);
                 }// while state
             }
@@ -2075,7 +2075,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", START RESOURCE ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", START RESOURCE ERROR: "
                         + rstart.RetCheck);
                     result = unchecked((EnumResultCode)0x80040005);
                 }
@@ -2084,14 +2084,14 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(null,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Start Resource successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Start Resource successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
             else
             {
                 result = unchecked((EnumResultCode)0x80040005);
-                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", START RESOURCE NOT DONE, RESOURCE NOT RUNNING");
+                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", START RESOURCE NOT DONE, RESOURCE NOT RUNNING");
             }
             if (result == EnumResultCode.S_OK)
             {
@@ -2099,12 +2099,12 @@ namespace ZalveLia.OPC.DA
                 CipResourceGetState rs = new CipResourceGetState();
                 if (rs.SendResourceGetState(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
                 }
                 else
                 {
                     resourceState = rs.ResourceState;
-                    Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Start Command) Resource State = " +
+                    OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Start Command) Resource State = " +
                         resourceState);
                 }// while state
             }
@@ -2122,7 +2122,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", STOP RESOURCE ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", STOP RESOURCE ERROR: "
                         + rstop.RetCheck);
                     result = unchecked((EnumResultCode)0x80040005);
                 }
@@ -2131,7 +2131,7 @@ namespace ZalveLia.OPC.DA
                     theRequest.Value = new ValueQT(null,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
-                    Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Stop Resource successfully");
+                    OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Stop Resource successfully");
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
             }
@@ -2145,12 +2145,12 @@ namespace ZalveLia.OPC.DA
                 CipResourceGetState rs = new CipResourceGetState();
                 if (rs.SendResourceGetState(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not get RESOURCE STATE");
                 }
                 else
                 {
                     resourceState = rs.ResourceState;
-                    Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Stop Command) Resource State = " +
+                    OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", (Stop Command) Resource State = " +
                         resourceState);
                 }// while state
             }
@@ -2173,18 +2173,18 @@ namespace ZalveLia.OPC.DA
         private bool DownloadProject(IsaRequest theRequest, bool saveAfterDownload)
         {
             uint serverSize = clientToServerMaxSize;
-            if (Form1.opcRedistributableInstalled == false)
+            if (OpcForm.opcRedistributableInstalled == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Cannot Download Project, OPC Foundation redistributable not installed");
                 return false;
             }
             if (this.myCmgThread.TargetMode != 1)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download Project, Target is not in TIC code mode");
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download Project, Target is not in TIC code mode");
                 return false;
             }
-            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject");
+            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject");
             CipDownloadAbort abort = new CipDownloadAbort();
             abort.SendDownloadAbort(myNetStream, netRd, notificationID);
             // Get the string files
@@ -2205,19 +2205,19 @@ namespace ZalveLia.OPC.DA
             {
                 if (prepare.SendDownloadPrepare(myNetStream, netRd, (uint)configFile.Length, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD PREPARE ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD PREPARE ERROR: "
                             + prepare.RetCheck);
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: DownloadProject: Sent PREPARE config, hostName: " +
+                    OpcForm.OPCLog.Info("IsaComCipResThread: DownloadProject: Sent PREPARE config, hostName: " +
                         hostName + ", resourceNumber: " + resourceNumber);
                     arePrepared = true;
                 }
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCipResThread: DOWNLOAD PROJECT ERROR, config file not found:" + configFileName);
+                OpcForm.OPCLog.Error("IsaComCipResThread: DOWNLOAD PROJECT ERROR, config file not found:" + configFileName);
             }
 
             bool configFileDownloaded = false;
@@ -2259,7 +2259,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isErrorOccured = true;
                         totalSize = 0;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD CONFIG PACKET ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD CONFIG PACKET ERROR: "
                             + packet.RetCheck);
                     }
                     else
@@ -2272,7 +2272,7 @@ namespace ZalveLia.OPC.DA
                 configFileDownloaded = (isErrorOccured == true) ? false : true;
                 if (configFileDownloaded == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                         ", DownloadProject : Downloaded config file successfully");
                 }
                 myFileReader.Close();
@@ -2290,18 +2290,18 @@ namespace ZalveLia.OPC.DA
                 {
                     if (pouAlloc.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: DownloadProject : Project target name: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: DownloadProject : Project target name: " +
                             this.myCmgThread.TargetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD POU ALLOC ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DOWNLOAD POU ALLOC ERROR: "
                             + pouAlloc.RetCheck);
                     }
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject : Sent POU ALLOC");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject : Sent POU ALLOC");
                     pouAllocSent = true;
                 }
             }
@@ -2322,7 +2322,7 @@ namespace ZalveLia.OPC.DA
                     string myFileISAPouNumber = "";
                     while ((myFileISAPouNumber = file.ReadLine()) != null)
                     {
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                             ", DownloadProject : POU to download : " + myFileISAPouNumber);
                         downloadPouList.Add(myFileISAPouNumber);
                         downloadDescriptorRead = true;
@@ -2331,7 +2331,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD PROJECT ERROR, file not found:" + orderFileName);
+                OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD PROJECT ERROR, file not found:" + orderFileName);
             }
             bool incruststationFilesDownloaded = pouAllocSent && !downloadDescriptorRead;
             if (pouAllocSent == true)
@@ -2376,7 +2376,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = 0;
                                 isErrorOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " Res: " + resourceNumber + ", DOWNLOAD POU PACKET ERROR: "
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " Res: " + resourceNumber + ", DOWNLOAD POU PACKET ERROR: "
                                     + pouPacket.RetCheck);
                             }
                             else
@@ -2389,7 +2389,7 @@ namespace ZalveLia.OPC.DA
                         myFileReader.Close();
                         if (isErrorOccured == false)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ", DownloadProject : Downloaded successfully POU : " + (string)downloadPouList[i]);
                         }
                     }
@@ -2414,18 +2414,18 @@ namespace ZalveLia.OPC.DA
                 {
                     if (link.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: DownloadProject : Project target name: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: DownloadProject : Project target name: " +
                             this.myCmgThread.TargetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " Res: " + resourceNumber + ", LINK DOWNLOAD ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " Res: " + resourceNumber + ", LINK DOWNLOAD ERROR: "
                            + link.RetCheck);
                     }
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject : Sent Download LINK");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadProject : Sent Download LINK");
                     isDownloaded = true;
                 }
             }
@@ -2434,7 +2434,7 @@ namespace ZalveLia.OPC.DA
 
         private bool DownloadSymbolTable(IsaRequest theRequest)
         {
-            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable");
+            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable");
             // Get the string files
             Hashtable theNameList = this.myCmgThread.CurrentDownloadedResourceFileNames;
             Hashtable thePercentList = this.myCmgThread.CurrentDownloadedResourceFilePercents;
@@ -2449,19 +2449,19 @@ namespace ZalveLia.OPC.DA
             System.IO.FileInfo theFile = new System.IO.FileInfo(myFileDirectory);
             if (theFile.Exists == false)
             {
-                Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD SYMBOL ERROR, file not found:" + myFileDirectory);
+                OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD SYMBOL ERROR, file not found:" + myFileDirectory);
                 return false;
             }
             CipDownloadOptionalModuleInit download = new CipDownloadOptionalModuleInit();
             if (download.SendDownloadOptionalModuleInit(myNetStream, netRd, (uint)theFile.Length,
                 notificationID) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : INIT ERROR: "
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : INIT ERROR: "
                     + download.RetCheck);
             }
             else
             {
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : INIT sent");
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : INIT sent");
             }
 
             bool isDownloaded = false;
@@ -2503,7 +2503,7 @@ namespace ZalveLia.OPC.DA
                         == false)
                     {
                         totalSize = 0;
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : DOWNLOAD PACKET ERROR: "
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable : DOWNLOAD PACKET ERROR: "
                             + packet.RetCheck);
                         isErrorOccured = true;
                     }
@@ -2518,13 +2518,13 @@ namespace ZalveLia.OPC.DA
                 isDownloaded = (isErrorOccured == false) ? true : false;
                 if (isDownloaded == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadSymbolTable successfully");
                 }
                 myFileReader.Close();
             }
             else
             {
-                Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD SYMBOL ERROR, file not found:" + myFileDirectory);
+                OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD SYMBOL ERROR, file not found:" + myFileDirectory);
             }
             return isDownloaded;
         }
@@ -2535,19 +2535,19 @@ namespace ZalveLia.OPC.DA
             System.Collections.ArrayList fileTypeList = new System.Collections.ArrayList();
             uint crcToDelete = 0;
             uint crcToAdd = 0;
-            if (Form1.opcRedistributableInstalled == false)
+            if (OpcForm.opcRedistributableInstalled == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Cannot Download Modification, OPC Foundation redistributable not installed");
                 return false;
             }
             if (this.myCmgThread.TargetMode != 1)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Cannot Download Modification, Target is not in TIC code mode");
                 return false;
             }
-            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
+            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
             string myFolder = (string)((ValueData)theRequest.Value).Data;
             if (myFolder.Contains("\0") == true)
             {
@@ -2571,7 +2571,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
                     }
                 }
                 if (isOnline == true)
@@ -2604,7 +2604,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : "
+                OpcForm.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : "
                     + myFileResult);
             }
             if (opcRequestVarList.CommandStatus == ThreadCommandStatus.STOPPED_BY_REQUEST)
@@ -2617,13 +2617,13 @@ namespace ZalveLia.OPC.DA
                 CipOnLineChangeClean clean = new CipOnLineChangeClean();
                 if (clean.SendOnLineChangeClean(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
                         + clean.RetCheck);
                 }
                 else
                 {
                     modificationClean = true;
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully");
                 }
             }
             if (opcRequestVarList.CommandStatus == ThreadCommandStatus.STOPPED_BY_REQUEST)
@@ -2640,12 +2640,12 @@ namespace ZalveLia.OPC.DA
                     if (crcAdd.SendOnLineChangeCrcAdd(myNetStream, netRd, crcToAdd, notificationID) == false)
                     {
                         modificationCrcDeleted = false;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeCrcAdd ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeCrcAdd ERROR: "
                             + crcAdd.RetCheck);
                     }
                     else
                     {
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CRC ADD sent successfully");
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CRC ADD sent successfully");
                     }
                 }
             }
@@ -2669,7 +2669,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
+                    OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
                 }
             }
             bool downloadDescriptorOk = false;
@@ -2708,7 +2708,7 @@ namespace ZalveLia.OPC.DA
                             else
                             {
                                 badPouDescriptorsOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", POU file not found: " +
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", POU file not found: " +
                                     myFileName);
                             }
                         }
@@ -2732,7 +2732,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     badPouDescriptorsOccured = true;
-                    Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + orderFileName);
+                    OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + orderFileName);
                 }
                 downloadDescriptorOk = (badPouDescriptorsOccured != true) ? true : false;
             }
@@ -2767,7 +2767,7 @@ namespace ZalveLia.OPC.DA
                     if (newMod.SendOnLineChangeNew(myNetStream, netRd, fileType, (uint)downloadFile.Length, notificationID) == false)
                     {
                         isErrorOccured = true;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeNew ERROR: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeNew ERROR: " +
                             newMod.RetCheck);
                     }
                     else
@@ -2808,7 +2808,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = 0;
                                 isErrorOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangePacket ERROR: " +
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangePacket ERROR: " +
                                     modificationPacket.RetCheck);
                             }
                             else
@@ -2820,7 +2820,7 @@ namespace ZalveLia.OPC.DA
                         }
                         if (isErrorOccured == false)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloaded successfully modified file : " +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloaded successfully modified file : " +
                                 downloadFileName);
                         }
                         myFileReader.Close();
@@ -2844,19 +2844,19 @@ namespace ZalveLia.OPC.DA
                 {
                     if (acceptMod.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: DownloadModification : Project target name: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: DownloadModification : Project target name: " +
                             this.myCmgThread.TargetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeAccept ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeAccept ERROR: "
                             + acceptMod.RetCheck);
                     }
                 }
                 else
                 {
                     modificationDownloadOk = true;
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download modifications accepted successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Download modifications accepted successfully");
                 }
             }
             else if (modificationClean == true)
@@ -2864,12 +2864,12 @@ namespace ZalveLia.OPC.DA
                 CipOnLineChangeClean clean = new CipOnLineChangeClean();
                 if (clean.SendOnLineChangeClean(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
                         + clean.RetCheck);
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully after prior error");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully after prior error");
                 }
             }
             return modificationDownloadOk;
@@ -2881,19 +2881,19 @@ namespace ZalveLia.OPC.DA
             System.Collections.ArrayList fileTypeList = new System.Collections.ArrayList();
             uint crcToDelete = 0;
             uint crcToAdd = 0;
-            if (Form1.opcRedistributableInstalled == false)
+            if (OpcForm.opcRedistributableInstalled == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Cannot Download Modification, OPC Foundation redistributable not installed");
                 return false;
             }
             if (this.myCmgThread.TargetMode != 1)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Cannot Download Modification, Target is not in TIC code mode");
                 return false;
             }
-            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
+            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
             string myFolder = (string)((ValueData)theRequest.Value).Data;
             if (myFolder.Contains("\0") == true)
             {
@@ -2917,7 +2917,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
+                        OpcForm.OPCLog.Error("IsaComCipResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
                     }
                 }
                 if (isOnline == true)
@@ -2950,7 +2950,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Error("IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : "
+                OpcForm.OPCLog.Error("IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : "
                     + myFileResult);
             }
             if (opcRequestVarList.CommandStatus == ThreadCommandStatus.STOPPED_BY_REQUEST)
@@ -2963,13 +2963,13 @@ namespace ZalveLia.OPC.DA
                 CipOnLineChangeClean clean = new CipOnLineChangeClean();
                 if (clean.SendOnLineChangeClean(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeClean ERROR: "
                         + clean.RetCheck);
                 }
                 else
                 {
                     modificationClean = true;
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CLEAN sent successfully");
                 }
             }
             if (opcRequestVarList.CommandStatus == ThreadCommandStatus.STOPPED_BY_REQUEST)
@@ -2986,12 +2986,12 @@ namespace ZalveLia.OPC.DA
                     if (crcAdd.SendOnLineChangeCrcAdd(myNetStream, netRd, crcToAdd, notificationID) == false)
                     {
                         modificationCrcDeleted = false;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeCrcAdd ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeCrcAdd ERROR: "
                             + crcAdd.RetCheck);
                     }
                     else
                     {
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CRC ADD sent successfully");
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", DownloadModification : CRC ADD sent successfully");
                     }
                 }
             }
@@ -3015,7 +3015,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
+                    OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
                 }
             }
             bool downloadDescriptorOk = false;
@@ -3054,7 +3054,7 @@ namespace ZalveLia.OPC.DA
                             else
                             {
                                 badPouDescriptorsOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", POU file not found: " +
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", POU file not found: " +
                                     myFileName);
                             }
                         }
@@ -3066,7 +3066,7 @@ namespace ZalveLia.OPC.DA
                             if (pcGlobalCrc == 0)
                             {
                                 badPouDescriptorsOccured = true;
-                                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+                                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
                                     ", Bad project POU CRC for POU: " + myFile);
                             }
                             else if (pcGlobalCrc != tgtModuleCrc)
@@ -3080,7 +3080,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     badPouDescriptorsOccured = true;
-                    Form1.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + orderFileName);
+                    OpcForm.OPCLog.Warn("IsaComCipResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + orderFileName);
                 }
                 downloadDescriptorOk = (badPouDescriptorsOccured != true) ? true : false;
             }
@@ -3116,7 +3116,7 @@ namespace ZalveLia.OPC.DA
                         notificationID) == false)
                     {
                         isErrorOccured = true;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeNew ERROR: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangeNew ERROR: " +
                             newMod.RetCheck);
                     }
                     else
@@ -3157,7 +3157,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = 0;
                                 isErrorOccured = true;
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangePacket ERROR: " +
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipOnLineChangePacket ERROR: " +
                                     modificationPacket.RetCheck);
                             }
                             else
@@ -3169,7 +3169,7 @@ namespace ZalveLia.OPC.DA
                         }
                         if (isErrorOccured == false)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloaded successfully modified file : " +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloaded successfully modified file : " +
                                 downloadFileName);
                         }
                         myFileReader.Close();
@@ -3203,7 +3203,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if (acceptMod.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification : Project target name: " +
+                        OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification : Project target name: " +
                             this.myCmgThread.TargetName + " not the same as the target one");
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
@@ -3212,7 +3212,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", EtcpOnLineChangeAccept ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", EtcpOnLineChangeAccept ERROR: "
                             + acceptMod.RetCheck);
                         theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD,
@@ -3222,7 +3222,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", Download modifications accepted successfully");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", Download modifications accepted successfully");
                     theRequest.Value = new ValueQT((bool)true,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
@@ -3233,7 +3233,7 @@ namespace ZalveLia.OPC.DA
                 CipOnLineChangeClean clean = new CipOnLineChangeClean();
                 if (clean.SendOnLineChangeClean(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber +
+                    OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber +
                         ", AcceptDownloadedModification(false) - Clean ERROR: " + clean.RetCheck);
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD,
@@ -3242,7 +3242,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", AcceptDownloadedModification : CLEAN sent successfully after prior error");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", AcceptDownloadedModification : CLEAN sent successfully after prior error");
                     theRequest.Value = new ValueQT((bool)true,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
@@ -3256,7 +3256,7 @@ namespace ZalveLia.OPC.DA
             bool isErrorOccured = false;
             EnumResultCode result = EnumResultCode.S_OK;
             CipUploadFilePacket upload = new CipUploadFilePacket();
-            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploading Files from target");
+            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploading Files from target");
             ArrayList FileSeg = new ArrayList();
             string myFileDirectory = (string)((ValueData)theRequest.Value).Data;
             if (myFileDirectory.Contains("\0") == true)
@@ -3268,7 +3268,7 @@ namespace ZalveLia.OPC.DA
                 0, 0, notificationID) == false)
             {
                 fileIdsToUpload = false;
-                Form1.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UploadFilesRequest : No SYMBOLS file on target");
+                OpcForm.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", UploadFilesRequest : No SYMBOLS file on target");
             }
             if (fileIdsToUpload == true)
             {
@@ -3288,7 +3288,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isErrorOccured = true;
                         totalSize = 0;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
                             + upload.RetCheck);
                         result = unchecked((EnumResultCode)0x80040005);
                     }
@@ -3315,7 +3315,7 @@ namespace ZalveLia.OPC.DA
                 FileSeg.CopyTo(fileData);
                 localBinWriter.Write(fileData);
                 localBinWriter.Close();
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
                     targetSourceFile);
             }
             if (isErrorOccured == true)
@@ -3327,7 +3327,7 @@ namespace ZalveLia.OPC.DA
                 0, 0, notificationID) == false)
             {
                 fileUdatToUpload = false;
-                Form1.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", UploadFilesRequest : No USER DATA file on target");
             }
             if (fileUdatToUpload == true)
@@ -3348,7 +3348,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isErrorOccured = true;
                         totalSize = 0;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
                             + upload.RetCheck);
                         result = unchecked((EnumResultCode)0x80040005);
                     }
@@ -3375,7 +3375,7 @@ namespace ZalveLia.OPC.DA
                 FileSeg.CopyTo(fileData);
                 localBinWriter.Write(fileData);
                 localBinWriter.Close();
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
                     targetSourceFile);
             }
             if (isErrorOccured == true)
@@ -3387,7 +3387,7 @@ namespace ZalveLia.OPC.DA
                 0, 0, notificationID) == false)
             {
                 fileSrcXToUpload = false;
-                Form1.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", UploadFilesRequest : No EMBEDDED ZIPPED SOURCE file on target");
             }
             if (fileSrcXToUpload == true)
@@ -3409,7 +3409,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isErrorOccured = true;
                         totalSize = 0;
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", CipUploadFilePacket ERROR: "
                             + upload.RetCheck);
                         result = unchecked((EnumResultCode)0x80040005);
                     }
@@ -3436,7 +3436,7 @@ namespace ZalveLia.OPC.DA
                 FileSeg.CopyTo(fileData);
                 localBinWriter.Write(fileData);
                 localBinWriter.Close();
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploaded successfully file : " +
                     targetSourceFile);
             }
             return result;
@@ -3457,7 +3457,7 @@ namespace ZalveLia.OPC.DA
             if (myWriteRequest.SendRequest(myNetStream, netRd, writeList, writeWithoutAnswerSupported)
                 == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", PutResourceToFrozenMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                 return false;
             }
@@ -3478,7 +3478,7 @@ namespace ZalveLia.OPC.DA
             }
             if (myWriteRequest.SendRequest(myNetStream, netRd, writeList, writeWithoutAnswerSupported) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", PutResourceToRealTimeMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                 return false;
             }
@@ -3862,7 +3862,7 @@ namespace ZalveLia.OPC.DA
         protected override void Run()
         {
             myComThread.Priority = ThreadPriority.Normal;
-            Form1.OPCLog.Info("IsaComCipResThread: STARTED, IP:" + hostName + " Res:" + resourceNumber);
+            OpcForm.OPCLog.Info("IsaComCipResThread: STARTED, IP:" + hostName + " Res:" + resourceNumber);
             opcRequestVarList.MutexThreadEnd.WaitOne();
             IsaRequest nextRequest = null;
             DateTime preHalfMinuteUpdate = DateTime.UtcNow;
@@ -3902,7 +3902,7 @@ namespace ZalveLia.OPC.DA
                             if ((!isOtherRequestQueueTooBig) &&
                                 (opcRequestVarList.Count > MAX_FOR_QUEUE_TOO_BIG))
                             {
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " RES:" + resourceNumber +
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " RES:" + resourceNumber +
                                     ", Exceeding polling rate capacity, queue size = " + opcRequestVarList.Count);
                                 isOtherRequestQueueTooBig = true;
                             }
@@ -3924,7 +3924,7 @@ namespace ZalveLia.OPC.DA
                             ReadWriteRequest testItemRequest = (ReadWriteRequest)opcReadRequestVarList[0];
                             if (testItemRequest.VA == (uint)IsaPredefinedVariableAddresses.IsaPreDefVaLockGetList)
                             {
-                                Form1.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
+                                OpcForm.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
                                 RefreshLockFlag();
                                 /* update time */
                                 opcReadRequestVarList.LockTimestamp = DateTime.UtcNow;
@@ -3988,29 +3988,29 @@ namespace ZalveLia.OPC.DA
                     {
                         if (opcRequestVarList.StopThread)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ", Disconnecting, thread has been stopped");
                         }
                         else if (changeIp == true)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ", Disconnecting, must use alternate IP address");
                         }
                         else if (resourceState != IsaResourceState.IsaResStateNotRunning)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ", Disconnecting, resource not running");
                         }
-                        Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                             "Before Sending Stop Dialog");
                         if (SendCipStopDialogRequest(myNetStream, netRd) == true)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ", STOP DIALOG sent successfully");
                         }
                         else
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                                 ",STOP DIALOG sent Failed");
                         }
                     }
@@ -4019,11 +4019,11 @@ namespace ZalveLia.OPC.DA
                 {
                     opcRequestVarList.StopThread = true;	// No need to go further
                     myException.GetHashCode();
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + ", Aborted Thread Occured");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + ", Aborted Thread Occured");
                 }
                 catch (SocketException myException)	// don't know 
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: SocketException: IP: " + hostName + " Res: " + resourceNumber + " :: " + myException.ToString());
+                    OpcForm.OPCLog.Error("IsaComCipResThread: SocketException: IP: " + hostName + " Res: " + resourceNumber + " :: " + myException.ToString());
                     if (nextRequest != null)
                     {
                         ReadWriteRequest badValue = GetValueFromCache(nextRequest);
@@ -4046,7 +4046,7 @@ namespace ZalveLia.OPC.DA
                 catch (System.IO.IOException ioe)// don't know 
                 {
                     ioe.GetHashCode();
-                    Form1.OPCLog.Info("IsaComCipResThread: Catching IOException");
+                    OpcForm.OPCLog.Info("IsaComCipResThread: Catching IOException");
                     if (nextRequest != null)
                     {
                         ReadWriteRequest badValue = GetValueFromCache(nextRequest);
@@ -4068,7 +4068,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception myException)	// don't know 
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: Generic Exception: IP:" + hostName + " Res: " + resourceNumber + " :: " + myException.ToString());
+                    OpcForm.OPCLog.Error("IsaComCipResThread: Generic Exception: IP:" + hostName + " Res: " + resourceNumber + " :: " + myException.ToString());
                     if (nextRequest != null)
                     {
                         ReadWriteRequest badValue = GetValueFromCache(nextRequest);
@@ -4096,16 +4096,16 @@ namespace ZalveLia.OPC.DA
                         {
                             if (TargetRunning == false)
                             {
-                                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + ", Connection lost");
+                                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + ", Connection lost");
                             }
                             if (changeIp == true)
                             {
-                                Form1.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + ", Will change IP address");
+                                OpcForm.OPCLog.Warn("IsaComCipResThread: IP:" + hostName + ", Will change IP address");
                             }
                         }
                         else
                         {
-                            Form1.OPCLog.Error("IsaComCipResThread: Resource not running, will try start dialog in 1 second... Res: "
+                            OpcForm.OPCLog.Error("IsaComCipResThread: Resource not running, will try start dialog in 1 second... Res: "
                                 + resourceNumber);
                         }
                         // 1 sec wait
@@ -4143,7 +4143,7 @@ namespace ZalveLia.OPC.DA
                 }
             }
             opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-            Form1.OPCLog.Debug("IsaComCipResThread: STOPPED,  IP:" + hostName + " Res:" + resourceNumber + "Exitting");
+            OpcForm.OPCLog.Debug("IsaComCipResThread: STOPPED,  IP:" + hostName + " Res:" + resourceNumber + "Exitting");
         }
 
         public override bool ConnectToCommunicationChannel()
@@ -4155,13 +4155,13 @@ namespace ZalveLia.OPC.DA
             }
             catch (SocketException se)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: SocketException :" + se.ToString());
+                OpcForm.OPCLog.Info("IsaComCipResThread: SocketException :" + se.ToString());
                 String SocketError = se.Message;
                 return false;
             }
             catch (Exception ex)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: Exception :" + ex.ToString());
+                OpcForm.OPCLog.Info("IsaComCipResThread: Exception :" + ex.ToString());
                 String OtherError = ex.Message;
                 return false;
             }
@@ -4172,39 +4172,39 @@ namespace ZalveLia.OPC.DA
             if (SendCipStartDialogRequest(myNetStream, netRd, resourceNumber, myRxConnect.DialogVersion) == false)
             {
                 resourceState = IsaResourceState.IsaResStateNotRunning;
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", COULD NOT start a dialog");
                 return false;
             }
             else
             {
                 resourceState = IsaResourceState.IsaResStateStarted;
-                Form1.OPCLog.Info("IsaComCipResThread: START DIALOG DONE, IP:" + hostName + " Res:" + resourceNumber);
+                OpcForm.OPCLog.Info("IsaComCipResThread: START DIALOG DONE, IP:" + hostName + " Res:" + resourceNumber);
             }
             if (password.Length > 0)
             {
                 CipPasswordCheck passwordCheck = new CipPasswordCheck();
                 if (passwordCheck.SendPasswordCheck(myNetStream, netRd, password, notificationID) == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                         " Target is password protected, password set OK");
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                         " Target is password protected, password set ERROR");
                     return false;
                 }
             }
             else
             {
-                Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     " Target is NOT password protected");
             }
             CipResourceGetCapabilities capa = new CipResourceGetCapabilities();
             if (capa.SendResourceGetCapabilities(myNetStream, netRd, notificationID) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource CAPABILITIES ERROR: "
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource CAPABILITIES ERROR: "
                     + capa.RetCheck);
                 return false;
             }
@@ -4215,21 +4215,21 @@ namespace ZalveLia.OPC.DA
                 resCapabilities = capa.ResourceCapabilities;
                 myCmgThread.ResCapabilities = resCapabilities;
                 myCmgThread.ResCapabilitiesGotten = true;
-                Form1.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Resource Major Version = " + resVerMajor
+                OpcForm.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Resource Major Version = " + resVerMajor
                     + ", Minor Version = " + resVerMinor + ", Capabilities = 0x" + resCapabilities.ToString("X"));
                 LogResourceCapabilities(resourceNumber, resCapabilities);
             }
             CipResourceGetRdcc rdcc = new CipResourceGetRdcc();
             if (rdcc.SendResourceGetRdcc(myNetStream, netRd, notificationID) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource RDCC ERROR: "
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get resource RDCC ERROR: "
                     + rdcc.RetCheck);
                 return false;
             }
             else
             {
                 resRdcc = rdcc.ResourceRdcc;
-                Form1.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Resource RDCC = " + resRdcc);
+                OpcForm.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Resource RDCC = " + resRdcc);
             }
             serverToClientMaxSize = DEFAULT_SERVER_TO_CLIENT_SIZE;
             clientToServerMaxSize = DEFAULT_CLIENT_TO_SERVER_SIZE;
@@ -4238,7 +4238,7 @@ namespace ZalveLia.OPC.DA
                 CipGetIxlBufferSize ixlBuf = new CipGetIxlBufferSize();
                 if (ixlBuf.SendGetIxlBufferSize(myNetStream, netRd, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", GetIxlBufferSize ERROR: " + ixlBuf.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", GetIxlBufferSize ERROR: " + ixlBuf.RetCheck);
                     return false;
                 }
                 else
@@ -4247,7 +4247,7 @@ namespace ZalveLia.OPC.DA
                     clientToServerMaxSize = ixlBuf.ClientToServerBufferSize;
                 }
             }
-            Form1.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Target buffer size: server to client = "
+            OpcForm.OPCLog.Info("IsaComCipResThread:  IP:" + hostName + " Res:" + resourceNumber + ", Target buffer size: server to client = "
                 + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
             if (serverToClientMaxSize > 50)
             {
@@ -4268,7 +4268,7 @@ namespace ZalveLia.OPC.DA
                 if (ri.SendResourceGetInfo(myNetStream, netRd,
                     resourceNumber, notificationID) == false)
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " R: " + resourceNumber + ", GetResourceInfo ERROR: "
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP: " + hostName + " R: " + resourceNumber + ", GetResourceInfo ERROR: "
                         + ri.RetCheck);
                 }
                 else if (ri.ResourceCrc == resCrc)
@@ -4277,7 +4277,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Warn("IsaComCipResThread: IP: " + hostName + " R: "
+                    OpcForm.OPCLog.Warn("IsaComCipResThread: IP: " + hostName + " R: "
                         + resourceNumber + " Resource running a different version than the project");
                 }
             }
@@ -4301,16 +4301,16 @@ namespace ZalveLia.OPC.DA
             }
             if (opcRequestVarList.StopThread == true)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
+                OpcForm.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
                     ", StopThread called so Return");
                 return;
             }
-            Form1.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
+            OpcForm.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
                 ", SendResourceState Request");
             CipResourceGetState rs = new CipResourceGetState();
             if (rs.SendResourceGetState(myNetStream, netRd, notificationID) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: HMU : Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: HMU : Res:" + resourceNumber +
                     ", Could not get RESOURCE STATE");
             }
             else
@@ -4319,31 +4319,31 @@ namespace ZalveLia.OPC.DA
                 this.resourceState = rs.ResourceState;
                 if (this.resourceState != oldResourceState)
                 {
-                    Form1.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", New Resource State = " +
+                    OpcForm.OPCLog.Info("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", New Resource State = " +
                         this.resourceState);
                 }
             }
 
-            Form1.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
+            OpcForm.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
                 ", SendResourceGetInfo Request");
 
             CipResourceGetInfo ri = new CipResourceGetInfo();
             if (opcRequestVarList.StopThread == true)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
+                OpcForm.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
                     ", OPC StopThread called so Return");
                 return;
             }
 
             if (ri.SendResourceGetInfo(myNetStream, netRd, resourceNumber,notificationID) == false)
             {
-                Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     ", Could not get RESOURCE INFO");
                 return;
             }
             if (ri.ResourceCrc != resCrc)
             {
-                Form1.OPCLog.Info("IsaComCipResThread: HMU1  hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+ isMsgBoxDisplayed.ToString() );
+                OpcForm.OPCLog.Info("IsaComCipResThread: HMU1  hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+ isMsgBoxDisplayed.ToString() );
 
                 if (!hideMessageBox && !isMsgBoxDisplayed)
                 {
@@ -4351,16 +4351,16 @@ namespace ZalveLia.OPC.DA
                     Thread messageBoxThread = new Thread(new ThreadStart(DisplayMessageBox));
                     messageBoxThread.Start();
                 }
-                Form1.OPCLog.Info("IsaComCipResThread: HMU2 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
+                OpcForm.OPCLog.Info("IsaComCipResThread: HMU2 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
 
                 if (managementVariableActivate)
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                    OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                         " Module CRC have changed, you must restart the OPC Server");
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + " Module CRC have changed, you must restart the OPC Server");
+                    OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + " Module CRC have changed, you must restart the OPC Server");
                 }
                 this.resourceCrcMismatch = true;
                 targetHasMatchedVersion = false;
@@ -4369,7 +4369,7 @@ namespace ZalveLia.OPC.DA
                 bool isReloadedOk = true;
                 if (this.ReadAnswerCache.CacheInUsage == true)
                 {
-                    Form1.OPCLog.Info("IsaComCipResThread: HMU3 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
+                    OpcForm.OPCLog.Info("IsaComCipResThread: HMU3 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
                     this.ReadAnswerCache.CacheIsInvalid = true;
                     DateTime preInvalidAck = DateTime.UtcNow;
                     TimeSpan diff = DateTime.UtcNow - preInvalidAck;
@@ -4377,7 +4377,7 @@ namespace ZalveLia.OPC.DA
                     {
                         if (opcRequestVarList.StopThread == true)
                         {
-                            Form1.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
+                            OpcForm.OPCLog.Info("IsaComCipResThread: HMU: Res:" + resourceNumber +
                                 ", StopThread called so return out of ReadAnswerCache");
                             return;
                         }
@@ -4386,19 +4386,19 @@ namespace ZalveLia.OPC.DA
                     }
                     if (this.ReadAnswerCache.CacheInvalidityAck == true)
                     {
-                        Form1.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
+                        OpcForm.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
                     }
                     else
                     {
                         isReloadedOk = false;
-                        Form1.OPCLog.Error("IsaComResThread: Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("IsaComResThread: Res:" + resourceNumber +
                             ", Cache invalidation not acknowledged error");
                     }
                 }
                 if (isReloadedOk == true)
                 {
 
-                    Form1.OPCLog.Info("IsaComCipResThread: HMU4 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
+                    OpcForm.OPCLog.Info("IsaComCipResThread: HMU4 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
                     if (this.mySymbolLoader != null)
                     {
                         bool lockWasTaken = false;
@@ -4415,7 +4415,7 @@ namespace ZalveLia.OPC.DA
                             }
                         }
                     }
-                    Form1.OPCLog.Info("IsaComCipResThread: HMU5 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
+                    OpcForm.OPCLog.Info("IsaComCipResThread: HMU5 hideMessageBox: "+hideMessageBox.ToString()+" IsMessageBoxDisplayed : "+isMsgBoxDisplayed.ToString() );
                     this.ReadAnswerCache.ResetCache();
                     this.ReadAnswerCache.CacheIsInvalid = false;
                     this.ReadAnswerCache.CacheInvalidityAck = false;
@@ -4423,7 +4423,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
+                OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber +
                     " Unchanged Resource Module CRC = 0x" + ri.ModuleCrc.ToString("X"));
             }
         }
@@ -4447,7 +4447,7 @@ namespace ZalveLia.OPC.DA
                     if (!myGetLockList.SendLockGetList(myNetStream, netRd,
                         countLocks, notificationID))
                     {
-                        Form1.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber
+                        OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber
                             + ", Could not get BREAKPOINT LIST");
                         breakposToAsk = 0;
                     }

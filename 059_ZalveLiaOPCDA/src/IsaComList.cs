@@ -127,7 +127,7 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (Exception e)
                     {
-                        Form1.OPCLog.Error("Invalid index:", e);
+                        OpcForm.OPCLog.Error("Invalid index:", e);
                         OpcCrashDump.CreateMiniDump(this.ToString() + "1");
                     }
                 }
@@ -149,7 +149,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("Invalid index:", e);
+                    OpcForm.OPCLog.Error("Invalid index:", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "2");
                 }
             }
@@ -218,7 +218,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("Invalid index:", e);
+                    OpcForm.OPCLog.Error("Invalid index:", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "3");
                 }
             }
@@ -239,7 +239,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("Invalid Add:", e);
+                    OpcForm.OPCLog.Error("Invalid Add:", e);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "4");
                 }
                 // The first Add starts the comm thread, which is expected to set ThreadStarted.
@@ -252,7 +252,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("This list cannot process anything, no thread associated with this list. IsaTargetConnectionParameter:" + IsaTargetConnectionParameter + " , IsaTargetResNb" + IsaTargetResNb);
+                        OpcForm.OPCLog.Error("This list cannot process anything, no thread associated with this list. IsaTargetConnectionParameter:" + IsaTargetConnectionParameter + " , IsaTargetResNb" + IsaTargetResNb);
                     }
 
                 }

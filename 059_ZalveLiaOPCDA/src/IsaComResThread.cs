@@ -176,7 +176,7 @@ namespace ZalveLia.OPC.DA
 					this.ExecuteStatisticRequest(theRequest);
 					break;
 				default:
-					Form1.OPCLog.Error( "IsaComResThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
+					OpcForm.OPCLog.Error( "IsaComResThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
 					break;
 			}
 			//check if it has taken too much time
@@ -278,7 +278,7 @@ namespace ZalveLia.OPC.DA
 						readVariableInfo.Size = variableSize;
 						if(!readListByIsa.Contains(readVariableInfo.VA))
 						{
-							Form1.OPCLog.Debug("IsaComResThread: Reading VA :" + readVariableInfo.VA);
+							OpcForm.OPCLog.Debug("IsaComResThread: Reading VA :" + readVariableInfo.VA);
 							readListByIsa.Add(readVariableInfo.VA, readVariableInfo);
 						}
 						
@@ -328,12 +328,12 @@ namespace ZalveLia.OPC.DA
 				if(myReadRequest.SendRequest(myNetStream, netRd, readListByIsa)==false)
 				{
 					if(Enum.IsDefined(typeof(IsaReturnedCheck), myReadRequest.RetCheck))
-						Form1.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target: " + 
+						OpcForm.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target: " + 
 							"IP:" + hostName + " Res:" + resourceNumber +
 							" VA:" + firstVariableVA +
 							", RC: " + myReadRequest.RetCheck);
 					else
-						Form1.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target: " + 
+						OpcForm.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target: " + 
 							"IP:" + hostName + " Res:" + resourceNumber +
 							" VA:" + firstVariableVA +
 							", UNKNOWN RC = " + (byte)myReadRequest.RetCheck);
@@ -358,7 +358,7 @@ namespace ZalveLia.OPC.DA
 				{
 					if(this.ReadAnswerCache.IsInCacheVA(value.VA)==true)
 					{
-						Form1.OPCLog.Debug("IsaComResThread: Updating cache at VA :" + value.VA);
+						OpcForm.OPCLog.Debug("IsaComResThread: Updating cache at VA :" + value.VA);
 						ReadWriteRequest valueCache = (ReadWriteRequest)this.ReadAnswerCache[value.VA];
 						valueCache.Value = value.Value;
 						valueCache.Quality = value.Quality;
@@ -475,10 +475,10 @@ namespace ZalveLia.OPC.DA
 					warning256 = true;
 
 				// send LIAL request
-				Form1.OPCLog.Debug("IsaComResThread: WRITE count : " + writeRequestList.Count);
+				OpcForm.OPCLog.Debug("IsaComResThread: WRITE count : " + writeRequestList.Count);
 				if (myWriteRequest.SendRequest(myNetStream, netRd, writeRequestList, warning256) == false)
 				{
-					Form1.OPCLog.Error("IsaComResThread: " +
+					OpcForm.OPCLog.Error("IsaComResThread: " +
 						"IP:" + hostName + " Res:" + resourceNumber +
 						", ExecuteWriteRequest : WRITE ERROR with the target: " + 
 						myWriteRequest.RetCheck);
@@ -503,14 +503,14 @@ namespace ZalveLia.OPC.DA
 						if(valueOutOfRange==true)
 						{
 							writeVariableQ.Quality = EnumQuality.BAD_CONFIG_ERROR;
-							Form1.OPCLog.Error("IsaComResThread, " +
+							OpcForm.OPCLog.Error("IsaComResThread, " +
 								"IP:" + hostName + " Res:" + resourceNumber +
 								", WRITE BAD_CONFIG_ERROR");
 							nextRequest.Result = EnumResultCode.E_WRONGVARTYPE;
 						}
 						// update OPC client
 						nextRequest.Value = new ValueQT(((ValueData)nextRequest.Value).Data, writeVariableQ.Quality, DateTime.UtcNow);
-						Form1.OPCLog.Debug("IsaComResThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ItemId
+						OpcForm.OPCLog.Debug("IsaComResThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ItemId
 							+ " value=" + ((ValueData)nextRequest.Value).Data + " quality="+writeVariableQ.Quality);
 						if(theRequestIsInError == true)
 						{
@@ -522,7 +522,7 @@ namespace ZalveLia.OPC.DA
 				}
 				catch(Exception exc)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: Exception while answering OPC", exc);
+					OpcForm.OPCLog.Error( "IsaComResThread: Exception while answering OPC", exc);
 					OpcCrashDump.CreateMiniDump(this.ToString() + "1");
 				}
 			}
@@ -552,7 +552,7 @@ namespace ZalveLia.OPC.DA
 							else
 							{
 								//this is possible since the variable has been written before its first reading
-								Form1.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" + theRequest.VA);
+								OpcForm.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" + theRequest.VA);
 								theRequest.Quality = EnumQuality.GOOD;
 								if(theRequest.Size < 4) theRequest.Size = 4;
 								this.ReadAnswerCache.InsertVA(theRequest);
@@ -561,7 +561,7 @@ namespace ZalveLia.OPC.DA
 					}
 					catch(Exception exc)
 					{
-						Form1.OPCLog.Error( "IsaComResThread: Exception while updating cache", exc);
+						OpcForm.OPCLog.Error( "IsaComResThread: Exception while updating cache", exc);
 					}
 				}
 			}
@@ -593,12 +593,12 @@ namespace ZalveLia.OPC.DA
 				}
 				if(this.ReadAnswerCache.CacheInvalidityAck==true)
 				{
-					Form1.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
+					OpcForm.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
 				}
 				else
 				{
 					transactionSucceed = false;
-					Form1.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
+					OpcForm.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
 				}
 			}
 			if(transactionSucceed==true)
@@ -616,7 +616,7 @@ namespace ZalveLia.OPC.DA
 			{
 				string returnInString = "NoError";
 				theRequest.Value = new ValueQT(returnInString, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Symbols Reloaded successfully");
 			}
 			else
@@ -624,7 +624,7 @@ namespace ZalveLia.OPC.DA
 				string returnInString = "Error";
 				theRequest.Value = new ValueQT(returnInString, EnumQuality.BAD, DateTime.UtcNow);
 				opcResult = EnumResultCode.E_FAIL;
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Symbols Reload Error");
 			}
 			return opcResult;
@@ -652,14 +652,14 @@ namespace ZalveLia.OPC.DA
 						this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", LOCK ERROR: " + theLock.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
 					}
 				}
@@ -671,14 +671,14 @@ namespace ZalveLia.OPC.DA
 						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", LOCK ERROR: " + theLock.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
 					}
 				}
@@ -695,14 +695,14 @@ namespace ZalveLia.OPC.DA
 						this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", UNLOCK ERROR:" + theUnlock.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
 					}
 				}
@@ -715,14 +715,14 @@ namespace ZalveLia.OPC.DA
 						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", UNLOCK ERROR: " + theUnlock.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
 					}
 				}
@@ -736,14 +736,14 @@ namespace ZalveLia.OPC.DA
 			{
 				uint retValue = this.messageDurationTime.GetAverage();
 				theRequest.Value = new ValueQT(retValue, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: Average Time Request Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: Average Time Request Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 			else if(theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMaxTime)
 			{
 				uint retValue = this.messageDurationTime.GetMaximum();
 				theRequest.Value = new ValueQT(retValue, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: Max Time Request Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: Max Time Request Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 			else if(theRequest.IsaTransactionType == EtcpRequestCode.IsaCommNumber)
@@ -753,20 +753,20 @@ namespace ZalveLia.OPC.DA
 				theRequest.Value = theQuality;
 				// for this variable, it will lead OPC to be updated as soon as it is called
 				theRequest.AddressSpaceElement.ValueChanged(theQuality);
-				Form1.OPCLog.Debug( "IsaComResThread: COMM Number Request Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: COMM Number Request Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 			else if(theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMinTime)
 			{
 				uint retValue = this.messageDurationTime.GetMinimum();
 				theRequest.Value = new ValueQT(retValue, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: Min Time Request Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: Min Time Request Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 			else if(theRequest.IsaTransactionType == EtcpRequestCode.IsaScheduledOthersRequestsPending)
 			{
 				theRequest.Value = new ValueQT(this.opcRequestVarList.Count, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: Min Time Request Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: Min Time Request Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 		}
@@ -784,13 +784,13 @@ namespace ZalveLia.OPC.DA
 				if(theAnswer.SendResourceGetState(this.myNetStream, netRd, this.notificationID)==false)
 				{
 					theRequest.Value = new ValueQT((byte)theAnswer.ResourceState, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get resource RUNNING STATE ERROR: " + theAnswer.RetCheck);
 				}
 				else
 				{
 					theRequest.Value = new ValueQT((byte)theAnswer.ResourceState, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get resource Running State successfully");
 					//update resource state
 					this.resourceState = (IsaResourceState)theAnswer.ResourceState;
@@ -808,7 +808,7 @@ namespace ZalveLia.OPC.DA
 			else
 			{
 				theRequest.Value = new ValueQT(this.resourceCrcMismatch, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Is resource CRC mismatch Request Answered");
 			}
 		}
@@ -820,7 +820,7 @@ namespace ZalveLia.OPC.DA
 			if(this.IsReadyToExecute(theRequest)==true)
 			{
 				theRequest.Value = new ValueQT(this.resCapabilities, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get Resource Capabilities successfully");
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
 			}
@@ -837,7 +837,7 @@ namespace ZalveLia.OPC.DA
 				if(theResourceInfo.SendResourceGetInfo(myNetStream, netRd, this.resourceNumber, this.notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(theStringToReturn, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get RESOURCE INFO ERROR: " + theResourceInfo.RetCheck);
 					return ;
 				}
@@ -920,7 +920,7 @@ namespace ZalveLia.OPC.DA
 						break;
 				}
 				theRequest.Value = new ValueQT(theStringToReturn, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get Resource Info successfully");
 			}
 		}
@@ -934,12 +934,12 @@ namespace ZalveLia.OPC.DA
 				if(theAnswer.SendResourceGetInfo(myNetStream, netRd, this.resourceNumber, this.notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get RESOURCE INFO ERROR: " + theAnswer.RetCheck);
 					return ;
 				}
 				theRequest.Value = new ValueQT(theAnswer.ResourceCrc, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get Resource Info successfully");
 			}
 		}
@@ -953,13 +953,13 @@ namespace ZalveLia.OPC.DA
 				if(theAnswer.SendResourceGetInfo(myNetStream, netRd, this.resourceNumber, this.notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(DateTime.UtcNow, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get RESOURCE INFO ERROR: " + theAnswer.RetCheck);
 					return ;
 				}
 				DateTime loadTime = TIME_T_REF.AddSeconds(theAnswer.CompileDate);
 				theRequest.Value = new ValueQT(loadTime, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get Resource Info successfully");
 			}
 		}
@@ -973,12 +973,12 @@ namespace ZalveLia.OPC.DA
 				if(theAnswer.SendResourceGetInfo(myNetStream, netRd, this.resourceNumber, this.notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get RESOURCE INFO ERROR: " + theAnswer.RetCheck);
 					return ;
 				}
 				theRequest.Value = new ValueQT(theAnswer.CompileVersion, EnumQuality.GOOD, DateTime.UtcNow);
-				Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get Resource Info successfully");
 			}
 		}
@@ -996,7 +996,7 @@ namespace ZalveLia.OPC.DA
 					EtcpResourceGetPouInfo theAnswer = new EtcpResourceGetPouInfo();
 					if(theAnswer.SendResourceGetPouInfo(myNetStream, netRd, this.resourceNumber, pouNumber, this.notificationID)==false)
 					{
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Get POU INFO ERROR: " + theAnswer.RetCheck);
 						theStringToReturn = "Message Error";
 						theRequest.Value = new ValueQT(theStringToReturn, EnumQuality.BAD, DateTime.UtcNow);
@@ -1014,7 +1014,7 @@ namespace ZalveLia.OPC.DA
 						}
 						else
 						{
-							Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+							OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
 								", Invalid Resource Name");
 						}
 	
@@ -1025,7 +1025,7 @@ namespace ZalveLia.OPC.DA
 						theStringToReturn += ", module size=";
 						theStringToReturn += theAnswer.ModuleSize;
 						theRequest.Value = new ValueQT(theStringToReturn, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
 							", Get Pou Info successfully");
 					}
 				}
@@ -1034,7 +1034,7 @@ namespace ZalveLia.OPC.DA
 					theStringToReturn="Exception Occured";
 					theRequest.Value = new ValueQT(theStringToReturn, EnumQuality.BAD, DateTime.UtcNow);
 					opcResult = EnumResultCode.E_FAIL;
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
 						", Could not get POU info", exc);
 					OpcCrashDump.CreateMiniDump(this.ToString() + "2");
 				}
@@ -1059,7 +1059,7 @@ namespace ZalveLia.OPC.DA
 					if(theBackupRequest.SendHotRestartBackup(myNetStream, netRd, notificationID)==false)
 					{
 						transactionSucceed = true;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", SendHotRestartBackup ERROR: " + theBackupRequest.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -1069,7 +1069,7 @@ namespace ZalveLia.OPC.DA
 						if(theSaveRequest.SendHotRestartSave(myNetStream, netRd, fileName, notificationID)==false)
 						{
 							transactionSucceed = true;
-							Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", SendHotRestartSave ERROR: " + theSaveRequest.RetCheck);
 							opcResult = EnumResultCode.E_FAIL;
 						}
@@ -1078,13 +1078,13 @@ namespace ZalveLia.OPC.DA
 					{
 						string resultString="empty";
 						theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Freeze HOT target data to " + fileName + " successfully");
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not Freeze HOT target data");
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -1094,7 +1094,7 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="Exception Occured";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not freeze HOT data", exc);
 					opcResult = EnumResultCode.E_FAIL;
 					OpcCrashDump.CreateMiniDump(this.ToString() + "3");
@@ -1123,7 +1123,7 @@ namespace ZalveLia.OPC.DA
 					if(theLoadRequest.SendHotRestartLoad(myNetStream, netRd, FileName, notificationID)==false)
 					{
 						transactionSucceed = true;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpHotRestartLoad ERROR: " + theLoadRequest.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -1135,7 +1135,7 @@ namespace ZalveLia.OPC.DA
 							if(theCheckRequest.SendHotRestartCheck(myNetStream, netRd, 0x02, notificationID)==false)
 							{
 								transactionSucceed = true;
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", EtcpHotRestartCheck ERROR: " + theCheckRequest.RetCheck);
 								opcResult = EnumResultCode.E_FAIL;
 							}
@@ -1145,7 +1145,7 @@ namespace ZalveLia.OPC.DA
 								if(theRestoreRequest.SendHotRestartRestore(myNetStream, netRd, true, notificationID)==false)
 								{
 									transactionSucceed = true;
-									Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+									OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 										", EtcpHotRestartRestore ERROR: " + theRestoreRequest.RetCheck);
 									opcResult = EnumResultCode.E_FAIL;
 								}
@@ -1153,7 +1153,7 @@ namespace ZalveLia.OPC.DA
 							if(this.PutResourceToRealTimeMode()==false)
 							{
 								transactionSucceed = true;
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", PutResourceToRealTimeMode ERROR");
 								opcResult = EnumResultCode.E_FAIL;
 							}
@@ -1161,7 +1161,7 @@ namespace ZalveLia.OPC.DA
 						else
 						{
 							transactionSucceed = true;
-							Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", PutResourceToFrozenMode ERROR");
 							opcResult = EnumResultCode.E_FAIL;
 						}
@@ -1170,13 +1170,13 @@ namespace ZalveLia.OPC.DA
 					{
 						string resultString="empty";
 						theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Restored HOT target data from " + FileName + " successfully");
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not Restore HOT target data");
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -1185,7 +1185,7 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="Exception Occured";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not freeze HOT data", exc);
 					opcResult = EnumResultCode.E_FAIL;
 					OpcCrashDump.CreateMiniDump(this.ToString() + "4");
@@ -1214,14 +1214,14 @@ namespace ZalveLia.OPC.DA
 					{
 						string resultString="empty";
 						theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Download a project successfully");
 						opcResult = EnumResultCode.S_OK;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not make a DOWNLOAD project");
 						opcResult = EnumResultCode.E_WRONGVARTYPE;
 					}
@@ -1248,14 +1248,14 @@ namespace ZalveLia.OPC.DA
 					{
 						string resultString ="empty";
 						theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Download a project modification successfully");
 						opcResult = EnumResultCode.S_OK;
 					}
 					else
 					{
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not make a DOWNLOAD MODIFICATION");
 						opcResult = EnumResultCode.E_WRONGVARTYPE;
 					}
@@ -1280,13 +1280,13 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="empty";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Download Symbol Table successfully");
 				}
 				else
 				{
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not make a DOWNLOAD symbol table");
 					opcResult = EnumResultCode.E_FAIL;
 				}
@@ -1325,7 +1325,7 @@ namespace ZalveLia.OPC.DA
 						{
 							if(theBreakList.SendDebugGetBreakList(myNetStream, netRd, beginIndexNext, scanPeriod, notificationID)==false)
 							{
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " R:" + resourceNumber +
 									", Get BREAKPOINT LIST ERROR: " + theBreakList.RetCheck);
 								bpCountNext = 0;
 								warningDebuggerMaxAttempt = true;
@@ -1369,7 +1369,7 @@ namespace ZalveLia.OPC.DA
 				}
 				catch(Exception exc)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get BREAKPOINT LIST ERROR", exc);
 					warningDebuggerMaxAttempt = true;
 					opcResult = EnumResultCode.E_FAIL;
@@ -1379,12 +1379,12 @@ namespace ZalveLia.OPC.DA
 				{
 					if(warningDebuggerMaxAttempt==true)
 					{
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Get Resource Breakpoint List ERROR");
 					}
 					else
 					{
-						Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Get Resource Breakpoint List successfully");
 					}
 				}
@@ -1399,7 +1399,7 @@ namespace ZalveLia.OPC.DA
 			{
 				theRequest.Value = new ValueQT(breakpointList, EnumQuality.GOOD, DateTime.UtcNow);
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
-				Form1.OPCLog.Debug( "IsaComResThread: GetResourceBreakpointList Answered, IP:" + hostName +
+				OpcForm.OPCLog.Debug( "IsaComResThread: GetResourceBreakpointList Answered, IP:" + hostName +
 					", Res:" + resourceNumber);
 			}
 		}
@@ -1497,7 +1497,7 @@ namespace ZalveLia.OPC.DA
 
 					if (myWriteRequest.SendRequest(myNetStream, netRd, writeList, warning256) == false)
 					{	
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", ExecuteSetCycleTime : WRITE ERROR with the target: " + 
 							myWriteRequest.RetCheck);
 						theRequest.Value = new ValueQT((int)theNewValue, EnumQuality.BAD , DateTime.UtcNow);
@@ -1522,7 +1522,7 @@ namespace ZalveLia.OPC.DA
 				{
 					if(theCallStack.SendDebugGetCallStack(myNetStream, netRd, beginIndexNext, notificationID)==false)
 					{
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Get CALL STACK ERROR: " + theCallStack.RetCheck);
 						bpCountNext = 0;
 						warningDebuggerMaxAttempt = true;
@@ -1567,7 +1567,7 @@ namespace ZalveLia.OPC.DA
 				else
 				{
 					theRequest.Value = new ValueQT(callStackString, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get Resource Call Stack successfully");
 				}
 			}
@@ -1599,7 +1599,7 @@ namespace ZalveLia.OPC.DA
 							EtcpDebugSetBreakpoint theAnswer = new EtcpDebugSetBreakpoint();
 							if(theAnswer.SendDebugSetBreakpoint(myNetStream, netRd, theBreakpoint, notificationID)==false)
 							{
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", SET BREAKPOINT ERROR: " + theAnswer.RetCheck);
 								warningDebuggerMaxAttempt = true;
 								opcResult = EnumResultCode.E_FAIL;
@@ -1613,7 +1613,7 @@ namespace ZalveLia.OPC.DA
 				}
 				catch(Exception exc)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", SET BREAKPOINT ERROR", exc);
 					warningDebuggerMaxAttempt = true;
 					opcResult = EnumResultCode.E_FAIL;
@@ -1628,7 +1628,7 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="empty";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Set Resource Breakpoint successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1671,14 +1671,14 @@ namespace ZalveLia.OPC.DA
 							EtcpDebugRemoveBreakpoint theRemoveBreakpoint = new EtcpDebugRemoveBreakpoint();
 							if(theRemoveBreakpoint.SendDebugRemoveBreakpoint(myNetStream, netRd, nextBreakpoint, notificationID)==false)
 							{
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", REMOVE BREAKPOINT ERROR: " + theRemoveBreakpoint.RetCheck);
 								warningDebuggerMaxAttempt = true;
 								opcResult = EnumResultCode.E_FAIL;
 							}
 							else
 							{
-								Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", Remove Resource Breakpoint successfully");
 							}
 						}
@@ -1691,7 +1691,7 @@ namespace ZalveLia.OPC.DA
 				}
 				catch(Exception exc)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", REMOVE BREAKPOINT ERROR", exc);		
 					opcResult = EnumResultCode.E_FAIL;
 					OpcCrashDump.CreateMiniDump(this.ToString() + "7");
@@ -1705,7 +1705,7 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="empty";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Remove Resource Breakpoint successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1726,7 +1726,7 @@ namespace ZalveLia.OPC.DA
 				IsaStepCommand isaCommand = (IsaStepCommand)((ValueData)theRequest.Value).Data;
 				if(theStepCommand.SendDebugExecuteStepCommand(this.myNetStream, netRd, isaCommand, this.notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", EXECUTE STEP COMMAND ERROR: " + theStepCommand.RetCheck);
 					string resultString="Error";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.BAD, DateTime.UtcNow);
@@ -1736,7 +1736,7 @@ namespace ZalveLia.OPC.DA
 				{
 					string resultString="empty";
 					theRequest.Value = new ValueQT(resultString, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Execute Step Command successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1757,21 +1757,21 @@ namespace ZalveLia.OPC.DA
 				if(theRestore.SendResourceRestore(myNetStream, netRd, notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", RESTORE RESOURCE ERROR: " + theRestore.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
 				}
 				else
 				{
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Restore Resource successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
 			}
 			else
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", RESTORE RESOURCE NOT DONE, RESOURCE NOT RUNNING");
 				opcResult = EnumResultCode.E_FAIL;
 			}
@@ -1781,13 +1781,13 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceGetState theAnswer = new EtcpResourceGetState();
 				if(theAnswer.SendResourceGetState(myNetStream, netRd, notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not get RESOURCE STATE");
 				}
 				else
 				{
 					resourceState = (IsaResourceState)theAnswer.ResourceState;
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Restore Command) Resource State = " + resourceState);
 				}
 			}
@@ -1803,14 +1803,14 @@ namespace ZalveLia.OPC.DA
 				if(theStart.SendResourceStart(myNetStream, netRd, notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", START RESOURCE ERROR: " + theStart.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
 				}
 				else
 				{
 					theRequest.Value = new ValueQT(null, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Start Resource successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1818,7 +1818,7 @@ namespace ZalveLia.OPC.DA
 			else
 			{
 				opcResult = EnumResultCode.E_FAIL;
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", START RESOURCE NOT DONE, RESOURCE NOT RUNNING");
 			}
 			if(opcResult==EnumResultCode.S_OK)
@@ -1827,13 +1827,13 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceGetState theAnswer = new EtcpResourceGetState();
 				if(theAnswer.SendResourceGetState(myNetStream, netRd, notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not get RESOURCE STATE");
 				}
 				else
 				{
 					resourceState = (IsaResourceState)theAnswer.ResourceState;
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Start Command) Resource State = " + resourceState);
 				}
 			}
@@ -1849,14 +1849,14 @@ namespace ZalveLia.OPC.DA
 				if(theStop.SendResourceStop(myNetStream, netRd, notificationID)==false)
 				{
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", STOP RESOURCE ERROR: " + theStop.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
 				}
 				else
 				{
 					theRequest.Value = new ValueQT(null, EnumQuality.GOOD, DateTime.UtcNow);
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Stop Resource successfully");
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1871,13 +1871,13 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceGetState theAnswer = new EtcpResourceGetState();
 				if(theAnswer.SendResourceGetState(myNetStream, netRd, notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not get RESOURCE STATE");
 				}
 				else
 				{
 					resourceState = (IsaResourceState)theAnswer.ResourceState;
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Stop Command) Resource State = " + resourceState);
 				}
 			}
@@ -1899,20 +1899,20 @@ namespace ZalveLia.OPC.DA
 		{
 			uint localSendSize = this.clientToServerMaxSize;
 
-			if(!Form1.opcRedistributableInstalled)
+			if(!OpcForm.opcRedistributableInstalled)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
 					", Cannot Download Project, OPC Foundation redistributable not installed");
 				return false;
 			}
 
 			if(this.myCmgThread.TargetMode != 1)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
 					", Cannot Download Project, Target is not in TIC code mode");
 				return false;
 			}
-			Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
+			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
 				", DownloadProject");
 
 			EtcpDownloadAbort changeCheck = new EtcpDownloadAbort();
@@ -1948,18 +1948,18 @@ namespace ZalveLia.OPC.DA
 			{
 				if(theConfPrepareMsg.SendDownloadPrepare(myNetStream, netRd, (uint)fileInfo.Length, this.notificationID) == false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DOWNLOAD PREPARE ERROR: " + theConfPrepareMsg.RetCheck);
 				}
 				else
 				{
-					Form1.OPCLog.Info("IsaComResThread: DownloadProject: Sent PREPARE config, hostName: " + hostName + ", resourceNumber: " + resourceNumber);
+					OpcForm.OPCLog.Info("IsaComResThread: DownloadProject: Sent PREPARE config, hostName: " + hostName + ", resourceNumber: " + resourceNumber);
 					hotDownloadState = true;
 				}
 			}
 			else 
 			{
-				Form1.OPCLog.Error("IsaComResThread: DOWNLOAD PROJECT ERROR, config file not found:" + fileSetRootName);
+				OpcForm.OPCLog.Error("IsaComResThread: DOWNLOAD PROJECT ERROR, config file not found:" + fileSetRootName);
 			}
 
 			bool dwlAllPacketsSucceed = false;
@@ -2013,7 +2013,7 @@ namespace ZalveLia.OPC.DA
 					{
 						transactionAborted = true;
 						fileSizeLeft = 0;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
 							", DOWNLOAD CONFIG PACKET ERROR: " + theConfDownloadMsg.RetCheck);
 					}
 					else
@@ -2027,7 +2027,7 @@ namespace ZalveLia.OPC.DA
 
 				if(dwlAllPacketsSucceed == true)
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DownloadProject : Downloaded config file successfully");
 				}
 				binFileReadOpen.Close();
@@ -2050,18 +2050,18 @@ namespace ZalveLia.OPC.DA
 				{
 					if(theAllocMsg.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
 					{
-						Form1.OPCLog.Error("IsaComResThread: DownloadProject : Project target name: " +
+						OpcForm.OPCLog.Error("IsaComResThread: DownloadProject : Project target name: " +
 							this.myCmgThread.TargetName + " not the same as the target one");
 					}
 					else
 					{
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 							", DOWNLOAD POU ALLOC ERROR: " + theAllocMsg.RetCheck);
 					}
 				}
 				else
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DownloadProject : Sent POU ALLOC");
 					isAllocated = true;
 				}
@@ -2086,7 +2086,7 @@ namespace ZalveLia.OPC.DA
 					string lineString = "";
 					while((lineString = fileInTxt.ReadLine()) != null)
 					{
-						Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+						OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 							", DownloadProject : POU to download : " + lineString);
 						dwlOrderList.Add(lineString);
 						readingPouFileOk = true;
@@ -2095,7 +2095,7 @@ namespace ZalveLia.OPC.DA
 			}
 			else 
 			{
-				Form1.OPCLog.Warn("IsaComResThread: DOWNLOAD PROJECT ERROR, file not found:" + dwlOrderFileName);
+				OpcForm.OPCLog.Warn("IsaComResThread: DOWNLOAD PROJECT ERROR, file not found:" + dwlOrderFileName);
 			}
 
 			bool hasFinishedPouLoad = isAllocated && (readingPouFileOk==false);
@@ -2153,7 +2153,7 @@ namespace ZalveLia.OPC.DA
 							{
 								fileSizeLeft = 0;
 								transactionAbortedFlag = true;
-								Form1.OPCLog.Error( "IsaComResThread: IP: " + hostName + " Res: " + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP: " + hostName + " Res: " + resourceNumber +
 									", DOWNLOAD POU PACKET ERROR: " + theDownloadPouPacket.RetCheck);
 							}
 							else
@@ -2167,7 +2167,7 @@ namespace ZalveLia.OPC.DA
 						// only say so if there was no error in the pou file download
 						if(transactionAbortedFlag==false)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 								", DownloadProject : Downloaded successfully POU : " + thePouNameString);
 						}
 					}
@@ -2195,18 +2195,18 @@ namespace ZalveLia.OPC.DA
 				{
 					if(theDwlLinkMsg.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
 					{
-						Form1.OPCLog.Error("IsaComResThread: DownloadProject : Project target name: " +
+						OpcForm.OPCLog.Error("IsaComResThread: DownloadProject : Project target name: " +
 							this.myCmgThread.TargetName + " not the same as the target one");
 					}
 					else
 					{
-						Form1.OPCLog.Error( "IsaComResThread: IP: " + this.hostName + " Res: " + this.resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP: " + this.hostName + " Res: " + this.resourceNumber +
 							", LINK DOWNLOAD ERROR: " + theDwlLinkMsg.RetCheck);
 					}
 				}
 				else
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DownloadProject : Sent Download LINK");
 					hasBeenLinked = true;
 				}
@@ -2217,7 +2217,7 @@ namespace ZalveLia.OPC.DA
 
 		private bool DownloadSymbolTable(IsaRequest theRequest)
 		{
-			Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
+			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
 				", DownloadSymbolTable");
 
 			Hashtable dwlgFileName = myCmgThread.CurrentDownloadedResourceFileNames;
@@ -2247,12 +2247,12 @@ namespace ZalveLia.OPC.DA
 			}
 			else if(theOptModInitMsg.SendDownloadOptionalModuleInit(myNetStream, netRd, (uint)fileInfo.Length, this.notificationID) == false)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 					", DownloadSymbolTable : INIT ERROR: " + theOptModInitMsg.RetCheck);
 			}
 			else
 			{
-				Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 					", DownloadSymbolTable : INIT sent");
 			}
 
@@ -2306,7 +2306,7 @@ namespace ZalveLia.OPC.DA
 						packet, this.notificationID))
 					{
 						fileSizeLeft = 0;
-						Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", DownloadSymbolTable : DOWNLOAD PACKET ERROR: " + theOptModDownloadMsg.RetCheck);
 						transactionAborted = true;
 					}
@@ -2323,14 +2323,14 @@ namespace ZalveLia.OPC.DA
 
 				if( hotDownloadState == true)
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DownloadSymbolTable successfully");
 				}
 				binFileReadOpen.Close();
 			}
 			else 
 			{
-				Form1.OPCLog.Warn("IsaComResThread: DOWNLOAD SYMBOL ERROR, file not found:" + fileSetRootName);
+				OpcForm.OPCLog.Warn("IsaComResThread: DOWNLOAD SYMBOL ERROR, file not found:" + fileSetRootName);
 			}
 
 			return hotDownloadState;
@@ -2344,20 +2344,20 @@ namespace ZalveLia.OPC.DA
 			uint newCrc = 0;
 			uint oldCrc = 0;
 
-			if(!Form1.opcRedistributableInstalled)
+			if(!OpcForm.opcRedistributableInstalled)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
 					", Cannot Download Modification, OPC Foundation redistributable not installed");
 				return false;
 			}
 
 			if(this.myCmgThread.TargetMode != 1)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber + 
 					", Cannot Download Modification, Target is not in TIC code mode");
 				return false;
 			}
-			Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
+			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
 				", Downloading Modification");
 			// get the file
 			string fileSetRootName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
@@ -2405,7 +2405,7 @@ namespace ZalveLia.OPC.DA
 					}
 					else
 					{
-						Form1.OPCLog.Error( "IsaComResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
+						OpcForm.OPCLog.Error( "IsaComResThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
 					}
 				}
 				if(checkMdfLink==true)
@@ -2441,7 +2441,7 @@ namespace ZalveLia.OPC.DA
 			}
 			else 
 			{
-				Form1.OPCLog.Error( "IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + fileMdfReportName);
+				OpcForm.OPCLog.Error( "IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + fileMdfReportName);
 			}
 			// if the file section exists, check the symbols file
 			if(checkMdfLink==true)
@@ -2469,14 +2469,14 @@ namespace ZalveLia.OPC.DA
 				EtcpOnLineChangeClean theCleanRequest = new EtcpOnLineChangeClean();
 				if(theCleanRequest.SendOnLineChangeClean(myNetStream, netRd, this.notificationID) == false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", EtcpOnLineChangeClean ERROR: " + theCleanRequest.RetCheck);
 				}
 				else
 				{
 					//here the download change has begun and needs to send a clean in case of troubles
 					downloadChangeAllowed = true;
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 						", DownloadModification : CLEAN sent successfully");
 				}
 			}
@@ -2500,12 +2500,12 @@ namespace ZalveLia.OPC.DA
 					if(theCrcAddRequest.SendOnLineChangeCrcAdd(myNetStream, netRd, newCrc, this.notificationID) == false)
 					{
 						continueCrcSection = false;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 							", EtcpOnLineChangeCrcAdd ERROR: " + theCrcAddRequest.RetCheck);
 					}
 					else
 					{
-						Form1.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
+						OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + this.resourceNumber +
 							", DownloadModification : CRC ADD sent successfully");
 					}
 				}
@@ -2532,7 +2532,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Warn("IsaComResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
+					OpcForm.OPCLog.Warn("IsaComResThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + resRdcc);
 				}
 			}
 
@@ -2586,7 +2586,7 @@ namespace ZalveLia.OPC.DA
 							else
 							{
 								transactionAborted = true;
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", POU file not found: " + pouString);
 							}
 						}
@@ -2612,7 +2612,7 @@ namespace ZalveLia.OPC.DA
 				else 
 				{
 					transactionAborted = true;
-					Form1.OPCLog.Warn("IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + fileOrder);
+					OpcForm.OPCLog.Warn("IsaComResThread: DOWNLOAD MODIFICATION ERROR, file not found : " + fileOrder);
 				}
 				acceptanceSectionAllowed = (transactionAborted == false);
 			} // end of acceptanceSectionAllowed
@@ -2649,7 +2649,7 @@ namespace ZalveLia.OPC.DA
 					if(theChangeNewMsg.SendOnLineChangeNew(myNetStream, netRd, deltaId, (uint)fileInfo.Length, notificationID) == false)
 					{
 						transactionAbortedFlag = true;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpOnLineChangeNew ERROR: " + theChangeNewMsg.RetCheck);
 					}
 					else
@@ -2699,7 +2699,7 @@ namespace ZalveLia.OPC.DA
 							{
 								fileSizeLeft = 0;
 								transactionAbortedFlag = true;
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 									", EtcpOnLineChangePacket ERROR: " + theOlcPacketMsg.RetCheck);
 							}
 							else
@@ -2712,7 +2712,7 @@ namespace ZalveLia.OPC.DA
 						// only say so if there was no error in the file download
 						if(transactionAbortedFlag==false)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", Downloaded successfully modified file : " + tempFileString);
 						}
 						fileBinFileReadOpen.Close();
@@ -2740,12 +2740,12 @@ namespace ZalveLia.OPC.DA
 				{
 					if(theChangeAcceptMsg.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
 					{
-						Form1.OPCLog.Error("IsaComResThread: DownloadModification : Project target name: " +
+						OpcForm.OPCLog.Error("IsaComResThread: DownloadModification : Project target name: " +
 							this.myCmgThread.TargetName + " not the same as the target one");
 					}
 					else
 					{
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpOnLineChangeAccept ERROR: " + theChangeAcceptMsg.RetCheck);
 					}
 				}
@@ -2753,7 +2753,7 @@ namespace ZalveLia.OPC.DA
 				{
 					//here the download change is fine and needs NOT to send a clean at the end
 					downloadChangeAccepted = true;
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Download modifications accepted successfully");
 				}
 			}
@@ -2763,13 +2763,13 @@ namespace ZalveLia.OPC.DA
 				EtcpOnLineChangeClean theChangeCleanMsg = new EtcpOnLineChangeClean();
 				if(theChangeCleanMsg.SendOnLineChangeClean(myNetStream, netRd, this.notificationID) == false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", EtcpOnLineChangeClean ERROR: " + theChangeCleanMsg.RetCheck);
 				}
 				else
 				{
 					//here the download change is cleaned up after an error during download
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", DownloadModification : CLEAN sent successfully after prior error");
 				}
 			}
@@ -2784,7 +2784,7 @@ namespace ZalveLia.OPC.DA
 			EnumResultCode opcResult = EnumResultCode.S_OK;
 			EtcpUploadFilePacket theUploadMsg = new EtcpUploadFilePacket();
 			ArrayList fileArrayList = new ArrayList();
-			Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 				", Uploading Files from target");
 			// get the destination directory
 			string directoryName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
@@ -2799,7 +2799,7 @@ namespace ZalveLia.OPC.DA
 			if(theUploadMsg.SendUploadFilePacket(myNetStream, netRd, resourceNumber, "SYM", 0, 0, notificationID)==false)
 			{
 				symbolsUploaded = false;
-				Form1.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", UploadFilesRequest : No SYMBOLS file on target");
 			}
 			if(symbolsUploaded==true)
@@ -2823,7 +2823,7 @@ namespace ZalveLia.OPC.DA
 					{
 						transactionAborted = true;
 						localFileSizeToDo = 0;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpUploadFilePacket ERROR: " + theUploadMsg.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -2855,7 +2855,7 @@ namespace ZalveLia.OPC.DA
 					fileArrayList.CopyTo(byteArray);
 					binaryWriter.Write(byteArray);
 					binaryWriter.Close();
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Uploaded successfully file : " + symbolTableFileName);
 				}
 			}
@@ -2870,7 +2870,7 @@ namespace ZalveLia.OPC.DA
 			if(theUploadMsg.SendUploadFilePacket(myNetStream, netRd, resourceNumber, "UDAT", 0, 0, notificationID)==false)
 			{
 				udatUploaded = false;
-				Form1.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", UploadFilesRequest : No USER DATA file on target");
 			}
 			if(udatUploaded==true)
@@ -2895,7 +2895,7 @@ namespace ZalveLia.OPC.DA
 					{
 						transactionAborted = true;
 						localFileSizeToDo = 0;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpUploadFilePacket ERROR: " + theUploadMsg.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -2927,7 +2927,7 @@ namespace ZalveLia.OPC.DA
 					fileArrayList.CopyTo(byteArray);
 					binaryWriter.Write(byteArray);
 					binaryWriter.Close();
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Uploaded successfully file : " + symbolTableFileName);
 				}
 			}
@@ -2942,7 +2942,7 @@ namespace ZalveLia.OPC.DA
 			if(theUploadMsg.SendUploadFilePacket(myNetStream, netRd, resourceNumber, "EZS", 0, 0, notificationID)==false)
 			{
 				ezsUploaded = false;
-				Form1.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Warn( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", UploadFilesRequest : No EMBEDDED ZIPPED SOURCE file on target");
 			}
 			if(ezsUploaded==true)
@@ -2967,7 +2967,7 @@ namespace ZalveLia.OPC.DA
 					{
 						transactionAborted = true;
 						localFileSizeToDo = 0;
-						Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", EtcpUploadFilePacket ERROR: " + theUploadMsg.RetCheck);
 						opcResult = EnumResultCode.E_FAIL;
 					}
@@ -2999,7 +2999,7 @@ namespace ZalveLia.OPC.DA
 					fileArrayList.CopyTo(byteArray);
 					binaryWriter.Write(byteArray);
 					binaryWriter.Close();
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Uploaded successfully file : " + symbolTableFileName);
 				}
 			}
@@ -3024,7 +3024,7 @@ namespace ZalveLia.OPC.DA
 			// send a burst of write request messages
 			if (myWriteRequest.SendRequest(myNetStream, netRd, theWriteRequest, warning256) == false)
 			{
-				Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", PutResourceToFrozenMode : WRITE ERROR with the target: " + 
 					myWriteRequest.RetCheck);
 				return false;
@@ -3048,7 +3048,7 @@ namespace ZalveLia.OPC.DA
 			// send a burst of write request messages
 			if (myWriteRequest.SendRequest(myNetStream, netRd, theWriteRequest, warning256) == false)
 			{
-				Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", PutResourceToRealTimeMode : WRITE ERROR with the target: " + 
 					myWriteRequest.RetCheck);
 				return false;
@@ -3421,7 +3421,7 @@ namespace ZalveLia.OPC.DA
 		{		
 			// set high priority
 			myComThread.Priority = ThreadPriority.AboveNormal;
-			Form1.OPCLog.Info( "IsaComResThread: STARTED, IP:" + hostName + " Res:" + resourceNumber);
+			OpcForm.OPCLog.Info( "IsaComResThread: STARTED, IP:" + hostName + " Res:" + resourceNumber);
 			opcRequestVarList.MutexThreadEnd.WaitOne();
 
 			IsaRequest theOpcRequest = null;
@@ -3446,13 +3446,13 @@ namespace ZalveLia.OPC.DA
 				{
 					if(this.usingSecondaryIP==true)
 					{
-						Form1.OPCLog.Info( "IsaComResThread: CONNECTED to secondary address, IP:" + hostName +
+						OpcForm.OPCLog.Info( "IsaComResThread: CONNECTED to secondary address, IP:" + hostName +
 							" Res:" + resourceNumber + ", Port:" + tcpPortNumber +
 							", Socket:" + ixlClient.Client.Handle);
 					}
 					else
 					{
-						Form1.OPCLog.Info( "IsaComResThread: CONNECTED to primary address, IP:" + hostName +
+						OpcForm.OPCLog.Info( "IsaComResThread: CONNECTED to primary address, IP:" + hostName +
 							" Res:" + resourceNumber + ", Port:" + tcpPortNumber +
 							", Socket:" + ixlClient.Client.Handle);
 					}
@@ -3461,12 +3461,12 @@ namespace ZalveLia.OPC.DA
 				{
 					if(this.usingSecondaryIP==true)
 					{
-						Form1.OPCLog.Error( "IsaComResThread: Res: " + resourceNumber + ", COULD NOT CONNECT to secondary IP address: " + this.secondaryIP + 
+						OpcForm.OPCLog.Error( "IsaComResThread: Res: " + resourceNumber + ", COULD NOT CONNECT to secondary IP address: " + this.secondaryIP + 
 							", Port:" + this.tcpPortNumber);
 					}
 					else
 					{
-						Form1.OPCLog.Error( "IsaComResThread: Res: " + resourceNumber + ", COULD NOT CONNECT to primary IP address: " + this.primaryIP + 
+						OpcForm.OPCLog.Error( "IsaComResThread: Res: " + resourceNumber + ", COULD NOT CONNECT to primary IP address: " + this.primaryIP + 
 							", Port:" + this.tcpPortNumber);
 					}
 					if( (myCmgThread.ConnectToSecondaryIP==false) &&
@@ -3493,7 +3493,7 @@ namespace ZalveLia.OPC.DA
 							if( (this.isOtherRequestQueueTooBig==false)
 								&& (this.opcRequestVarList.Count > MAX_FOR_QUEUE_TOO_BIG) )
 							{
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " RES:" + resourceNumber +
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " RES:" + resourceNumber +
 									", Exceeding polling rate capacity, queue size = " + this.opcRequestVarList.Count);
 								this.isOtherRequestQueueTooBig=true;
 							}
@@ -3513,7 +3513,7 @@ namespace ZalveLia.OPC.DA
 							ReadWriteRequest firstRequest = (ReadWriteRequest)this.opcReadRequestVarList[0];
 							if(firstRequest.VA == 0xFB005B7A) // see ResManager.cs
 							{
-								Form1.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
+								OpcForm.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
 								// this request will update the isLocked value in the cache
 								RefreshLockFlag();
 								this.opcReadRequestVarList.LockTimestamp = DateTime.UtcNow;
@@ -3580,29 +3580,29 @@ namespace ZalveLia.OPC.DA
 					{
 						if(this.opcRequestVarList.StopThread==true)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", Disconnecting, thread has been stopped");
 						}
 						// case when the loop has been exited because a config ip change occured
 						else if(connectionLostAndConnectSecondaryIP==true)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", Disconnecting, must use alternate IP address");
 						}
 						else if(this.resourceState==IsaResourceState.IsaResStateNotRunning)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", Disconnecting, resource not running");
 						}
 						if(SendStopDialogRequest(this.myNetStream, this.netRd)==true)
 						{
-							Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+							OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 								", STOP DIALOG sent successfully");
 						}
 					}
 					else
 					{
-						Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+						OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Disconnecting, target no longer running");
 					}
 				}
@@ -3610,11 +3610,11 @@ namespace ZalveLia.OPC.DA
 				{
 					this.opcRequestVarList.StopThread=true;
 					int nagnag = e.GetHashCode();
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + ", Aborted Thread Occured");
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + ", Aborted Thread Occured");
 				}
 				catch (SocketException exception)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: SocketException: IP: " + hostName +
+					OpcForm.OPCLog.Error( "IsaComResThread: SocketException: IP: " + hostName +
 						" Res: " + resourceNumber + " :: " + exception.ToString());
 					// otherwise it remains at value !=0;
 					if(theOpcRequest != null)
@@ -3651,7 +3651,7 @@ namespace ZalveLia.OPC.DA
 				}
 				catch (Exception exc)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: Generic Exception: IP:" + hostName +
+					OpcForm.OPCLog.Error( "IsaComResThread: Generic Exception: IP:" + hostName +
 						" Res: " + resourceNumber + " :: " + exc.ToString());
 					// otherwise it remains at value !=0;
 					if(theOpcRequest != null)
@@ -3678,11 +3678,11 @@ namespace ZalveLia.OPC.DA
 						{
 							if(this.TargetRunning==false)
 							{
-								Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + ", Connection lost");
+								OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + ", Connection lost");
 							}
 							if(connectionLostAndConnectSecondaryIP==true)
 							{
-								Form1.OPCLog.Warn( "IsaComResThread: IP:" + hostName + ", Will change IP address");
+								OpcForm.OPCLog.Warn( "IsaComResThread: IP:" + hostName + ", Will change IP address");
 							}
 							// the switch is done only if a secondary IP address is configured
 							if(this.isSecondaryIP==true)
@@ -3704,7 +3704,7 @@ namespace ZalveLia.OPC.DA
 						}
 						else
 						{
-							Form1.OPCLog.Error( "IsaComResThread: Resource not running, will try start dialog in 1 second... Res: " +
+							OpcForm.OPCLog.Error( "IsaComResThread: Resource not running, will try start dialog in 1 second... Res: " +
 								resourceNumber);
 						}
 						Thread.Sleep(1000);
@@ -3744,7 +3744,7 @@ namespace ZalveLia.OPC.DA
 				}
 			}
 			opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-			Form1.OPCLog.Debug( "IsaComResThread: STOPPED,  IP:" + hostName + " Res:" + resourceNumber);
+			OpcForm.OPCLog.Debug( "IsaComResThread: STOPPED,  IP:" + hostName + " Res:" + resourceNumber);
 		}
 
 
@@ -3770,12 +3770,12 @@ namespace ZalveLia.OPC.DA
 	
 				ixlClient.ReceiveTimeout= CONNECTION_RECEIVE_TIMEOUT;
 				ixlClient.ReceiveTimeout*=opcRequestVarList.IxlmTimeoutFactor;
-				Form1.OPCLog.Info( "IsaComResThread:  IP:" + hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Info( "IsaComResThread:  IP:" + hostName + " Res:" + resourceNumber + 
 					", RX Time-out = " + ixlClient.ReceiveTimeout + " (ms)");
 
 				ixlClient.SendTimeout = CONNECTION_TRANSMIT_TIMEOUT;
 				ixlClient.SendTimeout*=opcRequestVarList.IxlmTimeoutFactor;
-				Form1.OPCLog.Info( "IsaComResThread:  IP:" + hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Info( "IsaComResThread:  IP:" + hostName + " Res:" + resourceNumber + 
 					", TX Time-out = " + ixlClient.SendTimeout + " (ms)");
 
 				myRxConnect = new EtcpConnectAnswerFrame();
@@ -3785,7 +3785,7 @@ namespace ZalveLia.OPC.DA
 				if (myRxHeader.CommandCode != (EtcpAnswerCode +
 					(byte)EtcpRequestCode.IsaConnect))
 				{					
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not connect to the target");
 					return false;
 				}
@@ -3795,13 +3795,13 @@ namespace ZalveLia.OPC.DA
 			}
 			catch(SocketException exception)
 			{
-				Form1.OPCLog.Info( "IsaComResThread: SocketException :" + exception.ToString());
+				OpcForm.OPCLog.Info( "IsaComResThread: SocketException :" + exception.ToString());
 				string excMessage = exception.Message;
 				return false;
 			}
 			catch(Exception exception)
 			{
-				Form1.OPCLog.Info( "IsaComResThread: Exception :" + exception.ToString());
+				OpcForm.OPCLog.Info( "IsaComResThread: Exception :" + exception.ToString());
 				string excMessage = exception.Message;
 				return false;
 			}
@@ -3811,11 +3811,11 @@ namespace ZalveLia.OPC.DA
 		{
 			if(SendStartDialogRequest(this.myNetStream, this.netRd, this.resourceNumber, myRxConnect.DialogVersion)==true)
 			{
-				Form1.OPCLog.Info( "IsaComResThread: START DIALOG sent successfully, IP:" + hostName + " Res:" + resourceNumber);
+				OpcForm.OPCLog.Info( "IsaComResThread: START DIALOG sent successfully, IP:" + hostName + " Res:" + resourceNumber);
 			}
 			else
 			{
-				Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", COULD NOT start a dialog");
 				return false;
 			}
@@ -3826,37 +3826,37 @@ namespace ZalveLia.OPC.DA
 				EtcpPasswordCheck theAnswer = new EtcpPasswordCheck();
 				if(theAnswer.SendPasswordCheck(myNetStream, netRd, password, notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						" Target is password protected, password set ERROR");
 					return false;
 				}
 				else
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						" Target is password protected, password set OK");
 				}
 			}
 			else
 			{
-				Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					" Target is NOT password protected");
 			}
 			EtcpResourceGetState theNextAnswer = new EtcpResourceGetState();
 			if(theNextAnswer.SendResourceGetState(myNetStream, netRd, notificationID)==false)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Could not get RESOURCE STATE");
 			}
 			else
 			{
 				resourceState = (IsaResourceState)theNextAnswer.ResourceState;
-				Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Resource State = " + resourceState);
 			}
 			EtcpResourceGetCapabilities theCapabilitiesAnswer = new EtcpResourceGetCapabilities();
 			if(theCapabilitiesAnswer.SendResourceGetCapabilities(myNetStream, netRd, notificationID) == false)
 			{
-				Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + 
+				OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + 
 					", Get resource CAPABILITIES ERROR: " + theCapabilitiesAnswer.RetCheck);
 				return false;
 			}
@@ -3866,19 +3866,19 @@ namespace ZalveLia.OPC.DA
 			resCapabilities = theCapabilitiesAnswer.ResourceCapabilities;
 			myCmgThread.ResCapabilities = resCapabilities;
 			myCmgThread.ResCapabilitiesGotten = true;
-			Form1.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
+			OpcForm.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
 				", Resource Major Version = " + resVerMajor + ", Minor Version = " + resVerMinor + ", Capabilities = 0x" + resCapabilities.ToString("X"));
 			LogResourceCapabilities(resourceNumber, resCapabilities);
 
 			EtcpResourceGetRdcc theAnswerRdcc = new EtcpResourceGetRdcc();
 			if(theAnswerRdcc.SendResourceGetRdcc(myNetStream, netRd, notificationID)==false)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Get resource RDCC ERROR: " + theAnswerRdcc.RetCheck);
 				return false;
 			}
 			resRdcc = theAnswerRdcc.ResourceRdcc;
-			Form1.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
+			OpcForm.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
 				", Resource RDCC = " + resRdcc);
 
 			//set buffer size as supposed when resource is TIC, TIC PRO...
@@ -3889,14 +3889,14 @@ namespace ZalveLia.OPC.DA
 				EtcpGetIxlBufferSize theBufferRequest = new EtcpGetIxlBufferSize();
 				if(theBufferRequest.SendGetIxlBufferSize(myNetStream, netRd, notificationID) == false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", GetIxlBufferSize ERROR: " + theBufferRequest.RetCheck);
 					return false;
 				}
 				this.serverToClientMaxSize = theBufferRequest.ServerToClientBufferSize;
 				this.clientToServerMaxSize = theBufferRequest.ClientToServerBufferSize;
 			}
-			Form1.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
+			OpcForm.OPCLog.Info("IsaComResThread:  IP:" + this.hostName + " Res:" + this.resourceNumber +
 				", Target buffer size: server to client = " + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
 			// force these sizes because of currently crashing targets
 			if(this.serverToClientMaxSize > 50)
@@ -3932,7 +3932,7 @@ namespace ZalveLia.OPC.DA
 			EtcpResourceGetState theAnswer = new EtcpResourceGetState();
 			if(theAnswer.SendResourceGetState(myNetStream, netRd, notificationID)==false)
 			{
-				Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+				OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Could not get RESOURCE STATE");
 			}
 			else
@@ -3941,7 +3941,7 @@ namespace ZalveLia.OPC.DA
 				resourceState = (IsaResourceState)theAnswer.ResourceState;
 				if(resourceState != lastState)
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", New Resource State = " + resourceState);
 				}
 			}
@@ -3952,13 +3952,13 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceGetInfo theAnswerInfo = new EtcpResourceGetInfo();
 				if(theAnswerInfo.SendResourceGetInfo(this.myNetStream, this.netRd, this.resourceNumber, notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not get RESOURCE INFO");
 					return ;
 				}
 				if(theAnswerInfo.ResourceCrc == this.resCrc)
 				{
-					Form1.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						" Unchanged Resource Module CRC = 0x" + theAnswerInfo.ModuleCrc.ToString("X"));
 					return ;
 				}
@@ -3971,12 +3971,12 @@ namespace ZalveLia.OPC.DA
 				}
 				if(this.managementVariableActivate)
 				{
-					Form1.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						" Module CRC have changed, symbol will be reloaded for this resource" );
 				}
 				else
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						" Module CRC have changed, symbol will be reloaded for this resource" );
 				}
 
@@ -3998,12 +3998,12 @@ namespace ZalveLia.OPC.DA
 					}
 					if(this.ReadAnswerCache.CacheInvalidityAck==true)
 					{
-						Form1.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
+						OpcForm.OPCLog.Info("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation acknowledged");
 					}
 					else
 					{
 						downloadSymbolAllowed = false;
-						Form1.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
+						OpcForm.OPCLog.Error("IsaComResThread: Res:" + resourceNumber + ", Cache invalidation not acknowledged error");
 					}
 				}
 				if(downloadSymbolAllowed==true)
@@ -4029,7 +4029,7 @@ namespace ZalveLia.OPC.DA
 			{
 				if(this.myGetLockList.SendLockGetList(this.myNetStream, this.netRd, beginIndexNext, this.notificationID)==false)
 				{
-					Form1.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not get BREAKPOINT LIST");
 					lockCountNext = 0;
 				}

@@ -76,7 +76,7 @@ namespace ZalveLia.OPC.DA
                   customcommandNumber, args, this.resNumber_CMG, this.rsiChannelNumber_CMG))
             {
                 //Trace
-                Form1.OPCLog.Info("isaComRsiThread: IP:" + this.hostName + ", Sent custom command successfully");
+                OpcForm.OPCLog.Info("isaComRsiThread: IP:" + this.hostName + ", Sent custom command successfully");
                 string returnValue = "";
                 theRequest.Value = new ValueQT(returnValue, EnumQuality.GOOD, DateTime.UtcNow);
                 theRequest.Result = EnumResultCode.S_OK;
@@ -117,14 +117,14 @@ namespace ZalveLia.OPC.DA
                   this.resNumber_CMG, this.rsiChannelNumber_CMG))
             {
                 //Trace
-                Form1.OPCLog.Info("isaComRsiThread: Resource Storage Cleanup");
+                OpcForm.OPCLog.Info("isaComRsiThread: Resource Storage Cleanup");
                 theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
 
             }
             else
             {
                 //treat if failed
-                Form1.OPCLog.Error("isaComRsiThread: Resource Storage Cleanup ERROR: " + theCleanup.RetCheck);
+                OpcForm.OPCLog.Error("isaComRsiThread: Resource Storage Cleanup ERROR: " + theCleanup.RetCheck);
                 theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 res = EnumResultCode.E_FAIL;
             }
@@ -157,7 +157,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     //treat if failed
-                    Form1.OPCLog.Error("isaComRsiThread: Downloaded User Files ERROR");
+                    OpcForm.OPCLog.Error("isaComRsiThread: Downloaded User Files ERROR");
                     theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
                     res = EnumResultCode.E_FAIL;
                 }
@@ -165,7 +165,7 @@ namespace ZalveLia.OPC.DA
             else
             {
                 //Trace
-                Form1.OPCLog.Warn("isaComRsiThread: Downloaded User Files ERROR, target too old");
+                OpcForm.OPCLog.Warn("isaComRsiThread: Downloaded User Files ERROR, target too old");
                 theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
                 res = EnumResultCode.E_FAIL;
             }
@@ -196,10 +196,10 @@ namespace ZalveLia.OPC.DA
             else
             {
                 theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
-				Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
+				OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
                 return;
             }
-            Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+            OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
         }
         #endregion ExecuteGetStoredCrc
 
@@ -228,10 +228,10 @@ namespace ZalveLia.OPC.DA
             else
             {
                 theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
-				Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
+				OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
                 return;
             }
-            Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+            OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
         }
         #endregion ExecuteGetStoredDate
 
@@ -259,10 +259,10 @@ namespace ZalveLia.OPC.DA
             else
             {
                 theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
-				Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
+				OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Get RESOURCE INFO ERROR: " + theResourceGetter.RetCheck);
                 return;
             }
-            Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+            OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
         }
         #endregion GetStoredVersion
 
@@ -284,7 +284,7 @@ namespace ZalveLia.OPC.DA
             {
                 theRequest.Value = new ValueQT(null, EnumQuality.GOOD, DateTime.UtcNow);
 
-                Form1.OPCLog.Info("isaComRsiThread: DownloadNetRouting table successfully");
+                OpcForm.OPCLog.Info("isaComRsiThread: DownloadNetRouting table successfully");
             }
             else
             {
@@ -330,14 +330,14 @@ namespace ZalveLia.OPC.DA
                         if (!passwordChangeSender.SendPasswordChange(this.myRsiStream, this.netRd, theLastPassword, userNameAndFirstOfTwoPasswords,
                                                                     this.resNumber_IXD, this.rsiChannelNumber_IXD))
                         {
-                            Form1.OPCLog.Error("isaComRsiThread: " + ", CHANGE PASSWORD ERROR: " + passwordChangeSender.RetCheck);
+                            OpcForm.OPCLog.Error("isaComRsiThread: " + ", CHANGE PASSWORD ERROR: " + passwordChangeSender.RetCheck);
                             res = EnumResultCode.E_FAIL;
                         }
                     }
                 }
                 catch (System.Exception ex)
                 {
-                    Form1.OPCLog.Error("isaComRsiThread: Could not set password", ex);
+                    OpcForm.OPCLog.Error("isaComRsiThread: Could not set password", ex);
                     OpcCrashDump.CreateMiniDump(this.ToString() + "9");
                     res = EnumResultCode.E_FAIL;
                 }
@@ -366,7 +366,7 @@ namespace ZalveLia.OPC.DA
 
             if (!passwordCheckSender.SendPasswordCheck(this.myRsiStream, this.netRd, rawSecondPasswordAttempt, this.resNumber_IXD, this.rsiChannelNumber_IXD))
             {
-                Form1.OPCLog.Error("isaComRsiThread: " + ", CHECK PASSWORD ERROR: " + passwordCheckSender.RetCheck);
+                OpcForm.OPCLog.Error("isaComRsiThread: " + ", CHECK PASSWORD ERROR: " + passwordCheckSender.RetCheck);
                 res = EnumResultCode.E_FAIL;
             }
             return res;
@@ -389,19 +389,19 @@ namespace ZalveLia.OPC.DA
             string resourceName = (string)resourceNames[resourceNumber];
             uint packetMaxSize = this.clientToServerMaxSize;
 
-            if (!Form1.opcRedistributableInstalled)
+            if (!OpcForm.opcRedistributableInstalled)
             {
-                Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Cannot Download Project, OPC Foundation redistributable not installed");
+                OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", Cannot Download Project, OPC Foundation redistributable not installed");
                 return false;
             }
             if (targetMode != 1)
             {
                 //not our State machine won't let us change state through downloading
-                Form1.OPCLog.Error("IsaComRsiThread: Res:" + resourceNumber + ", Cannot Download Project, Target is not in TIC code mode");
+                OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + resourceNumber + ", Cannot Download Project, Target is not in TIC code mode");
                 return false;
             }
 
-            Form1.OPCLog.Info("isaComRsiThread: Res:" + resourceNumber + ", DownloadProject");
+            OpcForm.OPCLog.Info("isaComRsiThread: Res:" + resourceNumber + ", DownloadProject");
 
             //Abort current downloading if needed
             RsiDownloadAbort abortSender = new RsiDownloadAbort();
@@ -434,18 +434,18 @@ namespace ZalveLia.OPC.DA
             {
                 if (!prepareSender.SendDownloadPrepare(myRsiStream, netRd, (uint)f.Length, resourceNumber, rsiChannel))
                 {
-                    Form1.OPCLog.Error("isaComRsiThread: DOWNLOAD PREPARE ERROR: " + prepareSender.RetCheck);
+                    OpcForm.OPCLog.Error("isaComRsiThread: DOWNLOAD PREPARE ERROR: " + prepareSender.RetCheck);
                 }
                 else
                 {
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadProject : Sent PREPARE config, , resourceNumber: " + resourceNumber);
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : Sent PREPARE config, , resourceNumber: " + resourceNumber);
                     designInfoPrepared = true;
 
                 }
             }
             else
             {
-                Form1.OPCLog.Error("isaComRsiThread: DOWNLOAD PROJECT ERROR, config file not found:" + downloadFileName);
+                OpcForm.OPCLog.Error("isaComRsiThread: DOWNLOAD PROJECT ERROR, config file not found:" + downloadFileName);
             }
 
             if (designInfoPrepared)
@@ -493,7 +493,7 @@ namespace ZalveLia.OPC.DA
                     {
                         totalNumberToSend = 0;
                         notDone = true; //if error downloading config packet, set up to exit loop
-                        Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", DOWNLOAD CONFIG PACKET ERROR: " + configDownloadPacketSender.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", DOWNLOAD CONFIG PACKET ERROR: " + configDownloadPacketSender.RetCheck);
                     }
                     else
                     {
@@ -508,7 +508,7 @@ namespace ZalveLia.OPC.DA
                 designInfoDownloaded = !notDone;
                 if (designInfoDownloaded)
                 {
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadProject : Downloaded config file successfully, , resourceNumber: " + resourceNumber);
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : Downloaded config file successfully, , resourceNumber: " + resourceNumber);
                 }
                 br.Close();
             }
@@ -528,16 +528,16 @@ namespace ZalveLia.OPC.DA
                 {
                     if (allocatePouSender.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadProject : " + "Project target name: " + targetName + " not the same as the target one");
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadProject : " + "Project target name: " + targetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", DOWNLOAD POU ALLOC ERROR: " + allocatePouSender.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber + ", DOWNLOAD POU ALLOC ERROR: " + allocatePouSender.RetCheck);
                     }
                 }
                 else
                 {
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadProject : Sent POU ALLOC, , resourceNumber: " + resourceNumber);
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : Sent POU ALLOC, , resourceNumber: " + resourceNumber);
                     programAllocated = true;
                 }
             }
@@ -562,7 +562,7 @@ namespace ZalveLia.OPC.DA
                     string pouNumber = "";
                     while ((pouNumber = dwlOrderStream.ReadLine()) != null)
                     {
-                        Form1.OPCLog.Info("isaComRsiThread: DownloadProject : POU to download : " + pouNumber);
+                        OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : POU to download : " + pouNumber);
                         pouOrderToDownload.Add(pouNumber);
                         downloadPOU = true;
                     }
@@ -570,7 +570,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Warn("isaComRsiThread: DOWNLOAD PROJECT ERROR, file not found:" + downloadOrderName);
+                OpcForm.OPCLog.Warn("isaComRsiThread: DOWNLOAD PROJECT ERROR, file not found:" + downloadOrderName);
             }
 
             bool notDownloaded = programAllocated && !downloadPOU;
@@ -629,7 +629,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 pouTotalBytesToSend = 0;
                                 downloadFail = true; //if error downloading POU packet, set up to exit loop
-                                Form1.OPCLog.Error("isaComRsiThread: Res: " + resourceNumber + ", DOWNLOAD POU PACKET ERROR: " + pouDownloadPacketSender.RetCheck);
+                                OpcForm.OPCLog.Error("isaComRsiThread: Res: " + resourceNumber + ", DOWNLOAD POU PACKET ERROR: " + pouDownloadPacketSender.RetCheck);
                             }
                             else
                             {
@@ -645,7 +645,7 @@ namespace ZalveLia.OPC.DA
 
                         if (!downloadFail)
                         {
-                            Form1.OPCLog.Info("isaComRsiThread: DownloadProject : Downloaded POU : " + tmpPOUnumber + ", resourceNumber: " + resourceNumber);
+                            OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : Downloaded POU : " + tmpPOUnumber + ", resourceNumber: " + resourceNumber);
                          }
                     }
                     notDownloaded = !downloadFail;
@@ -669,17 +669,17 @@ namespace ZalveLia.OPC.DA
                 {
                     if (downloadLinkSender.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadProject : " + "Project target name: " + targetName + " not the same as the target one");
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadProject : " + "Project target name: " + targetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: Res: "+resourceNumber+ ", LINK DOWNLOAD ERROR: " + downloadLinkSender.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: Res: "+resourceNumber+ ", LINK DOWNLOAD ERROR: " + downloadLinkSender.RetCheck);
                     }
 
                 }
                 else
                 {
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadProject : Sent Download LINK, , resourceNumber: " + resourceNumber);
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadProject : Sent Download LINK, , resourceNumber: " + resourceNumber);
                     downloadFinished = true;
                 }
             }
@@ -698,7 +698,7 @@ namespace ZalveLia.OPC.DA
             ushort rsiChannel = (UInt16)resourceRsiChannels[resourceNumber];
             string resourceName = (string)resourceNames[resourceNumber];
 
-            Form1.OPCLog.Info("isaComRsiThread: DownloadSymbolTable, , resourceNumber: " + resourceNumber);
+            OpcForm.OPCLog.Info("isaComRsiThread: DownloadSymbolTable, , resourceNumber: " + resourceNumber);
 
             //find out if theRequest.Value.Data has the name of project directory with path (ISaComThread has ability to break it up)
             string downloadDirectoryName = (string)((ValueData)theRequest.Value).Data;
@@ -726,11 +726,11 @@ namespace ZalveLia.OPC.DA
             }
             else if (!initSender.SendDownloadOptionalModuleInit(this.myRsiStream, this.netRd, (UInt32)f.Length, resourceNumber, rsiChannel))
             {
-                Form1.OPCLog.Error("isaComRsiThread: DownloadSymbolTable : INIT ERROR: " + initSender.RetCheck);
+                OpcForm.OPCLog.Error("isaComRsiThread: DownloadSymbolTable : INIT ERROR: " + initSender.RetCheck);
             }
             else
             {
-                Form1.OPCLog.Info("isaComRsiThread: DownloadSymbolTable : INIT sent");
+                OpcForm.OPCLog.Info("isaComRsiThread: DownloadSymbolTable : INIT sent");
             }
 
 
@@ -796,12 +796,12 @@ namespace ZalveLia.OPC.DA
                 downloadSymbolTableSuccess = !notDone;
                 if (downloadSymbolTableSuccess)
                 {
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadSymbolTable successfully, , resourceNumber: " + resourceNumber);
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadSymbolTable successfully, , resourceNumber: " + resourceNumber);
                 }
             }
             else
             {
-                Form1.OPCLog.Warn("isaComRsiThread: DOWNLOAD SYMBOL ERROR, file not found:" + downloadFileName);
+                OpcForm.OPCLog.Warn("isaComRsiThread: DOWNLOAD SYMBOL ERROR, file not found:" + downloadFileName);
             }
 
             //no final confirm for DownloadOptionalModule, so assume done.
@@ -816,15 +816,15 @@ namespace ZalveLia.OPC.DA
          */
         private bool DownloadNetworkTable(IsaRequest theRequest, ushort destResNumber, ushort rsiChannel)
         {
-            if (!Form1.opcRedistributableInstalled)
+            if (!OpcForm.opcRedistributableInstalled)
             {
-                Form1.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", Cannot Download NetRouting, OPC Foundation redistributable not installed");
+                OpcForm.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", Cannot Download NetRouting, OPC Foundation redistributable not installed");
                 return false;
             }
             if (targetMode != 1)
             {
                 //not our State machine won't let us change state through downloading
-                Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", Cannot Download NetRouting, Target is not in TIC code mode");
+                OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", Cannot Download NetRouting, Target is not in TIC code mode");
                 return false;
             }
 
@@ -832,7 +832,7 @@ namespace ZalveLia.OPC.DA
             RsiDownloadAbort abortSender = new RsiDownloadAbort();
             abortSender.SendDownloadAbort(this.myRsiStream, this.netRd, destResNumber, rsiChannel);
             //Trace
-            Form1.OPCLog.Info("isaComRsiThread: DownloadNetRouting ABORT sent");
+            OpcForm.OPCLog.Info("isaComRsiThread: DownloadNetRouting ABORT sent");
 
             //find out if theRequest.Value.Data has the name of project directory with path (ISaComThread has ability to break it up)
             string downloadDirectoryName = (string)((ValueData)theRequest.Value).Data;
@@ -859,17 +859,17 @@ namespace ZalveLia.OPC.DA
             {
                 if (!prepareSender.SendDownloadPrepare(myRsiStream, netRd, (uint)f.Length, destResNumber, rsiChannel))
                 {
-                    Form1.OPCLog.Error("isaComRsiThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + prepareSender.RetCheck);
+                    OpcForm.OPCLog.Error("isaComRsiThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + prepareSender.RetCheck);
                 }
                 else
                 {
                     routingTableReady = true;
-                    Form1.OPCLog.Info("isaComRsiThread: DownloadNetRouting PREPARE sent");
+                    OpcForm.OPCLog.Info("isaComRsiThread: DownloadNetRouting PREPARE sent");
                 }
             }
             else
             {
-                Form1.OPCLog.Error("isaComRsiThread: DOWNLOAD ROUTING TABLE ERROR, file not found:" + downloadFileName);
+                OpcForm.OPCLog.Error("isaComRsiThread: DOWNLOAD ROUTING TABLE ERROR, file not found:" + downloadFileName);
             }
 
             if (routingTableReady)
@@ -911,7 +911,7 @@ namespace ZalveLia.OPC.DA
                     {
                         totalNumberToSend = 0;
                         notDone = true; //if error downloading config packet, set up to exit loop
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + configDownloadPacketSender.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + configDownloadPacketSender.RetCheck);
                     }
                     else
                     {
@@ -934,11 +934,11 @@ namespace ZalveLia.OPC.DA
                 {
                     if (downloadLinkSender.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadNetRouting : " + "Project target name: " + targetName + " not the same as the target one");
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadNetRouting : " + "Project target name: " + targetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + downloadLinkSender.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + downloadLinkSender.RetCheck);
                     }
                 }
                 else

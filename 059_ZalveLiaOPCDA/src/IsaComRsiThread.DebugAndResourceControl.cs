@@ -62,7 +62,7 @@ namespace ZalveLia.OPC.DA
                         if (!debugGetBreakListRequest.SendDebugGetBreakList(this.myRsiStream,
 							this.netRd, connectionNumber, startPosition, theResourceNumber, channelNumber))
 						{
-							Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+							OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 								+ ", Get BREAKPOINT LIST ERROR: " + debugGetBreakListRequest.RetCheck);
 							// can't get breakpoints, exit loop
 							registeredBreakpointCount = 0;
@@ -127,7 +127,7 @@ namespace ZalveLia.OPC.DA
 				} // end of try
 				catch (System.Exception e)
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", Get BREAKPOINT LIST ERROR", e);
 					anExceptionHasBeenCatched = true;
               OpcCrashDump.CreateMiniDump(this.ToString() + "6");
@@ -139,13 +139,13 @@ namespace ZalveLia.OPC.DA
 					{
                   // set failure return code
 						theReturnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
-						Form1.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List ERROR");
+						OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List ERROR");
 					}
 					else
 					{
                   // store the breakpoints list in the array list
 						this.resourcesBreakpointList[theResourceNumber] = breakpointsList;
-						Form1.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List successfully");
+						OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List successfully");
 					}
 				}
 
@@ -181,7 +181,7 @@ namespace ZalveLia.OPC.DA
 				theRequest.Value = new ValueQT(this.resourcesBreakpointList[theResourceNumber],
                     EnumQuality.GOOD, DateTime.UtcNow);
 
-				Form1.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List successfully");
+				OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Breakpoint List successfully");
 				// update thread state
 				this.opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
 			}
@@ -345,7 +345,7 @@ namespace ZalveLia.OPC.DA
 						kernelUsesModification, theTargetResourceNumber,
 						theTargetRsiChannelNumber))
 					{
-						Form1.OPCLog.Error("isaComRsiThread : Res:" + theTargetResourceNumber
+						OpcForm.OPCLog.Error("isaComRsiThread : Res:" + theTargetResourceNumber
 							+ ", ExecuteSetCycleTime : WRITE ERROR with the target: "
 							+ this.myWriteRequest.RetCheck);
 
@@ -400,7 +400,7 @@ namespace ZalveLia.OPC.DA
 						this.netRd, connectionNumber, theTargetResourceNumber,
 						theTargetRsiChannelNumber))
 					{
-						Form1.OPCLog.Error("isaComRsiThread: Res:" + theTargetResourceNumber
+						OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theTargetResourceNumber
 							+ ", Get CALL STACK ERROR: " + debugGetCallStackRequest.RetCheck);
 						// can't get call stack, exit loop
 						registeredEntriesCount = 0;
@@ -470,7 +470,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(callStackEntries,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Get Resource Call Stack successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Call Stack successfully");
 				}
 			}
 		}
@@ -535,7 +535,7 @@ namespace ZalveLia.OPC.DA
 							if (!debugSetBreakpointRequest.SendDebugSetBreakpoint(this.myRsiStream,
 								this.netRd, bkpInfos, theResourceNumber, channelNumber))
 							{
-								Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+								OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 									+ ", SET BREAKPOINT ERROR: " + debugSetBreakpointRequest.RetCheck);
 								// A send failure and malformed input both end with a BAD "Error"
 								// value and E_RESOURCEUNAVAILABLE.
@@ -552,7 +552,7 @@ namespace ZalveLia.OPC.DA
 				} // end of try
 				catch (System.Exception e)
 				{
-					Form1.OPCLog.Error("isaComRsiThread: , SET BREAKPOINT ERROR", e);
+					OpcForm.OPCLog.Error("isaComRsiThread: , SET BREAKPOINT ERROR", e);
 					anExceptionHasBeenCatched = true;
               OpcCrashDump.CreateMiniDump(this.ToString() + "7");
 				}
@@ -571,7 +571,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(dummyString,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Set Resource Breakpoint successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Set Resource Breakpoint successfully");
 				}
 
 				// update thread state
@@ -649,14 +649,14 @@ namespace ZalveLia.OPC.DA
 							if (!debugRemoveBreakpointRequest.SendDebugRemoveBreakpoint(this.myRsiStream,
 								this.netRd, bkpInfos, theResourceNumber, channelNumber))
 							{
-								Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+								OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 									+ ", REMOVE BREAKPOINT ERROR: " + debugRemoveBreakpointRequest.RetCheck);
 								anExceptionHasBeenCatched = true;
 								theReturnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 							}
 							else
 							{
-								Form1.OPCLog.Debug("isaComRsiThread: Remove Resource Breakpoint successfully");
+								OpcForm.OPCLog.Debug("isaComRsiThread: Remove Resource Breakpoint successfully");
 							}
 						}
 					}
@@ -669,7 +669,7 @@ namespace ZalveLia.OPC.DA
 				} // end of try
 				catch (System.Exception e)
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", REMOVE BREAKPOINT ERROR", e);
 					anExceptionHasBeenCatched = true;
               OpcCrashDump.CreateMiniDump(this.ToString() + "8");
@@ -689,7 +689,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(dummyString,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Remove Resource Breakpoint successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Remove Resource Breakpoint successfully");
 				}
 
 				// update thread state
@@ -733,7 +733,7 @@ namespace ZalveLia.OPC.DA
 					(IsaStepCommand) ((ValueData)theRequest.Value).Data,
 					theResourceNumber, theChannelNumber))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", EXECUTE STEP COMMAND ERROR: " + debugExecuteStepRequest.RetCheck);
 
 					string dummyString = "Error"; // for Eclipse OPC bug
@@ -748,7 +748,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(dummyString,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Execute Step Command successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Execute Step Command successfully");
 				}
 
 				// update thread state
@@ -792,7 +792,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", RESTORE RESOURCE ERROR: " + restoreResourceRequest.RetCheck);
 					returnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 				}
@@ -801,7 +801,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT((Object)null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Restore Resource successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Restore Resource successfully");
 				}
 
 				// update thread state
@@ -809,7 +809,7 @@ namespace ZalveLia.OPC.DA
 			}
 			else
 			{
-				Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+				OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 					+ ", RESTORE RESOURCE NOT DONE, RESOURCE NOT RUNNING");
 				returnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 			}
@@ -829,7 +829,7 @@ namespace ZalveLia.OPC.DA
 					theResourceNumber, rsiChannelNumber))
 				{
 					// A failed state read is only logged; the method still returns S_OK.
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", Could not get RESOURCE STATE");
 				}
 				else
@@ -837,7 +837,7 @@ namespace ZalveLia.OPC.DA
 					// store or modify the resource state
 					this.resourceStates[theResourceNumber] = stateRequest.ResourceState;
 
-					Form1.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
 						+ ", (Restore Command) Resource State = " + stateRequest.ResourceState);
 				}
 			}
@@ -874,7 +874,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", START RESOURCE ERROR: " + startResourceRequest.RetCheck);
 					returnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 				}
@@ -883,7 +883,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT((Object)null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Start Resource successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Start Resource successfully");
 				}
 
 				// update thread state
@@ -893,7 +893,7 @@ namespace ZalveLia.OPC.DA
 			{
 				// The log text says "not running" whenever IsReadyToExecute returns false,
 				// whatever the cause.
-				Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+				OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 					+ ", START RESOURCE NOT DONE, RESOURCE NOT RUNNING");
 				returnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 			}
@@ -912,7 +912,7 @@ namespace ZalveLia.OPC.DA
 				if (!stateRequest.SendResourceGetState(this.myRsiStream, this.netRd,
 					theResourceNumber, rsiChannelNumber))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", Could not get RESOURCE STATE");
 				}
 				else
@@ -920,7 +920,7 @@ namespace ZalveLia.OPC.DA
 					// store or modify the resource state
 					this.resourceStates[theResourceNumber] = stateRequest.ResourceState;
 
-					Form1.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
 						+ ", (Start Command) Resource State = " + stateRequest.ResourceState);
 				}
 			}
@@ -956,7 +956,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", STOP RESOURCE ERROR: " + stopResourceRequest.RetCheck);
 					returnCode = OPCToolbox.EnumResultCode.E_RESOURCEUNAVAILABLE;
 				}
@@ -965,7 +965,7 @@ namespace ZalveLia.OPC.DA
 					theRequest.Value = new ValueQT((Object)null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
-					Form1.OPCLog.Debug("isaComRsiThread: Stop Resource successfully");
+					OpcForm.OPCLog.Debug("isaComRsiThread: Stop Resource successfully");
 				}
 
 				// update thread state
@@ -990,7 +990,7 @@ namespace ZalveLia.OPC.DA
 				if (!stateRequest.SendResourceGetState(this.myRsiStream, this.netRd,
 					theResourceNumber, rsiChannelNumber))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
 						+ ", Could not get RESOURCE STATE");
 				}
 				else
@@ -998,7 +998,7 @@ namespace ZalveLia.OPC.DA
 					// store or modify the resource state
 					this.resourceStates[theResourceNumber] = stateRequest.ResourceState;
 
-					Form1.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
+					OpcForm.OPCLog.Info("isaComRsiThread: Res:" + theResourceNumber
 						+ ", (Stop Command) Resource State = " + stateRequest.ResourceState);
 				}
 			}
@@ -1023,7 +1023,7 @@ namespace ZalveLia.OPC.DA
 				if (!activeResListRequest.SendGetActiveResourceList(this.myRsiStream, this.netRd,
 					this.resNumber_CMG, this.rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: GET ACTIVE RESOURCE LIST ERRRO: "
+					OpcForm.OPCLog.Error("isaComRsiThread: GET ACTIVE RESOURCE LIST ERRRO: "
 						+ activeResListRequest.RetCheck);
 					// On a send failure the request value is left unchanged and no quality is set.
 					return;
@@ -1070,7 +1070,7 @@ namespace ZalveLia.OPC.DA
 				if (!storedResListRequest.SendGetStoredResourceList(this.myRsiStream, this.netRd,
 					this.resNumber_CMG, this.rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: GET STORED RESOURCE LIST ERRRO: "
+					OpcForm.OPCLog.Error("isaComRsiThread: GET STORED RESOURCE LIST ERRRO: "
 						+ storedResListRequest.RetCheck);
 					return;
 				}
@@ -1117,7 +1117,7 @@ namespace ZalveLia.OPC.DA
 
 			if (!this.myEventDescriptor.FileOK)
 			{
-				Form1.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: No event descriptor file loaded");
+				OpcForm.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: No event descriptor file loaded");
 				return;
 			}
 
@@ -1135,7 +1135,7 @@ namespace ZalveLia.OPC.DA
 					if (!getEventListRequest.SendGetEventList(this.myRsiStream, this.netRd,
 						this.resNumber_CMG, this.rsiChannelNumber_CMG))
 					{
-						Form1.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: "
+						OpcForm.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: "
 							+ getEventListRequest.RetCheck);
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD, DateTime.UtcNow);
@@ -1151,13 +1151,13 @@ namespace ZalveLia.OPC.DA
 					if (!this.FormatSystemEvents(theRequest,
 						getEventListRequest.EventList, this.myEventDescriptor, this.resourceInProject))
 					{
-						Form1.OPCLog.Error("isaComRsiThread: FORMAT EVENT LIST ERROR");
+						OpcForm.OPCLog.Error("isaComRsiThread: FORMAT EVENT LIST ERROR");
 						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
                             EnumQuality.BAD, DateTime.UtcNow);
 						return;
 					}
 
-					Form1.OPCLog.Info("isaComRsiThread: Got and format System Events successfully");
+					OpcForm.OPCLog.Info("isaComRsiThread: Got and format System Events successfully");
 
 					string dummyString = "";
 					theRequest.Value = new ValueQT(dummyString,
@@ -1194,7 +1194,7 @@ namespace ZalveLia.OPC.DA
 					resNumber, projectPath,
 					this.resNumber_CMG, this.rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: LAUNCH RESOURCE ERROR: "
+					OpcForm.OPCLog.Error("isaComRsiThread: LAUNCH RESOURCE ERROR: "
 						+ launchResourceRequest.RetCheck);
 
 					theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
@@ -1203,7 +1203,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Info("isaComRsiThread: Launched kernel");
+					OpcForm.OPCLog.Info("isaComRsiThread: Launched kernel");
 
 					theRequest.Value = new ValueQT(0,
                         EnumQuality.GOOD, DateTime.UtcNow);
@@ -1232,7 +1232,7 @@ namespace ZalveLia.OPC.DA
 			// this kind of ZalveLia 3.5 request is not available in
 			// ZalveLia 3
 
-			Form1.OPCLog.Debug("isaComRsiThread: IsTargetAlive = " + this.TargetRunning);
+			OpcForm.OPCLog.Debug("isaComRsiThread: IsTargetAlive = " + this.TargetRunning);
 
 			// No request is sent; the cached TargetRunning flag is returned with GOOD quality.
 			theRequest.Value = new ValueQT(this.TargetRunning,
@@ -1264,7 +1264,7 @@ namespace ZalveLia.OPC.DA
 					resNumber,
 					this.resNumber_CMG, this.rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: TERMINATE RESOURCE ERROR: "
+					OpcForm.OPCLog.Error("isaComRsiThread: TERMINATE RESOURCE ERROR: "
 						+ terminateResourceRequest.RetCheck);
 
 					theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
@@ -1273,7 +1273,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Info("isaComRsiThread: Terminate resource");
+					OpcForm.OPCLog.Info("isaComRsiThread: Terminate resource");
 
 					theRequest.Value = new ValueQT(0,
                         EnumQuality.GOOD, DateTime.UtcNow);

@@ -40,7 +40,7 @@ namespace ZalveLia.OPC.DA
             {
                 if (!File.Exists(directoryName))
                 {
-                    Form1.OPCLog.Warn("IsaComRsiThread: DOWNLOAD USER FILE , file or directory not found:" + directoryName);
+                    OpcForm.OPCLog.Warn("IsaComRsiThread: DOWNLOAD USER FILE , file or directory not found:" + directoryName);
                     return true;
                 }
                 else
@@ -62,7 +62,7 @@ namespace ZalveLia.OPC.DA
 
                 if (fileEntries.Length == 0)
                 {
-                    Form1.OPCLog.Warn("isaComRsiThread: DOWNLOAD USER FILE,  no file found in directory:" + directoryName);
+                    OpcForm.OPCLog.Warn("isaComRsiThread: DOWNLOAD USER FILE,  no file found in directory:" + directoryName);
                     retValue = true;
                 }
             }
@@ -129,7 +129,7 @@ namespace ZalveLia.OPC.DA
                         {
                             remainToDownload = 0;
                             isError = true;
-                            Form1.OPCLog.Error("isaComRsiThread : Could not download user file");
+                            OpcForm.OPCLog.Error("isaComRsiThread : Could not download user file");
                         }
                         else
                         {   // update
@@ -142,7 +142,7 @@ namespace ZalveLia.OPC.DA
                     reader.Close();
                     if (retValue)
                     {
-                        Form1.OPCLog.Info("isaComRsiThread Download User File successfully, File=" + myFileName);
+                        OpcForm.OPCLog.Info("isaComRsiThread Download User File successfully, File=" + myFileName);
                     }
                 }
             }
@@ -165,20 +165,20 @@ namespace ZalveLia.OPC.DA
             uint newCrc = 0;
 
             // if OPC Foundation installed
-            if (!Form1.opcRedistributableInstalled)
+            if (!OpcForm.opcRedistributableInstalled)
             {
-                Form1.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", Cannot Download Modification, OPC Foundation redistributable not installed");
+                OpcForm.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", Cannot Download Modification, OPC Foundation redistributable not installed");
                 return false;
             }
 
             // target must be in TIC code mode
             if (targetMode != 1)
             {
-                Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", Cannot Download Modification, Target is not in TIC code mode");
+                OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", Cannot Download Modification, Target is not in TIC code mode");
                 return false;
             }
 
-            Form1.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", Downloading Modification");
+            OpcForm.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", Downloading Modification");
 
             string directoryName = (string)((ValueData)(theRequest.Value)).Data;
 
@@ -226,7 +226,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComRsiThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
+                        OpcForm.OPCLog.Error("IsaComRsiThread: DOWNLOAD MODIFICATION ABORTED, no modification occured");
                     }
                 }
 
@@ -260,7 +260,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Error("isaComRsiThread: DOWNLOAD MODIFICATION ERROR, file not found : " + reportFileName);
+                OpcForm.OPCLog.Error("isaComRsiThread: DOWNLOAD MODIFICATION ERROR, file not found : " + reportFileName);
             }
 
             // add mdf update file if exists (DOES NOT DEPEND ON EVENTUAL CHANGE IN CONFIGURATION)
@@ -287,12 +287,12 @@ namespace ZalveLia.OPC.DA
                 RsiOnLineChangeClean myRsiOLCClean = new RsiOnLineChangeClean();
                 if (!myRsiOLCClean.SendOnLineChangeClean(myRsiStream, netRd, destResNumber, rsiChannel))
                 {
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeClean ERROR: " + myRsiOLCClean.RetCheck);
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeClean ERROR: " + myRsiOLCClean.RetCheck);
                 }
                 else  // OLC INIT OK
                 {
                     doFilesLoad = true;
-                    Form1.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", DownloadModification : CLEAN sent successfully");
+                    OpcForm.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", DownloadModification : CLEAN sent successfully");
                 }
             }
 
@@ -312,11 +312,11 @@ namespace ZalveLia.OPC.DA
                     if (!myRsiOLCCrcAdd.SendOnLineChangeCrcAdd(myRsiStream, netRd, newCrc, destResNumber, rsiChannel))
                     {
                         doSendNewFiles = false;
-                        Form1.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeCrcAdd ERROR: " + myRsiOLCCrcAdd.RetCheck);
+                        OpcForm.OPCLog.Error("isaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeCrcAdd ERROR: " + myRsiOLCCrcAdd.RetCheck);
                     }
                     else  // OLC CRC ADD OK
                     {
-                        Form1.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", DownloadModification : CRC ADD sent successfully");
+                        OpcForm.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", DownloadModification : CRC ADD sent successfully");
                     }
                 }
             }
@@ -342,7 +342,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Warn("IsaComRsiThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + targetRdcc);
+                    OpcForm.OPCLog.Warn("IsaComRsiThread: DOWNLOAD MODIFICATION FAILED, target RDCC too old:" + targetRdcc);
                 }
             }
 
@@ -390,7 +390,7 @@ namespace ZalveLia.OPC.DA
                             else
                             {
                                 isPouError = true;
-                                Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", POU file not found: " + myFullPouFileName);
+                                OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", POU file not found: " + myFullPouFileName);
                             }
                         }
                         else
@@ -418,7 +418,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     isPouError = true;
-                    Form1.OPCLog.Warn("IsaComRsiThread: DOWNLOAD MODIFICATION ERROR, file not found : " + buildOrderFileName);
+                    OpcForm.OPCLog.Warn("IsaComRsiThread: DOWNLOAD MODIFICATION ERROR, file not found : " + buildOrderFileName);
                 }
                 doPreparePous = !isPouError;
             }
@@ -447,7 +447,7 @@ namespace ZalveLia.OPC.DA
                     if (!myRsiOLCNew.SendOnLineChangeNew(myRsiStream, netRd, downloadType, (uint)fi.Length, destResNumber, rsiChannel))
                     {
                         fileError = true;
-                        Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiOnLineChangeNew ERROR: " + myRsiOLCNew.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiOnLineChangeNew ERROR: " + myRsiOLCNew.RetCheck);
                     }
                     else // NO ERROR
                     {
@@ -500,7 +500,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 remainToDownload = 0;
                                 fileError = true;
-                                Form1.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", RsiOnLineChangePacket ERROR: " + myRsiOLCPacket.RetCheck);
+                                OpcForm.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", RsiOnLineChangePacket ERROR: " + myRsiOLCPacket.RetCheck);
                             }
                             else
                             {   // update
@@ -513,7 +513,7 @@ namespace ZalveLia.OPC.DA
 
                         if (!fileError)
                         {
-                            Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Downloaded successfully modified file : " + fullFileName);
+                            OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Downloaded successfully modified file : " + fullFileName);
                         }
                         reader.Close();
                     }
@@ -535,17 +535,17 @@ namespace ZalveLia.OPC.DA
                 {
                     if (myRsiOLCAccept.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: DownloadModification : Project target name: " + targetName + " not the same as the target one");
+                        OpcForm.OPCLog.Error("isaComRsiThread: DownloadModification : Project target name: " + targetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", EtcpOnLineChangeAccept ERROR: " + myRsiOLCAccept.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", EtcpOnLineChangeAccept ERROR: " + myRsiOLCAccept.RetCheck);
                     }
                 }
                 else  // OLC ACCEPT OK => modification Loaded on target
                 {
                     retValue=true;
-                    Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Download modifications accepted successfully");
+                    OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Download modifications accepted successfully");
                 }
             }
             else if (doFilesLoad) // previously started modification : cleaning needed !!
@@ -553,11 +553,11 @@ namespace ZalveLia.OPC.DA
                 RsiOnLineChangeClean myRsiOLCClean = new RsiOnLineChangeClean();
                 if (!myRsiOLCClean.SendOnLineChangeClean(myRsiStream, netRd, destResNumber, rsiChannel))
                 {
-                    Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeClean ERROR: " + myRsiOLCClean.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", EtcpOnLineChangeClean ERROR: " + myRsiOLCClean.RetCheck);
                 }
                 else  // OLC CLEAN OK
                 {
-                    Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", DownloadModification : CLEAN sent successfully after prior error");
+                    OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", DownloadModification : CLEAN sent successfully after prior error");
                 }
             }
 
@@ -580,7 +580,7 @@ namespace ZalveLia.OPC.DA
 
             EnumResultCode returnedIPCError = EnumResultCode.S_OK;
 
-            Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploading Files from target");
+            OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploading Files from target");
 
             // get directory
             string directoryName = (string)((ValueData)(theRequest.Value)).Data;
@@ -596,7 +596,7 @@ namespace ZalveLia.OPC.DA
             if (!myRsiUploadPacket.SendUploadFilePacket(myRsiStream, netRd, destResNumber, "SYM", 0, 0, destResNumber, rsiChannel)) // only for detection
             {
                 retValue = false;
-                Form1.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No SYMBOL file on target");
+                OpcForm.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No SYMBOL file on target");
             }
 
             if (retValue)
@@ -620,7 +620,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isUploadError = true;
                         remainToUpload = 0;
-                        Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
                         returnedIPCError = unchecked((EnumResultCode)0x80040005);
                     }
                     else
@@ -655,7 +655,7 @@ namespace ZalveLia.OPC.DA
                 writer.Write(tempFileBytes);
                 writer.Close();
 
-                Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
+                OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
             }
 
             if (isUploadError)
@@ -668,7 +668,7 @@ namespace ZalveLia.OPC.DA
             if (!myRsiUploadPacket.SendUploadFilePacket(myRsiStream, netRd, destResNumber, "UDAT", 0, 0, destResNumber, rsiChannel)) // only for detection
             {
                 retValue = false;
-                Form1.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No USER DATA file on target");
+                OpcForm.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No USER DATA file on target");
             }
 
             if (retValue)
@@ -692,7 +692,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isUploadError = true;
                         remainToUpload = 0;
-                        Form1.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComRsiThread: IP:" + hostName + " Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
                         returnedIPCError = unchecked((EnumResultCode)0x80040005);
                     }
                     else
@@ -727,7 +727,7 @@ namespace ZalveLia.OPC.DA
                 writer.Write(tempFileBytes);
                 writer.Close();
 
-                Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
+                OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
             }
 
             if (isUploadError)
@@ -740,7 +740,7 @@ namespace ZalveLia.OPC.DA
             if (!myRsiUploadPacket.SendUploadFilePacket(myRsiStream, netRd, destResNumber, "EZS", 0, 0, destResNumber, rsiChannel)) // only for detection
             {
                 retValue = false;
-                Form1.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No EMBEDDED ZIPPED SOURCE file on target");
+                OpcForm.OPCLog.Warn("IsaComRsiThread: Res:" + destResNumber + ", UploadFilesRequest : No EMBEDDED ZIPPED SOURCE file on target");
             }
 
             if (retValue)
@@ -764,7 +764,7 @@ namespace ZalveLia.OPC.DA
                     {
                         isUploadError = true;
                         remainToUpload = 0;
-                        Form1.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComRsiThread: Res:" + destResNumber + ", RsiUploadFilePacket ERROR: " + myRsiUploadPacket.RetCheck);
                         returnedIPCError = unchecked((EnumResultCode)0x80040005);
                     }
                     else
@@ -799,7 +799,7 @@ namespace ZalveLia.OPC.DA
                 writer.Write(tempFileBytes);
                 writer.Close();
 
-                Form1.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
+                OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploaded successfully file : " + outputFileName);
             }
 
             return returnedIPCError;
@@ -837,7 +837,7 @@ namespace ZalveLia.OPC.DA
             // send request
             if (!myWriteRequest.SendRequest(myRsiStream, netRd, writeList, npvSwicth, resNumber, rsiChannel))
             {
-                Form1.OPCLog.Error("IsaComResThread : Res:" + resNumber + ", PutResourceToFrozenMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
+                OpcForm.OPCLog.Error("IsaComResThread : Res:" + resNumber + ", PutResourceToFrozenMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                 return false;
             }
 
@@ -870,7 +870,7 @@ namespace ZalveLia.OPC.DA
             // send request
             if (!myWriteRequest.SendRequest(myRsiStream, netRd, writeList, npvSwicth, resNumber, rsiChannel))
             {
-                Form1.OPCLog.Error("IsaComResThread : Res:" + resNumber + ", PutResourceToRealTimeMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
+                OpcForm.OPCLog.Error("IsaComResThread : Res:" + resNumber + ", PutResourceToRealTimeMode : WRITE ERROR with the target: " + myWriteRequest.RetCheck);
                 return false;
             }
 

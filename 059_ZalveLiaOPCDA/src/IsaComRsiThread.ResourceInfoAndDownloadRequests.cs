@@ -16,7 +16,7 @@ namespace ZalveLia.OPC.DA
                            avgTime,
                            EnumQuality.GOOD,
                            DateTime.UtcNow);
-                Form1.OPCLog.Debug("isaComRsiThread: Average Time Request Answered");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Average Time Request Answered");
             }
             else
                 if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMaxTime)
@@ -26,7 +26,7 @@ namespace ZalveLia.OPC.DA
                                maxTime,
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
-                    Form1.OPCLog.Debug("isaComRsiThread: Max Time Request Answered");
+                    OpcForm.OPCLog.Debug("isaComRsiThread: Max Time Request Answered");
                 }
                 else
                     if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommNumber)
@@ -43,7 +43,7 @@ namespace ZalveLia.OPC.DA
                         // Only the message count is pushed to subscribers through ValueChanged.
                         // The other statistics are only set on the request.
                         theRequest.AddressSpaceElement.ValueChanged(value);
-                        Form1.OPCLog.Debug("isaComRsiThread: COMM Number Request Answered");
+                        OpcForm.OPCLog.Debug("isaComRsiThread: COMM Number Request Answered");
                     }
                     else
                         if (theRequest.IsaTransactionType == EtcpRequestCode.IsaCommMinTime)
@@ -53,7 +53,7 @@ namespace ZalveLia.OPC.DA
                                        minTime,
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
-                            Form1.OPCLog.Debug("isaComRsiThread: Min Time Request Answered");
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Min Time Request Answered");
                         }
                         else
                             if (theRequest.IsaTransactionType == EtcpRequestCode.IsaScheduledOthersRequestsPending)
@@ -64,7 +64,7 @@ namespace ZalveLia.OPC.DA
                                            opcRequestVarList.Count,
                                            EnumQuality.GOOD,
                                            DateTime.UtcNow);
-                                Form1.OPCLog.Debug("isaComRsiThread: Min Time Request Answered");
+                                OpcForm.OPCLog.Debug("isaComRsiThread: Min Time Request Answered");
                             }
         }
 
@@ -105,7 +105,7 @@ namespace ZalveLia.OPC.DA
                                          (Byte)resourceGetState.ResourceState,
                                          EnumQuality.BAD,
                                          DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + targetRescNb +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + targetRescNb +
                                                           ", Get resource RUNNING STATE ERROR: " +
                                                           resourceGetState.RetCheck);
                     return;
@@ -115,7 +115,7 @@ namespace ZalveLia.OPC.DA
                                (Byte)resourceGetState.ResourceState,
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
-                Form1.OPCLog.Debug("isaComRsiThread: Get resource Running State successfully");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Get resource Running State successfully");
                 // The cache is updated only after a successful read. This keeps the short-circuit
                 // above in step with the state last seen on the target.
                 resourceStates[targetRescNb] = resourceGetState.ResourceState;
@@ -142,7 +142,7 @@ namespace ZalveLia.OPC.DA
                                crcMismatch,
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
-                Form1.OPCLog.Debug("isaComRsiThread: Res:" + resourceNumber + ", Is resource CRC mismatch Request Answered");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + resourceNumber + ", Is resource CRC mismatch Request Answered");
             }
         }
 
@@ -167,7 +167,7 @@ namespace ZalveLia.OPC.DA
                                                           resourceNumber,
                                                           EnumQuality.BAD,
                                                           DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                           ", Get CAPABILITIES ERROR: " + getCapabilities.RetCheck);
                 }
                 else
@@ -178,7 +178,7 @@ namespace ZalveLia.OPC.DA
                                        capabilities,
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
-                    Form1.OPCLog.Debug("isaComRsiThread: Get Resource Capabilities successfully");
+                    OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Capabilities successfully");
                 }
 
                 // IDLE is reset after either outcome of the capability request, but only inside
@@ -212,7 +212,7 @@ namespace ZalveLia.OPC.DA
                                    resourceInfo,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                           ", Get RESOURCE INFO ERROR: " + resourceGetInfo.RetCheck);
                     return;
                 }
@@ -310,7 +310,7 @@ namespace ZalveLia.OPC.DA
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
 
-                Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
             }
         }
 
@@ -336,7 +336,7 @@ namespace ZalveLia.OPC.DA
                                    0,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                               ", Get RESOURCE INFO ERROR: " + resourceGetInfo.RetCheck);
                     return;
                 }
@@ -346,7 +346,7 @@ namespace ZalveLia.OPC.DA
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
 
-                Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
             }
         }
 
@@ -370,7 +370,7 @@ namespace ZalveLia.OPC.DA
                                    0,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                               ", Get RESOURCE INFO ERROR: " + resourceGetInfo.RetCheck);
                     return;
                 }
@@ -385,7 +385,7 @@ namespace ZalveLia.OPC.DA
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
 
-                Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
             }
         }
 
@@ -410,7 +410,7 @@ namespace ZalveLia.OPC.DA
                                    0,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                               ", Get RESOURCE INFO ERROR: " + resourceGetInfo.RetCheck);
                     return;
                 }
@@ -420,7 +420,7 @@ namespace ZalveLia.OPC.DA
                                EnumQuality.GOOD,
                                DateTime.UtcNow);
 
-                Form1.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
+                OpcForm.OPCLog.Debug("isaComRsiThread: Get Resource Info successfully");
             }
         }
 
@@ -454,7 +454,7 @@ namespace ZalveLia.OPC.DA
                                                                        pouNbr,
                                                                        sysChan) == false)
                         {
-                            Form1.OPCLog.Error("isaComRsiThread: Res:" + deviceResNbr +
+                            OpcForm.OPCLog.Error("isaComRsiThread: Res:" + deviceResNbr +
                                                          ", Get POU INFO ERROR: " + resourceGetPouInfo.RetCheck);
                             string errorStr = "Message Error";
 
@@ -478,7 +478,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                Form1.OPCLog.Debug("isaComRsiThread: R:" + deviceResNbr + ", Invalid Resource Name");
+                                OpcForm.OPCLog.Debug("isaComRsiThread: R:" + deviceResNbr + ", Invalid Resource Name");
                             }
 
                             // The text holds only the POU number, the module CRC and the module
@@ -497,7 +497,7 @@ namespace ZalveLia.OPC.DA
                                            EnumQuality.GOOD,
                                            DateTime.UtcNow);
 
-                            Form1.OPCLog.Debug("isaComRsiThread: Get Pou Info successfully");
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Get Pou Info successfully");
                         }
                     }
                 }
@@ -517,7 +517,7 @@ namespace ZalveLia.OPC.DA
                 // when the POU info command itself failed and the value was marked BAD.
                 result = (EnumResultCode)(unchecked((int)0x80040005));
 
-                Form1.OPCLog.Error("isaComRsiThread: R:" + deviceResNbr + ", Could not get POU info", ex);
+                OpcForm.OPCLog.Error("isaComRsiThread: R:" + deviceResNbr + ", Could not get POU info", ex);
                 OpcCrashDump.CreateMiniDump("" + this.ToString() + "3");
             }
 
@@ -557,7 +557,7 @@ namespace ZalveLia.OPC.DA
                                                          sysChan) == false))
                     {
                         commError = true;
-                        Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", SendHotRestartBackup ERROR: " + hotBackup.RetCheck);
                     }
 
@@ -572,7 +572,7 @@ namespace ZalveLia.OPC.DA
                                                          sysChan) == false))
                         {
                             commError = true;
-                            Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                                   ", SendHotRestartSave ERROR: " + hotSave.RetCheck);
                         }
                     }
@@ -587,7 +587,7 @@ namespace ZalveLia.OPC.DA
                                        hotStr,
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Debug("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", Freeze HOT target data to " + fileName + " successfully");
                     }
                     else
@@ -599,7 +599,7 @@ namespace ZalveLia.OPC.DA
                                            ((ValueData)theRequest.Value).Data,
                                            EnumQuality.BAD,
                                            DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", Could not Freeze HOT target data");
                         result = (EnumResultCode)(unchecked((int)0x80040005));
                     }
@@ -613,7 +613,7 @@ namespace ZalveLia.OPC.DA
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
 
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                           ", Could not freeze HOT data", ex);
                     result = (EnumResultCode)(unchecked((int)0x80040005));
                     // The suffix 4 on the minidump name marks this freeze handler. The other
@@ -659,7 +659,7 @@ namespace ZalveLia.OPC.DA
                                                     sysChan) == false)
                     {
                         commError = true;
-                        Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", EtcpHotRestartLoad ERROR: " + hotLoad.RetCheck);
                     }
 
@@ -677,7 +677,7 @@ namespace ZalveLia.OPC.DA
                             if (hotCheck.SendHotRestartCheck(myRsiStream, netRd, (byte)2, resourceNumber, sysChan) == false)
                             {
                                 commError = true;
-                                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                                       ", EtcpHotRestartCheck ERROR: " + hotCheck.RetCheck);
                             }
 
@@ -692,7 +692,7 @@ namespace ZalveLia.OPC.DA
                                                                       sysChan) == false)
                                 {
                                     commError = true;
-                                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                                           ", EtcpHotRestartRestore ERROR: " + hotRestore.RetCheck);
                                 }
                             }
@@ -701,14 +701,14 @@ namespace ZalveLia.OPC.DA
                             if (PutResourceToRealTimeMode(resourceNumber) == false)
                             {
                                 commError = true;
-                                Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                                OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                                       ", PutResourceToRealTimeMode ERROR");
                             }
                         }
                         else
                         {
                             commError = true;
-                            Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                            OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                                       ", PutResourceToFrozenMode ERROR");
                         }
                     }
@@ -721,7 +721,7 @@ namespace ZalveLia.OPC.DA
                                        hotStr,
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
-                        Form1.OPCLog.Debug("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Debug("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", Restored HOT target data from " + fileName + " successfully");
                     }
                     else
@@ -732,7 +732,7 @@ namespace ZalveLia.OPC.DA
                                            ((ValueData)theRequest.Value).Data,
                                            EnumQuality.BAD,
                                            DateTime.UtcNow);
-                        Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
                                               ", Could not Restore HOT target data");
                         result = (EnumResultCode)(unchecked((int)0x80040005));
                     }
@@ -748,7 +748,7 @@ namespace ZalveLia.OPC.DA
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
 
-                    Form1.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", ex);
+                    OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not freeze HOT data", ex);
                     result = (EnumResultCode)(unchecked((int)0x80040005));
                     OpcCrashDump.CreateMiniDump("" + this.ToString() + "5");
                 }
@@ -788,7 +788,7 @@ namespace ZalveLia.OPC.DA
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
 
-                        Form1.OPCLog.Info("isaComRsiThread, Res:" + resourceNumber + ": DownloadProject : Completed successfully");
+                        OpcForm.OPCLog.Info("isaComRsiThread, Res:" + resourceNumber + ": DownloadProject : Completed successfully");
                         result = EnumResultCode.S_OK;
                     }
                     else
@@ -797,7 +797,7 @@ namespace ZalveLia.OPC.DA
                                        ((ValueData)theRequest.Value).Data,
                                        EnumQuality.BAD,
                                        DateTime.UtcNow);
-                        Form1.OPCLog.Error("isaComRsiThread, Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
+                        OpcForm.OPCLog.Error("isaComRsiThread, Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
                         // A failed download returns a different failure code from the one used
                         // when the resource is not ready.
                         result = (EnumResultCode)(unchecked((int)0xC0040004));
@@ -841,7 +841,7 @@ namespace ZalveLia.OPC.DA
                                        downloadResult,
                                        EnumQuality.GOOD,
                                        DateTime.UtcNow);
-                        Form1.OPCLog.Debug("isaComRsiThread: Res:" + resourceNumber +
+                        OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + resourceNumber +
                                               ", Downloaded a project modification successfully");
                         result = EnumResultCode.S_OK;
                     }
@@ -851,7 +851,7 @@ namespace ZalveLia.OPC.DA
                                        ((ValueData)theRequest.Value).Data,
                                        EnumQuality.BAD,
                                        DateTime.UtcNow);
-                        Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                        OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                               ", Could not make a DOWNLOAD MODIFICATION");
                         result = (EnumResultCode)(unchecked((int)0xC0040004));
                     }
@@ -886,7 +886,7 @@ namespace ZalveLia.OPC.DA
                                    downloadResult,
                                    EnumQuality.GOOD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Debug("isaComRsiThread: Download Symbol Table successfully");
+                    OpcForm.OPCLog.Debug("isaComRsiThread: Download Symbol Table successfully");
                 }
                 else
                 {
@@ -896,7 +896,7 @@ namespace ZalveLia.OPC.DA
                                    ((ValueData)theRequest.Value).Data,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
                                           ", Could not make a DOWNLOAD symbol table");
                     // The failed-download path and the not-ready path both return this same
                     // failure code.

@@ -44,12 +44,12 @@ namespace ZalveLia.OPC.DA
 				// channels that are not 0xffff, so dialogs left open by an earlier session are
 				// closed before the new channel number is stored.
 				DisconnectFromTarget();
-				Form1.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with the CMG");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with the CMG");
 				rsiChannelNumber_CMG = rsiConnect.ChannelID;
 			}
 			else
 			{
-				Form1.OPCLog.Error("IsaComRsiThread : COULD NOT CONNECT RSI with the CMG");
+				OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT CONNECT RSI with the CMG");
 				// A failed first connect holds this thread for 30 seconds before it returns false,
 				// which spaces out reconnect attempts.
 				System.Threading.Thread.Sleep(30000);
@@ -60,11 +60,11 @@ namespace ZalveLia.OPC.DA
 			// follow the connect.
 			if(true == (SendStartDialogRequest(myRsiStream ,netRd,resNumber_CMG,rsiChannelNumber_CMG)))
 			{
-				Form1.OPCLog.Info("IsaComRsiThread : RSI START DIALOG OK with the CMG");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI START DIALOG OK with the CMG");
 			}
 			else
 			{
-				Form1.OPCLog.Error("IsaComRsiThread : Could not start a dialog with the CMG");
+				OpcForm.OPCLog.Error("IsaComRsiThread : Could not start a dialog with the CMG");
 				return false;
 			}
 
@@ -74,40 +74,40 @@ namespace ZalveLia.OPC.DA
 				RsiPasswordCheck isaCommonPasswordCheck = new RsiPasswordCheck();
 				if(isaCommonPasswordCheck.SendPasswordCheck(myRsiStream ,netRd,password, resNumber_CMG ,rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to CMG");
+					OpcForm.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to CMG");
 				}
 				else
 				{
-					Form1.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to CMG");
+					OpcForm.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to CMG");
 					return false;
 				}
 			}
 			else
 			{
-				Form1.OPCLog.Info("IsaComRsiThread: Target is NOT password protected");
+				OpcForm.OPCLog.Info("IsaComRsiThread: Target is NOT password protected");
 			}
 			
 		
 			// Connect to the target system
 			if(rsiConnect.SendConnect(myRsiStream ,netRd,resNumber_IXD, 11))	
 			{
-				Form1.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with the IXD");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with the IXD");
 				rsiChannelNumber_IXD = rsiConnect.ChannelID;
 			}
 			else
 			{
-				Form1.OPCLog.Error("IsaComRsiThread : COULD NOT CONNECT RSI with the IXD");
+				OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT CONNECT RSI with the IXD");
 				return false;
 			}
 
 
 			if(true == (SendStartDialogRequest(myRsiStream ,netRd,resNumber_IXD,rsiChannelNumber_IXD)))
 			{
-				Form1.OPCLog.Info("IsaComRsiThread : RSI START DIALOG OK with the IXD");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI START DIALOG OK with the IXD");
 			}
 			else
 			{
-				Form1.OPCLog.Error("IsaComRsiThread : Could not start a dialog with the IXD"); ;
+				OpcForm.OPCLog.Error("IsaComRsiThread : Could not start a dialog with the IXD"); ;
 				return false;
 			}
 			if(password.Length!=0)
@@ -115,11 +115,11 @@ namespace ZalveLia.OPC.DA
 				RsiPasswordCheck isaCommonPasswordCheck = new RsiPasswordCheck();
 				if(isaCommonPasswordCheck.SendPasswordCheck(myRsiStream ,netRd,password, resNumber_IXD ,rsiChannelNumber_IXD))
 				{
-					Form1.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to IXD");
+					OpcForm.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to IXD");
 				}
 				else
 				{
-					Form1.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to IXD"); ;
+					OpcForm.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to IXD"); ;
 					return false;
 				}
 			}
@@ -137,7 +137,7 @@ namespace ZalveLia.OPC.DA
 				// Connect to the target and launch a dialog for each resource available
 				if(rsiConnect.SendConnect(myRsiStream ,netRd,resD.ResNumber,(UInt16)(11 + resD.ResNumber)))	
 				{
-					Form1.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with resource " + resD.ResNumber); 
+					OpcForm.OPCLog.Info("IsaComRsiThread : RSI CONNECTED with resource " + resD.ResNumber); 
 		
 					// Reconnects reuse the same table, so an existing entry is overwritten rather
 					// than added twice.
@@ -153,7 +153,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Info("IsaComRsiThread : COULD NOT CONNECT RSI with resource " + resD.ResNumber);
+					OpcForm.OPCLog.Info("IsaComRsiThread : COULD NOT CONNECT RSI with resource " + resD.ResNumber);
 				}
 		
 				// The indexer adds or replaces the entry. Resources that failed to connect still
@@ -165,13 +165,13 @@ namespace ZalveLia.OPC.DA
 			RsiResourceGetRdcc rsiResourceGetRdcc = new RsiResourceGetRdcc();
 			if(!rsiResourceGetRdcc.SendResourceGetRdcc(myRsiStream ,netRd, resNumber_CMG ,rsiChannelNumber_CMG))
 			{
-				Form1.OPCLog.Error("IsaComRsiThread: , Get resource RDCC ERROR: " + rsiResourceGetRdcc.RetCheck);
+				OpcForm.OPCLog.Error("IsaComRsiThread: , Get resource RDCC ERROR: " + rsiResourceGetRdcc.RetCheck);
 				return false;
 			}
 
 			// Note: the RDCC is registered for the ENTIRE SERVER 
 			targetRdcc = rsiResourceGetRdcc.ResourceRdcc;
-			Form1.OPCLog.Info("IsaComRsiThread: Target RDCC = " + targetRdcc);
+			OpcForm.OPCLog.Info("IsaComRsiThread: Target RDCC = " + targetRdcc);
 
 			serverToClientMaxSize = DEFAULT_SERVER_TO_CLIENT_SIZE;
 			clientToServerMaxSize = DEFAULT_CLIENT_TO_SERVER_SIZE;
@@ -182,14 +182,14 @@ namespace ZalveLia.OPC.DA
 				RsiGetIxlBufferSize rsiGetIxlBufferSize = new RsiGetIxlBufferSize();
 				if(!rsiGetIxlBufferSize.SendGetIxlBufferSize(myRsiStream ,netRd, resNumber_CMG ,rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("IsaComRsiThread : COULD NOT GetIxlBufferSize from the target");
+					OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT GetIxlBufferSize from the target");
 					return false;
 				}
 				serverToClientMaxSize = rsiGetIxlBufferSize.ServerToClientBufferSize;
 				clientToServerMaxSize = rsiGetIxlBufferSize.ClientToServerBufferSize;
 			}
 
-			Form1.OPCLog.Info("IsaComRsiThread: Target buffer size server to client = " + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
+			OpcForm.OPCLog.Info("IsaComRsiThread: Target buffer size server to client = " + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
 			// keep 50 bytes for the headers
 			if (serverToClientMaxSize > 50)
 				serverToClientMaxSize -= 50;
@@ -252,7 +252,7 @@ namespace ZalveLia.OPC.DA
 				myResourceState = new RsiResourceGetState();
 				if (!myResourceState.SendResourceGetState(myRsiStream ,netRd,resD.ResNumber, channel))
 				{	// Failed to get resource status
-					Form1.OPCLog.Error("isaComRsiThread:  Res:" + resD.ResNumber + ", Could not get RESOURCE STATE");
+					OpcForm.OPCLog.Error("isaComRsiThread:  Res:" + resD.ResNumber + ", Could not get RESOURCE STATE");
 				}
 				else
 				{
@@ -261,7 +261,7 @@ namespace ZalveLia.OPC.DA
 					resourceStates[resD.ResNumber] = myResState ;
 					if (myResState != myOldResState)
 					{	// state have changed
-						Form1.OPCLog.Info("isaComRsiThread:  Res:" + resD.ResNumber + ", New Resource State = " + myResState);
+						OpcForm.OPCLog.Info("isaComRsiThread:  Res:" + resD.ResNumber + ", New Resource State = " + myResState);
 					}
 				}
 
@@ -290,21 +290,21 @@ namespace ZalveLia.OPC.DA
 					}
 					if (managementVariableActivate)
 					{	// trace only
-						Form1.OPCLog.Info("isaComRsiThread:  Res:" + resD.ResNumber + " Module CRC have changed, symbol will be reloaded for this resource");
+						OpcForm.OPCLog.Info("isaComRsiThread:  Res:" + resD.ResNumber + " Module CRC have changed, symbol will be reloaded for this resource");
 					}
 					else
 					{	// warning
-						Form1.OPCLog.Error("isaComRsiThread:  Res:" + resD.ResNumber + " Module CRC have changed, symbol will be reloaded for this resource");
+						OpcForm.OPCLog.Error("isaComRsiThread:  Res:" + resD.ResNumber + " Module CRC have changed, symbol will be reloaded for this resource");
 					}
 					
 					myRessourceGetInfo = new RsiResourceGetInfo();
 					if(!myRessourceGetInfo.SendResourceGetInfo(myRsiStream,netRd,resD.ResNumber,resD.ResNumber,channel))
 					{	// failed to get resource info
-						Form1.OPCLog.Error("IsaComRsiThread:  Res:" + resD.ResNumber + ", Could not get RESOURCE INFO");
+						OpcForm.OPCLog.Error("IsaComRsiThread:  Res:" + resD.ResNumber + ", Could not get RESOURCE INFO");
 					}
 					else if (myRessourceGetInfo.ResourceCrc == this.resCrc)
 					{	// info crc is the same has previous resource crc
-						Form1.OPCLog.Debug("IsaComRsiThread:  Res:" + resD.ResNumber + " Module CRC = " + myRessourceGetInfo.ModuleCrc);
+						OpcForm.OPCLog.Debug("IsaComRsiThread:  Res:" + resD.ResNumber + " Module CRC = " + myRessourceGetInfo.ModuleCrc);
 					}
 
 					// The resource is marked as mismatched even when the info request failed.
@@ -345,12 +345,12 @@ namespace ZalveLia.OPC.DA
 					// if there is no acknowledgment, don't execute the aboves treatments
 					if(readAnswerCache.CacheInvalidityAck == true)
 					{
-						Form1.OPCLog.Info("IsaComRsiThread: Cache invalidation acknowledged");
+						OpcForm.OPCLog.Info("IsaComRsiThread: Cache invalidation acknowledged");
 					}
 					else
 					{
 						NofailsToBeRefreshed = false;
-						Form1.OPCLog.Error("IsaComRsiThread: Cache invalidation not acknowledged error");
+						OpcForm.OPCLog.Error("IsaComRsiThread: Cache invalidation not acknowledged error");
 					}
 				}
 
@@ -388,13 +388,13 @@ namespace ZalveLia.OPC.DA
 			{
 				if (!SendStopDialogRequest(myRsiStream,netRd,resNumber_CMG,rsiChannelNumber_CMG))
 				{
-					Form1.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with the CMG");
+					OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with the CMG");
 					DisconnectLogical();
 					return false;
 				}
-				Form1.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with the CMG");
+				OpcForm.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with the CMG");
 				isaRsiDisconnect.SendDisconnect(myRsiStream,netRd,resNumber_CMG,rsiChannelNumber_CMG);
-				Form1.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with the CMG");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with the CMG");
 				rsiChannelNumber_CMG = 0xffff;
 			}
 
@@ -404,13 +404,13 @@ namespace ZalveLia.OPC.DA
 			{
 				if (!SendStopDialogRequest(myRsiStream,netRd,resNumber_IXD,rsiChannelNumber_IXD))
 				{
-					Form1.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with the IXD");
+					OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with the IXD");
 					DisconnectLogical();
 					return false;
 				}
-				Form1.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with the IXD");
+				OpcForm.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with the IXD");
 				isaRsiDisconnect.SendDisconnect(myRsiStream,netRd,resNumber_IXD,rsiChannelNumber_IXD);
-				Form1.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with the IXD");
+				OpcForm.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with the IXD");
 				rsiChannelNumber_IXD = 0xffff;
 			}
 
@@ -427,13 +427,13 @@ namespace ZalveLia.OPC.DA
 					{
 						if (!SendStopDialogRequest(myRsiStream ,netRd,resD.ResNumber,(UInt16)resourceRsiChannels[resD.ResNumber]))
 						{
-							Form1.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with resource");
+							OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT stop a dialog with resource");
 							DisconnectLogical();
 							return false;
 						}
-						Form1.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with resource " + resD.ResNumber);
+						OpcForm.OPCLog.Info("IsaComRsiThread : STOP DIALOG successfully with resource " + resD.ResNumber);
 						isaRsiDisconnect.SendDisconnect(myRsiStream,netRd,resD.ResNumber,(UInt16)resourceRsiChannels[resD.ResNumber]);
-						Form1.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with resource " + resD.ResNumber );
+						OpcForm.OPCLog.Info("IsaComRsiThread : RSI DISCONNECTED with resource " + resD.ResNumber );
 						resourceRsiChannels[resD.ResNumber] = (UInt16)0xffff;
 					}
 				}
@@ -483,7 +483,7 @@ namespace ZalveLia.OPC.DA
 			{
 				if(!myGetLockList.SendLockGetList(  myRsiStream ,netRd, lockStartRank,theResource,channelNumber))
 				{
-					Form1.OPCLog.Error("isaComRsiThread: Res:" + theResource + ", Could not get LOCK LIST");
+					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResource + ", Could not get LOCK LIST");
 					remainingToRead = 0;
 					continue;
 				}
@@ -676,17 +676,17 @@ namespace ZalveLia.OPC.DA
 			}
 			catch (TimeoutException ex)
 			{
-				Form1.OPCLog.Error("SendStartDialogRequest: " + moduleName + " Timeout " , ex);
+				OpcForm.OPCLog.Error("SendStartDialogRequest: " + moduleName + " Timeout " , ex);
 				return false;
 			}
             catch (IOException ex)
 			{
-				Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout " , ex);
+				OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout " , ex);
 				return false;
 			}
 			catch (Exception ex)
 			{
-				Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception " , ex);
+				OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception " , ex);
 				OpcCrashDump.CreateMiniDump(ToString());
 				return false;
 			}
@@ -788,17 +788,17 @@ namespace ZalveLia.OPC.DA
 			}
 			catch (TimeoutException ex)
 			{
-				Form1.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Timeout " , ex);
+				OpcForm.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Timeout " , ex);
 				return false;
 			}
 			catch (IOException ex)
 			{
-				Form1.OPCLog.Error("SendStopDialogRequest: " + moduleName + " IO " , ex);
+				OpcForm.OPCLog.Error("SendStopDialogRequest: " + moduleName + " IO " , ex);
 				return false;
 			}
 			catch (Exception ex)
 			{
-				Form1.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception " , ex);
+				OpcForm.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception " , ex);
 				OpcCrashDump.CreateMiniDump(ToString());
 				return false;
 			}

@@ -150,7 +150,7 @@ namespace ZalveLia.OPC.DA
 			// AboveNormal priority helps keep the serial exchanges within their timeouts while the
 			// OPC server is busy.
 			myComThread.Priority = ThreadPriority.AboveNormal;
-            Form1.OPCLog.Info("IsaComRsiThread: STARTED");
+            OpcForm.OPCLog.Info("IsaComRsiThread: STARTED");
 
 			IsaRequest theRequest = null;
 			int id = 0;
@@ -241,7 +241,7 @@ namespace ZalveLia.OPC.DA
 									//We found a reservation request, Set lock flag and CleanUP
 									if (tmpReadRequest.VA == 0xFAFAFAFA)
 									{
-										Form1.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
+										OpcForm.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
 										this.RefreshLockFlag(r.ResNumber);
 										theResReadRequestList.LockTimestamp = DateTime.UtcNow;
 
@@ -341,13 +341,13 @@ namespace ZalveLia.OPC.DA
 											//We are coming from a disconnection state CPI Shutdown
 											if (this.SendStartDialogRequest(this.myRsiStream, this.netRd, r.ResNumber, (ushort)this.resourceRsiChannels[r.ResNumber]))
 											{
-										        Form1.OPCLog.Info("IsaComRsiThread : RSI START CONNECT OK with resource " + r.ResNumber);
+										        OpcForm.OPCLog.Info("IsaComRsiThread : RSI START CONNECT OK with resource " + r.ResNumber);
 												state = IsaResourceState.IsaResStateStarted;
 												enteringStartHandshake = true;
 											}
 											else
 											{
-										        Form1.OPCLog.Error("IsaComRsiThread : COULD NOT start a dialog with resource " + r.ResNumber);
+										        OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT start a dialog with resource " + r.ResNumber);
 												state = IsaResourceState.IsaResStateNotRunning;
 											}
 
@@ -357,11 +357,11 @@ namespace ZalveLia.OPC.DA
 												RsiPasswordCheck passwordCheck = new RsiPasswordCheck();
 												if (passwordCheck.SendPasswordCheck(this.myRsiStream, this.netRd, this.password, r.ResNumber, (ushort)this.resourceRsiChannels[r.ResNumber]))
 												{
-											        Form1.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to res=" + r.ResNumber);
+											        OpcForm.OPCLog.Info("IsaComRsiThread: Target is password protected, password set OK to res=" + r.ResNumber);
 												}
 												else
 												{
-											        Form1.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to res=" + r.ResNumber);
+											        OpcForm.OPCLog.Error("IsaComRsiThread: Target is password protected, password set ERROR to res=" + r.ResNumber);
 												}
 											}
 										}
@@ -382,12 +382,12 @@ namespace ZalveLia.OPC.DA
 													//1* record the state of the target
 													//###############################################
 													this.resourceStates[r.ResNumber]= resourceGetState.ResourceState;
-													Form1.OPCLog.Info("isaComRsiThread: Res:" + r.ResNumber
+													OpcForm.OPCLog.Info("isaComRsiThread: Res:" + r.ResNumber
 														+ ", Resource State = " + resourceGetState.ResourceState);
 												}
 												else
 												{
-													Form1.OPCLog.Error("isaComRsiThread: Res:" + r.ResNumber
+													OpcForm.OPCLog.Error("isaComRsiThread: Res:" + r.ResNumber
 														+ ", Could not get RESOURCE STATE");
 												}
 											}
@@ -400,7 +400,7 @@ namespace ZalveLia.OPC.DA
 											if (getCapabilities.SendResourceGetCapabilities(this.myRsiStream, this.netRd, r.ResNumber, targetRsiChannel))
 											{
 												this.resourceCapabilities[r.ResNumber] = getCapabilities.ResourceCapabilities;
-									        Form1.OPCLog.Info("IsaComRsiThread:  Res:" + r.ResNumber
+									        OpcForm.OPCLog.Info("IsaComRsiThread:  Res:" + r.ResNumber
 												+ ", Resource Major Version = " + getCapabilities.ResourceVersionMajor
 												+ ", Minor Version = " + getCapabilities.ResourceVersionMinor
 												+ ", Capabilities = 0x" + getCapabilities.ResourceCapabilities.ToString("X"));
@@ -411,7 +411,7 @@ namespace ZalveLia.OPC.DA
 											}
 											else
 											{
-									        Form1.OPCLog.Error("IsaComRsiThread : COULD NOT GetCapabilities from the target");
+									        OpcForm.OPCLog.Error("IsaComRsiThread : COULD NOT GetCapabilities from the target");
 											}
 										}
 									}
@@ -446,21 +446,21 @@ namespace ZalveLia.OPC.DA
 					
 					if (this.targetRunning == true)
 					{
-				        Form1.OPCLog.Info("IsaComRsiThread: Disconnecting, target no longer running");
+				        OpcForm.OPCLog.Info("IsaComRsiThread: Disconnecting, target no longer running");
 					}
 					else if (this.IsAllResourceRunning()==false)
 					{
-				        Form1.OPCLog.Info("IsaComRsiThread: Disconnecting, some resource are not running");
+				        OpcForm.OPCLog.Info("IsaComRsiThread: Disconnecting, some resource are not running");
 					}
 					//Disconnect either way, we need to refresh the resources references
 					if (opcRequestVarList.StopThread)
 					{
-                        Form1.OPCLog.Info("IsaComRsiThread: STOPPING...");
+                        OpcForm.OPCLog.Info("IsaComRsiThread: STOPPING...");
 						this.DisconnectFromTarget();
 					}
 					else
 					{
-                        Form1.OPCLog.Info("IsaComRsiThread: LINK LOST...");
+                        OpcForm.OPCLog.Info("IsaComRsiThread: LINK LOST...");
 					}
 
 				}
@@ -469,7 +469,7 @@ namespace ZalveLia.OPC.DA
 					// Only references the exception so the variable counts as used.
 					te.GetHashCode();
 
-                    Form1.OPCLog.Error("IsaComRsiThread: TimeoutException");
+                    OpcForm.OPCLog.Error("IsaComRsiThread: TimeoutException");
 
 					// On timeout, started resources are marked LinkLost so that IsReadyToExecute
 					// answers their requests as out of service until the handshake runs again.
@@ -486,12 +486,12 @@ namespace ZalveLia.OPC.DA
 				catch (System.IO.IOException err)
 				{
 
-                    Form1.OPCLog.Error("IsaComRsiThread: IOException :" + err.ToString());
+                    OpcForm.OPCLog.Error("IsaComRsiThread: IOException :" + err.ToString());
 					this.targetRunning = false;
 				}
 				catch (System.Exception err)
 				{
-                    Form1.OPCLog.Error("IsaComRsiThread: Exception :" + err.ToString());
+                    OpcForm.OPCLog.Error("IsaComRsiThread: Exception :" + err.ToString());
 					this.targetRunning = false;
                     OpcCrashDump.CreateMiniDump(this.ToString());
 				}
@@ -532,7 +532,7 @@ namespace ZalveLia.OPC.DA
 		{
 			comSerial = new SerialPort(this.rsiParameter.port, (int)this.rsiParameter.baudrate);
 
-            Form1.OPCLog.Info(
+            OpcForm.OPCLog.Info(
 				"IsaComRsiThread : Opening serial port : " + this.rsiParameter.port +
 				", BaudRate : " + this.rsiParameter.baudrate +
 				", Parity : " + this.rsiParameter.parity +
@@ -543,11 +543,11 @@ namespace ZalveLia.OPC.DA
 			// read and write wait three times the base timeout.
 			this.comSerial.ReadTimeout = CONNECTION_RECEIVE_TIMEOUT;
 			this.comSerial.ReadTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-            Form1.OPCLog.Info("IsaComRsiThread: Reception Time-out = " + this.comSerial.ReadTimeout + " (ms)");
+            OpcForm.OPCLog.Info("IsaComRsiThread: Reception Time-out = " + this.comSerial.ReadTimeout + " (ms)");
 
 			this.comSerial.WriteTimeout = CONNECTION_TRANSMIT_TIMEOUT;
 			this.comSerial.WriteTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-            Form1.OPCLog.Info("IsaComRsiThread: Transmission Time-out = " + this.comSerial.WriteTimeout + " (ms)");
+            OpcForm.OPCLog.Info("IsaComRsiThread: Transmission Time-out = " + this.comSerial.WriteTimeout + " (ms)");
 
 			// Parity letters other than 'O' or 'E' leave the SerialPort default, and so do stop
 			// bit counts other than 1 or 2.
@@ -572,7 +572,7 @@ namespace ZalveLia.OPC.DA
 			// Flow control is only logged as unsupported, and the port still opens without it.
 			if (rsiParameter.flowcontrol)
 			{
-                Form1.OPCLog.Error("IsaComRsiThread: Hardware flow control not supported");
+                OpcForm.OPCLog.Error("IsaComRsiThread: Hardware flow control not supported");
 			}
 
 			comSerial.Open();

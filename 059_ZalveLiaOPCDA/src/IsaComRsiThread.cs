@@ -486,7 +486,7 @@ namespace ZalveLia.OPC.DA
                     // S_OK, so it is never left in the queue.
                     default:
                         {
-                            Form1.OPCLog.Error("isaComRsiThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
+                            OpcForm.OPCLog.Error("isaComRsiThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
                             break;
                         }
                 }
@@ -683,7 +683,7 @@ namespace ZalveLia.OPC.DA
                                 // and both count in readVariableInPacket.
                                 if (readRequestedVariable.Contains(myReadVar.VA) != true)
                                 {
-                                    Form1.OPCLog.Debug("IsaComResThread: Reading VA :" + myReadVar.VA);
+                                    OpcForm.OPCLog.Debug("IsaComResThread: Reading VA :" + myReadVar.VA);
                                     readRequestedVariable.Add(myReadVar.VA, myReadVar);
                                 }
 
@@ -756,12 +756,12 @@ namespace ZalveLia.OPC.DA
                         //If the communication problem it can be a reset !
                         if (Enum.IsDefined(typeof(IsaReturnedCheck), myReadRequest.RetCheck) == true)
                         {
-                            Form1.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target, Res:" + sourceResource
+                            OpcForm.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target, Res:" + sourceResource
                                 + " VA:" + varOffset + ", RC: " + myReadRequest.RetCheck);
                         }
                         else
                         {
-                            Form1.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target, Res:" + sourceResource
+                            OpcForm.OPCLog.Error("IsaComResThread thread : READ ERROR (no exception) with the target, Res:" + sourceResource
                                 + " VA:" + varOffset + ", UNKNOWN RC = " + (byte)myReadRequest.RetCheck);
                         }
                         resourceStates[sourceResource] = IsaResourceState.IsaResStateNotRunning;
@@ -780,7 +780,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (System.Exception e)
                 {
-                    Form1.OPCLog.Error("ExecuteReadRequest : Exception:" + e.GetHashCode());
+                    OpcForm.OPCLog.Error("ExecuteReadRequest : Exception:" + e.GetHashCode());
                     throw;
                 }
                 finally
@@ -836,7 +836,7 @@ namespace ZalveLia.OPC.DA
                 badConfig = false;
                 myRequestedResourceNumber = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb;
                 sourceResource = myRequestedResourceNumber;
-                Form1.OPCLog.Debug("isaComRsiThread: WRITE variable,  Res:" + myRequestedResourceNumber);
+                OpcForm.OPCLog.Debug("isaComRsiThread: WRITE variable,  Res:" + myRequestedResourceNumber);
                 requestedRSIChannel = (ushort)resourceRsiChannels[sourceResource];
 
                 if (((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).isBitField == true)
@@ -930,7 +930,7 @@ namespace ZalveLia.OPC.DA
                     if (myWriteRequest.SendRequest(this.myRsiStream, this.netRd, writeRequestedVariable,
                         serverWarningExcp, sourceResource, requestedRSIChannel) == false)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread :  Res:" + sourceResource + ", ExecuteWriteRequest : WRITE ERROR with the target: "
+                        OpcForm.OPCLog.Error("isaComRsiThread :  Res:" + sourceResource + ", ExecuteWriteRequest : WRITE ERROR with the target: "
                             + myWriteRequest.RetCheck);
                         serverErrorExcp = true;
                     }
@@ -955,12 +955,12 @@ namespace ZalveLia.OPC.DA
                             if (badConfig == true)
                             {
                                 wrVar.Quality = EnumQuality.BAD | EnumQuality.BAD_CONFIG_ERROR;
-                                Form1.OPCLog.Error("isaComRsiThread: WRITE BAD_CONFIG_ERROR");
+                                OpcForm.OPCLog.Error("isaComRsiThread: WRITE BAD_CONFIG_ERROR");
                             }
 
                             myRequest.Value = new ValueQT(myRequest.Value.Data, wrVar.Quality, DateTime.UtcNow);
 
-                            Form1.OPCLog.Debug("isaComRsiThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).ItemId +
+                            OpcForm.OPCLog.Debug("isaComRsiThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).ItemId +
                                                 " value=" + myRequest.Value.Data + " quality=" + wrVar.Quality);
 
                             if (serverErrorExcp == true)
@@ -974,7 +974,7 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (Exception e)
                     {
-                        Form1.OPCLog.Error("isaComRsiThread: Exception while answering OPC", e);
+                        OpcForm.OPCLog.Error("isaComRsiThread: Exception while answering OPC", e);
                         // An exception is logged with a crash dump and then swallowed. Any
                         // requests not yet removed stay at the head of the list.
                         OpcCrashDump.CreateMiniDump(this.ToString() + "1");
@@ -1019,7 +1019,7 @@ namespace ZalveLia.OPC.DA
                                 }
                                 else
                                 {
-                                    Form1.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" + cacheItem.VA);
+                                    OpcForm.OPCLog.Debug("ExecuteWriteRequest: Adding in Read Cache: Write item at VA=" + cacheItem.VA);
                                     cacheItem.Quality = EnumQuality.GOOD;
                                     // New cache entries get the same minimum size of 4 bytes that
                                     // the read path uses, so later reads of them ask for at least
@@ -1034,7 +1034,7 @@ namespace ZalveLia.OPC.DA
                         }
                         catch (Exception e)
                         {
-                            Form1.OPCLog.Error("isaComRsiThread: Exception while updating cache", e);
+                            OpcForm.OPCLog.Error("isaComRsiThread: Exception while updating cache", e);
                             OpcCrashDump.CreateMiniDump(this.ToString() + "2");
                         }
                     }
@@ -1095,14 +1095,14 @@ namespace ZalveLia.OPC.DA
 
                     if (readAnswerCache.CacheInvalidityAck)
                     {
-                        Form1.OPCLog.Info("isaComRsiThread: Cache invalidation acknowledged");
+                        OpcForm.OPCLog.Info("isaComRsiThread: Cache invalidation acknowledged");
                     }
                     else
                     {
                         // Without an acknowledgment, the reload is skipped and the cache is left
                         // flagged invalid.
                         doIt = false;
-                        Form1.OPCLog.Error("isaComRsiThread: Cache invalidation not acknowledged error");
+                        OpcForm.OPCLog.Error("isaComRsiThread: Cache invalidation not acknowledged error");
                     }
                 }
 
@@ -1138,7 +1138,7 @@ namespace ZalveLia.OPC.DA
                 {
                     string resultData = "NoError";
                     theRequest.Value = new ValueQT(resultData, EnumQuality.GOOD, DateTime.UtcNow);
-                    Form1.OPCLog.Info("isaComRsiThread: Res:" + targetResource + ", Symbols Reloaded successfully");
+                    OpcForm.OPCLog.Info("isaComRsiThread: Res:" + targetResource + ", Symbols Reloaded successfully");
 
                 }
                 else
@@ -1146,7 +1146,7 @@ namespace ZalveLia.OPC.DA
                     string resultData = "Error";
                     theRequest.Value = new ValueQT(resultData, EnumQuality.BAD, DateTime.UtcNow);
                     result = unchecked((EnumResultCode)((int)0x80040005L));
-                    Form1.OPCLog.Error("isaComRsiThread: Res:" + targetResource + ", Symbols Reload Error");
+                    OpcForm.OPCLog.Error("isaComRsiThread: Res:" + targetResource + ", Symbols Reload Error");
                 }
             }
             else
@@ -1188,14 +1188,14 @@ namespace ZalveLia.OPC.DA
                             // On failure the item still echoes the requested lock state, but with
                             // BAD quality.
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
-                            Form1.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", LOCK ERROR: "
+                            OpcForm.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", LOCK ERROR: "
                                 + myLock.RetCheck);
                             result = unchecked((EnumResultCode)((int)0x80040005L));
                         }
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            Form1.OPCLog.Debug("isaComRsiThread: Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
                         }
                     }
                     else
@@ -1205,14 +1205,14 @@ namespace ZalveLia.OPC.DA
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
-                            Form1.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", LOCK ERROR: "
+                            OpcForm.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", LOCK ERROR: "
                                 + myLock.RetCheck);
                             result = unchecked((EnumResultCode)((int)0x80040005L));
                         }
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            Form1.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
                         }
 
                     }
@@ -1228,14 +1228,14 @@ namespace ZalveLia.OPC.DA
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
-                            Form1.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", UNLOCK ERROR:"
+                            OpcForm.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", UNLOCK ERROR:"
                                 + myLock.RetCheck);
                             result = unchecked((EnumResultCode)((int)0x80040005L));
                         }
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            Form1.OPCLog.Debug("isaComRsiThread: Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
                         }
 
                     }
@@ -1246,14 +1246,14 @@ namespace ZalveLia.OPC.DA
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
-                            Form1.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", UNLOCK ERROR: "
+                            OpcForm.OPCLog.Error("isaComRsiThread: Res:" + myRequestedResourceNumber + ", UNLOCK ERROR: "
                                 + myLock.RetCheck);
                             result = unchecked((EnumResultCode)((int)0x80040005L));
                         }
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            Form1.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
                         }
                     }
                 }

@@ -306,7 +306,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Error("Unable to send message to device");
+                    OpcForm.OPCLog.Error("Unable to send message to device");
                     etcpStatus = EtcpError.Etcp_Err_RxGenericError;
                     return false;
                 }
@@ -314,13 +314,13 @@ namespace ZalveLia.OPC.DA
             }
             catch (System.IO.IOException recvex)
             {
-                Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout ", recvex);
+                OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout ", recvex);
                 throw;
             }
 
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception ", ex);
+                OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception ", ex);
                 throw;
             }
             finally
@@ -408,7 +408,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Error("Unable to send message to device");
+                    OpcForm.OPCLog.Error("Unable to send message to device");
                     etcpStatus = EtcpError.Etcp_Err_TimeOut;
                     return false;
                 }
@@ -417,13 +417,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException recvex)
             {
                 recvex.GetHashCode();
-                Form1.OPCLog.Info("SendStopDialogRequest: " + moduleName + " Timeout ");
+                OpcForm.OPCLog.Info("SendStopDialogRequest: " + moduleName + " Timeout ");
                 throw;
             }
 
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception ", ex);
+                OpcForm.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception ", ex);
                 throw;
             }
             finally
@@ -516,13 +516,13 @@ namespace ZalveLia.OPC.DA
             }
             catch (System.IO.IOException recvex)
             {
-                Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout ", recvex);
+                OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Timeout ", recvex);
                 return false;
             }
 
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception ", ex);
+                OpcForm.OPCLog.Error("SendStartDialogRequest: Res:" + resNum + " Exception ", ex);
                 OpcCrashDump.CreateMiniDump(this.ToString());
                 return false;
             }
@@ -613,13 +613,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException recvex)
             {
                 recvex.GetHashCode();
-                Form1.OPCLog.Info("SendStopDialogRequest: " + moduleName + " Timeout ");
+                OpcForm.OPCLog.Info("SendStopDialogRequest: " + moduleName + " Timeout ");
                 return false;
             }
 
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception ", ex);
+                OpcForm.OPCLog.Error("SendStopDialogRequest: " + moduleName + " Exception ", ex);
                 OpcCrashDump.CreateMiniDump(this.ToString());
                 return false;
             }
@@ -656,7 +656,7 @@ namespace ZalveLia.OPC.DA
 
             if (myDwlFile.Exists == false)
             {
-                Form1.OPCLog.Error("CheckDownloadCapability : File not found : " + pathToFile);
+                OpcForm.OPCLog.Error("CheckDownloadCapability : File not found : " + pathToFile);
                 return false;
             }
 
@@ -669,14 +669,14 @@ namespace ZalveLia.OPC.DA
                 {
                     if (resRdcc < ISA_RDCC_64BITS)
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle LREAL type");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle LREAL type");
                         return false;
                     }
                     else
                     {
                         if ((resCapabilities & 0x00000020) == 0x0) // Bit 5 - LREAL
                         {
-                            Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle LREAL type");
+                            OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle LREAL type");
                             return false;
                         }
                     }
@@ -689,14 +689,14 @@ namespace ZalveLia.OPC.DA
                 {
                     if (resRdcc < ISA_RDCC_64BITS)
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle LINT type");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle LINT type");
                         return false;
                     }
                     else
                     {
                         if ((resCapabilities & 0x00000010) == 0x0) // Bit 4 - LINT
                         {
-                            Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle LINT type");
+                            OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle LINT type");
                             return false;
                         }
                     }
@@ -710,7 +710,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if (resRdcc < ISA_RDCC_NEW_DATA_TYPES)
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle NEW DATA types");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle NEW DATA types");
                         return false;
                     }
                 }
@@ -722,7 +722,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if (resRdcc < ISA_RDCC_SFC_CHILD_GSTART)
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Target cannot handle EXTENDED GSTART-GRST");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Target cannot handle EXTENDED GSTART-GRST");
                         return false;
                     }
                 }
@@ -735,7 +735,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if ((resCapabilities & 0x00002000) == 0x0) // Bit 13 - Enhanced On-LIne-Change
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Project is ENHANCED but target is not");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Project is ENHANCED but target is not");
                         return false;
                     }
                 }
@@ -743,7 +743,7 @@ namespace ZalveLia.OPC.DA
                 {
                     if ((resCapabilities & 0x00002000) != 0x0) // Bit 13 - Enhanced On-LIne-Change
                     {
-                        Form1.OPCLog.Error("CheckDownloadCapability : Target is ENHANCED but project is not");
+                        OpcForm.OPCLog.Error("CheckDownloadCapability : Target is ENHANCED but project is not");
                         return false;
                     }
                 }
@@ -911,7 +911,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception ex)
             {
-                Form1.OPCLog.Error("FormatSystemEvents: Generic Exception :" + ex.ToString());
+                OpcForm.OPCLog.Error("FormatSystemEvents: Generic Exception :" + ex.ToString());
                 OpcCrashDump.CreateMiniDump(this.ToString());
             }
             return true;
@@ -1090,7 +1090,7 @@ namespace ZalveLia.OPC.DA
             catch (Exception ex)
             {
                 string exceptionMsg = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ItemId;
-                Form1.OPCLog.Error("GiveAnAnswerToOpcServer: Exception on item :" + exceptionMsg + ", Exception " + ex);
+                OpcForm.OPCLog.Error("GiveAnAnswerToOpcServer: Exception on item :" + exceptionMsg + ", Exception " + ex);
                 OpcCrashDump.CreateMiniDump(this.ToString());
             }
         }
@@ -1102,74 +1102,74 @@ namespace ZalveLia.OPC.DA
         protected void LogResourceCapabilities(UInt16 theResNumber, uint theCapabilities)
         {
             if ((theCapabilities & 0x00000001) != 0x0) // Bit 0 - TIC Step-by-Step
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Step-by-Step debugging supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Step-by-Step debugging supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Step-by-Step debugging NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Step-by-Step debugging NOT supported");
 
             if ((theCapabilities & 0x00000002) != 0x0) // Bit 1 - TIC Long Jump
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Long Jump supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Long Jump supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Long Jump NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : TIC Long Jump NOT supported");
 
             if ((theCapabilities & 0x00000004) != 0x0) // Bit 2 - Internal var locking with daemon
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Internal variable locking supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Internal variable locking supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Internal variable locking NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Internal variable locking NOT supported");
 
             if ((theCapabilities & 0x00000008) != 0x0) // Bit 3 - New Binding
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : New binding supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : New binding supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : New binding NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : New binding NOT supported");
 
             if ((theCapabilities & 0x00000010) != 0x0) // Bit 4 - LInt+ULint
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : LINT and ULINT variable type supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : LINT and ULINT variable type supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : LINT and ULINT variable type NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : LINT and ULINT variable type NOT supported");
 
             if ((theCapabilities & 0x00000020) != 0x0) // Bit 5 - Lreal
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : LREAL double precision variable type supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : LREAL double precision variable type supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : LREAL double precision variable type NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : LREAL double precision variable type NOT supported");
 
             if ((theCapabilities & 0x00000040) != 0x0) // Bit 6 - +resNumber
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Extended resource information supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Extended resource information supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Extended resource information NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Extended resource information NOT supported");
 
             if ((theCapabilities & 0x00000080) != 0x0) // Bit 7 - SOE
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : SOE service supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : SOE service supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : SOE service NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : SOE service NOT supported");
 
             if ((theCapabilities & 0x00000100) != 0x0) // Bit 8 - Modbus
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Modbus service supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Modbus service supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Modbus service NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Modbus service NOT supported");
 
             if ((theCapabilities & 0x00000200) != 0x0) // Bit 9 - NewBindingUpdate
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : New binding update behavior supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : New binding update behavior supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : New binding update behavior NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : New binding update behavior NOT supported");
 
             if ((theCapabilities & 0x00000800) != 0x0) // Bit 11 - Optimised TIC
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Optimised TIC supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Optimised TIC supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Optimised TIC NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Optimised TIC NOT supported");
 
             if ((theCapabilities & 0x00001000) != 0x0) // Bit 12 - us cycle time
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Microseconds cycle time supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Microseconds cycle time supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Microseconds cycle time NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Microseconds cycle time NOT supported");
 
             if ((theCapabilities & 0x00002000) != 0x0) // Bit 13 - Enhanced On-Line-Change
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Enhanced on-line-change supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Enhanced on-line-change supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : Enhanced on-line-change NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : Enhanced on-line-change NOT supported");
 
             if ((theCapabilities & 0x00004000) != 0x0) // Bit 14 - IEC 61850
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : SRV61850 supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : SRV61850 supported");
             else
-                Form1.OPCLog.Info("Capability Res: " + theResNumber + " : SRV61850 NOT supported");
+                OpcForm.OPCLog.Info("Capability Res: " + theResNumber + " : SRV61850 NOT supported");
         }
         #endregion
     }

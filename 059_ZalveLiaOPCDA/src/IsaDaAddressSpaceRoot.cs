@@ -287,7 +287,7 @@ namespace ZalveLia.OPC.DA
       }
       // validate element IDs
       if ( elements.Count > 0 ) {
-        Form1.OPCLog.Error ("QueryAddressSpaceElementData : Rejected Item : " + anElementID);
+        OpcForm.OPCLog.Error ("QueryAddressSpaceElementData : Rejected Item : " + anElementID);
       }
 
       ZalveLiaDaAddressSpaceElement rejectedElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement () as ZalveLiaDaAddressSpaceElement;

@@ -114,8 +114,8 @@ namespace ZalveLia.OPC.DA
     protected override void Run()
     {
 
-      if (Form1.OPCLog.IsDebugEnabled)
-        Form1.OPCLog.Debug("IsaEtcpReadManagerThread: STARTED,  resNumber:" + resourceNumber);
+      if (OpcForm.OPCLog.IsDebugEnabled)
+        OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: STARTED,  resNumber:" + resourceNumber);
 
 
       // This thread holds its list's end mutex for its whole lifetime. The finally block releases
@@ -182,8 +182,8 @@ namespace ZalveLia.OPC.DA
           ///--- ACKNOWLEDGE CACHE INVALIDATION
           if (myReadRequestCache.CacheIsInvalid && !myReadRequestCache.CacheInvalidityAck)
           {
-            if (Form1.OPCLog.IsInfoEnabled)
-              Form1.OPCLog.Info("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", Acknowledging cache invalidation");
+            if (OpcForm.OPCLog.IsInfoEnabled)
+              OpcForm.OPCLog.Info("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", Acknowledging cache invalidation");
 
             myReadRequestCache.CacheInvalidityAck = true;
             System.Threading.Thread.Sleep(clientCycleTime);
@@ -204,8 +204,8 @@ namespace ZalveLia.OPC.DA
             opcRequestSaved = opcRequestVarList[0];
 
             if (myFirstTime == true) {
-              if (Form1.OPCLog.IsDebugEnabled)
-                Form1.OPCLog.Debug("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", list of variable not empty, count=" + opcRequestVarList.Count);
+              if (OpcForm.OPCLog.IsDebugEnabled)
+                OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", list of variable not empty, count=" + opcRequestVarList.Count);
               myFirstTime = false;
             }
 
@@ -229,8 +229,8 @@ namespace ZalveLia.OPC.DA
               // fill before stale answers are served.
               if (cacheAfterStringent)
               {
-                if (Form1.OPCLog.IsErrorEnabled)
-                  Form1.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Exceeding polling rate capacity, cache size = " + myReadRequestCache.CacheSize() + ", requests count = " + opcRequestVarList.Count + ", variableRegistered = " + nbVarRegInOpc );
+                if (OpcForm.OPCLog.IsErrorEnabled)
+                  OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Exceeding polling rate capacity, cache size = " + myReadRequestCache.CacheSize() + ", requests count = " + opcRequestVarList.Count + ", variableRegistered = " + nbVarRegInOpc );
 
                 // Flush: every queued request, of any kind, is answered from whatever is cached,
                 // with UNCERTAIN_LAST_USABLE quality. Nothing is sent to the target.
@@ -332,8 +332,8 @@ namespace ZalveLia.OPC.DA
                   opcRequestSaved = opcRequestVarList[0];
                   varVA = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarVa;
 
-                  if (Form1.OPCLog.IsDebugEnabled)
-                    Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Read request VA :" + varVA);
+                  if (OpcForm.OPCLog.IsDebugEnabled)
+                    OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Read request VA :" + varVA);
 
 
                   readIsDisabled = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ReadDisable;
@@ -356,8 +356,8 @@ namespace ZalveLia.OPC.DA
                       readWriteRequestSaved
                             = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ElementOriginalType);
                       readWriteRequestSaved.Quality = EnumQuality.BAD_CONFIG_ERROR;
-                      if (Form1.OPCLog.IsErrorEnabled)
-                        Form1.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
+                      if (OpcForm.OPCLog.IsErrorEnabled)
+                        OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
                           + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                           + ", BitField Type: " + readWriteRequestSaved.Type.ToString());
                     }
@@ -366,8 +366,8 @@ namespace ZalveLia.OPC.DA
                       readWriteRequestSaved
                             = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarIXLSimpleType);
                       readWriteRequestSaved.Quality = EnumQuality.BAD_CONFIG_ERROR;
-                      if (Form1.OPCLog.IsErrorEnabled)
-                        Form1.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
+                      if (OpcForm.OPCLog.IsErrorEnabled)
+                        OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
                           + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                           + ", Type: " + readWriteRequestSaved.Type.ToString());
                     }
@@ -403,8 +403,8 @@ namespace ZalveLia.OPC.DA
                       if (timeSinceLastReadRequest.TotalMilliseconds > readExpirationTime.TotalMilliseconds
                         || approxTimeComplete.TotalMilliseconds > readExpirationTime.TotalMilliseconds)
                       {
-                        if (Form1.OPCLog.IsDebugEnabled)
-                          Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Cache expired:" 
+                        if (OpcForm.OPCLog.IsDebugEnabled)
+                          OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Cache expired:" 
                             + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                             + ", Cache Timestamp=" + readWriteRequestSaved.Timestamp + "("
 													+ readWriteRequestSaved.Timestamp.Millisecond + " ms)");
@@ -419,8 +419,8 @@ namespace ZalveLia.OPC.DA
                       }
                       else
                       {
-                        if (Form1.OPCLog.IsDebugEnabled)
-                          Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Cache NOT expired:"
+                        if (OpcForm.OPCLog.IsDebugEnabled)
+                          OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Cache NOT expired:"
                             + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                             + ", Cache Timestamp=" + readWriteRequestSaved.Timestamp + "("
                             + readWriteRequestSaved.Timestamp.Millisecond + " ms)");
@@ -428,8 +428,8 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                      if (Form1.OPCLog.IsDebugEnabled)
-                        Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Request Pending:"
+                      if (OpcForm.OPCLog.IsDebugEnabled)
+                        OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Request Pending:"
                           + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId);
                     }
                   }
@@ -454,8 +454,8 @@ namespace ZalveLia.OPC.DA
                     }
                     readRequest.VA = varVA;
 
-                    if (Form1.OPCLog.IsDebugEnabled)
-                      Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Adding in cache :"
+                    if (OpcForm.OPCLog.IsDebugEnabled)
+                      OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Adding in cache :"
                         + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                         + ", VA = " + varVA);
 
@@ -498,8 +498,8 @@ namespace ZalveLia.OPC.DA
                   // pass logs the list size again.
                   if (opcRequestVarList.Count == 1)
                   {
-                    if (Form1.OPCLog.IsDebugEnabled)
-                      Form1.OPCLog.Debug("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", list of variable processed completly");
+                    if (OpcForm.OPCLog.IsDebugEnabled)
+                      OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: RES:" + resourceNumber + ", list of variable processed completly");
                     myFirstTime = true;
                   }
 
@@ -570,8 +570,8 @@ namespace ZalveLia.OPC.DA
                         myOutReadRequestQueue.Add(lockDummyRead);
                       }
 
-                      if (Form1.OPCLog.IsDebugEnabled)
-                        Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Lock Cache expired:"
+                      if (OpcForm.OPCLog.IsDebugEnabled)
+                        OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Lock Cache expired:"
                           + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
                           + ", LockRequestTime=" + myOutReadRequestQueue.LockTimestamp);
                     }
@@ -803,8 +803,8 @@ namespace ZalveLia.OPC.DA
               }
               
               
-              if (Form1.OPCLog.IsErrorEnabled)
-                Form1.OPCLog.Error("IsaEtcpReadManagerThread: This Request is unknown:"
+              if (OpcForm.OPCLog.IsErrorEnabled)
+                OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: This Request is unknown:"
                   + opcRequestSaved.AddressSpaceElement.ItemId 
                   + "  Type=" + opcRequestSaved.TransactionType);
 
@@ -853,8 +853,8 @@ namespace ZalveLia.OPC.DA
       }
       catch (Exception ex)
       {
-        if (Form1.OPCLog.IsErrorEnabled)
-          Form1.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + " Exception:", ex);
+        if (OpcForm.OPCLog.IsErrorEnabled)
+          OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + " Exception:", ex);
         OpcCrashDump.CreateMiniDump(ToString());
       }
       finally
@@ -866,23 +866,23 @@ namespace ZalveLia.OPC.DA
         bool success = myInputListOfOthersRequest.MutexThreadEnd.WaitOne(1000, false);
         if (!success)
         {
-          if (Form1.OPCLog.IsErrorEnabled)
-            Form1.OPCLog.Error("IsaEtcpReadManagerThread: COM Thread Res:" + myInputListOfOthersRequest.IsaTargetResNb 
+          if (OpcForm.OPCLog.IsErrorEnabled)
+            OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: COM Thread Res:" + myInputListOfOthersRequest.IsaTargetResNb 
               + " not cleaned before exiting");
           myCommThread.KillThread();
         }
         else
         {
-          if (Form1.OPCLog.IsDebugEnabled)
-            Form1.OPCLog.Debug(
+          if (OpcForm.OPCLog.IsDebugEnabled)
+            OpcForm.OPCLog.Debug(
                   "IsaEtcpReadManagerThread: COM Thread Res:" + myInputListOfOthersRequest.IsaTargetResNb + " stopped successfully");
           myInputListOfOthersRequest.MutexThreadEnd.ReleaseMutex();
         }
 
         opcRequestVarList.MutexThreadEnd.ReleaseMutex();
 
-        if (Form1.OPCLog.IsDebugEnabled)
-          Form1.OPCLog.Debug("IsaEtcpReadManagerThread: STOPPED,  resNumber:" + resourceNumber);
+        if (OpcForm.OPCLog.IsDebugEnabled)
+          OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: STOPPED,  resNumber:" + resourceNumber);
       }
 
     }
@@ -1081,8 +1081,8 @@ namespace ZalveLia.OPC.DA
         // Backlog as a percentage of cache entries. For example, a minimum queue of 50 with 200
         // cached entries gives 25%.
         float notDone = (readRequestPendingCount * 100f) / myReadRequestCache.CacheSize();
-        if (Form1.OPCLog.IsWarnEnabled) 
-          Form1.OPCLog.Warn("Exceeding target communication capacity, not done=" + notDone + "%");
+        if (OpcForm.OPCLog.IsWarnEnabled) 
+          OpcForm.OPCLog.Warn("Exceeding target communication capacity, not done=" + notDone + "%");
       }
 
       // Reset to the maximum value so that the first sample of the new minute becomes the minimum.
@@ -1138,8 +1138,8 @@ namespace ZalveLia.OPC.DA
         }
         else
         {
-          if (Form1.OPCLog.IsInfoEnabled)
-            Form1.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", VM cycle time = " + vmCycleTime.TotalMilliseconds + " (ms) (Default, requesting true value)");
+          if (OpcForm.OPCLog.IsInfoEnabled)
+            OpcForm.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", VM cycle time = " + vmCycleTime.TotalMilliseconds + " (ms) (Default, requesting true value)");
           return;
         }
       }
@@ -1194,8 +1194,8 @@ namespace ZalveLia.OPC.DA
       if (timeoutValue.TotalMilliseconds != readExpirationTime.TotalMilliseconds)
       {
         readExpirationTime = timeoutValue;
-        if (Form1.OPCLog.IsInfoEnabled)
-          Form1.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read Expiration Time = " + readExpirationTime.TotalMilliseconds + " (ms)");
+        if (OpcForm.OPCLog.IsInfoEnabled)
+          OpcForm.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read Expiration Time = " + readExpirationTime.TotalMilliseconds + " (ms)");
       }
     }
 
@@ -1230,8 +1230,8 @@ namespace ZalveLia.OPC.DA
       if (timeoutValue.TotalMilliseconds != lockExpirationTime.TotalMilliseconds)
       {
         lockExpirationTime = timeoutValue;
-        if (Form1.OPCLog.IsInfoEnabled)
-          Form1.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Lock Expiration Time = " + lockExpirationTime.TotalMilliseconds + " (ms)");
+        if (OpcForm.OPCLog.IsInfoEnabled)
+          OpcForm.OPCLog.Info("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Lock Expiration Time = " + lockExpirationTime.TotalMilliseconds + " (ms)");
       }
     }
 

@@ -76,7 +76,7 @@ namespace ZalveLia.OPC.DA
 
     public int Initialize()
     {
-      Application.Instance.ShutdownRequest += new ShutdownRequestHandler(Form1.Shutdown);
+      Application.Instance.ShutdownRequest += new ShutdownRequestHandler(OpcForm.Shutdown);
       return (int)RetCode.Ok;
     }
 
@@ -105,7 +105,7 @@ namespace ZalveLia.OPC.DA
       {
         if (a.GetName().Name.StartsWith("Softing") || a.GetName().Name.StartsWith("log4net"))
         {
-          Form1.OPCLog.Info("Dll used: " + a.FullName);
+          OpcForm.OPCLog.Info("Dll used: " + a.FullName);
         }
       }
     }
@@ -153,7 +153,7 @@ namespace ZalveLia.OPC.DA
 
     public int Terminate()
     {
-      Application.Instance.ShutdownRequest -= new ShutdownRequestHandler(Form1.Shutdown);
+      Application.Instance.ShutdownRequest -= new ShutdownRequestHandler(OpcForm.Shutdown);
       return Application.Instance.Terminate();
     }
   }
@@ -165,7 +165,7 @@ namespace ZalveLia.OPC.DA
   {
     public static void CreateMiniDump(string where)
     {
-      Form1.OPCLog.Error("CreateMiniDump: " + where + Environment.NewLine + Environment.StackTrace);
+      OpcForm.OPCLog.Error("CreateMiniDump: " + where + Environment.NewLine + Environment.StackTrace);
     }
   }
 }

@@ -200,7 +200,7 @@ namespace ZalveLia.OPC.DA
 			// CODE
 			//--------------
 
-			Form1.OPCLog.Info("IsaRsiReadManagerThread: STARTED");
+			OpcForm.OPCLog.Info("IsaRsiReadManagerThread: STARTED");
 			// This mutex is held for the whole life of the loop and released in the finally block,
 			// so whoever waits on it knows the thread has ended.
 			opcRequestVarList.MutexThreadEnd.WaitOne();
@@ -230,7 +230,7 @@ namespace ZalveLia.OPC.DA
                     // until the cache is valid again, and no requests are served meanwhile.
                     if (myReadRequestCache.CacheIsInvalid && !myReadRequestCache.CacheInvalidityAck)
 					{
-						Form1.OPCLog.Info("IsaRsiReadManagerThread: Acknowledging cache invalidation");
+						OpcForm.OPCLog.Info("IsaRsiReadManagerThread: Acknowledging cache invalidation");
                         myReadRequestCache.CacheInvalidityAck= true;
                         Thread.Sleep(clientCycleTime);
 					}
@@ -244,7 +244,7 @@ namespace ZalveLia.OPC.DA
 						
 						if (firstTime )
 						{
-							Form1.OPCLog.Debug("IsaRsiReadManagerThread:, list of variable not empty, count="+opcRequestVarList.Count);
+							OpcForm.OPCLog.Debug("IsaRsiReadManagerThread:, list of variable not empty, count="+opcRequestVarList.Count);
 							firstTime= false;
 						}
 					
@@ -265,7 +265,7 @@ namespace ZalveLia.OPC.DA
 						if ( (opcRequestVarList.Count > (long)(5*maximumVariableMonitored)) &&
 						     (myReadRequestCache.CacheSize() > 0) && detectClientRequestFlag)
 						{
-                            Form1.OPCLog.Error("IsaRsiReadManagerThread: , Exceeding polling rate capacity, cache size = "+ myReadRequestCache.CacheSize()
+                            OpcForm.OPCLog.Error("IsaRsiReadManagerThread: , Exceeding polling rate capacity, cache size = "+ myReadRequestCache.CacheSize()
 											+ ", requests count = "
 											+ opcRequestVarList.Count +", variableRegistered = "+maximumVariableMonitored);
 								
@@ -353,7 +353,7 @@ namespace ZalveLia.OPC.DA
 
 									TimeSpan myCycleTime= (TimeSpan) resourceCycleTimes[resNumber];
 									
-									Form1.OPCLog.Debug("IsaRsiReadManagerThread: Read request VA :"+varVa);
+									OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Read request VA :"+varVa);
 																		
 									// check if the variable is read disabled ...
 									readDisable= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ReadDisable;
@@ -377,13 +377,13 @@ namespace ZalveLia.OPC.DA
 										{
 											theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resourceNumber);
 											theAnswerResult.Quality= EnumQuality.BAD_CONFIG_ERROR;
-											Form1.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", BitField Type: " + theAnswerResult.Type.ToString());
+											OpcForm.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", BitField Type: " + theAnswerResult.Type.ToString());
 										}
 										else
 										{
 											theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType,resourceNumber);
 											theAnswerResult.Quality= EnumQuality.BAD_CONFIG_ERROR;
-											Form1.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", Type: " + theAnswerResult.Type.ToString());
+											OpcForm.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", Type: " + theAnswerResult.Type.ToString());
 										}
 									}
 									else if ( myReadRequestCache.IsInCacheRVA(vaKey)) 
@@ -414,7 +414,7 @@ namespace ZalveLia.OPC.DA
 												if( (cacheExpirationTime.TotalMilliseconds > myReadExpirationTime.TotalMilliseconds) || 
 												    (delayExpirationTime.TotalMilliseconds > myReadExpirationTime.TotalMilliseconds))
 												{
-													Form1.OPCLog.Debug("IsaRsiReadManagerThread: Read Cache expired:"+theRequest.AddressSpaceElement.ItemId + ", Cache Timestamp="+theAnswerResult.Timestamp+"("+theAnswerResult.Timestamp.Millisecond+" ms)");
+													OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Read Cache expired:"+theRequest.AddressSpaceElement.ItemId + ", Cache Timestamp="+theAnswerResult.Timestamp+"("+theAnswerResult.Timestamp.Millisecond+" ms)");
 													// Disable the item cache until the communication is done
 													myReadRequestCache[vaKey].IsRequestPending= true;
 													outgoingRquestQueue.Add(theAnswerResult);
@@ -422,12 +422,12 @@ namespace ZalveLia.OPC.DA
 												}
 												else
 												{
-													Form1.OPCLog.Debug("IsaRsiReadManagerThread: Cache NOT expired:"+theRequest.AddressSpaceElement.ItemId + ", Cache Timestamp="+theAnswerResult.Timestamp+"("+theAnswerResult.Timestamp.Millisecond+" ms)");
+													OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Cache NOT expired:"+theRequest.AddressSpaceElement.ItemId + ", Cache Timestamp="+theAnswerResult.Timestamp+"("+theAnswerResult.Timestamp.Millisecond+" ms)");
 												}
 											}
 											else
 											{
-												Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Request Pending:"+theRequest.AddressSpaceElement.ItemId);
+												OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Request Pending:"+theRequest.AddressSpaceElement.ItemId);
 											}
 										}
 									}
@@ -435,7 +435,7 @@ namespace ZalveLia.OPC.DA
 									{
 										// add in the cache 
 										UpdateReadExpirationTime(resourceNumber, theRequest, theRequest.AddressSpaceElement.UpdateRate);
-										Form1.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Read Cache:"+theRequest.AddressSpaceElement.ItemId);
+										OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Read Cache:"+theRequest.AddressSpaceElement.ItemId);
 										ReadWriteRequest theReq= null;
 										if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
 										{
@@ -486,7 +486,7 @@ namespace ZalveLia.OPC.DA
 									// if complete list has been processed
 									if (opcRequestVarList.Count == 1)
 									{
-										Form1.OPCLog.Debug("IsaRsiReadManagerThread: RES:"+resNumber+", list of variable processed completly");
+										OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: RES:"+resNumber+", list of variable processed completly");
 										firstTime= true;
 									}
 															
@@ -569,7 +569,7 @@ namespace ZalveLia.OPC.DA
 											outgoingRquestQueue.Add(requestForLockBit);
 										}
 										
-										Form1.OPCLog.Debug("IsaEtcpReadManagerThread: Lock Cache expired:"+theRequest.AddressSpaceElement.ItemId + ", LockRequestTime="+outgoingRquestQueue.LockTimestamp);
+										OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Lock Cache expired:"+theRequest.AddressSpaceElement.ItemId + ", LockRequestTime="+outgoingRquestQueue.LockTimestamp);
 									}
 									
 									theRequest.Value= new ValueQT(criticalSectionLockStatus, EnumQuality.GOOD, DateTime.UtcNow);
@@ -578,7 +578,7 @@ namespace ZalveLia.OPC.DA
 								else
 								{
 									// add in the cache 
-									Form1.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Lock Cache:"+theRequest.AddressSpaceElement.ItemId);
+									OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Lock Cache:"+theRequest.AddressSpaceElement.ItemId);
 									ReadWriteRequest theReq= null;
 									theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resNumber);
 									theReq.VA= varVa;
@@ -830,7 +830,7 @@ namespace ZalveLia.OPC.DA
 						//------------------------------
 						else
 						{
-							Form1.OPCLog.Error("IsaRsiReadManagerThread: This Request is unknown:"+theRequest.AddressSpaceElement.ItemId + "  Type="+theRequest.TransactionType);
+							OpcForm.OPCLog.Error("IsaRsiReadManagerThread: This Request is unknown:"+theRequest.AddressSpaceElement.ItemId + "  Type="+theRequest.TransactionType);
 							
 							// Unknown requests are still completed and removed, so they can never
 							// block the head of the list.
@@ -878,7 +878,7 @@ namespace ZalveLia.OPC.DA
 			}
 			catch (Exception e)
 			{
-				Form1.OPCLog.Error("IsaRsiReadManagerThread:  Exception:", e);
+				OpcForm.OPCLog.Error("IsaRsiReadManagerThread:  Exception:", e);
 					
 				// create a minidump file
 				OpcCrashDump.CreateMiniDump(this.ToString());
@@ -892,18 +892,18 @@ namespace ZalveLia.OPC.DA
 				
 				if (! res)
 				{
-					Form1.OPCLog.Error("IsaRsiReadManagerThread: COM Thread Port:"+myInputListOfOthersRequest.IsaTargetConnectionParameter+ " Res:"+ myInputListOfOthersRequest.IsaTargetResNb+ " not cleaned before exiting");
+					OpcForm.OPCLog.Error("IsaRsiReadManagerThread: COM Thread Port:"+myInputListOfOthersRequest.IsaTargetConnectionParameter+ " Res:"+ myInputListOfOthersRequest.IsaTargetResNb+ " not cleaned before exiting");
 					myCommThread.KillThread();
 				}
 				else
 				{
-					Form1.OPCLog.Debug("IsaRsiReadManagerThread: COM Thread Port:" +myInputListOfOthersRequest.IsaTargetConnectionParameter+ " Res:"+ myInputListOfOthersRequest.IsaTargetResNb+ " stopped successfully");
+					OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: COM Thread Port:" +myInputListOfOthersRequest.IsaTargetConnectionParameter+ " Res:"+ myInputListOfOthersRequest.IsaTargetResNb+ " stopped successfully");
 					// The end mutex is released only if the wait obtained it.
 					myInputListOfOthersRequest.MutexThreadEnd.ReleaseMutex();
 				}
 				
 				opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-				Form1.OPCLog.Info("IsaRsiReadManagerThread: STOPPED");
+				OpcForm.OPCLog.Info("IsaRsiReadManagerThread: STOPPED");
 			}		
 		}
 
@@ -1123,7 +1123,7 @@ namespace ZalveLia.OPC.DA
 						if (numberOfRequestPending > 0)
 						{
 							workLoadInPercent= ((float)numberOfRequestPending*100)/myReadRequestCache.CacheSize();					
-							Form1.OPCLog.Warn("Exceeding target communication capacity, not done="+workLoadInPercent+"%");												
+							OpcForm.OPCLog.Warn("Exceeding target communication capacity, not done="+workLoadInPercent+"%");												
 						}
 					}
 					readRequestPendingCounts[resDesc.ResNumber]= System.Int64.MaxValue;	
@@ -1203,7 +1203,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Info("IsaEtcpReadManagerThread: Res:"+theResNumber+", VM cycle time = "+ myCycleTime.TotalMilliseconds+ " (ms) (Default, requesting true value)");
+					OpcForm.OPCLog.Info("IsaEtcpReadManagerThread: Res:"+theResNumber+", VM cycle time = "+ myCycleTime.TotalMilliseconds+ " (ms) (Default, requesting true value)");
 				}
 			}
 			else
@@ -1225,7 +1225,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					Form1.OPCLog.Info("IsaRsiReadManagerThread: Res:"+theResNumber+", VM cycle time = "+ myCycleTime.TotalMilliseconds+ " (ms) (Default, requesting true value)");
+					OpcForm.OPCLog.Info("IsaRsiReadManagerThread: Res:"+theResNumber+", VM cycle time = "+ myCycleTime.TotalMilliseconds+ " (ms) (Default, requesting true value)");
 				}
 			}		
 		}
@@ -1273,7 +1273,7 @@ namespace ZalveLia.OPC.DA
 			if( readExpirationInterval.TotalMilliseconds != currentResourceExpirationTime.TotalMilliseconds)
 			{
 				readExpirationTimes[theResource]= readExpirationInterval;
-				Form1.OPCLog.Info("IsaRsiReadManagerThread: IP:" + hostName + " Res:" + theResource + ", Read Expiration Time = " + readExpirationInterval.TotalMilliseconds + " (ms)");
+				OpcForm.OPCLog.Info("IsaRsiReadManagerThread: IP:" + hostName + " Res:" + theResource + ", Read Expiration Time = " + readExpirationInterval.TotalMilliseconds + " (ms)");
 			}
 		}
 
@@ -1315,7 +1315,7 @@ namespace ZalveLia.OPC.DA
 			if( lockExpirationInterval.TotalMilliseconds != currentResourceLockInterval.TotalMilliseconds)
 			{
 				lockExpirationTimes[theResource]= lockExpirationInterval;
-				Form1.OPCLog.Info("IsaRsiReadManagerThread: IP:" + hostName + " Res:" + theResource+ ", Lock Expiration Time = " + lockExpirationInterval.TotalMilliseconds + " (ms)");
+				OpcForm.OPCLog.Info("IsaRsiReadManagerThread: IP:" + hostName + " Res:" + theResource+ ", Lock Expiration Time = " + lockExpirationInterval.TotalMilliseconds + " (ms)");
 			}
 		}
 		
@@ -1388,7 +1388,7 @@ namespace ZalveLia.OPC.DA
 				
 			// The command status returns to IDLE whether or not the query succeeded.
 			opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
-			Form1.OPCLog.Debug("IsaRsiReadManagerThread: IsaGetCycleTime Answered, Res:" + theResource);						
+			OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: IsaGetCycleTime Answered, Res:" + theResource);						
 		}
 	}
 }

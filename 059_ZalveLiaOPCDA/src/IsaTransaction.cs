@@ -68,14 +68,14 @@ namespace ZalveLia.OPC.DA
       }
 
       ArrayList RequestList = new ArrayList(this.Requests);
-      Form1.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, number of reads to process={1}",
+      OpcForm.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, number of reads to process={1}",
        Key, RequestList.Count);
       int i_req_sent = 0;
       int i = 0;
       #region IsaTransaction
       try {
         for (; i < RequestList.Count; i++) {
-          Form1.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, Processing Request #{1}",
+          OpcForm.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, Processing Request #{1}",
             Key, i);
           IsaRequest request = (IsaRequest)RequestList[i];
           request.IsaTransactionType = EtcpRequestCode.IsaRead;
@@ -83,7 +83,7 @@ namespace ZalveLia.OPC.DA
           // Returns true when the request was completed on the spot (CommandStatus answer or
           // unroutable), not when it was queued; i_req_sent counts those.
           if (request.PropertyId == 0 && AddRequestToComList(request)) {
-            Form1.OPCLog.Debug("HandleReadRequests, Request has not been sent to any Thread");
+            OpcForm.OPCLog.Debug("HandleReadRequests, Request has not been sent to any Thread");
             i_req_sent++;
           }
 
@@ -101,7 +101,7 @@ namespace ZalveLia.OPC.DA
               request.Result = unchecked((EnumResultCode)0x80040005);
             request.Complete();
           }
-          Form1.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, Processing Request #{1} - DONE",
+          OpcForm.OPCLog.DebugFormat("HandleReadRequests : TransactionKey={0}, Processing Request #{1} - DONE",
            Key, i);
         }
         string strLog = "";
@@ -109,20 +109,20 @@ namespace ZalveLia.OPC.DA
           strLog = strLog + q.Count;
           strLog += "  ";
         }
-        Form1.OPCLog.Debug("HandleReadRequests ETCP Completed, number of reads=" + RequestList.Count + ", lists sizes =" + strLog);
+        OpcForm.OPCLog.Debug("HandleReadRequests ETCP Completed, number of reads=" + RequestList.Count + ", lists sizes =" + strLog);
 
         foreach (IsaComList q in comCIPReadRequestQueue) {
           strLog = strLog + q.Count;
           strLog += "  ";
         }
-        Form1.OPCLog.Debug("HandleReadRequests CIP Completed, number of reads=" + RequestList.Count + ", lists sizes =" + strLog);
+        OpcForm.OPCLog.Debug("HandleReadRequests CIP Completed, number of reads=" + RequestList.Count + ", lists sizes =" + strLog);
       }
       catch (ArgumentOutOfRangeException aore) {
         // i and i_req_sent show how far the batch got before the exception; requests after index i
         // are left undispatched.
-        Form1.OPCLog.Error("ArgumentOutOfRangeException Error in Read. Request Count:" + RequestList.Count + ", index:" + i + ", request not dispatched:" + i_req_sent, aore);
+        OpcForm.OPCLog.Error("ArgumentOutOfRangeException Error in Read. Request Count:" + RequestList.Count + ", index:" + i + ", request not dispatched:" + i_req_sent, aore);
       } catch (Exception eCatchAll) {
-        Form1.OPCLog.Error("Unexpected Error in Read", eCatchAll);
+        OpcForm.OPCLog.Error("Unexpected Error in Read", eCatchAll);
         // A mini dump is written only for unexpected exceptions; the range error above is only
         // logged.
         OpcCrashDump.CreateMiniDump(ToString());
@@ -148,13 +148,13 @@ namespace ZalveLia.OPC.DA
 
     public override int HandleWriteRequests()
     {
-      Form1.OPCLog.Debug("Starting HandleWriteRequests");
+      OpcForm.OPCLog.Debug("Starting HandleWriteRequests");
       // Write batches hold every ETCP others-queue lock for the whole loop; Monitor is re-entrant,
       // so nested locking of the same list by this thread does not block.
       foreach (IsaComList q in comETCPResOthersRequestQueue) {
         System.Threading.Monitor.Enter(q.AcquireLock());
       }
-      Form1.OPCLog.Debug("HandleWriteRequests, number of writes to process=" + Requests.Count);
+      OpcForm.OPCLog.Debug("HandleWriteRequests, number of writes to process=" + Requests.Count);
       #region DataWrite
       //the write that are here are the one that are for the Manager or Weight. it remains to schedule them for the correct RM by sending
       //them in the correct other requestlist
@@ -162,7 +162,7 @@ namespace ZalveLia.OPC.DA
         for (int i = 0; i < Requests.Count; i++) {
           IsaRequest request = Requests[i] as IsaRequest;
           request.IsaTransactionType = EtcpRequestCode.IsaWrite;
-          Form1.OPCLog.Debug("Write requested for item:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).ItemId);
+          OpcForm.OPCLog.Debug("Write requested for item:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).ItemId);
           // A true result means the request was completed on the spot rather than queued; the
           // index is stepped back on that result. Requests are read again on each pass, so the
           // loop bound follows the current Requests.Count.
@@ -173,10 +173,10 @@ namespace ZalveLia.OPC.DA
           strLog = strLog + q2.Count;
           strLog += "  ";
         }
-        Form1.OPCLog.Debug("HandleWriteRequests Completed, number of writes=" + Requests.Count + ", lists sizes =" + strLog);
+        OpcForm.OPCLog.Debug("HandleWriteRequests Completed, number of writes=" + Requests.Count + ", lists sizes =" + strLog);
       }
       catch (Exception eCatchAll) {
-        Form1.OPCLog.Error("Unexpected Error in Write", eCatchAll);
+        OpcForm.OPCLog.Error("Unexpected Error in Write", eCatchAll);
         OpcCrashDump.CreateMiniDump(ToString());
       }
       finally {
@@ -185,7 +185,7 @@ namespace ZalveLia.OPC.DA
         }
       }
       #endregion
-      Form1.OPCLog.Debug("HandleWriteRequests CompleteRequests");
+      OpcForm.OPCLog.Debug("HandleWriteRequests CompleteRequests");
       return 0;
     }
 
@@ -214,56 +214,56 @@ namespace ZalveLia.OPC.DA
               // taken false and fall through to the others list.
               if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumberPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaRequestNumberPending");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaRequestNumberPending");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumberPending;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 }
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCompileDate");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCompileDate");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileDate;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCompileCrc");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCompileCrc");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileCrc;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCompileVersion");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCompileVersion");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileVersion;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadResFile");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadResFile");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResFile;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadResPercentage");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadResPercentage");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResPercentage;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadProjectFile");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadProjectFile");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectFile;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadProjectPercentage");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetDownloadProjectPercentage");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectPercentage;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
@@ -272,14 +272,14 @@ namespace ZalveLia.OPC.DA
                   // Only a CycleTime read is served from the read list; a CycleTime write falls
                   // through and the others list maps it to IsaSetCycleTime.
                   if (request.TransactionType == EnumTransactionType.READ) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCycleTime");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCycleTime");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetCycleTime;
                     q.Add(request, this);
                     q.NbVariableMonitored++;
                     taken = true;
                   }
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CurrentBreakFBname, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + q.IsaTargetResNb);
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + q.IsaTargetResNb);
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCurrentBreakFBname;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
@@ -313,70 +313,70 @@ namespace ZalveLia.OPC.DA
           {
             if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumberPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaRequestNumberPending");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaRequestNumberPending");
                 request.IsaTransactionType = EtcpRequestCode.IsaRequestNumberPending;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               }
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileDate");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileDate");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetCompileDate;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileCrc");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileCrc");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetCompileCrc;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileVersion");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCompileVersion");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetCompileVersion;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadResFile");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadResFile");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResFile;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadResPercentage");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadResPercentage");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResPercentage;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadProjectFile");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadProjectFile");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectFile;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadProjectPercentage");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetDownloadProjectPercentage");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectPercentage;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
                 taken = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.READ) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCycleTime");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetCycleTime");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCycleTime;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   taken = true;
                 }
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CurrentBreakFBname, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + q.IsaTargetResNb);
+                OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + q.IsaTargetResNb);
                 request.IsaTransactionType = EtcpRequestCode.IsaGetCurrentBreakFBname;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
@@ -407,24 +407,24 @@ namespace ZalveLia.OPC.DA
       if (!taken) {
         if (request.TransactionType == EnumTransactionType.READ) {
           if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ETCP")) {
-            Form1.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", IP" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
           } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ISARSI")) {
-            Form1.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", RSI port:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
           } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
-            Form1.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", Custom Driver Connection Parameter:");
           }
         } else {
           if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ETCP")) {
-            Form1.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", IP" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
           } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ISARSI")) {
-            Form1.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", RSI port:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port);
           } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
-            Form1.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
+            OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", Custom Driver Connection Parameter:");
           }
         }
@@ -459,69 +459,69 @@ namespace ZalveLia.OPC.DA
             {
               if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send CommAverageTimes");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send CommAverageTimes");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumberPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaRequestNumberPending");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaRequestNumberPending");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumberPending;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileDate");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileDate");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileDate;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileCrc");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileCrc");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileCrc;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CompileVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileVersion");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCompileVersion");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCompileVersion;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadResFile");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadResFile");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResFile;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingResPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadResPercentage");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadResPercentage");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadResPercentage;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectFile, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadProjectFile");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadProjectFile");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectFile;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadingProjectPercentage, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadProjectPercentage");
+                  OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetDownloadProjectPercentage");
                   request.IsaTransactionType = EtcpRequestCode.IsaGetDownloadProjectPercentage;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
                   requestProcessed = true;
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0) {
                   if (request.TransactionType == EnumTransactionType.READ) {
-                    Form1.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCycleTime");
+                    OpcForm.OPCLog.Debug("IsaTransaction: RSI Send IsaGetCycleTime");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetCycleTime;
                     q.Add(request, this);
                     q.NbVariableMonitored++;
                     requestProcessed = true;
                   }
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CurrentBreakFBname, StringComparison.OrdinalIgnoreCase) == 0) {
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCurrentBreakFBname;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
@@ -588,167 +588,167 @@ namespace ZalveLia.OPC.DA
                   // unchanged.
                   g = true;
                   if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownloadAndSave, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadProjectAndSave");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProjectAndSave");
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadProjectAndSave;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeConfigure, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadModification");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadModification");
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadModification;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineUploadFiles, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaUploadFiles");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaUploadFiles");
                     request.IsaTransactionType = EtcpRequestCode.IsaUploadFiles;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.LoadSymbols, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send Load Symbols");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send Load Symbols");
                     request.IsaTransactionType = EtcpRequestCode.IsaLoadSymbols;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartFreeze, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaHotRestartFreeze");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaHotRestartFreeze");
                     request.IsaTransactionType = EtcpRequestCode.IsaHotRestartFreeze;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartRestore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaHotRestartRestore");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaHotRestartRestore");
                     request.IsaTransactionType = EtcpRequestCode.IsaHotRestartRestore;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Restore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaRestoreResource");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaRestoreResource");
                     request.IsaTransactionType = EtcpRequestCode.IsaRestoreResource;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
                     request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send ResourceCrcMismatch");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send ResourceCrcMismatch");
                     request.IsaTransactionType = EtcpRequestCode.IsaIsResourceCrcMismatch;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetResourceCapabilities, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaGetResourceCapabilities");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaGetResourceCapabilities");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCapabilities;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.SetBreakPoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaSetBreakPoint");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaSetBreakPoint");
                     request.IsaTransactionType = EtcpRequestCode.IsaSetBreakpoint;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveAllBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                     request.IsaTransactionType = EtcpRequestCode.IsaRemoveAllBreakpoint;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaRemoveBreakpoint");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaRemoveBreakpoint");
                     request.IsaTransactionType = EtcpRequestCode.IsaRemoveBreakpoint;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetBreakpointList, StringComparison.OrdinalIgnoreCase) == 0) {
                     if (request.TransactionType == EnumTransactionType.WRITE) {
-                      Form1.OPCLog.Info("IsaTransaction: Send IsaGetResourceBreakpointList");
+                      OpcForm.OPCLog.Info("IsaTransaction: Send IsaGetResourceBreakpointList");
                       request.IsaTransactionType = EtcpRequestCode.IsaSetToGetResourceBreakList;
                     } else
                       request.IsaTransactionType = EtcpRequestCode.IsaGetResourceBreakList;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.PouInfo, StringComparison.OrdinalIgnoreCase) == 0) {
                     request.IsaTransactionType = EtcpRequestCode.IsaGetPouInfo;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Info("IsaTransaction: Send GetCallStack");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send GetCallStack");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadSymbolTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadSymbolTable");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadSymbolTable");
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadSymbolTable;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningStatus, StringComparison.OrdinalIgnoreCase) == 0) {
                     if (request.TransactionType == EnumTransactionType.WRITE) {
                       // The unboxing cast throws InvalidCastException unless Value.Data holds an
                       // sbyte; the caller's catch-all logs it and writes a mini dump.
                       if ((sbyte)request.Value.Data == 6) {
-                        Form1.OPCLog.Info("IsaTransaction: Send IsaStopResource");
+                        OpcForm.OPCLog.Info("IsaTransaction: Send IsaStopResource");
                         request.IsaTransactionType = EtcpRequestCode.IsaStopResource;
                       } else if ((sbyte)request.Value.Data == 8) {
-                        Form1.OPCLog.Info("IsaTransaction: Send IsaStartResource");
+                        OpcForm.OPCLog.Info("IsaTransaction: Send IsaStartResource");
                         request.IsaTransactionType = EtcpRequestCode.IsaStartResource;
                       } else if ((sbyte)request.Value.Data == 3 || (sbyte)request.Value.Data == 1
                         || (sbyte)request.Value.Data == 2 || (sbyte)request.Value.Data == 4 //run
                         || (sbyte)request.Value.Data == 5) {
-                        Form1.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
+                        OpcForm.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
                         request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                       } else
                         g = false;
                     } else {
                       g = false;
                       request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
-                      Form1.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
+                      OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
                       q.Add(request, this);
                       requestProcessed = true;
                     }
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaSetCycleTime");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaSetCycleTime");
                     request.IsaTransactionType = EtcpRequestCode.IsaSetCycleTime;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.KillResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaKillResource to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaKillResource to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaKillResource;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadUserFiles, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadUserFiles;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetStoredCrc");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredCrc");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredCrc;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetStoredDate");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredDate");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredDate;
                     g = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send IsaGetStoredVersion");
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredVersion");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredVersion;
                     g = false;
                     q.Add(request, this);
@@ -758,19 +758,19 @@ namespace ZalveLia.OPC.DA
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetStoredResList, StringComparison.OrdinalIgnoreCase) == 0) {
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredResList;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetSystemEvents, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Debug("IsaTransaction: Send GetSystemEvents to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Debug("IsaTransaction: Send GetSystemEvents to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaGetSystemEvents;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CleanStorage, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaStorageCleanup;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ChangePassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaChangePassword to Cmg:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaChangePassword to Cmg:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaChangePassword;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.EnterPassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send EnterPassword to IXD:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send EnterPassword to IXD:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaCheckPassword;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadRoutingTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to IXD:" + q.IsaTargetConnectionParameter);
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to IXD:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
                   } else {
                     g = false;
@@ -822,152 +822,152 @@ namespace ZalveLia.OPC.DA
             if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               g = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProject");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProject");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownloadAndSave, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProjectAndSave");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProjectAndSave");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProjectAndSave;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeConfigure, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadModification");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadModification");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadModification;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeConfigureAndSave, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadModificationAndSave");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadModificationAndSave");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadModificationAndSave;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeDownloadForAgreement, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP DownloadModificationForAgreement");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP DownloadModificationForAgreement");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadModificationForAgreement;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeAccept, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP OnLineChangeAccept");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP OnLineChangeAccept");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadedModificationAccept;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.SaveResourceCode, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send SaveResourceCode to R:" + q.IsaTargetResNb);
+                OpcForm.OPCLog.Info("IsaTransaction: Send SaveResourceCode to R:" + q.IsaTargetResNb);
                 request.IsaTransactionType = EtcpRequestCode.IsaSaveResourceCode;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeAcceptAndSave, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP OnLineChangeAcceptAndSave");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP OnLineChangeAcceptAndSave");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadedModificationAcceptAndSave;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineUploadFiles, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaUploadFiles");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaUploadFiles");
                 request.IsaTransactionType = EtcpRequestCode.IsaUploadFiles;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartFreeze, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaHotRestartFreeze");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaHotRestartFreeze");
                 request.IsaTransactionType = EtcpRequestCode.IsaHotRestartFreeze;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartRestore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaHotRestartRestore");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaHotRestartRestore");
                 request.IsaTransactionType = EtcpRequestCode.IsaHotRestartRestore;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Restore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaRestoreResource");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaRestoreResource");
                 request.IsaTransactionType = EtcpRequestCode.IsaRestoreResource;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP ScheduledOthersRequestsPending");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP ScheduledOthersRequestsPending");
                 request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceInfo");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceInfo");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningCrc");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningCrc");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningDate");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningDate");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningVersion");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningVersion");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP ResourceCrcMismatch");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP ResourceCrcMismatch");
                 request.IsaTransactionType = EtcpRequestCode.IsaIsResourceCrcMismatch;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetResourceCapabilities, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaGetResourceCapabilities");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaGetResourceCapabilities");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCapabilities;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.SetBreakPoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaSetBreakPoint");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaSetBreakPoint");
                 request.IsaTransactionType = EtcpRequestCode.IsaSetBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveAllBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 request.IsaTransactionType = EtcpRequestCode.IsaRemoveAllBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaRemoveBreakpoint");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaRemoveBreakpoint");
                 request.IsaTransactionType = EtcpRequestCode.IsaRemoveBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetBreakpointList, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.WRITE) {
-                  Form1.OPCLog.Info("IsaTransaction: Send CIP IsaGetResourceBreakpointList");
+                  OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaGetResourceBreakpointList");
                   request.IsaTransactionType = EtcpRequestCode.IsaSetToGetResourceBreakList;
                 } else
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceBreakList;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CIP GetCallStack");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CIP GetCallStack");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaSetCycleTime");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaSetCycleTime");
                 request.IsaTransactionType = EtcpRequestCode.IsaSetCycleTime;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadSymbolTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadSymbolTable");
+                OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadSymbolTable");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadSymbolTable;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningStatus, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.WRITE) {
                   if ((sbyte)request.Value.Data == 6) {
-                    Form1.OPCLog.Info("IsaTransaction: Send CIP IsaStopResource");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaStopResource");
                     request.IsaTransactionType = EtcpRequestCode.IsaStopResource;
                   } else if ((sbyte)request.Value.Data == 8) {
-                    Form1.OPCLog.Info("IsaTransaction: Send CIP IsaStartResource");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaStartResource");
                     request.IsaTransactionType = EtcpRequestCode.IsaStartResource;
                   } else if ((sbyte)request.Value.Data == 3 || (sbyte)request.Value.Data == 1
                         || (sbyte)request.Value.Data == 2 || (sbyte)request.Value.Data == 4 //run
                         || (sbyte)request.Value.Data == 5) {
-                    Form1.OPCLog.Info("IsaTransaction: Send CIP IsaStepCommand");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaStepCommand");
                     request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                   } else
                     g = false;
                 } else {
                   g = false;
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
-                  Form1.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceRunningState");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceRunningState");
                   q.Add(request, this);
                   requestProcessed = true;
                 }
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0 &&
                 ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCustomCommandServerState, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.READ) {
                 request.IsaTransactionType = EtcpRequestCode.IsaGetCustomCommandServerState;
@@ -1021,142 +1021,142 @@ namespace ZalveLia.OPC.DA
             if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               g = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownloadAndSave, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadProjectAndSave");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProjectAndSave");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProjectAndSave;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OnLineChangeConfigure, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadModification");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadModification");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadModification;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineUploadFiles, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaUploadFiles");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaUploadFiles");
                 request.IsaTransactionType = EtcpRequestCode.IsaUploadFiles;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.LoadSymbols, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send Load Symbols");
+                OpcForm.OPCLog.Info("IsaTransaction: Send Load Symbols");
                 request.IsaTransactionType = EtcpRequestCode.IsaLoadSymbols;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartFreeze, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaHotRestartFreeze");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaHotRestartFreeze");
                 request.IsaTransactionType = EtcpRequestCode.IsaHotRestartFreeze;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.HotRestartRestore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaHotRestartRestore");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaHotRestartRestore");
                 request.IsaTransactionType = EtcpRequestCode.IsaHotRestartRestore;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Restore, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaRestoreResource");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaRestoreResource");
                 request.IsaTransactionType = EtcpRequestCode.IsaRestoreResource;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
                 request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send ResourceCrcMismatch");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send ResourceCrcMismatch");
                 request.IsaTransactionType = EtcpRequestCode.IsaIsResourceCrcMismatch;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetResourceCapabilities, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaGetResourceCapabilities");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaGetResourceCapabilities");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCapabilities;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.SetBreakPoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaSetBreakPoint");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaSetBreakPoint");
                 request.IsaTransactionType = EtcpRequestCode.IsaSetBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveAllBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 request.IsaTransactionType = EtcpRequestCode.IsaRemoveAllBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RemoveBreakpoint, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaRemoveBreakpoint");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaRemoveBreakpoint");
                 request.IsaTransactionType = EtcpRequestCode.IsaRemoveBreakpoint;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetBreakpointList, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.WRITE) {
-                  Form1.OPCLog.Info("IsaTransaction: Send IsaGetResourceBreakpointList");
+                  OpcForm.OPCLog.Info("IsaTransaction: Send IsaGetResourceBreakpointList");
                   request.IsaTransactionType = EtcpRequestCode.IsaSetToGetResourceBreakList;
                 } else
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceBreakList;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.PouInfo, StringComparison.OrdinalIgnoreCase) == 0) {
                 request.IsaTransactionType = EtcpRequestCode.IsaGetPouInfo;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
-                Form1.OPCLog.Debug("IsaTransaction: Send GetCallStack");
+                OpcForm.OPCLog.Debug("IsaTransaction: Send GetCallStack");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
                 g = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaSetCycleTime");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaSetCycleTime");
                 request.IsaTransactionType = EtcpRequestCode.IsaSetCycleTime;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadSymbolTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadSymbolTable");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadSymbolTable");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadSymbolTable;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningStatus, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.WRITE) {
                   if ((sbyte)request.Value.Data == 6) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaStopResource");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaStopResource");
                     request.IsaTransactionType = EtcpRequestCode.IsaStopResource;
                   } else if ((sbyte)request.Value.Data == 8) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaStartResource");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaStartResource");
                     request.IsaTransactionType = EtcpRequestCode.IsaStartResource;
                   } else if ((sbyte)request.Value.Data == 3 || (sbyte)request.Value.Data == 1
                         || (sbyte)request.Value.Data == 2 || (sbyte)request.Value.Data == 4 //run
                         || (sbyte)request.Value.Data == 5) {
-                    Form1.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
+                    OpcForm.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
                     request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                   } else
                     g = false;
                 } else {
                   g = false;
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
-                  Form1.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
                   q.Add(request, this);
                   requestProcessed = true;
                 }
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0
                 && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else {
                 g = false;
@@ -1200,20 +1200,20 @@ namespace ZalveLia.OPC.DA
           } else {
             g = true;
             if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaCreateResource to CIP CMG:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.LoadSymbols, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send Load Symbols to Cmg:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send Load Symbols to Cmg:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaLoadSymbols;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0 &&
               ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to CIP CMG:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.KillResource, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaKillResource to CIP CMG:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaKillResource to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaKillResource;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadUserFiles, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to CIP CMG:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaDownloadUserFiles;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetActiveResList, StringComparison.InvariantCultureIgnoreCase) == 0) {
               request.IsaTransactionType = EtcpRequestCode.IsaGetActiveResList;
@@ -1228,7 +1228,7 @@ namespace ZalveLia.OPC.DA
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetSystemEvents, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
               request.IsaTransactionType = EtcpRequestCode.IsaGetSystemEvents;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CleanStorage, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to CIP CMG:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaStorageCleanup;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.EnableRedundancy, StringComparison.InvariantCultureIgnoreCase) == 0) {
               if (request.TransactionType == EnumTransactionType.WRITE)
@@ -1280,16 +1280,16 @@ namespace ZalveLia.OPC.DA
             } else {
               g = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.OrdinalIgnoreCase) == 0 && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Cmg:" + q.IsaTargetConnectionParameter);
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.KillResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaKillResource to Cmg:" + q.IsaTargetConnectionParameter);
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaKillResource to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaKillResource;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadUserFiles, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to Cmg:" + q.IsaTargetConnectionParameter);
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadUserFiles to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadUserFiles;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetActiveResList, StringComparison.OrdinalIgnoreCase) == 0) {
                 request.IsaTransactionType = EtcpRequestCode.IsaGetActiveResList;
@@ -1310,7 +1310,7 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetSystemEvents, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 request.IsaTransactionType = EtcpRequestCode.IsaGetSystemEvents;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CleanStorage, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-                Form1.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to Cmg:" + q.IsaTargetConnectionParameter);
+                OpcForm.OPCLog.Info("IsaTransaction: Send IsaStorageCleanup to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaStorageCleanup;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.EnableRedundancy, StringComparison.OrdinalIgnoreCase) == 0) {
                 if (request.TransactionType == EnumTransactionType.WRITE)
@@ -1355,13 +1355,13 @@ namespace ZalveLia.OPC.DA
           System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
           g = true;
           if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ChangePassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-            Form1.OPCLog.Info("IsaTransaction: Send IsaChangePassword to CIP IXD:" + q.IsaTargetConnectionParameter);
+            OpcForm.OPCLog.Info("IsaTransaction: Send IsaChangePassword to CIP IXD:" + q.IsaTargetConnectionParameter);
             request.IsaTransactionType = EtcpRequestCode.IsaChangePassword;
           } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.EnterPassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-            Form1.OPCLog.Info("IsaTransaction: Send EnterPassword to CIP IXD:" + q.IsaTargetConnectionParameter);
+            OpcForm.OPCLog.Info("IsaTransaction: Send EnterPassword to CIP IXD:" + q.IsaTargetConnectionParameter);
             request.IsaTransactionType = EtcpRequestCode.IsaCheckPassword;
           } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadRoutingTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-            Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to CIP IXD:" + q.IsaTargetConnectionParameter);
+            OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to CIP IXD:" + q.IsaTargetConnectionParameter);
             request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
           }
           else {
@@ -1396,13 +1396,13 @@ namespace ZalveLia.OPC.DA
             System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
             g = true;
             if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ChangePassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaChangePassword to Cmg:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaChangePassword to Cmg:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaChangePassword;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.EnterPassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send EnterPassword to IXD:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send EnterPassword to IXD:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaCheckPassword;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadRoutingTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
-              Form1.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to IXD:" + q.IsaTargetConnectionParameter);
+              OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to IXD:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
             }
             else {

@@ -45,7 +45,7 @@ namespace ZalveLia.OPC.DA
 
         public MyCreator()
 		{
-			Form1.OPCLog.Debug ("The Main Softing object created");
+			OpcForm.OPCLog.Debug ("The Main Softing object created");
 		}
 		// Creates an item in the address space.
 		public override DaAddressSpaceElement CreateInternalDaAddressSpaceElement(	string anItemId,
@@ -60,7 +60,7 @@ namespace ZalveLia.OPC.DA
 		// Creates the root of the address space.
 		public override Softing.OPCToolbox.Server.DaAddressSpaceRoot CreateDaAddressSpaceRoot()
 		{
-			Form1.OPCLog.Debug("CreateDaAddressSpaceRoot");
+			OpcForm.OPCLog.Debug("CreateDaAddressSpaceRoot");
 
 			return new IsaDaAddressSpaceRoot(Softing.OPCToolbox.Server.EnumAddressSpaceType.OBJECT_STRING_BASED);
 		}
@@ -81,7 +81,7 @@ namespace ZalveLia.OPC.DA
                 if ((DateTime.UtcNow - elementActivationTime).TotalMilliseconds > 1000)
                 {
                     elementLoadingDone = true;
-                    Form1.OPCLog.Info("CreateTransaction: Multi-Elements loading done, starting communication");
+                    OpcForm.OPCLog.Info("CreateTransaction: Multi-Elements loading done, starting communication");
                 }
             }
             // The queue lists are passed as they stand, so a transaction sees any queues
@@ -94,7 +94,7 @@ namespace ZalveLia.OPC.DA
 
         public virtual ZalveLiaDaAddressSpaceElement CreateMyDaAddressSpaceElement()
         {
-            Form1.OPCLog.Debug("CreateMyDaAddressSpaceElement, name: <NONE>");
+            OpcForm.OPCLog.Debug("CreateMyDaAddressSpaceElement, name: <NONE>");
             return new ZalveLiaDaAddressSpaceElement();
         }
 
@@ -217,7 +217,7 @@ namespace ZalveLia.OPC.DA
             bool RSIThreadsCleaned = false;
 
             // Loop for stopping all the threads
-            Form1.OPCLog.Info("Stopping all the threads...");
+            OpcForm.OPCLog.Info("Stopping all the threads...");
 			// Waits are serial, so the worst case adds up. For example, three stuck CIP resource
 			// threads cost 3 x 5000 ms = 15 s before the next list starts.
 			try 
@@ -249,19 +249,19 @@ namespace ZalveLia.OPC.DA
                     bool CIPResCommunicationThreadsCleaned = false;
                     foreach (IsaComList ResourceListItem in theCIPResCommQueueList)
                     {
-                        Form1.OPCLog.Debug("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " waiting close");
+                        OpcForm.OPCLog.Debug("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " waiting close");
                         
                         // A worker holds MutexThreadEnd while it runs. Acquiring the mutex here
                         // means the worker has ended; a timeout means it is still running and gets
                         // killed.
                         if ( ResourceListItem.MutexThreadEnd.WaitOne(5000, false) == false )
                         { // Mutex not closed for a long time
-                            Form1.OPCLog.Error("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
+                            OpcForm.OPCLog.Error("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
                             ((IsaComCipResThread)theCIPResCommThreadList[CloseThreadIndex]).KillThread();
                         }
                         else
                         {
-                            Form1.OPCLog.Debug("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + 
+                            OpcForm.OPCLog.Debug("IsaComCipResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + 
                                 " Number:" + ResourceListItem.IsaTargetResNb + " cleaned successfully");
                             // The mutex was acquired by this thread through WaitOne, so it is
                             // released here to leave it unowned.
@@ -274,7 +274,7 @@ namespace ZalveLia.OPC.DA
                     }
                     if (CIPResCommunicationThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All CIP Resource Communication Threads stopped");
+                        OpcForm.OPCLog.Info("All CIP Resource Communication Threads stopped");
                     }
                     CloseThreadIndex = 0;
                     bool CIPResReadThreadsCleaned = false;
@@ -282,13 +282,13 @@ namespace ZalveLia.OPC.DA
                     {
                         if (ResourceListItem.MutexThreadEnd.WaitOne(5000, false) == false)
                         { // Mutex not closed for a long time
-                            Form1.OPCLog.Error("CIP Read Manager Thread NET:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + 
+                            OpcForm.OPCLog.Error("CIP Read Manager Thread NET:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + 
                                 " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
                             ((IsaComThread)theCIPResReadThreadList[CloseThreadIndex]).KillThread();
                         }
                         else
                         {
-                            Form1.OPCLog.Debug("CIP Read Manager Thread NET:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + 
+                            OpcForm.OPCLog.Debug("CIP Read Manager Thread NET:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + 
                                 " cleaned successfully");
                             ResourceListItem.MutexThreadEnd.ReleaseMutex();
                         }
@@ -297,21 +297,21 @@ namespace ZalveLia.OPC.DA
                     }
                     if (CIPResReadThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All CIP Read Threads stopped");
+                        OpcForm.OPCLog.Info("All CIP Read Threads stopped");
                     }
                     CloseThreadIndex = 0;
                     bool CIPCMGThreadsCleaned = false;
                     foreach (IsaComList CmgIxdListItem in theCIPCmgQueueList)
                     {
-                        Form1.OPCLog.Debug("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " waiting close");
+                        OpcForm.OPCLog.Debug("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " waiting close");
                         if (CmgIxdListItem.MutexThreadEnd.WaitOne(5000, false) == false)
                         { // Mutex not closed for a long time
-                            Form1.OPCLog.Error("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
+                            OpcForm.OPCLog.Error("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
                             ((IsaComCipCmgThread)theCIPCmgThreadList[CloseThreadIndex]).KillThread();
                         }
                         else
                         {
-                            Form1.OPCLog.Debug("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
+                            OpcForm.OPCLog.Debug("CIP CMG Thread NET:" + CmgIxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
                             CmgIxdListItem.MutexThreadEnd.ReleaseMutex();
                         }
                         CloseThreadIndex++;
@@ -319,21 +319,21 @@ namespace ZalveLia.OPC.DA
                     }
                     if (CIPCMGThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All CIP CMG Communication Threads stopped");
+                        OpcForm.OPCLog.Info("All CIP CMG Communication Threads stopped");
                     }
                     CloseThreadIndex = 0;
                     bool CIPIXDThreadsCleaned = false;
                     foreach (IsaComList CmgIxdListItem in theCIPIxdQueueList)
                     {
-                        Form1.OPCLog.Debug("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " waiting close");
+                        OpcForm.OPCLog.Debug("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " waiting close");
                         if (CmgIxdListItem.MutexThreadEnd.WaitOne(5000, false) == false)
                         { // Mutex not closed for a long time
-                            Form1.OPCLog.Error("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
+                            OpcForm.OPCLog.Error("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting, ThrIndx: " + CloseThreadIndex);
                             ((IsaComIxdThread)theCIPIxdThreadList[CloseThreadIndex]).KillThread();
                         }
                         else
                         {
-                            Form1.OPCLog.Debug("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
+                            OpcForm.OPCLog.Debug("CIP IXD Thread IP:" + CmgIxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
                             CmgIxdListItem.MutexThreadEnd.ReleaseMutex();
                         }
                         CloseThreadIndex++;
@@ -341,7 +341,7 @@ namespace ZalveLia.OPC.DA
                     }
                     if (CIPIXDThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All CIP IXD Communication Threads stopped");
+                        OpcForm.OPCLog.Info("All CIP IXD Communication Threads stopped");
                     }
                 }
 
@@ -379,17 +379,17 @@ namespace ZalveLia.OPC.DA
 					// get 2000 ms each.
 					foreach(IsaComList ResourceListItem in TheETCPResCommunicationQueueSyncList)
 					{
-						Form1.OPCLog.Debug("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " waiting close");
+						OpcForm.OPCLog.Debug("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " waiting close");
 						// A timeout here leads to KillThread on the thread at the same index in
 						// TheETCPResCommunicationThreadList.
 						if( ResourceListItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting");
 							((IsaComResThread)TheETCPResCommunicationThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " cleaned successfully");
+							OpcForm.OPCLog.Debug("IsaComResThread Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Number:" + ResourceListItem.IsaTargetResNb + " cleaned successfully");
 							ResourceListItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -403,12 +403,12 @@ namespace ZalveLia.OPC.DA
 					{
 						if( ResourceListItem.MutexThreadEnd.WaitOne(2000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("Read Manager Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("Read Manager Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + " not cleaned before exiting");
 							((IsaEtcpReadManagerThread)TheETCPResManagerThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("Read Manager Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + " cleaned successfully");
+							OpcForm.OPCLog.Debug("Read Manager Thread IP:" + ResourceListItem.IsaTargetConnectionParameter + " Res:" + ResourceListItem.IsaTargetResNb + " cleaned successfully");
 							ResourceListItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -418,15 +418,15 @@ namespace ZalveLia.OPC.DA
 					CloseThreadIndex = 0;
 					foreach(IsaComList CmgListItem in TheETCPCmgQueueSyncList)
 					{
-						Form1.OPCLog.Debug("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " waiting close");
+						OpcForm.OPCLog.Debug("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " waiting close");
 						if( CmgListItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " not cleaned before exiting");
 							((IsaComCmgThread)TheETCPCmgThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " cleaned successfully");
+							OpcForm.OPCLog.Debug("CMG Thread IP:" + CmgListItem.IsaTargetConnectionParameter + " cleaned successfully");
 							CmgListItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -436,15 +436,15 @@ namespace ZalveLia.OPC.DA
 					CloseThreadIndex = 0;
 					foreach(IsaComList IxdListItem in TheETCPIxdQueueSyncList)
 					{
-						Form1.OPCLog.Debug("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " waiting close");
+						OpcForm.OPCLog.Debug("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " waiting close");
 						if( IxdListItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " not cleaned before exiting");
 							((IsaComIxdThread)TheETCPIxdThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
+							OpcForm.OPCLog.Debug("IXD Thread IP:" + IxdListItem.IsaTargetConnectionParameter + " cleaned successfully");
 							IxdListItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -452,7 +452,7 @@ namespace ZalveLia.OPC.DA
 					}
                     if (ETCPThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All ETCP threads stopped");
+                        OpcForm.OPCLog.Info("All ETCP threads stopped");
                     }
                 }
 
@@ -464,17 +464,17 @@ namespace ZalveLia.OPC.DA
 					foreach(IsaComList ReadVarQueueItem in TheRSIResReadVarQueueSyncList)
 					{
 						ReadVarQueueItem.StopThread = true;
-						Form1.OPCLog.Debug("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " waiting close");
+						OpcForm.OPCLog.Debug("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " waiting close");
 						// The thread killed on a timeout comes from TheRSIResManagerThreadList at
 						// the matching index.
 						if(ReadVarQueueItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " not cleaned before exiting");
 							((IsaComThread)TheRSIResManagerThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " cleaned successfully");
+							OpcForm.OPCLog.Debug("RSI ReadManager Thread IP:" + ReadVarQueueItem.IsaTargetConnectionParameter + " cleaned successfully");
 							ReadVarQueueItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -483,15 +483,15 @@ namespace ZalveLia.OPC.DA
 					CloseThreadIndex = 0;
 					foreach(IsaComList CommunicationQueueItem in TheRSICmgIxdQueueSyncList)
 					{
-						Form1.OPCLog.Debug("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " waiting close");
+						OpcForm.OPCLog.Debug("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " waiting close");
 						if(CommunicationQueueItem.MutexThreadEnd.WaitOne(1000, false) == false) 
 						{ // Mutex not closed for a long time
-							Form1.OPCLog.Error("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " not cleaned before exiting");
+							OpcForm.OPCLog.Error("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " not cleaned before exiting");
 							((IsaComRsiThread)TheRSIResCommunicationThreadList[CloseThreadIndex]).KillThread();
 						}
 						else
 						{
-							Form1.OPCLog.Debug("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " cleaned successfully");
+							OpcForm.OPCLog.Debug("RSI Communciation Thread IP:" + CommunicationQueueItem.IsaTargetConnectionParameter + " cleaned successfully");
 							CommunicationQueueItem.MutexThreadEnd.ReleaseMutex();
 						}
 						CloseThreadIndex++;
@@ -499,7 +499,7 @@ namespace ZalveLia.OPC.DA
 					}
                     if (RSIThreadsCleaned)
                     {
-                        Form1.OPCLog.Info("All RSI threads stopped");
+                        OpcForm.OPCLog.Info("All RSI threads stopped");
                     }
                 }
 			}
@@ -509,7 +509,7 @@ namespace ZalveLia.OPC.DA
 				// exception leaves the try block, so lists after the one that threw are not waited
 				// on and their threads are not killed here.
 				e.GetHashCode();
-                Form1.OPCLog.Info("CloseComThreads: Abandoned Mutex: Forced Thread Closing occured");
+                OpcForm.OPCLog.Info("CloseComThreads: Abandoned Mutex: Forced Thread Closing occured");
             }
 		}
 	}

@@ -9,7 +9,7 @@ namespace ZalveLia.OPC.DA
   /// <summary>
   /// Initial Windows Form of the OpcFrom2 Application class definition
   /// </summary>
-  public class Form1 : System.Windows.Forms.Form
+  public class OpcForm : System.Windows.Forms.Form
   {
     #region Variable declarations
     /// <summary> 
@@ -20,7 +20,7 @@ namespace ZalveLia.OPC.DA
     /// <summary>
     /// Initialisation of the logger
     /// </summary>
-    public static readonly log4net.ILog OPCLog = log4net.LogManager.GetLogger(typeof(Form1));
+    public static readonly log4net.ILog OPCLog = log4net.LogManager.GetLogger(typeof(OpcForm));
 
     /// <summary>
     /// OPC DA Object
@@ -88,10 +88,10 @@ namespace ZalveLia.OPC.DA
     }
 
     /// <summary>
-    /// Form1 constructor
+    /// OpcForm constructor
     /// </summary>
     /// <param name="anOutProc">ZalveliaOPCDa</param> 
-	  public Form1(ZalveliaOPCDa anOutProc)
+	  public OpcForm(ZalveliaOPCDa anOutProc)
 	  {
 		  //
 		  // Required for Windows Form Designer support
@@ -106,7 +106,7 @@ namespace ZalveLia.OPC.DA
       }
       catch(Exception ex)
       {
-       OPCLog.Error("Error in Form1:" + ex.ToString());
+       OPCLog.Error("Error in OpcForm:" + ex.ToString());
       }
 	  }
 
@@ -132,7 +132,7 @@ namespace ZalveLia.OPC.DA
     /// </summary>
     private void InitializeComponent()
     {
-	    System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
+	    System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OpcForm));
 
 	    this.label1 = new System.Windows.Forms.Label();
 
@@ -152,7 +152,7 @@ namespace ZalveLia.OPC.DA
 
       this.Icon = (System.Drawing.Icon)(resources.GetObject("$this.Icon"));
 
-	    this.Name      = "Form1";
+	    this.Name      = "OpcForm";
 	    this.Text      = "ZalveLia OPC DA";
 	    
 	    this.ResumeLayout(false);
@@ -387,8 +387,8 @@ namespace ZalveLia.OPC.DA
               // END OF OPC TOOLKIT APPLICATION CREATION SEQUENCE
               /////////////////////////////////////////////////////
 
-              // Create the form1
-              Form1 outForm = new Form1(app);
+              // Create the OpcForm
+              OpcForm outForm = new OpcForm(app);
 
               bool bLoop = false;
 

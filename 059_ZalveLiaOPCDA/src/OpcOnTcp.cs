@@ -124,13 +124,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendUploadFilePacket : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendUploadFilePacket : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendUploadFilePacket : Exception ", ex);
+				OpcForm.OPCLog.Error("SendUploadFilePacket : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -373,13 +373,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceGetPouInfo : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceGetPouInfo : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendResourceGetPouInfo : Exception ", ex);
+				OpcForm.OPCLog.Error("SendResourceGetPouInfo : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -629,13 +629,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendPasswordCheck : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendPasswordCheck : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendPasswordCheck : Exception ", ex);
+				OpcForm.OPCLog.Error("SendPasswordCheck : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -686,13 +686,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDownloadPouAlloc : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDownloadPouAlloc : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendDownloadPouAlloc : Exception ", ex);
+				OpcForm.OPCLog.Error("SendDownloadPouAlloc : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -752,13 +752,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugRemoveBreakpoint : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveBreakpoint : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendDebugRemoveBreakpoint : Exception ", ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveBreakpoint : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -818,13 +818,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceStop : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceStop : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendResourceStop : Exception ", ex);
+				OpcForm.OPCLog.Error("SendResourceStop : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -882,13 +882,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-				Form1.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", ex);
+				OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -958,13 +958,13 @@ namespace ZalveLia.OPC.DA
 				// RSI requests record failures in rsiStatus instead of etcpStatus, but log and
 				// rethrow the same way.
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendResourceGetRdcc : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendResourceGetRdcc : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendResourceGetRdcc : Exception ", ex);
+				OpcForm.OPCLog.Error("SendResourceGetRdcc : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -1020,13 +1020,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendOnLineChangeClean : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendOnLineChangeClean : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendOnLineChangeClean : Exception ", ex);
+				OpcForm.OPCLog.Error("SendOnLineChangeClean : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -1103,13 +1103,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendHotRestartSave : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendHotRestartSave : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendHotRestartSave : Exception ", ex);
+				OpcForm.OPCLog.Error("SendHotRestartSave : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -1180,13 +1180,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendGetIxlBufferSize : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendGetIxlBufferSize : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendGetIxlBufferSize : Exception ", ex);
+				OpcForm.OPCLog.Error("SendGetIxlBufferSize : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();
@@ -1270,13 +1270,13 @@ namespace ZalveLia.OPC.DA
 			catch ( System.IO.IOException ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendDownloadConfigPacket : Timeout ", ex);
+				OpcForm.OPCLog.Error("SendDownloadConfigPacket : Timeout ", ex);
 				throw;
 			} 
 			catch ( Exception ex)
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
+				OpcForm.OPCLog.Error("SendDownloadConfigPacket : Exception ", ex);
 				throw;		
 			} finally {
 				this.Dispose();

@@ -128,7 +128,7 @@ namespace ZalveLia.OPC.DA
         {
             if (theElement.IsDualKeyStyle)
             {
-                Form1.OPCLog.Error("ReadRequestCache::InsertRVA: Dual-key use in a single key cache");
+                OpcForm.OPCLog.Error("ReadRequestCache::InsertRVA: Dual-key use in a single key cache");
             }
 
             this.theReadVaCache.Add(theElement.VA, theElement);
@@ -141,7 +141,7 @@ namespace ZalveLia.OPC.DA
         {
             if (!theElement.IsDualKeyStyle)
             {
-                Form1.OPCLog.Error("ReadRequestCache::InsertVA: Single key use in a dual-key cache");
+                OpcForm.OPCLog.Error("ReadRequestCache::InsertVA: Single key use in a dual-key cache");
             }
 
             //build the key: Res,VA

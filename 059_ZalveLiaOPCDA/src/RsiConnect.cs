@@ -34,7 +34,7 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendConnect : Timeout ", e);
+        OpcForm.OPCLog.Error("SendConnect : Timeout ", e);
         return false;
       }
       finally

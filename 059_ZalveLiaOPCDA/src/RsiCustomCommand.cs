@@ -78,13 +78,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendCustomCommand : Timeout ", e);
+                OpcForm.OPCLog.Error("SendCustomCommand : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendCustomCommand : Exception ", e);
+                OpcForm.OPCLog.Error("SendCustomCommand : Exception ", e);
                 throw;
             }
             finally

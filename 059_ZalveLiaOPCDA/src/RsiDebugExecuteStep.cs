@@ -92,14 +92,14 @@ namespace ZalveLia.OPC.DA
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", theIoException);
         throw;
       }
       catch (System.Exception theException)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;
 
-        Form1.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", theException);
+        OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", theException);
         throw;
       }
       finally

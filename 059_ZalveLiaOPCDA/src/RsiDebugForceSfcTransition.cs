@@ -40,13 +40,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendDebugForceSfcTransition : Timeout ", e);
+        OpcForm.OPCLog.Error("SendDebugForceSfcTransition : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendDebugForceSfcTransition : Exception ", e);
+        OpcForm.OPCLog.Error("SendDebugForceSfcTransition : Exception ", e);
         throw;
       }
       finally

@@ -115,13 +115,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendDebugGetBreakList : Timeout ", e);
+        OpcForm.OPCLog.Error("SendDebugGetBreakList : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendDebugGetBreakList : Exception ", e);
+        OpcForm.OPCLog.Error("SendDebugGetBreakList : Exception ", e);
         throw;
       }
       finally

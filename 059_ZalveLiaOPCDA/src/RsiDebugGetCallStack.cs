@@ -132,13 +132,13 @@ namespace ZalveLia.OPC.DA
       catch ( System.IO.IOException ioEx ) {
 
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error ("SendDebugGetCallStack : Timeout ", ioEx);
+        OpcForm.OPCLog.Error ("SendDebugGetCallStack : Timeout ", ioEx);
         throw;
       }
       catch ( Exception sysEx ) {
 
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error ("SendDebugGetCallStack : Exception ", sysEx);
+        OpcForm.OPCLog.Error ("SendDebugGetCallStack : Exception ", sysEx);
         throw;
       }
       finally {

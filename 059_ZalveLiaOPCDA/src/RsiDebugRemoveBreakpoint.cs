@@ -39,13 +39,13 @@ namespace ZalveLia.OPC.DA
       catch ( System.IO.IOException ioEx ) {
 
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error ("SendDebugRemoveBreakpoint : Timeout ", ioEx);
+        OpcForm.OPCLog.Error ("SendDebugRemoveBreakpoint : Timeout ", ioEx);
         throw;
       }
       catch ( Exception sysEx ) {
 
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error ("SendDebugRemoveBreakpoint : Exception ", sysEx);
+        OpcForm.OPCLog.Error ("SendDebugRemoveBreakpoint : Exception ", sysEx);
         throw;
       }
       finally {

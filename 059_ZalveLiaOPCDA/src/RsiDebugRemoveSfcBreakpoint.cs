@@ -51,14 +51,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Exception " , ex);
+				OpcForm.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Exception " , ex);
 				throw;
 			}
 			finally

@@ -89,14 +89,14 @@ namespace ZalveLia.OPC.DA
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Timeout ", theIoException);
         throw;
       }
       catch (System.Exception theException)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;
 
-        Form1.OPCLog.Error("SendDebugSetBreakpoint : Exception ", theException);
+        OpcForm.OPCLog.Error("SendDebugSetBreakpoint : Exception ", theException);
         throw;
       }
       finally

@@ -57,14 +57,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendDebugSetSfcBreakpoint : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendDebugSetSfcBreakpoint : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendDebugSetSfcBreakpoint : Exception " , ex);
+				OpcForm.OPCLog.Error("SendDebugSetSfcBreakpoint : Exception " , ex);
 				throw;
 			}
 			finally

@@ -40,11 +40,11 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				// Errors are logged and swallowed, so SendDisconnect never throws to its caller.
-				Form1.OPCLog.Error("SendDisconnect : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendDisconnect : Timeout " , ex);
 			}
 			catch (Exception ex) 
 			{
-				Form1.OPCLog.Error("SendDisconnect : Exception " , ex);
+				OpcForm.OPCLog.Error("SendDisconnect : Exception " , ex);
 			}
 			finally
 			{

@@ -42,14 +42,14 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendDownloadAbort : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendDownloadAbort : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendDownloadAbort : Exception " , ex);
+				OpcForm.OPCLog.Error("SendDownloadAbort : Exception " , ex);
 				throw;
 			}
 			finally

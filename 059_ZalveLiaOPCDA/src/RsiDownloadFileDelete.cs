@@ -46,13 +46,13 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendDownloadFileDelete : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendDownloadFileDelete : Timeout " , ex);
 				throw;
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendDownloadFileDelete : Exception " , ex);		
+				OpcForm.OPCLog.Error("SendDownloadFileDelete : Exception " , ex);		
 				throw;
 			}
 			finally

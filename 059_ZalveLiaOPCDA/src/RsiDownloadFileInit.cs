@@ -56,13 +56,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendDownloadFileInit : Timeout ", e);
+        OpcForm.OPCLog.Error("SendDownloadFileInit : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendDownloadFileInit : Exception ", e);
+        OpcForm.OPCLog.Error("SendDownloadFileInit : Exception ", e);
         throw;
       }
       finally

@@ -66,14 +66,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadLink : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadLink : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadLink : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadLink : Exception ", e);
                 throw;
             }
             finally

@@ -93,13 +93,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendDownloadOptionalModulePacket : Timeout ", e);
+        OpcForm.OPCLog.Error("SendDownloadOptionalModulePacket : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error("SendDownloadOptionalModulePacket : Exception ", e);
+        OpcForm.OPCLog.Error("SendDownloadOptionalModulePacket : Exception ", e);
         throw;
       }
       finally

@@ -28,13 +28,13 @@ namespace ZalveLia.OPC.DA
       catch ( System.IO.IOException ioEx ) {
 
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error ("SendDownloadPouAlloc : Timeout ", ioEx);
+        OpcForm.OPCLog.Error ("SendDownloadPouAlloc : Timeout ", ioEx);
         throw;
       }
       catch ( Exception sysEx ) {
 
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error ("SendDownloadPouAlloc : Exception ", sysEx);
+        OpcForm.OPCLog.Error ("SendDownloadPouAlloc : Exception ", sysEx);
         throw;
       }
       finally {

@@ -101,13 +101,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPouPacket : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendDownloadPouPacket : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPouPacket : Exception ", exp);
+                OpcForm.OPCLog.Error("SendDownloadPouPacket : Exception ", exp);
                 throw;
             }
             finally

@@ -57,13 +57,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPrepare : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPrepare : Exception ", ex);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Exception ", ex);
                 throw;
             }
             finally

@@ -103,13 +103,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut ;
-                Form1.OPCLog.Error("SendGetEventList : Timeout ", e) ;
+                OpcForm.OPCLog.Error("SendGetEventList : Timeout ", e) ;
                 throw ;
             }
             catch (System.Exception e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException ;
-                Form1.OPCLog.Error("SendGetEventList : Exception ", e) ;
+                OpcForm.OPCLog.Error("SendGetEventList : Exception ", e) ;
                 throw ;
             }
             finally

@@ -86,13 +86,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendGetStoredResourceList : Timeout ", e);
+        OpcForm.OPCLog.Error("SendGetStoredResourceList : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
+        OpcForm.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
         throw;
       }
       finally

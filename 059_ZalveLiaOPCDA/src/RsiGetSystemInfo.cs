@@ -82,14 +82,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendGetSystemInfo : Timeout ", e);
+                OpcForm.OPCLog.Error("SendGetSystemInfo : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendGetSystemInfo : Exception ", e);
+                OpcForm.OPCLog.Error("SendGetSystemInfo : Exception ", e);
                 throw;
             }
             finally

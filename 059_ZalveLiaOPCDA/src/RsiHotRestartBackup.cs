@@ -29,13 +29,13 @@ namespace ZalveLia.OPC.DA
       catch ( System.IO.IOException ioEx ) {
 
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error ("SendHotRestartBackup : Timeout ", ioEx);
+        OpcForm.OPCLog.Error ("SendHotRestartBackup : Timeout ", ioEx);
         throw;
       }
       catch ( Exception sysEx ) {
 
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error ("SendHotRestartBackup : Exception ", sysEx);
+        OpcForm.OPCLog.Error ("SendHotRestartBackup : Exception ", sysEx);
         throw;
       }
       finally {

@@ -60,13 +60,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendHotRestartCheck : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendHotRestartCheck : Exception ", ex);
+                OpcForm.OPCLog.Error("SendHotRestartCheck : Exception ", ex);
                 throw;
             }
             finally

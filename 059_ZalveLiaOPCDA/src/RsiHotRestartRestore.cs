@@ -101,14 +101,14 @@ namespace ZalveLia.OPC.DA
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendHotRestartRestore : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendHotRestartRestore : Timeout ", theIoException);
         throw;
       }
       catch (System.Exception theException)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;
 
-        Form1.OPCLog.Error("SendHotRestartRestore : Exception ", theException);
+        OpcForm.OPCLog.Error("SendHotRestartRestore : Exception ", theException);
         throw;
       }
       finally

@@ -34,13 +34,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoLock : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoLock : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {   
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendIoLock : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoLock : Exception ", e);
                 throw;
             }
             finally

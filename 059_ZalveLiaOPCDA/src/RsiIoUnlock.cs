@@ -51,14 +51,14 @@ namespace ZalveLia.OPC.DA
 				// An IOException is recorded as a timeout and then rethrown, so the caller still
 				// gets the exception.
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendIoUnlock : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendIoUnlock : Timeout " , ex);
 				throw;
 
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendIoUnlock : Exception " , ex);
+				OpcForm.OPCLog.Error("SendIoUnlock : Exception " , ex);
 				throw;
 			}
 			finally

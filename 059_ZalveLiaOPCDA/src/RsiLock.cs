@@ -51,14 +51,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoLockEnh : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendIoLockEnh : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoLockEnh : Exception ", e);
                 throw;
             }
             finally

@@ -121,13 +121,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendLockGetList : Timeout ", e);
+                OpcForm.OPCLog.Error("SendLockGetList : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendLockGetList : Exception ", e);
+                OpcForm.OPCLog.Error("SendLockGetList : Exception ", e);
                 throw;
             }
             finally

@@ -81,13 +81,13 @@ namespace ZalveLia.OPC.DA
 			catch (IOException ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_TimeOut;
-				Form1.OPCLog.Error("SendOnLineChangeAccept : Timeout " , ex);
+				OpcForm.OPCLog.Error("SendOnLineChangeAccept : Timeout " , ex);
 				throw;
 			}
 			catch (Exception ex) 
 			{
 				this.rsiStatus = RsiError.Rsi_Err_SystemException;
-				Form1.OPCLog.Error("SendOnLineChangeAccept : Exception " , ex);		
+				OpcForm.OPCLog.Error("SendOnLineChangeAccept : Exception " , ex);		
 				throw;
 			}
 			finally

@@ -68,13 +68,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut ;
-                Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", e) ;
+                OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Timeout ", e) ;
                 throw ;
             }
             catch (System.Exception e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException ;
-                Form1.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", e) ;
+                OpcForm.OPCLog.Error("SendOnLineChangeCrcAdd : Exception ", e) ;
                 throw ;
             }
             finally

@@ -92,13 +92,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut;                              // report the error
-                Form1.OPCLog.Error("SendOnLineChangeNew : Timeout ", io);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException;                      // report the error
-                Form1.OPCLog.Error("SendOnLineChangeNew : Exception ", ex);
+                OpcForm.OPCLog.Error("SendOnLineChangeNew : Exception ", ex);
                 throw;
             }
             finally

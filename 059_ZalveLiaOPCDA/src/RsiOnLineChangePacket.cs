@@ -63,14 +63,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangePacket : Exception ", e);
                 throw;
             }
             finally

@@ -67,13 +67,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendPasswordChange : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendPasswordChange : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendPasswordChange : Exception ", ex);
+                OpcForm.OPCLog.Error("SendPasswordChange : Exception ", ex);
                 throw;
             }
             finally

@@ -38,13 +38,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendPasswordCheck : Timeout ", e);
+                OpcForm.OPCLog.Error("SendPasswordCheck : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendPasswordCheck : Exception ", e);
+                OpcForm.OPCLog.Error("SendPasswordCheck : Exception ", e);
                 throw;
             }
             finally

@@ -151,7 +151,7 @@ namespace ZalveLia.OPC.DA
             returnResult = true;
 			txNumberOfVariable	= (ushort)theRequestList.Count;  // The TX NumberOfVar depends on the TX TempCacheList
 			theCacheList	= theRequestList.Values;
-			Form1.OPCLog.Debug("Send Read Request, number of read:" + txNumberOfVariable);
+			OpcForm.OPCLog.Debug("Send Read Request, number of read:" + txNumberOfVariable);
 
 
 			// Value calculation (Byte array size)
@@ -241,7 +241,7 @@ namespace ZalveLia.OPC.DA
                 {
                     bw.Write((UInt32)checkSumCompute);
                 }
-                Form1.OPCLog.Debug("Read Request: TX message, size = " + messageLength);
+                OpcForm.OPCLog.Debug("Read Request: TX message, size = " + messageLength);
 
                 // Write a read request to the target
                 theNetStream.Write(txMemStream.ToArray(), 0, (int)txMemStream.Length);
@@ -277,7 +277,7 @@ namespace ZalveLia.OPC.DA
                 if (rxHeader.CommandCode != NORMAL_READ_ANS)
                 {
                     rsiStatus = RsiError.Rsi_Err_RxBadAnswerCode;
-                    Form1.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
+                    OpcForm.OPCLog.Error("ReadRequest : Bad READ answer code from the target");
                     // Skip the body and checksum so the stream stays aligned
                     brNet.ReadBytes((int)(messageLength - RsiCommonHeader.BITSIZE));
                     foreach (ReadWriteRequest req in theCacheList)
@@ -294,7 +294,7 @@ namespace ZalveLia.OPC.DA
                 if (messageLength < RsiCommonHeader.BITSIZE + 4)
                 {
                     rsiStatus = RsiError.Rsi_Err_RxBadAnswerSize;
-                    Form1.OPCLog.Error("ReadRequest : Message length too small, RX=" + messageLength);
+                    OpcForm.OPCLog.Error("ReadRequest : Message length too small, RX=" + messageLength);
                     foreach (ReadWriteRequest req in theCacheList)
                     {
                         req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
@@ -346,7 +346,7 @@ namespace ZalveLia.OPC.DA
                 // The received count replaces the requested one, and a mismatch stops decoding.
                 if (txNumberOfVariable != i)
                 {
-                    Form1.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
+                    OpcForm.OPCLog.Error("ReadRequest : Bad READ answer var count from the target");
                     rsiStatus = RsiError.Rsi_Err_RxBadVarCount;
                     txNumberOfVariable = i;
                     // Consume the trailing checksum so the stream stays aligned
@@ -385,7 +385,7 @@ namespace ZalveLia.OPC.DA
 
                     if(req.Type != rxVarBlock.VariableType)
                     {
-                        Form1.OPCLog.Error("READ answer contains bad variable type, TX=" + req.Type + ", RX=" + rxVarBlock.VariableType );
+                        OpcForm.OPCLog.Error("READ answer contains bad variable type, TX=" + req.Type + ", RX=" + rxVarBlock.VariableType );
                     }
                     
                     // Quality is GOOD before decoding, and stays GOOD for types that fall into the
@@ -591,14 +591,14 @@ namespace ZalveLia.OPC.DA
                 // Adds the 4 checksum bytes, so the total can be compared with the declared
                 // message length.
                 messageLengthReceive += 4;
-                Form1.OPCLog.Debug("Read Request: RX OVER, unlocked cache, size = " + messageLengthReceive);
+                OpcForm.OPCLog.Debug("Read Request: RX OVER, unlocked cache, size = " + messageLengthReceive);
 
 
 				// Check message length
 				if (messageLengthReceive != messageLength)
 				{
 					rsiStatus = RsiError.Rsi_Err_RxBadAnswerSize;
-					Form1.OPCLog.Error("ReadRequest : Message length mismatch, TX="+messageLength+", RX="+messageLengthReceive);
+					OpcForm.OPCLog.Error("ReadRequest : Message length mismatch, TX="+messageLength+", RX="+messageLengthReceive);
 					returnResult = false;
 					foreach (ReadWriteRequest req in theCacheList)
 					{
@@ -612,7 +612,7 @@ namespace ZalveLia.OPC.DA
 				// are rethrown; the body streams are not closed on these paths.
 				rsiStatus = RsiError.Rsi_Err_TimeOut;
                 ex.GetHashCode();
-                Form1.OPCLog.Error("ReadRequest : Timeout");
+                OpcForm.OPCLog.Error("ReadRequest : Timeout");
 
 				foreach(ReadWriteRequest req in theCacheList)
 				{
@@ -623,7 +623,7 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ioEx)
             {
 				rsiStatus	= RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("ReadRequest : IO ", ioEx);
+                OpcForm.OPCLog.Error("ReadRequest : IO ", ioEx);
                 foreach(ReadWriteRequest req in theCacheList)
                 {
                     req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
@@ -633,14 +633,14 @@ namespace ZalveLia.OPC.DA
             catch (System.Exception e)
             {
 				rsiStatus	= RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("ReadRequest : Exception ", e);
+                OpcForm.OPCLog.Error("ReadRequest : Exception ", e);
 				foreach(ReadWriteRequest req in theCacheList)
 				{
                     req.Quality = Softing.OPCToolbox.EnumQuality.BAD_COMM_FAILURE;
 				}
                 throw;
             }
-            Form1.OPCLog.Debug("Read Request End");
+            OpcForm.OPCLog.Debug("Read Request End");
             return returnResult;
 		}
 	}

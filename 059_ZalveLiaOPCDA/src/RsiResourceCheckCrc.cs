@@ -43,13 +43,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendResourceCheckCrc : Timeout ", e);
+        OpcForm.OPCLog.Error("SendResourceCheckCrc : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendResourceCheckCrc : Exception ", e);
+        OpcForm.OPCLog.Error("SendResourceCheckCrc : Exception ", e);
         throw;
       }
       finally

@@ -102,13 +102,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException excpt)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetCapabilities : Timeout ", excpt);
+                OpcForm.OPCLog.Error("SendResourceGetCapabilities : Timeout ", excpt);
                 throw;
             }
             catch (Exception exp)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetCapabilities : Exception ", exp);
+                OpcForm.OPCLog.Error("SendResourceGetCapabilities : Exception ", exp);
 
                 throw;
             }

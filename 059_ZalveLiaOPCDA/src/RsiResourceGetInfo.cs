@@ -117,13 +117,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException ex)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceGetInfo : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceGetInfo : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceGetInfo : Exception ", ex);
                 throw;
             }
             finally

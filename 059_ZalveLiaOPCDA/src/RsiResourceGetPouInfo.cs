@@ -317,14 +317,14 @@ namespace ZalveLia.OPC.DA
       {
 	      rsiStatus = RsiError.Rsi_Err_TimeOut;
 
-        Form1.OPCLog.Error("SendResourceGetPouInfo : Timeout ", theIoException);
+        OpcForm.OPCLog.Error("SendResourceGetPouInfo : Timeout ", theIoException);
 	      throw;
       }
       catch (System.Exception theException)
       {
 	      rsiStatus = RsiError.Rsi_Err_SystemException;
 
-        Form1.OPCLog.Error("SendResourceGetPouInfo : Exception ", theException);
+        OpcForm.OPCLog.Error("SendResourceGetPouInfo : Exception ", theException);
         throw;
       }
       finally

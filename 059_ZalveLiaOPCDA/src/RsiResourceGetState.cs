@@ -45,13 +45,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("SendResourceGetState : Timeout ", e);
+        OpcForm.OPCLog.Error("SendResourceGetState : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;        
-        Form1.OPCLog.Error("SendResourceGetState : Exception ", e);
+        OpcForm.OPCLog.Error("SendResourceGetState : Exception ", e);
         throw;
       }
       finally

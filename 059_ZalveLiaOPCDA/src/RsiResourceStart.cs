@@ -42,13 +42,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut ;
-                Form1.OPCLog.Error("SendResourceStart : Timeout ", e) ;
+                OpcForm.OPCLog.Error("SendResourceStart : Timeout ", e) ;
                 throw ;
             }
             catch (System.Exception e)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException ;
-                Form1.OPCLog.Error("SendResourceStart : Exception ", e) ;
+                OpcForm.OPCLog.Error("SendResourceStart : Exception ", e) ;
                 throw ;
             }
             finally

@@ -45,13 +45,13 @@ namespace ZalveLia.OPC.DA
             catch (System.IO.IOException io)
             {
                 this.rsiStatus = RsiError.Rsi_Err_TimeOut;                              // report the error
-                Form1.OPCLog.Error("SendResourceStop : Timeout ", io);
+                OpcForm.OPCLog.Error("SendResourceStop : Timeout ", io);
                 throw;
             }
             catch (Exception ex)
             {
                 this.rsiStatus = RsiError.Rsi_Err_SystemException;                      // report the error
-                Form1.OPCLog.Error("SendResourceStop : Exception ", ex);
+                OpcForm.OPCLog.Error("SendResourceStop : Exception ", ex);
                 throw;
             }
             finally

@@ -44,13 +44,13 @@ namespace ZalveLia.OPC.DA
                 // IOException is recorded as a timeout, anything else as a system exception; both
                 // are logged and rethrown.
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendStorageCleanup : Timeout ", ex);
+                OpcForm.OPCLog.Error("SendStorageCleanup : Timeout ", ex);
                 throw;
             }
             catch (Exception ex)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendStorageCleanup : Exception ", ex);
+                OpcForm.OPCLog.Error("SendStorageCleanup : Exception ", ex);
                 throw;
             }
             finally

@@ -35,13 +35,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendTerminateResource : Timeout ", e);
+                OpcForm.OPCLog.Error("SendTerminateResource : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendTerminateResource : Exception ", e);
+                OpcForm.OPCLog.Error("SendTerminateResource : Exception ", e);
                 throw;
             }
             finally

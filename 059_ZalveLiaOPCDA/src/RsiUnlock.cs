@@ -35,11 +35,11 @@ namespace ZalveLia.OPC.DA
                 return returnResult;
             } catch (IOException e) {
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
                 throw;
             } finally {
                 Dispose();

@@ -128,14 +128,14 @@ namespace ZalveLia.OPC.DA
             {
                 //Timeout on netwok
                 rsiStatus = RsiError.Rsi_Err_TimeOut;
-                Form1.OPCLog.Error("SendUploadFilePacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendUploadFilePacket : Timeout ", e);
                 throw;
             }
             catch (Exception e) // most likely the network socket was closed (connection lost)
             {
                 //connection lost
                 rsiStatus = RsiError.Rsi_Err_SystemException;
-                Form1.OPCLog.Error("SendUploadFilePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendUploadFilePacket : Exception ", e);
                 throw;
             }
             finally

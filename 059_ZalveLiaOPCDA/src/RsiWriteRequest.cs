@@ -36,13 +36,13 @@ namespace ZalveLia.OPC.DA
       catch (IOException e)
       {
         rsiStatus = RsiError.Rsi_Err_TimeOut;
-        Form1.OPCLog.Error("RsiWriteRequest : Timeout ", e);
+        OpcForm.OPCLog.Error("RsiWriteRequest : Timeout ", e);
         throw;
       }
       catch (Exception e)
       {
         rsiStatus = RsiError.Rsi_Err_SystemException;
-        Form1.OPCLog.Error("RsiWriteRequest : Exception ", e);
+        OpcForm.OPCLog.Error("RsiWriteRequest : Exception ", e);
         throw;
       }
       finally

@@ -53,7 +53,7 @@ namespace ZalveLia.OPC.DA {
             DateTime connectionOkMoment;
             bool changeIP = false;
 
-            Form1.OPCLog.Info("IsaComIxdThread: STARTED, , IP:" + hostName);
+            OpcForm.OPCLog.Info("IsaComIxdThread: STARTED, , IP:" + hostName);
             // Aquire mutex.
             opcRequestVarList.MutexThreadEnd.WaitOne();
             while (!opcRequestVarList.StopThread) {
@@ -66,15 +66,15 @@ namespace ZalveLia.OPC.DA {
                     targetRunning = ConnectToCommunicationChannel();
                     if (targetRunning) {
                         if (usingSecondaryIP) {
-                            Form1.OPCLog.Info("IsaComIxdThread: CONNECTED to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
+                            OpcForm.OPCLog.Info("IsaComIxdThread: CONNECTED to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
                         } else {
-                            Form1.OPCLog.Info("IsaComIxdThread: CONNECTED to primary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
+                            OpcForm.OPCLog.Info("IsaComIxdThread: CONNECTED to primary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
                         }
                     } else {
                         if (usingSecondaryIP) {
-                            Form1.OPCLog.Error("IsaComIxdThread: COULD NOT CONNECT to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber);
+                            OpcForm.OPCLog.Error("IsaComIxdThread: COULD NOT CONNECT to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber);
                         } else {
-                            Form1.OPCLog.Error("IsaComIxdThread: COULD NOT CONNECT to primary address, IP:" + hostName + ", Port:" + tcpPortNumber);
+                            OpcForm.OPCLog.Error("IsaComIxdThread: COULD NOT CONNECT to primary address, IP:" + hostName + ", Port:" + tcpPortNumber);
                         }
                         // Failover from a failed connect is requested only when redundancy is on
                         // and the management thread is not pinned to the secondary address.
@@ -123,7 +123,7 @@ namespace ZalveLia.OPC.DA {
                                     if (DownloadNetworkTable(theRequest))
                                     {
                                         theRequest.Value = new ValueQT(null, EnumQuality.GOOD, DateTime.UtcNow);
-                                        Form1.OPCLog.Info("IsaComIxdThread: DownloadNetRouting table successfully, hostName:" + hostName);
+                                        OpcForm.OPCLog.Info("IsaComIxdThread: DownloadNetRouting table successfully, hostName:" + hostName);
                                         theRequest.Result = EnumResultCode.S_OK;
                                     } else {
                                         theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
@@ -155,19 +155,19 @@ namespace ZalveLia.OPC.DA {
                                                 EtcpPasswordChange myMsgPassWdChange = new EtcpPasswordChange();
                                                 if (myMsgPassWdChange.SendPasswordChange(myNetStream, netRd, newPassword, oldPassword, notificationID))
                                                 {
-                                                    Form1.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", CHANGE PASSWORD OK");
+                                                    OpcForm.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", CHANGE PASSWORD OK");
                                                     theRequest.Result = EnumResultCode.S_OK;
                                                 }
                                                 else
                                                 {
-                                                    Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", CHANGE PASSWORD ERROR: " + myMsgPassWdChange.RetCheck);
+                                                    OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", CHANGE PASSWORD ERROR: " + myMsgPassWdChange.RetCheck);
                                                     theRequest.Result = EnumResultCode.E_INVALIDARG;
                                                 }
                                             }
                                         }
                                         catch (Exception e)
                                         {
-                                            Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", Could not set a breakpoint", e);
+                                            OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", Could not set a breakpoint", e);
                                             theRequest.Result = EnumResultCode.E_FAIL;
                                             OpcCrashDump.CreateMiniDump(this.ToString() + "1");//just catch
                                         }
@@ -180,19 +180,19 @@ namespace ZalveLia.OPC.DA {
                                     string password = (string)theRequest.Value.Data;
                                     if (myMsgPassWdCheck.SendPasswordCheck(myNetStream, netRd, password, notificationID))
                                     {
-                                        Form1.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", CHECK PASSWORD OK");
+                                        OpcForm.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", CHECK PASSWORD OK");
                                         theRequest.Result = EnumResultCode.S_OK;
                                     }
                                     else
                                     {
-                                        Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", CHECK PASSWORD ERROR: " + myMsgPassWdCheck.RetCheck);
+                                        OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", CHECK PASSWORD ERROR: " + myMsgPassWdCheck.RetCheck);
                                         theRequest.Result = EnumResultCode.E_INVALIDARG;
                                     }
                                     opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
                                     theRequest.Complete();
                                     opcRequestVarList.RemoveAt(0);
                                 } else {
-                                    Form1.OPCLog.Error("IsaComIxdThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
+                                    OpcForm.OPCLog.Error("IsaComIxdThread: This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
                                     // Unknown request types are logged but still completed with
                                     // S_OK so they do not block the head of the list.
                                     theRequest.Result = EnumResultCode.S_OK;
@@ -232,7 +232,7 @@ namespace ZalveLia.OPC.DA {
                             changeIP = true;
                         }
                     } while (!opcRequestVarList.StopThread && !changeIP && (targetRunning || (opcRequestVarList.Count != 0))); // while NOT stopRequest
-                    Form1.OPCLog.Info("IsaComIxdThread: STOPPING,  server IP:" + hostName);
+                    OpcForm.OPCLog.Info("IsaComIxdThread: STOPPING,  server IP:" + hostName);
                     if (targetRunning) {
                         // The stop dialog is sent only on a graceful exit; exception paths skip it
                         // because the stream may be broken.
@@ -241,9 +241,9 @@ namespace ZalveLia.OPC.DA {
                 } catch (System.Threading.ThreadAbortException e) {
                     opcRequestVarList.StopThread = true;
                     int result = e.GetHashCode();
-                    Form1.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", Aborted Thread Occured");
+                    OpcForm.OPCLog.Info("IsaComIxdThread: IP:" + hostName + ", Aborted Thread Occured");
                 } catch (SocketException e) {
-                    Form1.OPCLog.Error("IsaComIxdThread: SocketException :" + e.ToString());
+                    OpcForm.OPCLog.Error("IsaComIxdThread: SocketException :" + e.ToString());
                     // Set DA variable with Quality is Comm Failure, if it is a Read variable without subscription
                     // Write variables and variables with pending subscription will be set by OPC Toolbox.
                     if (theRequest != null) {
@@ -281,7 +281,7 @@ namespace ZalveLia.OPC.DA {
                         changeIP = true;
                     }
                 } catch (Exception e) {
-                    Form1.OPCLog.Error("IsaComIxdThread: Generic Exception :" + e.ToString());
+                    OpcForm.OPCLog.Error("IsaComIxdThread: Generic Exception :" + e.ToString());
 
                     // Set DA variable with Quality is Comm Failure, if it is a Read variable without subscription
                     // Write variables and variables with pending subscription will be set by OPC Toolbox.
@@ -307,10 +307,10 @@ namespace ZalveLia.OPC.DA {
                         // This reads the TargetRunning property, while the catch blocks set the
                         // targetRunning field; the log depends on the two staying in step.
                         if (TargetRunning == false) {
-                            Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", Connection lost");
+                            OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", Connection lost");
                         }
                         if (changeIP) {
-                            Form1.OPCLog.Warn("IsaComIxdThread: IP:" + hostName + ", Will change IP address");
+                            OpcForm.OPCLog.Warn("IsaComIxdThread: IP:" + hostName + ", Will change IP address");
                             if (usingSecondaryIP) {
                                 // Failover toggles between the primary and secondary address; each
                                 // toggle is followed by the 1 s delay below.
@@ -351,7 +351,7 @@ namespace ZalveLia.OPC.DA {
             }
             // Release mutex.
             opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-            Form1.OPCLog.Debug("IsaComIxdThread: STOPPED,  server IP:" + hostName);
+            OpcForm.OPCLog.Debug("IsaComIxdThread: STOPPED,  server IP:" + hostName);
         }
         #endregion
         /// <summary>
@@ -381,12 +381,12 @@ namespace ZalveLia.OPC.DA {
                     // The base timeouts are scaled by IxlmTimeoutFactor; a factor of 0 would set
                     // them to 0, which means an infinite wait on a TcpClient.
                     ixlClient.ReceiveTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-                    Form1.OPCLog.Info("IsaComIxdThread: Reception Time-out (ms): " + ixlClient.ReceiveTimeout);
+                    OpcForm.OPCLog.Info("IsaComIxdThread: Reception Time-out (ms): " + ixlClient.ReceiveTimeout);
 
                     // Set the time-out for transmit action.
                     ixlClient.SendTimeout = CONNECTION_TRANSMIT_TIMEOUT;
                     ixlClient.SendTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-                    Form1.OPCLog.Info("IsaComIxdThread: Transmit Time-out (ms): " + ixlClient.SendTimeout);
+                    OpcForm.OPCLog.Info("IsaComIxdThread: Transmit Time-out (ms): " + ixlClient.SendTimeout);
 
                     // Establish a new connection using IXL protocol.
                     myNetStream = ixlClient.GetStream();
@@ -397,7 +397,7 @@ namespace ZalveLia.OPC.DA {
                     // The connect frame body is read before the header, so it follows the wire
                     // order the controller uses for its greeting.
                     if (myRxHeader.CommandCode != 131) {
-                        Form1.OPCLog.Error("IsaComIxdThread: Could not connect to the target");
+                        OpcForm.OPCLog.Error("IsaComIxdThread: Could not connect to the target");
                         return false;
                     }
                     else
@@ -411,12 +411,12 @@ namespace ZalveLia.OPC.DA {
                     return false;
                 }
             } catch (SocketException e) {
-                Form1.OPCLog.Info("IsaComIxdThread: SocketException :" + e.ToString());
+                OpcForm.OPCLog.Info("IsaComIxdThread: SocketException :" + e.ToString());
 
                 String result = e.Message;
                 return false;
             } catch (Exception e) {
-                Form1.OPCLog.Info("IsaComIxdThread: Exception :" + e.ToString());
+                OpcForm.OPCLog.Info("IsaComIxdThread: Exception :" + e.ToString());
 
                 String result = e.Message;
                 return false;
@@ -431,9 +431,9 @@ namespace ZalveLia.OPC.DA {
             // Sending a dialog request.
             if (SendStartDialogRequest(myNetStream, netRd, resourceNumber, myRxConnect.DialogVersion))
             {
-                Form1.OPCLog.Info("IsaComIxdThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + hostName);
+                OpcForm.OPCLog.Info("IsaComIxdThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + hostName);
             } else {
-                Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
+                OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
                 return false;
             }
 
@@ -442,15 +442,15 @@ namespace ZalveLia.OPC.DA {
                 EtcpPasswordCheck theMsgPassWdCheck = new EtcpPasswordCheck();
                 if (theMsgPassWdCheck.SendPasswordCheck(myNetStream, netRd, password, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComIxdThread: IP:" + hostName + " Target is password protected, password set OK");
+                    OpcForm.OPCLog.Info("IsaComIxdThread: IP:" + hostName + " Target is password protected, password set OK");
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Password set on target FAILURE");
+                    OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Password set on target FAILURE");
                     return false;
                 }
             } else {
-                Form1.OPCLog.Info("IsaComIxdThread: IP:" + hostName + " Target is NOT Password protected");
+                OpcForm.OPCLog.Info("IsaComIxdThread: IP:" + hostName + " Target is NOT Password protected");
             }
 
             // 50 bytes are held back from the client-to-server size, presumably for framing; sizes
@@ -468,12 +468,12 @@ namespace ZalveLia.OPC.DA {
         /// </summary>
         private bool DownloadNetworkTable(IsaRequest theRequest)
         {
-            if (!Form1.opcRedistributableInstalled) {
-                Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download NetRouting, OPC Foundation redistributable not installed");
+            if (!OpcForm.opcRedistributableInstalled) {
+                OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download NetRouting, OPC Foundation redistributable not installed");
                 return false;
             }
             if (myCmgThread.TargetMode != 1) {
-                Form1.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download NetRouting, Target is not in TIC code mode");
+                OpcForm.OPCLog.Error("IsaComIxdThread: IP:" + hostName + " Res:" + resourceNumber + ", Cannot Download NetRouting, Target is not in TIC code mode");
                 return false;
             }
 
@@ -482,7 +482,7 @@ namespace ZalveLia.OPC.DA {
             EtcpDownloadAbort myDownloadAbort = new EtcpDownloadAbort();
             myDownloadAbort.SendDownloadAbort(myNetStream, netRd, notificationID);
 
-            Form1.OPCLog.Info("IsaComIxdThread: DownloadNetRouting ABORT sent, hostName:" + hostName);
+            OpcForm.OPCLog.Info("IsaComIxdThread: DownloadNetRouting ABORT sent, hostName:" + hostName);
 
             string path = (string)theRequest.Value.Data;
             if (path.Contains("\0")) path = path.Replace("\0", "");
@@ -496,13 +496,13 @@ namespace ZalveLia.OPC.DA {
             EtcpDownloadPrepare myDwPrepare = new EtcpDownloadPrepare();
             if (fileInformation.Exists) {
                 if (!myDwPrepare.SendDownloadPrepare(myNetStream, netRd, (uint)fileInformation.Length, notificationID)) {
-                    Form1.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + myDwPrepare.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : DOWNLOAD PREPARE ERROR: " + myDwPrepare.RetCheck);
                 } else {
                     prepareDownloadDone = true;
-                    Form1.OPCLog.Info("IsaComIxdThread: DownloadNetRouting PREPARE sent, hostName:" + hostName);
+                    OpcForm.OPCLog.Info("IsaComIxdThread: DownloadNetRouting PREPARE sent, hostName:" + hostName);
                 }
             } else {
-                Form1.OPCLog.Error("IsaComIxdThread: DOWNLOAD ROUTING TABLE ERROR, net file not found:" + path);
+                OpcForm.OPCLog.Error("IsaComIxdThread: DOWNLOAD ROUTING TABLE ERROR, net file not found:" + path);
             }
 
             bool downloadAllPktDone = false;
@@ -535,11 +535,11 @@ namespace ZalveLia.OPC.DA {
                     if (!myDownloadConfigPacket.SendDownloadConfigPacket(myNetStream, netRd, offset, packetBuffer, notificationID)) {
                         remainSize = 0;
                         errorDuringDownload = true;
-                        Form1.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + myDownloadConfigPacket.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : DOWNLOAD CONFIG PACKET ERROR: " + myDownloadConfigPacket.RetCheck);
                     } else {
                         remainSize = remainSize - packetOffset;
                         offset = offset + packetOffset;
-                        Form1.OPCLog.Info("IsaComIxdThread: DownloadNetRouting PACKET sent, hostName:" + hostName);
+                        OpcForm.OPCLog.Info("IsaComIxdThread: DownloadNetRouting PACKET sent, hostName:" + hostName);
 
                         // Percent is based on bytes sent; an empty file never reaches this line
                         // because prepare runs only when the file exists and the while loop needs
@@ -558,11 +558,11 @@ namespace ZalveLia.OPC.DA {
                     // a project and target mismatch rather than a transfer fault.
                     if(myDownloadLink.RetCheck == IsaReturnedCheck.ISA_RC_BADTGTNAME)
                     {
-                        Form1.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : Project target name: " + myCmgThread.TargetName + " not the same as the target one");
+                        OpcForm.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : Project target name: " + myCmgThread.TargetName + " not the same as the target one");
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + myDownloadLink.RetCheck);
+                        OpcForm.OPCLog.Error("IsaComIxdThread: DownloadNetRouting : LINK DOWNLOAD ERROR: " + myDownloadLink.RetCheck);
                     }
                 } else {
                     downloadCompleted = true;

@@ -34,11 +34,11 @@ namespace ZalveLia.OPC.DA {
                 return returnResult;
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
                 throw;
             } finally {
                 Dispose();
@@ -89,11 +89,11 @@ namespace ZalveLia.OPC.DA {
                 return returnResult;
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceStop : Timeout ", e);
+                OpcForm.OPCLog.Error("SendResourceStop : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceStop : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceStop : Exception ", e);
                 throw;
             } finally {
                 Dispose();
@@ -169,11 +169,11 @@ namespace ZalveLia.OPC.DA {
 
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadFilePacket : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadFilePacket : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadFilePacket : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadFilePacket : Exception ", e);
                 throw;
             } finally {
                 Dispose();
@@ -252,11 +252,11 @@ namespace ZalveLia.OPC.DA {
                 return returnResult;
             } catch (IOException e) {
                 etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Timeout ", e);
                 throw;
             } catch (Exception e) {
                 etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Exception ", e);
+                OpcForm.OPCLog.Error("SendDebugRemoveSfcBreakpoint : Exception ", e);
                 throw;
             } finally {
                 Dispose();

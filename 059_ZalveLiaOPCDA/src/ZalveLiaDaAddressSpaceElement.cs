@@ -216,7 +216,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception e)
             {
-                Form1.OPCLog.Error("AddOrChangeChild exception:" + e.ToString());
+                OpcForm.OPCLog.Error("AddOrChangeChild exception:" + e.ToString());
                 OpcCrashDump.CreateMiniDump(this.ToString());
                 return false;
             }
@@ -267,7 +267,7 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception e)
             {
-                Form1.OPCLog.Error("GetExistingElement exception:" + e.ToString());
+                OpcForm.OPCLog.Error("GetExistingElement exception:" + e.ToString());
                 OpcCrashDump.CreateMiniDump(this.ToString());
                 return null;
             }

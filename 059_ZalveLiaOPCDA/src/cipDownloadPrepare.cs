@@ -58,13 +58,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadPrepare : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadPrepare : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadPrepare : Exception ", e);
                 throw;
             }
             finally

@@ -83,13 +83,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendGetStoredResourceList : Timeout ", e);
+                OpcForm.OPCLog.Error("SendGetStoredResourceList : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
+                OpcForm.OPCLog.Error("SendGetStoredResourceList : Exception ", e);
                 throw;
             }
             finally

@@ -54,13 +54,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendResourceLaunch : Timeout ", e);
+                OpcForm.OPCLog.Error("SendResourceLaunch : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendResourceLaunch : Exception ", e);
+                OpcForm.OPCLog.Error("SendResourceLaunch : Exception ", e);
                 throw;
             }
             finally

@@ -41,13 +41,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
+                OpcForm.OPCLog.Error("SendIoUnlockEnh : Exception ", e);
                 throw;
             }
             finally

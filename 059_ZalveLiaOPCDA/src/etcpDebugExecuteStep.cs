@@ -40,13 +40,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", e);
+                OpcForm.OPCLog.Error("SendDebugExecuteStepCommand : Exception ", e);
                 throw;
             }
             finally

@@ -63,13 +63,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendDownloadOptionalModuleInit : Timeout ", e);
+                OpcForm.OPCLog.Error("SendDownloadOptionalModuleInit : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendDownloadOptionalModuleInit : Exception ", e);
+                OpcForm.OPCLog.Error("SendDownloadOptionalModuleInit : Exception ", e);
                 throw;
             }
             finally

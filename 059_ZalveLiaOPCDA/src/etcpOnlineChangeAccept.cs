@@ -66,13 +66,13 @@ namespace ZalveLia.OPC.DA
             catch (IOException e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_TimeOut;
-                Form1.OPCLog.Error("SendOnLineChangeAccept : Timeout ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeAccept : Timeout ", e);
                 throw;
             }
             catch (Exception e)
             {
                 this.etcpStatus = EtcpError.Etcp_Err_SystemException;
-                Form1.OPCLog.Error("SendOnLineChangeAccept : Exception ", e);
+                OpcForm.OPCLog.Error("SendOnLineChangeAccept : Exception ", e);
                 throw;
             }
             finally

@@ -137,7 +137,7 @@ namespace ZalveLia.OPC.DA
         /////////////////////////////////////
         protected override void Run()
         {
-            Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", STARTED");
+            OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", STARTED");
             opcRequestVarList.MutexThreadEnd.WaitOne();
             IsaRequest isaRequest = null;
             int whileIteration = 0;
@@ -166,13 +166,13 @@ namespace ZalveLia.OPC.DA
                         targetRunning = ConnectToCommunicationChannel();
                         if (targetRunning)
                         {
-                            if (usingSecondaryIP) Form1.OPCLog.Info("IsaComCmgThread: CONNECTED to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
-                            else Form1.OPCLog.Info("IsaComCmgThread: CONNECTED to primary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
+                            if (usingSecondaryIP) OpcForm.OPCLog.Info("IsaComCmgThread: CONNECTED to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
+                            else OpcForm.OPCLog.Info("IsaComCmgThread: CONNECTED to primary address, IP:" + hostName + ", Port:" + tcpPortNumber + ", Socket:" + ixlClient.Client.Handle.ToString());
                         }
                         else
                         {
-                            if (usingSecondaryIP) Form1.OPCLog.Error("IsaComCmgThread: COULD NOT CONNECT to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber);
-                            else Form1.OPCLog.Error("IsaComCmgThread: COULD NOT CONNECT to primary address, IP:" + hostName + ", Port:" + tcpPortNumber);
+                            if (usingSecondaryIP) OpcForm.OPCLog.Error("IsaComCmgThread: COULD NOT CONNECT to secondary address, IP:" + hostName + ", Port:" + tcpPortNumber);
+                            else OpcForm.OPCLog.Error("IsaComCmgThread: COULD NOT CONNECT to primary address, IP:" + hostName + ", Port:" + tcpPortNumber);
                             if (!ConnectToSecondaryIP && RedondancyEnabled && isSecondaryIP) ChangeIpAdress = true;
                         }
                         if (targetRunning)
@@ -212,12 +212,12 @@ namespace ZalveLia.OPC.DA
                                     {
                                         if (usingSecondaryIP)
                                         {
-                                            Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Connected target (secondary IP) is no longer ACTIVE");
+                                            OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Connected target (secondary IP) is no longer ACTIVE");
                                             if (!ConnectToSecondaryIP) ChangeIpAdress = true;
                                         }
                                         else
                                         {
-                                            Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Connected target (primary IP) is no longer ACTIVE");
+                                            OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Connected target (primary IP) is no longer ACTIVE");
                                             ChangeIpAdress = true;
                                         }
                                     }
@@ -248,11 +248,11 @@ namespace ZalveLia.OPC.DA
                     {
                         opcRequestVarList.StopThread = true;
                         e.GetHashCode();
-                        Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Aborted Thread Occured");
+                        OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Aborted Thread Occured");
                     }
                     catch (SocketException e)
                     {
-                        Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", SocketException :" + e.ToString());
+                        OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", SocketException :" + e.ToString());
                         if (isaRequest != null)
                         {
                             ReadWriteRequest newSession;
@@ -282,7 +282,7 @@ namespace ZalveLia.OPC.DA
                     }
                     catch (Exception e)
                     {
-                        Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Generic Exception :" + e.ToString());
+                        OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Generic Exception :" + e.ToString());
                         if (isaRequest != null)
                         {
                             ReadWriteRequest newSession;
@@ -300,10 +300,10 @@ namespace ZalveLia.OPC.DA
                     {
                         if (!opcRequestVarList.StopThread)
                         {
-                            if (!TargetRunning) Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Connection lost");
+                            if (!TargetRunning) OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Connection lost");
                             if (ChangeIpAdress)
                             {
-                                Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Will change IP address");
+                                OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Will change IP address");
                                 if (usingSecondaryIP)
                                 {
                                     this.hostName = this.primaryIP;
@@ -344,13 +344,13 @@ namespace ZalveLia.OPC.DA
             }
             catch (Exception e)
             {
-                Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Exception outside of the main loop:" + e.ToString());
+                OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Exception outside of the main loop:" + e.ToString());
                 OpcCrashDump.CreateMiniDump(this.ToString() + "2");
             }
             finally
             {
                 opcRequestVarList.MutexThreadEnd.ReleaseMutex();
-                Form1.OPCLog.Debug("IsaComCmgThread: IP:" + hostName + ", STOPPED");
+                OpcForm.OPCLog.Debug("IsaComCmgThread: IP:" + hostName + ", STOPPED");
             }
         }
 
@@ -383,10 +383,10 @@ namespace ZalveLia.OPC.DA
 
                 ixlClient.ReceiveTimeout = CONNECTION_RECEIVE_TIMEOUT;
                 ixlClient.ReceiveTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-                Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Reception Time-out (ms): " + ixlClient.ReceiveTimeout);
+                OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Reception Time-out (ms): " + ixlClient.ReceiveTimeout);
                 ixlClient.SendTimeout = CONNECTION_TRANSMIT_TIMEOUT;
                 ixlClient.SendTimeout *= opcRequestVarList.IxlmTimeoutFactor;
-                Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Transmit Time-out (ms): " + ixlClient.SendTimeout);
+                OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Transmit Time-out (ms): " + ixlClient.SendTimeout);
                 myNetStream = ixlClient.GetStream();
                 netRd = new BinaryReader(myNetStream);                                  //used to get args
                 myRxConnect = new EtcpConnectAnswerFrame();
@@ -394,21 +394,21 @@ namespace ZalveLia.OPC.DA
                 this.myRxHeader.ReadHeaderFromNet(netRd);
                 if (this.myRxHeader.CommandCode != (int)EtcpModuleToHost.EtcpMessageConnectAnswerFrame)
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Could not connect to the target");
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Could not connect to the target");
                     return false;
                 }
                 this.myRxGeneric.ReadBodyFromNet(netRd);
             }
             catch (SocketException err)
             {
-                Form1.OPCLog.Info("GetTcpCommunicationChannel: SocketException :" + err.ToString());
+                OpcForm.OPCLog.Info("GetTcpCommunicationChannel: SocketException :" + err.ToString());
 
                 string theMessage = err.Message;
                 return false;
             }
             catch (Exception e)
             {
-                Form1.OPCLog.Info("GetTcpCommunicationChannel: Exception :" + e.ToString());
+                OpcForm.OPCLog.Info("GetTcpCommunicationChannel: Exception :" + e.ToString());
                 string theMessage = e.Message;
                 return false;
             }
@@ -424,11 +424,11 @@ namespace ZalveLia.OPC.DA
         {
             if (SendStartDialogRequest(myNetStream, netRd, resourceNumber, myRxConnect.DialogVersion))
             {
-                Form1.OPCLog.Info("IsaComCmgThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + hostName);
+                OpcForm.OPCLog.Info("IsaComCmgThread: START DIALOG DONE,  resNumber:" + resourceNumber + " server IP:" + hostName);
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
+                OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", START DIALOG ERROR: " + retCheck);
                 return false;
             }
             if (password.Length != 0)
@@ -436,26 +436,26 @@ namespace ZalveLia.OPC.DA
                 EtcpPasswordCheck passwordCheck = new EtcpPasswordCheck();
                 if (passwordCheck.SendPasswordCheck(myNetStream, netRd, password, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + " Target is password protected, password set OK");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + " Target is password protected, password set OK");
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + " Target is password protected, password set ERROR");
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + " Target is password protected, password set ERROR");
                     return false;
                 }
             }
             else
             {
-                Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + " Target is NOT password protected");
+                OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + " Target is NOT password protected");
             }
             EtcpResourceGetRdcc cmdGetRdcc = new EtcpResourceGetRdcc();
             if (!cmdGetRdcc.SendResourceGetRdcc(myNetStream, netRd, notificationID))
             {
-                Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Get resource RDCC ERROR: " + cmdGetRdcc.RetCheck);
+                OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Get resource RDCC ERROR: " + cmdGetRdcc.RetCheck);
                 return false;
             }
             targetRdcc = cmdGetRdcc.ResourceRdcc;
-            Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Target RDCC = " + targetRdcc);
+            OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Target RDCC = " + targetRdcc);
 
             //Get failover status
             if (targetRdcc > 6)
@@ -470,7 +470,7 @@ namespace ZalveLia.OPC.DA
 
                 if (myCommand.SendCustomCommand(myNetStream, netRd, customCommand, arg, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Failover status: " + myCommand.ReturnCodeString);
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Failover status: " + myCommand.ReturnCodeString);
                 }
             }
 
@@ -482,13 +482,13 @@ namespace ZalveLia.OPC.DA
                 EtcpGetIxlBufferSize cmd = new EtcpGetIxlBufferSize();
                 if (!cmd.SendGetIxlBufferSize(myNetStream, netRd, notificationID))
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: GetIxlBufferSize ERROR: " + cmd.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: GetIxlBufferSize ERROR: " + cmd.RetCheck);
                     return false;
                 }
                 serverToClientMaxSize = cmd.ServerToClientBufferSize;
                 clientToServerMaxSize = cmd.ClientToServerBufferSize;
             }
-            Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Target buffer size server to client = " + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
+            OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Target buffer size server to client = " + serverToClientMaxSize + ", client to server = " + clientToServerMaxSize);
 
             if (serverToClientMaxSize > 50)
             {
@@ -511,16 +511,16 @@ namespace ZalveLia.OPC.DA
             {
                 if (theRequest.Value != null)
                 {
-                    if (!isSecondaryIP) Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Cannot change redundancy, no secondary address");
+                    if (!isSecondaryIP) OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Cannot change redundancy, no secondary address");
                     else if ((bool)theRequest.Value.Data)
                     {
                         RedondancyEnabled = true;
-                        Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Redundancy enabled");
+                        OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Redundancy enabled");
                     }
                     else
                     {
                         RedondancyEnabled = false;
-                        Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Redundancy disabled");
+                        OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Redundancy disabled");
                     }
                 }
 
@@ -540,16 +540,16 @@ namespace ZalveLia.OPC.DA
             {
                 if (theRequest.Value != null)
                 {
-                    if (!isSecondaryIP) Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Cannot force secondary IP, no secondary address");
+                    if (!isSecondaryIP) OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Cannot force secondary IP, no secondary address");
                     else if ((bool)theRequest.Value.Data)
                     {
                         ConnectToSecondaryIP = true;
-                        Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Forcing secondary IP");
+                        OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Forcing secondary IP");
                     }
                     else
                     {
                         ConnectToSecondaryIP = false;
-                        Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Stop forcing secondary IP");
+                        OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Stop forcing secondary IP");
                     }
                 }
 
@@ -580,7 +580,7 @@ namespace ZalveLia.OPC.DA
                 EtcpGetActiveResourceList resList = new EtcpGetActiveResourceList();
                 if (!resList.SendGetActiveResourceList(myNetStream, netRd, notificationID))
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET ACTIVE RESOURCE LIST ERRRO: " + resList.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET ACTIVE RESOURCE LIST ERRRO: " + resList.RetCheck);
                 }
                 else
                 {
@@ -604,7 +604,7 @@ namespace ZalveLia.OPC.DA
                 EtcpGetStoredResourceList resList = new EtcpGetStoredResourceList();
                 if (!resList.SendGetStoredResourceList(myNetStream, netRd, notificationID))
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET STORED RESOURCE LIST ERROR: " + resList.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET STORED RESOURCE LIST ERROR: " + resList.RetCheck);
                 }
                 else
                 {
@@ -627,7 +627,7 @@ namespace ZalveLia.OPC.DA
             {
                 if (GetAndFormatSystemEvents(theRequest))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Got and format System Events successfully");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Got and format System Events successfully");
                     string results = "";
                     theRequest.Value = new ValueQT(results, EnumQuality.GOOD, DateTime.UtcNow);
                 }
@@ -681,7 +681,7 @@ namespace ZalveLia.OPC.DA
                 }
                 catch (Exception e)
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Custom command arguments invalid: " + e.Message);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Custom command arguments invalid: " + e.Message);
                     theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = oleNotRunning;
                     opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -691,7 +691,7 @@ namespace ZalveLia.OPC.DA
                 }
                 if (myCommand.SendCustomCommand(myNetStream, netRd, customCommand, arg, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Sent custom command successfully");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Sent custom command successfully");
                     string results = "";
                     theRequest.Value = new ValueQT(results, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
@@ -712,13 +712,13 @@ namespace ZalveLia.OPC.DA
                 string line = "";
                 if (resLaunch.SendLaunchResource(myNetStream, netRd, resNbr, line, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Launched kernel");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Launched kernel");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", LAUNCH RESOURCE ERROR: " + resLaunch.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", LAUNCH RESOURCE ERROR: " + resLaunch.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = oleNotRunning;
                 }
@@ -739,13 +739,13 @@ namespace ZalveLia.OPC.DA
                 ushort resNb = (ushort)theRequest.Value.Data;
                 if (resKill.SendTerminateResource(myNetStream, netRd, resNb, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Terminate resource");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Terminate resource");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", TERMINATE RESOURCE ERROR: " + resKill.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", TERMINATE RESOURCE ERROR: " + resKill.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = oleNotRunning;
                 }
@@ -765,14 +765,14 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Download User Files ERROR");
+                        OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Download User Files ERROR");
                         theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                         theRequest.Result = oleNotRunning;
                     }
                 }
                 else
                 {
-                    Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Downloaded User Files ERROR, target too old");
+                    OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", Downloaded User Files ERROR, target too old");
                     theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = oleNotRunning;
                 }
@@ -785,13 +785,13 @@ namespace ZalveLia.OPC.DA
                 EtcpStorageCleanup cleanUpStorage = new EtcpStorageCleanup();
                 if (cleanUpStorage.SendStorageCleanup(myNetStream, netRd, notificationID))
                 {
-                    Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Resource Storage Cleanup");
+                    OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Resource Storage Cleanup");
                     theRequest.Value = new ValueQT(0, EnumQuality.GOOD, DateTime.UtcNow);
                     theRequest.Result = EnumResultCode.S_OK;
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Storage Cleanup ERROR: " + cleanUpStorage.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Storage Cleanup ERROR: " + cleanUpStorage.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                     theRequest.Result = oleNotRunning;
                 }
@@ -809,7 +809,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -827,7 +827,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -846,7 +846,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", Resource Get Info ERROR: " + resInfo.RetCheck);
                     theRequest.Value = new ValueQT(0, EnumQuality.BAD, DateTime.UtcNow);
                 }
                 opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;
@@ -856,7 +856,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
+                OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", This Request is unknown:" + theRequest.AddressSpaceElement.ItemId + "  Type=" + theRequest.TransactionType);
                 theRequest.Result = EnumResultCode.S_OK;
                 theRequest.Complete();
                 opcRequestVarList.RemoveAt(0);
@@ -885,7 +885,7 @@ namespace ZalveLia.OPC.DA
             {
                 if (File.Exists(fileDescription) == false)
                 {
-                    Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE , file or directory not found:" + fileDescription);
+                    OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE , file or directory not found:" + fileDescription);
                     return true;                                    //GOOD  Dont do exception here, nor it is enough to set up the request as BAD. Just return true and dont do anything else
                 }
                 else filePattern = fileDescription;
@@ -902,7 +902,7 @@ namespace ZalveLia.OPC.DA
                 files = Directory.GetFiles(fileDescription);      //Get All Files of the directory
                 if (files.Length == 0)
                 {
-                    Form1.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE,  no file found in directory:" + folderPattern);
+                    OpcForm.OPCLog.Warn("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE,  no file found in directory:" + folderPattern);
                     dirSuccess = true;                          //GOOD  Dont do exception here
                 }
             }
@@ -951,7 +951,7 @@ namespace ZalveLia.OPC.DA
                         {
                             size = 0;                                   //stop loop
                             fileSuccess = true;
-                            Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE PACKET ERROR: " + diFilePkt.RetCheck);
+                            OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", DOWNLOAD USER FILE PACKET ERROR: " + diFilePkt.RetCheck);
                         }
                         else
                         {
@@ -962,7 +962,7 @@ namespace ZalveLia.OPC.DA
                     }
                     dirSuccess = (!fileSuccess);
                     read.Close();
-                    if (dirSuccess) Form1.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Download User File successfully, File=" + name);
+                    if (dirSuccess) OpcForm.OPCLog.Info("IsaComCmgThread: IP:" + hostName + ", Download User File successfully, File=" + name);
                 }
             }
             return dirSuccess;
@@ -982,7 +982,7 @@ namespace ZalveLia.OPC.DA
             {
                 if (myEventDescriptor.FileOK == false)
                 {
-                    Form1.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: No event descriptor file loaded");
+                    OpcForm.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: No event descriptor file loaded");
                     return false;
                 }
             }
@@ -993,14 +993,14 @@ namespace ZalveLia.OPC.DA
             {
                 if (!requestEvent.SendGetEventList(myNetStream, netRd, notificationID))
                 {
-                    Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET EVENT LIST ERROR: " + requestEvent.RetCheck);
+                    OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", GET EVENT LIST ERROR: " + requestEvent.RetCheck);
                     return false;
                 }
             }
             while (requestEvent.EventCountRemaining > 0);                           //loop until all event retrieved
             if (!FormatSystemEvents(theRequest, requestEvent.EventList, myEventDescriptor, resourceInProject))
             {
-                Form1.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", FORMAT EVENT LIST ERROR");
+                OpcForm.OPCLog.Error("IsaComCmgThread: IP:" + hostName + ", FORMAT EVENT LIST ERROR");
                 return false;
             }
             return true;

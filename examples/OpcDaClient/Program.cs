@@ -13,7 +13,7 @@ class Program
     int port = args.Length > 0 ? int.Parse(args[0]) : 1131;
     using (var target = new EtcpTargetSimulator.TargetSimulator(port))
     {
-      var main = typeof(ZalveLia.OPC.DA.Form1).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+      var main = typeof(ZalveLia.OPC.DA.OpcForm).GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
       var server = new Thread(() => main.Invoke(null, null));
       server.SetApartmentState(ApartmentState.STA);
       server.Start();

@@ -24,7 +24,7 @@ namespace OpcDa.Tests
     public ServerFixture()
     {
       // on the server's logger, which its XML configuration leaves alone
-      ((log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger(typeof(ZalveLia.OPC.DA.Form1)).Logger).AddAppender(Log);
+      ((log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger(typeof(ZalveLia.OPC.DA.OpcForm)).Logger).AddAppender(Log);
       string dir = AppDomain.CurrentDomain.BaseDirectory;
       using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZalveLia\CAMOPCServer"))
       {
@@ -33,7 +33,7 @@ namespace OpcDa.Tests
         key.SetValue("TargetTcpPort", Target.Port.ToString());
         key.SetValue("HideMessageBox", "1");
       }
-      MethodInfo entry = typeof(ZalveLia.OPC.DA.Form1).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+      MethodInfo entry = typeof(ZalveLia.OPC.DA.OpcForm).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
       main = new Thread(() => entry.Invoke(null, null));
       main.SetApartmentState(ApartmentState.STA);
       main.Start();
@@ -71,7 +71,7 @@ namespace OpcDa.Tests
     {
       if (main.IsAlive) Shutdown();
       Target.Dispose();
-      ((log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger(typeof(ZalveLia.OPC.DA.Form1)).Logger).RemoveAppender(Log);
+      ((log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger(typeof(ZalveLia.OPC.DA.OpcForm)).Logger).RemoveAppender(Log);
     }
   }
 }
