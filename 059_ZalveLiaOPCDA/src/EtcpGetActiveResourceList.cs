@@ -35,12 +35,12 @@ namespace ZalveLia.OPC.DA
             {
                 if (this.activeResourceCountInList != 0)
                 {
-                    ushort tmp = this.activeResourceList[index];
+                    ushort currentActiveResource = this.activeResourceList[index];
                     if (index < (this.activeResourceCountInList - 1))
                     {
                         index++;
                     }
-                    return (tmp);
+                    return (currentActiveResource);
                 }
                 else
                 {

@@ -735,17 +735,17 @@ namespace ZalveLia.OPC.DA
 			int positionOfComma = pouLine.LastIndexOf(",");
 			if (positionOfComma > 0)
 			{
-				string		s1 = pouLine.Substring(0, positionOfComma);
-				positionOfComma = s1.LastIndexOf(",");
+				string		beforeLastField = pouLine.Substring(0, positionOfComma);
+				positionOfComma = beforeLastField.LastIndexOf(",");
 				if (positionOfComma > 0)
 				{
-					string		s2 = pouLine.Substring(0, positionOfComma);
+					string		beforeLastTwoFields = pouLine.Substring(0, positionOfComma);
 
-					int			index = s2.LastIndexOf(",") + 1;
+					int			index = beforeLastTwoFields.LastIndexOf(",") + 1;
 					if (index > 0)
 					{
-						string		s3 = s2.Substring(index);
-						pouLanguage = System.Convert.ToUInt32(s3);
+						string		languageField = beforeLastTwoFields.Substring(index);
+						pouLanguage = System.Convert.ToUInt32(languageField);
 					}
 				}
 			}
@@ -768,13 +768,13 @@ namespace ZalveLia.OPC.DA
 			int positionOfComma = pouLine.LastIndexOf(",");
 			if (positionOfComma > 0)
 			{
-				string		s1 = pouLine.Substring(0, positionOfComma);
+				string		beforeLastField = pouLine.Substring(0, positionOfComma);
 
-				int			index = s1.LastIndexOf(",") + 1;
+				int			index = beforeLastField.LastIndexOf(",") + 1;
 				if (index > 0)
 				{
-					string		s2 = s1.Substring(index);
-					pouIndex = System.Convert.ToUInt32(s2);
+					string		indexField = beforeLastField.Substring(index);
+					pouIndex = System.Convert.ToUInt32(indexField);
 				}
 			}
 
@@ -2480,10 +2480,10 @@ namespace ZalveLia.OPC.DA
 		{
 
 			// read data
-			uint result1 = reader.ReadUInt32();
+			uint result = reader.ReadUInt32();
 
 			// swap the byte order
-			byte[] resultBytes = BitConverter.GetBytes (result1);
+			byte[] resultBytes = BitConverter.GetBytes (result);
 			// Reverses the 4 bytes of the value as read in host order, so the value comes out in
 			// the other byte order.
 			byte[] convertedResultBytes = new byte[resultBytes.Length];

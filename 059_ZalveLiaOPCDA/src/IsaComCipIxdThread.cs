@@ -64,7 +64,7 @@ namespace ZalveLia.OPC.DA
             this.opcRequestVarList.MutexThreadEnd.WaitOne();
 
             IsaRequest rq = null;
-            int tmp = 0;
+            int handledRequestCount = 0;
             DateTime passwordCheckStart;
             TimeSpan durationPasswordCheck;
             bool switchIPaddress = false;
@@ -97,7 +97,7 @@ namespace ZalveLia.OPC.DA
                         rq = null;
                         if (this.opcRequestVarList.Count > 0)
                         {
-                            tmp++;
+                            handledRequestCount++;
                             //get out the first request in the list
                             rq = (IsaRequest)(this.opcRequestVarList[0]);
                             if (!targetRunning)

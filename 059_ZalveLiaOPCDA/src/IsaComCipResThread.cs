@@ -3896,7 +3896,7 @@ namespace ZalveLia.OPC.DA
                     // IDLE CONDITION
                     do
                     {
-                        DateTime temp = DateTime.UtcNow;
+                        DateTime iterationStart = DateTime.UtcNow;
                         if (opcRequestVarList.Count > 0)
                         {
                             if ((!isOtherRequestQueueTooBig) &&
@@ -3965,7 +3965,7 @@ namespace ZalveLia.OPC.DA
                             opcRequestVarList.BlockThreadEvent.WaitOne(minimumClientRefreshRate,
                                 opcRequestVarList.StopThread);
                         }
-                        deltaMinuteUpdate = temp - preHalfMinuteUpdate;
+                        deltaMinuteUpdate = iterationStart - preHalfMinuteUpdate;
                         if ((deltaMinuteUpdate.TotalSeconds >= 29) || keepAliveTimer)
                         {
                             if ((targetRunning == true) && (resourceState != IsaResourceState.IsaResStateNotRunning))

@@ -552,8 +552,8 @@ namespace ZalveLia.OPC.DA
     private bool AddToRsiOthersRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
-      object NullLock = null;
+      bool queueAsCommand;
+      object acquiredLock = null;
       foreach (IsaComList q in comRSICmgIxdQueue) {
         // Port match here is ordinal and case-sensitive, unlike the case-insensitive match in the
         // manager lists.
@@ -577,16 +577,16 @@ namespace ZalveLia.OPC.DA
               try {
                 // The lockTaken overload with finally releases the lock only if it was really
                 // acquired, even if Enter itself throws.
-                System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
+                System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.TargetAlive, StringComparison.OrdinalIgnoreCase) == 0) {
                   request.IsaTransactionType = EtcpRequestCode.IsaIsTargetAlive;
                   q.Add(request, this);
                   requestProcessed = true;
                 } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
-                  // g set means "queue as a command": the list's CommandStatus becomes RUNNING
-                  // before the add. Status reads clear g and add directly, leaving CommandStatus
+                  // While queueAsCommand stays set, the list's CommandStatus becomes RUNNING
+                  // before the add. Status reads clear it and add directly, leaving CommandStatus
                   // unchanged.
-                  g = true;
+                  queueAsCommand = true;
                   if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                     OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
@@ -614,55 +614,55 @@ namespace ZalveLia.OPC.DA
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                     request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
                     request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -690,7 +690,7 @@ namespace ZalveLia.OPC.DA
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Info("IsaTransaction: Send GetCallStack");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.DownloadSymbolTable, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
@@ -712,9 +712,9 @@ namespace ZalveLia.OPC.DA
                         OpcForm.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
                         request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                       } else
-                        g = false;
+                        queueAsCommand = false;
                     } else {
-                      g = false;
+                      queueAsCommand = false;
                       request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
                       OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
                       q.Add(request, this);
@@ -738,19 +738,19 @@ namespace ZalveLia.OPC.DA
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredCrc, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredCrc");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredCrc;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredDate, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredDate");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredDate;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.StoredVersion, StringComparison.OrdinalIgnoreCase) == 0) {
                     OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetStoredVersion");
                     request.IsaTransactionType = EtcpRequestCode.IsaGetStoredVersion;
-                    g = false;
+                    queueAsCommand = false;
                     q.Add(request, this);
                     requestProcessed = true;
                   } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetActiveResList, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -773,10 +773,10 @@ namespace ZalveLia.OPC.DA
                     OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadNetworkConf to IXD:" + q.IsaTargetConnectionParameter);
                     request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
                   } else {
-                    g = false;
+                    queueAsCommand = false;
 
                   }
-                  if (g) {
+                  if (queueAsCommand) {
                     q.CommandStatus = ThreadCommandStatus.RUNNING;
                     q.Add(request, this);
                     requestProcessed = true;
@@ -789,7 +789,7 @@ namespace ZalveLia.OPC.DA
                 }
               } finally {
                 if (lockTaken)
-                  System.Threading.Monitor.Exit(NullLock);
+                  System.Threading.Monitor.Exit(acquiredLock);
               }
             }
           }
@@ -805,7 +805,7 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToCipOthersRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
+      bool queueAsCommand;
       foreach (IsaComList q in comCIPOthersRequestQueue) {
         {
           // Same local CommandStatus answer as for ETCP, taken from the CIP list's own state.
@@ -820,7 +820,7 @@ namespace ZalveLia.OPC.DA
           }
           if (!requestProcessed) {
             if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
-              g = true;
+              queueAsCommand = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProject");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
@@ -860,55 +860,55 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP ScheduledOthersRequestsPending");
                 request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceInfo");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningCrc");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningDate");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetRunningVersion");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -934,7 +934,7 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP GetCallStack");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
@@ -957,9 +957,9 @@ namespace ZalveLia.OPC.DA
                     OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaStepCommand");
                     request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                   } else
-                    g = false;
+                    queueAsCommand = false;
                 } else {
-                  g = false;
+                  queueAsCommand = false;
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
                   OpcForm.OPCLog.Debug("IsaTransaction: Send CIP IsaGetResourceRunningState");
                   q.Add(request, this);
@@ -978,9 +978,9 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.PouInfo, StringComparison.OrdinalIgnoreCase) == 0) {
                 request.IsaTransactionType = EtcpRequestCode.IsaGetPouInfo;
               } else {
-                g = false;
+                queueAsCommand = false;
               }
-              if (g) {
+              if (queueAsCommand) {
                 q.CommandStatus = ThreadCommandStatus.RUNNING;
                 q.Add(request, this);
                 requestProcessed = true;
@@ -1004,7 +1004,7 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToOthersRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
+      bool queueAsCommand;
       foreach (IsaComList q in comETCPResOthersRequestQueue) {
         if ((q.IsaTargetResNb == ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb)
           && string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp) == 0) {
@@ -1019,7 +1019,7 @@ namespace ZalveLia.OPC.DA
           }
           if (!requestProcessed) {
             if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
-              g = true;
+              queueAsCommand = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
                 request.IsaTransactionType = EtcpRequestCode.IsaDownloadProject;
@@ -1047,55 +1047,55 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommAverageTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommAverageTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMaxTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMaxTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommMinTime, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommMinTime;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaCommNumber;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ScheduledOthersRequestsPending, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send ScheduledOthersRequestsPending");
                 request.IsaTransactionType = EtcpRequestCode.IsaScheduledOthersRequestsPending;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.Info2, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceInfo");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceInfo;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningCrc, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningCrc");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningCrc;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningDate, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningDate");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningDate;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RunningVersion, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetRunningVersion");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetRunningVersion;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ResourceCrcMismatch, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -1123,7 +1123,7 @@ namespace ZalveLia.OPC.DA
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCallStack, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send GetCallStack");
                 request.IsaTransactionType = EtcpRequestCode.IsaGetResourceCallStack;
-                g = false;
+                queueAsCommand = false;
                 q.Add(request, this);
                 requestProcessed = true;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CycleTime, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
@@ -1146,9 +1146,9 @@ namespace ZalveLia.OPC.DA
                     OpcForm.OPCLog.Info("IsaTransaction: Send IsaStepCommand");
                     request.IsaTransactionType = EtcpRequestCode.IsaStepCommand;
                   } else
-                    g = false;
+                    queueAsCommand = false;
                 } else {
-                  g = false;
+                  queueAsCommand = false;
                   request.IsaTransactionType = EtcpRequestCode.IsaGetResourceRunningState;
                   OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetResourceRunningState");
                   q.Add(request, this);
@@ -1159,9 +1159,9 @@ namespace ZalveLia.OPC.DA
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else {
-                g = false;
+                queueAsCommand = false;
               }
-              if (g) {
+              if (queueAsCommand) {
                 q.CommandStatus = ThreadCommandStatus.RUNNING;
                 q.Add(request, this);
                 requestProcessed = true;
@@ -1185,12 +1185,12 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToCipCmgRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
-      object NullLock = null;
+      bool queueAsCommand;
+      object acquiredLock = null;
       foreach (IsaComList q in comCIPCmgRequestQueue) {
         bool lockTaken = false;
         try {
-          System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
+          System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
           // TargetAlive is queued without setting CommandStatus, so polling it does not mark a
           // command as running.
           if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.TargetAlive, StringComparison.InvariantCultureIgnoreCase) == 0) {
@@ -1198,7 +1198,7 @@ namespace ZalveLia.OPC.DA
             q.Add(request, this);
             requestProcessed = true;
           } else {
-            g = true;
+            queueAsCommand = true;
             if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
               OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
@@ -1241,9 +1241,9 @@ namespace ZalveLia.OPC.DA
               else
                 request.IsaTransactionType = EtcpRequestCode.IsaReadUseSecondaryIP;
             } else {
-              g = false;
+              queueAsCommand = false;
             }
-            if (g) {
+            if (queueAsCommand) {
               q.CommandStatus = ThreadCommandStatus.RUNNING;
               q.Add(request, this);
               requestProcessed = true;
@@ -1251,7 +1251,7 @@ namespace ZalveLia.OPC.DA
           }
         } finally {
           if (lockTaken)
-            System.Threading.Monitor.Exit(NullLock);
+            System.Threading.Monitor.Exit(acquiredLock);
         }
       }
       return error;
@@ -1264,21 +1264,21 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToCmgRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
-      object NullLock = null;
+      bool queueAsCommand;
+      object acquiredLock = null;
       foreach (IsaComList q in comETCPCmgRequestQueue) {
         // Culture-sensitive, case-sensitive IP comparison, unlike the case-insensitive match in
         // the Ixd lists.
         if (string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp) == 0) {
           bool lockTaken = false;
           try {
-            System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
+            System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
             if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.TargetAlive, StringComparison.InvariantCultureIgnoreCase) == 0) {
               request.IsaTransactionType = EtcpRequestCode.IsaIsTargetAlive;
               q.Add(request, this);
               requestProcessed = true;
             } else {
-              g = true;
+              queueAsCommand = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
@@ -1323,9 +1323,9 @@ namespace ZalveLia.OPC.DA
                 else
                   request.IsaTransactionType = EtcpRequestCode.IsaReadUseSecondaryIP;
               } else {
-                g = false;
+                queueAsCommand = false;
               }
-              if (g) {
+              if (queueAsCommand) {
                 q.CommandStatus = ThreadCommandStatus.RUNNING;
                 q.Add(request, this);
                 requestProcessed = true;
@@ -1333,7 +1333,7 @@ namespace ZalveLia.OPC.DA
             }
           } finally {
             if (lockTaken)
-              System.Threading.Monitor.Exit(NullLock);
+              System.Threading.Monitor.Exit(acquiredLock);
           }
         }
       }
@@ -1347,13 +1347,13 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToCipIxdRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
-      object NullLock = null;
+      bool queueAsCommand;
+      object acquiredLock = null;
       foreach (IsaComList q in comCIPIxdRequestQueue) {
         bool lockTaken = false;
         try {
-          System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
-          g = true;
+          System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
+          queueAsCommand = true;
           if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ChangePassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
             OpcForm.OPCLog.Info("IsaTransaction: Send IsaChangePassword to CIP IXD:" + q.IsaTargetConnectionParameter);
             request.IsaTransactionType = EtcpRequestCode.IsaChangePassword;
@@ -1365,16 +1365,16 @@ namespace ZalveLia.OPC.DA
             request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
           }
           else {
-            g = false;
+            queueAsCommand = false;
           }
-          if (g) {
+          if (queueAsCommand) {
             q.CommandStatus = ThreadCommandStatus.RUNNING;
             q.Add(request, this);
             requestProcessed = true;
           }
         } finally {
           if (lockTaken)
-            System.Threading.Monitor.Exit(NullLock);
+            System.Threading.Monitor.Exit(acquiredLock);
         }
       }
       return error;
@@ -1387,14 +1387,14 @@ namespace ZalveLia.OPC.DA
     private bool AddRequestToIxdRequestQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      bool g;
-      object NullLock = null;
+      bool queueAsCommand;
+      object acquiredLock = null;
       foreach (IsaComList q in comETCPIxdRequestQueue) {
         if (string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp, StringComparison.OrdinalIgnoreCase) == 0) {
           bool lockTaken = false;
           try {
-            System.Threading.Monitor.Enter(NullLock = q.AcquireLock(), ref lockTaken);
-            g = true;
+            System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
+            queueAsCommand = true;
             if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.ChangePassword, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
               OpcForm.OPCLog.Info("IsaTransaction: Send IsaChangePassword to Cmg:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaChangePassword;
@@ -1406,16 +1406,16 @@ namespace ZalveLia.OPC.DA
               request.IsaTransactionType = EtcpRequestCode.IsaDownloadNetworkConf;
             }
             else {
-              g = false;
+              queueAsCommand = false;
             }
-            if (g) {
+            if (queueAsCommand) {
               q.CommandStatus = ThreadCommandStatus.RUNNING;
               q.Add(request, this);
               requestProcessed = true;
             }
           } finally {
             if (lockTaken)
-              System.Threading.Monitor.Exit(NullLock);
+              System.Threading.Monitor.Exit(acquiredLock);
           }
         }
       }

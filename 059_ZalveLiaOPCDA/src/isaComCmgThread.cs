@@ -142,8 +142,8 @@ namespace ZalveLia.OPC.DA
             IsaRequest isaRequest = null;
             int whileIteration = 0;
 
-            DateTime time1;
-            TimeSpan time2;
+            DateTime lastStatusCheck;
+            TimeSpan sinceStatusCheck;
 
             //Custom command to get redondancy status.
             EtcpCustomCommand myCommand = new EtcpCustomCommand();
@@ -179,7 +179,7 @@ namespace ZalveLia.OPC.DA
                         {
                             targetRunning = ConnectToLogicalModule();
                         }
-                        time1 = DateTime.UtcNow;
+                        lastStatusCheck = DateTime.UtcNow;
                         //==================
                         // LOOP For EXCHANGE
                         //==================
@@ -199,8 +199,8 @@ namespace ZalveLia.OPC.DA
                             //////////////////////////////////
                             // Temps qui ne passe pas CMG
                             ///////////////////////////////////
-                            time2 = DateTime.UtcNow - time1;
-                            if (time2.TotalSeconds >= 59 && targetRunning)        //if 59 seconds since last check
+                            sinceStatusCheck = DateTime.UtcNow - lastStatusCheck;
+                            if (sinceStatusCheck.TotalSeconds >= 59 && targetRunning)        //if 59 seconds since last check
                             {
                                 if (RedondancyEnabled && targetRdcc > 6)
                                 {
@@ -230,7 +230,7 @@ namespace ZalveLia.OPC.DA
                                         throw new SocketException();
                                     }
                                 }
-                                time1 = DateTime.UtcNow;
+                                lastStatusCheck = DateTime.UtcNow;
                             }
                             if (ConnectToSecondaryIP && RedondancyEnabled && isSecondaryIP && !usingSecondaryIP) ChangeIpAdress = true;
                             if (!RedondancyEnabled && usingSecondaryIP && isSecondaryIP) ChangeIpAdress = true;
