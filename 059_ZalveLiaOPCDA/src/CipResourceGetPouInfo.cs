@@ -304,9 +304,7 @@ namespace ZalveLia.OPC.DA
             strIn = br.ReadChars(strIn.Length);
             // Discards the terminating byte after the name.
             br.ReadByte();
-            String str1 = new String(strIn);
-
-            resourceName = str1;
+            resourceName = new String(strIn);
 
         }
     }

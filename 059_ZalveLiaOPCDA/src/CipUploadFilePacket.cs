@@ -228,7 +228,7 @@ namespace ZalveLia.OPC.DA
 			tempChar = br.ReadChars(tempChar.Length);
 
 			// for the 00 at the end of the string
-			byte tmp = br.ReadByte();		
+			br.ReadByte();		
 		}
 	}
 }

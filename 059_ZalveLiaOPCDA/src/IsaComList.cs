@@ -176,11 +176,8 @@ namespace ZalveLia.OPC.DA
             lock (lockThis)
             {
                 this.ThreadStarted = false;
-                ArrayList tmp;
-                tmp = new ArrayList();
-                theIsaComList = ArrayList.Synchronized(tmp);
-                tmp = new ArrayList();
-                theIsaTransactionList = ArrayList.Synchronized(tmp);
+                theIsaComList = ArrayList.Synchronized(new ArrayList());
+                theIsaTransactionList = ArrayList.Synchronized(new ArrayList());
 
                 isaTargetConnectionParameter = ip;
                 isaTargetResNb = resNb;

@@ -468,7 +468,7 @@ namespace ZalveLia.OPC.DA
         }
         catch (Exception tex)
         {
-            int coucou = tex.GetHashCode(); //Because thrown exception is empty.
+            tex.GetHashCode(); //Because thrown exception is empty.
             OpcCrashDump.CreateMiniDump("OpcForm5");
         }
     }

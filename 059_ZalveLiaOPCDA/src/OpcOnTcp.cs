@@ -230,7 +230,7 @@ namespace ZalveLia.OPC.DA
 			tempChar = br.ReadChars(tempChar.Length);
 
 			// for the 00 at the end of the string
-			byte tmp = br.ReadByte();		
+			br.ReadByte();		
 		}
 	}
 
@@ -478,9 +478,8 @@ namespace ZalveLia.OPC.DA
 			tempChar = br.ReadChars(tempChar.Length);
 
 			// for the 00 at the end of the string, if needed
-			byte tmp = br.ReadByte();
-			String tempStr = new string(tempChar);
-			this.resourceName = tempStr;
+			br.ReadByte();
+			this.resourceName = new string(tempChar);
 		}
 	}
 

@@ -91,8 +91,7 @@ namespace ZalveLia.OPC.DA
         /// </summary>
         public ReadRequestCache()
         {
-            Hashtable tmp1 = new Hashtable();
-            this.theReadVaCache = Hashtable.Synchronized(tmp1);
+            this.theReadVaCache = Hashtable.Synchronized(new Hashtable());
         }
         /// <summary>
         /// create and initialize a read cache with a specified size
@@ -100,8 +99,7 @@ namespace ZalveLia.OPC.DA
         public ReadRequestCache(int cacheSize)
         {
             float fillFactor = 1.0f;
-            Hashtable tmp1 = new Hashtable(cacheSize, fillFactor);
-            this.theReadVaCache = Hashtable.Synchronized(tmp1);
+            this.theReadVaCache = Hashtable.Synchronized(new Hashtable(cacheSize, fillFactor));
         }
 
         /// <summary>

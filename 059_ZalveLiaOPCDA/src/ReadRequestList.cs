@@ -83,9 +83,7 @@ namespace ZalveLia.OPC.DA
         {
             lock (lockThis)
             {
-                ArrayList tmp;
-                tmp = new ArrayList();
-                theQueue = ArrayList.Synchronized(tmp);
+                theQueue = ArrayList.Synchronized(new ArrayList());
 
                 resourceNb = resNb;
                 theLockTimestamp = new DateTime(0);
