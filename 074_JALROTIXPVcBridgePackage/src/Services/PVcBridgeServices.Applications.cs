@@ -812,10 +812,10 @@ namespace JALROTIX.PVcBridgePackage.Services
             try
             {
                 bool bIsPreviouslySaved;
-                IPVcApplicationManager m_App = this;
+                IPVcApplicationManager appManager = this;
                 // The saved state is read here but not used; a failure in this call is swallowed
                 // by the catch below.
-                m_App.IsApplicationPreviouslySaved(out bIsPreviouslySaved);
+                appManager.IsApplicationPreviouslySaved(out bIsPreviouslySaved);
 
                 PVcLocalServices.IPVcLocalServices pvcProxySvc = m_ServiceProvider.GetService(typeof(SPVcBridgeServicesLocal)) as PVcLocalServices.IPVcLocalServices;
                 if (null != pvcProxySvc)

@@ -45,8 +45,8 @@ namespace JALROTIX.PVcBridgePackage.Services
         #region IPVcPanelDevices Implementation
 
         /// <summary>
-        /// Creates devices in one block SETOBJECT request and maps each screen key to the created
-        /// device, or to null when that screen produced none. Returns false on an error response, a
+        /// Creates devices in one block SETOBJECT request and maps each source device id (the
+        /// dictionary key) to the created device, or to null when none was created for it. Returns false on an error response, a
         /// count mismatch or any exception.
         /// </summary>
         private bool CreateDevicesFromXML(string path, int createParams, Dictionary<int, string> deviceXMLData, out Dictionary<int, Device> newDeviceData)
@@ -95,8 +95,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                             JToken pick = null;
                             pick = blockRespList[i].SelectToken("subElem");
                             // The response subElem is the dictionary key that was sent, so each
-                            // result is keyed by the same screen as its request.
-                            int screenParent = pick.Value<int>();
+                            // result is keyed by the same source device id as its request.
+                            int sourceDeviceId = pick.Value<int>();
                             pick = blockRespList[i].SelectToken("cmdData.devId");
                             if (pick != null)
                             {
@@ -106,14 +106,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                                 device.DeviceType = pick.Value<string>();
                                 // Dictionary.Add throws on a duplicate subElem; the outer catch
                                 // then returns false with newDeviceData partly filled.
-                                newDeviceData.Add(screenParent, device);
+                                newDeviceData.Add(sourceDeviceId, device);
                             }
                             else
                             {
-                                // A block response with no devId records the screen with a null
+                                // A block response with no devId records the source device id with a null
                                 // device, so callers must check each value for null even when the
                                 // method returns true.
-                                newDeviceData.Add(screenParent, null);
+                                newDeviceData.Add(sourceDeviceId, null);
                             }
                         }
                         // The application is marked invalid only after every block response has
@@ -361,8 +361,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                                         // nullable type, so the value is converted to long and
                                         // then wrapped.
                                         object objVal = Convert.ChangeType(jProperty.Value, typeof(long));
-                                        long? aNullInt = (long)objVal;
-                                        pInfo.SetValue(obj, aNullInt, null);
+                                        long? nullableValue = (long)objVal;
+                                        pInfo.SetValue(obj, nullableValue, null);
                                     }
                                     else
                                     {

@@ -335,20 +335,20 @@ namespace JALROTIX.PVcBridgePackage.Services
                 {
                     // Parse response string
                     /// (EX://XMLRespond/XMlBridgeRespond /blockResponses [] /deviceData:undoBuffer&ips /Security)
-                    var rta = JObject.Parse(strResponseXML);
-                    JArray blockrs = (JArray)rta["blockResponses"];
+                    var jResponse = JObject.Parse(strResponseXML);
+                    JArray blockResponses = (JArray)jResponse["blockResponses"];
 
                     // Undo data is taken only when the bridge answers one block response per
                     // requested id. Any other count leaves objectDataList empty and returns false,
                     // even if some devices were removed.
-                    if (listIds.Count == blockrs.Count)
+                    if (listIds.Count == blockResponses.Count)
                     { // check respond nums is equal to request
-                        for (int i = 0; i < blockrs.Count; i++)
+                        for (int i = 0; i < blockResponses.Count; i++)
                         {
                             // Responses are read by position, so objectDataList[i] is taken to
                             // hold the undo data for the i-th id sent.
-                            var cmdDaT = blockrs[i].SelectToken("cmdData.deviceData");
-                            objectDataList.Add(cmdDaT.ToString());
+                            var deviceData = blockResponses[i].SelectToken("cmdData.deviceData");
+                            objectDataList.Add(deviceData.ToString());
                         }
                         bRet = true;
                     }
@@ -369,7 +369,7 @@ namespace JALROTIX.PVcBridgePackage.Services
         /// <returns>true delete accessfully</returns>
         bool IPVcPanelDevices.DeletePanelDeviceT(int screenId, int deviceId, List<int> listIds, string T)
         {
-            bool errval = false;
+            bool bRet = false;
 
             try
             {
@@ -405,14 +405,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                 {
                     // Only the error check on the response decides success. The bridge gives no
                     // per-item count here.
-                    errval = true;
+                    bRet = true;
                     //Marked the Application as modified, so that the updates will be available next time the Project is saved
                     SetApplicationInvalid();
                 }
             }
             catch (Exception) { }
 
-            return errval;
+            return bRet;
         }
         /// <summary>
         /// set subobjects'  Runtime property (States/Pens/Needles)
@@ -445,27 +445,27 @@ namespace JALROTIX.PVcBridgePackage.Services
                     List<object> propertyVals = new List<object>();
                     foreach (System.Reflection.PropertyInfo prop in one.GetType().GetProperties())
                     {
-                        string totalName = prop.Name;
-                        object totalValue = prop.GetValue(one, null);
+                        string propName = prop.Name;
+                        object propValue = prop.GetValue(one, null);
 
                         // The property names Id and Flag are read from State through
                         // GetPropertyName, so modified items of any type are matched against the
                         // State names. The Id value becomes the target id of the row, and the cast
                         // assumes it is an int.
-                        if (totalName.Equals(GetPropertyName(() => sTemp.Id)))
+                        if (propName.Equals(GetPropertyName(() => sTemp.Id)))
                         {
-                            ids.Add((int)totalValue);
+                            ids.Add((int)propValue);
                         }
                         // Id addresses the row, and Flag is never sent. Every other public
                         // property is mapped to its runtime name and sent as a value.
-                        if (!totalName.Equals(GetPropertyName(() => sTemp.Id)) && !totalName.Equals(GetPropertyName(() => sTemp.Flag)))
+                        if (!propName.Equals(GetPropertyName(() => sTemp.Id)) && !propName.Equals(GetPropertyName(() => sTemp.Flag)))
                         {
                             // no need to add runtime value, handled at SetProperties.
 
                             string rtName;
-                            GetRuntimePropName(one.GetType(), totalName, out rtName);
+                            GetRuntimePropName(one.GetType(), propName, out rtName);
                             propertyNames.Add(rtName);
-                            propertyVals.Add(totalValue);
+                            propertyVals.Add(propValue);
                         }
                     }
                     // Name and value lists are added per item, in the same order as ids, so
@@ -507,24 +507,24 @@ namespace JALROTIX.PVcBridgePackage.Services
                 List<object> propertyVals = new List<object>();
                 foreach (System.Reflection.PropertyInfo prop in modifies.GetType().GetProperties())
                 {
-                    string totalName = prop.Name;
-                    object totalValue = prop.GetValue(modifies, null);
+                    string propName = prop.Name;
+                    object propValue = prop.GetValue(modifies, null);
 
                     // An item without an Id property leaves ids empty while one name list and one
                     // value list are still passed on.
-                    if (totalName.Equals(GetPropertyName(() => sTemp.Id)))
+                    if (propName.Equals(GetPropertyName(() => sTemp.Id)))
                     {
-                        ids.Add((int)totalValue);
+                        ids.Add((int)propValue);
                     }
                     // Id and Flag are left out of the values for the same reason as in
                     // SetRuntimeModifies.
-                    if (!totalName.Equals(GetPropertyName(() => sTemp.Id)) && !totalName.Equals(GetPropertyName(() => sTemp.Flag)))
+                    if (!propName.Equals(GetPropertyName(() => sTemp.Id)) && !propName.Equals(GetPropertyName(() => sTemp.Flag)))
                     {
                         // no need to add runtime value, handled at SetProperties.
                         string rtName;
-                        GetRuntimePropName(modifies.GetType(), totalName, out rtName);
+                        GetRuntimePropName(modifies.GetType(), propName, out rtName);
                         propertyNames.Add(rtName);
-                        propertyVals.Add(totalValue);
+                        propertyVals.Add(propValue);
                     }
                 }
                 propertyNamesList.Add(propertyNames);
@@ -589,32 +589,32 @@ namespace JALROTIX.PVcBridgePackage.Services
             {
                 foreach (System.Reflection.PropertyInfo prop in dataInfo.GetType().GetProperties())
                 {
-                    string totalName = prop.Name;
+                    string propName = prop.Name;
 
                     // Id and Flag are left out because the bridge assigns the new record its id.
                     // The new record is placed using curId.
-                    if (!totalName.Equals(GetPropertyName(() => sTemp.Id)) && !totalName.Equals(GetPropertyName(() => sTemp.Flag)))
+                    if (!propName.Equals(GetPropertyName(() => sTemp.Id)) && !propName.Equals(GetPropertyName(() => sTemp.Flag)))
                     {
-                        object totalValue = prop.GetValue(dataInfo, null);
+                        object propValue = prop.GetValue(dataInfo, null);
 
                         // no need to add runtime value, handled at SetProperties.
-                        string outrtName;
-                        GetRuntimePropName(dataInfo.GetType(), totalName, out outrtName);
-                        propertyNames.Add(outrtName);
-                        propertyVals.Add(totalValue);
+                        string rtName;
+                        GetRuntimePropName(dataInfo.GetType(), propName, out rtName);
+                        propertyNames.Add(rtName);
+                        propertyVals.Add(propValue);
                     }
                 }
 
-                string totalRTXml = string.Empty;
-                bRet = NewObject(path, propertyNames, propertyVals, out totalRTXml, curId);
+                string response = string.Empty;
+                bRet = NewObject(path, propertyNames, propertyVals, out response, curId);
 
                 // The parsed reply supplies the new id from devices[0].devId. This sets bRet to
                 // true even when NewObject returned false, as long as the reply is not an error.
-                if (!IsResponseError(totalRTXml))
+                if (!IsResponseError(response))
                 {
-                    var rta = JObject.Parse(totalRTXml);
-                    JArray arr = (JArray)rta["devices"];
-                    newId = (int)arr[0].SelectToken("devId");
+                    var jResponse = JObject.Parse(response);
+                    JArray devices = (JArray)jResponse["devices"];
+                    newId = (int)devices[0].SelectToken("devId");
                     bRet = true;
                 }
             }
@@ -732,21 +732,21 @@ namespace JALROTIX.PVcBridgePackage.Services
                 // Process respond
                 if (!IsResponseError(strResponse))
                 {
-                    var rta = JObject.Parse(strResponse);
-                    JArray blockrs = (JArray)rta["blockResponses"];
+                    var jResponse = JObject.Parse(strResponse);
+                    JArray blockResponses = (JArray)jResponse["blockResponses"];
 
                     // Results are accepted only when there is one response per requested id. They
                     // are matched by the returned subElem, not by position, so the order of
                     // responses does not matter here.
-                    if (deviceXMLData.Count == blockrs.Count)
+                    if (deviceXMLData.Count == blockResponses.Count)
                     { // check respond nums is equal to request
-                        for (int i = 0; i < blockrs.Count; i++)
+                        for (int i = 0; i < blockResponses.Count; i++)
                         {
-                            JToken token = blockrs[i].SelectToken("subElem");
+                            JToken token = blockResponses[i].SelectToken("subElem");
                             // An id that was never requested is added to the dictionary by the
                             // indexer rather than rejected.
                             int id = token.Value<int>();
-                            token = blockrs[i].SelectToken("cmdData.deviceData");
+                            token = blockResponses[i].SelectToken("cmdData.deviceData");
                             if (token != null)
                                 deviceXMLData[id] = token.ToString();
                             else

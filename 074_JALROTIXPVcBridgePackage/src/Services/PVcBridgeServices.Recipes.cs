@@ -796,14 +796,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                 JObject rspObj = JObject.Parse(rspStr);
                 // Every entry of the devices array becomes a Device built from its devId and
                 // devType; endIndex is not consulted here.
-                JArray recipes = (JArray)rspObj["devices"];
+                JArray devices = (JArray)rspObj["devices"];
 
                 int id;
                 string name;
-                for (int i = 0; i < recipes.Count; i++)
+                for (int i = 0; i < devices.Count; i++)
                 {
-                    id = (int)recipes[i].SelectToken("devId");
-                    name = (string)recipes[i].SelectToken("devType");
+                    id = (int)devices[i].SelectToken("devId");
+                    name = (string)devices[i].SelectToken("devType");
                     screens.Add(new Device(id, name));
                 }
 

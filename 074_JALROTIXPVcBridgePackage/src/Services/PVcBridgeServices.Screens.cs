@@ -58,7 +58,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             // UpdateRuntime is switched off while the values are read back, so filling the meta
             // object does not push them to the runtime again; the caller's setting is restored
             // afterwards.
-            bool ROProp = screenMetaObject.UpdateRuntime;
+            bool savedUpdateRuntime = screenMetaObject.UpdateRuntime;
             screenMetaObject.UpdateRuntime = false;
             List<string> propNames = new List<string>();
 
@@ -73,7 +73,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             retVal = GetPropertiesByRef<ScreenMetaObject>(url, ref screenMetaObject, propNames);
             // This restore is skipped if GetPropertiesByRef throws, since there is no try/finally
             // here.
-            screenMetaObject.UpdateRuntime = ROProp;
+            screenMetaObject.UpdateRuntime = savedUpdateRuntime;
 
             return retVal;
         }
@@ -312,19 +312,19 @@ namespace JALROTIX.PVcBridgePackage.Services
                 retVal = SetProperty(url, "StartupScreenNumber", screenNum);
                 if (retVal)
                 {
-                    int oldScreenNum = 0;
+                    int screenId = 0;
                     string screenName = string.Empty;
                     IPVcScreenManager _this = this;
                     if (_this!= null)
                     {
                         // The screen that has the new startup number is looked up so the event can
                         // be raised with its id and name.
-                        retVal = _this.GetScreenByNumber(screenNum, out oldScreenNum, out screenName);
+                        retVal = _this.GetScreenByNumber(screenNum, out screenId, out screenName);
                         if (retVal)
                         {
                             // The event is passed the screen id as its first argument and the new
                             // number as its second.
-                            m_PVcScreenManagerEventPublisher.FireScreenNumberChangedEvent(oldScreenNum,
+                            m_PVcScreenManagerEventPublisher.FireScreenNumberChangedEvent(screenId,
                                                                                         screenNum,
                                                                                         screenName);
                         }
@@ -762,12 +762,12 @@ namespace JALROTIX.PVcBridgePackage.Services
                 GetRuntimePropName(metaObject.GetType(), "AbsY", out runTimeName);
                 propNameList.Add(runTimeName);
 
-                bool ROProp = metaObject.UpdateRuntime;
+                bool savedUpdateRuntime = metaObject.UpdateRuntime;
                 // UpdateRuntime is off during the read so the fetched values are not written back
                 // to the runtime.
                 metaObject.UpdateRuntime = false;
                 retVal = GetPropertiesByRef<MetaObject>(url, ref metaObject, propNameList);
-                metaObject.UpdateRuntime = ROProp;
+                metaObject.UpdateRuntime = savedUpdateRuntime;
             }
             catch (Exception)
             {

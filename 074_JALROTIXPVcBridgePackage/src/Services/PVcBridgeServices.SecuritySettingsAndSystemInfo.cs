@@ -198,17 +198,17 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response);
-                        JArray P = (JArray)T["devices"];
-                        for (int i = 0; i < P.Count; i++)
+                        JObject jResponse = JObject.Parse(response);
+                        JArray jDevices = (JArray)jResponse["devices"];
+                        for (int i = 0; i < jDevices.Count; i++)
                         {
                            
                             // Each device entry must have a devId and a devType; a missing or
                             // non-integer devId throws and returns false with the list partly
                             // filled.
-                            int devId=(int)P[i].SelectToken("devId");
-                            string dType=(string)P[i].SelectToken("devType");
-                            devices.Add(new Device(devId, dType));
+                            int devId=(int)jDevices[i].SelectToken("devId");
+                            string devType=(string)jDevices[i].SelectToken("devType");
+                            devices.Add(new Device(devId, devType));
                         }
                         ret = true;
                     }
@@ -423,8 +423,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                 users = new List<User>();
                 try
                 {
-                    bool bRet2 = true;
-                    IPVcSecurityManager bridgeSedurityManager = this;
+                    bool allUsersRead = true;
+                    IPVcSecurityManager bridgeSecurityManager = this;
 
                     // 1st Step: set the path to search device names
                     string path = "/Applications/" + m_AppId.ToString(CultureInfo.InvariantCulture) + "/SecuritySession/Users";
@@ -439,15 +439,15 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                             // Each user is read by its device id, which GetUser also copies into
                             // User.Id.
-                            if (!bridgeSedurityManager.GetUser(dev.Id, ref user))
+                            if (!bridgeSecurityManager.GetUser(dev.Id, ref user))
                             {
-                                bRet2 = false;
+                                allUsersRead = false;
                                 break;
                             }
                             users.Add(user);
                         }
 
-                        if (bRet2)
+                        if (allUsersRead)
                         {
                             bRet = true;
                         }
@@ -502,17 +502,17 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response); // "{"result":true,"devices":[{"devName":"DZ2","parName":"G6","devId":6,"error":"Error_None"}]}"
+                        JObject jResponse = JObject.Parse(response); // "{"result":true,"devices":[{"devName":"DZ2","parName":"G6","devId":6,"error":"Error_None"}]}"
                         // The new id is taken from the first entry of the devices array in the add
                         // response; id stays 0 if the add command fails.
-                        id = (int)T.SelectToken("devices[0].devId");
+                        id = (int)jResponse.SelectToken("devices[0].devId");
 
                         // 3rd Step:
                         // 1. Password is always set.
                         // Pasword must be set first before PasswordModifiable so that valid Password property can be used
                         // 2. PasswordModifiable is set only if it is not true.
                         // Setting it to false in the same operation is error
-                        string path_uesr = path + "/" + id.ToString(CultureInfo.InvariantCulture);
+                        string path_user = path + "/" + id.ToString(CultureInfo.InvariantCulture);
                         string rtPropName_pswd = "Password";
                         string rtPropName_pswdModifiable = "PasswordModifiable";
 
@@ -520,8 +520,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                         // applied to a user that already has a valid password. The result of each
                         // call is overwritten, and the method reports true once the add command
                         // itself succeeded, even if either property write failed.
-                        bRet = SetProperty(path_uesr, rtPropName_pswd, password);
-                        bRet = SetProperty(path_uesr, rtPropName_pswdModifiable, passwordModifiable);
+                        bRet = SetProperty(path_user, rtPropName_pswd, password);
+                        bRet = SetProperty(path_user, rtPropName_pswdModifiable, passwordModifiable);
 
                         // set application to invalid state
                         SetApplicationInvalid();
@@ -611,10 +611,10 @@ namespace JALROTIX.PVcBridgePackage.Services
                     return bRet;
                 }
 
-                IPVcSecurityManager bridgeSedurityManager = this;
+                IPVcSecurityManager bridgeSecurityManager = this;
                 User user = new User();
 
-                bRet = bridgeSedurityManager.GetUser(id, ref user);
+                bRet = bridgeSecurityManager.GetUser(id, ref user);
 
                 if (bRet)
                 {
@@ -967,17 +967,17 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response);
-                        JArray P = (JArray)T["propvals"];
-                        JArray PP = (JArray)P[0];
-                        for (int i = 0; i < PP.Count; i++)
+                        JObject jResponse = JObject.Parse(response);
+                        JArray jPropVals = (JArray)jResponse["propvals"];
+                        JArray jFonts = (JArray)jPropVals[0];
+                        for (int i = 0; i < jFonts.Count; i++)
                         {
-                            if (PP[i].Type != JTokenType.Null)
+                            if (jFonts[i].Type != JTokenType.Null)
                             {
-                                JValue C = (JValue)PP[i];
+                                JValue jFont = (JValue)jFonts[i];
                                 // Null entries are skipped and any double quotes are stripped from
                                 // each font name.
-                                string s = ((object)C.Value).ToString().Replace("\"", "");
+                                string s = ((object)jFont.Value).ToString().Replace("\"", "");
                                 fontList.Add(s);
                             }
                         }
@@ -1005,12 +1005,12 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response);
-                        JArray P = (JArray)T["propvals"];
+                        JObject jResponse = JObject.Parse(response);
+                        JArray jPropVals = (JArray)jResponse["propvals"];
                         // Each child of the first propvals entry is converted to a string; a
                         // non-string child throws and the whole call returns false with a partial
                         // list.
-                        foreach (string s in P[0].Children())
+                        foreach (string s in jPropVals[0].Children())
                         {
                             imageList.Add((string)s);
                         }
@@ -1039,9 +1039,9 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response);
-                        JArray P = (JArray)T["propvals"];
-                        foreach (string s in P[0].Children())
+                        JObject jResponse = JObject.Parse(response);
+                        JArray jPropVals = (JArray)jResponse["propvals"];
+                        foreach (string s in jPropVals[0].Children())
                         {
                             imageList.Add((string)s);
                         }
@@ -1057,7 +1057,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             }
             int IPVcSystemInfo.GetMvRTEProcessNumber()
             {
-                int mvrtes = 0;
+                int rteProcessCount = 0;
                 StringBuilder dataSb = new StringBuilder();
                 dataSb.Append(@"[[""");
                 dataSb.Append("RTEProcessCount");
@@ -1067,21 +1067,21 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 string response = m_LocalSvc.SendBridgeCommand(string.Empty, CMD_GETPROPERTY, dataStr, REQ_POST);
 
-                JObject T= JObject.Parse(response);
+                JObject jResponse= JObject.Parse(response);
                 JToken returnErrorlabel;
                 // Unlike the other readers this checks only for an "error" key and has no try
                 // block, so a parse or cast failure propagates to the caller. The result is 0 when
                 // the response contains an error key.
-                bool isError = T.TryGetValue("error", out returnErrorlabel);
+                bool isError = jResponse.TryGetValue("error", out returnErrorlabel);
 
                 if(isError==false)
                 {
-                    JArray P = (JArray)T["propvals"];
-                    JValue V = (JValue)P[0];
-                    mvrtes=V.Value<int>();
+                    JArray jPropVals = (JArray)jResponse["propvals"];
+                    JValue jValue = (JValue)jPropVals[0];
+                    rteProcessCount=jValue.Value<int>();
                 }
 
-                return mvrtes;
+                return rteProcessCount;
             }
 
             #endregion
@@ -1142,12 +1142,12 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                     if (!IsResponseError(response))
                     {
-                        JObject T = JObject.Parse(response);
-                        JArray P = (JArray)T["blockResponses"];
-                        for (int i = 0; i < P.Count; i++)
+                        JObject jResponse = JObject.Parse(response);
+                        JArray jBlockResponses = (JArray)jResponse["blockResponses"];
+                        for (int i = 0; i < jBlockResponses.Count; i++)
                         {
-                            JToken V = P[i].SelectToken("cmdData");
-                            string s = ((object)V).ToString();
+                            JToken jCmdData = jBlockResponses[i].SelectToken("cmdData");
+                            string s = ((object)jCmdData).ToString();
                             // Results are matched to ids by position, so this relies on the block
                             // responses coming back in the same order as the ids were sent. If
                             // fewer responses arrive, the remaining entries stay false; if more
