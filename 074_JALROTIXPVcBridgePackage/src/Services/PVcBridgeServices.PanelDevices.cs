@@ -83,31 +83,31 @@ namespace JALROTIX.PVcBridgePackage.Services
                     else if (metaObject.GetType().Equals(typeof(MOMaintainedPushButton)))
                     {
                         MOMaintainedPushButton ob = (MOMaintainedPushButton)metaObject;
-                        States sts = ((PushButton)ob).States;
+                        States sts = ob.States;
                         bRet = GetPanelDeviceStates(screenId, deviceId, ref sts);
                     }
                     else if (metaObject.GetType().Equals(typeof(MOMomentaryPushButton)))
                     {
                         MOMomentaryPushButton ob = (MOMomentaryPushButton)metaObject;
-                        States sts = ((PushButton)ob).States;
+                        States sts = ob.States;
                         bRet = GetPanelDeviceStates(screenId, deviceId, ref sts);
                     }
                     else if (metaObject.GetType().Equals(typeof(MOMultistatePushButton)))
                     {
                         MOMultistatePushButton ob = (MOMultistatePushButton)metaObject;
-                        States sts = ((PushButton)ob).States;
+                        States sts = ob.States;
                         bRet = GetPanelDeviceStates(screenId, deviceId, ref sts);
                     }
                     else if (metaObject.GetType().Equals(typeof(MOLatchedPushButton)))
                     {
                         MOLatchedPushButton ob = (MOLatchedPushButton)metaObject;
-                        States sts = ((PushButton)ob).States;
+                        States sts = ob.States;
                         bRet = GetPanelDeviceStates(screenId, deviceId, ref sts);
                     }
                     else if (metaObject.GetType().Equals(typeof(MOEnableSecurity)))
                     {
                         MOEnableSecurity ob = (MOEnableSecurity)metaObject;
-                        States sts = ((PushButton)ob).States;
+                        States sts = ob.States;
                         bRet = GetPanelDeviceStates(screenId, deviceId, ref sts);
                     }
                     else if (metaObject.GetType().Equals(typeof(MOListSelector)))

@@ -977,7 +977,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                                 JValue jFont = (JValue)jFonts[i];
                                 // Null entries are skipped and any double quotes are stripped from
                                 // each font name.
-                                string s = ((object)jFont.Value).ToString().Replace("\"", "");
+                                string s = jFont.Value.ToString().Replace("\"", "");
                                 fontList.Add(s);
                             }
                         }
@@ -1012,7 +1012,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                         // list.
                         foreach (string s in jPropVals[0].Children())
                         {
-                            imageList.Add((string)s);
+                            imageList.Add(s);
                         }
 
                         bRet = true;
@@ -1043,7 +1043,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                         JArray jPropVals = (JArray)jResponse["propvals"];
                         foreach (string s in jPropVals[0].Children())
                         {
-                            imageList.Add((string)s);
+                            imageList.Add(s);
                         }
                         bRet = true;
                     }
@@ -1147,7 +1147,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                         for (int i = 0; i < jBlockResponses.Count; i++)
                         {
                             JToken jCmdData = jBlockResponses[i].SelectToken("cmdData");
-                            string s = ((object)jCmdData).ToString();
+                            string s = jCmdData.ToString();
                             // Results are matched to ids by position, so this relies on the block
                             // responses coming back in the same order as the ids were sent. If
                             // fewer responses arrive, the remaining entries stay false; if more
