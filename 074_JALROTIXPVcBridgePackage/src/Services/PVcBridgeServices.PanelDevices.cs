@@ -70,8 +70,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                 if (bRet)
                 {
                     // Exact type matches are used, so a subclass of any type listed here gets no
-                    // sub-records loaded. Push button types read States through the PushButton
-                    // cast. Trend loads its pens, and AnalogGauge loads its needles.
+                    // sub-records loaded. Push button types read the States they inherit from
+                    // PushButton. Trend loads its pens, and AnalogGauge loads its needles.
                     if (metaObject.GetType().Equals(typeof(MOMultistateIndicator)))
                     {
                         MOMultistateIndicator ob = (MOMultistateIndicator)metaObject;
