@@ -974,8 +974,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                                 {
                                     // Strings use Value<string> so that a non-string token, such
                                     // as a number, is turned into its text.
-                                    string temp = jValue.Value<string>();
-                                    propValue = temp;
+                                    propValue = jValue.Value<string>();
                                 }
                                 else
                                 {
@@ -1079,8 +1078,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                                 }
                                 else if (underlyingType == typeof(string))
                                 {
-                                    string temp = jValue.Value<string>();
-                                    propValue = temp;
+                                    propValue = jValue.Value<string>();
                                 }
                                 else
                                 {
@@ -1182,8 +1180,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                                 }
                                 else if (underlyingType == typeof(string))
                                 {
-                                    string temp = jValue.Value<string>();
-                                    propValue = temp;
+                                    propValue = jValue.Value<string>();
                                 }
                                 else
                                 {

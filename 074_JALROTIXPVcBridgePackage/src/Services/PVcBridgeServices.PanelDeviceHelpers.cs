@@ -75,9 +75,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                 blockParams = blockParams.Remove(blockParams.Length - 1, 1);
                 blockParams += "]}," + createParams.ToString() + "]";
 
-                string reqCmd = CMD_SETOBJECT;
                 blockResp = m_LocalSvc.SendBridgeCommand(path,
-                                                         reqCmd,
+                                                         CMD_SETOBJECT,
                                                          blockParams,
                                                          REQ_POST);
 
@@ -170,9 +169,8 @@ namespace JALROTIX.PVcBridgePackage.Services
                 actionParams = actionParams.Remove(actionParams.Length - 1, 1);
                 actionParams += "]]";
 
-                string reqCmd = CMD_MOVESUBELEMENT;
                 response = m_LocalSvc.SendBridgeCommand(path,
-                                                        reqCmd,
+                                                        CMD_MOVESUBELEMENT,
                                                         actionParams,
                                                         REQ_POST);
 

@@ -187,7 +187,6 @@ namespace JALROTIX.PVcBridgePackage.Services
         {
             bool bRet = false;
             string path = string.Empty;
-            string requestCmd = string.Empty;
             string newPath = string.Empty;
             try
             {
@@ -219,15 +218,12 @@ namespace JALROTIX.PVcBridgePackage.Services
         {
             bool bRet = false;
             string path = string.Empty;
-            string requestCmd = string.Empty;
-            string newPath = string.Empty;
 
             try
             {
                 // The path stops at PanelDevices, and the device is addressed through idList,
                 // because SetProperties takes a list of ids.
                 path = "/Applications/" + m_AppId + "/Screens/" + screenId + "/PanelDevices";
-                StringBuilder strCmd = new StringBuilder();
 
                 List<int> idList = new List<int>();
                 idList.Add(deviceId);
@@ -552,9 +548,6 @@ namespace JALROTIX.PVcBridgePackage.Services
             bool bRet = false;
             string path = "/Applications/" + m_AppId + "/Screens/" + screenId + "/PanelDevices/" + deviceId;
 
-            string propName = "/Applications/" + m_AppId + "/Screens/" + screenId + "/PanelDevices/" + deviceId;
-            propName = "/Applications/" + m_AppId + "/Screens/" + screenId + "/PanelDevices/" + deviceId;
-
             string propertyName = string.Empty;
             // The runtime name is looked up on States, yet it is set on the device path itself
             // rather than on a States child path.
@@ -726,8 +719,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 strCmdData += "]}]";
 
                 //Send cmd
-                string requestCmd = CMD_GETOBJECT;
-                strResponse = m_LocalSvc.SendBridgeCommand(path, requestCmd, strCmdData, REQ_POST);
+                strResponse = m_LocalSvc.SendBridgeCommand(path, CMD_GETOBJECT, strCmdData, REQ_POST);
 
                 // Process respond
                 if (!IsResponseError(strResponse))

@@ -108,8 +108,6 @@ namespace JALROTIX.PVcBridgePackage.Services
                 string qry = string.Empty;
                 string response = string.Empty;
                 Type t = tag.GetType();
-                string propName = string.Empty;
-                RuntimePropertyAttribute attr = new RuntimePropertyAttribute();
                 StringBuilder propNames = new StringBuilder();
                 StringBuilder propValues = new StringBuilder();
                 List<string> propNameList;
@@ -322,8 +320,6 @@ namespace JALROTIX.PVcBridgePackage.Services
                 string qry = string.Empty;
                 string response = string.Empty;
                 Type t = tag.GetType();
-                string propName = string.Empty;
-                RuntimePropertyAttribute attr = new RuntimePropertyAttribute();
                 StringBuilder propNames = new StringBuilder();
                 StringBuilder propValues = new StringBuilder();
                 List<string> propNameList;
