@@ -69,7 +69,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             // block.
             string resource = "/Applications";
             string req = @"[null,null]";
-            string result = pvcProxySvc.SendBridgeCommand(resource, CMD_ENUM, req, "POST");
+            string result = pvcProxySvc.SendBridgeCommand(resource, CMD_ENUM, req, REQ_POST);
             JObject o = JObject.Parse(result);
             JArray devices = (JArray)o["devices"];
             // With no applications loaded there is nothing to match, so the lookup fails before
@@ -152,7 +152,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 strRequest = "[[\"PlatformType\"],[" + JsonConvert.ToString(platformName) + "]]";
                 // The empty resource addresses the engine itself rather than an application, so
                 // this does not depend on m_AppId.
-                strResult = pvcProxySvc.SendBridgeCommand(string.Empty, CMD_SETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(string.Empty, CMD_SETPROPERTY, strRequest, REQ_POST);
 
                 // A null service or an unparsable reply throws inside the try and is reported as
                 // false, not raised to the caller.
@@ -189,7 +189,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 //this will avoid calling delete if an error encountered creating the app
                 strRequest = "[\"\",null,null]";
                 // The add request is a JSON array whose first element is an empty name.
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_ADD, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_ADD, strRequest, REQ_POST);
 
                 if (IsResponseError(strResult))
                 {
@@ -237,14 +237,14 @@ namespace JALROTIX.PVcBridgePackage.Services
                 string strResult = string.Empty;
                 // The DTLanguage reply is not checked; a failure here does not stop the open.
                 strRequest = "[[\"DTLanguage\"],[\"en\"]]";
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
 
 
                 strResource = "/Applications";
                 strRequest = "[null,null]";
                 // Opening matches by name among all applications the engine already holds, so the
                 // file must already be loaded in the engine under this name.
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_ENUM, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_ENUM, strRequest, REQ_POST);
 
                 JObject o = JObject.Parse(strResult);
                 JArray devices = (JArray)o["devices"];
@@ -347,7 +347,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 // load behaviour from AppSaveToLocation.
                 strRequest = "[[\"AppSaveToLocation\"],[\"" + ((int)AppSaveLocationEnum.FLASH).ToString() + "\"]]";
                 // If the engine rejects the location, the Save below is not sent.
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
                 if (IsResponseError(strResult))
                 {
                     return false;
@@ -366,7 +366,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                     strRequest = "[[\"Save\"],[" + JsonConvert.ToString(fileName) + "]]";
                 }
 
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
 
                 // The save succeeds only when the engine accepts the Save property.
                 result = !IsResponseError(strResult);
@@ -397,7 +397,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             strRequest = "[[\"ValidationTypeFilter\",\"Target\"],[" + iValidationTypeFilter + ",\"Application\"]]";
 
             //code to set a property
-            m_LocalSvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+            m_LocalSvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
 
             // This needs to be asynchronous since we need to monitor progress
             new Thread(ValidateProgress) { CurrentUICulture = CultureInfo.CurrentUICulture }.Start();
@@ -427,7 +427,7 @@ namespace JALROTIX.PVcBridgePackage.Services
             // replies in a row.
             do
             {
-                strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
                 if (IsResponseError(strResult))
                 {
                     nGetPropErrors++;
@@ -475,7 +475,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
             strResource = "/Applications/" + m_AppId.ToString() + "/Validator/ValidationMsgs";
             strRequest = "[null,null]";
-            strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_ENUM, strRequest, "POST");
+            strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_ENUM, strRequest, REQ_POST);
 
             if (IsResponseError(strResult))
             {
@@ -573,7 +573,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 sb.Append("]]");
 
                 strRequest = sb.ToString();
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                 if (IsResponseError(strResult))
                 {
@@ -670,7 +670,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 sb.Append("]]");
 
                 strRequest = sb.ToString();
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                 if (IsResponseError(strResult))
                 {
@@ -712,7 +712,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 string strRequest = sb.ToString();
                 // The monitor size is read from the engine resource, not from
                 // /Applications/m_AppId.
-                string strResult = pvcProxySvc.SendBridgeCommand(string.Empty, CMD_GETPROPERTY, strRequest, "POST");
+                string strResult = pvcProxySvc.SendBridgeCommand(string.Empty, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                 if (IsResponseError(strResult))
                 {
@@ -748,7 +748,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 strResource = "/Applications/" + m_AppId.ToString();
                 strRequest = "[[\"Modified\"]]";
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                 if (!IsResponseError(strResult))
                 {
@@ -780,7 +780,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 strResource = "/Applications/" + m_AppId.ToString();
                 strRequest = "[[\"PreviouslySaved\"]]";
-                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                 if (!IsResponseError(strResult))
                 {
@@ -847,7 +847,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 // The image name is appended to the path as is, with no escaping.
                 strResource = "/Applications/" + m_AppId.ToString() + "/Images/" + imageName;
 
-                strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_GETTHUMBNAIL, "", "GET");
+                strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_GETTHUMBNAIL, "", REQ_GET);
                 // The raw reply is returned as the path without an error check, so success only
                 // means no exception was thrown.
                 imagePath = strResult;
@@ -871,7 +871,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                 // The JSON literals true and false are sent, not strings.
                 string strRequest = isModified ? "[[\"Modified\"],[true]]" : "[[\"Modified\"],[false]]";
 
-                string strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                string strResult = m_LocalSvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
                 if (!IsResponseError(strResult))
                 {
                     // After any accepted change to the Modified flag, SetApplicationInvalid is
@@ -914,7 +914,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                     sb.Append("]]");
 
                     strRequest = sb.ToString();
-                    strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, "POST");
+                    strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_GETPROPERTY, strRequest, REQ_POST);
 
                     if (IsResponseError(strResult))
                     {
@@ -951,7 +951,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 string strResource = "/Applications/" + appId.ToString();
                 string strRequest = "[[\"Status\"],[" + nAvatusRunTimeAppStatus.ToString() + "]]";
-                string strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                string strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
 
                 if (!IsResponseError(strResult))
                 {
@@ -977,7 +977,7 @@ namespace JALROTIX.PVcBridgePackage.Services
 
                 string strResource = "/Applications/" + m_AppId.ToString();
                 string strRequest = "[[\"AppEngineMode\"],[" + nAppEngineMode.ToString() + "]]";
-                string strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, "POST");
+                string strResult = pvcProxySvc.SendBridgeCommand(strResource, CMD_SETPROPERTY, strRequest, REQ_POST);
 
                 if (!IsResponseError(strResult))
                 {
