@@ -859,10 +859,10 @@ namespace BRIROTO.StdDrive.DSI
                     // the limits are inverted the minimum wins. If the read fails or no parameter
                     // is found, value stays 0 and the preload becomes ReferenceMinimum when that
                     // is above 0.
-                    ushort maxReferenceValue = (ushort)value.Value;
-                    maxReferenceValue = Math.Min(maxReferenceValue, data.ResponseData.ReferenceMaximum);
-                    maxReferenceValue = Math.Max(maxReferenceValue, data.ResponseData.ReferenceMinimum);
-                    data.ResponseData.ReferencePreload = maxReferenceValue;
+                    ushort referencePreload = (ushort)value.Value;
+                    referencePreload = Math.Min(referencePreload, data.ResponseData.ReferenceMaximum);
+                    referencePreload = Math.Max(referencePreload, data.ResponseData.ReferenceMinimum);
+                    data.ResponseData.ReferencePreload = referencePreload;
                 }
             }
 
