@@ -109,7 +109,7 @@ namespace SELDALOR.CCWShellUtilities
 
             if (hierarchyItem != null)
             {
-                EnumHierarchyItems(hierarchyItem, unchecked((uint)VSConstants.VSITEMID_ROOT), 0, true, true, listOfSolutionItem, "", pouOrDictionary);
+                EnumHierarchyItems(hierarchyItem, unchecked(VSConstants.VSITEMID_ROOT), 0, true, true, listOfSolutionItem, "", pouOrDictionary);
 
                 if (listOfSolutionItem.Count > 0)
                     OpenEditorPaneDocument(listOfSolutionItem[0]);
@@ -583,7 +583,7 @@ namespace SELDALOR.CCWShellUtilities
 
         public void BuildMicro800Project(bool waitBuildToFinish = false)
         {
-            DTE dte = Package.GetGlobalService(typeof(DTE)) as System.Object as DTE;
+            DTE dte = Package.GetGlobalService(typeof(DTE)) as DTE;
             DTE2 dte2 = dte as DTE2;
 
             if (dte2 != null)
@@ -676,7 +676,7 @@ namespace SELDALOR.CCWShellUtilities
                 AcfSolution solution = GetAcfSolution() as AcfSolution;
                 if (solution != null)
                 {
-                    EnvDTE.Project prj = solution.FindProject((IAcfElement)cam);
+                    EnvDTE.Project prj = solution.FindProject(cam);
                     if (prj != null && prj.IsDirty)
                     {
                         return true;
@@ -929,7 +929,7 @@ namespace SELDALOR.CCWShellUtilities
                     if (A.Count() > 0)
                     {
                         ZalveLia.Acf.Control.IAcfVariable var = A.First();
-                        foreach (var field in (((ZalveLia.Acf.Control.IAcfVariable)var).DataType as ZalveLia.Acf.Control.IAcfFieldCollectionProvider).Fields)
+                        foreach (var field in (var.DataType as ZalveLia.Acf.Control.IAcfFieldCollectionProvider).Fields)
                         {
                             // Field names of the array type are appended directly to the array
                             // name. Matching "Arr[2]" therefore relies on the field names carrying
@@ -1016,7 +1016,7 @@ namespace SELDALOR.CCWShellUtilities
                     if (A.Count() > 0)
                     {
                         var var = A.First();
-                        foreach (var field in (((ZalveLia.Acf.Control.IAcfVariable)var).DataType as ZalveLia.Acf.Control.IAcfFieldCollectionProvider).Fields)
+                        foreach (var field in (var.DataType as ZalveLia.Acf.Control.IAcfFieldCollectionProvider).Fields)
                         {
                             string subVaribale = arrayName + field.Name;
 
@@ -1230,7 +1230,7 @@ namespace SELDALOR.CCWShellUtilities
                 IAcfCamProject camProject = (projects.Any()) ? projects.FirstOrDefault().CamProject : null;
                 if (camProject != null)
                 {
-                    IEnumerable<IAcfConfiguration> configurations = ((IAcfElement)camProject).GetCollectionsItems<IAcfConfiguration>();
+                    IEnumerable<IAcfConfiguration> configurations = camProject.GetCollectionsItems<IAcfConfiguration>();
                     // A configuration is kept when the runtime type of its document is assignable
                     // from the controller library type read from the bridge manager.
                     return configurations.Where(config => config.Document.GetType().IsAssignableFrom(libType));
@@ -1271,7 +1271,7 @@ namespace SELDALOR.CCWShellUtilities
                 if (project == null)
                     return null;
 
-                return project.CamProject as IAcfCamProject;
+                return project.CamProject;
             }
 
             return null;
@@ -1808,7 +1808,7 @@ namespace SELDALOR.CCWShellUtilities
 
             try
             {
-                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider as Microsoft.VisualStudio.Shell.ServiceProvider;
+                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider;
                 IWbVariableSelectorManager variableManager = sp.GetService(typeof(IWbVariableSelectorManager)) as IWbVariableSelectorManager;
 
                 IAcfResource resource = GetResource();
@@ -1861,7 +1861,7 @@ namespace SELDALOR.CCWShellUtilities
 
             try
             {
-                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider as Microsoft.VisualStudio.Shell.ServiceProvider;
+                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider;
                 IWbVariableSelectorManager variableManager = sp.GetService(typeof(IWbVariableSelectorManager)) as IWbVariableSelectorManager;
 
                 IAcfResource resource = GetResource();
@@ -1936,7 +1936,7 @@ namespace SELDALOR.CCWShellUtilities
         public int GetAcfStandardDataTypeEnum(string dataTypeName)
         {
             // The value 0 is the UserDefined fallback for unparsable names. Parsing ignores case.
-            ZalveLia.Acf.Control.AcfStandardDataType value = (ZalveLia.Acf.Control.AcfStandardDataType)0; //By default returns UserDefined, to indicate this is not ACF standard data type
+            ZalveLia.Acf.Control.AcfStandardDataType value = 0; //By default returns UserDefined, to indicate this is not ACF standard data type
             try
             {
                 value = (ZalveLia.Acf.Control.AcfStandardDataType)Enum.Parse(typeof(ZalveLia.Acf.Control.AcfStandardDataType), dataTypeName, true);
@@ -2049,7 +2049,7 @@ namespace SELDALOR.CCWShellUtilities
                     v.DataType = acfDataType;
                     v.Name = varName;
 
-                    ICollection<IAcfValidationResult> rtn = v.Validator.Validate(v, (IAcfElement)GetResource());
+                    ICollection<IAcfValidationResult> rtn = v.Validator.Validate(v, GetResource());
 
                     if (rtn.Count > 0)
                     {
@@ -2335,7 +2335,7 @@ namespace SELDALOR.CCWShellUtilities
                 }
                 XNamespace ns = xdoc.Root.Name.Namespace;
 
-                var element = xdoc.Descendants(ns + "CAMProjectVersion").FirstOrDefault() as XElement;
+                var element = xdoc.Descendants(ns + "CAMProjectVersion").FirstOrDefault();
                 if ((element != null) && (!string.IsNullOrEmpty(element.Value)))
                 {
                     // The text must be a valid version string, otherwise the Version constructor
@@ -2507,7 +2507,7 @@ namespace SELDALOR.CCWShellUtilities
 
             try
             {
-                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider as Microsoft.VisualStudio.Shell.ServiceProvider;
+                var sp = CCWSingleton.Instance.GetCCWBridgeManager().ServiceProvider;
                 IWbVariableSelectorManager variableManager = sp.GetService(typeof(IWbVariableSelectorManager)) as IWbVariableSelectorManager;
 
                 IAcfResource resource = GetResource();

@@ -147,7 +147,7 @@ namespace BRIROTO.StdDrive.DSI
                 // no later than that read, leaves both untouched.
                 if (base.LastRead.Value_Data != value && value.UtcTimeStamp > Owner.NVSCRC.LastRead.UtcTimeStamp) {
                     Owner.NVSCRC.SetInvalidChecksum();
-                    ((IModuleData)Owner).Node.IsDirty = true;
+                    Owner.Node.IsDirty = true;
                 }
                 // Value and validity are set under the same lock as SetInvalidSignature, so one
                 // thread cannot clear the flag between another's store and its IsValid = true.

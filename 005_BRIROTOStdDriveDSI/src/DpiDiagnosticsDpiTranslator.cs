@@ -27,9 +27,9 @@ namespace BRIROTO.StdDrive.DSI
             return new DpiMessage
                 {
                     Path = DpiMessage.GetDpiPathSegment(PathSegmentType.Port, true, portNumber),
-                    ClassNumber = (byte) DpiClassInstance.DiagParameters,
-                    InstanceNumber = (ushort) 0,
-                    AttributeNumber = (byte) 2,
+                    ClassNumber = DpiClassInstance.DiagParameters,
+                    InstanceNumber = 0,
+                    AttributeNumber = 2,
                     ServiceType = DpiService.GetBulk
                 };
         }
@@ -40,9 +40,9 @@ namespace BRIROTO.StdDrive.DSI
             return new DpiMessage
                 {
                     Path = DpiMessage.GetDpiPathSegment(PathSegmentType.Port, true, portNumber),
-                    ClassNumber = (byte) DpiClassInstance.DiagParameters,
+                    ClassNumber = DpiClassInstance.DiagParameters,
                     InstanceNumber = parameterNumber,
-                    AttributeNumber = (byte) 1,
+                    AttributeNumber = 1,
                     ServiceType = DpiService.GetBulk,
                     Priority = priority
                 };
@@ -161,7 +161,7 @@ namespace BRIROTO.StdDrive.DSI
             return new DpiMessage
                 {
                     Path = DpiMessage.GetDpiPathSegment(PathSegmentType.Port, true, portNumber),
-                    ClassNumber = (byte) DpiClassInstance.DiagParameters,
+                    ClassNumber = DpiClassInstance.DiagParameters,
                     InstanceNumber = parameterNumber,
                     AttributeNumber = 0,
                     ServiceType = DpiService.GetBulk
@@ -173,7 +173,7 @@ namespace BRIROTO.StdDrive.DSI
             return new DpiMessage
                 {
                     Path = DpiMessage.GetDpiPathSegment(PathSegmentType.Port, true, portNumber),
-                    ClassNumber = (byte) DpiClassInstance.DiagParameters,
+                    ClassNumber = DpiClassInstance.DiagParameters,
                     InstanceNumber = parameterNumber,
                     AttributeNumber = 3, // International Offline ReadFull
                     ServiceType = DpiService.GetBulk
@@ -327,7 +327,7 @@ namespace BRIROTO.StdDrive.DSI
                 var request = new DpiMessage
                     {
                         Path = DpiMessage.GetDpiPathSegment(PathSegmentType.Port, true, portNumber),
-                        ClassNumber = (byte) DpiClassInstance.DiagParameters,
+                        ClassNumber = DpiClassInstance.DiagParameters,
                         InstanceNumber = 0,
                         AttributeNumber = 3, // International Offline ReadFull
                         ServiceType = DpiService.GetBulk

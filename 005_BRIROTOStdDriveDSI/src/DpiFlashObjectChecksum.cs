@@ -11,14 +11,14 @@ namespace BRIROTO.StdDrive.DSI
     {
         internal DpiFlashObject m_owner;
         public DpiFlashObjectChecksum( DpiFlashObject owner ) :
-            base( (DataManager)owner.m_owner.m_owner )
+            base(owner.m_owner.m_owner)
         { m_owner = owner; }
 
         protected override void AsyncRead( MessagePriority priority, object userToken, Response<KindredData<ushort>> callback )
         {
             // Packs the caller's token and callback so the shared ReadCallback can restore them.
             ValuePair<object, Response<KindredData<ushort>>> container = new ValuePair<object, Response<KindredData<ushort>>>( userToken, callback );
-            m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectChecksum( ((IDsiModuleData)m_owner.m_owner.Owner).Port, m_owner.FlashObjectInstance, container, priority, ReadCallback );
+            m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectChecksum(m_owner.m_owner.Owner.Port, m_owner.FlashObjectInstance, container, priority, ReadCallback );
         }
 
         private void ReadCallback( ResponseMessage<ushort> response )

@@ -14,7 +14,7 @@ namespace BRIROTO.StdDrive.DSI
         /// </summary>
         DpiComponent m_owner;
         public DpiFlashObjectCount( DpiComponent owner ) :
-                        base( (DataManager)owner.m_owner )
+                        base(owner.m_owner)
         { m_owner = owner; }
 
         public DpiComponent Owner

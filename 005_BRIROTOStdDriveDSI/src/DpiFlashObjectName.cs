@@ -11,7 +11,7 @@ namespace BRIROTO.StdDrive.DSI
     {
         internal DpiFlashObject m_owner;
         public DpiFlashObjectName( DpiFlashObject owner ) :
-            base( (DataManager)owner.m_owner.m_owner )
+            base(owner.m_owner.m_owner)
         { m_owner = owner; }
 
         protected override void AsyncRead( MessagePriority priority, object userToken, Response<KindredData<string>> callback )
@@ -23,12 +23,12 @@ namespace BRIROTO.StdDrive.DSI
                 // The caller's token and callback travel as a pair, so the callback can hand each
                 // of them back.
                 ValuePair<object, Response<KindredData<string>>> container = new ValuePair<object, Response<KindredData<string>>>( userToken, callback );
-                m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectInternationalName( ((IDsiModuleData)m_owner.m_owner.Owner).Port, m_owner.FlashObjectInstance, container, priority, ReadCallback );
+                m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectInternationalName(m_owner.m_owner.Owner.Port, m_owner.FlashObjectInstance, container, priority, ReadCallback );
             }
             else
             {
                 ValuePair<object, Response<KindredData<string>>> container = new ValuePair<object, Response<KindredData<string>>>( userToken, callback );
-                m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectName(((IDsiModuleData)m_owner.m_owner.Owner).Port, 
+                m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectName(m_owner.m_owner.Owner.Port, 
                     m_owner.FlashObjectInstance, container, priority, 
                     ReadCallback);
             }

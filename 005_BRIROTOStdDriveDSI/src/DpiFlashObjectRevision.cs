@@ -11,7 +11,7 @@ namespace BRIROTO.StdDrive.DSI
     {
         internal DpiFlashObject m_owner;
         public DpiFlashObjectRevision( DpiFlashObject owner ) :
-            base( (DataManager)owner.m_owner.m_owner )
+            base(owner.m_owner.m_owner)
         { m_owner = owner; }
 
         //-------------------------------------------------------/
@@ -34,7 +34,7 @@ namespace BRIROTO.StdDrive.DSI
                 callback = callback,
                 priority = priority
             };
-            m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectRevision( ((IDsiModuleData)m_owner.m_owner.Owner).Port, 
+            m_owner.m_owner.m_owner.DsiDpiExtensionsTranslator.ReadDpiFlashObjectRevision(m_owner.m_owner.Owner.Port, 
                 m_owner.FlashObjectInstance, td, 
                 priority, ReadCallback);
         }

@@ -91,7 +91,7 @@ namespace BRIROTO.StdDrive.DSI
                     base.LastRead = value;
 
                     if (old.Value_Data != value.Value_Data)
-                        m_owner.DeviceInfo.ConfigValueChanged(((KindredData)value).UtcTimeStamp);
+                        m_owner.DeviceInfo.ConfigValueChanged(value.UtcTimeStamp);
                 }
             }
         }

@@ -25,7 +25,7 @@ internal class DsiCommand : IDsiCommand
 
     public CanWorkResult CanWrite()
         {
-        return ((IEventSource)Owner).CanWrite();
+        return Owner.CanWrite();
         }
     /// <summary>
     /// Call this once the node's CommandReference exists. LastWritten and BeginWriteLastWritten use
@@ -137,7 +137,7 @@ internal class DsiCommand : IDsiCommand
                 {
                 // The range 0 to 65535 is checked before the cast, so the enum always holds a full
                 // 16-bit word.
-                if (dVal < 0 || dVal > (double)ushort.MaxValue)
+                if (dVal < 0 || dVal > ushort.MaxValue)
                     {
                     return new ResultInfo(CommonStrings.OutOfRangeError(strData, ((ushort)0).ToString(), ushort.MaxValue.ToString()));
                     }
@@ -178,7 +178,7 @@ internal class DsiCommand : IDsiCommand
         {
         get
             {
-            return ((IEventSource)m_owner.Node).Connection;
+            return m_owner.Node.Connection;
             }
         }
 

@@ -469,7 +469,7 @@ namespace BRIROTO.StdDrive.DSI
       {
         Controlling = false;
         m_timer.Change(Timeout.Infinite, Timeout.Infinite);
-        m_lostControl.Invoke(this, new ResponseMessage<Node>(null, result, (Node)m_owner, DateTime.UtcNow));
+        m_lostControl.Invoke(this, new ResponseMessage<Node>(null, result, m_owner, DateTime.UtcNow));
       }
     }
   }

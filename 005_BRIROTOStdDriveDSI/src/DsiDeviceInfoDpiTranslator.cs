@@ -67,9 +67,9 @@ namespace BRIROTO.StdDrive.DSI
             {
                 Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber),
                 ServiceType = DpiService.GetAttributeSingle,
-                ClassNumber = (byte)DpiClass.IdentityObject,
+                ClassNumber = DpiClass.IdentityObject,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)DpiAttributeIds.ProductFamilyText
+                AttributeNumber = DpiAttributeIds.ProductFamilyText
             };
             // Sends and waits on the calling thread. There is no priority set, so the DpiMessage
             // default applies.
@@ -90,9 +90,9 @@ namespace BRIROTO.StdDrive.DSI
             {
                 Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber),
                 ServiceType = DpiService.GetAttributeSingle,
-                ClassNumber = (byte)DpiClass.IdentityObject,
+                ClassNumber = DpiClass.IdentityObject,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)DpiAttributeIds.ProductConfigurationText
+                AttributeNumber = DpiAttributeIds.ProductConfigurationText
             };
             OnlineResponseMessage rspMsg = base.SendSynchronous(msgSend);
             ResponseMessage<string> rtn = InterpretBaseDpi<string>(rspMsg, null, 16, ref startOfData);
@@ -110,9 +110,9 @@ namespace BRIROTO.StdDrive.DSI
             {
                 Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber),
                 ServiceType = DpiService.GetAttributeSingle,
-                ClassNumber = (byte)DpiClass.IdentityObject,
+                ClassNumber = DpiClass.IdentityObject,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)DpiAttributeIds.ProductRevision
+                AttributeNumber = DpiAttributeIds.ProductRevision
             };
             OnlineResponseMessage rspMsg = base.SendSynchronous(msgSend);
             ResponseMessage<byte> rtn = InterpretBaseDpi<byte>(rspMsg, null, 1, ref startOfData);
@@ -335,9 +335,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.Password;
+            msg.ClassNumber = DpiClass.Password;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductPassword;
+            msg.AttributeNumber = DpiAttributeIds.ProductPassword;
             msg.Priority = priority;
             return msg;
         }
@@ -357,9 +357,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductStatus;
+            msg.AttributeNumber = DpiAttributeIds.ProductStatus;
             msg.Priority = priority;
             return msg;
         }
@@ -396,9 +396,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductStatusText;
+            msg.AttributeNumber = DpiAttributeIds.ProductStatusText;
             msg.Priority = priority;
             return msg;
         }
@@ -543,9 +543,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.SupportOptions;
+            msg.AttributeNumber = DpiAttributeIds.SupportOptions;
             msg.Priority = priority;
             return msg;
         }
@@ -576,9 +576,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.DsiApplicationProgram;
+            msg.ClassNumber = DpiClass.DsiApplicationProgram;
             msg.InstanceNumber = 1;
-            msg.AttributeNumber = (byte)DpiAttributeIds.DsiAppProgChecksum;
+            msg.AttributeNumber = DpiAttributeIds.DsiAppProgChecksum;
             msg.Priority = priority;
             return msg;
         }
@@ -609,9 +609,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.NvParameterChecksum;
+            msg.AttributeNumber = DpiAttributeIds.NvParameterChecksum;
             msg.Priority = priority;
             return msg;
         }
@@ -642,9 +642,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.NvParameterCRC;
+            msg.AttributeNumber = DpiAttributeIds.NvParameterCRC;
             msg.Priority = priority;
             return msg;
         }
@@ -677,9 +677,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.DsiApplicationProgram;
+            msg.ClassNumber = DpiClass.DsiApplicationProgram;
             msg.InstanceNumber = 1;
-            msg.AttributeNumber = (byte)DpiAttributeIds.DsiAppProgRevision;
+            msg.AttributeNumber = DpiAttributeIds.DsiAppProgRevision;
             msg.Priority = priority;
             return msg;
         }
@@ -692,9 +692,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.DsiApplicationProgram;
+            msg.ClassNumber = DpiClass.DsiApplicationProgram;
             msg.InstanceNumber = 1;
-            msg.AttributeNumber = (byte)DpiAttributeIds.DsiAppProgName;
+            msg.AttributeNumber = DpiAttributeIds.DsiAppProgName;
             msg.Priority = priority;
             return msg;
         }
@@ -735,9 +735,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.GetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.DsiApplicationProgram;
+            msg.ClassNumber = DpiClass.DsiApplicationProgram;
             msg.InstanceNumber = 1;
-            msg.AttributeNumber = (byte)DpiAttributeIds.DsiAppProgNameText;
+            msg.AttributeNumber = DpiAttributeIds.DsiAppProgNameText;
             msg.Priority = priority;
             return msg;
         }
@@ -798,9 +798,9 @@ namespace BRIROTO.StdDrive.DSI
             var msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = DpiService.SetAttributeSingle;
-            msg.ClassNumber = (byte)DpiClass.Password;
+            msg.ClassNumber = DpiClass.Password;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductResetVendorSpecific;
+            msg.AttributeNumber = DpiAttributeIds.ProductResetVendorSpecific;
             // The reset type is sent as a single byte, written to the reset attribute of the
             // password class.
             msg.ServiceData = new byte[] { (byte)DpiResetType.VendorSpecificResetToDefault };
@@ -846,9 +846,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             msg.ServiceType = service;
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductLanguage;
+            msg.AttributeNumber = DpiAttributeIds.ProductLanguage;
             msg.Priority = priority;
             
             return msg;
@@ -889,9 +889,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage Msg = new DpiMessage();
             Msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
             Msg.ServiceType = DpiService.GetAttributeSingle;
-            Msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            Msg.ClassNumber = DpiClass.IdentityObject;
             Msg.InstanceNumber = 0;
-            Msg.AttributeNumber = (byte)DpiAttributeIds.ProductLanguageList;
+            Msg.AttributeNumber = DpiAttributeIds.ProductLanguageList;
             Msg.Priority = priority;
             return Msg;
         }
@@ -929,9 +929,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage Msg = new DpiMessage();
             Msg.ServiceType = DpiService.GetAttributeSingle;
             Msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
-            Msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            Msg.ClassNumber = DpiClass.IdentityObject;
             Msg.InstanceNumber = 0;
-            Msg.AttributeNumber = (byte)DpiAttributeIds.ADCConfigurationSignature;
+            Msg.AttributeNumber = DpiAttributeIds.ADCConfigurationSignature;
             Msg.Priority = priority;
             return Msg;
         }
@@ -943,9 +943,9 @@ namespace BRIROTO.StdDrive.DSI
             {
                 Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber),
                 ServiceType = DpiService.GetAttributeSingle,
-                ClassNumber = (byte)DpiClass.IdentityObject,
+                ClassNumber = DpiClass.IdentityObject,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)DpiAttributeIds.ProductFamilyText
+                AttributeNumber = DpiAttributeIds.ProductFamilyText
             };
             // Sends directly on the underlying connection instead of through the translator, and
             // returns only the result status, as a cheap reachability probe. The connection must
@@ -1014,9 +1014,9 @@ namespace BRIROTO.StdDrive.DSI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.GetAttributeSingle;
             msg.Path = DpiMessage.GetDpiPathSegment(PathSegmentType.LocalPort, true, portNumber);
-            msg.ClassNumber = (byte)DpiClass.IdentityObject;
+            msg.ClassNumber = DpiClass.IdentityObject;
             msg.InstanceNumber = 0;
-            msg.AttributeNumber = (byte)DpiAttributeIds.ProductExtendedSupportOptions;
+            msg.AttributeNumber = DpiAttributeIds.ProductExtendedSupportOptions;
             msg.Priority = priority;
             return msg;
         }

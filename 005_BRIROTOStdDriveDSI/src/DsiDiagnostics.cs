@@ -161,14 +161,14 @@ namespace BRIROTO.StdDrive.DSI
             // and the call succeeds.
             if (!EnumHelper.IsBitSetUInt32(options, DsiUploadDataOptions.NonConfigData))
             {
-                taskData.ProgressTask.UpdateCompletion((double)1, String.Empty);
+                taskData.ProgressTask.UpdateCompletion(1, String.Empty);
                 return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
             }
 
             // When Parameters is empty, the loop never runs, so the division by a zero count never
             // happens. With 4 items, progress is reported as 0, 0.25, 0.5 and 0.75, then 1 after
             // the loop.
-            double totalCount = (double)Parameters.Count;
+            double totalCount = Parameters.Count;
             double soFarCount = 0;
             foreach (IDsiDiagnosticItem item in Parameters.Values)
             {
@@ -182,7 +182,7 @@ namespace BRIROTO.StdDrive.DSI
 
                 soFarCount++;
             }
-            taskData.ProgressTask.UpdateCompletion((double)1, String.Empty);
+            taskData.ProgressTask.UpdateCompletion(1, String.Empty);
             return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
         #endregion
@@ -196,7 +196,7 @@ namespace BRIROTO.StdDrive.DSI
         public override ResponseMessage DownloadConfigData(LongTaskData taskData)
         {
             // Nothing is downloaded. Progress is set to complete so the long task still finishes.
-            taskData.ProgressTask.UpdateCompletion((double)1, String.Empty);
+            taskData.ProgressTask.UpdateCompletion(1, String.Empty);
             return new ResponseMessage(taskData.UserToken, ResultInfo.GetSuccessResult(), DateTime.UtcNow);
         }
         #endregion

@@ -251,11 +251,11 @@ namespace BRIROTO.StdDrive.DSI
                         // On a multi-drive node port 5 gets weight 20 and every other port 100;
                         // otherwise port 0 gets 100 and the rest 20. Ports 0,1,2 on a single drive
                         // give 100:20:20.
-                        subTaskWeights.Add((port == 5) ? (UInt32)20 : (UInt32)100);
+                        subTaskWeights.Add((port == 5) ? 20 : (UInt32)100);
                     }
                     else
                     {
-                        subTaskWeights.Add((port == 0) ? (UInt32)100 : (UInt32)20);
+                        subTaskWeights.Add((port == 0) ? 100 : (UInt32)20);
                     }
                 }
 

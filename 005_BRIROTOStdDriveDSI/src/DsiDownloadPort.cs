@@ -85,7 +85,7 @@ namespace BRIROTO.StdDrive.DSI
           };
         // The download runs on another thread, and the result is delivered only through the
         // callback; nothing is returned to the caller here.
-        ThreadInvoker.BeginInvoke((Func<DownloadData, ResponseMessage>)PerformDownload, downloadData);
+        ThreadInvoker.BeginInvoke(PerformDownload, downloadData);
       }
     }
 
@@ -270,7 +270,7 @@ namespace BRIROTO.StdDrive.DSI
     private CanWorkResult CanWrite()
     {
       // A timed-out device is reported as an offline download error instead of a timeout.
-      var result = ((DataManager)m_owner).CanWrite();
+      var result = m_owner.CanWrite();
       //Downloads cannot progress to offline status, so it is overriden here.
       if (result.CanWork == CanWork.TimedOut)
         return new CanWorkResult(CommonStrings.OfflineDownloadError());

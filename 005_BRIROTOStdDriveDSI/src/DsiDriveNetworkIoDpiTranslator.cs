@@ -48,7 +48,7 @@ namespace BRIROTO.StdDrive.DSI
 			msg.ServiceType = DpiService.GetElectronicDataSheet;
 			msg.ClassNumber = 0x02;
 			msg.InstanceNumber = 0x00;
-			msg.AttributeNumber = (byte)DpiAttribute.MotorData;
+			msg.AttributeNumber = DpiAttribute.MotorData;
 			msg.Priority = priority;
 
 			return msg;

@@ -180,7 +180,7 @@ namespace BRIROTO.StdDrive.DSI
       if (!ddbPortInfo.ResultInfo.IsSuccess)
         return new ResponseMessage<string>(ddbPortInfo);
 
-      var fileData = ddbPortInfo.ResponseData.FileGroupElementData.FileData[(int)fileNumber];
+      var fileData = ddbPortInfo.ResponseData.FileGroupElementData.FileData[fileNumber];
       SGroupInfo groupData;
       // This is the only lookup in the class that tolerates a missing key: an unknown group yields
       // an empty name with a success timestamp rather than an error. The file lookup above it has
@@ -354,7 +354,7 @@ namespace BRIROTO.StdDrive.DSI
       // Element numbers are 1-based while nParameterList is 0-based, so element 1 reads index 0.
       // An element number of 0 gives index -1, and a number past the list length goes out of
       // range; neither is checked here.
-      var parameterReference = (UInt16)ddbPortInfo.ResponseData.FileGroupElementData.FileData[(int)fileNumber].GroupData[(int)groupNumber].nParameterList[elementNumber - 1];
+      var parameterReference = (UInt16)ddbPortInfo.ResponseData.FileGroupElementData.FileData[fileNumber].GroupData[groupNumber].nParameterList[elementNumber - 1];
 
       return new ResponseMessage<UInt16>(parameterReference, DateTime.UtcNow);
     }

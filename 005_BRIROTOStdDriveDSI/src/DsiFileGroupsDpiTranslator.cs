@@ -437,7 +437,7 @@ namespace BRIROTO.StdDrive.DSI {
         // Some replies carry a single byte rather than a ushort; then that one byte is widened
         // instead of reading past the end of the data.
         if ((index + 2) > response.ResponseData.Length) {
-          result.ResponseData = (ushort)response.ResponseData[index];
+          result.ResponseData = response.ResponseData[index];
         }
         else {
           result.ResponseData = BitConverter.ToUInt16(response.ResponseData, index);

@@ -24,7 +24,7 @@ namespace BRIROTO.StdDrive.DSI
             }
             else if (dataType == DsiParameterType.BitEnum || dataType == DsiParameterType.Boolean || dataType == DsiParameterType.UnsignedShort || dataType == DsiParameterType.ValueEnum)
             {
-                m_value = (int)data;
+                m_value = data;
             }
             else
             {
@@ -93,7 +93,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 if (intValue < short.MinValue || intValue > short.MaxValue)
                 {
-                    return new ResultInfo(CommonStrings.OutOfRangeError(value, ((short)short.MinValue).ToString(), ((short)short.MaxValue).ToString()));
+                    return new ResultInfo(CommonStrings.OutOfRangeError(value, short.MinValue.ToString(), short.MaxValue.ToString()));
                 }
 
                 result = new DsiInternalValue(intValue, DataType);
@@ -104,7 +104,7 @@ namespace BRIROTO.StdDrive.DSI
                 // public constructor.
                 if (intValue < ushort.MinValue || intValue > ushort.MaxValue)
                 {
-                    return new ResultInfo(CommonStrings.OutOfRangeError(value, ((ushort)ushort.MinValue).ToString(), ((ushort)ushort.MaxValue).ToString()));
+                    return new ResultInfo(CommonStrings.OutOfRangeError(value, ushort.MinValue.ToString(), ushort.MaxValue.ToString()));
                 }
 
                 result = new DsiInternalValue(intValue, DataType);
@@ -122,14 +122,14 @@ namespace BRIROTO.StdDrive.DSI
                 // double. For example, value 100, offset -10, base 2, mult 5 and div 4 gives
                 // (90*2*5)/4 = 225.0. A divScale of 0 yields infinity or NaN rather than an
                 // exception.
-                double scaledValue = (double)(((long)signedValue + offsetScale) * baseScale * multScale) / (double)divScale;
+                double scaledValue = ((long)signedValue + offsetScale) * baseScale * multScale / (double)divScale;
 
                 return new DsiScaledValue(scaledValue, DataType, divScale);
             }
             else
             {
                 ushort unsignedValue = (ushort)m_value;
-                double scaledValue = (double)(((long)unsignedValue + offsetScale) * baseScale * multScale) / (double)divScale;
+                double scaledValue = ((long)unsignedValue + offsetScale) * baseScale * multScale / (double)divScale;
 
                 return new DsiScaledValue(scaledValue, DataType, divScale);
             }

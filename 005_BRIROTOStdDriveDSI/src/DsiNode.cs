@@ -906,7 +906,7 @@ namespace BRIROTO.StdDrive.DSI {
                 }
                 // Now delete the remainder.
                 foreach (var item in oldPorts.Keys) {
-                    this.Element_Remove(this, (int)item);
+                    this.Element_Remove(this, item);
                 }
 
                 thisNodeInfo.DeleteRemainder();

@@ -38,8 +38,8 @@ namespace BRIROTO.StdDrive.DSI
                 OnlineResponseMessage response = SendSynchronous(ProcessorTypeMessage());
                 if (!response.ResultInfo.IsSuccess ||
                     response.ResponseData.Length <= 3 ||
-                    response.ResponseData[0] != (byte)0 ||
-                    response.ResponseData[1] != (byte)238) //0xEE
+                    response.ResponseData[0] != 0 ||
+                    response.ResponseData[1] != 238) //0xEE
                 {
                     ResultInfoErrorText resultInfo = new ResultInfoErrorText(null, null, response.ResultInfo.ErrorMessage);
                     resultInfo.Caption = Properties.Resources.CantGetProcessorType;
@@ -140,7 +140,7 @@ namespace BRIROTO.StdDrive.DSI
                 // give version 3.12.
                 Version version = new Version(response.ResponseData[index], response.ResponseData[index+1]);
 
-                return new ResponseMessage<ModuleId>(new DsiId(version, brandCode, (uint)familyCode, (uint)configCode), DateTime.UtcNow);
+                return new ResponseMessage<ModuleId>(new DsiId(version, brandCode, familyCode, configCode), DateTime.UtcNow);
             }
             catch (Exception ex)
             {

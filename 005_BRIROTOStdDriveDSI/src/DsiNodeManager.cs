@@ -234,7 +234,7 @@ namespace BRIROTO.StdDrive.DSI
                 driveModule = modules[driveIndex];
                 returnModule.Drive = new UsbAppFileModule()
                                      {
-                                         ID = DsiId.CreateId(((ModuleId)driveModule.ModuleHeader.ModuleID).AllIdParts)
+                                         ID = DsiId.CreateId(driveModule.ModuleHeader.ModuleID.AllIdParts)
                                      };
             }
 
@@ -247,7 +247,7 @@ namespace BRIROTO.StdDrive.DSI
                 {
                     returnModule.Peripheral = new UsbAppFileModule()
                                               {
-                                                  ID = DsiId.CreateId(((ModuleId)periphModule.ModuleHeader.ModuleID).AllIdParts)
+                                                  ID = DsiId.CreateId(periphModule.ModuleHeader.ModuleID.AllIdParts)
                                               };
                 }
             }
@@ -276,7 +276,7 @@ namespace BRIROTO.StdDrive.DSI
                         ModuleID = new UnknownId((kvp.Value.ID).AllIdParts)
                     }
                 });
-                RealPorts.Add((int)kvp.Key, realIndex);
+                RealPorts.Add(kvp.Key, realIndex);
                 realIndex++;
             }
         }
@@ -295,7 +295,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 returnData.PortConfigData.Add((byte)kvp.Key, new AopDsiPortData()
                                         {
-                                            ID = DsiId.CreateId(((ModuleId)modules[kvp.Value].Header.ModuleID).AllIdParts),
+                                            ID = DsiId.CreateId(modules[kvp.Value].Header.ModuleID.AllIdParts),
                                         });
             }
 

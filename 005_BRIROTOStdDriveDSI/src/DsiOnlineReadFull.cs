@@ -50,7 +50,7 @@ namespace BRIROTO.StdDrive.DSI
 
 			if (canWork.CanWork == CanWork.Communicating)
 			{
-				m_owner.InternalOwner.ParTranslator.BeginReadOnlineFull(((IDsiModuleData)m_owner.Owner).DeviceInfo.Port, this.Owner.Number, new UpdateToken<DsiOnlineFull>(userToken, callback), ReadHandler);
+				m_owner.InternalOwner.ParTranslator.BeginReadOnlineFull(m_owner.Owner.DeviceInfo.Port, this.Owner.Number, new UpdateToken<DsiOnlineFull>(userToken, callback), ReadHandler);
 			}
 			else
 			{

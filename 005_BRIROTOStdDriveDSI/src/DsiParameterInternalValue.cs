@@ -129,7 +129,7 @@ namespace BRIROTO.StdDrive.DSI
 							// actually differs, using the new data's UTC timestamp.
 							if ( (previousData.Value_Data.Value != value.Value_Data.Value))
 							{
-								((IDsiModuleData)m_owner.Owner).DeviceInfo.ConfigValueChanged (value.UtcTimeStamp);
+                                m_owner.Owner.DeviceInfo.ConfigValueChanged (value.UtcTimeStamp);
 							}
 						}
 					}
@@ -193,7 +193,7 @@ namespace BRIROTO.StdDrive.DSI
 		public virtual IConnection Connection
 		{
 			[System.Diagnostics.DebuggerStepThrough]
-			get { return ((IDsiModuleData)m_owner.Owner).Node.Connection; }
+			get { return m_owner.Owner.Node.Connection; }
 		}
 
 		#endregion
@@ -202,7 +202,7 @@ namespace BRIROTO.StdDrive.DSI
 
 		void IReadableValue.BeginRead (MessagePriority priority, object userToken, Response callback)
 		{
-			this.BeginRead (priority, userToken, callback == null ? (Response<KindredData<DsiInternalValue>>)null : response => callback (response)); 
+			this.BeginRead (priority, userToken, callback == null ? null : response => callback (response)); 
 		}
 
 		ResponseMessage IReadableValue.SynchronousRead (MessagePriority priority)

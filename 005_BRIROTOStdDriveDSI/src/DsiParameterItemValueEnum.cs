@@ -219,7 +219,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 if (string.Equals(kvp.Value, scaledString, StringComparison.OrdinalIgnoreCase))
                 {
-                    var scaled = new DsiScaledValue((double)kvp.Key, Descriptor.ParameterType, Descriptor.ScaleDivisor);
+                    var scaled = new DsiScaledValue(kvp.Key, Descriptor.ParameterType, Descriptor.ScaleDivisor);
                     scaledData = GetFullScaledData(scaled, DateTime.UtcNow);
                     return ResultInfo.GetSuccessResult();
                 }

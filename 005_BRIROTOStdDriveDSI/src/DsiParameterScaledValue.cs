@@ -68,7 +68,7 @@ namespace BRIROTO.StdDrive.DSI
 		{
 			// Readability is decided by the module data that owns the parameter, not by the
 			// parameter item, which is why the owner is cast to IDsiModuleData here.
-			return ((IDsiModuleData)m_owner.Owner).CanRead();
+			return m_owner.Owner.CanRead();
 		}
 
 		/// <summary>
@@ -198,7 +198,7 @@ namespace BRIROTO.StdDrive.DSI
 
 		public virtual IConnection Connection
 		{
-			get { return ((IDsiModuleData)m_owner.Owner).Node.Connection; }
+			get { return m_owner.Owner.Node.Connection; }
 		}
 
 		#endregion
@@ -209,7 +209,7 @@ namespace BRIROTO.StdDrive.DSI
 		{
 			// A null callback stays null instead of being wrapped, so the owner sees no callback
 			// rather than a lambda that would call null.
-			this.BeginRead(priority,userToken,callback == null ? (Response<KindredData<DsiScaledValue>>)null : response => callback(response)); 
+			this.BeginRead(priority,userToken,callback == null ? null : response => callback(response)); 
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]

@@ -430,7 +430,7 @@ namespace BRIROTO.StdDrive.DSI
                     }
                     // The drive numbers its parameters 1..N with no gaps, so the key list is built
                     // from the count alone. A count of 0 gives an empty list and no items.
-                    List<ushort> k = new List<ushort>((int) numPars.ResponseData);
+                    List<ushort> k = new List<ushort>(numPars.ResponseData);
                     // The loop uses int so that i <= N ends when N is 65535. A ushort counter
                     // would wrap to 0 and never stop.
                     for (int i = 1; i <= numPars.ResponseData; i++)

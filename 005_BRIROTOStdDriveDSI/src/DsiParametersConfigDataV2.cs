@@ -208,7 +208,7 @@ namespace BRIROTO.StdDrive.DSI
 			var retval = new List<OnlineMessage>();
 			foreach (var kvp in ParameterData)
 			{
-				var message = DsiParametersDpiTranslator.SetValueMessage(((IDsiModuleData)thisPort).Port, kvp.Key, kvp.Value.Value, MessagePriority.Normal);
+				var message = DsiParametersDpiTranslator.SetValueMessage(thisPort.Port, kvp.Key, kvp.Value.Value, MessagePriority.Normal);
 				retval.Add(message);
 			}
 

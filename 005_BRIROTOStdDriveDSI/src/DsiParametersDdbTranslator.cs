@@ -307,7 +307,7 @@ namespace BRIROTO.StdDrive.DSI
                 {
                     // Bit-enum minimum and maximum are cut to a byte for the enumeration lookup;
                     // the progress task has no handler, so progress is not reported.
-                    var toggleValResult = GetEnumerations(portNumber, parameterNumber, unicode, (byte)minimum, (byte)maximum, new ProgressTask((EventHandler<ProgressUpdateInfo>)null, null));
+                    var toggleValResult = GetEnumerations(portNumber, parameterNumber, unicode, (byte)minimum, (byte)maximum, new ProgressTask(null, null));
                     if (!toggleValResult.ResultInfo.IsSuccess)
                     {
                         return new ResponseMessage<DsiParameterDescriptor>(toggleValResult);

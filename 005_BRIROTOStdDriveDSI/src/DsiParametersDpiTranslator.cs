@@ -35,7 +35,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 // Owner has to be both IDsiParameters and IDsiModuleData; the cast throws
                 // otherwise.
-                if (!m_unicode.HasValue) { m_unicode = ((IDsiModuleData)(IDsiParameters)Owner).DeviceInfo.Unicode; }
+                if (!m_unicode.HasValue) { m_unicode = ((IDsiParameters)Owner).DeviceInfo.Unicode; }
                 return m_unicode.Value;
             }
         }

@@ -496,7 +496,7 @@ namespace BRIROTO.StdDrive.DSI
             scaledValue = new DsiScaledValue(scaledValue.Value, m_owner.Descriptor.ParameterType, m_owner.Descriptor.ScaleDivisor);
             // The last argument truncates the scaled value toward zero through the long cast, for
             // example 12.7 becomes 12.
-            KindredData<DsiScaledValue> writeSourceData = new KindredData<DsiScaledValue>(scaledValue, scaledValue.ToString(), scaledValue.Value, (decimal)(long)scaledValue.Value);
+            KindredData<DsiScaledValue> writeSourceData = new KindredData<DsiScaledValue>(scaledValue, scaledValue.ToString(), scaledValue.Value, (long)scaledValue.Value);
 
 	        ResultInfo result = Validate(writeSourceData).ResultInfo;
             KindredData<DsiInternalValue> internalRef = null;

@@ -79,11 +79,11 @@ namespace BRIROTO.StdDrive.DSI
                         {
                             // Same weights as download: on a multi-drive node port 5 counts 20 and
                             // others 100; otherwise port 0 counts 100 and others 20.
-                            subTaskWeights.Add((port == 5) ? (UInt32)20 : (UInt32)100);
+                            subTaskWeights.Add((port == 5) ? 20 : (UInt32)100);
                         }
                         else
                         {
-                            subTaskWeights.Add((port == 0) ? (UInt32)100 : (UInt32)20);
+                            subTaskWeights.Add((port == 0) ? 100 : (UInt32)20);
                         }
                         uploadPorts.Add(port);
                     }

@@ -70,7 +70,7 @@ namespace BRIROTO.StdDrive.DSI
             PushToBaseCache = pushToBaseCache,
             Options = options,
           };
-        ThreadInvoker.BeginInvoke((Func<UploadData, ResponseMessage>)PerformUpload, uploadData);
+        ThreadInvoker.BeginInvoke(PerformUpload, uploadData);
       }
     }
 
@@ -237,7 +237,7 @@ namespace BRIROTO.StdDrive.DSI
       if (uploadData.PushToBaseCache && response.ResultInfo.IsSuccess && m_owner.BaseCache != null)
         m_owner.PushConfigDataToBaseCache(LoadConfigOptions.FirstLoad | LoadConfigOptions.ForceOverwriteLoad | LoadConfigOptions.ForceOverwriteChanged);
 
-      ((DataManager)m_owner).FireDataRead(new DataChangingInfo(
+            m_owner.FireDataRead(new DataChangingInfo(
         new DataChangingDatum(timeStamp, this, finalResults)));
 
       //Call back the user.
@@ -267,9 +267,9 @@ namespace BRIROTO.StdDrive.DSI
         // stays null, which turns off the change check.
         if (responseMessage.ResultInfo.IsSuccess &&
           responseMessage is ResponseMessage<KindredData<uint>> &&
-          (responseMessage as ResponseMessage<KindredData<uint>>).ResponseData.IsNotNull())
+          responseMessage.ResponseData.IsNotNull())
         {
-          checksum = (responseMessage as ResponseMessage<KindredData<uint>>).ResponseData.Value_Data;
+          checksum = responseMessage.ResponseData.Value_Data;
         }
         if (uploadData.TaskData.ProgressTask.Cancel)
           return ResultInfo.GetCanceledResult();
@@ -294,11 +294,11 @@ namespace BRIROTO.StdDrive.DSI
       CanWorkResult result = CanRead();
       if (!result.IsSuccess)
       {
-        ((DataManager)m_owner).FireDataRead(new DataChangingInfo(
+                m_owner.FireDataRead(new DataChangingInfo(
           new DataChangingDatum(null, this, result)));
 
         if (callback != null)
-          ThreadInvoker.BeginInvoke((Response)callback,
+          ThreadInvoker.BeginInvoke(callback,
           new ResponseMessage(userToken, result, DateTime.UtcNow));
       }
 
@@ -312,7 +312,7 @@ namespace BRIROTO.StdDrive.DSI
     public CanWorkResult CanRead()
     {
       // A timed-out device is reported as an offline upload error instead of a timeout.
-      var result = ((DataManager)m_owner).CanRead();
+      var result = m_owner.CanRead();
       //Uploads cannot progress to offline status, so it is overriden here.
       if (result.CanWork == CanWork.TimedOut)
         return new CanWorkResult(CommonStrings.OfflineUploadError());
@@ -607,7 +607,7 @@ namespace BRIROTO.StdDrive.DSI
       if (!isValid)
         IsValid=false;
 
-      ((DataManager)m_owner).FireDataRead(new DataChangingDatum(KD, this,ResultInfo.GetSuccessResult()));
+            m_owner.FireDataRead(new DataChangingDatum(KD, this,ResultInfo.GetSuccessResult()));
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace BRIROTO.StdDrive.DSI
 		/// </summary>
 		public ResponseMessage SetCommandButtonPressed(IStdDrvControlBarButtonInfo buttonPressed, DsiInternalValue reference)
 		{
-			ushort networkState = (UInt16)(DsiNetworkStatuses)Owner.StatusBits.LastRead.Value_Data;
+			ushort networkState = (UInt16)Owner.StatusBits.LastRead.Value_Data;
 			ushort networkCommand = (UInt16)Owner.CommandBits.LastWritten.Value_Data;
 
 			if ((networkState & buttonPressed.LogicStatusMask) > 0) //network state is true
@@ -44,7 +44,7 @@ namespace BRIROTO.StdDrive.DSI
 		}
 		public ResponseMessage SetCommandButtonReleased(IStdDrvControlBarButtonInfo buttonReleased, DsiInternalValue reference)
 		{
-			ushort networkCommand = (UInt16)(DsiNetworkCommands)Owner.CommandBits.LastWritten.Value_Data;
+			ushort networkCommand = (UInt16)Owner.CommandBits.LastWritten.Value_Data;
 			// A release clears the same masked bits as a press but applies ReleasedCommand,
 			// whatever the current status is.
 			networkCommand &= (ushort)~(buttonReleased.LogicCommandMask);
@@ -82,7 +82,7 @@ namespace BRIROTO.StdDrive.DSI
 			LastRead = lastRead;
 			ResponseMessage<KindredData<IStdDrvControlBarInfo>> result = new ResponseMessage<KindredData<IStdDrvControlBarInfo>>(lastRead, lastRead.UtcTimeStamp);
 
-			((DataManager)this.m_owner).FireDataRead(new DataChangingInfo(new DataChangingDatum(lastRead, this, result.ResultInfo)));
+            m_owner.FireDataRead(new DataChangingInfo(new DataChangingDatum(lastRead, this, result.ResultInfo)));
 
 			// The callback is invoked asynchronously after the data-read event has fired.
 			if (callback != null)

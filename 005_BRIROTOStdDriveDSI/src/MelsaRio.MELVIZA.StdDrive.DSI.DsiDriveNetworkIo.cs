@@ -60,7 +60,7 @@ namespace BRIROTO.StdDrive.DSI
 			// The definition is rebuilt from its own last-read data, and a failure here is
 			// returned as-is so the remaining setup reports the error.
 			ResultInfo result = ((DsiRefFdbkDefinition)RefFdbkDefinition).UpdateDefinitionData(
-				((IChangingValue<DsiRefFdbkDefinitionData>)RefFdbkDefinition).LastRead.Value_Data);
+                RefFdbkDefinition.LastRead.Value_Data);
 			if (!result.IsSuccess)
 				return result;
 
@@ -145,7 +145,7 @@ namespace BRIROTO.StdDrive.DSI
 		public void SetStatusFeedback(DsiNetworkStatuses status, UInt16 feedback, DateTime timeStamp, List<DataChangingDatum> toReadSend)
 		{
 			((DsiStatus)StatusBits).SetLastRead(new KindredData<DsiNetworkStatuses>(timeStamp, status, status.ToString(),
-				(double)(UInt16)status, (UInt16)status), toReadSend);
+                (UInt16)status, (UInt16)status), toReadSend);
 
 			((DsiFeedback)Feedback).SetLastRead(feedback, timeStamp, toReadSend);
 

@@ -14,7 +14,7 @@ namespace BRIROTO.StdDrive.DSI
 			m_owner = owner;
 			// Before the first read, the status is zero with a MinValue timestamp, so Running
 			// reports false.
-			LastRead = new KindredData<DsiNetworkStatuses>(DateTime.MinValue, (DsiNetworkStatuses)(ushort)0, string.Empty, (decimal)0);
+			LastRead = new KindredData<DsiNetworkStatuses>(DateTime.MinValue, 0, string.Empty, (decimal)0);
 		}
 		/// <summary>
 		/// The caller gathers the datum and fires one data-read event for status and feedback
@@ -33,7 +33,7 @@ namespace BRIROTO.StdDrive.DSI
 		public KindredData<DsiNetworkStatuses> LastRead { get; private set; }
 
 		KindredData IChangingValue.LastRead { get { return LastRead; } }
-		public IConnection Connection { get { return ((NodeCacheable)m_owner.Owner).Node.Connection; } }
+		public IConnection Connection { get { return m_owner.Owner.Node.Connection; } }
 
 		// ITrendable.  Specifically required for FastPoll
 		public IEventSource EventSource { get { return m_owner.Node; } }

@@ -206,7 +206,7 @@ namespace BRIROTO.StdDrive.DSI
         {
             // The cast requires the ID to be a RaStdDriveId, otherwise it throws. The family code
             // is cut to a byte before the compare.
-            return ((RaStdDriveId)id).BrandCode == m_brand && FamilyCode.IsInRange((byte)((RaStdDriveId)id).FamilyCode);
+            return id.BrandCode == m_brand && FamilyCode.IsInRange((byte)id.FamilyCode);
         }
 
         /// <summary>

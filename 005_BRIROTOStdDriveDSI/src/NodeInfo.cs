@@ -144,7 +144,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 // Every existing device starts with its original and current port equal, so
                 // nothing is modified until a change method runs.
-                res.CurrentCondition.Add(item.Key, new PortInfo((int)item.Key, item.Value));
+                res.CurrentCondition.Add(item.Key, new PortInfo(item.Key, item.Value));
             }
 
             return new ResponseMessage<NodeInfo>(res, DateTime.UtcNow);
@@ -211,7 +211,7 @@ namespace BRIROTO.StdDrive.DSI
             {
                 // TryGetValue sets the out value to null when the port has no override;
                 // UpdateCurrentPort turns null into an empty string.
-                this.m_descriptionOverrides.TryGetValue((int)port, out overrideDescription);
+                this.m_descriptionOverrides.TryGetValue(port, out overrideDescription);
             }
 
             pInfo.UpdatePortToDelete(overrideDescription);
@@ -266,7 +266,7 @@ namespace BRIROTO.StdDrive.DSI
             string overrideDescription = string.Empty;
             if (this.m_descriptionOverrides.IsNotNull())
             {
-                this.m_descriptionOverrides.TryGetValue((int)originalPort, out overrideDescription);
+                this.m_descriptionOverrides.TryGetValue(originalPort, out overrideDescription);
             }
 
             // The description override is looked up by the original port, so a moved device keeps
@@ -408,7 +408,7 @@ namespace BRIROTO.StdDrive.DSI
             string overrideDescription = string.Empty;
             if (this.m_descriptionOverrides.IsNotNull())
             {
-                this.m_descriptionOverrides.TryGetValue((int)oldPort, out overrideDescription);
+                this.m_descriptionOverrides.TryGetValue(oldPort, out overrideDescription);
             }
 
             // Removing before re-adding lets a device move to its own port, though then IsModified

@@ -63,7 +63,7 @@ namespace SELDALOR.ShellInterop
                         if (((int)FileSystemRights.Write & (int)ace.FileSystemRights) == (int)FileSystemRights.Write)
                         {
                             // Check for Allow or Deny
-                            if ((int)AccessControlType.Allow == (int)ace.AccessControlType)
+                            if ((int)AccessControlType.Allow == ace.AccessControlType)
                             {
                                 allow = true;
                             }
@@ -114,7 +114,7 @@ namespace SELDALOR.ShellInterop
                         if (((int)FileSystemRights.Write & (int)ace.FileSystemRights) == (int)FileSystemRights.Write)
                         {
                             // Check for Allow or Deny
-                            if ((int)AccessControlType.Allow == (int)ace.AccessControlType)
+                            if ((int)AccessControlType.Allow == ace.AccessControlType)
                             {
                                 allow = true;
                             }

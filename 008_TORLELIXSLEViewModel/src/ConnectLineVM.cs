@@ -243,7 +243,7 @@ namespace TORLELIX.SLE.ViewModel
         {
             List<ConnectLinePointVM> points = new List<ConnectLinePointVM>();
 
-            double branchLength = (Math.Abs(startX - endX - (double)20) * tunningPercent) + MinBranchLength;
+            double branchLength = (Math.Abs(startX - endX - 20) * tunningPercent) + MinBranchLength;
             points.Add(new ConnectLinePointVM(startX, startY, this));
 
             //firstpoint -> (left or right) -> second point.

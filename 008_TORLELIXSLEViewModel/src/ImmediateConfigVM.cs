@@ -26,8 +26,8 @@ namespace TORLELIX.SLE.ViewModel
         protected override void CollectParameters()
         {
             base.CollectParameters();
-            ((FourParamsType)SofParams).Param2 = 0;
-            ((FourParamsType)SofParams).Param1 = 0;
+            SofParams.Param2 = 0;
+            SofParams.Param1 = 0;
         }
         #endregion
 

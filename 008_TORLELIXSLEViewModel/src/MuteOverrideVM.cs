@@ -27,7 +27,7 @@ namespace TORLELIX.SLE.ViewModel
             MutingConfigVm = mutingVm;
 
             // override the parameter2 default value for mute override generate warning check
-            ((SixParamsType)SmfParams).Param2 = byte.MaxValue;
+            SmfParams.Param2 = byte.MaxValue;
         }
 
         #endregion

@@ -269,7 +269,7 @@ namespace TORLELIX.SLE.ViewModel
             for (int pin = 0; pin < pinCount && pin < SixParamsType.ParametersCount - 1; pin++)
             {
                 byte terminal = smfParams[SixParamsType.ParametersCount - 1 - pin];
-                terminals.Add(terminal == 0 ? (byte?)null : terminal);
+                terminals.Add(terminal == 0 ? null : terminal);
             }
             return terminals;
         }

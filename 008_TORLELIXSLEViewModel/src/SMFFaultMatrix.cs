@@ -95,16 +95,16 @@ namespace TORLELIX.SLE.ViewModel
             faultList.Add(SafetyLogicEditorVMRes.SMF1ChannelFaultBit0FaultMsg);
             // Dictionary.Add throws on a duplicate key, so two FbType values with the same byte
             // value would make the static constructor fail.
-            SmfFaultsMatrix.Add((byte)FbType.Mat, faultList);
+            SmfFaultsMatrix.Add(FbType.Mat, faultList);
 
             // Safety Relay
             faultList = new List<string>();
             faultList.Add(SafetyLogicEditorVMRes.SMF2ChannelsFaultBit0FaultMsg);
             faultList.Add(SafetyLogicEditorVMRes.SMF2ChannelsFaultBit1FaultMsg);
             faultList.Add(SafetyLogicEditorVMRes.SMF2ChannelsFaultBit2FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.Relay, faultList);
+            SmfFaultsMatrix.Add(FbType.Relay, faultList);
             // Relay and SLERelayOutput share one list instance, so changing one changes both.
-            SmfFaultsMatrix.Add((byte)FbType.SLERelayOutput, faultList);
+            SmfFaultsMatrix.Add(FbType.SLERelayOutput, faultList);
 
             // Two hand control
             faultList = new List<string>();
@@ -112,18 +112,18 @@ namespace TORLELIX.SLE.ViewModel
             faultList.Add(SafetyLogicEditorVMRes.SMF2ChannelsFaultBit1FaultMsg);
             // Although named for bit 3, this message is at index 2 and is shown for fault bit 2.
             faultList.Add(SafetyLogicEditorVMRes.TwoHandFaultBit3FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.TwoHand, faultList);
+            SmfFaultsMatrix.Add(FbType.TwoHand, faultList);
 
             // Safety Test Source
             faultList = new List<string>();
             faultList.Add(SafetyLogicEditorVMRes.SMF3ChannelsFaultBit0FaultMsg);
             faultList.Add(SafetyLogicEditorVMRes.SMF3ChannelsFaultBit1FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.TestSources, faultList);
+            SmfFaultsMatrix.Add(FbType.TestSources, faultList);
 
             // Auto Restart
             faultList = new List<string>();
             faultList.Add(SafetyLogicEditorVMRes.SMFResetFaultBit0FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.PauseList, faultList);
+            SmfFaultsMatrix.Add(FbType.PauseList, faultList);
 
             // Single Channel Override
             faultList = new List<string>();
@@ -132,19 +132,19 @@ namespace TORLELIX.SLE.ViewModel
             // its own.
             faultList.Add(string.Empty);
             faultList.Add(SafetyLogicEditorVMRes.SMFOverrideFaultBit2FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.SingleChanOverride, faultList);
+            SmfFaultsMatrix.Add(FbType.SingleChanOverride, faultList);
 
             // Dual Channel Override
             faultList = new List<string>();
             faultList.Add(SafetyLogicEditorVMRes.SMF2ChansOverrideFaultBit0FaultMsg);
             faultList.Add(string.Empty);
             faultList.Add(SafetyLogicEditorVMRes.SMFOverrideFaultBit2FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.DualChanOverride, faultList);
+            SmfFaultsMatrix.Add(FbType.DualChanOverride, faultList);
 
             //Restart FB
             faultList = new List<string>();
             faultList.Add(SafetyLogicEditorVMRes.SMFRestartFaultBit0FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.Restart, faultList);
+            SmfFaultsMatrix.Add(FbType.Restart, faultList);
 
             // Muting
             faultList = new List<string>();
@@ -153,13 +153,13 @@ namespace TORLELIX.SLE.ViewModel
             faultList.Add(SafetyLogicEditorVMRes.SMFMuteFaultBit2FaultMsg);
             // All muting types from Simultaneous to TableBasedMuting share one list; the byte loop
             // relies on those enum values being contiguous.
-            for (byte i = (byte)FbType.Simultaneous; i <= (byte)FbType.TableBasedMuting; i++)
+            for (byte i = FbType.Simultaneous; i <= FbType.TableBasedMuting; i++)
             {
                 SmfFaultsMatrix.Add(i, faultList);
             }
 
             // Inverse Muting
-            for (byte i = (byte)FbType.Simultaneous_NC; i <= (byte)FbType.TableBasedMuting_NC; i++)
+            for (byte i = FbType.Simultaneous_NC; i <= FbType.TableBasedMuting_NC; i++)
             {
                 SmfFaultsMatrix.Add(i, faultList);
             }
@@ -170,7 +170,7 @@ namespace TORLELIX.SLE.ViewModel
             faultList.Add(SafetyLogicEditorVMRes.SMFMuteFaultBit1FaultMsg);
             faultList.Add(SafetyLogicEditorVMRes.SMFMuteFaultBit2FaultMsg);
             faultList.Add(SafetyLogicEditorVMRes.SMFMuteLTypeFaultBit3FaultMsg);
-            SmfFaultsMatrix.Add((byte)FbType.Lightcurtain, faultList);
+            SmfFaultsMatrix.Add(FbType.Lightcurtain, faultList);
         }
 
         private static string GetSMFFaultMessage(List<string> faultList, byte faultCode, string msgPrefix)

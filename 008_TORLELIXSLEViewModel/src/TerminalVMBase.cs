@@ -64,7 +64,7 @@ namespace TORLELIX.SLE.ViewModel
         /// </summary>
         public virtual byte? TerminalNumber
         {
-            get { return SelectedItem == null ? (byte?)null : SelectedItem.Number; }
+            get { return SelectedItem == null ? null : SelectedItem.Number; }
             set
             {
                 SelectedItem = value == null || IOVM == null ? null : IOVM.TerminalItemList.Find(t => t.Number == value.Value && TerminalList.Contains(t));

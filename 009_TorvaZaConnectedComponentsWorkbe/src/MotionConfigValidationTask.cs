@@ -161,7 +161,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             // so its error comes first and has no axis or node.
             string errorMessage = MotionValidators.ValidateMotionEngineProperty(
                     "MotionEngExecTime",
-                    (int)CIPMotion.McEngInterval);
+                    CIPMotion.McEngInterval);
 
             if (!string.IsNullOrEmpty(errorMessage))
             {

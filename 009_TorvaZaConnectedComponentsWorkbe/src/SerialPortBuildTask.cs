@@ -244,7 +244,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             if (asciiObj != null)
             {                
                 //validation for NumTermiChars
-                if (!SerialPortValidator.ValidateCharNum((int)asciiObj.NumTermiChars))
+                if (!SerialPortValidator.ValidateCharNum(asciiObj.NumTermiChars))
                 {
                     // The header is prefixed to the whole "message|instance" string, which gives
                     // the same shape as the Modbus entries: header, message, '|', channel.
@@ -258,7 +258,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 }
                 
                 //validation for NumAppendChars
-                if (!SerialPortValidator.ValidateCharNum((int)asciiObj.NumAppendChars))
+                if (!SerialPortValidator.ValidateCharNum(asciiObj.NumAppendChars))
                 {
                     asciiError = ErrorHeader + string.Format("{0}|{1}", DataAndMetadataRes.ASCIINumOfAppendCharsError, instance.ToString());
                     asciiErrorList.Add(asciiError);
@@ -442,13 +442,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
                 // The embedded port maps to the path "SerialPort". Any other channel maps to
                 // "Slot" plus its offset from COMMSChannelID_UNIV_SLOT_MIN. For example, a channel
                 // equal to that minimum gives "Slot0", and the next channel gives "Slot1".
-                if (instanceValue == (ushort)PPICDConstants.COMMSChannelID_EMBD_SERIAL_1)
+                if (instanceValue == PPICDConstants.COMMSChannelID_EMBD_SERIAL_1)
                 {
                     modbusSLerror.ErrorPath = "SerialPort";
                 }
                 else
                 {
-                    modbusSLerror.ErrorPath = "Slot" + (instanceValue - (ushort)PPICDConstants.COMMSChannelID_UNIV_SLOT_MIN);
+                    modbusSLerror.ErrorPath = "Slot" + (instanceValue - PPICDConstants.COMMSChannelID_UNIV_SLOT_MIN);
                 }
                 results.Add(modbusSLerror);
             }

@@ -32,7 +32,7 @@ namespace Micro800CommunicationWrapper
             // Only unconnected (UCMM) connections are opened; the result is kept so callers can
             // pass it back into attribute reads.
             CurrentCommConnection = commUtility.OpenUcmmconnection(path);
-            return (object)CurrentCommConnection != null;
+            return CurrentCommConnection != null;
         }
 
         public void CloseConnection()

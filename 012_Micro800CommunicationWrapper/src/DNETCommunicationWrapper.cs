@@ -113,7 +113,7 @@ namespace Micro800CommunicationWrapper
                 return false;
             }
 
-            byte[] moduleMode = (byte[])moduleModeResponseValue.ResponseData;
+            byte[] moduleMode = moduleModeResponseValue.ResponseData;
             if (moduleMode == null || moduleMode.Length <= 0)
             {
                 return false;
@@ -133,7 +133,7 @@ namespace Micro800CommunicationWrapper
                 return DNETModuleBandRateDefaultValue;
             }
 
-            byte[] moduleBandRate = (byte[])moduleBaudRateResponseValue.ResponseData;
+            byte[] moduleBandRate = moduleBaudRateResponseValue.ResponseData;
             if (moduleBandRate == null || moduleBandRate.Length <= 0)
             {
                 return DNETModuleBandRateDefaultValue;
@@ -160,7 +160,7 @@ namespace Micro800CommunicationWrapper
                 return DNETModuleNodeAddressDefaultValue;
             }
 
-            byte[] nodeAddress = (byte[])moduleNodeAddressResponseValue.ResponseData;
+            byte[] nodeAddress = moduleNodeAddressResponseValue.ResponseData;
             if (nodeAddress == null || nodeAddress.Length <= 0)
             {
                 return DNETModuleNodeAddressDefaultValue;
@@ -175,7 +175,7 @@ namespace Micro800CommunicationWrapper
                 return false;
             }
 
-            byte[] autoScan = (byte[])moduleAutoScanResponseValue.ResponseData;
+            byte[] autoScan = moduleAutoScanResponseValue.ResponseData;
             if (autoScan == null || autoScan.Length <= 0)
             {
                 return false;
@@ -197,7 +197,7 @@ namespace Micro800CommunicationWrapper
                 return activeTable;
             }
 
-            byte[] activeTableStatus = (byte[])moduleActiveTableResponseValue.ResponseData;
+            byte[] activeTableStatus = moduleActiveTableResponseValue.ResponseData;
             if (activeTableStatus == null)
             {
                 return activeTable;
@@ -225,7 +225,7 @@ namespace Micro800CommunicationWrapper
                 return string.Empty;
             }
 
-            byte[] moduleStatus = (byte[])moduleStatusResponseValue.ResponseData;
+            byte[] moduleStatus = moduleStatusResponseValue.ResponseData;
             if (moduleStatus == null || moduleStatus.Length <= 0)
             {
                 return string.Empty;
@@ -250,7 +250,7 @@ namespace Micro800CommunicationWrapper
                 return string.Empty;
             }
 
-            byte[] moduleStatus = (byte[])moduleStatusResponseValue.ResponseData;
+            byte[] moduleStatus = moduleStatusResponseValue.ResponseData;
             if (moduleStatus == null || moduleStatus.Length <= 0 || moduleStatus.Length <= nodeAddress)
             {
                 return string.Empty;

@@ -151,7 +151,7 @@ namespace BRIROTO.GUI.ProcessDisplay.DpiProcessDisplay
                     // The timer raises Update off the UI thread, so the control is only touched
                     // from the marshalled call.
                     m_mainInvoker.BeginThreadInvoke(
-                        (Action<KindredData<DpiProcessDisplayFullAllInfo>>)UpdateProcessDisplay, 
+                        UpdateProcessDisplay, 
                         (KindredData<DpiProcessDisplayFullAllInfo>)update.Data);
                 }
             }
@@ -344,7 +344,7 @@ namespace BRIROTO.GUI.ProcessDisplay.DpiProcessDisplay
                 if (update.UpdateSuccessful)
                 {
                     m_mainInvoker.BeginThreadInvoke(
-                        (Action<KindredData<DpiParameterData>>)UpdateValue, 
+                        UpdateValue, 
                         (KindredData<DpiParameterData>)update.Data);
                 }
             }

@@ -62,8 +62,8 @@ namespace BRIROTO.StdDrive
          // parts supply M and m.
          idParts.Add(new ModuleCatalogIdPart('S', (uint)RaStandardDriveType));
          idParts.Add(new ModuleCatalogIdPart('B', (uint)BrandCode));
-         idParts.Add(new ModuleCatalogIdPart('F', (uint)FamilyCode));
-         idParts.Add(new ModuleCatalogIdPart('G', (uint)ConfigCode));
+         idParts.Add(new ModuleCatalogIdPart('F', FamilyCode));
+         idParts.Add(new ModuleCatalogIdPart('G', ConfigCode));
          idParts.AddRange(VersionParts);
          return idParts;
       }
@@ -233,7 +233,7 @@ namespace BRIROTO.StdDrive
                                        uint configCode,
                                        out IDatabaseSearcher configLevel)
       {
-         if (!familyLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('G', (uint)configCode), out configLevel))
+         if (!familyLevel.SubLevels.TryGetValue(new ModuleCatalogIdPart('G', configCode), out configLevel))
          {
             configLevel = null;
             return false;

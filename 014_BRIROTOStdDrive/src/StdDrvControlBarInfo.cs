@@ -516,7 +516,7 @@ namespace BRIROTO.StdDrive
             UInt16 FileCRC = 0;
 
             ctrlBarInfo.m_fileVersion = reader.ReadByte();
-            if (ctrlBarInfo.m_fileVersion == (Byte)1)
+            if (ctrlBarInfo.m_fileVersion == 1)
             {
                 UInt32 dataSize;
                 Byte buttonCount;

@@ -365,7 +365,7 @@ namespace ElnoVan
 			get
 			{
 				// Every block except the last holds exactly 4096 chunks.
-				long totalChunkCountRequested = (long)(m_data.Count - 1) * (long)s_maxChunksPerBlock;
+				long totalChunkCountRequested = (m_data.Count - 1) * (long)s_maxChunksPerBlock;
 				totalChunkCountRequested += m_data.Last.Value.Count;
 
 				return totalChunkCountRequested;

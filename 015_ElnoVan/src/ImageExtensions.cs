@@ -22,16 +22,16 @@ namespace ElnoVan
 			int width = image.Width;
 			int height = image.Height;
 
-			double ratio = (double)width / (double)height;
+			double ratio = width / (double)height;
 
 			int newWidth = endSize.Width;
 			int newHeight = endSize.Height;
 
 			// The side that fills the target first sets the scale; a 400x200 image into 100x100 becomes
 			// 100x50 drawn at y 25.
-			if (ratio > (double)endSize.Width / (double)endSize.Height)
+			if (ratio > endSize.Width / (double)endSize.Height)
 			{
-				newHeight = (int)((double)newWidth / ratio);
+				newHeight = (int)(newWidth / ratio);
 			}
 			else
 			{
@@ -86,7 +86,7 @@ namespace ElnoVan
 					// OnLoad reads all data during EndInit, so the memory stream can be disposed
 					// when this method returns.
 					source.CacheOption = BitmapCacheOption.OnLoad;
-					source.StreamSource = buffer as Stream;
+					source.StreamSource = buffer;
 				}
 				finally
 				{

@@ -187,7 +187,7 @@ namespace ElnoVan
             // For places of zero or fewer, the value is scaled into [0.1, 1) and rounded there.
             // For 1234.5 the scale is 10^4, 0.12345 becomes 0.123, and the result is 1230.
             double powerOfTen = Math.Pow( 10, Math.Ceiling( Math.Log10( Math.Abs( value ) ) ) );
-            return Math.Round( value / powerOfTen, (int)significantDigits, MidpointRounding.AwayFromZero ) * powerOfTen;
+            return Math.Round( value / powerOfTen, significantDigits, MidpointRounding.AwayFromZero ) * powerOfTen;
         }
 
         /// <summary>

@@ -290,7 +290,7 @@ namespace BRIROTO.GUI.Utilities
 
                 String footerText = String.Format(Properties.Resources.PrintFooter, currentPage, m_printPages.Count);
                 // Centres the page footer horizontally, 31 units below the bottom margin.
-                float footerX = ((float)e.MarginBounds.Width - e.Graphics.MeasureString(footerText,
+                float footerX = (e.MarginBounds.Width - e.Graphics.MeasureString(footerText,
                     new Font(FontFamily.GenericSansSerif, 10), e.MarginBounds.Width).Width) / 2 + e.MarginBounds.Left;
                 float footerY = e.MarginBounds.Top + e.MarginBounds.Height + 31;
                 e.Graphics.DrawString(footerText, new Font(FontFamily.GenericSansSerif, 10), Brushes.Black, footerX, footerY);

@@ -266,7 +266,7 @@ namespace BRIROTO.GUI.Utilities
 								System.Windows.Forms.DataGridViewCell cell = dataRow.Cells[columnIndex];
 								System.Drawing.Brush printBrush = new System.Drawing.SolidBrush(cell.InheritedStyle.ForeColor);
 								System.Drawing.RectangleF rowCellBounds = new System.Drawing.RectangleF(
-									(float)this.ColumnLefts[columnIndex],
+                                    this.ColumnLefts[columnIndex],
 									page.Y,
 									this.ColumnWidths[columnIndex],
 									rowHeight);

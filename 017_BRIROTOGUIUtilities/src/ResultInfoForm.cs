@@ -141,7 +141,7 @@ namespace BRIROTO.GUI.Utilities
                 // A zero button set still shows OK, so the dialog never opens without a way to
                 // close it.
                 buttonOk.Visible = (EnumHelper.IsBitSetUInt32(this.buttons, ResultMessageBoxButtons.OK) ||
-                            (this.buttons == ((ResultMessageBoxButtons)0)));
+                            (this.buttons == 0));
                 buttonYes.Visible = EnumHelper.IsBitSetUInt32(this.buttons, ResultMessageBoxButtons.Yes);
                 buttonNo.Visible = EnumHelper.IsBitSetUInt32(this.buttons, ResultMessageBoxButtons.Yes);
                 buttonAbort.Visible = EnumHelper.IsBitSetUInt32(this.buttons, ResultMessageBoxButtons.Abort);
@@ -179,7 +179,7 @@ namespace BRIROTO.GUI.Utilities
             // StartStop can be raised off the UI thread. The handler is marshalled to the form's
             // creating context and waits up to ten seconds.
             m_mainContext.TryThreadInvoke(new TimeSpan(0,0,10),
-                (Action<TaskEventArgs>)RetryAbortError_GUI, e);
+                RetryAbortError_GUI, e);
         }
 
         private void RetryAbortError_GUI(TaskEventArgs e)

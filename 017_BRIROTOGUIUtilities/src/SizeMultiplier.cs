@@ -84,7 +84,7 @@ namespace BRIROTO.GUI.Utilities
 				decimal val = (decimal)value;
 				// The parameter goes through double first, so its decimal precision is limited to
 				// double.
-				return (decimal)(val * (decimal)multiplicator);
+				return val * (decimal)multiplicator;
 			}
 			// A value of any other type, including null, yields the int 1 instead of being passed
 			// through.
@@ -160,7 +160,7 @@ namespace BRIROTO.GUI.Utilities
 			if (value is decimal)
 			{
 				decimal val = (decimal)value;
-				return (decimal)(val / (decimal)multiplicator);
+				return val / (decimal)multiplicator;
 			}
 			// A value of any other type yields 1 here as well.
 			return 1;

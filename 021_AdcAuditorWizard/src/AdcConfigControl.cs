@@ -83,12 +83,12 @@ namespace AdcAuditorWizard
                     {
                         adcPortInfo.Usage &= ~AdcUsageSetting.B_AdcFailOnError;
                     }
-                    this.adcSettingsDataGrid[2, index].Value = ((object)isChecked);
+                    this.adcSettingsDataGrid[2, index].Value = isChecked;
                 }
-                this.adcSettingsDataGrid[1, index].Value = ((object)isChecked);
+                this.adcSettingsDataGrid[1, index].Value = isChecked;
             }
             // Raised once after the loop, not once per row.
-            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, (object)this, global::System.EventArgs.Empty);
+            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, this, global::System.EventArgs.Empty);
             this.m_handleCellValueChange = true;
         }
 
@@ -111,10 +111,10 @@ namespace AdcAuditorWizard
                     {
                         adcPortInfo.Usage &= ~AdcUsageSetting.B_AdcFailOnError;
                     }
-                    this.adcSettingsDataGrid[2, index].Value = ((object)isChecked);
+                    this.adcSettingsDataGrid[2, index].Value = isChecked;
                 }
             }
-            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, (object)this, global::System.EventArgs.Empty);
+            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, this, global::System.EventArgs.Empty);
             this.m_handleCellValueChange = true;
         }
 
@@ -141,7 +141,7 @@ namespace AdcAuditorWizard
             {
                 if (keyValuePair.Value.ExistsOffline)
                 {
-                    this.adcSettingsDataGrid.Rows[rowIndex].Tag = (object)keyValuePair.Value;
+                    this.adcSettingsDataGrid.Rows[rowIndex].Tag = keyValuePair.Value;
                     int majorID;
                     int minorID;
                     int rev;
@@ -149,13 +149,13 @@ namespace AdcAuditorWizard
                     string dllName;
                     string otherInfo;
                     this.m_adcInfo.OfflineDA.GetPortDeviceInfo(keyValuePair.Key, out majorID, out minorID, out rev, out bDLLExists, out dllName, out otherInfo);
-                    this.adcSettingsDataGrid[this.portCol.Index, rowIndex].Value = (object)string.Format("{0} - {1}", (object)keyValuePair.Key, (object)dllName);
-                    this.adcSettingsDataGrid[this.enableAdcColumn.Index, rowIndex].Value = (object)((keyValuePair.Value.Usage & AdcUsageSetting.A_AdcEnabled) != 0);
+                    this.adcSettingsDataGrid[this.portCol.Index, rowIndex].Value = string.Format("{0} - {1}", keyValuePair.Key, dllName);
+                    this.adcSettingsDataGrid[this.enableAdcColumn.Index, rowIndex].Value = (keyValuePair.Value.Usage & AdcUsageSetting.A_AdcEnabled) != 0;
                     // Row 0 gets no fail-on-error value. CellPainting draws that cell as plain
                     // background.
                     if (rowIndex != 0)
                     {
-                        this.adcSettingsDataGrid[this.failOnErrorColumn.Index, rowIndex].Value = (object)((keyValuePair.Value.Usage & AdcUsageSetting.B_AdcFailOnError) != 0);
+                        this.adcSettingsDataGrid[this.failOnErrorColumn.Index, rowIndex].Value = (keyValuePair.Value.Usage & AdcUsageSetting.B_AdcFailOnError) != 0;
                     }
                     if (keyValuePair.Key == this.SafetyCardPort)
                     {
@@ -209,7 +209,7 @@ namespace AdcAuditorWizard
                     // The flag is still true here, so this write re-enters CellValueChanged for
                     // the fail-on-error column. That nested call sets or clears B_AdcFailOnError
                     // and raises AdcSettingsChanged a second time.
-                    this.adcSettingsDataGrid[this.failOnErrorColumn.Index, e.RowIndex].Value = ((object)isChecked);
+                    this.adcSettingsDataGrid[this.failOnErrorColumn.Index, e.RowIndex].Value = isChecked;
                 }
             }
             else
@@ -227,8 +227,8 @@ namespace AdcAuditorWizard
                 usageTest = AdcUsageSetting.B_AdcFailOnError;
             }
             this.UpdateHeaderCheckBoxes(usageTest);
-            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, (object)this, global::System.EventArgs.Empty);
-            this.adcSettingsDataGrid.CurrentCell = ((DataGridViewCell)null);
+            ThreadInvoker.InvokeEvent<global::System.EventArgs>(this.AdcSettingsChanged, this, global::System.EventArgs.Empty);
+            this.adcSettingsDataGrid.CurrentCell = null;
         }
 
         private void UpdateHeaderCheckBoxes(AdcUsageSetting usageTest)
@@ -324,7 +324,7 @@ namespace AdcAuditorWizard
             this.failOnErrorColumn});
             dataGridViewCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
             dataGridViewCellStyle.BackColor = System.Drawing.SystemColors.Control;
-            dataGridViewCellStyle.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            dataGridViewCellStyle.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             dataGridViewCellStyle.ForeColor = System.Drawing.SystemColors.ControlText;
             dataGridViewCellStyle.SelectionBackColor = System.Drawing.SystemColors.Control;
             dataGridViewCellStyle.SelectionForeColor = System.Drawing.SystemColors.ControlText;

@@ -177,7 +177,7 @@ namespace TELVEVIO.Protocol.CIP
                                                           });
             // On timeout the caller gets a separate object with Status -1, so a late callback
             // cannot change what was returned.
-            if (wait.WaitOne((int)Math.Min(TimeOut, (uint)int.MaxValue))) return resp;
+            if (wait.WaitOne((int)Math.Min(TimeOut, int.MaxValue))) return resp;
             else return new CIPResponse { ResponseData = null, Status = -1 };
         }
 

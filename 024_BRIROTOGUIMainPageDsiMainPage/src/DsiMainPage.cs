@@ -438,7 +438,7 @@ namespace BRIROTO.GUI.MainPage.DsiMainPage
           }
           else if (aRouter.Network == NetworkType.DeviceNet)
           {
-            byte minAllowed = (byte)aRouter.MinimumAddress;
+            byte minAllowed = aRouter.MinimumAddress;
             byte maxAllowed = aRouter.MaximumAddress;
             byte nextAvailableAddress = NodeAddress.GetNextAvailableSingleByteAddress(NodeAddress.DeviceNetNodeTypeGuid, aRouter.SingleByteAddress, minAllowed, maxAllowed, usedAddresses);
 

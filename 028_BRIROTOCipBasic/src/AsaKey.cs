@@ -115,7 +115,7 @@ namespace BRIROTO.Cip.Basic
 
         public bool Equals(AsaKey other)
         {
-            if (((object)other).IsNull())
+            if (other.IsNull())
             {
                 return(false);
             }
@@ -138,7 +138,7 @@ namespace BRIROTO.Cip.Basic
 
 		public int CompareTo(AsaKey other)
 		{
-			if (((object)other).IsNull())
+			if (other.IsNull())
 				return (-1);
 			// Each field widens to int before subtraction, so the difference cannot overflow; 1 -
 			// 65535 gives -65534, a correct negative sign.
@@ -156,7 +156,7 @@ namespace BRIROTO.Cip.Basic
 				return r;
 			// Ordering is vendor, then product type, then product code, then major, then minor
 			// revision, so keys of one product sort by revision.
-			r = (int)(this.m_MinorRev) - other.m_MinorRev;
+			r = this.m_MinorRev - other.m_MinorRev;
 			return r;
 		}
     }

@@ -170,7 +170,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
          {
             // Progress weights per port: port 0 counts 100 and every other port 30. For example,
             // ports {0, 1, 2} give weights 100, 30, 30, so port 0 fills 100/160 of the bar.
-            if (portNum == (byte)0)
+            if (portNum == 0)
                subTaskSizes.Add(100);
             else
                subTaskSizes.Add(30);
@@ -445,7 +445,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
          List<uint> subTaskSizes = new List<uint>();
          foreach (byte portNum in data.PortsToLoad)
          {
-            if (portNum == (byte)0)
+            if (portNum == 0)
                subTaskSizes.Add(100);
             else
                subTaskSizes.Add(30);

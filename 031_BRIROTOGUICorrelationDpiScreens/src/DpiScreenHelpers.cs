@@ -80,23 +80,23 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
             forceRecreate &= projectNode.Connection.IsWhollyOffline();
             // A project that has never connected has no saved path to check, so it must browse
             // whatever the caller asked.
-            forceRecreate |= ((INode)projectNode).SavedConnection.LastConnection.IsNull();
+            forceRecreate |= projectNode.SavedConnection.LastConnection.IsNull();
 
             ResponseMessage<INode>       onlineResp = null;
             ResponseMessage<ConnectionInfo> reconnect = null;
 
             if (forceRecreate)
             {
-                onlineResp = ScreenHelpers.BrowseAndCreateNode(owner, (INode)projectNode);
+                onlineResp = ScreenHelpers.BrowseAndCreateNode(owner, projectNode);
             }
             else
             {
-                reconnect = ValidatePath(owner, ((INode)projectNode).SavedConnection.LastConnection);
+                reconnect = ValidatePath(owner, projectNode.SavedConnection.LastConnection);
 
                 if (!reconnect.ResultInfo.IsSuccess)
                     return new ResponseMessage<INode>(reconnect.ResultInfo);
 
-                onlineResp = ScreenHelpers.CreateNode(owner, (INode)projectNode, reconnect.ResponseData);
+                onlineResp = ScreenHelpers.CreateNode(owner, projectNode, reconnect.ResponseData);
             }
 
             if (!onlineResp.ResultInfo.IsSuccess)
@@ -108,7 +108,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
             // returned, so the project keeps no children from the wrong device.
             if (!result.IsSuccess)
             {
-                ((INode)projectNode).SeparateChildCache(true);
+                projectNode.SeparateChildCache(true);
                 onlineResp.ResultInfo = result;
                 return onlineResp;
             }
@@ -121,7 +121,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
                 // off in that case as well.
                 if (onlineResp.ResultInfo.IsCanceled)
                 {
-                    ((INode)projectNode).SeparateChildCache(true);
+                    projectNode.SeparateChildCache(true);
                 }
             }
 
@@ -133,11 +133,11 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
             // The online node must pass three checks: its primary module is compatible with the
             // project's, that module carries a DpiId, and the node itself is an IDpiNode. Any one
             // failing yields the same mismatch error, which names both descriptions.
-            if (!((INode)projectNode).AreModulesCompatible(((INode)projectNode).PrimaryModule, onlineNode.PrimaryModule)
+            if (!projectNode.AreModulesCompatible(projectNode.PrimaryModule, onlineNode.PrimaryModule)
                 || !(onlineNode.PrimaryModule.ModuleID is DpiId)
                 || !(onlineNode is IDpiNode))
             {
-                var text = string.Format(Resources.Mismatch2_Message, onlineNode.Description, ((INode)projectNode).Description);
+                var text = string.Format(Resources.Mismatch2_Message, onlineNode.Description, projectNode.Description);
                 return new ResultInfo(new ResultInfoErrorText(Resources.DeviceDoesNotMatchTitle, text));
             }
 

@@ -289,7 +289,7 @@ namespace BRIROTO.GUI.Correlation.DpiScreens
 		protected virtual DpiPortDifference CanLoadNode(IDpiNode onlineNode)
 		{
 			DpiPortDifference portDiff;
-			if (!m_portDifferences.TryGetValue((byte)0, out portDiff))
+			if (!m_portDifferences.TryGetValue(0, out portDiff))
 			{
 				return DpiPortDifference.PortNotSupported;
 			}

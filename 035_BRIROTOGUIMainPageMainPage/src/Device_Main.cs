@@ -442,7 +442,7 @@ namespace BRIROTO.GUI.MainPage.MainPage
 			// button is always shown.
 			if (m_udcHost is IUDCHost2)
 			{
-				showMELVIZAHelpButton = !EnumHelper.IsBitSetUInt32(((IUDCHost)(m_udcHost as IUDCHost2)).SupportBits, UDCHostSupportBits.DeviceHelpFromULIN);
+				showMELVIZAHelpButton = !EnumHelper.IsBitSetUInt32((m_udcHost as IUDCHost2).SupportBits, UDCHostSupportBits.DeviceHelpFromULIN);
 			}
 			#region HelpFileButton
 

@@ -77,7 +77,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             m_ScrEditorSvcProvider = new ScreenEditorService(this); // service provider is instantiated in service constructor with a designtime package object.
 
             //this package's services are demand loaded and instantiated; the provide service call below provides the factory callback. 
-            IServiceContainer container = (IServiceContainer)this;
+            IServiceContainer container = this;
             ServiceCreatorCallback callback = new ServiceCreatorCallback(CreateService);
             // Passing true promotes the service to the shell's global container. This is why the
             // query-status handlers can reach it through GetGlobalService as well as through

@@ -203,7 +203,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                             // and bytes 6 and 7 form the 16-bit alpha channel; any pixel whose
                             // alpha differs from the fully opaque value makes the image count as
                             // transparent and ends the scan early.
-                            if (imgLine[6 + i] != (byte)0 || imgLine[7 + i] != (byte)32)
+                            if (imgLine[6 + i] != 0 || imgLine[7 + i] != 32)
                             {
                                 // UnlockBits runs on both the early-true and the false path
                                 // because the Bitmap is disposed as soon as the using block ends.
@@ -484,11 +484,11 @@ namespace JALROTIX.PVcScreenEditorPackage
                 {
                     // Without a point list the device is created with a zero size, so the runtime
                     // chooses its size.
-                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, 0, 0, nCurrentScreenId, out deviceId);
+                    bRes = panelDevicesService.CreatePanelDevice(deviceEnum, nPosX, nPosY, 0, 0, nCurrentScreenId, out deviceId);
                 }
                 else
                 {
-                    bRes = panelDevicesService.CreatePanelDevice((EnumPanelDeviceType)deviceEnum, nPosX, nPosY, nWidth, nHeight, listPoint, nCurrentScreenId, out deviceId);
+                    bRes = panelDevicesService.CreatePanelDevice(deviceEnum, nPosX, nPosY, nWidth, nHeight, listPoint, nCurrentScreenId, out deviceId);
                 }
 
                 if (!bRes)
@@ -595,8 +595,8 @@ namespace JALROTIX.PVcScreenEditorPackage
                 pt.X = pt.Y = 0;
                 // The control origin is mapped into the parent's client coordinates, and the
                 // translation then lets the parent paint at its usual positions into this bitmap.
-                MapWindowPoints(new HandleRef(this as object, this.Handle), new
-                    HandleRef(this.Parent as object, this.Parent.Handle), ref pt, 1);
+                MapWindowPoints(new HandleRef(this, this.Handle), new
+                    HandleRef(Parent, this.Parent.Handle), ref pt, 1);
                 // Move the rect into that location.
                 rc.Offset(pt.X, pt.Y);
                 PaintEventArgs args = new PaintEventArgs(graphics, rc);

@@ -389,7 +389,7 @@ namespace JALROTIX.PVcScreenEditorPackage
             // Index order runs clockwise from top-left and must match the cursors and the switch
             // cases.
             for (int i = 0; i < 8; i++)
-                this.m_lblHandles[i].SetBounds((int)lblPosX[i], (int)lblPosY[i], BOX_SIZE, BOX_SIZE);
+                this.m_lblHandles[i].SetBounds(lblPosX[i], lblPosY[i], BOX_SIZE, BOX_SIZE);
 
             this.m_screenDevice.Invalidate();
         }

@@ -1247,7 +1247,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 IntPtr whdc = Handle;
                 IntPtr hrgn = IntPtr.Zero;
                 // DCX_WINDOW | DCX_CACHE | DCX_LOCKWINDOWUPDATE
-                IntPtr hdc = GetDCEx(whdc, hrgn, (int)(0x400 | 0x2 | 0x1));
+                IntPtr hdc = GetDCEx(whdc, hrgn, 0x400 | 0x2 | 0x1);
                 using (Graphics g = Graphics.FromHdc(hdc))
                 {
                     //Create a rectangle to enclose the screen
@@ -1538,7 +1538,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
                 // WParam carries the virtual-key code with no modifier bits; the KeyCode mask
                 // below keeps the comparison to the key itself.
-                Keys keyData = (Keys)(int)(long)(IntPtr)m.WParam;
+                Keys keyData = (Keys)(int)(long)m.WParam;
                 foreach (PanelDevice selectedPd in m_SelectedPanelDeviceList)
                 {
                     if ((keyData & Keys.KeyCode) == Keys.Up || (keyData & Keys.KeyCode) == Keys.Down || (keyData & Keys.KeyCode) == Keys.Right || (keyData & Keys.KeyCode) == Keys.Left)
@@ -1604,8 +1604,8 @@ namespace JALROTIX.PVcScreenEditorPackage
             if (m_screenEditor.IsGridVisible)
             {
                 //Adjust the Position of the device to the Grid
-                pt.X = (int)((pt.X / (long)m_ScreenMetaObject.GridCellWidth) * (long)m_ScreenMetaObject.GridCellWidth);
-                pt.Y = (int)((pt.Y / (long)m_ScreenMetaObject.GridCellHeight) * (long)m_ScreenMetaObject.GridCellHeight);
+                pt.X = (int)((pt.X / m_ScreenMetaObject.GridCellWidth) * m_ScreenMetaObject.GridCellWidth);
+                pt.Y = (int)((pt.Y / m_ScreenMetaObject.GridCellHeight) * m_ScreenMetaObject.GridCellHeight);
             }
 
             // Only the effect variable is reset; the creation below still runs when the data
@@ -2171,7 +2171,7 @@ namespace JALROTIX.PVcScreenEditorPackage
                 panelDeviceList.Add(panelDevice);
 
                 Device refPanelDevice = new Device();
-                refPanelDevice.Id = ((PanelDevice)(devicesOrderedByZIndex.Last())).MetaObject.Id;
+                refPanelDevice.Id = devicesOrderedByZIndex.Last().MetaObject.Id;
 
                 var destIndex = devicesOrderedByZIndex.ToList().IndexOf(m_SelectedPanelDeviceList[0]);
                 var prevZOrder = (int?)refPanelDevice.Id;

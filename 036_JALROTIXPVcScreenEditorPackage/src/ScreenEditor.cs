@@ -784,7 +784,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 			CurrentScreen.UpdateSnapshots();
             // Indexer assignment adds or overwrites the entry. The banner and diagnostic screens,
             // which ShowScreen never adds, get their entry here.
-            storeUpdateSnopshot[((MetaObject)CurrentScreen.m_ScreenMetaObject).Id] = CurrentScreen.ZoomFactor;
+            storeUpdateSnopshot[CurrentScreen.m_ScreenMetaObject.Id] = CurrentScreen.ZoomFactor;
 
 
             // need to refresh banner device when zooming occurs
@@ -807,7 +807,7 @@ namespace JALROTIX.PVcScreenEditorPackage
 
             // always remember to update screen device snapshots
             CurrentScreen.UpdateSnapshots();
-            storeUpdateSnopshot[((MetaObject)CurrentScreen.m_ScreenMetaObject).Id] = CurrentScreen.ZoomFactor;
+            storeUpdateSnopshot[CurrentScreen.m_ScreenMetaObject.Id] = CurrentScreen.ZoomFactor;
 
             // need to refresh banner device when zooming occurs
             if ((CurrentScreen.m_ScreenMetaObject.ScreenNum == DIAGNOSTIC_SCREEN_NUM)
@@ -883,7 +883,7 @@ namespace JALROTIX.PVcScreenEditorPackage
         {
             // Name and number change events arrive for every screen in the project. Only the one
             // for the screen on display changes the caption, in the form "number - name".
-            if (args.Id == ((MetaObject)CurrentScreen.m_ScreenMetaObject).Id)
+            if (args.Id == CurrentScreen.m_ScreenMetaObject.Id)
             {
                 string title = args.Number.ToString() + " - " + args.Name;
                 UpdateWindowTitle(title);
@@ -893,7 +893,7 @@ namespace JALROTIX.PVcScreenEditorPackage
         // Handles PVcScreenManagerEvent.ScreenNumberChanged event.
         private void OnScreenNumberChanged(object sender, ScreenEventArgs args) 
         {
-            if (args.Id == ((MetaObject)CurrentScreen.m_ScreenMetaObject).Id)
+            if (args.Id == CurrentScreen.m_ScreenMetaObject.Id)
             {
                 string title = args.Number.ToString() + " - " + args.Name;
                 UpdateWindowTitle(title);

@@ -103,7 +103,7 @@ namespace SELDALOR.CatalogPackage
         /// </summary>
         private void _deviceBrowserControl_OnBeginItemDragEvent(object obj, ItemDragEventArgs e)
         {
-            ((IDeviceCatalogDragEvents)_deviceCatalog).BeginDragEventRaised(e);
+            _deviceCatalog.BeginDragEventRaised(e);
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace SELDALOR.CatalogPackage
         /// </summary>
         private void _deviceBrowserControl_OnEndItemDragEvent(object obj, ItemDragEventArgs e)
         {
-            ((IDeviceCatalogDragEvents)_deviceCatalog).EndDragEventRaised(e);
+            _deviceCatalog.EndDragEventRaised(e);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace SELDALOR.CatalogPackage
         /// </summary>
         private void _deviceBrowserControl_OnAfterItemSelectEvent(object obj, TreeViewEventArgs e)
         {
-            ((IDeviceCatalogDragEvents)_deviceCatalog).ItemAfterSelectEventRaised(e);
+            _deviceCatalog.ItemAfterSelectEventRaised(e);
         }
 
         /// <summary>

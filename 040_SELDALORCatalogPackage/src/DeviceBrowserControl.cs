@@ -641,7 +641,7 @@ namespace SELDALOR.CatalogPackage
             int oldImgWidth = image.Width;
             int oldImgHeight = image.Height;
             // An image with zero height would make the ratio infinite or NaN.
-            double asepectRatio = (double)oldImgWidth / (double)oldImgHeight;
+            double asepectRatio = oldImgWidth / (double)oldImgHeight;
             if (image.Width >= image.Height)
             {
                 displayWidth = 32;

@@ -69,7 +69,7 @@ namespace SELDALOR.QuickStart
 		/// <summary>
 		/// Fires whenever an accessible object's name changes, including the main window caption.
 		/// </summary>
-		const uint EVENT_OBJECT_NAMECHANGE = (uint)0x800C; //Accessibility event
+		const uint EVENT_OBJECT_NAMECHANGE = 0x800C; //Accessibility event
 		#endregion
 
 		const int QUICKSTART_WIDTH = 450;

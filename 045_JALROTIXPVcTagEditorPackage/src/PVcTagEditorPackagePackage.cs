@@ -48,7 +48,7 @@ namespace JALROTIX.PVcTagEditorPackage
             // instance through CreateService.
             m_TagEditorSvc = new TagEditorService(this);
             // "Register" Service(s)
-            IServiceContainer serviceContainer = (IServiceContainer)this;
+            IServiceContainer serviceContainer = this;
             // With a callback, the container asks CreateService for the object on first request
             // instead of holding it directly.
             ServiceCreatorCallback svcCallback = new ServiceCreatorCallback(CreateService);

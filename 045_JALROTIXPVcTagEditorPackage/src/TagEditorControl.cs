@@ -831,11 +831,11 @@ namespace JALROTIX.PVcTagEditorPackage
             DataGridView dataGridView = null;
             if (index == 0)
             {
-                dataGridView = (DataGridView)_extTagsGridView;
+                dataGridView = _extTagsGridView;
             }
             else if (index == 1)
             {
-                dataGridView = (DataGridView)_memTagsGridView;
+                dataGridView = _memTagsGridView;
             }
 
             if (dataGridView != null)
@@ -915,11 +915,11 @@ namespace JALROTIX.PVcTagEditorPackage
             DataGridView dataGridView = null;
             if (index == 0)
             {
-                dataGridView = (DataGridView)_extTagsGridView;
+                dataGridView = _extTagsGridView;
             }
             else if (index == 1)
             {
-                dataGridView = (DataGridView)_memTagsGridView;
+                dataGridView = _memTagsGridView;
             }
 
             if (dataGridView != null)

@@ -62,7 +62,7 @@ namespace JALROTIX.PVcTagEditorPackage
         {
             get
             {
-                return (IWin32Window)control;
+                return control;
             }
         }
 
@@ -210,7 +210,7 @@ namespace JALROTIX.PVcTagEditorPackage
                 retVal = (int)(Constants.OLECMDERR_E_UNKNOWNGROUP);
             }
 
-            return (int)(retVal);
+            return retVal;
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanCopy())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.Cut:
@@ -244,7 +244,7 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanCut())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.Paste:
@@ -252,7 +252,7 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanPaste())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.Delete:
@@ -260,7 +260,7 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanDelete())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.Undo:
@@ -268,7 +268,7 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanUndo())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.Redo:
@@ -276,14 +276,14 @@ namespace JALROTIX.PVcTagEditorPackage
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED);
                             if (control.CanRedo())
                                 prgCmds[0].cmdf |= (uint)(OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     case (int)VSConstants.VSStd97CmdID.SelectAll:
                         {
                             // Select all is always enabled, without asking the control.
                             prgCmds[0].cmdf = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED);
-                            retVal = (int)(VSConstants.S_OK);
+                            retVal = VSConstants.S_OK;
                         }
                         break;
                     default:
@@ -294,7 +294,7 @@ namespace JALROTIX.PVcTagEditorPackage
             {
                 retVal = (int)(Constants.OLECMDERR_E_UNKNOWNGROUP);
             }
-            return (int)(retVal);
+            return retVal;
         }
         #endregion
 

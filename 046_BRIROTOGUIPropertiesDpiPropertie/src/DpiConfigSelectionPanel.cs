@@ -75,7 +75,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         {
             get
             {
-                return ((IDpiModuleData)m_devInfo).Port;
+                return m_devInfo.Port;
             }
         }
 
@@ -184,23 +184,23 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             {
                 if (ReferenceEquals(update.DataSource, this.m_DpiPort.Node.WriteEnabled))
                 {
-                    m_mainInvoker.BeginThreadInvoke((Action<KindredData<DpiWriteEnable>>)UpdateWriteEnabled, update.Data);
+                    m_mainInvoker.BeginThreadInvoke(UpdateWriteEnabled, update.Data);
                     continue;
                 }
 
                 if (!m_devInfo.IsNull() && ReferenceEquals(update.DataSource, m_devInfo.UserText))
                 {
-                    m_mainInvoker.BeginThreadInvoke((Action)UpdateForReadUserText);
+                    m_mainInvoker.BeginThreadInvoke(UpdateForReadUserText);
                     continue;
                 }
                 if (!m_accessLevelPort.IsNull() && ReferenceEquals(update.DataSource, m_accessLevelPort.AccessLevel))
                 {
-                    m_mainInvoker.BeginThreadInvoke((Action)UpdateForReadAccessLevel);
+                    m_mainInvoker.BeginThreadInvoke(UpdateForReadAccessLevel);
                     continue;
                 }
                 if (!m_devLang.IsNull() && ReferenceEquals(update.DataSource, m_devLang.Language))
                 {
-                    m_mainInvoker.BeginThreadInvoke((Action)UpdateForReadDeviceLanguage);
+                    m_mainInvoker.BeginThreadInvoke(UpdateForReadDeviceLanguage);
                     continue;
                 }
             }
@@ -222,7 +222,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
         {
             m_validCfgRev = new SortedDictionary<ulong, SortedDictionary<Version, IDpiExchangeModule>>();
             EnableConfigRev();
-            ThreadInvoker.BeginInvoke((Action)LoadCfgRevChoices_Thread);
+            ThreadInvoker.BeginInvoke(LoadCfgRevChoices_Thread);
         }
 
         private void LoadCfgRevChoices_Thread()
@@ -291,7 +291,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
 
             // Filling the combo boxes must happen on the UI thread. This method runs on a worker
             // started by LoadConfigRev.
-            m_mainInvoker.BeginThreadInvoke((Action)LoadConfigRev2);
+            m_mainInvoker.BeginThreadInvoke(LoadConfigRev2);
         }
 
         private void LoadConfigRev2()
@@ -570,7 +570,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             if (comboboxItem.IsNull())
                 return true;
 
-            IDpiExchangeModule exchangeModule = (IDpiExchangeModule)comboboxItem.ExchangeModule;
+            IDpiExchangeModule exchangeModule = comboboxItem.ExchangeModule;
             // A message carried by the exchange itself is shown first. The port-displacement check
             // runs only when there is no such message.
             if ((exchangeModule.ExtraChangesNeeded && !String.IsNullOrEmpty(exchangeModule.ModificationMessage)))
@@ -791,7 +791,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
 
         private void DPIPortsChanged_Thread(object sender, DpiPortsChanged e)
         {
-            m_mainInvoker.BeginThreadInvoke((Action<object, DpiPortsChanged>)DPIPortsChanged_GUI, sender, e);
+            m_mainInvoker.BeginThreadInvoke(DPIPortsChanged_GUI, sender, e);
         }
 
         private void DPIPortsChanged_GUI(object sender, DpiPortsChanged e)
@@ -853,7 +853,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
                 return this.m_DpiPort.Number;
 
             IDpiMovePeripheral move = comboboxItem.MovePeripheral;
-            if (move.NewPortNumber != (int)this.m_DpiPort.Number)
+            if (move.NewPortNumber != m_DpiPort.Number)
             {
                 DialogResult ret = DialogResult.OK;
                 // An empty message skips the prompt. A null message is not equal to string.Empty
@@ -902,7 +902,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             ResultInfo result = this.m_DpiPort.Node.PortManagement.DoDisplace(validPort);
             // Reloads on the UI thread after the move, since the list of valid ports depends on
             // the new position.
-            m_mainInvoker.BeginThreadInvoke((Action)LoadPortInfo);
+            m_mainInvoker.BeginThreadInvoke(LoadPortInfo);
 
             return result;
         }
@@ -946,7 +946,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             else
             {
                 bool isPrimary;
-                byte port = (byte)this.m_DpiPort.Node.GetPort(this.m_DpiPort.Node.ConnectedModule, out isPrimary).Number;
+                byte port = m_DpiPort.Node.GetPort(m_DpiPort.Node.ConnectedModule, out isPrimary).Number;
                 dpiPortsInfo.PeripheralPorts.TryGetValue(port, out m_accessLevelPort);
             }
             if (!m_accessLevelPort.IsNull())
@@ -1185,7 +1185,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             }
             // Sent to the UI thread because this is also called from the worker at the end of
             // Apply.
-            m_mainInvoker.BeginThreadInvoke((Action<bool>)EnableApplyButton2, enable);
+            m_mainInvoker.BeginThreadInvoke(EnableApplyButton2, enable);
         }
 
         private void EnableApplyButton2(bool enable)
@@ -1204,7 +1204,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             // Setting every self-change bit makes refreshes during the writes not count as user
             // edits. It also stops port-change events from reloading the port list mid-apply.
             m_selfChange = EditingInfo.All;
-            ThreadInvoker.BeginInvoke((Action)ApplyClick_Thread);
+            ThreadInvoker.BeginInvoke(ApplyClick_Thread);
         }
 
         private void ApplyClick_Thread()

@@ -277,7 +277,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties
             else
             {
                 DpiId currentlyConnected = this.m_DpiPort.DpiId;     // this is the rating that *IS* current
-                Module currentModuleType = this.m_DpiPort.Real ?? (Module)this.m_DpiPort.Virtual;
+                Module currentModuleType = this.m_DpiPort.Real ?? m_DpiPort.Virtual;
                 IDpiRatingTable rt = currentModuleType.Data_GetValue<IDpiRatingTable>();
                 // This is the rating code read from the real module, or from the virtual one when
                 // there is no real module. It filters the ratings offered for the connected

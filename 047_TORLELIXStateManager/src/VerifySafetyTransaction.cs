@@ -196,7 +196,7 @@ namespace TORLELIX.StateManager
 
         if (obj != null && obj.FileKind != SafetyFileKind.DIG_COMM_CFG)
         {
-          comboArray.Add((Byte)obj.Processor);
+          comboArray.Add(obj.Processor);
           comboArray.Add((Byte)obj.FileKind);
           comboArray.AddRange(obj.ConfigUserData);
         }

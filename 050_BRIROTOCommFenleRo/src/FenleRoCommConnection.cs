@@ -502,7 +502,7 @@ namespace BRIROTO.Comm.FenleRo
                         return String.Empty;
                     default:
                         tmp += @"\";
-                        tmp += (char)(((int)'A') + (path[i] & 0xF) - 2);
+                        tmp += (char)('A' + (path[i] & 0xF) - 2);
                         tmp += @"\";
                         break;
                 }
@@ -1416,7 +1416,7 @@ namespace BRIROTO.Comm.FenleRo
                     if (extendedStatusSize < 0)
                     {
                         //This is to compensate for when DPI response returns less bytes instead of the whole format DPI message
-                        messageHandler.Message.ResultInfo = new DpiResultInfo((Byte)0xE1, messageHandler.Message.OriginalMessage as DpiMessage);
+                        messageHandler.Message.ResultInfo = new DpiResultInfo(0xE1, messageHandler.Message.OriginalMessage as DpiMessage);
                     }
                     else
                     {

@@ -1530,7 +1530,7 @@ namespace SELDALOR.Shell.CmdPackage {
             }
             if (this.ProjectOrganizerWindow != null)
             {
-                ((Window)this.ProjectOrganizerWindow).Activate();
+                ProjectOrganizerWindow.Activate();
             }
         }
         #endregion  // private void ActivateDeviceWindow()
@@ -1581,7 +1581,7 @@ namespace SELDALOR.Shell.CmdPackage {
                                 Marshal.Copy(menuItemTextArray, 0, (IntPtr)((Int64)oleText + (Int64)offsetRGWZ), numChars);
 
                                 // Make sure to set terminating Null character!!
-                                Marshal.WriteInt16((IntPtr)((Int64)oleText + (Int64)offsetRGWZ + numChars * 2), (Int16)0);
+                                Marshal.WriteInt16((IntPtr)((Int64)oleText + (Int64)offsetRGWZ + numChars * 2), 0);
                                 // cwActual counts the terminating null as well, which is why it is
                                 // numChars + 1.
                                 Marshal.WriteInt32((IntPtr)((Int64)oleText + (Int64)offsetCWACTUAL), numChars + 1);

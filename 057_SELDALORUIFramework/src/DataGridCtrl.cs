@@ -64,7 +64,7 @@ namespace SELDALOR.UI.Framework
         {
             if (m.Msg == WM_GETOBJECT)
             {
-                if (m.LParam.ToInt64() == (long)AutomationInteropProvider.RootObjectId)
+                if (m.LParam.ToInt64() == AutomationInteropProvider.RootObjectId)
                 {
                     m.Result = AutomationInteropProvider.ReturnRawElementProvider(this.Handle, m.WParam, m.LParam, this);
                 }
@@ -312,7 +312,7 @@ namespace SELDALOR.UI.Framework
             {
                 if (!((IScrollProvider)this).HorizontallyScrollable || HorizontalScrollBar.Maximum == 0)
                     return 100.0;
-                return (double)((DisplayedColumnCount(true) * 100.00) / (double)ColumnCount);
+                return (double)((DisplayedColumnCount(true) * 100.00) / ColumnCount);
             }
         }
 

@@ -84,7 +84,7 @@ namespace SELDALOR.UI.Framework
             set
             {
                 // A non-Label control is stored as null.
-                Control = value as Label;
+                Control = value;
             }
         }
 

@@ -163,7 +163,7 @@ namespace SELDALOR.UI.Framework
                 // region's index.
                 this.index = value != int.MinValue
                              ? value
-                             : (Nullable<int>)null;
+                             : null;
             }
         }
 

@@ -28,7 +28,7 @@ namespace ZalveLia.OPC.DA
             set
             {
                 // A byte is widened to a 16-bit value, so bits 8 to 15 exist but are always zero.
-                varValue = BitConverter.GetBytes((short)value);
+                varValue = BitConverter.GetBytes(value);
             }
         }
         /// <summary>
@@ -44,7 +44,7 @@ namespace ZalveLia.OPC.DA
             {
                 // A negative sbyte is sign-extended, so -1 stores 0xFFFF and bits 8 to 15 read as
                 // set.
-                varValue = BitConverter.GetBytes((short)value);
+                varValue = BitConverter.GetBytes(value);
             }
         }
         /// <summary>
@@ -139,7 +139,7 @@ namespace ZalveLia.OPC.DA
         public BitFieldValue(byte theValue)
         {
             // Stored as two bytes so that ValueByte and the other 16-bit getters can read it back.
-            varValue = BitConverter.GetBytes((short)theValue);
+            varValue = BitConverter.GetBytes(theValue);
         }
         /// <summary>
         /// Constructor from a signed byte.
@@ -147,7 +147,7 @@ namespace ZalveLia.OPC.DA
         /// <param name="theValue">The signed byte to store.</param>
         public BitFieldValue(sbyte theValue)
         {
-            varValue = BitConverter.GetBytes((short)theValue);
+            varValue = BitConverter.GetBytes(theValue);
         }
         /// <summary>
         /// Constructor from an 16 bit signed integer.

@@ -90,7 +90,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode			= ISA_RQ_SRV_CMD;
 			// 8 + 2 + 1 + 4 * 5 = 31 bytes. The body is the reserved byte, the command code and
 			// four 4-byte parameters.
-			this.requestSize			= (uint) (8 + 2 + 1 + 4 + 4 + 4 + 4 + 4);	
+			this.requestSize			= 8 + 2 + 1 + 4 + 4 + 4 + 4 + 4;	
 			this.reservedByte			= 0;
 			this.commandCode			= 0;
 			this.param1				= 0;
@@ -276,7 +276,7 @@ namespace ZalveLia.OPC.DA
 					rcCharStr = rcCharStr + chR;
 				}
 
-			}while (  ((chR != 0) || (rcCharStr.Length > (int) 256) ) );
+			}while (  ((chR != 0) || (rcCharStr.Length > 256) ) );
 
 			this.rcSring = rcCharStr.Remove(0,1);
 			this.rcSring = this.rcSring.ToUpperInvariant();

@@ -197,7 +197,7 @@ namespace ZalveLia.OPC.DA
             }
             // The count is clamped to the array length, so it never exceeds 32 whatever the
             // controller reports.
-            this.breakpointCountInList = (ushort)Math.Min((int)countReceived, this.breakpointList.Length);
+            this.breakpointCountInList = (ushort)Math.Min(countReceived, this.breakpointList.Length);
         }
     }
 }

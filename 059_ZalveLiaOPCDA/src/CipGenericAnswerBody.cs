@@ -46,7 +46,7 @@ namespace ZalveLia.OPC.DA
 
             // The return check is sent as one byte, so its enum values must fit in a byte.
             bw.Write((byte)rc_Trc);
-            bw.Write((byte)integrityFlag);
+            bw.Write(integrityFlag);
         }
 
         public void ReadBodyFromNet(BinaryReader br)

@@ -140,8 +140,8 @@ namespace ZalveLia.OPC.DA
                 deltaSize = br.ReadUInt32();
             if (BitConverter.IsLittleEndian) maxPacketSize = BinaryStreamExtension.ReadLittleEndianUInt32(br); else
                 maxPacketSize = br.ReadUInt32();
-            if (BitConverter.IsLittleEndian) deltaID = (ushort)BinaryStreamExtension.ReadLittleEndianUInt16(br); else
-                deltaID = (ushort)br.ReadUInt16();
+            if (BitConverter.IsLittleEndian) deltaID = br.ReadLittleEndianUInt16(); else
+                deltaID = br.ReadUInt16();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace ZalveLia.OPC.DA
 		{
 			this.requestCode	= ISA_RQ_CONFPASSWD_CHECK;
 			// 8 + 2 + 8 = 18 bytes. The body is the 8-byte encrypted password.
-			this.requestSize	= (uint) (8 + 2 + 8 );			
+			this.requestSize	= 8 + 2 + 8;			
 		}
 		
 		/// <summary>

@@ -202,7 +202,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        bw.Write((UInt16)txNumberOfVariable);
+                        bw.Write(txNumberOfVariable);
                     }
 
                     //  Loop for write variable list
@@ -214,7 +214,7 @@ namespace ZalveLia.OPC.DA
                         }
                         else
                         {
-                            bw.Write((UInt32)req.VA);
+                            bw.Write(req.VA);
                         }
                         // The type byte sits between the VA and the element count, which is not
                         // the order given in the size comment above; the decoder expects the same
@@ -237,7 +237,7 @@ namespace ZalveLia.OPC.DA
                         }
                         else
                         {
-                            bw.Write((UInt32)req.Size);
+                            bw.Write(req.Size);
                         }
                     }
 

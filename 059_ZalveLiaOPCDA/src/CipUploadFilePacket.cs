@@ -104,16 +104,16 @@ namespace ZalveLia.OPC.DA
 				// byte, resource, size, offset, name length, name, terminator, giving 23 plus the
 				// name length. A 3-character ID gives 26.
 				this.requestSize = 10;
-				this.requestSize += (UInt32)2; // sizeof(UInt16);
-				this.requestSize += (UInt32)4; // sizeof(UInt32);
-				this.requestSize += (UInt32)4; // sizeof(UInt32);
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
+				this.requestSize += 2; // sizeof(UInt16);
+				this.requestSize += 4; // sizeof(UInt32);
+				this.requestSize += 4; // sizeof(UInt32);
+				this.requestSize += 1; // sizeof(UInt8);
 				// Each character is counted as one byte. The name must therefore hold only
 				// characters the writer encodes as one byte each, or the declared size will not
 				// match the bytes sent.
 				this.requestSize += (UInt32)theFileID.Length;
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8);
 
 				ok = this.SendMessage(theNetStream, br, notificationID);				
 
@@ -211,7 +211,7 @@ namespace ZalveLia.OPC.DA
 			{
 				// With no buffer allocated, the bound falls back to int.MaxValue. This keeps the
 				// cast to int below from turning negative.
-				UInt32 maxPacketSize = (this.packetData != null) ? (UInt32)this.packetData.Length : (UInt32)int.MaxValue;
+				UInt32 maxPacketSize = (this.packetData != null) ? (UInt32)this.packetData.Length : int.MaxValue;
 				// A reply may not return more bytes than were requested. Oversized replies throw
 				// instead of being read into a larger buffer.
 				if ( this.packetSize > maxPacketSize )

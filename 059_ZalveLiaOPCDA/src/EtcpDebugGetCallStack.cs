@@ -193,7 +193,7 @@ namespace ZalveLia.OPC.DA
 					br.ReadUInt16();                      
 			}
 			stackOverflow = br.ReadBoolean();              //1 byte bool stack overflow
-            callStackEntryCountInList = (ushort)Math.Min((int)receivedCountInList, callStackList.Length);
+            callStackEntryCountInList = (ushort)Math.Min(receivedCountInList, callStackList.Length);
             for (ushort i=0 ;i < receivedCountInList ; i++)
             {
                 Str_call_stack entry;

@@ -61,7 +61,7 @@ namespace ZalveLia.OPC.DA
                 bw.Write(errNo);
             }
             bw.Write((byte)rc_Trc);
-            bw.Write((byte)integrityFlag);
+            bw.Write(integrityFlag);
         }
 
         public void ReadBodyFromNet(BinaryReader br)

@@ -24,7 +24,7 @@ namespace ZalveLia.OPC.DA
 		{
 			this.requestCode	= ISA_RQ_HOT_BACKUP;
 			// 8 + 2 = 10 bytes, and BuildBodyForNet writes no body.
-			this.requestSize	= (uint) (8 + 2 );
+			this.requestSize	= 8 + 2;
 		}
 
 		/// <summary>

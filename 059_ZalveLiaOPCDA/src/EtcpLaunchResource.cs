@@ -52,7 +52,7 @@ namespace ZalveLia.OPC.DA
 
 				// The size depends on the command line, so it is recomputed on every send instead
 				// of in the constructor. For example, "run" gives 8 + 1 + 1 + 2 + 3 + 1 + 1 = 17.
-				this.requestSize = (uint) (8);		//EtcpRequestHeader
+				this.requestSize = 8;		//EtcpRequestHeader
 				this.requestSize += 1;			//	reservedByte
 				this.requestSize += 1;			//	1 c Reserved byte (set to 0)
 				this.requestSize += 2;			//	2 w Resource number to launch

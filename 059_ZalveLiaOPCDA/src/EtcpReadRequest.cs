@@ -203,7 +203,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        bw.Write((UInt16)txNumberOfVariable);
+                        bw.Write(txNumberOfVariable);
                     }
 
                     //  Loop for write variable list
@@ -215,7 +215,7 @@ namespace ZalveLia.OPC.DA
                         }
                         else
                         {
-                            bw.Write((UInt32)req.VA);
+                            bw.Write(req.VA);
                         }
                         // The type byte sits between the VA and the element count, which is not
                         // the order given in the size comment above; the decoder expects the same
@@ -238,7 +238,7 @@ namespace ZalveLia.OPC.DA
                         }
                         else
                         {
-                            bw.Write((UInt32)req.Size);
+                            bw.Write(req.Size);
                         }
                     }
 

@@ -24,7 +24,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode	= ISA_RQ_CMG_KER_TERMINATE;
 			// 8 + 2 + 1 + 2 = 13 bytes. The body is the return-code byte and the 2-byte resource
 			// number.
-			this.requestSize	= (uint) (8 + 2 + 1  + 2);
+			this.requestSize	= 8 + 2 + 1 + 2;
 			// The return code is always sent as zero in the request.
 			this.retCode		= 0;
 		}

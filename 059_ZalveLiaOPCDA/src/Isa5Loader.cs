@@ -1404,11 +1404,11 @@ namespace ZalveLia.OPC.DA
                 bool bDuplicateIp_Delete = false;
 				// The same network address in another project keeps the config in the tree but
 				// suppresses its communication threads, so two threads never talk to one target.
-				if (configListLoaded.Contains(netAddress) && !string.Equals((string)configListLoaded[netAddress], theParams.MultipleProject ? ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name : "Root", StringComparison.OrdinalIgnoreCase))
+				if (configListLoaded.Contains(netAddress) && !string.Equals((string)configListLoaded[netAddress], theParams.MultipleProject ? isa5ProjectElement.Name : "Root", StringComparison.OrdinalIgnoreCase))
 				{
                     bDuplicateIp_Delete = true;
 					OpcForm.OPCLog.Error("    Config with same network already exists in project=" + configListLoaded[netAddress] + ", " + 
-						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
+						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + isa5ProjectElement.Name + 
 									 " but communication problems can occurs.");
 				}
 				// The other overlaps below are only logged. Loading and thread creation go on as
@@ -1416,19 +1416,19 @@ namespace ZalveLia.OPC.DA
 				if (secondaryIpAddressListLoaded.Contains(netAddress))
 				{
 					OpcForm.OPCLog.Error("    Config IP address already used as secondary address=" + configListLoaded[netAddress] + ", " + 
-						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
+						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + isa5ProjectElement.Name + 
 						" but communication problems can occurs.");
 				}
 				if ((aConfigResource.IpSecondary.Length > 0) && (configListLoaded.Contains(aConfigResource.IpSecondary)))
 				{
 					OpcForm.OPCLog.Error("    Secondary IP address already used as network address=" + configListLoaded[netAddress] + ", " + 
-						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
+						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + isa5ProjectElement.Name + 
 						" but communication problems can occurs.");
 				}
 				if ((aConfigResource.IpSecondary.Length > 0) && (string.Equals(aConfigResource.IpSecondary, aConfigResource.IpAddress, StringComparison.OrdinalIgnoreCase)))
 				{
 					OpcForm.OPCLog.Warn("    Secondary IP address same as primary address=" + configListLoaded[netAddress] + ", " + 
-						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name + 
+						"this config will be loaded: name=" + aConfigResource.ConfigName + ", project=" + isa5ProjectElement.Name + 
 						" but communication problems can occurs.");
 				}
 
@@ -1462,11 +1462,11 @@ namespace ZalveLia.OPC.DA
 					// unchanged, so later duplicates are detected against the owner.
 					if (!configListLoaded.Contains(netAddress))
 					{
-						configListLoaded.Add(netAddress, (((DaAddressSpaceElement)isa5ProjectElement).Name));
+						configListLoaded.Add(netAddress, (isa5ProjectElement.Name));
 					}
 					if ((aConfigResource.IpSecondary.Length > 0) && (!secondaryIpAddressListLoaded.Contains(aConfigResource.IpSecondary)))
 					{
-						secondaryIpAddressListLoaded.Add(aConfigResource.IpSecondary, (((DaAddressSpaceElement)isa5ProjectElement).Name));
+						secondaryIpAddressListLoaded.Add(aConfigResource.IpSecondary, (isa5ProjectElement.Name));
 					}
 				}
 				else
@@ -1596,7 +1596,7 @@ namespace ZalveLia.OPC.DA
 					// "Root->Config1->Resource1".
 					if (theParams.MultipleProject)
 					{
-						resId = ((Softing.OPCToolbox.Server.AddressSpaceElement)isa5ProjectElement).Name;
+						resId = isa5ProjectElement.Name;
 					}
 					else
 					{
@@ -3401,7 +3401,7 @@ namespace ZalveLia.OPC.DA
 
                     // Calculate the va
                     uint size_of_var = (uint)(currentElementsNumber *
-                        (long)arrayVariable.IsaVarObjectType.IsaSize /
+                        arrayVariable.IsaVarObjectType.IsaSize /
                         arrayVariable.IsaVarObjectType.ArrayNbElements);
 
                     if (arrayVariable.IsaVarObjectType.ArrayNbElements > 0)
@@ -3452,7 +3452,7 @@ namespace ZalveLia.OPC.DA
                         if (ioVariable)
                         {
                             plcVariable.IsaVarPhysicalVa = arrayVariable.IsaVarPhysicalVa +
-                                (uint)(currentElementsNumber * (long)arrayVariable.IsaVarObjectType.IsaSize /
+                                (uint)(currentElementsNumber * arrayVariable.IsaVarObjectType.IsaSize /
                                 arrayVariable.IsaVarObjectType.ArrayNbElements);
                         }
                         else

@@ -199,7 +199,7 @@ namespace ZalveLia.OPC.DA
                                     {
                                         aRequest = opcRequestVarList[0];
 
-                                        uint vaWanted = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarVa;
+                                        uint vaWanted = aRequest.AddressSpaceElement.IsaVarVa;
 
                                         // 4294967295 (uint.MaxValue) marks an indirect variable.
                                         // In overload mode it gets no value, and only lock
@@ -215,20 +215,20 @@ namespace ZalveLia.OPC.DA
                                             {
                                                 // add variable to cache
                                                 // Create expanded variable according to cfg info
-                                                if (((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).isBitField == true)
+                                                if (aRequest.AddressSpaceElement.isBitField == true)
                                                 {
-                                                    aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ElementOriginalType);
+                                                    aReqResult = new ReadWriteRequest(aRequest.AddressSpaceElement.ElementOriginalType);
                                                 }
                                                 else
                                                 {
-                                                    aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                                    aReqResult = new ReadWriteRequest(aRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                                                 }
 
                                                 aReqResult.VA = vaWanted;
                                                 aReqResult.Quality = EnumQuality.UNCERTAIN_LAST_USABLE;
                                                 aReqResult.Timestamp = DateTime.UtcNow;
                                                 aReqResult.IsRequestPending = false;
-                                                aReqResult.Size = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarSize;
+                                                aReqResult.Size = aRequest.AddressSpaceElement.IsaVarSize;
 
                                                 // Compatibility with old targets
                                                 if (aReqResult.Size < 4)
@@ -288,13 +288,13 @@ namespace ZalveLia.OPC.DA
                                      i++)
                                {
                                  aRequest = opcRequestVarList[0];
-                                 uint vaWanted = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarVa;
+                                 uint vaWanted = aRequest.AddressSpaceElement.IsaVarVa;
 
                                  OpcForm.OPCLog.Debug("IsaCipReadManagerThread: Read request VA :" + vaWanted);
                                  
                                   // Loop over that code when the request source
                                   // is an IsaVarIndirect
-                                  readIsDisabled = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ReadDisable;
+                                  readIsDisabled = aRequest.AddressSpaceElement.ReadDisable;
                                   varAlreadyInCache = false;
 
 								  // Is this an indirect variable
@@ -309,9 +309,9 @@ namespace ZalveLia.OPC.DA
 								  else if (vaWanted == 0)
 								  {
 									  // Give the request an answer
-									  if (((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).isBitField == true)
+									  if (aRequest.AddressSpaceElement.isBitField == true)
 									  {
-										aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ElementOriginalType);
+										aReqResult = new ReadWriteRequest(aRequest.AddressSpaceElement.ElementOriginalType);
 										aReqResult.Quality = EnumQuality.BAD_CONFIG_ERROR;
 										OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
 											+ ", Read of VA=0, Item: " + aRequest.AddressSpaceElement.ItemId 
@@ -319,7 +319,7 @@ namespace ZalveLia.OPC.DA
 									  }
 									  else
 									  {
-										  aReqResult = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+										  aReqResult = new ReadWriteRequest(aRequest.AddressSpaceElement.IsaVarIXLSimpleType);
 										  aReqResult.Quality = EnumQuality.BAD_CONFIG_ERROR;
 										  OpcForm.OPCLog.Error("IsaCipReadManagerThread: Res:" + resourceNumber 
 											+ ", Read of VA=0, Item: " + aRequest.AddressSpaceElement.ItemId 
@@ -381,14 +381,14 @@ namespace ZalveLia.OPC.DA
                                       // Create expanded variable according to cfg info
                                       ReadWriteRequest aReqResult1 = null;
 
-                                      if (((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).isBitField == true)
+                                      if (aRequest.AddressSpaceElement.isBitField == true)
                                       {
-                                          aReqResult1 = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ElementOriginalType);
+                                          aReqResult1 = new ReadWriteRequest(aRequest.AddressSpaceElement.ElementOriginalType);
 
                                       }
                                       else
                                       {
-                                          aReqResult1 = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                          aReqResult1 = new ReadWriteRequest(aRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                                       }
 
                                       aReqResult1.VA = vaWanted;
@@ -408,7 +408,7 @@ namespace ZalveLia.OPC.DA
                                       aReqResult1.IsRequestPending = true;
 
                                       // Add in  the cache that a new request will be read
-                                      aReqResult1.Size = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarSize;
+                                      aReqResult1.Size = aRequest.AddressSpaceElement.IsaVarSize;
 
                                       if (aReqResult1.Size < 4)
                                       {
@@ -472,9 +472,9 @@ namespace ZalveLia.OPC.DA
                             {
                                 varIsLocked = false;
                                 aRequest = opcRequestVarList[0];
-                                vaWanted = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarVa;
+                                vaWanted = aRequest.AddressSpaceElement.IsaVarVa;
 
-                                readIsDisabled = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ReadDisable;
+                                readIsDisabled = aRequest.AddressSpaceElement.ReadDisable;
 
                                 if (readIsDisabled == true)
                                 {
@@ -519,7 +519,7 @@ namespace ZalveLia.OPC.DA
                                     
                                     // Create expanded variable according to cfg info
                                     ReadWriteRequest aReqResult1 = null;
-                                    aReqResult1 = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).ElementOriginalType);    
+                                    aReqResult1 = new ReadWriteRequest(aRequest.AddressSpaceElement.ElementOriginalType);    
 
                                     aReqResult1.VA = vaWanted;
 
@@ -532,7 +532,7 @@ namespace ZalveLia.OPC.DA
                                     aReqResult1.IsRequestPending = false;
 
                                     // Add in  the cache that a new request will be read
-                                    aReqResult1.Size = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaVarSize;
+                                    aReqResult1.Size = aRequest.AddressSpaceElement.IsaVarSize;
 
                                     // Compatibility with old targets
                                     if (aReqResult1.Size < 4)
@@ -595,8 +595,8 @@ namespace ZalveLia.OPC.DA
                             }
                             else if (aRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileDate)
                             {
-                              ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetResNb;
-                              string theIpAddr = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetIp;
+                              ushort theResourceNumber = aRequest.AddressSpaceElement.IsaTargetResNb;
+                              string theIpAddr = aRequest.AddressSpaceElement.IsaTargetIp;
                               string tempIpAddr;
                               tempIpAddr = theIpAddr;
                               tempIpAddr += ",";
@@ -606,7 +606,7 @@ namespace ZalveLia.OPC.DA
                               {
                                 Str_rdcc theRdcc = (Str_rdcc)(Isa5Loader.resourceRdccTable[tempIpAddr]);
                                 // The RDCC date is in seconds counted from TIME_T_REF.
-                                DateTime aDateTime = TIME_T_REF.AddSeconds((double) (theRdcc.date));
+                                DateTime aDateTime = TIME_T_REF.AddSeconds(theRdcc.date);
 
                                 aRequest.Value = new ValueQT(aDateTime, EnumQuality.GOOD, DateTime.UtcNow);
                               }
@@ -621,8 +621,8 @@ namespace ZalveLia.OPC.DA
                             }
                             else if (aRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileCrc)
                             {
-                              ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetResNb;
-                              string theIpAddr = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetIp;
+                              ushort theResourceNumber = aRequest.AddressSpaceElement.IsaTargetResNb;
+                              string theIpAddr = aRequest.AddressSpaceElement.IsaTargetIp;
                               string tempIpAddr;
                               tempIpAddr = theIpAddr;
                               tempIpAddr += ",";
@@ -645,8 +645,8 @@ namespace ZalveLia.OPC.DA
                             }
                             else if (aRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileVersion)
                             {
-                              ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetResNb;
-                              string theIpAddr = ((ZalveLiaDaAddressSpaceElement)aRequest.AddressSpaceElement).IsaTargetIp;
+                              ushort theResourceNumber = aRequest.AddressSpaceElement.IsaTargetResNb;
+                              string theIpAddr = aRequest.AddressSpaceElement.IsaTargetIp;
                               string tempIpAddr;
                               tempIpAddr = theIpAddr;
                               tempIpAddr += ",";
@@ -836,7 +836,7 @@ namespace ZalveLia.OPC.DA
 
             // Variable VA cannot be cached
 
-            uint theIndirectVA = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaIndirect;
+            uint theIndirectVA = theRequest.AddressSpaceElement.IsaVarVaIndirect;
 
             TimeSpan rateSpan = new TimeSpan(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT);
 
@@ -854,7 +854,7 @@ namespace ZalveLia.OPC.DA
                     // is added. Any pointer value beyond the uint range makes Convert throw, and
                     // that exception ends the main loop.
                     theVaWanted = Convert.ToUInt32(theIndirectRequest.Value);
-                    theVaWanted += ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaOffsetIndirect;
+                    theVaWanted += theRequest.AddressSpaceElement.IsaVarVaOffsetIndirect;
 
                     // Request expirated
                     if (theIndirectRequest.IsRequestPending == false)
@@ -919,20 +919,20 @@ namespace ZalveLia.OPC.DA
                         // Add variable to cache
                        ReadWriteRequest aReqResult1 = null;
 
-                       if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField == true)
+                       if (theRequest.AddressSpaceElement.isBitField == true)
                        {
-                           aReqResult1 = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                           aReqResult1 = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                        }
                        else
                        {
-                           aReqResult1 = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                           aReqResult1 = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                        }
 
                         aReqResult1.VA = theVaWanted;
                         aReqResult1.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
                         aReqResult1.Timestamp = DateTime.UtcNow;
                         aReqResult1.IsRequestPending = true;
-                        aReqResult1.Size = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+                        aReqResult1.Size = theRequest.AddressSpaceElement.IsaVarSize;
 
                         // Compatibility with old targets
                         if (aReqResult1.Size < 4)
@@ -977,7 +977,7 @@ namespace ZalveLia.OPC.DA
             theIndirectRequest.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
             theIndirectRequest.Timestamp = DateTime.UtcNow;
             theIndirectRequest.IsRequestPending = true;
-            theIndirectRequest.Size = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+            theIndirectRequest.Size = theRequest.AddressSpaceElement.IsaVarSize;
 
             // Compatibility with old targets
             if (theIndirectRequest.Size < 4)

@@ -175,7 +175,7 @@ namespace ZalveLia.OPC.DA {
                     do {
                         if (opcRequestVarList.Count > 0) {
                             cmptrVarSent++;
-                            tempIsaRequest = (IsaRequest)opcRequestVarList[0];
+                            tempIsaRequest = opcRequestVarList[0];
                             ExecuteIsaRequest(tempIsaRequest);
                             tempIsaRequest = null;
                         } else {
@@ -250,10 +250,10 @@ namespace ZalveLia.OPC.DA {
                         OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", SocketException :" + exc.ToString());
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
-                            if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).ElementOriginalType);
+                            if (tempIsaRequest.AddressSpaceElement.isBitField) {
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.ElementOriginalType);
                             } else {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             }
                             tempRequest.Quality = EnumQuality.BAD_COMM_FAILURE;
                             this.GiveAnAnswerToOpcServer(tempIsaRequest, tempRequest);
@@ -276,10 +276,10 @@ namespace ZalveLia.OPC.DA {
                         OpcForm.OPCLog.Error("IsaComCipCmgThread: Catching IOException: " + exc.Message);
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
-                            if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).ElementOriginalType);
+                            if (tempIsaRequest.AddressSpaceElement.isBitField) {
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.ElementOriginalType);
                             } else {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             }
                             tempRequest.Quality = EnumQuality.BAD_COMM_FAILURE;
                             this.GiveAnAnswerToOpcServer(tempIsaRequest, tempRequest);
@@ -301,10 +301,10 @@ namespace ZalveLia.OPC.DA {
                         OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Generic Exception :" + exc.ToString());
                         if (tempIsaRequest != null) {
                             ReadWriteRequest tempRequest;
-                            if (((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).isBitField) {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).ElementOriginalType);
+                            if (tempIsaRequest.AddressSpaceElement.isBitField) {
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.ElementOriginalType);
                             } else {
-                                tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)tempIsaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                tempRequest = new ReadWriteRequest(tempIsaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             }
                             tempRequest.Quality = EnumQuality.BAD_COMM_FAILURE;
                             this.GiveAnAnswerToOpcServer(tempIsaRequest, tempRequest);
@@ -420,7 +420,7 @@ namespace ZalveLia.OPC.DA {
                 OpcForm.OPCLog.Error("IsaComCipCmgThread: IP:" + this.hostName + ", Get resource RDCC ERROR: " + myResourceGetRdccFrame.RetCheck);
                 return (false);
             }
-            this.targetRdcc = (uint)myResourceGetRdccFrame.ResourceRdcc;
+            this.targetRdcc = myResourceGetRdccFrame.ResourceRdcc;
             OpcForm.OPCLog.Info("IsaComCipCmgThread: IP:" + this.hostName + ", Target RDCC = " + targetRdcc);
 
             //----- Test initial failover, will return right message if
@@ -485,7 +485,7 @@ namespace ZalveLia.OPC.DA {
                     }
                     else
                     {
-                        if ((Boolean)((ValueData)theRequest.Value).Data)
+                        if ((Boolean)theRequest.Value.Data)
                         {
                             this.RedondancyEnabled = true;
                             OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
@@ -523,7 +523,7 @@ namespace ZalveLia.OPC.DA {
                     }
                     else
                     {
-                        if ((Boolean)((ValueData)theRequest.Value).Data)
+                        if ((Boolean)theRequest.Value.Data)
                         {
                             this.ConnectToSecondaryIP = true;
                             OpcForm.OPCLog.Warn("IsaComCipCmgThread: IP:" +
@@ -583,10 +583,10 @@ namespace ZalveLia.OPC.DA {
             //      satisfied immediately, else, device is down
             else if (!this.targetRunning && theRequest.IsaTransactionType != EtcpRequestCode.IsaIsTargetAlive) {
                 ReadWriteRequest tempRequest;
-                if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
-                    tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                if (theRequest.AddressSpaceElement.isBitField) {
+                    tempRequest = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                 } else {
-                    tempRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                    tempRequest = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                 }
                 tempRequest.Quality = EnumQuality.BAD_OUT_OF_SERVICE;
                 this.GiveAnAnswerToOpcServer(theRequest, tempRequest);
@@ -782,7 +782,7 @@ namespace ZalveLia.OPC.DA {
                 opcRequestVarList.RemoveAt(0);
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredCrc) {
-                ushort resourceToGetInfo = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resourceToGetInfo = theRequest.AddressSpaceElement.IsaTargetResNb;
                 CipResourceGetInfo myGetCrcFrame = new CipResourceGetInfo();
                 if (myGetCrcFrame.SendResourceGetInfo(myNetStream, netRd, resourceToGetInfo, notificationID) == true)
                 {
@@ -799,7 +799,7 @@ namespace ZalveLia.OPC.DA {
                 opcRequestVarList.RemoveAt(0); 
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredVersion) {
-                ushort resourceToGetInfo = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resourceToGetInfo = theRequest.AddressSpaceElement.IsaTargetResNb;
                 CipResourceGetInfo myGetVersionFrame = new CipResourceGetInfo();
                 if (myGetVersionFrame.SendResourceGetInfo(myNetStream, netRd, resourceToGetInfo, notificationID) == true)
                 {
@@ -814,7 +814,7 @@ namespace ZalveLia.OPC.DA {
                 opcRequestVarList.RemoveAt(0); 
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredDate) {
-                ushort resourceToGetInfo = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resourceToGetInfo = theRequest.AddressSpaceElement.IsaTargetResNb;
                 CipResourceGetInfo myGetDateFrame = new CipResourceGetInfo();
                 if (myGetDateFrame.SendResourceGetInfo(myNetStream, netRd, resourceToGetInfo, notificationID) == true)
                 {

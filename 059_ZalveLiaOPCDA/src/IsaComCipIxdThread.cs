@@ -99,19 +99,19 @@ namespace ZalveLia.OPC.DA
                         {
                             handledRequestCount++;
                             //get out the first request in the list
-                            rq = (IsaRequest)(this.opcRequestVarList[0]);
+                            rq = this.opcRequestVarList[0];
                             if (!targetRunning)
                             {
                                 //we have nothing to do with the request
                                 ReadWriteRequest tmpAnswer;
                                 //do we have to build a bit field????
-                                if (((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).isBitField)
+                                if (rq.AddressSpaceElement.isBitField)
                                 {
-                                    tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).ElementOriginalType);
+                                    tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.ElementOriginalType);
                                 }
                                 else
                                 {
-                                    tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).IsaVarIXLSimpleType);
+                                    tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.IsaVarIXLSimpleType);
                                 }
                                 tmpAnswer.Quality = EnumQuality.BAD | EnumQuality.BAD_OUT_OF_SERVICE;
                                 GiveAnAnswerToOpcServer(rq, tmpAnswer);
@@ -275,13 +275,13 @@ namespace ZalveLia.OPC.DA
                     {
                         ReadWriteRequest tmpAnswer;
                         //do we have to build a bit field????
-                        if (((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).isBitField)
+                        if (rq.AddressSpaceElement.isBitField)
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).ElementOriginalType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.ElementOriginalType);
                         }
                         else
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).IsaVarIXLSimpleType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         tmpAnswer.Quality = EnumQuality.BAD | EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(rq, tmpAnswer);
@@ -302,13 +302,13 @@ namespace ZalveLia.OPC.DA
                     {
                         ReadWriteRequest tmpAnswer;
                         //do we have to build a bit field????
-                        if (((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).isBitField)
+                        if (rq.AddressSpaceElement.isBitField)
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).ElementOriginalType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.ElementOriginalType);
                         }
                         else
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).IsaVarIXLSimpleType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         tmpAnswer.Quality = EnumQuality.BAD | EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(rq, tmpAnswer);
@@ -327,13 +327,13 @@ namespace ZalveLia.OPC.DA
                     {
                         ReadWriteRequest tmpAnswer;
                         //do we have to build a bit field????
-                        if (((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).isBitField)
+                        if (rq.AddressSpaceElement.isBitField)
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).ElementOriginalType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.ElementOriginalType);
                         }
                         else
                         {
-                            tmpAnswer = new ReadWriteRequest((byte)((ZalveLiaDaAddressSpaceElement)rq.AddressSpaceElement).IsaVarIXLSimpleType);
+                            tmpAnswer = new ReadWriteRequest((byte)rq.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         tmpAnswer.Quality = EnumQuality.BAD | EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(rq, tmpAnswer);
@@ -571,7 +571,7 @@ namespace ZalveLia.OPC.DA
                         packetRemaining -= packetSize;
                         packetStartOffset += packetSize;
                         OpcForm.OPCLog.Info("IsaComCipIxdThread: DownloadNetRouting PACKET sent, hostName:" + hostName);
-                        myCmgThread.CurrentDownloadedProjectFilePercent = ((float)packetStartOffset / ((float)fileSize.Length)) * 100;
+                        myCmgThread.CurrentDownloadedProjectFilePercent = (packetStartOffset / ((float)fileSize.Length)) * 100;
                     }
 
                 }

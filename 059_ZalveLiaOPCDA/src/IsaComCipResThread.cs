@@ -237,7 +237,7 @@ namespace ZalveLia.OPC.DA
                         "  Type=" + theRequest.TransactionType);
                     break;
             }
-            if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).CommElement)
+            if (theRequest.AddressSpaceElement.CommElement)
             {
                 DateTime postMethodOfRequest = DateTime.UtcNow; // For OPC statistics
                 TimeSpan diffMethodOfRequest = postMethodOfRequest - preMethodOfRequest;
@@ -271,7 +271,7 @@ namespace ZalveLia.OPC.DA
                 {
                     while (opcReadRequestVarList.Count > 0)
                     {
-                        nextRequest = (ReadWriteRequest)opcReadRequestVarList[0];
+                        nextRequest = opcReadRequestVarList[0];
                         if (nextRequest.VA == (uint)IsaPredefinedVariableAddresses.IsaPreDefVaLockGetList)
                         {
 
@@ -281,7 +281,7 @@ namespace ZalveLia.OPC.DA
                         {
                             if (ReadAnswerCache.IsInCacheVA(nextRequest.VA) == true)
                             {
-                                badValue = (ReadWriteRequest)ReadAnswerCache[nextRequest.VA];
+                                badValue = ReadAnswerCache[nextRequest.VA];
                                 badValue.Quality = EnumQuality.BAD | EnumQuality.OUT_OF_SERVICE;
                                 badValue.IsRequestPending = false;
                                 ReadAnswerCache[nextRequest.VA] = badValue; // and give him the bad response
@@ -311,7 +311,7 @@ namespace ZalveLia.OPC.DA
                 {
                     while (opcReadRequestVarList.Count >= 1)
                     {
-                        nextRequest = (ReadWriteRequest)opcReadRequestVarList[0];
+                        nextRequest = opcReadRequestVarList[0];
                         if (nextRequest.VA == (uint)IsaPredefinedVariableAddresses.IsaPreDefVaLockGetList)
                         {
                             opcRequestIsLock = true;
@@ -423,7 +423,7 @@ namespace ZalveLia.OPC.DA
                     if (ReadAnswerCache.IsInCacheVA(k.VA) == true)
                     {
                         OpcForm.OPCLog.Debug("IsaComCipResThread: Updating cache at VA :" + k.VA);
-                        nextRequest = (ReadWriteRequest)ReadAnswerCache[k.VA];
+                        nextRequest = ReadAnswerCache[k.VA];
                         nextRequest.Value = k.Value;
                         nextRequest.Quality = k.Quality;
                         nextRequest.Timestamp = DateTime.UtcNow;
@@ -565,9 +565,9 @@ namespace ZalveLia.OPC.DA
                             OpcForm.OPCLog.Error("IsaComCipResThread, IP:" + hostName + " Res:" + resourceNumber + ", WRITE BAD_CONFIG_ERROR");
                             nextRequest.Result = unchecked((EnumResultCode)0xC0040004);	// BAD_TYPE
                         }
-                        nextRequest.Value = new ValueQT(((ValueData)nextRequest.Value).Data, nextWriteVariable.Quality, DateTime.UtcNow);
+                        nextRequest.Value = new ValueQT(nextRequest.Value.Data, nextWriteVariable.Quality, DateTime.UtcNow);
                         OpcForm.OPCLog.Debug("IsaComCipResThread: WRITE updated for item:" + nextRequest.AddressSpaceElement.ItemId
-                        + " value=" + ((ValueData)nextRequest.Value).Data + " quality=" + nextWriteVariable.Quality);
+                        + " value=" + nextRequest.Value.Data + " quality=" + nextWriteVariable.Quality);
                         // Write could not be executed
                         if (errorSent)
                         {
@@ -594,7 +594,7 @@ namespace ZalveLia.OPC.DA
                         {
                             if (ReadAnswerCache.IsInCacheVA(onVar.VA) == true)
                             {
-                                bad = (ReadWriteRequest)ReadAnswerCache[onVar.VA];
+                                bad = ReadAnswerCache[onVar.VA];
                                 if (bad.IsLocked == false)
                                 {
                                     bad.Quality = EnumQuality.GOOD | EnumQuality.NON_SPECIFIC;
@@ -695,7 +695,7 @@ namespace ZalveLia.OPC.DA
             EnumResultCode result = EnumResultCode.S_OK;
             if (IsReadyToExecute(theRequest))
             {
-                bool doItLock = (bool)((ValueData)theRequest.Value).Data;
+                bool doItLock = (bool)theRequest.Value.Data;
                 if (doItLock == true)
                 {
                     if (theRequest.AddressSpaceElement.IsaVarMemory == EnumIsaVarMemory.INTERNAL)
@@ -911,7 +911,7 @@ namespace ZalveLia.OPC.DA
                         + ri.RetCheck);
                     return;
                 }
-                DateTime theDate = (DateTime)TIME_T_REF.AddSeconds(ri.CompileDate);
+                DateTime theDate = TIME_T_REF.AddSeconds(ri.CompileDate);
                 myText = "Resource " + ri.ResourceName + "="
                     + ri.ResourceNumber.ToString()
                     + ", project CRC=" + ri.ResourceCrc.ToString()
@@ -922,7 +922,7 @@ namespace ZalveLia.OPC.DA
                     + ", running version=" + ri.CompileVersion.ToString()
                     + ", user version=" + ri.UserVersion.ToString()
                     + ", code type=";
-                if (ri.CodeType == (byte)1)
+                if (ri.CodeType == 1)
                 {
                     myText = myText + "TIC";
                 }
@@ -1009,7 +1009,7 @@ namespace ZalveLia.OPC.DA
                         + ri.RetCheck);
                     return;
                 }
-                theRequest.Value = new ValueQT((uint)ri.ResourceCrc,
+                theRequest.Value = new ValueQT(ri.ResourceCrc,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
                 OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
@@ -1030,7 +1030,7 @@ namespace ZalveLia.OPC.DA
                         + ri.RetCheck);
                     return;
                 }
-                DateTime theDate = (DateTime)TIME_T_REF.AddSeconds(ri.CompileDate);
+                DateTime theDate = TIME_T_REF.AddSeconds(ri.CompileDate);
                 theRequest.Value = new ValueQT(theDate,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
@@ -1052,7 +1052,7 @@ namespace ZalveLia.OPC.DA
                         + ri.RetCheck);
                     return;
                 }
-                theRequest.Value = new ValueQT((uint)ri.CompileVersion,
+                theRequest.Value = new ValueQT(ri.CompileVersion,
                     EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                     DateTime.UtcNow);
                 OpcForm.OPCLog.Debug("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Get Resource Info successfully");
@@ -1081,7 +1081,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        DateTime theDate = (DateTime)TIME_T_REF.AddSeconds(pouInfo.CompileDate);
+                        DateTime theDate = TIME_T_REF.AddSeconds(pouInfo.CompileDate);
                         string pouName = pouInfo.ResourceName;
                         int posLastBackSlash = pouName.LastIndexOf("\\");
                         if (posLastBackSlash != -1)
@@ -1127,7 +1127,7 @@ namespace ZalveLia.OPC.DA
                 try
                 {
                     bool isErrorOccured = false;
-                    string filename = (string)((ValueData)theRequest.Value).Data;
+                    string filename = (string)theRequest.Value.Data;
                     // We first empty the server buffer
                     CipHotRestartBackup hrBackup = new CipHotRestartBackup();
                     if (hrBackup.SendHotRestartBackup(myNetStream, netRd, notificationID) == false)
@@ -1159,7 +1159,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Freeze HOT target data");
@@ -1195,7 +1195,7 @@ namespace ZalveLia.OPC.DA
                 try
                 {
                     bool isErrorOccured = false;
-                    string filename = (string)((ValueData)theRequest.Value).Data;
+                    string filename = (string)theRequest.Value.Data;
                     // We first empty the server buffer
                     CipHotRestartLoad hrLoad = new CipHotRestartLoad();
                     if (hrLoad.SendHotRestartLoad(myNetStream, netRd, filename, notificationID) == false)
@@ -1255,7 +1255,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not Restore HOT target data");
@@ -1284,7 +1284,7 @@ namespace ZalveLia.OPC.DA
         private EnumResultCode ExecuteCustomCommand(IsaRequest theRequest)
         {
             EnumResultCode result = EnumResultCode.S_OK;
-            string dataCommand = ((string)((ValueData)theRequest.Value).Data).ToUpperInvariant();
+            string dataCommand = ((string)theRequest.Value.Data).ToUpperInvariant();
             string subString = "BadFood";
             uint myCommand = 0;
             uint[] myInfo = new uint[4];
@@ -1330,7 +1330,7 @@ namespace ZalveLia.OPC.DA
             {
                 OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Resource CustomCommand ERROR: "
                     + lastCustomCommandResults.RetCheck);
-                theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                theRequest.Value = new ValueQT(theRequest.Value.Data,
                     EnumQuality.BAD,
                     DateTime.UtcNow);
                 result = unchecked((EnumResultCode)0x80040005);
@@ -1387,7 +1387,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
@@ -1396,7 +1396,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0xC0040004);
@@ -1424,7 +1424,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD MODIFICATION");
@@ -1433,7 +1433,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0xC0040004);
@@ -1459,7 +1459,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Error("IsaComResTIsaComCipResThreadhread: IP:" + hostName + " R:" + resourceNumber + ", Could not download the project modification and get the download Agreement");
@@ -1468,7 +1468,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                theRequest.Value = new ValueQT(theRequest.Value.Data,
                     EnumQuality.BAD,
                     DateTime.UtcNow);
                 result = unchecked((EnumResultCode)0xC0040004);
@@ -1492,7 +1492,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Could not make a DOWNLOAD symbol table");
@@ -1517,7 +1517,7 @@ namespace ZalveLia.OPC.DA
                 bool isErrorOccured = false;
                 try
                 {
-                    string dataCommand = (string)((ValueData)theRequest.Value).Data;
+                    string dataCommand = (string)theRequest.Value.Data;
                     if (dataCommand.Contains("=") == true)
                     {
                         CipDebugGetBreakList getBreakList = new CipDebugGetBreakList();
@@ -1642,7 +1642,7 @@ namespace ZalveLia.OPC.DA
                         isModulatedBlockingTime = true;
                     }
                 }
-                myCycleTime = (float)((ValueData)theRequest.Value).Data;
+                myCycleTime = (float)theRequest.Value.Data;
                 if (isModulatedBlockingTime == true)
                 {
                     float rounding = (float)Math.Round((Double)myCycleTime);
@@ -1654,7 +1654,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        myCycleTime = (float)((ValueData)theRequest.Value).Data;
+                        myCycleTime = (float)theRequest.Value.Data;
                     }
                 }
                 if ((resCapabilitiesGotten == true) && (isModulatedBlockingTime == true) && (isFloat == true))
@@ -1803,7 +1803,7 @@ namespace ZalveLia.OPC.DA
                 breakpoint.stepID = 0;
                 try
                 {
-                    string dataCommand = (string)((ValueData)theRequest.Value).Data;
+                    string dataCommand = (string)theRequest.Value.Data;
                     if ((dataCommand.Contains("=") == true) && (dataCommand.Contains(",") == true))
                     {
                         string subString = dataCommand.Substring(
@@ -1873,7 +1873,7 @@ namespace ZalveLia.OPC.DA
                     string dataCommand = "POU=0,line=0";
                     if (theRequest.IsaTransactionType != EtcpRequestCode.IsaRemoveAllBreakpoint)
                     {
-                        dataCommand = (string)((ValueData)theRequest.Value).Data;
+                        dataCommand = (string)theRequest.Value.Data;
                     }
                     Str_breakpoint breakpoint;
                     breakpoint.pouNumber = 0;
@@ -1947,7 +1947,7 @@ namespace ZalveLia.OPC.DA
             if (IsReadyToExecute(theRequest))
             {
                 CipDebugExecuteStep executeStep = new CipDebugExecuteStep();
-                IsaStepCommand step = (IsaStepCommand)((ValueData)theRequest.Value).Data;
+                IsaStepCommand step = (IsaStepCommand)theRequest.Value.Data;
                 if (executeStep.SendDebugExecuteStepCommand(myNetStream, netRd, step, notificationID) == false)
                 {
                     OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", EXECUTE STEP COMMAND ERROR: "
@@ -1981,7 +1981,7 @@ namespace ZalveLia.OPC.DA
             bool isErrorOccured = false;
             try
             {
-                uint theResponse = (uint)((ValueData)theRequest.Value).Data;
+                uint theResponse = (uint)theRequest.Value.Data;
                 CipResourceSaveCode rsave = new CipResourceSaveCode();
                 if (rsave.SendResourceSaveCode(myNetStream, netRd, notificationID, theResponse) == false)
                 {
@@ -2025,7 +2025,7 @@ namespace ZalveLia.OPC.DA
                 CipResourceRestore rrestore = new CipResourceRestore();
                 if (rrestore.SendResourceRestore(myNetStream, netRd, notificationID) == false)
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", RESTORE RESOURCE ERROR: "
@@ -2034,7 +2034,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Restore Resource successfully");
@@ -2072,7 +2072,7 @@ namespace ZalveLia.OPC.DA
                 CipResourceStart rstart = new CipResourceStart();
                 if (rstart.SendResourceStart(myNetStream, netRd, notificationID) == false)
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", START RESOURCE ERROR: "
@@ -2119,7 +2119,7 @@ namespace ZalveLia.OPC.DA
                 CipResourceStop rstop = new CipResourceStop();
                 if (rstop.SendResourceStop(myNetStream, netRd, notificationID) == false)
                 {
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     OpcForm.OPCLog.Error("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", STOP RESOURCE ERROR: "
@@ -2190,7 +2190,7 @@ namespace ZalveLia.OPC.DA
             // Get the string files
             Hashtable theNameList = this.myCmgThread.CurrentDownloadedResourceFileNames;
             Hashtable thePercentList = this.myCmgThread.CurrentDownloadedResourceFilePercents;
-            string myFileDirectory = (string)((ValueData)theRequest.Value).Data;
+            string myFileDirectory = (string)theRequest.Value.Data;
             if (myFileDirectory.Contains("\0") == true)
             {
                 myFileDirectory = myFileDirectory.Replace("\0", "");
@@ -2251,7 +2251,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        currentPacketSize = (uint)totalSize;
+                        currentPacketSize = totalSize;
                     }
                     Byte[] currentByteToSend = new Byte[currentPacketSize];
                     myArrayToDownload.CopyTo((int)downloadFileSeek, currentByteToSend, 0, (int)currentPacketSize);
@@ -2266,7 +2266,7 @@ namespace ZalveLia.OPC.DA
                     {
                         totalSize = totalSize - currentPacketSize;
                         downloadFileSeek = downloadFileSeek + currentPacketSize;
-                        thePercentList[resourceNumber] = ((float)downloadFileSeek / (float)configFile.Length) * 100;
+                        thePercentList[resourceNumber] = (downloadFileSeek / (float)configFile.Length) * 100;
                     }
                 }
                 configFileDownloaded = (isErrorOccured == true) ? false : true;
@@ -2367,7 +2367,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                currentPacketSize = (uint)totalSize;
+                                currentPacketSize = totalSize;
                             }
                             Byte[] currentByteToSend = new Byte[currentPacketSize];
                             myArrayToDownload.CopyTo((int)downloadFileSeek, currentByteToSend, 0, (int)currentPacketSize);
@@ -2383,7 +2383,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = totalSize - currentPacketSize;
                                 downloadFileSeek = downloadFileSeek + currentPacketSize;
-                                thePercentList[resourceNumber] = ((float)downloadFileSeek / (float)downloadFile.Length) * 100;
+                                thePercentList[resourceNumber] = (downloadFileSeek / (float)downloadFile.Length) * 100;
                             }
                         }
                         myFileReader.Close();
@@ -2438,7 +2438,7 @@ namespace ZalveLia.OPC.DA
             // Get the string files
             Hashtable theNameList = this.myCmgThread.CurrentDownloadedResourceFileNames;
             Hashtable thePercentList = this.myCmgThread.CurrentDownloadedResourceFilePercents;
-            string myFileDirectory = (string)((ValueData)theRequest.Value).Data;
+            string myFileDirectory = (string)theRequest.Value.Data;
             if (myFileDirectory.Contains("\0") == true)
             {
                 myFileDirectory = myFileDirectory.Replace("\0", "");
@@ -2495,7 +2495,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        currentPacketSize = (uint)totalSize;
+                        currentPacketSize = totalSize;
                     }
                     Byte[] currentByteToSend = new Byte[currentPacketSize];
                     myArrayToDownload.CopyTo((int)downloadFileSeek, currentByteToSend, 0, (int)currentPacketSize);
@@ -2512,7 +2512,7 @@ namespace ZalveLia.OPC.DA
                         totalSize = totalSize - currentPacketSize;
                         downloadFileSeek = downloadFileSeek + currentPacketSize;
                         isDownloaded = true;
-                        thePercentList[resourceNumber] = ((float)downloadFileSeek / (float)theFile.Length) * 100;
+                        thePercentList[resourceNumber] = (downloadFileSeek / (float)theFile.Length) * 100;
                     }
                 }
                 isDownloaded = (isErrorOccured == false) ? true : false;
@@ -2548,7 +2548,7 @@ namespace ZalveLia.OPC.DA
                 return false;
             }
             OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
-            string myFolder = (string)((ValueData)theRequest.Value).Data;
+            string myFolder = (string)theRequest.Value.Data;
             if (myFolder.Contains("\0") == true)
             {
                 myFolder = myFolder.Replace("\0", "");
@@ -2799,7 +2799,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                currentPacketSize = (uint)totalSize;
+                                currentPacketSize = totalSize;
                             }
                             Byte[] currentByteToSend = new Byte[currentPacketSize];
                             myArrayToDownload.CopyTo((int)downloadFileSeek, currentByteToSend, 0, (int)currentPacketSize);
@@ -2815,7 +2815,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = totalSize - currentPacketSize;
                                 downloadFileSeek = downloadFileSeek + currentPacketSize;
-                                thePercentList[resourceNumber] = ((float)downloadFileSeek / (float)downloadFile.Length) * 100;
+                                thePercentList[resourceNumber] = (downloadFileSeek / (float)downloadFile.Length) * 100;
                             }
                         }
                         if (isErrorOccured == false)
@@ -2894,7 +2894,7 @@ namespace ZalveLia.OPC.DA
                 return false;
             }
             OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Downloading Modification");
-            string myFolder = (string)((ValueData)theRequest.Value).Data;
+            string myFolder = (string)theRequest.Value.Data;
             if (myFolder.Contains("\0") == true)
             {
                 myFolder = myFolder.Replace("\0", "");
@@ -3148,7 +3148,7 @@ namespace ZalveLia.OPC.DA
                             }
                             else
                             {
-                                currentPacketSize = (uint)totalSize;
+                                currentPacketSize = totalSize;
                             }
                             Byte[] currentByteToSend = new Byte[currentPacketSize];
                             myArrayToDownload.CopyTo((int)downloadFileSeek, currentByteToSend, 0, (int)currentPacketSize);
@@ -3164,7 +3164,7 @@ namespace ZalveLia.OPC.DA
                             {
                                 totalSize = totalSize - currentPacketSize;
                                 downloadFileSeek = downloadFileSeek + currentPacketSize;
-                                thePercentList[resourceNumber] = ((float)downloadFileSeek / (float)downloadFile.Length) * 100;
+                                thePercentList[resourceNumber] = (downloadFileSeek / (float)downloadFile.Length) * 100;
                             }
                         }
                         if (isErrorOccured == false)
@@ -3191,7 +3191,7 @@ namespace ZalveLia.OPC.DA
         private EnumResultCode ExecuteDownloadedModificationAccept(IsaRequest theRequest, bool saveAfterDownload)
         {
             EnumResultCode result = EnumResultCode.S_OK;
-            bool validModification = (bool)((ValueData)theRequest.Value).Data;
+            bool validModification = (bool)theRequest.Value.Data;
             if (validModification == true)
             {
                 CipOnLineChangeAccept acceptMod = new CipOnLineChangeAccept();
@@ -3205,7 +3205,7 @@ namespace ZalveLia.OPC.DA
                     {
                         OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification : Project target name: " +
                             this.myCmgThread.TargetName + " not the same as the target one");
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         result = unchecked((EnumResultCode)0xC0040004);
@@ -3214,7 +3214,7 @@ namespace ZalveLia.OPC.DA
                     {
                         OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", EtcpOnLineChangeAccept ERROR: "
                             + acceptMod.RetCheck);
-                        theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                        theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD,
                             DateTime.UtcNow);
                         result = unchecked((EnumResultCode)0x80040005);
@@ -3223,7 +3223,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     OpcForm.OPCLog.Info("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber + ", Download modifications accepted successfully");
-                    theRequest.Value = new ValueQT((bool)true,
+                    theRequest.Value = new ValueQT(true,
                         EnumQuality.GOOD | EnumQuality.NON_SPECIFIC,
                         DateTime.UtcNow);
                 }
@@ -3235,7 +3235,7 @@ namespace ZalveLia.OPC.DA
                 {
                     OpcForm.OPCLog.Error("IsaComCipResThread: AcceptDownloadedModification, IP:" + hostName + " R:" + resourceNumber +
                         ", AcceptDownloadedModification(false) - Clean ERROR: " + clean.RetCheck);
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+                    theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                     result = unchecked((EnumResultCode)0x80040005);
@@ -3243,7 +3243,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " R:" + resourceNumber + ", AcceptDownloadedModification : CLEAN sent successfully after prior error");
-                    theRequest.Value = new ValueQT((bool)true,
+                    theRequest.Value = new ValueQT(true,
                         EnumQuality.BAD,
                         DateTime.UtcNow);
                 }
@@ -3258,7 +3258,7 @@ namespace ZalveLia.OPC.DA
             CipUploadFilePacket upload = new CipUploadFilePacket();
             OpcForm.OPCLog.Info("IsaComCipResThread: IP:" + hostName + " Res:" + resourceNumber + ", Uploading Files from target");
             ArrayList FileSeg = new ArrayList();
-            string myFileDirectory = (string)((ValueData)theRequest.Value).Data;
+            string myFileDirectory = (string)theRequest.Value.Data;
             if (myFileDirectory.Contains("\0") == true)
             {
                 myFileDirectory = myFileDirectory.Replace("\0", "");
@@ -3506,7 +3506,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueSbyte = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueSbyte = tempRequest.ValueSbyte;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3514,7 +3514,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueSbyte = ReadAnswerCache[myLocalAddress].ValueSbyte;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueSbyte);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueSbyte = myLocalBitField.ValueSbyte;
                                 }
                                 break;
@@ -3524,7 +3524,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueByte = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueByte = tempRequest.ValueByte;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3532,7 +3532,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueByte = ReadAnswerCache[myLocalAddress].ValueByte;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueByte);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueByte = myLocalBitField.ValueByte;
                                 }
                                 break;
@@ -3542,7 +3542,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueInt16 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueInt16 = tempRequest.ValueInt16;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3550,7 +3550,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueInt16 = ReadAnswerCache[myLocalAddress].ValueInt16;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueInt16);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueInt16 = myLocalBitField.ValueInt16;
                                 }
                                 break;
@@ -3560,7 +3560,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueUInt16 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueUInt16 = tempRequest.ValueUInt16;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3568,7 +3568,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueUInt16 = ReadAnswerCache[myLocalAddress].ValueUInt16;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueUInt16);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueUInt16 = myLocalBitField.ValueUInt16;
                                 }
                                 break;
@@ -3578,7 +3578,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueInt32 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueInt32 = tempRequest.ValueInt32;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3586,7 +3586,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueInt32 = ReadAnswerCache[myLocalAddress].ValueInt32;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueInt32);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueInt32 = myLocalBitField.ValueInt32;
                                 }
                                 break;
@@ -3596,7 +3596,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueUInt32 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueUInt32 = tempRequest.ValueUInt32;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3604,7 +3604,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueUInt32 = ReadAnswerCache[myLocalAddress].ValueUInt32;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueUInt32);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueUInt32 = myLocalBitField.ValueUInt32;
                                 }
                                 break;
@@ -3614,7 +3614,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueInt64 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueInt64 = tempRequest.ValueInt64;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3622,7 +3622,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueInt64 = ReadAnswerCache[myLocalAddress].ValueInt64;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueInt64);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueInt64 = myLocalBitField.ValueInt64;
                                 }
                                 break;
@@ -3632,7 +3632,7 @@ namespace ZalveLia.OPC.DA
                                     TheWriteRequest.ValueUInt64 = 0;
                                     if (writeRequestList.Contains(myLocalAddress) == true)
                                     {
-                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[(uint)myLocalAddress];
+                                        ReadWriteRequest tempRequest = (ReadWriteRequest)writeRequestList[myLocalAddress];
                                         TheWriteRequest.ValueUInt64 = tempRequest.ValueUInt64;
                                     }
                                     else if (ReadAnswerCache.IsInCacheVA(myLocalAddress) == true)
@@ -3640,7 +3640,7 @@ namespace ZalveLia.OPC.DA
                                         TheWriteRequest.ValueUInt64 = ReadAnswerCache[myLocalAddress].ValueUInt64;
                                     }
                                     BitFieldValue myLocalBitField = new BitFieldValue(TheWriteRequest.ValueUInt64);
-                                    myLocalBitField.WriteBit(myLocalPosition, (bool)((ValueData)theOpcRequest.Value).Data);
+                                    myLocalBitField.WriteBit(myLocalPosition, (bool)theOpcRequest.Value.Data);
                                     TheWriteRequest.ValueUInt64 = myLocalBitField.ValueUInt64;
                                 }
                                 break;
@@ -3671,9 +3671,9 @@ namespace ZalveLia.OPC.DA
                     switch (theOpcRequest.AddressSpaceElement.IsaVarIXLSimpleType)
                     {
                         case IsaVariableIXLSimpleType.IsaBool:
-                            if (((ValueData)theOpcRequest.Value).Data is bool)
+                            if (theOpcRequest.Value.Data is bool)
                             {
-                                TheWriteRequest.ValueBool = ((bool)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueBool = ((bool)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3682,9 +3682,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaSint:
-                            if (((ValueData)theOpcRequest.Value).Data is sbyte)
+                            if (theOpcRequest.Value.Data is sbyte)
                             {
-                                TheWriteRequest.ValueSbyte = ((sbyte)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueSbyte = ((sbyte)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3693,9 +3693,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaUsint:
-                            if (((ValueData)theOpcRequest.Value).Data is byte)
+                            if (theOpcRequest.Value.Data is byte)
                             {
-                                TheWriteRequest.ValueByte = ((byte)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueByte = ((byte)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3704,9 +3704,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaInt:
-                            if (((ValueData)theOpcRequest.Value).Data is short)
+                            if (theOpcRequest.Value.Data is short)
                             {
-                                TheWriteRequest.ValueInt16 = ((short)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueInt16 = ((short)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3715,9 +3715,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaUint:
-                            if (((ValueData)theOpcRequest.Value).Data is UInt16)
+                            if (theOpcRequest.Value.Data is UInt16)
                             {
-                                TheWriteRequest.ValueUInt16 = ((UInt16)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueUInt16 = ((UInt16)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3726,9 +3726,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaDint:
-                            if (((ValueData)theOpcRequest.Value).Data is int)
+                            if (theOpcRequest.Value.Data is int)
                             {
-                                TheWriteRequest.ValueInt32 = ((int)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueInt32 = ((int)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3737,9 +3737,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaReal:
-                            if (((ValueData)theOpcRequest.Value).Data is float)
+                            if (theOpcRequest.Value.Data is float)
                             {
-                                TheWriteRequest.ValueFloat = ((float)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueFloat = ((float)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3749,9 +3749,9 @@ namespace ZalveLia.OPC.DA
 
                         case IsaVariableIXLSimpleType.IsaTime:
                         case IsaVariableIXLSimpleType.IsaUdint:
-                            if (((ValueData)theOpcRequest.Value).Data is UInt32)
+                            if (theOpcRequest.Value.Data is UInt32)
                             {
-                                TheWriteRequest.ValueUInt32 = ((UInt32)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueUInt32 = ((UInt32)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3760,9 +3760,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaDate:
-                            if (((ValueData)theOpcRequest.Value).Data is DateTime)
+                            if (theOpcRequest.Value.Data is DateTime)
                             {
-                                DateTime localTime = ((DateTime)((ValueData)theOpcRequest.Value).Data);
+                                DateTime localTime = ((DateTime)theOpcRequest.Value.Data);
                                 if ((localTime >= TIME_T_REF) && (localTime <= TIME_T_MAX))
                                 {
                                     Int64 myAnswer = localTime.Ticks;
@@ -3783,9 +3783,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaLreal:
-                            if (((ValueData)theOpcRequest.Value).Data is double)
+                            if (theOpcRequest.Value.Data is double)
                             {
-                                TheWriteRequest.ValueDouble = ((double)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueDouble = ((double)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3794,9 +3794,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaLint:
-                            if (((ValueData)theOpcRequest.Value).Data is Int64)
+                            if (theOpcRequest.Value.Data is Int64)
                             {
-                                TheWriteRequest.ValueInt64 = ((Int64)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueInt64 = ((Int64)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3805,9 +3805,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaUlint:
-                            if (((ValueData)theOpcRequest.Value).Data is UInt64)
+                            if (theOpcRequest.Value.Data is UInt64)
                             {
-                                TheWriteRequest.ValueUInt64 = ((UInt64)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueUInt64 = ((UInt64)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3816,9 +3816,9 @@ namespace ZalveLia.OPC.DA
                             break;
 
                         case IsaVariableIXLSimpleType.IsaString:
-                            if (((ValueData)theOpcRequest.Value).Data is string)
+                            if (theOpcRequest.Value.Data is string)
                             {
-                                TheWriteRequest.ValueString = ((string)((ValueData)theOpcRequest.Value).Data);
+                                TheWriteRequest.ValueString = ((string)theOpcRequest.Value.Data);
                             }
                             else
                             {
@@ -3921,7 +3921,7 @@ namespace ZalveLia.OPC.DA
                             // we stay in the loop because could not execute all Read Request
                             int variableNumberInRequest = 1;
                             Boolean stillReadRequestToDo = false;
-                            ReadWriteRequest testItemRequest = (ReadWriteRequest)opcReadRequestVarList[0];
+                            ReadWriteRequest testItemRequest = opcReadRequestVarList[0];
                             if (testItemRequest.VA == (uint)IsaPredefinedVariableAddresses.IsaPreDefVaLockGetList)
                             {
                                 OpcForm.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
@@ -4405,7 +4405,7 @@ namespace ZalveLia.OPC.DA
                         try
                         {
                             Monitor.Enter(mySymbolLoader.AcquireLock(), ref lockWasTaken);
-                            bool reloadOk = mySymbolLoader.ReloadSymbolTableOfResource(hostName, (ushort)resourceNumber);
+                            bool reloadOk = mySymbolLoader.ReloadSymbolTableOfResource(hostName, resourceNumber);
                         }
                         finally
                         {
@@ -4506,7 +4506,7 @@ namespace ZalveLia.OPC.DA
                     return 17;
 
                 case IsaVariableIXLSimpleType.IsaString:
-                    string localString = (string)((ValueData)theRequest.Value).Data;
+                    string localString = (string)theRequest.Value.Data;
                     return (uint)(localString.Length + 12);
             }
             return 0;

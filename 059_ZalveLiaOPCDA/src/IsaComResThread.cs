@@ -180,7 +180,7 @@ namespace ZalveLia.OPC.DA
 					break;
 			}
 			//check if it has taken too much time
-			if(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).CommElement==true)
+			if(theRequest.AddressSpaceElement.CommElement==true)
 			{
 				DateTime tsEnd = DateTime.UtcNow;
 				TimeSpan tsDiff = tsEnd - tsBegin;
@@ -208,7 +208,7 @@ namespace ZalveLia.OPC.DA
 				{
 					while(this.opcReadRequestVarList.Count>0)
 					{
-						ReadWriteRequest theVariable = (ReadWriteRequest)this.opcReadRequestVarList[0];
+						ReadWriteRequest theVariable = this.opcReadRequestVarList[0];
 						if(theVariable.VA == 0xFB005B7A) //see ResManager.cs
 						{
 							//this is to call LoadSymbols
@@ -217,7 +217,7 @@ namespace ZalveLia.OPC.DA
 						//update Value of Cache
 						if(this.ReadAnswerCache.IsInCacheVA(theVariable.VA))
 						{
-							ReadWriteRequest valueCache = (ReadWriteRequest)this.ReadAnswerCache[theVariable.VA];
+							ReadWriteRequest valueCache = this.ReadAnswerCache[theVariable.VA];
 							valueCache.Quality = EnumQuality.BAD_OUT_OF_SERVICE;
 							valueCache.IsRequestPending = false;
 							this.ReadAnswerCache[theVariable.VA] = valueCache;
@@ -246,7 +246,7 @@ namespace ZalveLia.OPC.DA
 				{
 					while( (this.opcReadRequestVarList.Count >= 1) )
 					{
-						ReadWriteRequest theVariable = (ReadWriteRequest)this.opcReadRequestVarList[0];
+						ReadWriteRequest theVariable = this.opcReadRequestVarList[0];
 						if(theVariable.VA == 0xFB005B7A) //see ResManager.cs
 						{
 							lockListFlag = true;
@@ -261,8 +261,8 @@ namespace ZalveLia.OPC.DA
 						{
 							variableSize = 4;
 						}
-						uint countAttempt = (uint)( VariableBlockSize + variableSize);
-						if( (countAttempt > (this.clientToServerMaxSize-13)) || (countInPacket >= (ushort)0xFFFE) )
+						uint countAttempt = VariableBlockSize + variableSize;
+						if( (countAttempt > (this.clientToServerMaxSize-13)) || (countInPacket >= 0xFFFE) )
 						{
 							//put back the request in the list
 							writeListFlag = true;
@@ -359,7 +359,7 @@ namespace ZalveLia.OPC.DA
 					if(this.ReadAnswerCache.IsInCacheVA(value.VA)==true)
 					{
 						OpcForm.OPCLog.Debug("IsaComResThread: Updating cache at VA :" + value.VA);
-						ReadWriteRequest valueCache = (ReadWriteRequest)this.ReadAnswerCache[value.VA];
+						ReadWriteRequest valueCache = this.ReadAnswerCache[value.VA];
 						valueCache.Value = value.Value;
 						valueCache.Quality = value.Quality;
 						valueCache.Timestamp = DateTime.UtcNow;
@@ -392,7 +392,7 @@ namespace ZalveLia.OPC.DA
 		private void ExecuteWriteRequest()
 		{
 			bool valueOutOfRange = false;
-			IsaRequest nextRequest = (IsaRequest)this.opcRequestVarList[0];
+			IsaRequest nextRequest = this.opcRequestVarList[0];
 	
 			// check if the target is still running
 			if(this.IsReadyToExecute(nextRequest)==false)
@@ -406,15 +406,15 @@ namespace ZalveLia.OPC.DA
 			ReadWriteRequest writeVariable = null;
 			Hashtable writeRequestList = new Hashtable();
 		
-			if(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
+			if(nextRequest.AddressSpaceElement.isBitField)
 			{
-				writeVariable = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType);
+				writeVariable = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType);
 			}
 			else
 			{
-				writeVariable = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+				writeVariable = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType);
 			}
-			writeVariable.VA = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarVa;
+			writeVariable.VA = nextRequest.AddressSpaceElement.IsaVarVa;
 			valueOutOfRange = EnterValueToWriteInRequest(nextRequest, writeVariable, writeRequestList);
 			if(writeRequestList.Contains(writeVariable.VA)==false)
 			{
@@ -433,7 +433,7 @@ namespace ZalveLia.OPC.DA
 				(countInPacket <= UInt16.MaxValue-1) &&
 				(packetToSendSize <= (clientToServerMaxSize-13)) )
 			{
-				nextRequest = (IsaRequest)this.opcRequestVarList[countInPacket];
+				nextRequest = this.opcRequestVarList[countInPacket];
 				if((nextRequest.IsaTransactionType != EtcpRequestCode.IsaWrite) ||
 					((packetToSendSize + this.GetVariableBlockSize(nextRequest)) > (clientToServerMaxSize-13)))
 				{
@@ -443,16 +443,16 @@ namespace ZalveLia.OPC.DA
 				{
 					countInPacket++;
 				}
-				if(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
+				if(nextRequest.AddressSpaceElement.isBitField)
 				{
-					writeVariable = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType);
+					writeVariable = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType);
 				}
 				else
 				{
-					writeVariable = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+					writeVariable = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType);
 				}
-				writeVariable.VA = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarVa;
-				writeVariable.Size = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarSize;
+				writeVariable.VA = nextRequest.AddressSpaceElement.IsaVarVa;
+				writeVariable.Size = nextRequest.AddressSpaceElement.IsaVarSize;
 				
 				valueOutOfRange |= EnterValueToWriteInRequest(nextRequest, writeVariable, writeRequestList);
 				if(writeRequestList.Contains(writeVariable.VA)==false)
@@ -496,9 +496,9 @@ namespace ZalveLia.OPC.DA
 					nextRequest.Result = EnumResultCode.S_OK;
 					for(int count=0 ; (count<countInPacket) ; count++)
 					{
-						nextRequest = (IsaRequest)this.opcRequestVarList[0];
-						IsaVariableIXLSimpleType varType = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType;
-						uint varVA = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarVa;
+						nextRequest = this.opcRequestVarList[0];
+						IsaVariableIXLSimpleType varType = nextRequest.AddressSpaceElement.IsaVarIXLSimpleType;
+						uint varVA = nextRequest.AddressSpaceElement.IsaVarVa;
 						ReadWriteRequest writeVariableQ = (ReadWriteRequest)writeRequestList[varVA];
 						if(valueOutOfRange==true)
 						{
@@ -509,9 +509,9 @@ namespace ZalveLia.OPC.DA
 							nextRequest.Result = EnumResultCode.E_WRONGVARTYPE;
 						}
 						// update OPC client
-						nextRequest.Value = new ValueQT(((ValueData)nextRequest.Value).Data, writeVariableQ.Quality, DateTime.UtcNow);
-						OpcForm.OPCLog.Debug("IsaComResThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ItemId
-							+ " value=" + ((ValueData)nextRequest.Value).Data + " quality="+writeVariableQ.Quality);
+						nextRequest.Value = new ValueQT(nextRequest.Value.Data, writeVariableQ.Quality, DateTime.UtcNow);
+						OpcForm.OPCLog.Debug("IsaComResThread: WRITE updated for item:" + nextRequest.AddressSpaceElement.ItemId
+							+ " value=" + nextRequest.Value.Data + " quality="+writeVariableQ.Quality);
 						if(theRequestIsInError == true)
 						{
 							nextRequest.Result = EnumResultCode.E_FAIL;
@@ -540,7 +540,7 @@ namespace ZalveLia.OPC.DA
 						{
 							if(this.ReadAnswerCache.IsInCacheVA(theRequest.VA)==true)
 							{
-								ReadWriteRequest cacheRequest = (ReadWriteRequest)this.ReadAnswerCache[theRequest.VA];
+								ReadWriteRequest cacheRequest = this.ReadAnswerCache[theRequest.VA];
 								// don't update cache if the variable is Locked
 								if(cacheRequest.IsLocked == false)
 								{
@@ -640,15 +640,15 @@ namespace ZalveLia.OPC.DA
 			{
 				return EnumResultCode.E_FAIL;
 			}
-			bool lockFlag = (bool)((ValueData)theRequest.Value).Data;
+			bool lockFlag = (bool)theRequest.Value.Data;
 			if(lockFlag==true)
 			{
-				if(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarMemory==EnumIsaVarMemory.INTERNAL)
+				if(theRequest.AddressSpaceElement.IsaVarMemory==EnumIsaVarMemory.INTERNAL)
 				{
 					EtcpLock theLock = new EtcpLock();
-					if(theLock.SendIoLockEnh(this.myNetStream, netRd, 
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize,
+					if(theLock.SendIoLockEnh(this.myNetStream, netRd,
+                        theRequest.AddressSpaceElement.IsaVarVa,
+                        theRequest.AddressSpaceElement.IsaVarSize,
 						this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
@@ -660,15 +660,15 @@ namespace ZalveLia.OPC.DA
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
 						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
-							", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+							", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
 					}
 				}
 				else
 				{
 					//Lock request
 					EtcpIoLock theLock = new EtcpIoLock();
-					if(theLock.SendIoLock(this.myNetStream, netRd, 
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,this.notificationID)==false)
+					if(theLock.SendIoLock(this.myNetStream, netRd,
+                        theRequest.AddressSpaceElement.IsaVarVa,this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -679,19 +679,19 @@ namespace ZalveLia.OPC.DA
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
 						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
-							", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+							", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
 					}
 				}
 			}
 			else
 			{
-				if(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarMemory==EnumIsaVarMemory.INTERNAL)
+				if(theRequest.AddressSpaceElement.IsaVarMemory==EnumIsaVarMemory.INTERNAL)
 				{
 					//Unlock request
 					EtcpUnlock theUnlock = new EtcpUnlock();
-					if(theUnlock.SendIoUnlockEnh(this.myNetStream, netRd, 
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize,
+					if(theUnlock.SendIoUnlockEnh(this.myNetStream, netRd,
+                        theRequest.AddressSpaceElement.IsaVarVa,
+                        theRequest.AddressSpaceElement.IsaVarSize,
 						this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
@@ -703,7 +703,7 @@ namespace ZalveLia.OPC.DA
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
 						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
-							", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+							", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
 					}
 				}
 				// regular or forced variable
@@ -711,8 +711,8 @@ namespace ZalveLia.OPC.DA
 				{
 					//Unlock request
 					EtcpIoUnlock theUnlock = new EtcpIoUnlock();
-					if(theUnlock.SendIoUnlock(this.myNetStream, netRd, 
-						((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,this.notificationID)==false)
+					if(theUnlock.SendIoUnlock(this.myNetStream, netRd,
+                        theRequest.AddressSpaceElement.IsaVarVa,this.notificationID)==false)
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -723,7 +723,7 @@ namespace ZalveLia.OPC.DA
 					{
 						theRequest.Value = new ValueQT(lockFlag, EnumQuality.GOOD, DateTime.UtcNow);
 						OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
-							", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+							", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
 					}
 				}
 			}
@@ -793,7 +793,7 @@ namespace ZalveLia.OPC.DA
 					OpcForm.OPCLog.Debug( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Get resource Running State successfully");
 					//update resource state
-					this.resourceState = (IsaResourceState)theAnswer.ResourceState;
+					this.resourceState = theAnswer.ResourceState;
 				}
 			}
 		}
@@ -992,7 +992,7 @@ namespace ZalveLia.OPC.DA
 				try
 				{
 					//send a message, read answer and check return message
-					uint pouNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaResPouNb;
+					uint pouNumber = theRequest.AddressSpaceElement.IsaResPouNb;
 					EtcpResourceGetPouInfo theAnswer = new EtcpResourceGetPouInfo();
 					if(theAnswer.SendResourceGetPouInfo(myNetStream, netRd, this.resourceNumber, pouNumber, this.notificationID)==false)
 					{
@@ -1053,7 +1053,7 @@ namespace ZalveLia.OPC.DA
 					bool transactionSucceed = false;
 
 					//send a message, read answer and check return message
-					string fileName = (string)((ValueData)theRequest.Value).Data;
+					string fileName = (string)theRequest.Value.Data;
 
 					EtcpHotRestartBackup theBackupRequest = new EtcpHotRestartBackup();
 					if(theBackupRequest.SendHotRestartBackup(myNetStream, netRd, notificationID)==false)
@@ -1083,7 +1083,7 @@ namespace ZalveLia.OPC.DA
 					}
 					else
 					{
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+						theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not Freeze HOT target data");
 						opcResult = EnumResultCode.E_FAIL;
@@ -1117,7 +1117,7 @@ namespace ZalveLia.OPC.DA
 				{
 					bool transactionSucceed = false;
 					//send a message, read answer and check return message
-					string FileName = (string)((ValueData)theRequest.Value).Data;	
+					string FileName = (string)theRequest.Value.Data;	
 					
 					EtcpHotRestartLoad theLoadRequest = new EtcpHotRestartLoad();
 					if(theLoadRequest.SendHotRestartLoad(myNetStream, netRd, FileName, notificationID)==false)
@@ -1175,7 +1175,7 @@ namespace ZalveLia.OPC.DA
 					}
 					else
 					{
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+						theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not Restore HOT target data");
 						opcResult = EnumResultCode.E_FAIL;
@@ -1220,7 +1220,7 @@ namespace ZalveLia.OPC.DA
 					}
 					else
 					{
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+						theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not make a DOWNLOAD project");
 						opcResult = EnumResultCode.E_WRONGVARTYPE;
@@ -1228,7 +1228,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					opcResult = EnumResultCode.E_WRONGVARTYPE;
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1254,7 +1254,7 @@ namespace ZalveLia.OPC.DA
 					}
 					else
 					{
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+						theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 						OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 							", Could not make a DOWNLOAD MODIFICATION");
 						opcResult = EnumResultCode.E_WRONGVARTYPE;
@@ -1262,7 +1262,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					opcResult = EnumResultCode.E_WRONGVARTYPE;
 				}
 				opcRequestVarList.CommandStatus = ThreadCommandStatus.IDLE;				
@@ -1285,7 +1285,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Could not make a DOWNLOAD symbol table");
 					opcResult = EnumResultCode.E_FAIL;
@@ -1307,7 +1307,7 @@ namespace ZalveLia.OPC.DA
 				bool warningDebuggerMaxAttempt = false;
 				try
 				{
-					string breakPointString = (string)((ValueData)theRequest.Value).Data;
+					string breakPointString = (string)theRequest.Value.Data;
 					if(breakPointString.Contains("=")==true)
 					{
 						EtcpDebugGetBreakList theBreakList = new EtcpDebugGetBreakList();
@@ -1428,7 +1428,7 @@ namespace ZalveLia.OPC.DA
 					}
 				}
 
-				theNewValue = (float)((ValueData)theRequest.Value).Data;
+				theNewValue = (float)theRequest.Value.Data;
 
 				//a value with a fractional part is considered to be expressed in seconds
 				if(resourceIsScanInSecond==true)
@@ -1444,7 +1444,7 @@ namespace ZalveLia.OPC.DA
 					else
 					{
 						//value is not in seconds, take it back as it is
-						theNewValue = (float)((ValueData)theRequest.Value).Data;
+						theNewValue = (float)theRequest.Value.Data;
 					}
 				}
 				if(scanRessourceFlag==true && resourceIsScanInSecond==true && scanSecond==true)
@@ -1584,7 +1584,7 @@ namespace ZalveLia.OPC.DA
 				theBreakpoint.stepID = 0;
 				try
 				{
-					string breakPointString = (string)((ValueData)theRequest.Value).Data;
+					string breakPointString = (string)theRequest.Value.Data;
 					if( (breakPointString.Contains("=")==true)
 						&& (breakPointString.Contains(",")==true))
 					{
@@ -1651,7 +1651,7 @@ namespace ZalveLia.OPC.DA
 					string breakPointString = "POU=0,line=0";
 					if(theRequest.IsaTransactionType!=EtcpRequestCode.IsaRemoveAllBreakpoint)
 					{
-						breakPointString = (string)((ValueData)theRequest.Value).Data;
+						breakPointString = (string)theRequest.Value.Data;
 					}
 					//initialize the breakpoint, in the case remove all has been issued
 					Str_breakpoint nextBreakpoint;
@@ -1723,7 +1723,7 @@ namespace ZalveLia.OPC.DA
 			if(this.IsReadyToExecute(theRequest)==true)
 			{
 				EtcpDebugExecuteStep theStepCommand = new EtcpDebugExecuteStep();
-				IsaStepCommand isaCommand = (IsaStepCommand)((ValueData)theRequest.Value).Data;
+				IsaStepCommand isaCommand = (IsaStepCommand)theRequest.Value.Data;
 				if(theStepCommand.SendDebugExecuteStepCommand(this.myNetStream, netRd, isaCommand, this.notificationID)==false)
 				{
 					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -1756,14 +1756,14 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceRestore theRestore = new EtcpResourceRestore();
 				if(theRestore.SendResourceRestore(myNetStream, netRd, notificationID)==false)
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", RESTORE RESOURCE ERROR: " + theRestore.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
 				}
 				else
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.GOOD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.GOOD, DateTime.UtcNow);
 					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", Restore Resource successfully");
 				}
@@ -1786,7 +1786,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					resourceState = (IsaResourceState)theAnswer.ResourceState;
+					resourceState = theAnswer.ResourceState;
 					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Restore Command) Resource State = " + resourceState);
 				}
@@ -1802,7 +1802,7 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceStart theStart = new EtcpResourceStart();
 				if(theStart.SendResourceStart(myNetStream, netRd, notificationID)==false)
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", START RESOURCE ERROR: " + theStart.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
@@ -1832,7 +1832,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					resourceState = (IsaResourceState)theAnswer.ResourceState;
+					resourceState = theAnswer.ResourceState;
 					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Start Command) Resource State = " + resourceState);
 				}
@@ -1848,7 +1848,7 @@ namespace ZalveLia.OPC.DA
 				EtcpResourceStop theStop = new EtcpResourceStop();
 				if(theStop.SendResourceStop(myNetStream, netRd, notificationID)==false)
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+					theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
 					OpcForm.OPCLog.Error( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", STOP RESOURCE ERROR: " + theStop.RetCheck);
 					opcResult = EnumResultCode.E_FAIL;
@@ -1876,7 +1876,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					resourceState = (IsaResourceState)theAnswer.ResourceState;
+					resourceState = theAnswer.ResourceState;
 					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 						", (Stop Command) Resource State = " + resourceState);
 				}
@@ -1925,7 +1925,7 @@ namespace ZalveLia.OPC.DA
 			// download configuration section
 
 			// get the file
-			string fullFileName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
+			string fullFileName = (string)theRequest.Value.Data;
 			// trim the string
 			if(fullFileName.Contains("\0"))
 			{
@@ -2020,7 +2020,7 @@ namespace ZalveLia.OPC.DA
 					{
 						fileSizeLeft -= sendSize;
 						offset += sendSize;
-						dwlgFilePercent[resourceNumber] = (float)offset * 100/(float)fileInfo.Length;
+						dwlgFilePercent[resourceNumber] = (float)offset * 100/ fileInfo.Length;
 					}
 				}
 				dwlAllPacketsSucceed = (transactionAborted==false);
@@ -2160,7 +2160,7 @@ namespace ZalveLia.OPC.DA
 							{
 								fileSizeLeft -= sendSize;
 								offset += sendSize;
-								dwlgFilePercent[resourceNumber] = (float)offset * 100/(float)pouInfo.Length;
+								dwlgFilePercent[resourceNumber] = (float)offset * 100/ pouInfo.Length;
 							}
 						}
 						binFileReadOpen.Close();
@@ -2224,7 +2224,7 @@ namespace ZalveLia.OPC.DA
 			Hashtable dwlgFilePercent = myCmgThread.CurrentDownloadedResourceFilePercents;
 
 			// get the file
-			string fileSetRootName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
+			string fileSetRootName = (string)theRequest.Value.Data;
 			// trim the string
 			if(fileSetRootName.Contains("\0"))
 			{
@@ -2315,7 +2315,7 @@ namespace ZalveLia.OPC.DA
 						fileSizeLeft -= sendSize;
 						offset += sendSize;
 						hotDownloadState = true;
-						dwlgFilePercent[resourceNumber] = (float)offset * 100/(float)fileInfo.Length;					
+						dwlgFilePercent[resourceNumber] = (float)offset * 100/ fileInfo.Length;					
 
 					}
 				}
@@ -2360,7 +2360,7 @@ namespace ZalveLia.OPC.DA
 			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + this.hostName + " Res:" + resourceNumber +
 				", Downloading Modification");
 			// get the file
-			string fileSetRootName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
+			string fileSetRootName = (string)theRequest.Value.Data;
 			// trim the string
 			if(fileSetRootName.Contains("\0"))
 			{
@@ -2706,7 +2706,7 @@ namespace ZalveLia.OPC.DA
 							{
 								fileSizeLeft -= sendSize;
 								offset += sendSize;
-								dwlgFilePercent[resourceNumber] = (float)offset * 100/(float)fileInfo.Length;
+								dwlgFilePercent[resourceNumber] = (float)offset * 100/ fileInfo.Length;
 							}
 						}
 						// only say so if there was no error in the file download
@@ -2787,7 +2787,7 @@ namespace ZalveLia.OPC.DA
 			OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 				", Uploading Files from target");
 			// get the destination directory
-			string directoryName = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
+			string directoryName = (string)theRequest.Value.Data;
 			// trim the string
 			if(directoryName.Contains("\0"))
 			{
@@ -2805,7 +2805,7 @@ namespace ZalveLia.OPC.DA
 			if(symbolsUploaded==true)
 			{
 				uint localOffset = 0;
-				uint localFileSizeToDo = (uint)theUploadMsg.FileSize;
+				uint localFileSizeToDo = theUploadMsg.FileSize;
 				uint localResponseSize = 0;
 				// initialize the content of the byte array
 				fileArrayList.Clear();
@@ -2876,7 +2876,7 @@ namespace ZalveLia.OPC.DA
 			if(udatUploaded==true)
 			{
 				uint localOffset = 0;
-				uint localFileSizeToDo = (uint)theUploadMsg.FileSize;
+				uint localFileSizeToDo = theUploadMsg.FileSize;
 				transactionAborted = false;
 				uint localResponseSize = 0;
 				// initialize the content of the byte array
@@ -2948,7 +2948,7 @@ namespace ZalveLia.OPC.DA
 			if(ezsUploaded==true)
 			{
 				uint localOffset = 0;
-				uint localFileSizeToDo = (uint)theUploadMsg.FileSize;
+				uint localFileSizeToDo = theUploadMsg.FileSize;
 				transactionAborted = false;
 				uint localResponseSize = 0;
 				// initialize the content of the byte array
@@ -3060,18 +3060,18 @@ namespace ZalveLia.OPC.DA
 			ReadWriteRequest TheWriteRequest, Hashtable writeRequestList)
 		{
 			bool valueOutOfRange = false;
-			if(((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).isBitField)
+			if(theOpcRequest.AddressSpaceElement.isBitField)
 			{
 				// WARNING need to write the whole variable
-				uint VA = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).IsaVarVa;
-				byte posInBit = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).BitFieldPosition;
+				uint VA = theOpcRequest.AddressSpaceElement.IsaVarVa;
+				byte posInBit = theOpcRequest.AddressSpaceElement.BitFieldPosition;
 				lock(this.ReadAnswerCache.AcquireLock())
 				{
 					//copy the full register
-					switch(((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).ElementOriginalType)
+					switch(theOpcRequest.AddressSpaceElement.ElementOriginalType)
 					{
 						case IsaVariableIXLSimpleType.IsaSint:
-							TheWriteRequest.ValueSbyte = (sbyte)0;
+							TheWriteRequest.ValueSbyte = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3082,11 +3082,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueSbyte = this.ReadAnswerCache[VA].ValueSbyte;
 							}
 							BitFieldValue theCurrentBitFieldSbyte = new BitFieldValue(TheWriteRequest.ValueSbyte);
-							theCurrentBitFieldSbyte.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldSbyte.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueSbyte = theCurrentBitFieldSbyte.ValueSbyte;
 							break;
 						case IsaVariableIXLSimpleType.IsaUsint:
-							TheWriteRequest.ValueByte = (byte)0;
+							TheWriteRequest.ValueByte = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3097,11 +3097,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueByte = this.ReadAnswerCache[VA].ValueByte;
 							}
 							BitFieldValue theCurrentBitFieldByte = new BitFieldValue(TheWriteRequest.ValueByte);
-							theCurrentBitFieldByte.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldByte.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueByte = theCurrentBitFieldByte.ValueByte;
 							break;
 						case IsaVariableIXLSimpleType.IsaInt:
-							TheWriteRequest.ValueInt16 = (short)0;
+							TheWriteRequest.ValueInt16 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3112,11 +3112,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueInt16 = this.ReadAnswerCache[VA].ValueInt16;
 							}
 							BitFieldValue theCurrentBitFieldInt16 = new BitFieldValue(TheWriteRequest.ValueInt16);
-							theCurrentBitFieldInt16.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldInt16.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueInt16 = theCurrentBitFieldInt16.ValueInt16;
 							break;
 						case IsaVariableIXLSimpleType.IsaUint:
-							TheWriteRequest.ValueUInt16 = (ushort)0;
+							TheWriteRequest.ValueUInt16 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3127,11 +3127,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueUInt16 = this.ReadAnswerCache[VA].ValueUInt16;
 							}
 							BitFieldValue theCurrentBitFieldUInt16 = new BitFieldValue(TheWriteRequest.ValueUInt16);
-							theCurrentBitFieldUInt16.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldUInt16.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueUInt16 = theCurrentBitFieldUInt16.ValueUInt16;
 							break;
 						case IsaVariableIXLSimpleType.IsaDint:
-							TheWriteRequest.ValueInt32 = (int)0;
+							TheWriteRequest.ValueInt32 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3142,11 +3142,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueInt32 = this.ReadAnswerCache[VA].ValueInt32;
 							}
 							BitFieldValue theCurrentBitFieldInt32 = new BitFieldValue(TheWriteRequest.ValueInt32);
-							theCurrentBitFieldInt32.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldInt32.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueInt32 = theCurrentBitFieldInt32.ValueInt32;
 							break;
 						case IsaVariableIXLSimpleType.IsaUdint:
-							TheWriteRequest.ValueUInt32 = (uint)0;
+							TheWriteRequest.ValueUInt32 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3157,11 +3157,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueUInt32 = this.ReadAnswerCache[VA].ValueUInt32;
 							}
 							BitFieldValue theCurrentBitFieldUInt32 = new BitFieldValue(TheWriteRequest.ValueUInt32);
-							theCurrentBitFieldUInt32.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldUInt32.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueUInt32 = theCurrentBitFieldUInt32.ValueUInt32;
 							break;
 						case IsaVariableIXLSimpleType.IsaLint:
-							TheWriteRequest.ValueInt64 = (long)0;
+							TheWriteRequest.ValueInt64 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3172,11 +3172,11 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueInt64 = this.ReadAnswerCache[VA].ValueInt64;
 							}
 							BitFieldValue theCurrentBitFieldInt64 = new BitFieldValue(TheWriteRequest.ValueInt64);
-							theCurrentBitFieldInt64.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldInt64.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueInt64 = theCurrentBitFieldInt64.ValueInt64;
 							break;
 						case IsaVariableIXLSimpleType.IsaUlint:
-							TheWriteRequest.ValueUInt64 = (ulong)0;
+							TheWriteRequest.ValueUInt64 = 0;
 							if(writeRequestList.Contains(VA)==true)
 							{
 								ReadWriteRequest theOtherBitfield = (ReadWriteRequest)writeRequestList[VA];
@@ -3187,7 +3187,7 @@ namespace ZalveLia.OPC.DA
 								TheWriteRequest.ValueUInt64 = this.ReadAnswerCache[VA].ValueUInt64;
 							}
 							BitFieldValue theCurrentBitFieldUInt64 = new BitFieldValue(TheWriteRequest.ValueUInt64);
-							theCurrentBitFieldUInt64.WriteBit(posInBit, (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data);
+							theCurrentBitFieldUInt64.WriteBit(posInBit, (bool)theOpcRequest.Value.Data);
 							TheWriteRequest.ValueUInt64 = theCurrentBitFieldUInt64.ValueUInt64;
 							break;
 						case IsaVariableIXLSimpleType.IsaBool:
@@ -3204,12 +3204,12 @@ namespace ZalveLia.OPC.DA
 			}
 			else
 			{
-				switch(((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).IsaVarIXLSimpleType)
+				switch(theOpcRequest.AddressSpaceElement.IsaVarIXLSimpleType)
 				{
 					case IsaVariableIXLSimpleType.IsaBool:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is bool)
+						if(theOpcRequest.Value.Data is bool)
 						{
-							TheWriteRequest.ValueBool = (bool)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data; 
+							TheWriteRequest.ValueBool = (bool)theOpcRequest.Value.Data; 
 						}
 						else
 						{
@@ -3217,9 +3217,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaSint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is sbyte)
+						if(theOpcRequest.Value.Data is sbyte)
 						{
-							TheWriteRequest.ValueSbyte = (sbyte)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueSbyte = (sbyte)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3227,9 +3227,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaUsint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is byte)
+						if(theOpcRequest.Value.Data is byte)
 						{
-							TheWriteRequest.ValueByte = (byte)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueByte = (byte)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3237,9 +3237,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaInt:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is Int16)
+						if(theOpcRequest.Value.Data is Int16)
 						{
-							TheWriteRequest.ValueInt16 = (Int16)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueInt16 = (Int16)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3247,9 +3247,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaUint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is UInt16)
+						if(theOpcRequest.Value.Data is UInt16)
 						{
-							TheWriteRequest.ValueUInt16 = (UInt16)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueUInt16 = (UInt16)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3257,9 +3257,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaDint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is Int32)
+						if(theOpcRequest.Value.Data is Int32)
 						{
-							TheWriteRequest.ValueInt32 = (Int32)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueInt32 = (Int32)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3267,9 +3267,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaReal:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is float)
+						if(theOpcRequest.Value.Data is float)
 						{
-							TheWriteRequest.ValueFloat = (float)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueFloat = (float)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3279,9 +3279,9 @@ namespace ZalveLia.OPC.DA
 					case IsaVariableIXLSimpleType.IsaTime:
 					case IsaVariableIXLSimpleType.IsaUdint:
 						
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is UInt32)
+						if(theOpcRequest.Value.Data is UInt32)
 						{
-							TheWriteRequest.ValueUInt32 = (UInt32)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueUInt32 = (UInt32)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3289,9 +3289,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaDate:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is DateTime)
+						if(theOpcRequest.Value.Data is DateTime)
 						{
-							DateTime currenDate = (DateTime)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							DateTime currenDate = (DateTime)theOpcRequest.Value.Data;
 							if((currenDate >= TIME_T_REF)&&
 								(currenDate <= TIME_T_MAX))
 							{
@@ -3312,9 +3312,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaLreal:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is double)
+						if(theOpcRequest.Value.Data is double)
 						{
-							TheWriteRequest.ValueDouble = (double)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueDouble = (double)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3322,9 +3322,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaLint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is Int64)
+						if(theOpcRequest.Value.Data is Int64)
 						{
-							TheWriteRequest.ValueInt64 = (Int64)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueInt64 = (Int64)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3332,9 +3332,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaUlint:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is UInt64)
+						if(theOpcRequest.Value.Data is UInt64)
 						{
-							TheWriteRequest.ValueUInt64 = (UInt64)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueUInt64 = (UInt64)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3342,9 +3342,9 @@ namespace ZalveLia.OPC.DA
 						}
 						break;
 					case IsaVariableIXLSimpleType.IsaString:
-						if(((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data is string)
+						if(theOpcRequest.Value.Data is string)
 						{
-							TheWriteRequest.ValueString = (string)((Softing.OPCToolbox.ValueData)theOpcRequest.Value).Data;
+							TheWriteRequest.ValueString = (string)theOpcRequest.Value.Data;
 						}
 						else
 						{
@@ -3502,7 +3502,7 @@ namespace ZalveLia.OPC.DA
 								this.isOtherRequestQueueTooBig=false;
 							}
 							// for stop thread
-							theOpcRequest = (IsaRequest)this.opcRequestVarList[0];
+							theOpcRequest = this.opcRequestVarList[0];
 							ExecuteIsaRequest(theOpcRequest);
 							this.totalRequestCount++;
 						}
@@ -3510,7 +3510,7 @@ namespace ZalveLia.OPC.DA
 						{
 							int variableCountInPacket = 1;
 							bool stillReadListOk = false;
-							ReadWriteRequest firstRequest = (ReadWriteRequest)this.opcReadRequestVarList[0];
+							ReadWriteRequest firstRequest = this.opcReadRequestVarList[0];
 							if(firstRequest.VA == 0xFB005B7A) // see ResManager.cs
 							{
 								OpcForm.OPCLog.Debug("IsaComResThread: Getting list of LOCK");
@@ -3849,7 +3849,7 @@ namespace ZalveLia.OPC.DA
 			}
 			else
 			{
-				resourceState = (IsaResourceState)theNextAnswer.ResourceState;
+				resourceState = theNextAnswer.ResourceState;
 				OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
 					", Resource State = " + resourceState);
 			}
@@ -3938,7 +3938,7 @@ namespace ZalveLia.OPC.DA
 			else
 			{
 				IsaResourceState lastState = resourceState;
-				resourceState = (IsaResourceState)theAnswer.ResourceState;
+				resourceState = theAnswer.ResourceState;
 				if(resourceState != lastState)
 				{
 					OpcForm.OPCLog.Info( "IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -4038,7 +4038,7 @@ namespace ZalveLia.OPC.DA
 					ushort lockCountInList = this.myGetLockList.LockCountInList;
 					while(lockCountInList>0)
 					{
-						lockList.Add(this.myGetLockList.NextLock, (int)0);
+						lockList.Add(this.myGetLockList.NextLock, 0);
 						lockCountInList--;
 					}
 					beginIndexNext += this.myGetLockList.LockCountInList;
@@ -4063,7 +4063,7 @@ namespace ZalveLia.OPC.DA
 
 		private uint GetVariableBlockSize(IsaRequest theRequest)
 		{
-			switch(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType)
+			switch(theRequest.AddressSpaceElement.IsaVarIXLSimpleType)
 			{
 				case IsaVariableIXLSimpleType.IsaBool:
 				case IsaVariableIXLSimpleType.IsaSint:
@@ -4083,7 +4083,7 @@ namespace ZalveLia.OPC.DA
 				case IsaVariableIXLSimpleType.IsaLreal:
 					return 17;
 				case IsaVariableIXLSimpleType.IsaString:
-					string stringToWrite = (string)((Softing.OPCToolbox.ValueData)theRequest.Value).Data;
+					string stringToWrite = (string)theRequest.Value.Data;
 					//12 variable size should be added, beware that the cache won't be updated all for this variable..
 					return (uint)(stringToWrite.Length+12);
 				default:
@@ -4093,47 +4093,47 @@ namespace ZalveLia.OPC.DA
 
 		private ReadWriteRequest GetValueFromCache(IsaRequest nextRequest)
 		{
-			IsaVariableIXLSimpleType tempReadType = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType;
-			byte posInBit = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).BitFieldPosition;
+			IsaVariableIXLSimpleType tempReadType = nextRequest.AddressSpaceElement.IsaVarIXLSimpleType;
+			byte posInBit = nextRequest.AddressSpaceElement.BitFieldPosition;
 			ReadWriteRequest dataInCache;
-			uint VA = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarVa;
+			uint VA = nextRequest.AddressSpaceElement.IsaVarVa;
 			// test for null variables
 			if(VA == 0)
 			{
-				if(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
+				if(nextRequest.AddressSpaceElement.isBitField)
 				{
-					dataInCache = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType);
+					dataInCache = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType);
 					dataInCache.Quality = EnumQuality.BAD_CONFIG_ERROR;
 				}
 				else
 				{
-					dataInCache = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+					dataInCache = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType);
 					dataInCache.Quality = EnumQuality.BAD_CONFIG_ERROR;
 				}
 				dataInCache.Timestamp = DateTime.UtcNow;
 				dataInCache.IsRequestPending = false;
-				dataInCache.Size = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarSize;
+				dataInCache.Size = nextRequest.AddressSpaceElement.IsaVarSize;
 				if(dataInCache.Size < 4) dataInCache.Size = 4;
 			}
 			else if(this.ReadAnswerCache.IsInCacheVA(VA)==true)
 			{
-				dataInCache = (ReadWriteRequest)this.ReadAnswerCache[VA];
+				dataInCache = this.ReadAnswerCache[VA];
 			}
 			else
 			{
-				if(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
+				if(nextRequest.AddressSpaceElement.isBitField)
 				{
-					dataInCache = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType);
+					dataInCache = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType);
 				}
 				else
 				{
-					dataInCache = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+					dataInCache = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType);
 				}
 				dataInCache.VA = VA;
 				dataInCache.Quality = EnumQuality.UNCERTAIN_LAST_USABLE;
 				dataInCache.Timestamp = DateTime.UtcNow;
 				dataInCache.IsRequestPending = false;
-				dataInCache.Size = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarSize;
+				dataInCache.Size = nextRequest.AddressSpaceElement.IsaVarSize;
 				// minimum size is 4 bytes otherwise array too small
 				if(dataInCache.Size < 4) dataInCache.Size = 4;
 			}

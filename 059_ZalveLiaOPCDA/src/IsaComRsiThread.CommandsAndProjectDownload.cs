@@ -33,7 +33,7 @@ namespace ZalveLia.OPC.DA
 
             RsiCustomCommand theCustomCommand = new RsiCustomCommand();
 
-            string customCommandStringToParse = (string)((ValueData)theRequest.Value).Data;
+            string customCommandStringToParse = (string)theRequest.Value.Data;
             string resultString = "BadFood";
             UInt32 customcommandNumber = 0;
             UInt32[] args = { 0, 0, 0, 0 };
@@ -85,7 +85,7 @@ namespace ZalveLia.OPC.DA
             {
                 //Trace
                 //handle bad request somehow, like sending back orginal request value
-                theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+                theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                 theRequest.Result = EnumResultCode.E_FAIL;
             }
 
@@ -158,7 +158,7 @@ namespace ZalveLia.OPC.DA
                 {
                     //treat if failed
                     OpcForm.OPCLog.Error("isaComRsiThread: Downloaded User Files ERROR");
-                    theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+                    theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                     res = EnumResultCode.E_FAIL;
                 }
             }
@@ -166,7 +166,7 @@ namespace ZalveLia.OPC.DA
             {
                 //Trace
                 OpcForm.OPCLog.Warn("isaComRsiThread: Downloaded User Files ERROR, target too old");
-                theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+                theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                 res = EnumResultCode.E_FAIL;
             }
             return res;
@@ -180,7 +180,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetStoredCrc(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (!IsReadyToExecute(theRequest, 0))
             {
@@ -191,7 +191,7 @@ namespace ZalveLia.OPC.DA
             if (theResourceGetter.SendResourceGetInfo(this.myRsiStream, this.netRd,
                                                       resourceNumber, this.resNumber_CMG, this.rsiChannelNumber_CMG))
             {
-                theRequest.Value = new ValueQT(((RsiResourceGetInfo)theResourceGetter).ResourceCrc, EnumQuality.GOOD, DateTime.UtcNow);
+                theRequest.Value = new ValueQT(theResourceGetter.ResourceCrc, EnumQuality.GOOD, DateTime.UtcNow);
              }
             else
             {
@@ -210,7 +210,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetStoredDate(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (!IsReadyToExecute(theRequest, 0))
             {
@@ -242,7 +242,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetStoredVersion(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (!IsReadyToExecute(theRequest, 0))
             {
@@ -253,7 +253,7 @@ namespace ZalveLia.OPC.DA
             if (theResourceGetter.SendResourceGetInfo(this.myRsiStream, this.netRd,
                                                       resourceNumber, this.resNumber_CMG, this.rsiChannelNumber_CMG))
             {
-                theRequest.Value = new ValueQT(((RsiResourceGetInfo)theResourceGetter).CompileVersion, EnumQuality.GOOD, DateTime.UtcNow);
+                theRequest.Value = new ValueQT(theResourceGetter.CompileVersion, EnumQuality.GOOD, DateTime.UtcNow);
 
             }
             else
@@ -288,7 +288,7 @@ namespace ZalveLia.OPC.DA
             }
             else
             {
-                theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data, EnumQuality.BAD, DateTime.UtcNow);
+                theRequest.Value = new ValueQT(theRequest.Value.Data, EnumQuality.BAD, DateTime.UtcNow);
                 res = EnumResultCode.E_INVALIDARG;
             }
             return res;
@@ -310,7 +310,7 @@ namespace ZalveLia.OPC.DA
                 return EnumResultCode.E_FAIL;
             }
 
-            string valueWithName = (string)((ValueData)theRequest.Value).Data;
+            string valueWithName = (string)theRequest.Value.Data;
 
             if ((valueWithName.Contains("=")) && (valueWithName.Contains(",")))
             {
@@ -362,7 +362,7 @@ namespace ZalveLia.OPC.DA
             }
 
             RsiPasswordCheck passwordCheckSender = new RsiPasswordCheck();
-            string rawSecondPasswordAttempt = (string)((ValueData)theRequest.Value).Data;
+            string rawSecondPasswordAttempt = (string)theRequest.Value.Data;
 
             if (!passwordCheckSender.SendPasswordCheck(this.myRsiStream, this.netRd, rawSecondPasswordAttempt, this.resNumber_IXD, this.rsiChannelNumber_IXD))
             {
@@ -384,7 +384,7 @@ namespace ZalveLia.OPC.DA
         private bool DownloadProject(IsaRequest theRequest, IsaComList opcRequestVarList, 
                                     bool saveAfterDownload)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
              ushort rsiChannel = (UInt16)resourceRsiChannels[resourceNumber];
             string resourceName = (string)resourceNames[resourceNumber];
             uint packetMaxSize = this.clientToServerMaxSize;
@@ -408,7 +408,7 @@ namespace ZalveLia.OPC.DA
             abortSender.SendDownloadAbort(this.myRsiStream, this.netRd, resourceNumber, rsiChannel);
 
             //find out if theRequest.Value.Data has the name of project directory with path (ISaComThread has ability to break it up)
-            string downloadDirectoryName = (string)((ValueData)theRequest.Value).Data;
+            string downloadDirectoryName = (string)theRequest.Value.Data;
             if (downloadDirectoryName.Contains("\0"))
                 downloadDirectoryName = downloadDirectoryName.Replace("\0", "");
 
@@ -461,17 +461,17 @@ namespace ZalveLia.OPC.DA
 
                 //clunky way to convert xtc to something readable by DownloadConfigPacket, BinaryReader part maybe cleaned.
                 byte[] configXtcInfoAsByteArray = new byte[f.Length];
-                BinaryReader br = new BinaryReader((System.IO.Stream)f.OpenRead());
+                BinaryReader br = new BinaryReader(f.OpenRead());
                 br.Read(configXtcInfoAsByteArray, 0, (int)f.Length);
                 ArrayList arrayConfig = new ArrayList(configXtcInfoAsByteArray);
-                if (currentDownloadedResourceFileNames.ContainsKey((object)resourceNumber))
+                if (currentDownloadedResourceFileNames.ContainsKey(resourceNumber))
                 {
-                    currentDownloadedResourceFileNames[resourceNumber] = (object)fileNameBase;
-                    currentDownloadedResourceFilePercents[(object)resourceNumber] = (object)0.0f;  //set initial %
+                    currentDownloadedResourceFileNames[resourceNumber] = fileNameBase;
+                    currentDownloadedResourceFilePercents[resourceNumber] = 0.0f;  //set initial %
                 } else
                 {
-                    currentDownloadedResourceFileNames.Add(resourceNumber, (object)fileNameBase);
-                    currentDownloadedResourceFilePercents.Add(resourceNumber, (object)0.0f);  //set initial %
+                    currentDownloadedResourceFileNames.Add(resourceNumber, fileNameBase);
+                    currentDownloadedResourceFilePercents.Add(resourceNumber, 0.0f);  //set initial %
                 }
 
                 while (totalNumberToSend > 0 && !notDone)
@@ -502,7 +502,7 @@ namespace ZalveLia.OPC.DA
                         bytesSent += blockSize;
 
                         //update % complete of this xtc file sent
-                        currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * ( (float)bytesSent / (float)f.Length));
+                        currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * (bytesSent / (float)f.Length));
                     }
                 }
                 designInfoDownloaded = !notDone;
@@ -600,7 +600,7 @@ namespace ZalveLia.OPC.DA
                         uint pouBlockSize = 0;
 
                         byte[] pouFileChars = new byte[fPou.Length];
-                        BinaryReader brPou = new BinaryReader((System.IO.Stream)fPou.OpenRead());
+                        BinaryReader brPou = new BinaryReader(fPou.OpenRead());
                         brPou.Read(pouFileChars, 0, (int)fPou.Length);
                         ArrayList pouFileArrayChars = new ArrayList(pouFileChars);
 
@@ -638,7 +638,7 @@ namespace ZalveLia.OPC.DA
                                 pouByteSent += pouBlockSize;
 
                                 //update % complete of this xtc POU file sent
-                                currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * ((float)pouByteSent / (float)fPou.Length));
+                                currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * (pouByteSent / (float)fPou.Length));
                             }
                         }
                         brPou.Close();
@@ -694,14 +694,14 @@ namespace ZalveLia.OPC.DA
          */
         private bool DownloadSymbolTable(IsaRequest theRequest, IsaComList opcRequestVarList)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             ushort rsiChannel = (UInt16)resourceRsiChannels[resourceNumber];
             string resourceName = (string)resourceNames[resourceNumber];
 
             OpcForm.OPCLog.Info("isaComRsiThread: DownloadSymbolTable, , resourceNumber: " + resourceNumber);
 
             //find out if theRequest.Value.Data has the name of project directory with path (ISaComThread has ability to break it up)
-            string downloadDirectoryName = (string)((ValueData)theRequest.Value).Data;
+            string downloadDirectoryName = (string)theRequest.Value.Data;
             if (downloadDirectoryName.Contains("\0"))
                 downloadDirectoryName = downloadDirectoryName.Replace("\0", "");
 
@@ -747,18 +747,18 @@ namespace ZalveLia.OPC.DA
 
                 //clunky way to convert xtc to something readable by DownloadOptionalModule, BinaryReader part maybe cleaned.
                 byte[] symbolXtcInfoAsByteArray = new byte[f.Length];
-                BinaryReader br = new BinaryReader((System.IO.Stream)f.OpenRead());
+                BinaryReader br = new BinaryReader(f.OpenRead());
                 br.Read(symbolXtcInfoAsByteArray, 0, (int)f.Length);
                 ArrayList arraySymbol = new ArrayList(symbolXtcInfoAsByteArray);
-                if (currentDownloadedResourceFileNames.ContainsKey((object)resourceNumber))
+                if (currentDownloadedResourceFileNames.ContainsKey(resourceNumber))
                 {
-                    currentDownloadedResourceFileNames[resourceNumber] = (object)fileNameBase;
-                    currentDownloadedResourceFilePercents[(object)resourceNumber] = (object)0.0f;  //set initial %
+                    currentDownloadedResourceFileNames[resourceNumber] = fileNameBase;
+                    currentDownloadedResourceFilePercents[resourceNumber] = 0.0f;  //set initial %
                 }
                 else
                 {
-                    currentDownloadedResourceFileNames.Add(resourceNumber, (object)fileNameBase);
-                    currentDownloadedResourceFilePercents.Add(resourceNumber, (object)0.0f);  //set initial %
+                    currentDownloadedResourceFileNames.Add(resourceNumber, fileNameBase);
+                    currentDownloadedResourceFilePercents.Add(resourceNumber, 0.0f);  //set initial %
                 }
 
                 while (totalNumberToSend > 0 && !notDone)
@@ -789,7 +789,7 @@ namespace ZalveLia.OPC.DA
                         bytesSent += blockSize;
 
                         //update % complete of this xtc file sent
-                        currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * ((float)bytesSent / (float)f.Length));
+                        currentDownloadedResourceFilePercents[resourceNumber] = (float)(100.0 * (bytesSent / (float)f.Length));
                     }
                 }
                 br.Close();
@@ -835,7 +835,7 @@ namespace ZalveLia.OPC.DA
             OpcForm.OPCLog.Info("isaComRsiThread: DownloadNetRouting ABORT sent");
 
             //find out if theRequest.Value.Data has the name of project directory with path (ISaComThread has ability to break it up)
-            string downloadDirectoryName = (string)((ValueData)theRequest.Value).Data;
+            string downloadDirectoryName = (string)theRequest.Value.Data;
             if (downloadDirectoryName.Contains("\0"))
                 downloadDirectoryName = downloadDirectoryName.Replace("\0", "");
 
@@ -885,7 +885,7 @@ namespace ZalveLia.OPC.DA
 
                 //clunky way to convert xtc to something readable by DownloadConfigPacket, BinaryReader part maybe cleaned.
                 byte[] configXtcInfoAsByteArray = new byte[f.Length];
-                BinaryReader br = new BinaryReader((System.IO.Stream)f.OpenRead());
+                BinaryReader br = new BinaryReader(f.OpenRead());
                 br.Read(configXtcInfoAsByteArray, 0, (int)f.Length);
                 ArrayList arrayConfig = new ArrayList(configXtcInfoAsByteArray);
 
@@ -918,7 +918,7 @@ namespace ZalveLia.OPC.DA
                         //good send of packet, ready to send next packet
                         totalNumberToSend -= blockSize;
                         bytesSent += blockSize;
-                        currentDownloadedProjectFilePercent = (float)(100.0 * ((float)bytesSent / (float)f.Length));
+                        currentDownloadedProjectFilePercent = (float)(100.0 * (bytesSent / (float)f.Length));
                     }
 
                 }

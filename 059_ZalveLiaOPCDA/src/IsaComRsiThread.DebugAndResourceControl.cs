@@ -17,15 +17,15 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode theReturnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest) theRequest,
-				((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb))
+			if (this.IsReadyToExecute(theRequest,
+                theRequest.AddressSpaceElement.IsaTargetResNb))
 			{
 				// used to check if the breakpoint list get was successful
 				// or if an exception was catched
 				bool anExceptionHasBeenCatched = false;
 				// contains the file name in a string
-				ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-					(theRequest.AddressSpaceElement)).IsaTargetResNb;
+				ushort theResourceNumber =
+                    theRequest.AddressSpaceElement.IsaTargetResNb;
 				// used to store the breakpoint list (format of all bkp entries: POU=x,LINE=y,)
 				string breakpointsList = (string) this.resourcesBreakpointList[theResourceNumber];
 				// catch probable exceptions
@@ -33,7 +33,7 @@ namespace ZalveLia.OPC.DA
 				{
 					// get the RSI channel for this resource
 					ushort channelNumber = (ushort) this.resourceRsiChannels[theResourceNumber];
-					string stringToParse = (string)((ValueData)theRequest.Value).Data;
+					string stringToParse = (string)theRequest.Value.Data;
 					// Input without '=' is treated as a failed request: the stored list is left
 					// unchanged and the return code becomes E_RESOURCEUNAVAILABLE.
 					if (stringToParse.Contains("="))
@@ -170,11 +170,11 @@ namespace ZalveLia.OPC.DA
       private void ExecuteGetBreakpointList(IsaRequest theRequest)
 		{
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
-				((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb))
+			if (this.IsReadyToExecute(theRequest,
+                theRequest.AddressSpaceElement.IsaTargetResNb))
 			{
                  // return the breakpoint list (it have to be built before by executing the 
                  // SetBreakpointList function)
@@ -221,8 +221,8 @@ namespace ZalveLia.OPC.DA
 				new System.Collections.Hashtable();
 
 			// get target resource is we are dealing with
-			ushort theTargetResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theTargetResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 			// get the RSI channel for this resource
 			ushort theTargetRsiChannelNumber = (ushort)
 				this.resourceRsiChannels[theTargetResourceNumber];
@@ -232,8 +232,8 @@ namespace ZalveLia.OPC.DA
 
 			// execute the request only if the offline debug channel is available and if the
 			// target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
-				((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb))
+			if (this.IsReadyToExecute(theRequest,
+                theRequest.AddressSpaceElement.IsaTargetResNb))
 			{
 				// get the current debug channel's capabilities
 				if (theTargetCapabilities != 0)
@@ -251,7 +251,7 @@ namespace ZalveLia.OPC.DA
 				}
 
 				// The request value must box a float; any other boxed type makes this cast throw.
-				newCycleTime = (float)((ValueData)theRequest.Value).Data;
+				newCycleTime = (float)theRequest.Value.Data;
 
 				if (useMilliSecondsAsDataType)
 				{
@@ -271,7 +271,7 @@ namespace ZalveLia.OPC.DA
 					{
                   // use uint... the chance of having to high value is minimum and
 						// if we are here we already have problems...
-						newCycleTime = (float)((ValueData)theRequest.Value).Data;
+						newCycleTime = (float)theRequest.Value.Data;
 					}
 				}
 
@@ -369,10 +369,10 @@ namespace ZalveLia.OPC.DA
       private void ExecuteGetCallStack(IsaRequest theRequest)
 		{
 			// get target resource is we are dealing with
-			ushort theTargetResourceNumber = ((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theTargetResourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
+			if (this.IsReadyToExecute(theRequest,
 				theTargetResourceNumber))
 			{
 				// get the RSI channel for this resource
@@ -485,11 +485,11 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode theReturnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
+			if (this.IsReadyToExecute(theRequest,
 				theResourceNumber))
 			{
 				// used to check if the SET BREAKPOINT was successful or
@@ -508,7 +508,7 @@ namespace ZalveLia.OPC.DA
 					// The expected text is "POU=xx,LINE=yy". The POU number lies between the first
 					// '=' and the first ','; the step ID is taken after the next '='. Example:
 					// "POU=3,LINE=120" gives POU 3 and step 120.
-					string bkpString = (string) ((ValueData)theRequest.Value).Data;
+					string bkpString = (string)theRequest.Value.Data;
 					if (bkpString.Contains("=") && bkpString.Contains(","))
 					{
 						// Get the POU number in the form POU=xx,LINE=yyzz
@@ -599,11 +599,11 @@ namespace ZalveLia.OPC.DA
 			bool anExceptionHasBeenCatched = false;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
+			if (this.IsReadyToExecute(theRequest,
 				theResourceNumber))
 			{
 				// catch probable exceptions
@@ -618,7 +618,7 @@ namespace ZalveLia.OPC.DA
 					string bkpString = "POU=0,line=0";
 					if (theRequest.IsaTransactionType != EtcpRequestCode.IsaRemoveAllBreakpoint)
 					{
-						bkpString = (string) ((ValueData)theRequest.Value).Data;
+						bkpString = (string)theRequest.Value.Data;
 					}
 
 					// used to store the break point infos
@@ -713,11 +713,11 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode theReturnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest,
+			if (this.IsReadyToExecute(theRequest,
 				theResourceNumber))
 			{
 				// get the RSI channel for this resource
@@ -730,7 +730,7 @@ namespace ZalveLia.OPC.DA
 
 				// send the request to execute a step and check return code
 				if (!debugExecuteStepRequest.SendDebugExecuteStepCommand(this.myRsiStream, this.netRd,
-					(IsaStepCommand) ((ValueData)theRequest.Value).Data,
+					(IsaStepCommand)theRequest.Value.Data,
 					theResourceNumber, theChannelNumber))
 				{
 					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
@@ -771,13 +771,13 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode returnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 			// get the RSI channel for this resource
 			ushort theRsiChannelNumber = (ushort)
 				this.resourceRsiChannels[theResourceNumber];
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest, theResourceNumber))
+			if (this.IsReadyToExecute(theRequest, theResourceNumber))
 			{
 				// create the request
 				RsiResourceRestore restoreResourceRequest =
@@ -789,7 +789,7 @@ namespace ZalveLia.OPC.DA
 				{
 					// On failure the client's own value is echoed back with BAD quality; on
 					// success the value is null.
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+					theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
@@ -798,7 +798,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT((Object)null,
+					theRequest.Value = new ValueQT(null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Debug("isaComRsiThread: Restore Resource successfully");
@@ -854,14 +854,14 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode returnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 			// get the RSI channel for this resource
 			ushort theRsiChannelNumber = (ushort)
 				this.resourceRsiChannels[theResourceNumber];
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest, theResourceNumber))
+			if (this.IsReadyToExecute(theRequest, theResourceNumber))
 			{
 				// create the request
 				RsiResourceStart startResourceRequest =
@@ -871,7 +871,7 @@ namespace ZalveLia.OPC.DA
 				if (!startResourceRequest.SendResourceStart(this.myRsiStream, this.netRd,
 					theResourceNumber, theRsiChannelNumber))
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+					theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
@@ -880,7 +880,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT((Object)null,
+					theRequest.Value = new ValueQT(null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Debug("isaComRsiThread: Start Resource successfully");
@@ -937,14 +937,14 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode returnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// get target resource is we are dealing with
-			ushort theResourceNumber = ((ZalveLiaDaAddressSpaceElement)
-				(theRequest.AddressSpaceElement)).IsaTargetResNb;
+			ushort theResourceNumber =
+                theRequest.AddressSpaceElement.IsaTargetResNb;
 			// get the RSI channel for this resource
 			ushort theRsiChannelNumber = (ushort)
 				this.resourceRsiChannels[theResourceNumber];
 
 			// execute the request only if the target is alive and if the current resource is running
-			if (this.IsReadyToExecute((IsaRequest)theRequest, theResourceNumber))
+			if (this.IsReadyToExecute(theRequest, theResourceNumber))
 			{
 				// create the request
 				RsiResourceStop stopResourceRequest = new RsiResourceStop();
@@ -953,7 +953,7 @@ namespace ZalveLia.OPC.DA
 				if (!stopResourceRequest.SendResourceStop(this.myRsiStream, this.netRd,
 					theResourceNumber, theRsiChannelNumber))
 				{
-					theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+					theRequest.Value = new ValueQT(theRequest.Value.Data,
                         EnumQuality.BAD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Error("isaComRsiThread: Res:" + theResourceNumber
@@ -962,7 +962,7 @@ namespace ZalveLia.OPC.DA
 				}
 				else
 				{
-					theRequest.Value = new ValueQT((Object)null,
+					theRequest.Value = new ValueQT(null,
                         EnumQuality.GOOD, DateTime.UtcNow);
 
 					OpcForm.OPCLog.Debug("isaComRsiThread: Stop Resource successfully");
@@ -1013,7 +1013,7 @@ namespace ZalveLia.OPC.DA
       private void ExecuteGetActiveResList(IsaRequest theRequest)
 		{
 			// execute the request only if the target is alive
-			if (this.IsReadyToExecute((IsaRequest)theRequest, 0))
+			if (this.IsReadyToExecute(theRequest, 0))
 			{
 				// create the request
 				RsiGetActiveResourceList activeResListRequest =
@@ -1061,7 +1061,7 @@ namespace ZalveLia.OPC.DA
       private void ExecuteGetStoredResList(IsaRequest theRequest)
 		{
 			// execute the request only if the target is alive
-			if (this.IsReadyToExecute((IsaRequest)theRequest, 0))
+			if (this.IsReadyToExecute(theRequest, 0))
 			{
 				// create the request
 				RsiGetStoredResourceList storedResListRequest = new RsiGetStoredResourceList();
@@ -1122,7 +1122,7 @@ namespace ZalveLia.OPC.DA
 			}
 
 			// execute the request only if the target is alive
-			if (this.IsReadyToExecute((IsaRequest)theRequest, 0))
+			if (this.IsReadyToExecute(theRequest, 0))
 			{
 				// create the request
 				RsiGetEventList getEventListRequest = new RsiGetEventList();
@@ -1137,7 +1137,7 @@ namespace ZalveLia.OPC.DA
 					{
 						OpcForm.OPCLog.Error("isaComRsiThread: GET EVENT LIST ERROR: "
 							+ getEventListRequest.RetCheck);
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+						theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD, DateTime.UtcNow);
 						successGetEvent = false;
 					}
@@ -1152,7 +1152,7 @@ namespace ZalveLia.OPC.DA
 						getEventListRequest.EventList, this.myEventDescriptor, this.resourceInProject))
 					{
 						OpcForm.OPCLog.Error("isaComRsiThread: FORMAT EVENT LIST ERROR");
-						theRequest.Value = new ValueQT(((ValueData)theRequest.Value).Data,
+						theRequest.Value = new ValueQT(theRequest.Value.Data,
                             EnumQuality.BAD, DateTime.UtcNow);
 						return;
 					}
@@ -1176,7 +1176,7 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode theReturnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// execute the request only if the target is alive
-			if (this.IsReadyToExecute((IsaRequest)theRequest, 0))
+			if (this.IsReadyToExecute(theRequest, 0))
 			{
 				// create the request
 				RsiLaunchResource launchResourceRequest =
@@ -1184,7 +1184,7 @@ namespace ZalveLia.OPC.DA
 
 				// The request value must box a ushort resource number; any other boxed type makes
 				// this unboxing throw.
-				ushort resNumber = (ushort)((ValueData)theRequest.Value).Data;
+				ushort resNumber = (ushort)theRequest.Value.Data;
 				// An empty project path is always sent.
 				string projectPath = ""; // Not used for the moment
 
@@ -1249,7 +1249,7 @@ namespace ZalveLia.OPC.DA
 			OPCToolbox.EnumResultCode theReturnCode = OPCToolbox.EnumResultCode.S_OK;
 
 			// execute the request only if the target is alive
-			if (this.IsReadyToExecute((IsaRequest)theRequest, 0))
+			if (this.IsReadyToExecute(theRequest, 0))
 			{
 				// create the request
 				RsiTerminateResource terminateResourceRequest =
@@ -1257,7 +1257,7 @@ namespace ZalveLia.OPC.DA
 
 				// As with launch, the value must box a ushort; the resource is stopped through the
 				// CMG channel, not its own channel.
-				ushort resNumber = (ushort)((ValueData)theRequest.Value).Data;
+				ushort resNumber = (ushort)theRequest.Value.Data;
 
 				// send the request to ask the terminaison of the resource and check return code
 				if (!terminateResourceRequest.SendTerminateResource(this.myRsiStream, this.netRd,

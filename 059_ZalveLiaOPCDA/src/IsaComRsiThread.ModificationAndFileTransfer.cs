@@ -26,7 +26,7 @@ namespace ZalveLia.OPC.DA
         // download a file
         private bool DownloadUserFiles(IsaRequest theRequest, ushort destResNumber, ushort rsiChannel)
         {
-            string directoryName = (string)((ValueData)(theRequest.Value)).Data;
+            string directoryName = (string)theRequest.Value.Data;
             string fileName="";
             string pathFileName = "";
 
@@ -156,7 +156,7 @@ namespace ZalveLia.OPC.DA
             ArrayList filesToDownload = new ArrayList();
             ArrayList downloadTypes = new ArrayList();
 
-            ushort destResNumber = ((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb;
+            ushort destResNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             ushort rsiChannel = (ushort)resourceRsiChannels[destResNumber];
 
             string resourceName = (string)resourceNames[destResNumber];
@@ -180,7 +180,7 @@ namespace ZalveLia.OPC.DA
 
             OpcForm.OPCLog.Info("isaComRsiThread: Res:" + destResNumber + ", Downloading Modification");
 
-            string directoryName = (string)((ValueData)(theRequest.Value)).Data;
+            string directoryName = (string)theRequest.Value.Data;
 
             // filter \Ox00
             if (directoryName.Contains("\0"))
@@ -275,7 +275,7 @@ namespace ZalveLia.OPC.DA
                 }
             }
 
-            if ((int)(opcRequestVarList.CommandStatus) == 0)
+            if (opcRequestVarList.CommandStatus == 0)
             {
                 doModification = false;
             }
@@ -296,7 +296,7 @@ namespace ZalveLia.OPC.DA
                 }
             }
 
-            if ((int)(opcRequestVarList.CommandStatus) == 0)
+            if (opcRequestVarList.CommandStatus == 0)
             {
                 doFilesLoad = false;
             }
@@ -423,7 +423,7 @@ namespace ZalveLia.OPC.DA
                 doPreparePous = !isPouError;
             }
 
-            if ((int)(opcRequestVarList.CommandStatus) == 0)
+            if (opcRequestVarList.CommandStatus == 0)
             {
                 doPreparePous = false;
             }
@@ -521,7 +521,7 @@ namespace ZalveLia.OPC.DA
                 doAccept = !fileError;
             }
 
-            if ((int)(opcRequestVarList.CommandStatus) == 0)
+            if (opcRequestVarList.CommandStatus == 0)
             {
                 doAccept = false;
             }
@@ -567,7 +567,7 @@ namespace ZalveLia.OPC.DA
         // upload "SYM", "UDAT" and "EZS" files from target
         private EnumResultCode ExecuteUploadFiles(IsaRequest theRequest)
         {
-            ushort destResNumber = ((ZalveLiaDaAddressSpaceElement)(theRequest.AddressSpaceElement)).IsaTargetResNb;
+            ushort destResNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             ushort rsiChannel = (ushort)resourceRsiChannels[destResNumber];
 
             string resourceName = (string)resourceNames[destResNumber];
@@ -583,7 +583,7 @@ namespace ZalveLia.OPC.DA
             OpcForm.OPCLog.Info("IsaComRsiThread: Res:" + destResNumber + ", Uploading Files from target");
 
             // get directory
-            string directoryName = (string)((ValueData)(theRequest.Value)).Data;
+            string directoryName = (string)theRequest.Value.Data;
 
             // filter \Ox00
             if (directoryName.Contains("\0"))

@@ -70,7 +70,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetResourceRunningState(IsaRequest theRequest)
         {
-            ushort targetRescNb = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort targetRescNb = theRequest.AddressSpaceElement.IsaTargetResNb;
             IsaResourceState resourceState = IsaResourceState.IsaResStateInvalid;
 
             // Resource number 0 is treated as invalid. It is answered with NotRunning at BAD
@@ -131,7 +131,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteIsResourceCrcMismatch(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -148,7 +148,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetResourceCapabilities(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -189,7 +189,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetResourceInfo(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -316,7 +316,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetRunningCrc(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -352,7 +352,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetRunningDate(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -391,7 +391,7 @@ namespace ZalveLia.OPC.DA
 
         private void ExecuteGetRunningVersion(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
             if (IsReadyToExecute(theRequest, resourceNumber))
             {
@@ -431,8 +431,8 @@ namespace ZalveLia.OPC.DA
 
             try
             {
-                ushort deviceResNbr = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
-                ushort pouNbr = (ushort)((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaResPouNb;
+                ushort deviceResNbr = theRequest.AddressSpaceElement.IsaTargetResNb;
+                ushort pouNbr = (ushort)theRequest.AddressSpaceElement.IsaResPouNb;
                 // The channel lookup and the element casts sit inside the try block, so a missing
                 // resource entry ends in the catch handler rather than escaping the method.
                 ushort sysChan = (ushort)resourceRsiChannels[deviceResNbr];
@@ -441,7 +441,7 @@ namespace ZalveLia.OPC.DA
                 {
                     // This cast assumes the request value holds a string. Any other type throws,
                     // and the catch below turns that into a BAD value and a failure code.
-                    string requestValue = (string)((ValueData)theRequest.Value).Data;
+                    string requestValue = (string)theRequest.Value.Data;
                     // POU info is fetched only when the client's string value contains an "=". Any
                     // other string leaves the request value untouched and still returns S_OK.
                     if (requestValue.Contains("="))
@@ -507,7 +507,7 @@ namespace ZalveLia.OPC.DA
                 string errorStr = "Exception Occured";
                 // The resource number is read again here because the variable from the try block
                 // is out of scope in the catch.
-                ushort deviceResNbr = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort deviceResNbr = theRequest.AddressSpaceElement.IsaTargetResNb;
 
                 theRequest.Value = new ValueQT(
                                errorStr,
@@ -530,7 +530,7 @@ namespace ZalveLia.OPC.DA
 
         private EnumResultCode ExecuteHotRestartFreeze(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             // The channel lookup runs outside the try block, so a resource with no channel entry
             // throws out of this method.
             ushort sysChan = (ushort)resourceRsiChannels[resourceNumber];
@@ -544,7 +544,7 @@ namespace ZalveLia.OPC.DA
                     // The request value carries the target file name. It is read before any
                     // command is sent, because the failure branch later builds the BAD value from
                     // the same Data field.
-                    string fileName = (string)((ValueData)theRequest.Value).Data;
+                    string fileName = (string)theRequest.Value.Data;
 
                     RsiHotRestartBackup hotBackup = new RsiHotRestartBackup();
 
@@ -596,7 +596,7 @@ namespace ZalveLia.OPC.DA
                         // name, instead of replacing it with an error text. The client can then
                         // see which file the failed freeze used.
                         theRequest.Value = new ValueQT(
-                                           ((ValueData)theRequest.Value).Data,
+                                           theRequest.Value.Data,
                                            EnumQuality.BAD,
                                            DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -633,7 +633,7 @@ namespace ZalveLia.OPC.DA
 
         private EnumResultCode ExecuteHotRestartRestore(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             // Every table lookup here runs before the ready check. A resource number with no entry
             // throws before IsReadyToExecute is reached.
             uint capabilities = (uint)resourceCapabilities[resourceNumber];
@@ -648,7 +648,7 @@ namespace ZalveLia.OPC.DA
                     bool commError = false;
                     // The request value carries the source file name. The load, check and restore
                     // steps all depend on this one name.
-                    string fileName = (string)((ValueData)theRequest.Value).Data;
+                    string fileName = (string)theRequest.Value.Data;
 
                     RsiHotRestartLoad hotLoad = new RsiHotRestartLoad();
 
@@ -674,7 +674,7 @@ namespace ZalveLia.OPC.DA
 
                             // The argument 2 is passed to the hot restart check unchanged, and the
                             // check is only sent after the resource has been put into frozen mode.
-                            if (hotCheck.SendHotRestartCheck(myRsiStream, netRd, (byte)2, resourceNumber, sysChan) == false)
+                            if (hotCheck.SendHotRestartCheck(myRsiStream, netRd, 2, resourceNumber, sysChan) == false)
                             {
                                 commError = true;
                                 OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -729,7 +729,7 @@ namespace ZalveLia.OPC.DA
                         // The BAD value echoes the caller's original data, so a failed restore
                         // reports the file name that was requested.
                         theRequest.Value = new ValueQT(
-                                           ((ValueData)theRequest.Value).Data,
+                                           theRequest.Value.Data,
                                            EnumQuality.BAD,
                                            DateTime.UtcNow);
                         OpcForm.OPCLog.Error("IsaComResThread: IP:" + hostName + " Res:" + resourceNumber +
@@ -765,7 +765,7 @@ namespace ZalveLia.OPC.DA
 
         private EnumResultCode ExecuteDownloadProject(IsaRequest theRequest, bool saveAfterDownload)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             uint capabilities = (uint)resourceCapabilities[resourceNumber];
             string resourceName = (string)resourceNames[resourceNumber];
             // The result starts as the failure code. If IsReadyToExecute is false, this code is
@@ -794,7 +794,7 @@ namespace ZalveLia.OPC.DA
                     else
                     {
                         theRequest.Value = new ValueQT(
-                                       ((ValueData)theRequest.Value).Data,
+                                       theRequest.Value.Data,
                                        EnumQuality.BAD,
                                        DateTime.UtcNow);
                         OpcForm.OPCLog.Error("isaComRsiThread, Res:" + resourceNumber + ", Could not make a DOWNLOAD project");
@@ -806,7 +806,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     theRequest.Value = new ValueQT(
-                                   ((ValueData)theRequest.Value).Data,
+                                   theRequest.Value.Data,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
                     result = (EnumResultCode)(unchecked((int)0xC0040004));
@@ -821,7 +821,7 @@ namespace ZalveLia.OPC.DA
 
         private EnumResultCode ExecuteDownloadModification(IsaRequest theRequest)
         {
-            ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             uint capabilities = (uint)resourceCapabilities[resourceNumber];
             string resourceName = (string)resourceNames[resourceNumber];
             // The result starts as the failure code, so a resource that is not ready returns
@@ -848,7 +848,7 @@ namespace ZalveLia.OPC.DA
                     else
                     {
                         theRequest.Value = new ValueQT(
-                                       ((ValueData)theRequest.Value).Data,
+                                       theRequest.Value.Data,
                                        EnumQuality.BAD,
                                        DateTime.UtcNow);
                         OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +
@@ -859,7 +859,7 @@ namespace ZalveLia.OPC.DA
                 else
                 {
                     theRequest.Value = new ValueQT(
-                                   ((ValueData)theRequest.Value).Data,
+                                   theRequest.Value.Data,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
                     result = (EnumResultCode)(unchecked((int)0xC0040004));
@@ -876,7 +876,7 @@ namespace ZalveLia.OPC.DA
         {
             EnumResultCode result = EnumResultCode.S_OK;
 
-            if (IsReadyToExecute(theRequest, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb))
+            if (IsReadyToExecute(theRequest, theRequest.AddressSpaceElement.IsaTargetResNb))
             {
                 // The symbol table download needs only readiness. No capability check is made.
                 if (DownloadSymbolTable(theRequest, opcRequestVarList))
@@ -890,10 +890,10 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    ushort resourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                    ushort resourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
 
                     theRequest.Value = new ValueQT(
-                                   ((ValueData)theRequest.Value).Data,
+                                   theRequest.Value.Data,
                                    EnumQuality.BAD,
                                    DateTime.UtcNow);
                     OpcForm.OPCLog.Error("isaComRsiThread: Res:" + resourceNumber +

@@ -542,7 +542,7 @@ namespace ZalveLia.OPC.DA
 		/// </summary>
 		private UInt32 GetVariableBlockSize(IsaRequest theRequest)
 		{
-			switch (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType)
+			switch (theRequest.AddressSpaceElement.IsaVarIXLSimpleType)
 			{
 				case IsaVariableIXLSimpleType.IsaBool:
 				case IsaVariableIXLSimpleType.IsaSint:
@@ -600,7 +600,7 @@ namespace ZalveLia.OPC.DA
 				bw = new BinaryWriter(bwStream);
 				// The declared length is 22: the header plus the 2-byte resource number and the
 				// 4-byte checksum written below.
-				header = new RsiCommonHeader(7 /* RQ_DIALOG_START */,(UInt32)22 ,resNum, rsiChannel);
+				header = new RsiCommonHeader(7 /* RQ_DIALOG_START */, 22, resNum, rsiChannel);
                 headerIn = new RsiCommonHeader();
                 answerBody = new RsiGenericAnswerBody();
                 
@@ -736,7 +736,7 @@ namespace ZalveLia.OPC.DA
 				bwStream = new MemoryStream();
 				bw = new BinaryWriter(bwStream);
 				// The stop request is header only, 16 bytes, with no body and no checksum.
-				header = new RsiCommonHeader(8 /* RQ_DIALOG_STOP */,(UInt32)16,resNum,rsiChannel);
+				header = new RsiCommonHeader(8 /* RQ_DIALOG_STOP */, 16, resNum,rsiChannel);
                 headerIn = new RsiCommonHeader();
                 answerBody = new RsiGenericAnswerBody();
 				header.BuildHeaderForNet(bw);
@@ -863,26 +863,26 @@ namespace ZalveLia.OPC.DA
 		/// </summary>
 		public ReadWriteRequest GetValueFromCache(IsaRequest nextRequest)
 		{
-			IsaVariableIXLSimpleType theIsaType = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType;
-			Int32 bitFieldPosition = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).BitFieldPosition;
+			IsaVariableIXLSimpleType theIsaType = nextRequest.AddressSpaceElement.IsaVarIXLSimpleType;
+			Int32 bitFieldPosition = nextRequest.AddressSpaceElement.BitFieldPosition;
 
 			ReadWriteRequest currentReq;
 
-			UInt16 theResource = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaTargetResNb;
-			UInt32 theVA = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarVa;
+			UInt16 theResource = nextRequest.AddressSpaceElement.IsaTargetResNb;
+			UInt32 theVA = nextRequest.AddressSpaceElement.IsaVarVa;
 			string dualKey = GetDualKey(theResource, theVA);
 
 			if (theVA == 0)
 			{	// no corresponding target memory that gets updated
 				// Generate an empty frame
-				if (((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
-					currentReq = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType, theResource);
+				if (nextRequest.AddressSpaceElement.isBitField)
+					currentReq = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType, theResource);
 				else
-					currentReq = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType, theResource);
+					currentReq = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType, theResource);
 				currentReq.Quality = EnumQuality.BAD_CONFIG_ERROR;
 				currentReq.Timestamp = DateTime.UtcNow;
 				currentReq.IsRequestPending = false;
-				currentReq.Size = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarSize;
+				currentReq.Size = nextRequest.AddressSpaceElement.IsaVarSize;
 				if (currentReq.Size < 4)
 					currentReq.Size = 4;
 				return currentReq;
@@ -890,15 +890,15 @@ namespace ZalveLia.OPC.DA
 
 			if (readAnswerCache.IsInCacheRVA(dualKey))
 			{	// ------ item exists in Cache, reuse it
-				currentReq = (ReadWriteRequest)readAnswerCache[dualKey];
+				currentReq = readAnswerCache[dualKey];
 				return currentReq;   
 			}
 
 
-			if (((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).isBitField)
-				currentReq = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).ElementOriginalType, theResource); 
+			if (nextRequest.AddressSpaceElement.isBitField)
+				currentReq = new ReadWriteRequest(nextRequest.AddressSpaceElement.ElementOriginalType, theResource); 
 			else
-				currentReq = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarIXLSimpleType, theResource); 
+				currentReq = new ReadWriteRequest(nextRequest.AddressSpaceElement.IsaVarIXLSimpleType, theResource); 
 
 				currentReq.VA = theVA;
 				currentReq.Quality = EnumQuality.UNCERTAIN_LAST_USABLE;
@@ -906,7 +906,7 @@ namespace ZalveLia.OPC.DA
 
 				// NOTE: A readRequest is added only in this case
 				currentReq.IsRequestPending = false;	// set flag in case of refresh - will be cleared in other places
-				currentReq.Size = ((ZalveLiaDaAddressSpaceElement)nextRequest.AddressSpaceElement).IsaVarSize;
+				currentReq.Size = nextRequest.AddressSpaceElement.IsaVarSize;
 				if (currentReq.Size < 4)
 					currentReq.Size = 4;
 

@@ -634,16 +634,16 @@ namespace ZalveLia.OPC.DA
             ushort resourceNumber;
 
             //Fill the value according to its type
-            bool isBitField = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).isBitField;
+            bool isBitField = theOpcRequest.AddressSpaceElement.isBitField;
             // Bit-field items switch on ElementOriginalType, the type of the containing integer.
             // Other items switch on IsaVarIXLSimpleType.
             if (isBitField)
             {
                 //ref [mantis 1832] 
 
-                VA = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).IsaVarVa;
-                bit = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).BitFieldPosition;
-                resourceNumber = ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).IsaTargetResNb;
+                VA = theOpcRequest.AddressSpaceElement.IsaVarVa;
+                bit = theOpcRequest.AddressSpaceElement.BitFieldPosition;
+                resourceNumber = theOpcRequest.AddressSpaceElement.IsaTargetResNb;
                 // The cache is keyed by resource and VA together, so the same VA in two resources
                 // does not collide.
                 string reqOldKey=GetDualKey(resourceNumber, VA);
@@ -660,7 +660,7 @@ namespace ZalveLia.OPC.DA
                     ReadWriteRequest pendingSintRequest, pendingUsintRequest, pendingIntRequest, pendingUintRequest,
                         pendingDintRequest, pendingUdintRequest, pendingLintRequest, pendingUlintRequest;
                     IsaVariableIXLSimpleType vType =
-                        ((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).ElementOriginalType;
+                        theOpcRequest.AddressSpaceElement.ElementOriginalType;
                     switch (vType)
                     {
                         //=========1 or 8 Bit ===========
@@ -863,7 +863,7 @@ namespace ZalveLia.OPC.DA
             else
             {
             //=========== All NON BIT field goes here =======
-            switch (((ZalveLiaDaAddressSpaceElement)theOpcRequest.AddressSpaceElement).IsaVarIXLSimpleType)
+            switch (theOpcRequest.AddressSpaceElement.IsaVarIXLSimpleType)
             {
                 //=========1.2.4 Bit ===========
                 case IsaVariableIXLSimpleType.IsaBool:

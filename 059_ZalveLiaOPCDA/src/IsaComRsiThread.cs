@@ -223,7 +223,7 @@ namespace ZalveLia.OPC.DA
         {
             // The resource number is read from the element before any check. Number 0 skips the
             // state lookup, so its state stays Invalid and the request still runs.
-            ushort resNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+            ushort resNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
             IsaResourceState state = IsaResourceState.IsaResStateInvalid;
 
             if (resNumber > 0)
@@ -492,7 +492,7 @@ namespace ZalveLia.OPC.DA
                 }
 
                 //Start comm element if needed
-                if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).CommElement)
+                if (theRequest.AddressSpaceElement.CommElement)
                 {
                     clientResponseStartTime = DateTime.UtcNow;
                     clientResponseDuration = clientResponseStartTime - executeStartDate;
@@ -818,9 +818,9 @@ namespace ZalveLia.OPC.DA
 
             // The write batch always starts from the head of opcRequestVarList. The caller must
             // have put a write there.
-            IsaRequest myRequest = (IsaRequest)this.opcRequestVarList[0];
+            IsaRequest myRequest = this.opcRequestVarList[0];
 
-            if (IsReadyToExecute(myRequest, ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb) == true)
+            if (IsReadyToExecute(myRequest, myRequest.AddressSpaceElement.IsaTargetResNb) == true)
             {
                 ReadWriteRequest myVar, wrVar, rdVar;
                 uint varAddress, sizeOfWriteRequest;
@@ -834,20 +834,20 @@ namespace ZalveLia.OPC.DA
 
                 myVar = null;
                 badConfig = false;
-                myRequestedResourceNumber = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb;
+                myRequestedResourceNumber = myRequest.AddressSpaceElement.IsaTargetResNb;
                 sourceResource = myRequestedResourceNumber;
                 OpcForm.OPCLog.Debug("isaComRsiThread: WRITE variable,  Res:" + myRequestedResourceNumber);
                 requestedRSIChannel = (ushort)resourceRsiChannels[sourceResource];
 
-                if (((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).isBitField == true)
+                if (myRequest.AddressSpaceElement.isBitField == true)
                 {
-                    myVar = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).ElementOriginalType, sourceResource);
+                    myVar = new ReadWriteRequest(myRequest.AddressSpaceElement.ElementOriginalType, sourceResource);
                 }
                 else
                 {
-                    myVar = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarIXLSimpleType, sourceResource);
+                    myVar = new ReadWriteRequest(myRequest.AddressSpaceElement.IsaVarIXLSimpleType, sourceResource);
                 }
-                myVar.VA = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarVa;
+                myVar.VA = myRequest.AddressSpaceElement.IsaVarVa;
 
                 // EnterValueToWriteInRequest is called for every variable, and a bad value anywhere
                 // in the batch sets badConfig.
@@ -874,10 +874,10 @@ namespace ZalveLia.OPC.DA
                        (variableCountInPacket <= 65534) &&
                        (sizeOfWriteRequest <= (clientToServerMaxSize - 13)))
                 {
-                    myRequest = (IsaRequest)opcRequestVarList[variableCountInPacket];
+                    myRequest = opcRequestVarList[variableCountInPacket];
 
                     if ((myRequest.IsaTransactionType != EtcpRequestCode.IsaWrite) ||
-                        (sourceResource != ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaTargetResNb) ||
+                        (sourceResource != myRequest.AddressSpaceElement.IsaTargetResNb) ||
                         ((sizeOfWriteRequest + GetVariableBlockSize(myRequest)) > (clientToServerMaxSize - 13)))
                     {
                         break;//We read the same resource in for each queue
@@ -886,15 +886,15 @@ namespace ZalveLia.OPC.DA
                     {
                         variableCountInPacket++;
 
-                        if (((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).isBitField == true)
+                        if (myRequest.AddressSpaceElement.isBitField == true)
                         {
-                            myVar = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).ElementOriginalType, sourceResource);
+                            myVar = new ReadWriteRequest(myRequest.AddressSpaceElement.ElementOriginalType, sourceResource);
                         }
                         else
                         {
-                            myVar = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarIXLSimpleType, sourceResource);
+                            myVar = new ReadWriteRequest(myRequest.AddressSpaceElement.IsaVarIXLSimpleType, sourceResource);
                         }
-                        myVar.VA = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarVa;
+                        myVar.VA = myRequest.AddressSpaceElement.IsaVarVa;
 
                         badConfig = EnterValueToWriteInRequest(myRequest, myVar, writeRequestedVariable) || badConfig;
 
@@ -949,8 +949,8 @@ namespace ZalveLia.OPC.DA
                         // requests before them.
                         for (i = 0; i < variableCountInPacket; i++)
                         {
-                            myRequest = (IsaRequest)this.opcRequestVarList[0];
-                            varAddress = ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).IsaVarVa;
+                            myRequest = this.opcRequestVarList[0];
+                            varAddress = myRequest.AddressSpaceElement.IsaVarVa;
                             wrVar = (ReadWriteRequest)writeRequestedVariable[varAddress];
                             if (badConfig == true)
                             {
@@ -960,7 +960,7 @@ namespace ZalveLia.OPC.DA
 
                             myRequest.Value = new ValueQT(myRequest.Value.Data, wrVar.Quality, DateTime.UtcNow);
 
-                            OpcForm.OPCLog.Debug("isaComRsiThread: WRITE updated for item:" + ((ZalveLiaDaAddressSpaceElement)myRequest.AddressSpaceElement).ItemId +
+                            OpcForm.OPCLog.Debug("isaComRsiThread: WRITE updated for item:" + myRequest.AddressSpaceElement.ItemId +
                                                 " value=" + myRequest.Value.Data + " quality=" + wrVar.Quality);
 
                             if (serverErrorExcp == true)
@@ -1077,7 +1077,7 @@ namespace ZalveLia.OPC.DA
             if (IsReadyToExecute(theRequest, 0) == true)
             {
                 bool doIt = true;
-                ushort targetResource = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort targetResource = theRequest.AddressSpaceElement.IsaTargetResNb;
 
                 // While clients are using the cache, it is flagged invalid first and the reload
                 // waits up to 5 s for a reader to acknowledge. Each poll sleeps
@@ -1166,12 +1166,12 @@ namespace ZalveLia.OPC.DA
         {
             EnumResultCode result = EnumResultCode.S_OK;
 
-            if (IsReadyToExecute(theRequest, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb) == true)
+            if (IsReadyToExecute(theRequest, theRequest.AddressSpaceElement.IsaTargetResNb) == true)
             {
                 // The item value must be a bool: true locks and false unlocks. Any other type
                 // makes this cast throw.
                 bool lockValue = (bool)theRequest.Value.Data;
-                ushort myRequestedResourceNumber = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort myRequestedResourceNumber = theRequest.AddressSpaceElement.IsaTargetResNb;
                 ushort requestedRSIChannel = (ushort)resourceRsiChannels[myRequestedResourceNumber];
 
                 if (lockValue == true)
@@ -1179,11 +1179,11 @@ namespace ZalveLia.OPC.DA
                     // Variables in INTERNAL memory use the extended lock, which also sends the
                     // size of the variable. Other memory uses the I/O lock, which sends only the
                     // VA.
-                    if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarMemory == EnumIsaVarMemory.INTERNAL)
+                    if (theRequest.AddressSpaceElement.IsaVarMemory == EnumIsaVarMemory.INTERNAL)
                     {
                         RsiLock myLock = new RsiLock();
-                        if (myLock.SendIoLockEnh(this.myRsiStream, this.netRd, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,
-                            ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize, myRequestedResourceNumber, requestedRSIChannel) == false)
+                        if (myLock.SendIoLockEnh(this.myRsiStream, this.netRd, theRequest.AddressSpaceElement.IsaVarVa,
+                            theRequest.AddressSpaceElement.IsaVarSize, myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             // On failure the item still echoes the requested lock state, but with
                             // BAD quality.
@@ -1195,13 +1195,13 @@ namespace ZalveLia.OPC.DA
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            OpcForm.OPCLog.Debug("isaComRsiThread: Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                     else
                     {
                         RsiIoLock myLock = new RsiIoLock();
-                        if (myLock.SendIoLock(this.myRsiStream, this.netRd, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,
+                        if (myLock.SendIoLock(this.myRsiStream, this.netRd, theRequest.AddressSpaceElement.IsaVarVa,
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
@@ -1212,7 +1212,7 @@ namespace ZalveLia.OPC.DA
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Lock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Lock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
 
                     }
@@ -1221,10 +1221,10 @@ namespace ZalveLia.OPC.DA
                 {
                     // Unlocking follows the same split as locking: the extended form with size for
                     // INTERNAL memory, and the VA-only I/O form for everything else.
-                    if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarMemory == EnumIsaVarMemory.INTERNAL)
+                    if (theRequest.AddressSpaceElement.IsaVarMemory == EnumIsaVarMemory.INTERNAL)
                     {
                         RsiUnlock myLock = new RsiUnlock();
-                        if (myLock.SendIoUnlockEnh(this.myRsiStream, this.netRd, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize,
+                        if (myLock.SendIoUnlockEnh(this.myRsiStream, this.netRd, theRequest.AddressSpaceElement.IsaVarVa, theRequest.AddressSpaceElement.IsaVarSize,
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
@@ -1235,14 +1235,14 @@ namespace ZalveLia.OPC.DA
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            OpcForm.OPCLog.Debug("isaComRsiThread: Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
 
                     }
                     else
                     {
                         RsiIoUnlock myLock = new RsiIoUnlock();
-                        if (myLock.SendIoUnlock(this.myRsiStream, this.netRd, ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa,
+                        if (myLock.SendIoUnlock(this.myRsiStream, this.netRd, theRequest.AddressSpaceElement.IsaVarVa,
                             myRequestedResourceNumber, requestedRSIChannel) == false)
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.BAD, DateTime.UtcNow);
@@ -1253,7 +1253,7 @@ namespace ZalveLia.OPC.DA
                         else
                         {
                             theRequest.Value = new ValueQT(lockValue, EnumQuality.GOOD, DateTime.UtcNow);
-                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Unlock successfully, VA=" + ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa);
+                            OpcForm.OPCLog.Debug("isaComRsiThread: Res:" + myRequestedResourceNumber + ", Unlock successfully, VA=" + theRequest.AddressSpaceElement.IsaVarVa);
                         }
                     }
                 }

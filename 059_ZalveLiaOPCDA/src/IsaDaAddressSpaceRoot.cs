@@ -182,7 +182,7 @@ namespace ZalveLia.OPC.DA
 
           if ( validChildAskedFor == false ) {
 
-            ZalveLiaDaAddressSpaceElement newElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement () as ZalveLiaDaAddressSpaceElement;
+            ZalveLiaDaAddressSpaceElement newElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement ();
 
             // Only names that differ in case, or contain brackets, get a cached copy; other
             // matches return a fresh non-I/O node to avoid the costly copy on each query.
@@ -256,7 +256,7 @@ namespace ZalveLia.OPC.DA
                 Softing.OPCToolbox.Server.Application.Instance.DaAddressSpaceRoot.GetChildren ()) as ZalveLiaDaAddressSpaceElement;
           }
 
-          ZalveLiaDaAddressSpaceElement newElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement () as ZalveLiaDaAddressSpaceElement;
+          ZalveLiaDaAddressSpaceElement newElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement ();
 
           //creating child for an element
           newElement.HasChildren = false;
@@ -290,7 +290,7 @@ namespace ZalveLia.OPC.DA
         OpcForm.OPCLog.Error ("QueryAddressSpaceElementData : Rejected Item : " + anElementID);
       }
 
-      ZalveLiaDaAddressSpaceElement rejectedElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement () as ZalveLiaDaAddressSpaceElement;
+      ZalveLiaDaAddressSpaceElement rejectedElement = ((MyCreator)Softing.OPCToolbox.Server.Application.Instance.Creator).CreateMyDaAddressSpaceElement ();
       rejectedElement.HasChildren = false;
       rejectedElement.AccessRights = EnumAccessRights.READWRITEABLE;
       rejectedElement.IoMode = EnumIoMode.POLL;

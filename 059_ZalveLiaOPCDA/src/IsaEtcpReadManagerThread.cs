@@ -214,7 +214,7 @@ namespace ZalveLia.OPC.DA
             // The overload threshold uses the larger of the monitored-variable count and the cache
             // size, so a cache that has grown past the registered count does not trigger an early
             // flush.
-            if ((long)nbVarRegInOpc < myReadRequestCache.CacheSize())
+            if (nbVarRegInOpc < myReadRequestCache.CacheSize())
             {
               nbVarRegInOpc = (uint)myReadRequestCache.CacheSize();
             }
@@ -240,7 +240,7 @@ namespace ZalveLia.OPC.DA
                   {
                     opcRequestSaved = opcRequestVarList[0];
 
-                    varVA = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarVa;
+                    varVA = opcRequestSaved.AddressSpaceElement.IsaVarVa;
 
                     // An unresolved (indirect) VA has no cache entry of its own. Only lock queries
                     // get a value here, and it is marked BAD_DEVICE_FAILURE; other kinds are
@@ -254,21 +254,21 @@ namespace ZalveLia.OPC.DA
                       }
                       else
                       {
-                        if (((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).isBitField)
+                        if (opcRequestSaved.AddressSpaceElement.isBitField)
                         {
                           readWriteRequestSaved 
-                              = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ElementOriginalType);
+                              = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.ElementOriginalType);
                         }
                         else
                         {
                           readWriteRequestSaved 
-                              = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarIXLSimpleType);
+                              = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         readWriteRequestSaved.VA = varVA;
                         readWriteRequestSaved.Quality = EnumQuality.UNCERTAIN_LAST_USABLE;
                         readWriteRequestSaved.Timestamp = System.DateTime.UtcNow;
                         readWriteRequestSaved.IsRequestPending = false;
-                        readWriteRequestSaved.Size = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarSize;
+                        readWriteRequestSaved.Size = opcRequestSaved.AddressSpaceElement.IsaVarSize;
                         // Sizes below 4 bytes are raised to 4, the smallest transfer unit used in
                         // every path that creates a cache entry.
                         if (readWriteRequestSaved.Size < 4)
@@ -330,13 +330,13 @@ namespace ZalveLia.OPC.DA
                 while (opcRequestVarList.Count > 0 && opcRequestVarList[0].IsaTransactionType == EtcpRequestCode.IsaRead)
                 {
                   opcRequestSaved = opcRequestVarList[0];
-                  varVA = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarVa;
+                  varVA = opcRequestSaved.AddressSpaceElement.IsaVarVa;
 
                   if (OpcForm.OPCLog.IsDebugEnabled)
                     OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Read request VA :" + varVA);
 
 
-                  readIsDisabled = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ReadDisable;
+                  readIsDisabled = opcRequestSaved.AddressSpaceElement.ReadDisable;
 
                   insertPending = false;
 
@@ -351,24 +351,24 @@ namespace ZalveLia.OPC.DA
                   }
                   else if (varVA == 0)
                   {
-                    if (((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).isBitField)
+                    if (opcRequestSaved.AddressSpaceElement.isBitField)
                     {
                       readWriteRequestSaved
-                            = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ElementOriginalType);
+                            = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.ElementOriginalType);
                       readWriteRequestSaved.Quality = EnumQuality.BAD_CONFIG_ERROR;
                       if (OpcForm.OPCLog.IsErrorEnabled)
                         OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
-                          + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                          + opcRequestSaved.AddressSpaceElement.ItemId 
                           + ", BitField Type: " + readWriteRequestSaved.Type.ToString());
                     }
                     else
                     {
                       readWriteRequestSaved
-                            = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarIXLSimpleType);
+                            = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.IsaVarIXLSimpleType);
                       readWriteRequestSaved.Quality = EnumQuality.BAD_CONFIG_ERROR;
                       if (OpcForm.OPCLog.IsErrorEnabled)
                         OpcForm.OPCLog.Error("IsaEtcpReadManagerThread: Res:" + resourceNumber + ", Read of VA=0, Item: " 
-                          + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                          + opcRequestSaved.AddressSpaceElement.ItemId 
                           + ", Type: " + readWriteRequestSaved.Type.ToString());
                     }
                   }
@@ -405,7 +405,7 @@ namespace ZalveLia.OPC.DA
                       {
                         if (OpcForm.OPCLog.IsDebugEnabled)
                           OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Cache expired:" 
-                            + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                            + opcRequestSaved.AddressSpaceElement.ItemId 
                             + ", Cache Timestamp=" + readWriteRequestSaved.Timestamp + "("
 													+ readWriteRequestSaved.Timestamp.Millisecond + " ms)");
 
@@ -421,7 +421,7 @@ namespace ZalveLia.OPC.DA
                       {
                         if (OpcForm.OPCLog.IsDebugEnabled)
                           OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Cache NOT expired:"
-                            + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                            + opcRequestSaved.AddressSpaceElement.ItemId 
                             + ", Cache Timestamp=" + readWriteRequestSaved.Timestamp + "("
                             + readWriteRequestSaved.Timestamp.Millisecond + " ms)");
                       }                               
@@ -430,7 +430,7 @@ namespace ZalveLia.OPC.DA
                     {
                       if (OpcForm.OPCLog.IsDebugEnabled)
                         OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Request Pending:"
-                          + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId);
+                          + opcRequestSaved.AddressSpaceElement.ItemId);
                     }
                   }
                   else
@@ -442,27 +442,27 @@ namespace ZalveLia.OPC.DA
 
                     ReadWriteRequest readRequest = null;
 
-                    if (((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).isBitField)
+                    if (opcRequestSaved.AddressSpaceElement.isBitField)
                     {
                       readRequest 
-                            = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ElementOriginalType);
+                            = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.ElementOriginalType);
                     }
                     else
                     {
                       readRequest 
-                            = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarIXLSimpleType);
+                            = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.IsaVarIXLSimpleType);
                     }
                     readRequest.VA = varVA;
 
                     if (OpcForm.OPCLog.IsDebugEnabled)
                       OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Adding in cache :"
-                        + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                        + opcRequestSaved.AddressSpaceElement.ItemId 
                         + ", VA = " + varVA);
 
                     readRequest.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
                     readRequest.Timestamp = System.DateTime.UtcNow;
                     readRequest.IsRequestPending = true;
-                    readRequest.Size = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarSize;
+                    readRequest.Size = opcRequestSaved.AddressSpaceElement.IsaVarSize;
                     if (readRequest.Size < 4)
                     {
                       readRequest.Size = 4;
@@ -530,9 +530,9 @@ namespace ZalveLia.OPC.DA
                 opcRequestSaved = opcRequestVarList[0];
 
 
-                varVA = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarVa;
+                varVA = opcRequestSaved.AddressSpaceElement.IsaVarVa;
 
-                readIsDisabled = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ReadDisable;
+                readIsDisabled = opcRequestSaved.AddressSpaceElement.ReadDisable;
 
 
                 if (readIsDisabled)
@@ -572,7 +572,7 @@ namespace ZalveLia.OPC.DA
 
                       if (OpcForm.OPCLog.IsDebugEnabled)
                         OpcForm.OPCLog.Debug("IsaEtcpReadManagerThread: Lock Cache expired:"
-                          + ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ItemId 
+                          + opcRequestSaved.AddressSpaceElement.ItemId 
                           + ", LockRequestTime=" + myOutReadRequestQueue.LockTimestamp);
                     }
 
@@ -586,13 +586,13 @@ namespace ZalveLia.OPC.DA
 
                     // Lock-only entries are inserted as not pending, so a later plain read of the
                     // same VA can still queue a real read.
-                    readRequest = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).ElementOriginalType);
+                    readRequest = new ReadWriteRequest(opcRequestSaved.AddressSpaceElement.ElementOriginalType);
 
                     readRequest.VA = varVA;
                     readRequest.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
                     readRequest.Timestamp = System.DateTime.UtcNow;
                     readRequest.IsRequestPending = false;
-                    readRequest.Size = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaVarSize;
+                    readRequest.Size = opcRequestSaved.AddressSpaceElement.IsaVarSize;
                     if (readRequest.Size < 4)
                     {
                       readRequest.Size = 4;
@@ -657,8 +657,8 @@ namespace ZalveLia.OPC.DA
 
               if (opcRequestSaved.IsaTransactionType == EtcpRequestCode.IsaGetCompileDate)
               {
-                ushort resnb = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetResNb;
-                String targetip = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetIp;
+                ushort resnb = opcRequestSaved.AddressSpaceElement.IsaTargetResNb;
+                String targetip = opcRequestSaved.AddressSpaceElement.IsaTargetIp;
                 // The rdcc table is keyed as "ip,resourceNumber".
                 String tableKey = targetip;
                 tableKey += ",";
@@ -686,8 +686,8 @@ namespace ZalveLia.OPC.DA
 
               if (opcRequestSaved.IsaTransactionType == EtcpRequestCode.IsaGetCompileCrc)
               {
-                ushort resnb = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetResNb;
-                String targetip = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetIp;
+                ushort resnb = opcRequestSaved.AddressSpaceElement.IsaTargetResNb;
+                String targetip = opcRequestSaved.AddressSpaceElement.IsaTargetIp;
                 String tableKey = targetip;
                 tableKey += ",";
                 tableKey += resnb.ToString();
@@ -709,8 +709,8 @@ namespace ZalveLia.OPC.DA
 
               if (opcRequestSaved.IsaTransactionType == EtcpRequestCode.IsaGetCompileVersion)
               {
-                ushort resnb = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetResNb;
-                String targetip = ((ZalveLiaDaAddressSpaceElement)opcRequestSaved.AddressSpaceElement).IsaTargetIp;
+                ushort resnb = opcRequestSaved.AddressSpaceElement.IsaTargetResNb;
+                String targetip = opcRequestSaved.AddressSpaceElement.IsaTargetIp;
                 String tableKey = targetip;
                 tableKey += ",";
                 tableKey += resnb.ToString();
@@ -914,7 +914,7 @@ namespace ZalveLia.OPC.DA
       ReadWriteRequest readRequest;
 
 
-      UInt32 varVAIndirect    = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaIndirect;
+      UInt32 varVAIndirect    = theRequest.AddressSpaceElement.IsaVarVaIndirect;
       UInt32 varVA;
 
       TimeSpan connectionTimeoutInt 
@@ -934,7 +934,7 @@ namespace ZalveLia.OPC.DA
         {
 
           varVA = (uint)opcIndirectReadRequest.Value;
-          varVA += ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaOffsetIndirect;
+          varVA += theRequest.AddressSpaceElement.IsaVarVaOffsetIndirect;
 
           if (!opcIndirectReadRequest.IsRequestPending)
           {
@@ -995,21 +995,21 @@ namespace ZalveLia.OPC.DA
           {
             readRequest = null;
 
-            if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
+            if (theRequest.AddressSpaceElement.isBitField)
             {
               readRequest 
-                    = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                    = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
             }
             else
             {
               readRequest
-                    = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                    = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
             }
             readRequest.VA = varVA;
             readRequest.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
             readRequest.Timestamp = System.DateTime.UtcNow;
             readRequest.IsRequestPending = true;
-            readRequest.Size = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+            readRequest.Size = theRequest.AddressSpaceElement.IsaVarSize;
             if (readRequest.Size < 4)
             {
               readRequest.Size = 4;
@@ -1052,7 +1052,7 @@ namespace ZalveLia.OPC.DA
         readRequest.Quality = EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
         readRequest.Timestamp = System.DateTime.UtcNow;
         readRequest.IsRequestPending = true;
-        readRequest.Size = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+        readRequest.Size = theRequest.AddressSpaceElement.IsaVarSize;
         if (readRequest.Size < 4)
         {
           readRequest.Size = 4;
@@ -1276,9 +1276,9 @@ namespace ZalveLia.OPC.DA
         {
           // Splits the microseconds into whole and fractional milliseconds. For example, 2500 us
           // becomes 2 + 0.5 = 2.5 ms.
-          cycleTimeMs = (float)(cycleTimeMicro / 1000);
+          cycleTimeMs = cycleTimeMicro / 1000;
 
-          float cycleTimeRemainder = (float)(cycleTimeMicro % 1000);
+          float cycleTimeRemainder = cycleTimeMicro % 1000;
           cycleTimeRemainder /= 1000;
 
           cycleTimeMs += cycleTimeRemainder;
@@ -1292,7 +1292,7 @@ namespace ZalveLia.OPC.DA
 
         if (AskSystemVariableValue(ISA_SYSVA_TCYCYCTIME, ref cycleTime, ref status))
         {
-          cycleTimeMs = (float)cycleTime;
+          cycleTimeMs = cycleTime;
           theRequest.Value = new ValueQT(cycleTimeMs, EnumQuality.GOOD, System.DateTime.UtcNow);
         }
       }

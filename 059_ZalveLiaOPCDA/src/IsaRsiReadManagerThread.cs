@@ -127,7 +127,7 @@ namespace ZalveLia.OPC.DA
 			{
 				// One outgoing queue per resource, keyed by resource number; the communication
 				// thread receives this same table and drains it.
-				readRequestQueue= new ReadRequestList((uint)0);
+				readRequestQueue= new ReadRequestList(0);
 				myOutReadRequestQueues.Add(resDesc.ResNumber, readRequestQueue);
 				// Int64.MaxValue is the "no sample yet" marker; the main loop keeps the lowest
 				// queue length seen, and OneMinuteUpdate resets it to this marker.
@@ -193,7 +193,7 @@ namespace ZalveLia.OPC.DA
 			defaultLockInterval= new TimeSpan(vmCycleTimeSpan.Ticks);
 			ReadWriteRequest requestForLockBit= null;
 			requestForLockBit = new ReadWriteRequest(IsaVariableIXLSimpleType.BOOL);			
-			requestForLockBit.VA= (uint)0xFAFAFAFA;
+			requestForLockBit.VA= 0xFAFAFAFA;
 			requestForLockBit.IsRequestPending= false;
 
 			//--------------
@@ -262,7 +262,7 @@ namespace ZalveLia.OPC.DA
 						// count, the cache is not empty, and at least two minute updates have run.
 						// Example: with 200 monitored variables, more than 1000 queued requests
 						// trigger it.
-						if ( (opcRequestVarList.Count > (long)(5*maximumVariableMonitored)) &&
+						if ( (opcRequestVarList.Count > 5 * maximumVariableMonitored) &&
 						     (myReadRequestCache.CacheSize() > 0) && detectClientRequestFlag)
 						{
                             OpcForm.OPCLog.Error("IsaRsiReadManagerThread: , Exceeding polling rate capacity, cache size = "+ myReadRequestCache.CacheSize()
@@ -276,9 +276,9 @@ namespace ZalveLia.OPC.DA
 								while(opcRequestVarList.Count > 0)
 								{
 									theRequest= opcRequestVarList[0];
-									UInt16 resNumber= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+									UInt16 resNumber= theRequest.AddressSpaceElement.IsaTargetResNb;
 																	   								
-									UInt32 varVa= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa;
+									UInt32 varVa= theRequest.AddressSpaceElement.IsaVarVa;
 									// verify if VA is not UINT32_MAX
 								
 									if ( (varVa != UInt32.MaxValue) )
@@ -291,19 +291,19 @@ namespace ZalveLia.OPC.DA
 										}
 										else
 										{
-											if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
+											if (theRequest.AddressSpaceElement.isBitField)
 											{
-												theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resNumber);
+												theAnswerResult= new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType, resNumber);
 											}
 											else
 											{
-												theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType, resNumber);
+												theAnswerResult= new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType, resNumber);
 											}
 											theAnswerResult.VA= varVa;
 											theAnswerResult.Quality= EnumQuality.UNCERTAIN_LAST_USABLE;
 											theAnswerResult.Timestamp= DateTime.UtcNow;
 											theAnswerResult.IsRequestPending= false;
-											theAnswerResult.Size= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize ;
+											theAnswerResult.Size= theRequest.AddressSpaceElement.IsaVarSize ;
 											// Sizes below 4 bytes are raised to 4 so that every
 											// entry covers at least one 32-bit word.
 											if (theAnswerResult.Size < 4)
@@ -336,7 +336,7 @@ namespace ZalveLia.OPC.DA
 							{
 								theRequest= opcRequestVarList[0];
 
-								UInt16 resNumber= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+								UInt16 resNumber= theRequest.AddressSpaceElement.IsaTargetResNb;
 								UInt16 resourceNumber= resNumber;
 								ReadRequestList outgoingRquestQueue = (ReadRequestList)myOutReadRequestQueues[resNumber];
 								// The expiration time is read once per batch, so an update made by
@@ -348,7 +348,7 @@ namespace ZalveLia.OPC.DA
 								// other resource.
 								do
 								{
-									UInt32 varVa = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa;
+									UInt32 varVa = theRequest.AddressSpaceElement.IsaVarVa;
 									string vaKey= GetDualKey(resNumber, varVa);
 
 									TimeSpan myCycleTime= (TimeSpan) resourceCycleTimes[resNumber];
@@ -356,7 +356,7 @@ namespace ZalveLia.OPC.DA
 									OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Read request VA :"+varVa);
 																		
 									// check if the variable is read disabled ...
-									readDisable= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ReadDisable;
+									readDisable= theRequest.AddressSpaceElement.ReadDisable;
 									
 									// check if the variable is read indirect ...
 									isVaIndirect= false;
@@ -373,15 +373,15 @@ namespace ZalveLia.OPC.DA
 									else if (varVa == 0)
 									{
 										// Items Without VAS; functions,behaviors, assol etc
-										if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
+										if (theRequest.AddressSpaceElement.isBitField)
 										{
-											theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resourceNumber);
+											theAnswerResult= new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType, resourceNumber);
 											theAnswerResult.Quality= EnumQuality.BAD_CONFIG_ERROR;
 											OpcForm.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", BitField Type: " + theAnswerResult.Type.ToString());
 										}
 										else
 										{
-											theAnswerResult= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType,resourceNumber);
+											theAnswerResult= new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType,resourceNumber);
 											theAnswerResult.Quality= EnumQuality.BAD_CONFIG_ERROR;
 											OpcForm.OPCLog.Error("IsaRsiReadManagerThread: Res:"+resNumber+", Read of VA=0, Item: " + theRequest.AddressSpaceElement.ItemId + ", Type: " + theAnswerResult.Type.ToString());
 										}
@@ -404,7 +404,7 @@ namespace ZalveLia.OPC.DA
 											if (! theAnswerResult.IsRequestPending)
 											{
 												// Time adaptation. The result never be more expired than the MAX expiration time, evaluate by token arrival.
-												TimeSpan durationItemInCache = new TimeSpan((long)(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT));
+												TimeSpan durationItemInCache = new TimeSpan(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT);
 												UpdateReadExpirationTime(resourceNumber, theRequest, theRequest.AddressSpaceElement.UpdateRate);
 												
 												TimeSpan cacheExpirationTime = DateTime.UtcNow - theAnswerResult.Timestamp;
@@ -437,13 +437,13 @@ namespace ZalveLia.OPC.DA
 										UpdateReadExpirationTime(resourceNumber, theRequest, theRequest.AddressSpaceElement.UpdateRate);
 										OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Read Cache:"+theRequest.AddressSpaceElement.ItemId);
 										ReadWriteRequest theReq= null;
-										if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
+										if (theRequest.AddressSpaceElement.isBitField)
 										{
-											theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resNumber);
+											theReq= new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType, resNumber);
 										}
 										else
 										{
-											theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType, resNumber);
+											theReq= new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType, resNumber);
 										}
 										theReq.VA= varVa;
 										theReq.ResourceNumber = resourceNumber;
@@ -453,7 +453,7 @@ namespace ZalveLia.OPC.DA
 										theReq.Quality= EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
 										theReq.Timestamp= DateTime.UtcNow;
 										theReq.IsRequestPending= true;
-										theReq.Size= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+										theReq.Size= theRequest.AddressSpaceElement.IsaVarSize;
 										if (theReq.Size < 4)
 											theReq.Size= 4;
 										myReadRequestCache.InsertRVA(theReq, resourceNumber);
@@ -500,7 +500,7 @@ namespace ZalveLia.OPC.DA
 									if (opcRequestVarList.Count>0)
                                     {
 										theRequest= opcRequestVarList[0];
-										resNumber= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+										resNumber= theRequest.AddressSpaceElement.IsaTargetResNb;
 									}
 								} while ( (opcRequestVarList.Count > 0) && 
 										(theRequest.IsaTransactionType == EtcpRequestCode.IsaRead) && 
@@ -518,7 +518,7 @@ namespace ZalveLia.OPC.DA
 							bool criticalSectionLockStatus = false;
 							
 							theRequest= opcRequestVarList[0];
-							UInt16 resNumber= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+							UInt16 resNumber= theRequest.AddressSpaceElement.IsaTargetResNb;
 							UInt16 resourceNumber= resNumber;
 
 							ReadRequestList outgoingRquestQueue = (ReadRequestList)myOutReadRequestQueues[resourceNumber];
@@ -531,14 +531,14 @@ namespace ZalveLia.OPC.DA
 							{
 								criticalSectionLockStatus = false;
 								
-								UInt32 varVa= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVa;
+								UInt32 varVa= theRequest.AddressSpaceElement.IsaVarVa;
 								string vaKey= GetDualKey(resNumber, varVa);
 
 								TimeSpan myCycleTime = (TimeSpan) resourceCycleTimes[resNumber];
 								
 								
 								// check if the variable is read disabled ...
-								readDisable= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ReadDisable;
+								readDisable= theRequest.AddressSpaceElement.ReadDisable;
 								
 								// if variable is read disabled
 								if (readDisable)
@@ -550,7 +550,7 @@ namespace ZalveLia.OPC.DA
 								{
 									criticalSectionLockStatus = myReadRequestCache[vaKey].IsLocked;
 									
-									TimeSpan durationItemInCache = new TimeSpan((long)(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT));
+									TimeSpan durationItemInCache = new TimeSpan(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT);
 									// Lock expiry uses one timestamp per resource queue, not per
 									// variable, so all lock items of a resource share one refresh.
 									TimeSpan cacheExpirationTime = DateTime.UtcNow - outgoingRquestQueue.LockTimestamp;
@@ -580,7 +580,7 @@ namespace ZalveLia.OPC.DA
 									// add in the cache 
 									OpcForm.OPCLog.Debug("IsaRsiReadManagerThread: Adding in Lock Cache:"+theRequest.AddressSpaceElement.ItemId);
 									ReadWriteRequest theReq= null;
-									theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, resNumber);
+									theReq= new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType, resNumber);
 									theReq.VA= varVa;
 									theReq.ResourceNumber = resourceNumber;
 									theReq.Quality= EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
@@ -589,7 +589,7 @@ namespace ZalveLia.OPC.DA
 									// the lock bit is fetched through requestForLockBit and not
 									// through this entry.
 									theReq.IsRequestPending= false;
-									theReq.Size= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+									theReq.Size= theRequest.AddressSpaceElement.IsaVarSize;
 									if (theReq.Size < 4)
 										theReq.Size= 4;
 									myReadRequestCache.InsertRVA(theReq, resourceNumber);
@@ -620,7 +620,7 @@ namespace ZalveLia.OPC.DA
 								if (opcRequestVarList.Count>0)
                                 {
 									theRequest= opcRequestVarList[0];
-									resNumber= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+									resNumber= theRequest.AddressSpaceElement.IsaTargetResNb;
 								}
 							} while ( (opcRequestVarList.Count>0) && 
 								(theRequest.IsaTransactionType == EtcpRequestCode.IsaGetLock) && 
@@ -658,8 +658,8 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileDate)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;								
-							String ipr= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetIp;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;								
+							String ipr= theRequest.AddressSpaceElement.IsaTargetIp;
 							
 							String keyg= ipr;
 							keyg+= ",";
@@ -689,8 +689,8 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileCrc)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;								
-							String ipr= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetIp;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;								
+							String ipr= theRequest.AddressSpaceElement.IsaTargetIp;
 							
 							String keyg= ipr;
 							keyg+= ",";
@@ -716,8 +716,8 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetCompileVersion)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;								
-							String ipr= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetIp;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;								
+							String ipr= theRequest.AddressSpaceElement.IsaTargetIp;
 							
 							String keyg= ipr;
 							keyg+= ",";
@@ -743,7 +743,7 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetDownloadResFile)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;
 							Hashtable downloadedResources= myCommThread.CurrentDownloadedResourceFileNames;
 							
 							if (downloadedResources.Contains( rNb))
@@ -768,7 +768,7 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetDownloadResPercentage)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;
 							Hashtable downloadedResources= myCommThread.CurrentDownloadedResourceFilePercents;
 							
 							if (downloadedResources.Contains( rNb))
@@ -817,7 +817,7 @@ namespace ZalveLia.OPC.DA
 						//-----------------------------------
 						else if ( theRequest.IsaTransactionType == EtcpRequestCode.IsaGetCycleTime)
 						{
-							UInt16 rNb= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+							UInt16 rNb= theRequest.AddressSpaceElement.IsaTargetResNb;
 							ExecuteGetCycleTime(rNb, theRequest);
 							
 							theRequest.Result= EnumResultCode.S_OK;
@@ -961,9 +961,9 @@ namespace ZalveLia.OPC.DA
 			// IsaVarVaOffsetIndirect gives the target VA, which is then cached and read.
 			TimeSpan myReadExpirationTime = (TimeSpan) readExpirationTimes[theResNumber];
 			
-			TimeSpan durationItemInCache = new TimeSpan((long)(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT));
+			TimeSpan durationItemInCache = new TimeSpan(theRequest.AddressSpaceElement.UpdateRate * CONNECTION_TRANSMIT_TIMEOUT);
 			
-			directVa= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaIndirect;
+			directVa= theRequest.AddressSpaceElement.IsaVarVaIndirect;
 			
 			directAdrResult= GetDualKey(theResNumber, directVa);
 			
@@ -975,7 +975,7 @@ namespace ZalveLia.OPC.DA
 					// The pointer value must have GOOD quality before it is used as an address; a
 					// pointer without GOOD quality is never dereferenced.
 					xVarVa= (UInt32)inRequestVA.Value;
-					xVarVa += ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarVaOffsetIndirect;
+					xVarVa += theRequest.AddressSpaceElement.IsaVarVaOffsetIndirect;
 					
 					if (!inRequestVA.IsRequestPending)
 					{
@@ -1029,20 +1029,20 @@ namespace ZalveLia.OPC.DA
 					{
 						// Items not found in the cache			
 						ReadWriteRequest theReq;
-						if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField)
+						if (theRequest.AddressSpaceElement.isBitField)
 						{
-							theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType, theResNumber);
+							theReq= new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType, theResNumber);
 						}
 						else
 						{
-							theReq= new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType, theResNumber);
+							theReq= new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType, theResNumber);
 						}
 						theReq.VA= xVarVa;
 						theReq.ResourceNumber = theResNumber;
 						theReq.Quality= EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
 						theReq.Timestamp= DateTime.UtcNow;
 						theReq.IsRequestPending= true;
-						theReq.Size= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+						theReq.Size= theRequest.AddressSpaceElement.IsaVarSize;
 						if (theReq.Size < 4)
 							theReq.Size= 4;
 						myReadRequestCache.InsertRVA(theReq, theResNumber);
@@ -1080,7 +1080,7 @@ namespace ZalveLia.OPC.DA
 				theReq2.Quality= EnumQuality.BAD_WAITING_FOR_INITIAL_DATA;
 				theReq2.Timestamp= DateTime.UtcNow;
 				theReq2.IsRequestPending= true;
-				theReq2.Size= ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarSize;
+				theReq2.Size= theRequest.AddressSpaceElement.IsaVarSize;
 				if (theReq2.Size < 4)
 					theReq2.Size= 4;
 				myReadRequestCache.InsertRVA(theReq2, theResNumber);
@@ -1268,7 +1268,7 @@ namespace ZalveLia.OPC.DA
 			// Expiration is 90% of the larger of the VM cycle and the fastest client rate, so a
 			// value is re-read slightly before a client would poll it again. Example: VM cycle 100
 			// ms and fastest client rate 250 ms give 250 * 0.9 = 225 ms.
-			TimeSpan readExpirationInterval = new TimeSpan((long)(tempVar * (TICKS_PER_MILLI_SECOND*90/100)));
+			TimeSpan readExpirationInterval = new TimeSpan(tempVar * (TICKS_PER_MILLI_SECOND * 90 / 100));
 
 			if( readExpirationInterval.TotalMilliseconds != currentResourceExpirationTime.TotalMilliseconds)
 			{
@@ -1310,7 +1310,7 @@ namespace ZalveLia.OPC.DA
 			UInt32 tempVar= System.Math.Max(vmCycleTimeMs, minLockRequestIntervalMs);
 			// Same rule as for reads: 90% of the larger of the VM cycle and the fastest client
 			// rate. Example: VM cycle 50 ms and client rate 40 ms give 50 * 0.9 = 45 ms.
-			TimeSpan lockExpirationInterval = new TimeSpan((long)(tempVar * (TICKS_PER_MILLI_SECOND*90/100)));
+			TimeSpan lockExpirationInterval = new TimeSpan(tempVar * (TICKS_PER_MILLI_SECOND * 90 / 100));
 
 			if( lockExpirationInterval.TotalMilliseconds != currentResourceLockInterval.TotalMilliseconds)
 			{
@@ -1381,7 +1381,7 @@ namespace ZalveLia.OPC.DA
 				UInt32 tmpCycleTime = 0;
 				if (AskSystemVariableValue(theResource, ISA_SYSVA_TCYCYCTIME, ref tmpCycleTime, ref execQuality))
 				{
-					theCycleTime= (float)tmpCycleTime;
+					theCycleTime= tmpCycleTime;
 					theRequest.Value= new ValueQT(theCycleTime, EnumQuality.GOOD, DateTime.UtcNow);
 				}
 			}

@@ -94,7 +94,7 @@ namespace ZalveLia.OPC.DA
             ZalveLiaDaAddressSpaceElement IsaDaTag;
 
             IsaDaTag =
-              request.AddressSpaceElement as ZalveLiaDaAddressSpaceElement;
+              request.AddressSpaceElement;
             if (IsaDaTag != null)
               IsaDaTag.GetPropertyValue(request);
             else
@@ -162,7 +162,7 @@ namespace ZalveLia.OPC.DA
         for (int i = 0; i < Requests.Count; i++) {
           IsaRequest request = Requests[i] as IsaRequest;
           request.IsaTransactionType = EtcpRequestCode.IsaWrite;
-          OpcForm.OPCLog.Debug("Write requested for item:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).ItemId);
+          OpcForm.OPCLog.Debug("Write requested for item:" + request.AddressSpaceElement.ItemId);
           // A true result means the request was completed on the spot rather than queued; the
           // index is stepped back on that result. Requests are read again on each pass, so the
           // loop bound follows the current Requests.Count.
@@ -201,18 +201,18 @@ namespace ZalveLia.OPC.DA
       string strCmpReq;
       // The network prefix is compared case-sensitively with the current culture; an element whose
       // network matches neither ETCP nor the driver name goes to the RSI path.
-      if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ETCP")) {
+      if (request.AddressSpaceElement.IsaNetwork.StartsWith("ETCP")) {
         foreach (IsaComList q in comETCPResourceReadVarQueue) {
-          strCmpReq = ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).ItemId;
+          strCmpReq = request.AddressSpaceElement.ItemId;
           strCmpReq.ToLowerInvariant();
           // An ETCP list accepts a request only when both the resource number and the target IP
           // match; the IP comparison is ordinal and case-sensitive.
-          if ((q.IsaTargetResNb == ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb) &&
-            string.Equals(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp)) {
+          if ((q.IsaTargetResNb == request.AddressSpaceElement.IsaTargetResNb) &&
+            string.Equals(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaTargetIp)) {
             {
               // Management elements are matched by name, case-insensitively; unmatched names leave
               // taken false and fall through to the others list.
-              if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+              if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                   OpcForm.OPCLog.Debug("IsaTransaction: Send CommAverageTimes");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
@@ -288,7 +288,7 @@ namespace ZalveLia.OPC.DA
               } else if (request.IsaTransactionType == EtcpRequestCode.IsaRead) {
                 taken = true;
                 // A read of a locked variable asks for the lock state instead of the value.
-                if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+                if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                   request.IsaTransactionType = EtcpRequestCode.IsaGetLock;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
@@ -300,18 +300,18 @@ namespace ZalveLia.OPC.DA
         // ran.
         if (!taken)
           error = AddRequestToOthersRequestQueue(request, ref taken);
-        if (!taken && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
+        if (!taken && request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
           error = AddRequestToCmgRequestQueue(request, ref taken);
-        if (!taken && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
+        if (!taken && request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
           error = AddRequestToIxdRequestQueue(request, ref taken);
-      } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
+      } else if (request.AddressSpaceElement.IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
         // CIP read lists are not filtered by target, so the request is added to every list in
         // comCIPReadRequestQueue.
         foreach (IsaComList q in comCIPReadRequestQueue) {
-          strCmpReq = ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).ItemId;
+          strCmpReq = request.AddressSpaceElement.ItemId;
           strCmpReq.ToLowerInvariant();
           {
-            if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+            if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                 OpcForm.OPCLog.Debug("IsaTransaction: Send CIP CommAverageTimes");
                 request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
@@ -384,7 +384,7 @@ namespace ZalveLia.OPC.DA
               }
             } else if (request.IsaTransactionType == EtcpRequestCode.IsaRead) {
               taken = true;
-              if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+              if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                 request.IsaTransactionType = EtcpRequestCode.IsaGetLock;
               q.Add(request, this);
               q.NbVariableMonitored++;
@@ -393,9 +393,9 @@ namespace ZalveLia.OPC.DA
         }
         if (!taken)
           error = AddRequestToCipOthersRequestQueue(request, ref taken);
-        if (!taken && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
+        if (!taken && request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
           error = AddRequestToCipCmgRequestQueue(request, ref taken);
-        if (!taken && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
+        if (!taken && request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT)
           error = AddRequestToCipIxdRequestQueue(request, ref taken);
       } else {
         // Anything neither ETCP nor driver-based goes here; networks that are also not ISARSI are
@@ -406,24 +406,24 @@ namespace ZalveLia.OPC.DA
       // target, an unsupported management name, or a RunningStatus write with an unlisted value.
       if (!taken) {
         if (request.TransactionType == EnumTransactionType.READ) {
-          if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ETCP")) {
+          if (request.AddressSpaceElement.IsaNetwork.StartsWith("ETCP")) {
             OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
-              ", IP" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
-          } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ISARSI")) {
+              ", IP" + request.AddressSpaceElement.IsaTargetIp + ", ResNumber" + request.AddressSpaceElement.IsaTargetResNb);
+          } else if (request.AddressSpaceElement.IsaNetwork.StartsWith("ISARSI")) {
             OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
-              ", RSI port:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
-          } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
+              ", RSI port:" + request.AddressSpaceElement.IsaRSIParameter.port + ", ResNumber" + request.AddressSpaceElement.IsaTargetResNb);
+          } else if (request.AddressSpaceElement.IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
             OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", Custom Driver Connection Parameter:");
           }
         } else {
-          if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ETCP")) {
+          if (request.AddressSpaceElement.IsaNetwork.StartsWith("ETCP")) {
             OpcForm.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
-              ", IP" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp + ", ResNumber" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
-          } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ISARSI")) {
+              ", IP" + request.AddressSpaceElement.IsaTargetIp + ", ResNumber" + request.AddressSpaceElement.IsaTargetResNb);
+          } else if (request.AddressSpaceElement.IsaNetwork.StartsWith("ISARSI")) {
             OpcForm.OPCLog.Error("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
-              ", RSI port:" + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port);
-          } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
+              ", RSI port:" + request.AddressSpaceElement.IsaRSIParameter.port);
+          } else if (request.AddressSpaceElement.IsaNetwork.StartsWith(IDeviceConnect.GetDriverName)) {
             OpcForm.OPCLog.Debug("This request cannot be processed by OPC Server:" + request.AddressSpaceElement.ItemId + "  Type=" + request.TransactionType +
               ", Custom Driver Connection Parameter:");
           }
@@ -450,14 +450,14 @@ namespace ZalveLia.OPC.DA
     private bool AddRSIRequestToQueue(IsaRequest request, ref bool requestProcessed)
     {
       bool error = false;
-      if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaNetwork.StartsWith("ISARSI")) {
+      if (request.AddressSpaceElement.IsaNetwork.StartsWith("ISARSI")) {
         foreach (IsaComList q in comRSIManagerQueue) {
           // The RSI port is the connection parameter for these lists; several lists with the same
           // port each receive the request.
-          if (string.Equals(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port, StringComparison.OrdinalIgnoreCase)) {
+          if (string.Equals(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaRSIParameter.port, StringComparison.OrdinalIgnoreCase)) {
             #region Manager
             {
-              if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+              if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
                 if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.RequestNumber, StringComparison.OrdinalIgnoreCase) == 0) {
                   OpcForm.OPCLog.Debug("IsaTransaction: RSI Send CommAverageTimes");
                   request.IsaTransactionType = EtcpRequestCode.IsaRequestNumber;
@@ -521,7 +521,7 @@ namespace ZalveLia.OPC.DA
                     requestProcessed = true;
                   }
                 } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CurrentBreakFBname, StringComparison.OrdinalIgnoreCase) == 0) {
-                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb);
+                  OpcForm.OPCLog.Debug("IsaTransaction: Send IsaGetCurrentBreakFBname to R: " + request.AddressSpaceElement.IsaTargetResNb);
                   request.IsaTransactionType = EtcpRequestCode.IsaGetCurrentBreakFBname;
                   q.Add(request, this);
                   q.NbVariableMonitored++;
@@ -529,7 +529,7 @@ namespace ZalveLia.OPC.DA
                 }
               } else if (request.IsaTransactionType == EtcpRequestCode.IsaRead) {
                 requestProcessed = true;
-                if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+                if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                   request.IsaTransactionType = EtcpRequestCode.IsaGetLock;
                 q.Add(request, this);
                 q.NbVariableMonitored++;
@@ -557,7 +557,7 @@ namespace ZalveLia.OPC.DA
       foreach (IsaComList q in comRSICmgIxdQueue) {
         // Port match here is ordinal and case-sensitive, unlike the case-insensitive match in the
         // manager lists.
-        if (string.Equals(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaRSIParameter.port)) {
+        if (string.Equals(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaRSIParameter.port)) {
           // CommandStatus is answered at once from the list's last command state and never queued.
           // The request completes here and true is returned.
           if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommandStatus, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -582,7 +582,7 @@ namespace ZalveLia.OPC.DA
                   request.IsaTransactionType = EtcpRequestCode.IsaIsTargetAlive;
                   q.Add(request, this);
                   requestProcessed = true;
-                } else if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+                } else if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
                   // While queueAsCommand stays set, the list's CommandStatus becomes RUNNING
                   // before the add. Status reads clear it and add directly, leaving CommandStatus
                   // unchanged.
@@ -783,7 +783,7 @@ namespace ZalveLia.OPC.DA
                   }
                 } else {
                   requestProcessed = true;
-                  if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+                  if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                     request.IsaTransactionType = EtcpRequestCode.IsaChangeLock;
                   q.Add(request, this);
                 }
@@ -819,7 +819,7 @@ namespace ZalveLia.OPC.DA
             requestProcessed = true;
           }
           if (!requestProcessed) {
-            if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+            if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               queueAsCommand = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send CIP IsaDownloadProject");
@@ -966,7 +966,7 @@ namespace ZalveLia.OPC.DA
                   requestProcessed = true;
                 }
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0 &&
-                ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
+                request.AddressSpaceElement.IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.GetCustomCommandServerState, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.READ) {
@@ -987,7 +987,7 @@ namespace ZalveLia.OPC.DA
               }
             } else {
               requestProcessed = true;
-              if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+              if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                 request.IsaTransactionType = EtcpRequestCode.IsaChangeLock;
               q.Add(request, this);
             }
@@ -1006,8 +1006,8 @@ namespace ZalveLia.OPC.DA
       bool error = false;
       bool queueAsCommand;
       foreach (IsaComList q in comETCPResOthersRequestQueue) {
-        if ((q.IsaTargetResNb == ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb)
-          && string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp) == 0) {
+        if ((q.IsaTargetResNb == request.AddressSpaceElement.IsaTargetResNb)
+          && string.Compare(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaTargetIp) == 0) {
           if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CommandStatus, StringComparison.OrdinalIgnoreCase) == 0) {
             request.Value = new Softing.OPCToolbox.ValueQT(q.CommandStatus, EnumQuality.GOOD, DateTime.UtcNow);
             request.Result = EnumResultCode.S_OK;
@@ -1018,7 +1018,7 @@ namespace ZalveLia.OPC.DA
             requestProcessed = true;
           }
           if (!requestProcessed) {
-            if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
+            if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.RESOURCE_MANAGEMENT) {
               queueAsCommand = true;
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.OffLineDownload, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaDownloadProject");
@@ -1155,7 +1155,7 @@ namespace ZalveLia.OPC.DA
                   requestProcessed = true;
                 }
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0
-                && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
+                && request.AddressSpaceElement.IsaTargetResNb != 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Resource");
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else {
@@ -1168,7 +1168,7 @@ namespace ZalveLia.OPC.DA
               }
             } else {
               requestProcessed = true;
-              if (((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
+              if (request.AddressSpaceElement.IsaProjectElement == EnumIsaProjectElement.VARIABLE_LOCKED)
                 request.IsaTransactionType = EtcpRequestCode.IsaChangeLock;
               q.Add(request, this);
             }
@@ -1206,7 +1206,7 @@ namespace ZalveLia.OPC.DA
               OpcForm.OPCLog.Info("IsaTransaction: Send Load Symbols to Cmg:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaLoadSymbols;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.InvariantCultureIgnoreCase) == 0 &&
-              ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
+              request.AddressSpaceElement.IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
               OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to CIP CMG:" + q.IsaTargetConnectionParameter);
               request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
             } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.KillResource, StringComparison.InvariantCultureIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
@@ -1269,7 +1269,7 @@ namespace ZalveLia.OPC.DA
       foreach (IsaComList q in comETCPCmgRequestQueue) {
         // Culture-sensitive, case-sensitive IP comparison, unlike the case-insensitive match in
         // the Ixd lists.
-        if (string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp) == 0) {
+        if (string.Compare(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaTargetIp) == 0) {
           bool lockTaken = false;
           try {
             System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);
@@ -1282,7 +1282,7 @@ namespace ZalveLia.OPC.DA
               if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CreateResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCreateResource to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaCreateResource;
-              } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.OrdinalIgnoreCase) == 0 && ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
+              } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.CustomCommand, StringComparison.OrdinalIgnoreCase) == 0 && request.AddressSpaceElement.IsaTargetResNb == 0 && request.TransactionType == EnumTransactionType.WRITE) {
                 OpcForm.OPCLog.Info("IsaTransaction: Send IsaCustomCommand to Cmg:" + q.IsaTargetConnectionParameter);
                 request.IsaTransactionType = EtcpRequestCode.IsaCustomCommand;
               } else if (string.Compare((request.AddressSpaceElement).Name, ZalveLia.OPC.Globalization.ManagementVar.KillResource, StringComparison.OrdinalIgnoreCase) == 0 && request.TransactionType == EnumTransactionType.WRITE) {
@@ -1390,7 +1390,7 @@ namespace ZalveLia.OPC.DA
       bool queueAsCommand;
       object acquiredLock = null;
       foreach (IsaComList q in comETCPIxdRequestQueue) {
-        if (string.Compare(q.IsaTargetConnectionParameter, ((ZalveLiaDaAddressSpaceElement)request.AddressSpaceElement).IsaTargetIp, StringComparison.OrdinalIgnoreCase) == 0) {
+        if (string.Compare(q.IsaTargetConnectionParameter, request.AddressSpaceElement.IsaTargetIp, StringComparison.OrdinalIgnoreCase) == 0) {
           bool lockTaken = false;
           try {
             System.Threading.Monitor.Enter(acquiredLock = q.AcquireLock(), ref lockTaken);

@@ -192,7 +192,7 @@ namespace ZalveLia.OPC.DA
 
     public static uint ComputeTxBodyChecksum(MemoryStream theStream)
     {
-      return Sum(theStream.ToArray(), (int)RsiCommonHeader.RSI_HEADER_SIZE, (int)theStream.Length);
+      return Sum(theStream.ToArray(), RsiCommonHeader.RSI_HEADER_SIZE, (int)theStream.Length);
     }
 
     public static uint ComputeRxBodyChecksum(MemoryStream theStream)

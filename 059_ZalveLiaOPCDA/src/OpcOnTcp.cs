@@ -106,16 +106,16 @@ namespace ZalveLia.OPC.DA
 				// byte, resource, size, offset, name length, name, terminator, giving 23 plus the
 				// name length. A 3-character ID gives 26.
 				this.requestSize = 10;
-				this.requestSize += (UInt32)2; // sizeof(UInt16);
-				this.requestSize += (UInt32)4; // sizeof(UInt32);
-				this.requestSize += (UInt32)4; // sizeof(UInt32);
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
+				this.requestSize += 2; // sizeof(UInt16);
+				this.requestSize += 4; // sizeof(UInt32);
+				this.requestSize += 4; // sizeof(UInt32);
+				this.requestSize += 1; // sizeof(UInt8);
 				// Each character is counted as one byte. The name must therefore hold only
 				// characters the writer encodes as one byte each, or the declared size will not
 				// match the bytes sent.
 				this.requestSize += (UInt32)theFileID.Length;
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8);
 
 				ok = this.SendMessage(theNetStream, br, notificationID);				
 
@@ -213,7 +213,7 @@ namespace ZalveLia.OPC.DA
 			{
 				// With no buffer allocated, the bound falls back to int.MaxValue. This keeps the
 				// cast to int below from turning negative.
-				UInt32 maxPacketSize = (this.packetData != null) ? (UInt32)this.packetData.Length : (UInt32)int.MaxValue;
+				UInt32 maxPacketSize = (this.packetData != null) ? (UInt32)this.packetData.Length : int.MaxValue;
 				// A reply may not return more bytes than were requested. Oversized replies throw
 				// instead of being read into a larger buffer.
 				if ( this.packetSize > maxPacketSize )
@@ -1088,12 +1088,12 @@ namespace ZalveLia.OPC.DA
 				// also make 24 plus the name length. The name must use single-byte characters for
 				// the count to match.
 				this.requestSize = 16;
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
-				this.requestSize += (UInt32)1; // sizeof(UInt8)
+				this.requestSize += 1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8);
+				this.requestSize += 1; // sizeof(UInt8)
 				this.requestSize += (UInt32)dsaName.Length;
-				this.requestSize += (UInt32)1; // sizeof(UInt8);
-				this.requestSize += (UInt32)4; // sizeof(UInt32)
+				this.requestSize += 1; // sizeof(UInt8);
+				this.requestSize += 4; // sizeof(UInt32)
 				
 				ok = this.SendMessage(theNetStream, br, destResNumber, rsiChannel);
 
@@ -1257,10 +1257,10 @@ namespace ZalveLia.OPC.DA
 				// the 21-byte header plus three reserved bytes, the 4-byte size, the 4-byte offset
 				// and the data.
 				this.requestSize = 16;
-				this.requestSize += (UInt32)4;
-				this.requestSize += (UInt32)8; // 2 * sizeof(UInt32)
+				this.requestSize += 4;
+				this.requestSize += 8; // 2 * sizeof(UInt32)
 				this.requestSize += this.configPacketSize;
-				this.requestSize += (UInt32)4;//sizeof(UInt32);
+				this.requestSize += 4;//sizeof(UInt32);
 
 				ok = this.SendMessage(theNetStream, br, destResNumber, rsiChannel);
 

@@ -48,7 +48,7 @@ namespace ZalveLia.OPC.DA
 
     public ushort CallStackEntryMaxCountInLIst {
       get {
-        return (ushort)MAX_CALL_STACK_ENTRY_IN_LIST;
+        return MAX_CALL_STACK_ENTRY_IN_LIST;
       }
     }
 
@@ -88,7 +88,7 @@ namespace ZalveLia.OPC.DA
     public RsiDebugGetCallStack ()
     {
       requestCode = ISA_RQ_DBG_CALLSTACK_GET;
-      requestSize = (uint)26;
+      requestSize = 26;
 
       reservedByte = 0;
       callStackEntryStartRank = 0;

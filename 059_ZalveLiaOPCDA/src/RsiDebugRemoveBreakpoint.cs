@@ -17,7 +17,7 @@ namespace ZalveLia.OPC.DA
     public RsiDebugRemoveBreakpoint ()
     {
       requestCode = ISA_RQ_DBG_BKP_REM;
-      requestSize = (uint)28;
+      requestSize = 28;
 
       reservedByte = 0;
       breakpointToRemove.pouNumber = 0;

@@ -21,7 +21,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode	= ISA_RQ_BKPSFC_DEL;
 			// 8 + 4 + 1 + 1 + 4 + 9 = 27 bytes. The body is two dummy bytes and the 4-byte
 			// address, with no block type as the set request has.
-			this.requestSize	= (uint) (8 + 4 + 1 + 1 + 4 + 9);
+			this.requestSize	= 8 + 4 + 1 + 1 + 4 + 9;
 			this.reservedByte	= 0;			
 			this.stepOrTransitionVa = 0;
 		}

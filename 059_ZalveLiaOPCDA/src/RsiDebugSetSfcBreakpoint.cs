@@ -22,7 +22,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode	= ISA_RQ_BKPSFC_SET;
 			// 8 + 4 + 1 + 1 + 1 + 4 + 9 = 28 bytes. The body counts the two dummy bytes, the block
 			// type byte and the 4-byte address.
-			this.requestSize	= (uint) (8 + 4 + 1 + 1 + 1 + 4 + 9);
+			this.requestSize	= 8 + 4 + 1 + 1 + 1 + 4 + 9;
 			this.reservedByte	= 0;			
 			this.stepOrTransitionVa = 0;
 			// The type stays unknown until SendDebugSetSfcBreakpoint supplies the real one.

@@ -19,7 +19,7 @@ namespace ZalveLia.OPC.DA
 		{
 			this.requestCode = ISA_RQ_DWN_ABORT;
 			// 8 + 4 + 1 + 8 = 21 bytes, and no body is written.
-			this.requestSize = (uint) (8 + 4 + 1 + 8 );		
+			this.requestSize = 8 + 4 + 1 + 8;		
 		}
 
 		/// <summary>

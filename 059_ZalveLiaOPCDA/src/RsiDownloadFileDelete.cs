@@ -23,7 +23,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode	= ISA_RQ_DWN_FIL_DEL;
 			// 8 + 4 + 1 + 31 + 10 = 54 bytes. The 1 is the dummy byte and the 31 is the
 			// fixed-width name field.
-			this.requestSize	= (uint) (8 + 4 + 1 + MAX_FILE_NAME + 10);
+			this.requestSize	= 8 + 4 + 1 + MAX_FILE_NAME + 10;
 			this.reservedByte	= 0;
 			this.fileName		= theFileName;
 		}

@@ -12,7 +12,7 @@ namespace ZalveLia.OPC.DA
     public RsiDownloadPouAlloc ()
     {
       requestCode = ISA_RQ_DWN_POU_ALLOC;
-      requestSize = (uint)21;
+      requestSize = 21;
 
     }
     public bool SendDownloadPouAlloc (Stream theNetStream, BinaryReader br, ushort destResNumber, ushort rsiChannel)

@@ -89,7 +89,7 @@ namespace ZalveLia.OPC.DA
                 requestSize += sizeof(ushort);
                 requestSize += sizeof(ushort);
                 requestSize += (UInt32)8L;
-                requestSize += (UInt32)pouPacketSize;
+                requestSize += pouPacketSize;
                 requestSize += sizeof(uint);
 
                 // Routed by resource number and channel instead of a notification ID.

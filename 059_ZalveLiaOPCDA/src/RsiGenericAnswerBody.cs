@@ -196,7 +196,7 @@ namespace ZalveLia.OPC.DA
 			for (long i = 0 ; i < nbOfWord ; i++)
 			{
 				aWord			= 0;
-				for (long j = 0 ; j < (long) 4 ; j++)
+				for (long j = 0 ; j < 4; j++)
 				{
 					aWord	  <<= 8;
 					aWord	  += content[k];

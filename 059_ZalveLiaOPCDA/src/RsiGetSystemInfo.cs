@@ -124,8 +124,8 @@ namespace ZalveLia.OPC.DA
             string resultString = new string(chars);
             targetName = resultString;
             reservedByte = br.ReadByte(); // this is the end of name marker '\0'C
-            if (BitConverter.IsLittleEndian) targetVersion = (ushort)BinaryStreamExtension.ReadLittleEndianUInt16(br); else
-                targetVersion = (ushort)br.ReadUInt16();
+            if (BitConverter.IsLittleEndian) targetVersion = br.ReadLittleEndianUInt16(); else
+                targetVersion = br.ReadUInt16();
             chars = br.ReadChars(chars.Length);
             string os = new string(chars);
             targetOS = os;

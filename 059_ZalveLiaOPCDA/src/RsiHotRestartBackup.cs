@@ -14,7 +14,7 @@ namespace ZalveLia.OPC.DA
     public RsiHotRestartBackup ()
     {
       requestCode = ISA_RQ_HOT_BACKUP;
-      requestSize = (uint)21;
+      requestSize = 21;
     }
 
     public bool SendHotRestartBackup (Stream theNetStream, BinaryReader br, ushort destResNumber, ushort rsiChannel)

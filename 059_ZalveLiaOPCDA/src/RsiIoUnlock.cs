@@ -21,7 +21,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode = ISA_RQ_IO_UNLOCK;
 			// 8 + 4 + 1 + 4 + 9 = 26 bytes. The 1 is the dummy byte and the 4 is the address that
 			// BuildBodyForNet writes.
-			this.requestSize = (uint)(8 + 4 + 1 + 4 + 9);
+			this.requestSize = 8 + 4 + 1 + 4 + 9;
 			this.reservedByte = 0;			
 		}
 

@@ -44,7 +44,7 @@ namespace ZalveLia.OPC.DA
 			this.requestCode	= ISA_RQ_DWNMDF_DLT_ACCEPT;
 			// 8 + 4 + 1 + 4 + 4 + 4 = 25 bytes. BuildBodyForNet writes only the 4-byte save
 			// options.
-			this.requestSize	= (uint) (8 + 4 + 1 + 4 + 4 + 4);
+			this.requestSize	= 8 + 4 + 1 + 4 + 4 + 4;
 			
 			// The default constructor requests only ISA_SPC_RESMDF_SAVE.
 			this.saveOptions	= ISA_SPC_RESMDF_SAVE;
@@ -57,7 +57,7 @@ namespace ZalveLia.OPC.DA
 		public RsiOnLineChangeAccept(uint saveOpt)
 		{
 			this.requestCode	= ISA_RQ_DWNMDF_DLT_ACCEPT;
-			this.requestSize	= (uint) (8 + 4 + 1 + 4 + 4 + 4);
+			this.requestSize	= 8 + 4 + 1 + 4 + 4 + 4;
 			
 			this.saveOptions	= saveOpt;
 		}

@@ -103,7 +103,7 @@ namespace ZalveLia.OPC.DA
         /// </summary>
         public override void ReadBodyFromNet(BinaryReader br)
         {
-            if (BitConverter.IsLittleEndian) deltaID = (ushort)BinaryStreamExtension.ReadLittleEndianUInt16(br); else
+            if (BitConverter.IsLittleEndian) deltaID = br.ReadLittleEndianUInt16(); else
                 deltaID = br.ReadUInt16();
 
             if (BitConverter.IsLittleEndian) deltaPacketSize = BinaryStreamExtension.ReadLittleEndianUInt32(br); else

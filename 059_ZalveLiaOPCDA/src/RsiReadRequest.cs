@@ -187,7 +187,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    bw.Write((UInt16)txNumberOfVariable);
+                    bw.Write(txNumberOfVariable);
                 }
 
                 //  Loop for write variable list
@@ -199,7 +199,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        bw.Write((UInt32)req.VA);
+                        bw.Write(req.VA);
                     }
                     bw.Write((byte)req.Type);
                     if (System.BitConverter.IsLittleEndian)
@@ -224,7 +224,7 @@ namespace ZalveLia.OPC.DA
                     }
                     else
                     {
-                        bw.Write((UInt32)requestSize);
+                        bw.Write(requestSize);
                     }
                 }
 
@@ -239,7 +239,7 @@ namespace ZalveLia.OPC.DA
                 }
                 else
                 {
-                    bw.Write((UInt32)checkSumCompute);
+                    bw.Write(checkSumCompute);
                 }
                 OpcForm.OPCLog.Debug("Read Request: TX message, size = " + messageLength);
 

@@ -166,7 +166,7 @@ namespace ZalveLia.OPC.DA
         public override void ReadBodyFromNet(BinaryReader br)
         {
             uint requestedPacketSize = packetSize;
-            if (BitConverter.IsLittleEndian) resourceNumber = (ushort)BinaryStreamExtension.ReadLittleEndianUInt16(br); else
+            if (BitConverter.IsLittleEndian) resourceNumber = br.ReadLittleEndianUInt16(); else
                 resourceNumber = br.ReadUInt16();
             if (BitConverter.IsLittleEndian) packetSize = BinaryStreamExtension.ReadLittleEndianUInt32(br); else
                 packetSize = br.ReadUInt32();

@@ -108,10 +108,10 @@ namespace ZalveLia.OPC.DA {
                             // removed from the list, so the loop ends once the list is empty.
                             if (targetRunning == false) {
                                 ReadWriteRequest theReadWrite;
-                                if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
-                                    theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                                if (theRequest.AddressSpaceElement.isBitField) {
+                                    theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                                 } else {
-                                    theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                                    theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                                 }
                                 theReadWrite.Quality = EnumQuality.BAD_OUT_OF_SERVICE;
                                 GiveAnAnswerToOpcServer(theRequest, theReadWrite);
@@ -248,10 +248,10 @@ namespace ZalveLia.OPC.DA {
                     // Write variables and variables with pending subscription will be set by OPC Toolbox.
                     if (theRequest != null) {
                         ReadWriteRequest theReadWrite;
-                        if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                        if (theRequest.AddressSpaceElement.isBitField) {
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                         } else {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         theReadWrite.Quality = EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(theRequest, theReadWrite);
@@ -268,10 +268,10 @@ namespace ZalveLia.OPC.DA {
                     // Write variables and variables with pending subscription will be set by OPC Toolbox.
                     if (theRequest != null) {
                         ReadWriteRequest theReadWrite;
-                        if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                        if (theRequest.AddressSpaceElement.isBitField) {
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                         } else {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         theReadWrite.Quality = EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(theRequest, theReadWrite);
@@ -287,10 +287,10 @@ namespace ZalveLia.OPC.DA {
                     // Write variables and variables with pending subscription will be set by OPC Toolbox.
                     if (theRequest != null) {
                         ReadWriteRequest theReadWrite;
-                        if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
+                        if (theRequest.AddressSpaceElement.isBitField) {
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
                         } else {
-                            theReadWrite = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            theReadWrite = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                         }
                         theReadWrite.Quality = EnumQuality.BAD_COMM_FAILURE;
                         GiveAnAnswerToOpcServer(theRequest, theReadWrite);
@@ -544,7 +544,7 @@ namespace ZalveLia.OPC.DA {
                         // Percent is based on bytes sent; an empty file never reaches this line
                         // because prepare runs only when the file exists and the while loop needs
                         // a remaining size above zero.
-                        myCmgThread.CurrentDownloadedProjectFilePercent = (((float)offset) / ((float)fileInformation.Length)) * 100;
+                        myCmgThread.CurrentDownloadedProjectFilePercent = (offset / ((float)fileInformation.Length)) * 100;
                     }
                 }
                 downloadAllPktDone = !errorDuringDownload;

@@ -56,7 +56,7 @@ namespace ZalveLia.OPC.DA
                 // Returns 0 for an empty answer, and 0 may also be a real resource number.
                 if (storedResourceCountInList == 0) // no resources in the answer.
                     return 0;
-                UInt16 theResource = (UInt16)this.storedResourceList[index];
+                UInt16 theResource = this.storedResourceList[index];
                 // The index stays on the last entry, so repeated reads keep returning the final
                 // resource.
                 if (index < storedResourceCountInList - 1)

@@ -79,7 +79,7 @@ namespace ZalveLia.OPC.DA
                 this.requestSize += 1;                      /* optional module type          :  1Byte */
                 this.requestSize += 8;                      /* size and offset of the packet :  8Bytes */
                 // Example: a 100-byte chunk gives 11 + 1 + 8 + 100 + 1 = 121 bytes.
-                this.requestSize += (UInt32)packetSize;     /* the applied pkt               :  n Bytes */
+                this.requestSize += packetSize;     /* the applied pkt               :  n Bytes */
 
                 /* number of the packet calculated at runtime  */
                 this.requestSize += 1;                      /* Event Password                :  1 Byte */

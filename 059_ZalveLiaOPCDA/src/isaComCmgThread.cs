@@ -256,8 +256,8 @@ namespace ZalveLia.OPC.DA
                         if (isaRequest != null)
                         {
                             ReadWriteRequest newSession;
-                            if (((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).isBitField) newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).ElementOriginalType);
-                            else newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            if (isaRequest.AddressSpaceElement.isBitField) newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.ElementOriginalType);
+                            else newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             newSession.Quality = EnumQuality.BAD_COMM_FAILURE;                                              //communication failure
                             GiveAnAnswerToOpcServer(isaRequest, newSession);
                         }
@@ -271,8 +271,8 @@ namespace ZalveLia.OPC.DA
                         if (isaRequest != null)
                         {
                             ReadWriteRequest newSession;
-                            if (((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).isBitField) newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).ElementOriginalType);
-                            else newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            if (isaRequest.AddressSpaceElement.isBitField) newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.ElementOriginalType);
+                            else newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             newSession.Quality = EnumQuality.BAD_COMM_FAILURE;                                              //communication failure
                             GiveAnAnswerToOpcServer(isaRequest, newSession);
                         }
@@ -286,8 +286,8 @@ namespace ZalveLia.OPC.DA
                         if (isaRequest != null)
                         {
                             ReadWriteRequest newSession;
-                            if (((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).isBitField) newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).ElementOriginalType);
-                            else newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)isaRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                            if (isaRequest.AddressSpaceElement.isBitField) newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.ElementOriginalType);
+                            else newSession = new ReadWriteRequest(isaRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                             newSession.Quality = EnumQuality.BAD_COMM_FAILURE;                                              //communication failure
                             GiveAnAnswerToOpcServer(isaRequest, newSession);
                         }
@@ -567,8 +567,8 @@ namespace ZalveLia.OPC.DA
             else if (!targetRunning && theRequest.IsaTransactionType != EtcpRequestCode.IsaIsTargetAlive)
             {
                 ReadWriteRequest newSession;
-                if (((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).isBitField) newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).ElementOriginalType);
-                else newSession = new ReadWriteRequest(((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaVarIXLSimpleType);
+                if (theRequest.AddressSpaceElement.isBitField) newSession = new ReadWriteRequest(theRequest.AddressSpaceElement.ElementOriginalType);
+                else newSession = new ReadWriteRequest(theRequest.AddressSpaceElement.IsaVarIXLSimpleType);
                 newSession.Quality = EnumQuality.BAD_OUT_OF_SERVICE;                                              //out of service
                 GiveAnAnswerToOpcServer(theRequest, newSession);
                 theRequest.Result = EnumResultCode.S_OK;
@@ -801,7 +801,7 @@ namespace ZalveLia.OPC.DA
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredCrc)
             {
-                ushort resNb = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resNb = theRequest.AddressSpaceElement.IsaTargetResNb;
                 EtcpResourceGetInfo resInfo = new EtcpResourceGetInfo();
                 if (resInfo.SendResourceGetInfo(myNetStream, netRd, resNb, notificationID))
                 {
@@ -819,7 +819,7 @@ namespace ZalveLia.OPC.DA
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredVersion)
             {
-                ushort resNb = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resNb = theRequest.AddressSpaceElement.IsaTargetResNb;
                 EtcpResourceGetInfo resInfo = new EtcpResourceGetInfo();
                 if (resInfo.SendResourceGetInfo(myNetStream, netRd, resNb, notificationID))
                 {
@@ -837,7 +837,7 @@ namespace ZalveLia.OPC.DA
             }
             else if (theRequest.IsaTransactionType == EtcpRequestCode.IsaGetStoredDate)
             {
-                ushort resNb = ((ZalveLiaDaAddressSpaceElement)theRequest.AddressSpaceElement).IsaTargetResNb;
+                ushort resNb = theRequest.AddressSpaceElement.IsaTargetResNb;
                 EtcpResourceGetInfo resInfo = new EtcpResourceGetInfo();
                 if (resInfo.SendResourceGetInfo(myNetStream, netRd, resNb, notificationID))
                 {
@@ -957,7 +957,7 @@ namespace ZalveLia.OPC.DA
                         {
                             size -= toTx;                              //update data remaining
                             seek += toTx;                              //frame
-                            currentDownloadedProjectFilePercent = (((float)seek / (float)fileInfo.Length) * 100);
+                            currentDownloadedProjectFilePercent = ((seek / (float)fileInfo.Length) * 100);
                         }
                     }
                     dirSuccess = (!fileSuccess);

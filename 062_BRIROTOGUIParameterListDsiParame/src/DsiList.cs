@@ -240,7 +240,7 @@ namespace BRIROTO.GUI.ParameterList.DsiParameterList
 
 								if (!string.IsNullOrEmpty(group.Name))
 								{
-									var groupInfo = this.AddGroup(mainGroupInfo, new DsiGroupInfo() { Text = group.Name, Group = group, Parameters = (IList)group.GroupParamters, IsGroupEditable = changableGroups });
+									var groupInfo = this.AddGroup(mainGroupInfo, new DsiGroupInfo() { Text = group.Name, Group = group, Parameters = group.GroupParamters, IsGroupEditable = changableGroups });
 
 									if (changableGroups)
 									{

@@ -67,8 +67,8 @@ namespace BRIROTO.GUI.Correlation.SelectDevice
             if (browsers.Count == 0)
             {
                 Close();
-                MessageBoxLocalized.Show( 
-                    (System.Windows.Forms.IWin32Window)m_Win32Window, 
+                MessageBoxLocalized.Show(
+                    m_Win32Window, 
                     "Error, no communication browsers found." );
                 DialogResult = DialogResult.Cancel;
                 return;

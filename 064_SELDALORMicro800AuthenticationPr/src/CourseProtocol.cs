@@ -607,7 +607,7 @@ namespace SELDALOR.Micro800.AuthenticationProtocol
         static Func<byte[], int, int, byte[]> readByteArray = (array, index, size) =>
             {
                 var outputData = new byte[size];
-                Array.Copy(array, (int)index, outputData, 0, size);
+                Array.Copy(array, index, outputData, 0, size);
                 return outputData;
             };
 

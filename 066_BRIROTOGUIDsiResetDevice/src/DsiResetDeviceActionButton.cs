@@ -102,7 +102,7 @@ namespace BRIROTO.GUI.DsiResetDevice
                 {
                    // The reset is only written after the user confirms with OK, and the response
                    // handler ignores the reply.
-                   m_dsiFaults.FaultService.BeginWrite( DsiFaultService.ResetDsio5Asic, MessagePriority.Normal, (object)0, ResetDsiDeviceResponseHandler);
+                   m_dsiFaults.FaultService.BeginWrite( DsiFaultService.ResetDsio5Asic, MessagePriority.Normal, 0, ResetDsiDeviceResponseHandler);
                 } 
             }
         }

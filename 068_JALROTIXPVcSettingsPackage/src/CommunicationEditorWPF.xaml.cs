@@ -1495,7 +1495,7 @@ namespace JALROTIX.PVcSettingsPackage
                     if (custProp.IsGroupProperty)
                     {
                         // composed property
-                        if ((int)custProp.DispStyle == (int)EnumDisplayStyle.NONE)
+                        if (custProp.DispStyle == (int)EnumDisplayStyle.NONE)
                         {
                             List<CustPropDesc> childrenProperties = custProp.SubProperties;
                             bool displaySubItem = true;
@@ -1815,7 +1815,7 @@ namespace JALROTIX.PVcSettingsPackage
 
                 if (!valueType.Equals(EnumValueType.NONE))
                 {
-                    if ((int)valueType == (int)EnumValueType.XS_STRING)
+                    if (valueType == (int)EnumValueType.XS_STRING)
                     {
                         curType = typeof(String);
                     }
@@ -1892,7 +1892,7 @@ namespace JALROTIX.PVcSettingsPackage
 
                 if (!valueType.Equals(EnumValueType.NONE))
                 {
-                    if ((int)valueType == (int)EnumValueType.XS_STRING)
+                    if (valueType == (int)EnumValueType.XS_STRING)
                     {
                         curType = typeof(String);
                     }

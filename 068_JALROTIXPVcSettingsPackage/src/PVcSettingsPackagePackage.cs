@@ -36,7 +36,7 @@ namespace JALROTIX.PVcSettingsPackage
         {
             m_SettingsSvc = new SettingsService(this);
 
-            IServiceContainer serviceContainer = this as IServiceContainer;
+            IServiceContainer serviceContainer = this;
             serviceContainer.AddService(typeof(SSettingsService), new ServiceCreatorCallback(CreateService), true);
         }
 

@@ -129,7 +129,7 @@ namespace JALROTIX.PVcSettingsPackage
                 Microsoft.VisualStudio.ErrorHandler.ThrowOnFailure(windowFrame.Hide());
 
                 // Set the SettingsPane references to null after closing settings tool.
-                SettingsContainerWPF settingsContainer = (m_SettingsToolWindow as ToolWindowPane).Window as SettingsContainerWPF;
+                SettingsContainerWPF settingsContainer = m_SettingsToolWindow.Window as SettingsContainerWPF;
                 if (settingsContainer != null)
                 {
                     SettingsHomePageWPF settingsHomePageWPF = settingsContainer.m_SettingsHomePageWPF;
@@ -178,7 +178,7 @@ namespace JALROTIX.PVcSettingsPackage
             // The interface is implemented explicitly, so the save must be called through an
             // ISettingsService reference. The freshly initialised config is written to runtime
             // immediately.
-            ISettingsService settingsService = this as ISettingsService;
+            ISettingsService settingsService = this;
             settingsService.SaveCommsToRuntime();
         }
 
@@ -439,7 +439,7 @@ namespace JALROTIX.PVcSettingsPackage
                             // The interface is implemented explicitly, so the call has to go
                             // through an ISettingsService reference. That call reparses the same
                             // config to find the device ID.
-                            ISettingsService settingsService = this as ISettingsService;
+                            ISettingsService settingsService = this;
                             settingsService.GetControllerAddress(controllerName, out controllerAddress);
 
                             JToken bAddressBased = token["Device"]["CustomDeviceProperties"]["Settings"]["ZeroBasedAddressing"];
@@ -661,7 +661,7 @@ namespace JALROTIX.PVcSettingsPackage
             }
 
             // Get the data from SettingsToolWindow
-            SettingsContainerWPF settingsContainer = (m_settingsToolWindow as ToolWindowPane).Window as SettingsContainerWPF;
+            SettingsContainerWPF settingsContainer = m_settingsToolWindow.Window as SettingsContainerWPF;
             // If the pane hosts something other than SettingsContainerWPF, the report data keeps
             // its new, empty values.
             if (settingsContainer != null)
@@ -765,7 +765,7 @@ namespace JALROTIX.PVcSettingsPackage
             }
 
             // Get the data from SettingsToolWindow
-            SettingsContainerWPF settingsContainer = (m_settingsToolWindow as ToolWindowPane).Window as SettingsContainerWPF;
+            SettingsContainerWPF settingsContainer = m_settingsToolWindow.Window as SettingsContainerWPF;
             if (settingsContainer != null)
             {
                 JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager settingsManager = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SPVcBridgeServices)) as JALROTIX.PVcBridgePackage.Interfaces.IPVcSettingsManager;
@@ -892,7 +892,7 @@ namespace JALROTIX.PVcSettingsPackage
             }
 
             // Get the data from SettingsToolWindow
-            SettingsContainerWPF settingsContainer = (m_settingsToolWindow as ToolWindowPane).Window as SettingsContainerWPF;
+            SettingsContainerWPF settingsContainer = m_settingsToolWindow.Window as SettingsContainerWPF;
 
             if (settingsContainer != null)
             {

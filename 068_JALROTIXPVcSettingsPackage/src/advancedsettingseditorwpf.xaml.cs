@@ -459,7 +459,7 @@ namespace JALROTIX.PVcSettingsPackage
             else if (!m_Initializing)
             {
                 // not set then insert null, but if checked , then insert false
-                vm_RunTimeSettingService.StaticIPDhcp = (m_SetEthernetUseDHCPChkBox.IsChecked.Value ? (bool?)false : null);
+                vm_RunTimeSettingService.StaticIPDhcp = (m_SetEthernetUseDHCPChkBox.IsChecked.Value ? false : null);
                 if (vm_RunTimeSettingService.StaticIPDhcp != null)
                 {
                     m_Service.SetRuntimeProperty("StaticIPDhcp", vm_RunTimeSettingService.StaticIPDhcp);

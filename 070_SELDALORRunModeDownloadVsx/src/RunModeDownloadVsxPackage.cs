@@ -206,12 +206,12 @@ namespace SELDALOR.RunModeDownload.Vsx
         /// </summary>
         internal void RefreshButtonIcons()
         {
-            this.uiDispatcher.BeginInvoke((Action)(() =>
+            this.uiDispatcher.BeginInvoke(() =>
             {
                 IRmdStatusQuerier iRmdStatusQuerier = RmdFacade.GetRmdStatusQuerier();
                 UpdateIconOfButton(inRmdModePictureDisp, exitRmdModePictureDisp, iRmdStatusQuerier.IsInRmd(), (int)PkgCmdIDList.cmdidEnterRmdMode);
                 UpdateIconOfButton(inTestLogicPictureDisp, exitTestLogicPictureDisp, iRmdStatusQuerier.IsInTestLogic(), (int)PkgCmdIDList.cmdidEnterTestlogic);
-            }));
+            });
         }
         /// <summary>
         /// Setter touches the toolbar only on an actual change, so frequent status queries do not

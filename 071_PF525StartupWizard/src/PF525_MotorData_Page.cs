@@ -20,13 +20,13 @@ namespace PF525StartupWizard
 		        EventHandler value1 = UnsetInfoDueToTextChanged;
 		        // Unhooks the old box before replacing it so a swapped-out control no longer
 		        // clears errors on this page.
-		        if ((object) _txtMotorOLCurrent != null)
+		        if (_txtMotorOLCurrent != null)
 		        {
 		            _txtMotorOLCurrent.TextChanged -= value1;
 		        }
 		        _txtMotorOLCurrent = value;
 		        // A null assignment leaves no handler attached; only a real box gets hooked.
-		        if ((object) _txtMotorOLCurrent != null)
+		        if (_txtMotorOLCurrent != null)
 		        {
 		            _txtMotorOLCurrent.TextChanged += value1;
 		        }
@@ -40,12 +40,12 @@ namespace PF525StartupWizard
 		    set
 		    {
 		        EventHandler value1 = UnsetInfoDueToTextChanged;
-		        if ((object) _txtMotorNPVolts != null)
+		        if (_txtMotorNPVolts != null)
 		        {
 		            _txtMotorNPVolts.TextChanged -= value1;
 		        }
 		        _txtMotorNPVolts = value;
-		        if ((object) _txtMotorNPVolts != null)
+		        if (_txtMotorNPVolts != null)
 		        {
 		            _txtMotorNPVolts.TextChanged += value1;
 		        }
@@ -247,7 +247,7 @@ namespace PF525StartupWizard
 			// finalizer.
 			if (disposing)
 			{
-				if (!((object) components == null))
+				if (!(components == null))
 				{
 					components.Dispose();
 				}
@@ -308,8 +308,8 @@ namespace PF525StartupWizard
             this.txtMotorOLCurrent.Name = "txtMotorOLCurrent";
             this.txtMotorOLCurrent.OverrideParameterBounds = false;
             this.txtMotorOLCurrent.ParameterID = new RADrvAPI.ParameterID(0, 33, RADrvAPI.ParameterType.Integer);
-            this.txtMotorOLCurrent.ParameterNumber = ((short)(33));
-            this.txtMotorOLCurrent.PortNumber = ((short)(0));
+            this.txtMotorOLCurrent.ParameterNumber = 33;
+            this.txtMotorOLCurrent.PortNumber = 0;
             this.txtMotorOLCurrent.UserEngMaxValue = "0";
             this.txtMotorOLCurrent.UserEngMinValue = "0";
             this.txtMotorOLCurrent.UserInternalMaxValue = 0;
@@ -322,8 +322,8 @@ namespace PF525StartupWizard
             this.txtMotorNPVolts.Name = "txtMotorNPVolts";
             this.txtMotorNPVolts.OverrideParameterBounds = false;
             this.txtMotorNPVolts.ParameterID = new RADrvAPI.ParameterID(0, 31, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPVolts.ParameterNumber = ((short)(31));
-            this.txtMotorNPVolts.PortNumber = ((short)(0));
+            this.txtMotorNPVolts.ParameterNumber = 31;
+            this.txtMotorNPVolts.PortNumber = 0;
             this.txtMotorNPVolts.UserEngMaxValue = "0";
             this.txtMotorNPVolts.UserEngMinValue = "0";
             this.txtMotorNPVolts.UserInternalMaxValue = 0;
@@ -336,8 +336,8 @@ namespace PF525StartupWizard
             this.txtMotorNPHertz.Name = "txtMotorNPHertz";
             this.txtMotorNPHertz.OverrideParameterBounds = false;
             this.txtMotorNPHertz.ParameterID = new RADrvAPI.ParameterID(0, 32, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPHertz.ParameterNumber = ((short)(32));
-            this.txtMotorNPHertz.PortNumber = ((short)(0));
+            this.txtMotorNPHertz.ParameterNumber = 32;
+            this.txtMotorNPHertz.PortNumber = 0;
             this.txtMotorNPHertz.UserEngMaxValue = "0";
             this.txtMotorNPHertz.UserEngMinValue = "0";
             this.txtMotorNPHertz.UserInternalMaxValue = 0;
@@ -375,8 +375,8 @@ namespace PF525StartupWizard
             this.txtMotorNPFLA.Name = "txtMotorNPFLA";
             this.txtMotorNPFLA.OverrideParameterBounds = false;
             this.txtMotorNPFLA.ParameterID = new RADrvAPI.ParameterID(0, 34, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPFLA.ParameterNumber = ((short)(34));
-            this.txtMotorNPFLA.PortNumber = ((short)(0));
+            this.txtMotorNPFLA.ParameterNumber = 34;
+            this.txtMotorNPFLA.PortNumber = 0;
             this.txtMotorNPFLA.UserEngMaxValue = "0";
             this.txtMotorNPFLA.UserEngMinValue = "0";
             this.txtMotorNPFLA.UserInternalMaxValue = 0;
@@ -419,8 +419,8 @@ namespace PF525StartupWizard
             this.txtMotorNPPoles.Name = "txtMotorNPPoles";
             this.txtMotorNPPoles.OverrideParameterBounds = false;
             this.txtMotorNPPoles.ParameterID = new RADrvAPI.ParameterID(0, 35, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPPoles.ParameterNumber = ((short)(35));
-            this.txtMotorNPPoles.PortNumber = ((short)(0));
+            this.txtMotorNPPoles.ParameterNumber = 35;
+            this.txtMotorNPPoles.PortNumber = 0;
             this.txtMotorNPPoles.UserEngMaxValue = "0";
             this.txtMotorNPPoles.UserEngMinValue = "0";
             this.txtMotorNPPoles.UserInternalMaxValue = 0;
@@ -444,8 +444,8 @@ namespace PF525StartupWizard
             this.ParameterTextBox2.Name = "ParameterTextBox2";
             this.ParameterTextBox2.OverrideParameterBounds = false;
             this.ParameterTextBox2.ParameterID = new RADrvAPI.ParameterID(0, 126, RADrvAPI.ParameterType.Integer);
-            this.ParameterTextBox2.ParameterNumber = ((short)(126));
-            this.ParameterTextBox2.PortNumber = ((short)(0));
+            this.ParameterTextBox2.ParameterNumber = 126;
+            this.ParameterTextBox2.PortNumber = 0;
             this.ParameterTextBox2.UserEngMaxValue = "0";
             this.ParameterTextBox2.UserEngMinValue = "0";
             this.ParameterTextBox2.UserInternalMaxValue = 0;
@@ -469,8 +469,8 @@ namespace PF525StartupWizard
             this.ParameterTextBox3.Name = "ParameterTextBox3";
             this.ParameterTextBox3.OverrideParameterBounds = false;
             this.ParameterTextBox3.ParameterID = new RADrvAPI.ParameterID(0, 126, RADrvAPI.ParameterType.Integer);
-            this.ParameterTextBox3.ParameterNumber = ((short)(126));
-            this.ParameterTextBox3.PortNumber = ((short)(0));
+            this.ParameterTextBox3.ParameterNumber = 126;
+            this.ParameterTextBox3.PortNumber = 0;
             this.ParameterTextBox3.UserEngMaxValue = "0";
             this.ParameterTextBox3.UserEngMinValue = "0";
             this.ParameterTextBox3.UserInternalMaxValue = 0;
@@ -494,8 +494,8 @@ namespace PF525StartupWizard
             this.txtMotorNPRPM.Name = "txtMotorNPRPM";
             this.txtMotorNPRPM.OverrideParameterBounds = false;
             this.txtMotorNPRPM.ParameterID = new RADrvAPI.ParameterID(0, 36, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPRPM.ParameterNumber = ((short)(36));
-            this.txtMotorNPRPM.PortNumber = ((short)(0));
+            this.txtMotorNPRPM.ParameterNumber = 36;
+            this.txtMotorNPRPM.PortNumber = 0;
             this.txtMotorNPRPM.UserEngMaxValue = "0";
             this.txtMotorNPRPM.UserEngMinValue = "0";
             this.txtMotorNPRPM.UserInternalMaxValue = 0;
@@ -519,8 +519,8 @@ namespace PF525StartupWizard
             this.txtMotorNPPower.Name = "txtMotorNPPower";
             this.txtMotorNPPower.OverrideParameterBounds = false;
             this.txtMotorNPPower.ParameterID = new RADrvAPI.ParameterID(0, 37, RADrvAPI.ParameterType.Integer);
-            this.txtMotorNPPower.ParameterNumber = ((short)(37));
-            this.txtMotorNPPower.PortNumber = ((short)(0));
+            this.txtMotorNPPower.ParameterNumber = 37;
+            this.txtMotorNPPower.PortNumber = 0;
             this.txtMotorNPPower.UserEngMaxValue = "0";
             this.txtMotorNPPower.UserEngMinValue = "0";
             this.txtMotorNPPower.UserInternalMaxValue = 0;
@@ -640,16 +640,16 @@ namespace PF525StartupWizard
 			{
 				return;
 			}
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPVolts, "[P31 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 31).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPHertz, "[P32 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 32).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorOLCurrent, "[P33 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 33).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPFLA, "[P34 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 34).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPPoles, "[P35 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 35).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPRPM, "[P36 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 36).pi.strName + "]");
-			((RADrvAPIForm) Wizard).WizardToolTip.SetToolTip(lblMotorNPPower, "[P37 - " + ((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, 37).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPVolts, "[P31 - " + Wizard.GetCachedParameter(portNumber, 31).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPHertz, "[P32 - " + Wizard.GetCachedParameter(portNumber, 32).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorOLCurrent, "[P33 - " + Wizard.GetCachedParameter(portNumber, 33).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPFLA, "[P34 - " + Wizard.GetCachedParameter(portNumber, 34).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPPoles, "[P35 - " + Wizard.GetCachedParameter(portNumber, 35).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPRPM, "[P36 - " + Wizard.GetCachedParameter(portNumber, 36).pi.strName + "]");
+            Wizard.WizardToolTip.SetToolTip(lblMotorNPPower, "[P37 - " + Wizard.GetCachedParameter(portNumber, 37).pi.strName + "]");
 			// Only the power field is tested for the hidden descriptor flag; when set, both the
 			// field and its label are hidden and the field is disabled so it takes no input.
-			if (((RADrvAPIForm) Wizard).GetCachedParameter(txtMotorNPPower.ParameterID).DescriptorAttributes.bParameterHiddenType)
+			if (Wizard.GetCachedParameter(txtMotorNPPower.ParameterID).DescriptorAttributes.bParameterHiddenType)
 			{
 				pduMotorNPPower.Enabled = false;
 				pduMotorNPPower.Visible = false;
@@ -669,7 +669,7 @@ namespace PF525StartupWizard
 
 		private void UnsetInfoDueToTextChanged(object sender, EventArgs e)
 		{
-			((RADrvAPIForm) Wizard).WizardInfoProvider.SetError((Control) sender, "");
+            Wizard.WizardInfoProvider.SetError((Control) sender, "");
 		}
 		
 		// create eng value from internal value multiplied by passed value
@@ -680,7 +680,7 @@ namespace PF525StartupWizard
 			// Rounds the scaled internal value to the nearest integer; checked makes a product
 			// beyond the int range throw OverflowException instead of wrapping. Example: internal
 			// value 150 with factor 0.5 gives 75.
-			nValue = checked((int) Math.Round((((RADrvAPIForm) Wizard).GetCachedParameter(portNumber, Parameter).pi.nValue*MultFactor)));
+			nValue = checked((int) Math.Round((Wizard.GetCachedParameter(portNumber, Parameter).pi.nValue*MultFactor)));
 			// The drive object converts the scaled internal value back into the engineering-unit
 			// text for the same parameter, so the result carries that parameter's units and
 			// scaling.

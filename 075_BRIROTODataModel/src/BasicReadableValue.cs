@@ -51,7 +51,7 @@ namespace BRIROTO.DataModel
         {
             BeginRead(priority, userToken,
                       callback == null ?
-                      (Response<KindredData<TData>>)null :
+                      null :
                       new Response<KindredData<TData>>(response => callback(response)));
         }
 

@@ -206,7 +206,7 @@ namespace BRIROTO.DataModel
             }
 
             nodeCreator.IsVerifyingNode = isVerifyingNode;
-            var nodeResponse = nodeCreator.CreateNode(taskData, (INode)baseCache, connection, ConnectionGuid, forceRecreate);
+            var nodeResponse = nodeCreator.CreateNode(taskData, baseCache, connection, ConnectionGuid, forceRecreate);
 
             // Only a connection opened here is disposed on failure; the original belongs to
             // someone else and stays open.

@@ -591,12 +591,12 @@ namespace BRIROTO.DataModel
           moduleDataStore = defData.SaveDefinitionData();
           if (moduleDataStore.IsNotNull())
           {
-            moduleDataStore.DataGuid = ((IModuleData)defData).DataGuid;
+            moduleDataStore.DataGuid = defData.DataGuid;
             moduleDataStore.ModuleID = id;
             // Unlike the config save path, which uses ObjectVersion, this records the datum's
             // InitializedTo as its saved version.
-            moduleDataStore.SavedVersion = ((IModuleData)defData).InitResult.InitializedTo;
-            store.ModuleData.Add(((IModuleData)defData).DataGuid, moduleDataStore);
+            moduleDataStore.SavedVersion = defData.InitResult.InitializedTo;
+            store.ModuleData.Add(defData.DataGuid, moduleDataStore);
           }
         }
       }
@@ -618,7 +618,7 @@ namespace BRIROTO.DataModel
         // Entries missing from the store leave their datum unchanged.
         if (configData.InitResult.InitializedTo != Math2.Version0)
         {
-          if (store.ModuleData.TryGetValue(((IModuleData)configData).DataGuid, out moduleDataStore))
+          if (store.ModuleData.TryGetValue(configData.DataGuid, out moduleDataStore))
             configData.LoadConfigData(moduleDataStore, options);
         }
       }

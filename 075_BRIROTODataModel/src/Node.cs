@@ -253,7 +253,7 @@ namespace BRIROTO.DataModel
 						// node.
 						if (CompatibleBaseCache != null)
 						{
-							((IDisposable) (INode) CompatibleBaseCache).Dispose();
+							((INode)CompatibleBaseCache).Dispose();
 							return;
 						}
 						else if (CompatibleChildCache != null)
@@ -383,7 +383,7 @@ namespace BRIROTO.DataModel
 						s_connectionsUsed.Remove(Connection);
 						if (disposing)
 						{
-							((IDisposable) Connection).Dispose();
+                            Connection.Dispose();
 						}
 					}
 					else
@@ -1081,7 +1081,7 @@ namespace BRIROTO.DataModel
 					{
 						// On failure, any child already linked to this node is disposed before the
 						// exception is rethrown.
-						IDisposable d = ChildCache as IDisposable;
+						IDisposable d = ChildCache;
 
 						if (d != null)
 						{
@@ -1132,7 +1132,7 @@ namespace BRIROTO.DataModel
 				}
 				else if (IsDisposed)
 				{
-					((IDisposable) childNode).Dispose();
+                    childNode.Dispose();
 					CheckDisposed();
 				}
 			}
@@ -1256,7 +1256,7 @@ namespace BRIROTO.DataModel
 					// inside a set at slot 0 pushes 2, then 0, and is replayed from this node as
 					// 0, then 2.
 					indicies.Push(otherModule.Index);
-					IModuleSet owner = ((BaseElement) otherModule).Owner;
+					IModuleSet owner = otherModule.Owner;
 
 					while (!ReferenceEquals(owner, null) && !(owner is INode))
 					{

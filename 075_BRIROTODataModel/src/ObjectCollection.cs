@@ -262,7 +262,7 @@ namespace BRIROTO.DataModel
             if (b)
             {
                 value.InternalDispose(true);
-                ((NodeCacheable)Owner).ClearSubInitAmount();
+                Owner.ClearSubInitAmount();
             }
             return b;
         }

@@ -36,8 +36,8 @@ namespace BRIROTO.DataModel
 			// Wraps the untyped callback in a typed one. A null callback stays null, so no wrapper
 			// is invoked later.
 			BeginRead(priority, userToken,
-				(callback == null) ? null : (Response<KindredData<TData>>) delegate(ResponseMessage<KindredData<TData>> response) { callback(response); }
-				);
+				(callback == null) ? null : delegate (ResponseMessage<KindredData<TData>> response) { callback(response); }
+                );
 		}
 
 		ResponseMessage IReadableValue.SynchronousRead(MessagePriority priority)

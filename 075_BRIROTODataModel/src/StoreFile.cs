@@ -163,7 +163,7 @@ namespace BRIROTO.DataModel
                 }
             }
 
-            if ((ModuleId)ModuleID == null)
+            if (ModuleID == null)
                 throw new Exception("No Module ID defined in header");
             if (PartName == null)
                 throw new Exception("No File Name defined in header");

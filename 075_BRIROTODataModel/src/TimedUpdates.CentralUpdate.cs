@@ -359,7 +359,7 @@ namespace BRIROTO.DataModel
 
                     // Timeout is the connection's message timeout plus 2 s of slack; the setter
                     // never moves it earlier.
-                    info.TimeoutTime_5 = DateTime.UtcNow + ((IUpdateValue)info.Info_0).EventSource.Connection.MessageTimeout + TimeSpan.FromSeconds(2);
+                    info.TimeoutTime_5 = DateTime.UtcNow + info.Info_0.EventSource.Connection.MessageTimeout + TimeSpan.FromSeconds(2);
                     info.UpdateStep_5 |= ConnectionUpdateStep.ResponsePending;
 
                     if (!m_readPending_5[(int)priority].ContainsKey(info.Info_0))

@@ -83,7 +83,7 @@ namespace BRIROTO.DataModel
         {
             // Adapts the untyped callback to the typed one. A null callback stays null so
             // OnReadDone can skip it.
-            BeginRead(priority, userToken, (callback == null) ? (Response<KindredData<TData>>)null :
+            BeginRead(priority, userToken, (callback == null) ? null :
                 delegate(ResponseMessage<KindredData<TData>> response)
                 {
                     callback(response);
@@ -337,7 +337,7 @@ namespace BRIROTO.DataModel
             {
                 // The lock keeps LastWritten from being replaced between reading it and starting
                 // the write, though the write then sets LastWritten again on the same thread.
-                BeginWrite((TData)LastWritten, priority, userToken, (callback == null) ? (Response<KindredData<TData>>)null :
+                BeginWrite((TData)LastWritten, priority, userToken, (callback == null) ? null :
                     delegate(ResponseMessage<KindredData<TData>> response)
                     { callback(response); });
             }

@@ -119,7 +119,7 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                         IComparableModuleData extraBehavior = dataInfo;
                         if (!ReferenceEquals(extraBehavior, null))
                         {
-                            DataSet ds = extraBehavior.Compare((Module)null); // this will return a table of all the the current values.
+                            DataSet ds = extraBehavior.Compare(null); // this will return a table of all the the current values.
                             if (ds.Tables.Count > 0)
                             {
                                 // The columns are copied into a new table so that the second and

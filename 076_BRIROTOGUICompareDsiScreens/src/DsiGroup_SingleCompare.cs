@@ -30,7 +30,7 @@ namespace BRIROTO.GUI.Compare.DsiScreens
             ReadOnlyCollection<ushort> sourceElements = Elements(source), targetElements = Elements(target);
             for (int i = 0; i < System.Math.Max(sourceElements.Count, targetElements.Count); i++)
             {
-                page.m_grid.Rows.Add(i + 1, i < sourceElements.Count ? (object)sourceElements[i] : null, i < targetElements.Count ? (object)targetElements[i] : null);
+                page.m_grid.Rows.Add(i + 1, i < sourceElements.Count ? sourceElements[i] : null, i < targetElements.Count ? targetElements[i] : null);
             }
             page.Controls.Add(page.m_grid);
             page.PrintTask = new PrintTaskDataGridView(page.m_grid, pageNumber + " " + Name(source ?? target), true);

@@ -49,13 +49,13 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                     // ones are ignored.
                     if (sourceData.OfType<IDsiParameters>().Count() > 0)
                     {
-                        var tempParams = (IDsiParameters)sourceData.OfType<IDsiParameters>().First();
+                        var tempParams = sourceData.OfType<IDsiParameters>().First();
                         // A parameter block with zero entries is treated the same as having no
                         // block, so an empty device shows as "No Data Available" instead of a
                         // blank grid.
                         if (tempParams.Parameters.Count > 0)
                         {
-                            sourceDsiParams = (IComparableModuleData)tempParams;
+                            sourceDsiParams = tempParams;
                             sourcePopulated = !ReferenceEquals(sourceDsiParams, null);
                         }
                         else
@@ -79,10 +79,10 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                     targetModule.Data_GetAllOfInterface<IComparableModuleData>(out targetData);
                     if (targetData.OfType<IDsiParameters>().Count() > 0)
                     {
-                        var tempParams = (IDsiParameters)targetData.OfType<IDsiParameters>().First();
+                        var tempParams = targetData.OfType<IDsiParameters>().First();
                         if (tempParams.Parameters.Count > 0)
                         {
-                            targetDsiParams = (IComparableModuleData)tempParams;
+                            targetDsiParams = tempParams;
                             targetPopulated = !ReferenceEquals(targetDsiParams, null);
                         }
                         else
@@ -352,12 +352,12 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                     sourceModule.Data_GetAllOfInterface<IComparableModuleData>(out sourceData);
                     if (sourceData.OfType<IDsiDiagnostics>().Count() > 0)
                     {
-                        var tempParams = (IDsiDiagnostics)sourceData.OfType<IDsiDiagnostics>().First();
+                        var tempParams = sourceData.OfType<IDsiDiagnostics>().First();
                         // Diagnostics from an offline device are ignored even if values are
                         // present, because they would not be live values.
                         if (tempParams.Parameters.Count > 0 && sourceState == DiagnosticState.Ok)
                         {
-                            sourceDsiParams = (IComparableModuleData)tempParams;
+                            sourceDsiParams = tempParams;
                             sourcePopulated = !ReferenceEquals(sourceDsiParams, null);
                         }
                         else
@@ -389,10 +389,10 @@ namespace BRIROTO.GUI.Compare.DsiScreens
                     targetModule.Data_GetAllOfInterface<IComparableModuleData>(out targetData);
                     if (targetData.OfType<IDsiDiagnostics>().Count() > 0)
                     {
-                        var tempParams = (IDsiDiagnostics)targetData.OfType<IDsiDiagnostics>().First();
+                        var tempParams = targetData.OfType<IDsiDiagnostics>().First();
                         if (tempParams.Parameters.Count > 0 && targetState == DiagnosticState.Ok)
                         {
-                            targetDsiParams = (IComparableModuleData)tempParams;
+                            targetDsiParams = tempParams;
                             targetPopulated = !ReferenceEquals(targetDsiParams, null);
                         }
                         else

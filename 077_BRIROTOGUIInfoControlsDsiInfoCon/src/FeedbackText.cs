@@ -77,7 +77,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
                     {
                         Visible = true;
                         m_networkIo = m_CurrentModule.Data_GetValue<IDsiDriveNetworkIo>();
-                        Text = "0.00" + ((IDsiParameterItem)m_networkIo.Feedback).Units;
+                        Text = "0.00" + m_networkIo.Feedback.Units;
                         // The control bar is read once synchronously before polling starts.
                         m_networkIo.ControlBar.SynchronousRead(MessagePriority.Low);
                         // Cleared first so switching modules does not keep polling the previous
@@ -102,7 +102,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
 
         private void FeedbackText_DataChanged(object sender, TimedUpdateEventArgs e)
         {
-            m_mainInvoker.BeginThreadInvoke((Action<KindredData<DsiScaledValue>>)UpdateFeedback, m_networkIo.Feedback.ScaledValue.LastRead);
+            m_mainInvoker.BeginThreadInvoke(UpdateFeedback, m_networkIo.Feedback.ScaledValue.LastRead);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls
             if (IsDisposed || CurrentModulePort.Node.Connection.IsWhollyOffline())
                 return;
 
-            string text = lastRead.Value_String + " " + ((IDsiParameterItem)m_networkIo.Feedback).Units;
+            string text = lastRead.Value_String + " " + m_networkIo.Feedback.Units;
             // Assigns only on a change to avoid redrawing every 500 ms poll.
             if (text != Text)
                 Text = text;

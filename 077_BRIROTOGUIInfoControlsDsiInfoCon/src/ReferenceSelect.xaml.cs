@@ -60,11 +60,11 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls {
             flipper.Flip(FlipType.SideA);
             m_updates.StartUpdates();
 
-            KindredData minValue = ((IDsiParameterItem)m_networkIo.Reference).MinimumScaledData;
+            KindredData minValue = m_networkIo.Reference.MinimumScaledData;
             minLabel.Content = minValue.Value_String;
             refSlider.Minimum = minValue.Value_Real;
 
-            KindredData maxValue = ((IDsiParameterItem)m_networkIo.Reference).MaximumScaledData;
+            KindredData maxValue = m_networkIo.Reference.MaximumScaledData;
             maxLabel.Content = maxValue.Value_String;
             refSlider.Maximum = maxValue.Value_Real;
 
@@ -84,7 +84,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls {
         void m_updates_Update(object sender, TimedUpdateEventArgs e) {
             foreach (var update in e.CurrentUpdates) {
                 if (update.DataSource.RefEquals(m_networkIo.Feedback.ScaledValue)) {
-                    m_mainInvoker.BeginThreadInvoke((Action<TimedUpdateInfo>)UpdateFeedbackValue, update);
+                    m_mainInvoker.BeginThreadInvoke(UpdateFeedbackValue, update);
                 }
             }
         }
@@ -152,7 +152,7 @@ namespace BRIROTO.GUI.InfoControls.DsiInfoControls {
                 return;
 
             m_controlBar.Owner.Reference.ScaledValue.BeginWrite(
-                new DsiScaledValue(refSlider.Value, ((IDsiParameterItem)m_networkIo.Reference).Descriptor.ParameterType, ((IDsiParameterItem)m_networkIo.Reference).Descriptor.ScaleDivisor),
+                new DsiScaledValue(refSlider.Value, m_networkIo.Reference.Descriptor.ParameterType, m_networkIo.Reference.Descriptor.ScaleDivisor),
                 MessagePriority.High, null, null);
 
             // Used only to format the tooltip text for the new slider value.

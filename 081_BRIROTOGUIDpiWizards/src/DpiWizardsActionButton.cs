@@ -41,7 +41,7 @@ namespace BRIROTO.GUI.DpiWizards
           IDpiDeviceInfoClass deviceInfo = module.Data_GetValue<IDpiDeviceInfoClass>();
           // A drive that reports its own built-in product wizard hides this button, and the
           // browser is not queried.
-          if (((IChangingValue<DpiProductSupportOptions>)deviceInfo.SupportBits).LastRead.Value_Data.IsBitSetUInt64(DpiProductSupportOptions.SupportsProductWizard_030))
+          if (deviceInfo.SupportBits.LastRead.Value_Data.IsBitSetUInt64(DpiProductSupportOptions.SupportsProductWizard_030))
           {
             Supported = false;
             return;

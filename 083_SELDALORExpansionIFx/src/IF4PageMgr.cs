@@ -33,7 +33,7 @@ namespace SELDALOR.Expansion.IFx
     private static log4net.ILog logger_ = LogManager.GetLogger(typeof (IF4PageMgr));
 
     public IF4PageMgr()
-      : base((IIOModuleManager) null, (IIOModule) null, string.Empty)
+      : base(null, null, string.Empty)
     {
       moduleInstance = new Guid(IF4PageMgr.moduleInstanceGuidStr);
     }
@@ -46,7 +46,7 @@ namespace SELDALOR.Expansion.IFx
 
     protected override IModuleResourceMgr InitializeResourceManager()
     {
-      return (IModuleResourceMgr) new IF4ResManager();
+      return new IF4ResManager();
     }
 
     /// <summary>
@@ -55,13 +55,13 @@ namespace SELDALOR.Expansion.IFx
     protected override IConfigPage CreateConfigPageInstance(Guid pageID, string catalogName, Version fwOSVersion)
     {
       if (pageID == new Guid("2D3EE24F-7183-4e3a-8677-734664DBC02F"))
-        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 0, (byte) 10);
+        return new IFxCHx(this, 0, 10);
       if (pageID == new Guid("EEDDE336-BD20-4317-B536-0C072D4EF577"))
-        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 1, (byte) 10);
+        return new IFxCHx(this, 1, 10);
       if (pageID == new Guid("E418CFDA-0A16-4529-9A73-DFDCF0560FC2"))
-        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 2, (byte) 10);
+        return new IFxCHx(this, 2, 10);
       if (pageID == new Guid("DF393E6B-7645-4d59-AE67-0DDA5EE791B6"))
-        return (IConfigPage) new IFxCHx((IModuleConfigPageMgr) this, 3, (byte) 10);
+        return new IFxCHx(this, 3, 10);
       return base.CreateConfigPageInstance(pageID, catalogName, fwOSVersion);
     }
 
@@ -76,7 +76,7 @@ namespace SELDALOR.Expansion.IFx
         IDllModuleProfileProvider profileProvider = this.GetProfileProvider();
         // These literals repeat the product code, type and vendor constants above and must be kept
         // in step with them.
-        this.moduleProfileMgr = (IModuleProfileMgr) new ModuleProfileManager(profileModel, new ushort?(), (ushort) 208, (ushort) 10, (ushort) 1, (IModuleConfigPageMgr) this, profileProvider);
+        this.moduleProfileMgr = new ModuleProfileManager(profileModel, new ushort?(), 208, 10, 1, this, profileProvider);
       }
       catch (Exception ex)
       {
@@ -147,10 +147,10 @@ namespace SELDALOR.Expansion.IFx
         byte? channelId = this.GetChannelID(pageID);
         if (channelId.HasValue)
         {
-          IFxValidator validator = new IFxValidator(configData, (int) channelId.Value, 4, 10, pageID);
+          IFxValidator validator = new IFxValidator(configData, channelId.Value, 4, 10, pageID);
           List<string> errList;
           if (validator != null && !validator.Validate(out errList) && errList != null)
-            stringList.AddRange((IEnumerable<string>) this.FormatErrorMessage(errList, channelId.Value));
+            stringList.AddRange(this.FormatErrorMessage(errList, channelId.Value));
         }
       }
       return stringList;
@@ -165,7 +165,7 @@ namespace SELDALOR.Expansion.IFx
       if (errList != null)
       {
         foreach (string err in errList)
-          stringList.Add(string.Format(IFxResources.IF4BuildErrorDescription, (int) channelID, (object) err));
+          stringList.Add(string.Format(IFxResources.IF4BuildErrorDescription, (int) channelID, err));
       }
       return stringList;
     }
@@ -203,13 +203,13 @@ namespace SELDALOR.Expansion.IFx
     private byte? GetChannelID(string pageID)
     {
       if (string.Equals(pageID, "2D3EE24F-7183-4e3a-8677-734664DBC02F", StringComparison.OrdinalIgnoreCase))
-        return new byte?((byte) 0);
+        return new byte?(0);
       if (string.Equals(pageID, "EEDDE336-BD20-4317-B536-0C072D4EF577", StringComparison.OrdinalIgnoreCase))
-        return new byte?((byte) 1);
+        return new byte?(1);
       if (string.Equals(pageID, "E418CFDA-0A16-4529-9A73-DFDCF0560FC2", StringComparison.OrdinalIgnoreCase))
-        return new byte?((byte) 2);
+        return new byte?(2);
       if (string.Equals(pageID, "DF393E6B-7645-4d59-AE67-0DDA5EE791B6", StringComparison.OrdinalIgnoreCase))
-        return new byte?((byte) 3);
+        return new byte?(3);
       return new byte?();
     }
   }

@@ -191,7 +191,7 @@ namespace SELDALOR.Expansion.IFx
                     // Channel count 8 and offset 18 fix where this channel's alarm words are read.
                     // The page ID is carried into each message so the user can be sent to the page
                     // that holds the error.
-                    IFxValidator iFxValidator = new IFxValidator(configData, (int)channelID.Value, 8, 18, text);
+                    IFxValidator iFxValidator = new IFxValidator(configData, channelID.Value, 8, 18, text);
                     if (iFxValidator != null)
                     {
                         List<string> list;

@@ -761,7 +761,7 @@ namespace SELDALOR.Expansion.IFx
             // lblAlarmLimit
             //
             this.lblAlarmLimit.AutoSize = true;
-            this.lblAlarmLimit.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblAlarmLimit.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.lblAlarmLimit.Location = new System.Drawing.Point(17, 124);
             this.lblAlarmLimit.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
             this.lblAlarmLimit.Name = "lblAlarmLimit";
@@ -846,7 +846,7 @@ namespace SELDALOR.Expansion.IFx
             this.Controls.Add(this.cmbInputRange);
             this.Controls.Add(this.lblInputRange);
             this.Controls.Add(this.chbEnableChannel);
-            this.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.Name = "IFxCHx";
             this.Size = new System.Drawing.Size(568, 320);
 

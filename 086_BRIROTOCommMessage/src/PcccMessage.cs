@@ -46,13 +46,13 @@ namespace BRIROTO.Comm.Message
 
             CMD = 0x0F;
 
-            m_dataBuffer.Add((byte)0x68); // Typed Read N
+            m_dataBuffer.Add(0x68); // Typed Read N
             m_dataBuffer.Add(0x00);
             m_dataBuffer.Add(0x00);
             m_dataBuffer.Add(numberOfElements);
             m_dataBuffer.Add(0x00);
             m_dataBuffer.Add(0x00);
-            m_dataBuffer.Add((byte)0x24); // ASCII indicator '$'
+            m_dataBuffer.Add(0x24); // ASCII indicator '$'
             // Each char is cut to its low byte, so the address should be ASCII. A null byte ends
             // the address.
             foreach (char singleChar in asciiAddress)
@@ -84,14 +84,14 @@ namespace BRIROTO.Comm.Message
 
             CMD = 0x0F;
 
-            m_dataBuffer.Add((byte)0x67); // Typed Write N
+            m_dataBuffer.Add(0x67); // Typed Write N
             m_dataBuffer.Add(0x00);
             m_dataBuffer.Add(0x00);
             // Element count. An array longer than 255 elements wraps here.
             m_dataBuffer.Add((byte)data.Length);
             m_dataBuffer.Add(0x00);
             m_dataBuffer.Add(0x00);
-            m_dataBuffer.Add((byte)0x24); // ASCII indicator '$'
+            m_dataBuffer.Add(0x24); // ASCII indicator '$'
             foreach (char singleChar in asciiAddress)
             {
                 m_dataBuffer.Add((byte)singleChar);
@@ -102,7 +102,7 @@ namespace BRIROTO.Comm.Message
             // Two bytes per value plus one for the Data ID byte. For example, 3 values give 7.
             m_dataBuffer.Add((byte)(data.Length * 2 + 1)); // Data size (16-bit)
 
-            m_dataBuffer.Add((byte)0x42); // Data ID indicator
+            m_dataBuffer.Add(0x42); // Data ID indicator
 
             foreach (Int16 singleInt16 in data)
             {

@@ -108,7 +108,7 @@ namespace SELDALOR.CommMenuAddin
 
             // "Tools" names the Tools menu's own command bar; its Parent is the control on the
             // main menu bar, whose Index gives the position there.
-            CommandBar toolsPopup = (CommandBar)commandBars["Tools"];
+            CommandBar toolsPopup = commandBars["Tools"];
             CommandBarControl toolsPopupControl = (CommandBarControl)toolsPopup.Parent;
             int toolsIndex = toolsPopupControl.Index;
             // A new temporary popup is inserted on the main menu bar right after Tools, leaving

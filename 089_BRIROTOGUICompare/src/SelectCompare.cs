@@ -175,7 +175,7 @@ namespace BRIROTO.GUI.Compare
 
             ResponseMessage<CompareOptions> response = new ResponseMessage<CompareOptions>();
             response.ResponseData = this.SelectedCompareOptions;
-            ((ResponseMessage)response).ResultInfo = ResultInfo.GetSuccessResult();
+            response.ResultInfo = ResultInfo.GetSuccessResult();
             return response;
         }
 

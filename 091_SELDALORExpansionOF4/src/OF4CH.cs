@@ -987,12 +987,12 @@ namespace SELDALOR.Expansion.OF4
                 }
                 else
                 {
-                    return (short)(((short)value));
+                    return ((short)value);
                 }
             }
             else
             {
-                return (short)(((short)value));
+                return ((short)value);
             }
         }
 
@@ -1870,7 +1870,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblOutputUnit
             // 
-            this.lblOutputUnit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblOutputUnit.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblOutputUnit.AutoSize = true;
             this.lblOutputUnit.Location = new System.Drawing.Point( 296, 14 );
             this.lblOutputUnit.Name = "lblOutputUnit";
@@ -1880,7 +1880,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // cmbOutputUnit
             // 
-            this.cmbOutputUnit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.cmbOutputUnit.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.cmbOutputUnit.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbOutputUnit.FormattingEnabled = true;
             this.cmbOutputUnit.Location = new System.Drawing.Point( 370, 10 );
@@ -1891,7 +1891,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblMinMaxOutputUnit
             // 
-            this.lblMinMaxOutputUnit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblMinMaxOutputUnit.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblMinMaxOutputUnit.Location = new System.Drawing.Point( 3, 0 );
             this.lblMinMaxOutputUnit.Name = "lblMinMaxOutputUnit";
             this.lblMinMaxOutputUnit.Size = new System.Drawing.Size( 105, 42 );
@@ -1901,7 +1901,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // cmbMinMaxOutputValue
             // 
-            this.cmbMinMaxOutputValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.cmbMinMaxOutputValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.topLayoutPnl.SetColumnSpan( this.cmbMinMaxOutputValue, 2 );
             this.cmbMinMaxOutputValue.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbMinMaxOutputValue.FormattingEnabled = true;
@@ -1913,7 +1913,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxHighClamp
             // 
-            this.chxHighClamp.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxHighClamp.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxHighClamp.AutoSize = true;
             this.chxHighClamp.Location = new System.Drawing.Point( 3, 72 );
             this.chxHighClamp.Name = "chxHighClamp";
@@ -1925,7 +1925,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblHighClampValue
             // 
-            this.lblHighClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblHighClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblHighClampValue.AutoSize = true;
             this.lblHighClampValue.Location = new System.Drawing.Point( 111, 74 );
             this.lblHighClampValue.Margin = new System.Windows.Forms.Padding( 0 );
@@ -1936,7 +1936,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // numUDHighClampValue
             // 
-            this.numUDHighClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right)));
+            this.numUDHighClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Right);
             this.numUDHighClampValue.DecimalPlaces = 3;
             this.numUDHighClampValue.ErrorMessage = null;
             this.numUDHighClampValue.ErrorMessageToolTip = this.numUDHighClampValueToolTip;
@@ -1986,7 +1986,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxLowClamp
             // 
-            this.chxLowClamp.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxLowClamp.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxLowClamp.AutoSize = true;
             this.chxLowClamp.Location = new System.Drawing.Point( 3, 150 );
             this.chxLowClamp.Name = "chxLowClamp";
@@ -1998,7 +1998,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblLowClampValue
             // 
-            this.lblLowClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblLowClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblLowClampValue.AutoSize = true;
             this.lblLowClampValue.Location = new System.Drawing.Point( 111, 152 );
             this.lblLowClampValue.Margin = new System.Windows.Forms.Padding( 0 );
@@ -2009,7 +2009,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // numUDLowClampValue
             // 
-            this.numUDLowClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right)));
+            this.numUDLowClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Right);
             this.numUDLowClampValue.DecimalPlaces = 3;
             this.numUDLowClampValue.ErrorMessage = null;
             this.numUDLowClampValue.ErrorMessageToolTip = this.numUDLowClampValueToolTip;
@@ -2059,9 +2059,9 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblORAT
             // 
-            this.lblORAT.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblORAT.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblORAT.AutoSize = true;
-            this.lblORAT.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)) );
+            this.lblORAT.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.lblORAT.Location = new System.Drawing.Point( 3, 5 );
             this.lblORAT.Name = "lblORAT";
             this.lblORAT.Size = new System.Drawing.Size( 154, 13 );
@@ -2070,7 +2070,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxHighClampValue
             // 
-            this.chxHighClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxHighClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxHighClampValue.AutoSize = true;
             this.chxHighClampValue.Location = new System.Drawing.Point( 6, 26 );
             this.chxHighClampValue.Margin = new System.Windows.Forms.Padding( 6, 3, 3, 3 );
@@ -2083,7 +2083,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxMaxOutputValue
             // 
-            this.chxMaxOutputValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxMaxOutputValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxMaxOutputValue.AutoSize = true;
             this.chxMaxOutputValue.Location = new System.Drawing.Point( 6, 49 );
             this.chxMaxOutputValue.Margin = new System.Windows.Forms.Padding( 6, 3, 3, 3 );
@@ -2096,9 +2096,9 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblURAT
             // 
-            this.lblURAT.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblURAT.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblURAT.AutoSize = true;
-            this.lblURAT.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)) );
+            this.lblURAT.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this.lblURAT.Location = new System.Drawing.Point( 3, 5 );
             this.lblURAT.Name = "lblURAT";
             this.lblURAT.Size = new System.Drawing.Size( 165, 13 );
@@ -2107,7 +2107,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxLowClampValue
             // 
-            this.chxLowClampValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxLowClampValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxLowClampValue.AutoSize = true;
             this.chxLowClampValue.Location = new System.Drawing.Point( 6, 26 );
             this.chxLowClampValue.Margin = new System.Windows.Forms.Padding( 6, 3, 3, 3 );
@@ -2120,7 +2120,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxMinOutputValue
             // 
-            this.chxMinOutputValue.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxMinOutputValue.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxMinOutputValue.AutoSize = true;
             this.chxMinOutputValue.Location = new System.Drawing.Point( 6, 49 );
             this.chxMinOutputValue.Margin = new System.Windows.Forms.Padding( 6, 3, 3, 3 );
@@ -2133,7 +2133,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // chxLOUA
             // 
-            this.chxLOUA.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.chxLOUA.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.chxLOUA.AutoSize = true;
             this.topLayoutPnl.SetColumnSpan( this.chxLOUA, 2 );
             this.chxLOUA.Location = new System.Drawing.Point( 299, 215 );
@@ -2147,7 +2147,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblHighClampUnit
             // 
-            this.lblHighClampUnit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblHighClampUnit.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblHighClampUnit.AutoSize = true;
             this.lblHighClampUnit.Location = new System.Drawing.Point( 258, 74 );
             this.lblHighClampUnit.Margin = new System.Windows.Forms.Padding( 0, 0, 3, 0 );
@@ -2158,7 +2158,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // lblLowClampUnit
             // 
-            this.lblLowClampUnit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.lblLowClampUnit.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.lblLowClampUnit.AutoSize = true;
             this.lblLowClampUnit.Location = new System.Drawing.Point( 258, 152 );
             this.lblLowClampUnit.Margin = new System.Windows.Forms.Padding( 0, 0, 3, 0 );
@@ -2169,7 +2169,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // btnRestorDef
             // 
-            this.btnRestorDef.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right)));
+            this.btnRestorDef.Anchor = (System.Windows.Forms.AnchorStyles.Right);
             this.btnRestorDef.AutoSize = true;
             this.topLayoutPnl.SetColumnSpan( this.btnRestorDef, 2 );
             this.btnRestorDef.Location = new System.Drawing.Point( 440, 244 );
@@ -2182,7 +2182,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // OverRangeAlarmLayoutPnl
             // 
-            this.OverRangeAlarmLayoutPnl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.OverRangeAlarmLayoutPnl.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.OverRangeAlarmLayoutPnl.AutoSize = true;
             this.OverRangeAlarmLayoutPnl.ColumnCount = 1;
             this.topLayoutPnl.SetColumnSpan( this.OverRangeAlarmLayoutPnl, 3 );
@@ -2202,7 +2202,7 @@ namespace SELDALOR.Expansion.OF4
             // 
             // UnderRangeAarmLayoutPnl
             // 
-            this.UnderRangeAarmLayoutPnl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left)));
+            this.UnderRangeAarmLayoutPnl.Anchor = (System.Windows.Forms.AnchorStyles.Left);
             this.UnderRangeAarmLayoutPnl.AutoSize = true;
             this.UnderRangeAarmLayoutPnl.ColumnCount = 1;
             this.topLayoutPnl.SetColumnSpan( this.UnderRangeAarmLayoutPnl, 3 );

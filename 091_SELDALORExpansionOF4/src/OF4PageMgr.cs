@@ -201,7 +201,7 @@ namespace SELDALOR.Expansion.OF4
                 Byte? channelID = GetChannelID(strPageID);
                 // Only the four channel page IDs map to a channel; the general page and any other
                 // page yield null here and are skipped, so they are never validated.
-                int? chID = channelID == null ? (int?)null : (int)(byte)channelID;
+                int? chID = channelID == null ? null : (byte)channelID;
                 if (chID != null)
                 {
                     // The same configData buffer is passed to every channel's validator; each

@@ -22,9 +22,9 @@ namespace SELDALOR.Expansion.OF4
         private const Int32 PercentUnitFormatIndex = 2;
 
         private const UInt16 EngineerIncreaseConvertUnit = 1000;
-        private const Double EngineerDecreaseConvertUnit = (Double)1 / (Double)EngineerIncreaseConvertUnit;
+        private const Double EngineerDecreaseConvertUnit = 1 / (Double)EngineerIncreaseConvertUnit;
         private const UInt16 PercentIncreaseConvertUnit = 100;
-        private const Double PercentDecreaseConvertUnit = (Double)1 / (Double)PercentIncreaseConvertUnit;
+        private const Double PercentDecreaseConvertUnit = 1 / (Double)PercentIncreaseConvertUnit;
 
         private static CCWLogger logger_ = CCWLogger.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 

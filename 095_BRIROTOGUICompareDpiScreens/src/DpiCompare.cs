@@ -228,9 +228,9 @@ namespace BRIROTO.GUI.Compare.DpiScreens
         {
             TaskManager taskManager = new TaskManager(topWindow, LongTaskOptions.DPITask, CommonStrings.UploadingTitle);
             tasks = new List<Task>();
-            tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, sourcePort.Node, allPorts ? (byte?)null : sourcePort.Number, null, null, sourcePort.Node.ToString()));
+            tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, sourcePort.Node, allPorts ? null : sourcePort.Number, null, null, sourcePort.Node.ToString()));
             if (!object.ReferenceEquals(targetNode, null))
-                tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, targetNode, allPorts ? (byte?)null : sourcePort.Number, null, null, targetNode.ToString()));
+                tasks.Add(taskManager.CreateTask<IDpiNode, byte?>(UploadNode, targetNode, allPorts ? null : sourcePort.Number, null, null, targetNode.ToString()));
 
             List<ResponseMessage> responses = new List<ResponseMessage>();
             foreach (Task task in tasks)

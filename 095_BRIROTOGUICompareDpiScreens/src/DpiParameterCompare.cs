@@ -363,7 +363,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         ds = 
                             !object.ReferenceEquals(target, null) ? 
                             sourceModuleData.Compare(target.Real) : 
-                            sourceModuleData.Compare((Module)null);
+                            sourceModuleData.Compare(null);
 
                         // An empty result set ends the whole method with false, discarding any
                         // tabs and print tasks already built.
@@ -444,7 +444,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
 
                         // The target is compared against a null module, so its data is shown alone
                         // without a counterpart.
-                        ds = targetModuleData.Compare((Module)null);
+                        ds = targetModuleData.Compare(null);
                         if (ds.Tables.Count > 0)
                         {
 
@@ -486,7 +486,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         // as the real modules pair on the main tab.
                         ds = !object.ReferenceEquals(target, null) ? 
                             sourceModuleHostConfigData.Compare(target.Virtual) : 
-                            sourceModuleHostConfigData.Compare((Module)null);
+                            sourceModuleHostConfigData.Compare(null);
 
                         if (ds.Tables.Count > 0)
                         {
@@ -560,7 +560,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         retVal.PrintTasks.Add(printTaskIndex, param);
                         printTaskIndex++;
 
-                        ds = targetModuleHostConfigData.Compare((Module)null);
+                        ds = targetModuleHostConfigData.Compare(null);
                         if (ds.Tables.Count > 0)
                         {
 
@@ -939,7 +939,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         ds = 
                             targetState == DiagnosticState.Connected ? 
                             !object.ReferenceEquals(target, null) ? sourceModuleData.Compare(target.Real) :
-                            sourceModuleData.Compare((Module)null) : sourceModuleData.Compare((Module)null);
+                            sourceModuleData.Compare(null) : sourceModuleData.Compare(null);
 
                         if (ds.Tables.Count > 0)
                         {
@@ -1025,7 +1025,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
 
                         // A target-only view compares against a null module; an empty resulting
                         // table shows the no-differences text on the target half.
-                        ds = targetModuleData.Compare((Module)null);
+                        ds = targetModuleData.Compare(null);
                         if (ds.Tables.Count > 0)
                         {
 
@@ -1073,7 +1073,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         // comparison runs against a null module.
                         ds = targetState == DiagnosticState.Connected ? 
                             !object.ReferenceEquals(target, null) ? sourceModuleHostConfigData.Compare(target.Virtual) : 
-                            sourceModuleHostConfigData.Compare((Module)null) : sourceModuleHostConfigData.Compare((Module)null);
+                            sourceModuleHostConfigData.Compare(null) : sourceModuleHostConfigData.Compare(null);
 
                         if (ds.Tables.Count > 0)
                         {
@@ -1154,7 +1154,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                         retVal.PrintTasks.Add(printTaskIndex, param);
                         printTaskIndex++;
 
-                        ds = targetModuleHostConfigData.Compare((Module)null);
+                        ds = targetModuleHostConfigData.Compare(null);
                         if (ds.Tables.Count > 0)
                         {
 

@@ -122,7 +122,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
                                 // Each returned table must be a ModuleDataTable, or this cast
                                 // throws. Tables whose type is neither Source nor Target fall
                                 // through the switch and get no pane or print page.
-                                CompareTableType diffType = (CompareTableType)((ModuleDataTable)diffTable).TableType;
+                                CompareTableType diffType = ((ModuleDataTable)diffTable).TableType;
 
                                 switch (diffType)
                                 {
@@ -215,7 +215,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
 
                             foreach (DataTable diffTable in processDisplayDiffs.Tables)
                             {
-                                CompareTableType diffType = (CompareTableType)((ModuleDataTable)diffTable).TableType;
+                                CompareTableType diffType = ((ModuleDataTable)diffTable).TableType;
 
                                 switch (diffType)
                                 {
@@ -308,7 +308,7 @@ namespace BRIROTO.GUI.Compare.DpiScreens
 
                                 foreach (DataTable diffTable in processDisplayDiffs.Tables)
                                 {
-                                    CompareTableType diffType = (CompareTableType)((ModuleDataTable)diffTable).TableType;
+                                    CompareTableType diffType = ((ModuleDataTable)diffTable).TableType;
 
                                     switch (diffType)
                                     {

@@ -144,13 +144,13 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
                 // ratio 0.5, h = 60, w = round(60 / 0.5) = 120.
                 if (((float)w / Width) > ((float)h / Height))
                 {
-                    aspectRatio = (float)w / (float)h;
+                    aspectRatio = w / (float)h;
                     w = Width;
                     h = Convert.ToInt32(Math.Round(w / aspectRatio));
                 }
                 else
                 {
-                    aspectRatio = (float)h / (float)w;
+                    aspectRatio = h / (float)w;
                     h = Height;
                     w = Convert.ToInt32(Math.Round(h / aspectRatio));
                 }

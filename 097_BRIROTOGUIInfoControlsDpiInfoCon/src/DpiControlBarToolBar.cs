@@ -207,7 +207,7 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
                 {
                     if (info.DataSource.RefEquals(m_currentCommonStatus))
                     {
-                        m_mainInvoker.BeginThreadInvoke((Action<TimedUpdateEventArgs>) UpdateCommonStatusBits,
+                        m_mainInvoker.BeginThreadInvoke(UpdateCommonStatusBits,
                                                         e);
                     }
                 }
@@ -259,7 +259,7 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
             {
                 if (ReferenceEquals(info.DataSource, m_control.Owner.WriteEnabled))
                 {
-                    m_mainInvoker.BeginThreadInvoke((Action<KindredData<DpiWriteEnable>>)UpdateWriteEnabled, info.Data);
+                    m_mainInvoker.BeginThreadInvoke(UpdateWriteEnabled, info.Data);
                 }
             }
         }

@@ -178,7 +178,7 @@ namespace BRIROTO.GUI.InfoControls.DpiInfoControls
             // Writes through the control bar owner's reference. The tooltip is computed locally
             // from the slider value without waiting for the write result.
             m_controlBar.Owner.Reference.ScaledValue.BeginWrite(refSlider.Value, MessagePriority.CommandRequest, null, null);
-            refSlider.ToolTip = ((IDpiBasicParameterItem)m_networkIo.Reference).GetFullScaledData(new DpiReal((float) refSlider.Value), false, DateTime.UtcNow).Value_String;
+            refSlider.ToolTip = m_networkIo.Reference.GetFullScaledData(new DpiReal((float) refSlider.Value), false, DateTime.UtcNow).Value_String;
         }
 
         public void Dispose()

@@ -103,7 +103,7 @@ namespace BRIROTO.DataModel.UseComm
                 {
                     return new ResponseMessage<INode>(nodeResponse);
                 }
-                Node newNode = (Node)nodeResponse.ResponseData;
+                Node newNode = nodeResponse.ResponseData;
                 // A successful response with no node means no node type matches this id, which is
                 // reported as an unsupported device at this path.
                 if (newNode == null)
@@ -206,7 +206,7 @@ namespace BRIROTO.DataModel.UseComm
                 {
                     return nodeResponse.ResultInfo;
                 }
-                Node newNode = (Node)nodeResponse.ResponseData;
+                Node newNode = nodeResponse.ResponseData;
                 if (newNode == null)
                 {
                     ResultInfoErrorText errorText = new ResultInfoErrorText(Resources.Unsupported_Header, string.Format(Resources.Unsupported_Message, comm.ConnectionPath));

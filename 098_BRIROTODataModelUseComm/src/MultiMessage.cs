@@ -44,7 +44,7 @@ namespace BRIROTO.DataModel.UseComm
             {
                 // The caller's UI culture is captured so reply callbacks on other threads can
                 // format text the same way.
-                m_currentCultureIUInfo = System.Threading.Thread.CurrentThread.CurrentUICulture as CultureInfo;
+                m_currentCultureIUInfo = Thread.CurrentThread.CurrentUICulture;
                 if (ReferenceEquals(m_progressTask, null) == false)
                 {
                     throw new InvalidOperationException("You can only use this class once.  After that, you must make another for another use.");
@@ -106,7 +106,7 @@ namespace BRIROTO.DataModel.UseComm
             {
                 // The callback thread takes the caller's UI culture so text produced while
                 // interpreting a reply matches the caller's language.
-                if ((System.Threading.Thread.CurrentThread.CurrentUICulture as CultureInfo) != null
+                if (Thread.CurrentThread.CurrentUICulture != null
                     && System.Threading.Thread.CurrentThread.CurrentUICulture != m_currentCultureIUInfo)
                 {
                     System.Threading.Thread.CurrentThread.CurrentUICulture = m_currentCultureIUInfo;

@@ -287,7 +287,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             // single drive the weights are 100 and 20, so port 0 covers about 83% of the bar.
             var subUploadTasks = m_uploadTask.ProgressTask.CreateSubTasks(
                 from port in m_mismatchedPorts
-                select m_onlineNode.IsMultiDrive ? port == 5 ? (uint)20 : (uint)100 : port == 0 ? (uint)100 : (uint)20);
+                select m_onlineNode.IsMultiDrive ? port == 5 ? 20 : (uint)100 : port == 0 ? 100 : (uint)20);
 
             for (int modIndex = 0; modIndex < m_mismatchedPorts.Count; modIndex++)
             {
@@ -311,7 +311,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             // Same port weighting as the upload, so both progress bars move in step.
             var subUploadTasks = m_downloadTask.ProgressTask.CreateSubTasks(
                 from port in m_mismatchedPorts
-                select m_onlineNode.IsMultiDrive ? port == 5 ? (uint)20 : (uint)100 : port == 0 ? (uint)100 : (uint)20);
+                select m_onlineNode.IsMultiDrive ? port == 5 ? 20 : (uint)100 : port == 0 ? 100 : (uint)20);
 
             for (int modIndex = 0; modIndex < m_mismatchedPorts.Count; modIndex++)
             {

@@ -75,7 +75,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
 
                 // The task is labelled with the display path when the connection provides one,
                 // otherwise with the raw connection path.
-                LongTask lt = tm.CreateTask(onlineNode.UploadModuleData, null, onlineNode.LargeImage, (((IDsiNode)onlineNode).Connection is IConnectionDisplay) ? ((IConnectionDisplay)((IDsiNode)onlineNode).Connection).ConnectionPathDisplay : ((IDsiNode)onlineNode).Connection.ConnectionPath);
+                LongTask lt = tm.CreateTask(onlineNode.UploadModuleData, null, onlineNode.LargeImage, (onlineNode.Connection is IConnectionDisplay) ? ((IConnectionDisplay)onlineNode.Connection).ConnectionPathDisplay : onlineNode.Connection.ConnectionPath);
                 retVal = lt.Run().ResultInfo;
                 onlineNode.Connection.Resume();
                 if (retVal.IsSuccess == false)
@@ -97,7 +97,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 // With no file data, walk to the bottom of the BaseCache chain and delete that
                 // node, which removes the whole session.
                 offlineNode = onlineNode;
-                while (offlineNode.BaseCache != null) offlineNode = (IDsiNode)offlineNode.BaseCache;
+                while (offlineNode.BaseCache != null) offlineNode = offlineNode.BaseCache;
 
                 ModalProcess.DeleteNodeRequest((Node)offlineNode);
                 offlineNode.Dispose();
@@ -108,7 +108,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 // assumes one exists, or the loop dereferences a null cache.
                 offlineNode = onlineNode;
                 do {
-                    offlineNode = (IDsiNode)offlineNode.BaseCache;
+                    offlineNode = offlineNode.BaseCache;
                 } while (offlineNode.Connection.IsWhollyOffline() == false);
 
                 // At this point, we're removing configuration from a node in which 

@@ -150,7 +150,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                                         Properties.Resources.Missing
                                     ));
                     }
-                    else if ((BaseMultiTypeValue<DsiScaledValue>)projDriveModbus.CommNodeAddr.Parameter.ScaledValue.LastRead.Value_Data != (BaseMultiTypeValue<DsiScaledValue>)otherDriveModbus.CommNodeAddr.Parameter.ScaledValue.LastRead.Value_Data)
+                    else if (projDriveModbus.CommNodeAddr.Parameter.ScaledValue.LastRead.Value_Data != otherDriveModbus.CommNodeAddr.Parameter.ScaledValue.LastRead.Value_Data)
                     {
                         // Both sides have the address but the last-read values differ. The
                         // comparison casts to the base type so its equality operator is used.
@@ -215,8 +215,8 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             // Compare drive count. The drive count is the only thing we verify OTHER than the drive addresses themselves
             //
             if (projMaster.DriveCount.Parameter.IsNotNull() && otherMaster.DriveCount.Parameter.IsNotNull() &&
-                (BaseMultiTypeValue<DsiScaledValue>)projMaster.DriveCount.Parameter.ScaledValue.LastRead.Value_Data !=
-                (BaseMultiTypeValue<DsiScaledValue>)otherMaster.DriveCount.Parameter.ScaledValue.LastRead.Value_Data)
+                projMaster.DriveCount.Parameter.ScaledValue.LastRead.Value_Data !=
+                otherMaster.DriveCount.Parameter.ScaledValue.LastRead.Value_Data)
             {
                 diffs.Add(new Mismatch(
                             projMaster.DriveCount.Parameter.Name,
@@ -280,7 +280,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                                         otherNodeAddr.Parameter.ScaledValue.LastRead.Value_String
                                         ));
                     }
-                    else if ((BaseMultiTypeValue<DsiScaledValue>)projNodeAddr.Parameter.ScaledValue.LastRead.Value_Data != (BaseMultiTypeValue<DsiScaledValue>)otherNodeAddr.Parameter.ScaledValue.LastRead.Value_Data)
+                    else if (projNodeAddr.Parameter.ScaledValue.LastRead.Value_Data != otherNodeAddr.Parameter.ScaledValue.LastRead.Value_Data)
                     {
                         diffs.Add(new Mismatch(
                                         projNodeAddr.Parameter.Name,

@@ -134,11 +134,11 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
                 AdvancedOptions = null,
                 InstructionText = Properties.Resources.ImportInstructions,
                 CurrentModuleButtonData = new SelectWindowButtonData(
-                    (System.Windows.Media.ImageSource)Properties.Resources.uploadport.GetImageSource(),
+                    Properties.Resources.uploadport.GetImageSource(),
                     string.Format(Properties.Resources.ImportCurrent, importToPort)
                     ),
                 EntireNodeButtonData = new SelectWindowButtonData(
-                    (System.Windows.Media.ImageSource)Properties.Resources.upload.GetImageSource(),
+                    Properties.Resources.upload.GetImageSource(),
                     Properties.Resources.ImportEntire
                     )
             };

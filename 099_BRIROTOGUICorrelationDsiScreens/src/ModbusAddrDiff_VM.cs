@@ -340,7 +340,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
             if (eventPropertyChanged != null)
             {
                 foreach (string property in properties)
-                    eventPropertyChanged((object)this, new PropertyChangedEventArgs(property));
+                    eventPropertyChanged(this, new PropertyChangedEventArgs(property));
             }
         }
         #endregion

@@ -123,7 +123,7 @@ namespace BRIROTO.GUI.Correlation.DsiScreens {
       if (UDCHost.IsNotNull()) {
         // The port check is skipped in multi-drive correlation mode and when no connected module
         // is known.
-        if (!((IUDCHost)UDCHost).SupportBits.HasBit(UDCHostSupportBits.MultiDriveCorrelationMode) && m_node.ConnectedModule.IsNotNull()) {
+        if (!UDCHost.SupportBits.HasBit(UDCHostSupportBits.MultiDriveCorrelationMode) && m_node.ConnectedModule.IsNotNull()) {
           //see if current comm port still will be exists
           int matchPort = m_node.GetMatchingPortInOtherNode((IDsiNode)onlineNode, (Byte)m_node.GetPort(m_node.ConnectedModule));
           if (matchPort == -1) {

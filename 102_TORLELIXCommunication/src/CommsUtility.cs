@@ -102,16 +102,16 @@ namespace TORLELIX.Communication
             {
                 // The browse dialog is shown on the UI dispatcher thread and this call blocks
                 // until the user closes it.
-                UIDispatcher.Invoke((Action)(() =>
+                UIDispatcher.Invoke(() =>
                 {
-                    ResponseMessage<string> response = browser.Browse((IWin32Window)MainWindowWrapper.GetMainWindow(), tmpDependencyList);
+                    ResponseMessage<string> response = browser.Browse(MainWindowWrapper.GetMainWindow(), tmpDependencyList);
                     // Brings the main window back to the front after the dialog closes.
-                    SwitchToThisWindow((IntPtr)ShellUtils.MainWindowHandle(), true);
+                    SwitchToThisWindow(ShellUtils.MainWindowHandle(), true);
                     if (response != null && response.ResponseData != null)
                     {
                         strPath = response.ResponseData.ToString();
                     }
-                }));
+                });
             }
 
             // Null when no profile manager is registered, the user cancels, or the browser returns

@@ -75,7 +75,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
         {
             // Cast to object so a null test does not go through any overloaded equality operator
             // on CIPProductID.
-            if ((object)productID == null)
+            if (productID == null)
             {
                 return false;
             }

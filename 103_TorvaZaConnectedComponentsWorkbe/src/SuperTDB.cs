@@ -150,7 +150,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata
 
 			// Only major.minor of the firmware is compared. With firmware 7.1 and ControlOSMin
 			// "7.2", the module is rejected.
-			Version fwosVersion = new Version((int)FWOSRevision.MajorRev, (int)FWOSRevision.MinorRev);
+			Version fwosVersion = new Version(FWOSRevision.MajorRev, FWOSRevision.MinorRev);
 			// Version(string) throws unless the value has two to four numeric parts, so a lone "7"
 			// in the database fails here.
 			Version osMin = new Version(controlOSMin);

@@ -15,12 +15,12 @@ namespace SELDALOR.Expansion.IRT4
     public class IRT4PageMgr : ConfigPageMgrBase
     {
         private const string moduleInstanceGuidStr = "a7632af8-d0a1-11e1-ba66-782bcbaafa49";
-        private const ushort moduleProductCode = (ushort)213;
-        private const ushort moduleProductType = (ushort)10;
-        private const ushort moduleVendorID = (ushort)1;
+        private const ushort moduleProductCode = 213;
+        private const ushort moduleProductType = 10;
+        private const ushort moduleVendorID = 1;
         private static readonly ILog logger_ = LogManager.GetLogger(typeof(IRT4PageMgr));
 
-        public IRT4PageMgr() : base((IIOModuleManager)null, (IIOModule)null, string.Empty)
+        public IRT4PageMgr() : base(null, null, string.Empty)
         {
             // Both constructors use the same text as moduleInstanceGuidStr; keep them in step.
             this.moduleInstance = new Guid("a7632af8-d0a1-11e1-ba66-782bcbaafa49");
@@ -33,7 +33,7 @@ namespace SELDALOR.Expansion.IRT4
 
         protected override IModuleResourceMgr InitializeResourceManager()
         {
-            return (IModuleResourceMgr)new IRT4ResManager();
+            return new IRT4ResManager();
         }
 
         protected override IConfigPage CreateConfigPageInstance(Guid pageID, string catalogName, Version fwOSVersion)
@@ -43,22 +43,22 @@ namespace SELDALOR.Expansion.IRT4
             // the base factory instead of getting an IRT4CH.
             if (pageID == new Guid("B7383479-D099-4451-8E17-062D64936119"))
             {
-                return (IConfigPage)new IRT4CH((IModuleConfigPageMgr)this, 0);
+                return new IRT4CH(this, 0);
             }
 
             if (pageID == new Guid("89D647E4-D8FC-40E8-8DFB-A70D9A3A946E"))
             {
-                return (IConfigPage)new IRT4CH((IModuleConfigPageMgr)this, 1);
+                return new IRT4CH(this, 1);
             }
 
             if (pageID == new Guid("275049C9-7A0C-4A6D-BBDC-633CBCEFB9F2"))
             {
-                return (IConfigPage)new IRT4CH((IModuleConfigPageMgr)this, 2);
+                return new IRT4CH(this, 2);
             }
 
             if (pageID == new Guid("75FDA9F5-0B19-42E1-942B-EF2EEF464BC9"))
             {
-                return (IConfigPage)new IRT4CH((IModuleConfigPageMgr)this, 3);
+                return new IRT4CH(this, 3);
             }
 
             return base.CreateConfigPageInstance(pageID, catalogName, fwOSVersion);
@@ -72,7 +72,7 @@ namespace SELDALOR.Expansion.IRT4
                 IDllModuleProfileProvider profileProvider = this.GetProfileProvider();
                 // The 213, 10 and 1 passed here repeat moduleProductCode, moduleProductType and
                 // moduleVendorID; change both places together.
-                this.moduleProfileMgr = new ModuleProfileManager(element, null, 213, 10, 1, (IModuleConfigPageMgr)this, profileProvider);
+                this.moduleProfileMgr = new ModuleProfileManager(element, null, 213, 10, 1, this, profileProvider);
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ namespace SELDALOR.Expansion.IRT4
             string directoryName = Path.GetDirectoryName(location);
             // Passes the full name of the declaring type, IRT4PageMgr, as the third argument.
             string fullName = MethodInfo.GetCurrentMethod().DeclaringType.ToString();
-            return (IDllModuleProfileProvider)new DllModuleProfileProvider(directoryName, location, fullName);
+            return new DllModuleProfileProvider(directoryName, location, fullName);
         }
 
         protected override SortedList<int, ModulePageInfo> GetConfigPageList()

@@ -773,7 +773,7 @@ namespace SELDALOR.PipeClient
                      // Byte 0 is the string length and the text follows it. Lengths over 20 are
                      // rejected and an empty string is returned. For example, length 8 reads bytes
                      // 1 to 8.
-                     UInt16 length = (UInt16)response[0];
+                     UInt16 length = response[0];
                      if ( length <= maxLength )
                      {
                         returnString = System.Text.Encoding.ASCII.GetString(response, 1, length);
@@ -797,11 +797,11 @@ namespace SELDALOR.PipeClient
       {
          List<PipeTransaction> transArea = new List<PipeTransaction>();
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStartDialogPacket((uint)resourceID)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStartDialogPacket(resourceID)));
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.CheckPasswordPacket((uint)resourceID, encryptedPasswd)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.CheckPasswordPacket(resourceID, encryptedPasswd)));
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStopDialogPacket((uint)resourceID)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStopDialogPacket(resourceID)));
 
          return transArea;
       }
@@ -811,11 +811,11 @@ namespace SELDALOR.PipeClient
       {
          List<PipeTransaction> transArea = new List<PipeTransaction>();
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStartDialogPacket((uint)resourceID)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStartDialogPacket(resourceID)));
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.SetPasswordPacket((uint)resourceID, oldPassword, newPassword)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.SetPasswordPacket(resourceID, oldPassword, newPassword)));
 
-         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStopDialogPacket((uint)resourceID)));
+         transArea.Add( new IXLMessageTransaction(0x0350, 0x0001, 0xffff, 0x4b, IXLPacketBuilder.GetStopDialogPacket(resourceID)));
 
 
          return transArea;

@@ -26,7 +26,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
             {
                 // The path is built from the source project folder and the source manager's file
                 // name, so the old file is read before anything is written.
-                string fullpathName = Path.Combine(srcConfig.ProjectPath, ((DLGRCP_Manager)sourceObject.DLG_Manager).DATA_XML_FILE);
+                string fullpathName = Path.Combine(srcConfig.ProjectPath, sourceObject.DLG_Manager.DATA_XML_FILE);
                 DLGRCP_Config mgrConfig = new DLGRCP_Config();
                 DLG_Manager manager = new DLG_Manager(mgrConfig);
                 DatalogObject runtimeObject = new DatalogObject(manager);
@@ -37,12 +37,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
                     // loaded.
                     try
                     {
-                        ((DLGRCP_Manager)runtimeObject.DLG_Manager).GetFromXMLFile(fullpathName);
-                        ((DLGRCP_Manager)runtimeObject.DLG_Manager).SaveToXMLFile(null);
+                        runtimeObject.DLG_Manager.GetFromXMLFile(fullpathName);
+                        runtimeObject.DLG_Manager.SaveToXMLFile(null);
                     }
                     catch (Exception)
                     {
-                        outputMsgs.Add(new OutputMessage(string.Format(PresentationAndUIRes.ControllerChangeErrorDatalogFileWrite, ((DLGRCP_Manager)runtimeObject.DLG_Manager).GetXMLConfigFilePath()), MessageType.Error));
+                        outputMsgs.Add(new OutputMessage(string.Format(PresentationAndUIRes.ControllerChangeErrorDatalogFileWrite, runtimeObject.DLG_Manager.GetXMLConfigFilePath()), MessageType.Error));
                     }
                     destConfig.CIPObjects.Add(runtimeObject);
                 }

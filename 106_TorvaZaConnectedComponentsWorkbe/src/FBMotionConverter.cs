@@ -43,7 +43,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
 
             // Destination motion is looked up in the live device model (instance 0xFFFF) instead
             // of in destConfig.
-            CIPMotion destMotion = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_CIPMotion, (ushort)0xFFFF) as CIPMotion;
+            CIPMotion destMotion = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_CIPMotion, 0xFFFF) as CIPMotion;
             CIPMotion srcMotion = srcConfig.CIPObjects.FirstOrDefault(obj => obj.GetGuid() == SuperTDBConstants.GUID_CIPMotion) as CIPMotion;
 
             // Copy McEngInterval from the source FB motion to destMotion when the source has no motion object.

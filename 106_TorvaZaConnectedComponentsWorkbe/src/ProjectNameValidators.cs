@@ -67,7 +67,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
 			}
 
 			// Project existing check 
-			ICCWBridgeManager ccwBridgeManagerServer = ((ICCWBridgeManager)TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Instance.GetCCWBridgeManagerServer());
+			ICCWBridgeManager ccwBridgeManagerServer = TorvaZa.ConnectedComponentsWorkbench.CCWSingletons.CCWSingleton.Instance.GetCCWBridgeManagerServer();
 			var projectInfo = ccwBridgeManagerServer.GetValue(TorvaZa.ConnectedComponentsWorkbench.InfoModelBase.CCWBridgeManagerConstants.DefaultProjectLocation) as string;
 
 			// The name is checked as a folder directly under the default project location.

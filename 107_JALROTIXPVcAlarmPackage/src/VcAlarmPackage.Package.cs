@@ -50,7 +50,7 @@ namespace JALROTIX.PVcAlarmPackage
             m_AlarmSvc = new AlarmService(this);
 
             // Proffer the service.
-            IServiceContainer serviceContainer = this as IServiceContainer;
+            IServiceContainer serviceContainer = this;
             ServiceCreatorCallback callback = new ServiceCreatorCallback(CreateService);
             serviceContainer.AddService(typeof(SAlarmService), callback, true);
         }

@@ -38,7 +38,7 @@ namespace BRIROTO.GUI.DpiDeviceLogix
                             ? dpiPort.DefaultModule.Data_GetValue<IDpiDeviceInfoClass>() : null;
                         // Devices whose support bits mark them as not applicable to this
                         // connection never get a handler, so the button stays unsupported.
-                        if (devInfo != null && EnumHelper.IsBitSetUInt64((Enum) devInfo.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.NotApplicableToConnection))
+                        if (devInfo != null && EnumHelper.IsBitSetUInt64(devInfo.SupportBits.LastRead.Value_Data, DpiProductSupportOptions.NotApplicableToConnection))
                         {
                             this.Supported = false;
                         }

@@ -830,7 +830,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
             }
             else if (GUI_ConfigComboBox.Items.Count == 1)
             {
-                enableConfig &= ((IDsiNode)m_devInfo.Node).IdHasMultipleConfigCodes(m_devInfo.Owner.ModuleID as ModuleId);
+                enableConfig &= ((IDsiNode)m_devInfo.Node).IdHasMultipleConfigCodes(m_devInfo.Owner.ModuleID);
             }
 
             GUI_ConfigComboBox.Enabled = enableConfig;
@@ -1168,7 +1168,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                 DialogResult confirmDialog = DialogResult.OK;
                 if (move.ModificationMessage != string.Empty)
                 {
-                    confirmDialog = MessageBoxLocalized.Show(this, ((IDsiPortDisplaceInfo)move).ModificationMessage, Resources.MoveTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                    confirmDialog = MessageBoxLocalized.Show(this, move.ModificationMessage, Resources.MoveTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 }
                 if (DialogResult.OK != confirmDialog)
                 {
@@ -1402,7 +1402,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
         {
             // Runs before the self-change check; clearing the box raises this with a null item,
             // which leaves no current keying.
-            m_currentKeying = (GUI_ElectronicKeyingComboBox.SelectedItem == null) ? (int?)null : ((KeyValuePair<int, string>)GUI_ElectronicKeyingComboBox.SelectedItem).Key;
+            m_currentKeying = (GUI_ElectronicKeyingComboBox.SelectedItem == null) ? null : ((KeyValuePair<int, string>)GUI_ElectronicKeyingComboBox.SelectedItem).Key;
             if ((m_selfChange & EditingInfo.ElectronicKeying) != EditingInfo.None)
             {
                 return;
@@ -1922,7 +1922,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                                     {
                                         // Setting the height to the page height ends the loop, so
                                         // the label moves to the next page unsplit.
-                                        areaSize.Height = (float)e.MarginBounds.Height; // kludge to end the current page
+                                        areaSize.Height = e.MarginBounds.Height; // kludge to end the current page
                                         continue;
                                     }
                                     e.Graphics.DrawString(m_PrintText, displayFont, textBrush, rect, sf);
@@ -1975,7 +1975,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties
                                     if (numChars < m_PrintText.Length)
                                     {
                                         m_PrintText = m_PrintText.Substring(numChars);
-                                        areaSize.Height = (float)e.MarginBounds.Height; // kludge to end the current page
+                                        areaSize.Height = e.MarginBounds.Height; // kludge to end the current page
                                         continue;
                                     }
                                 }

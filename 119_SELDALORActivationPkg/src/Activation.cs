@@ -577,7 +577,7 @@ namespace SELDALOR.ActivationPkg
 			public void Reset()
 			{
 				SerialNumber			= String.Empty ;
-				LicenseType				= ( FLEX_LICENSE_TYPE ) 0 ;
+				LicenseType				= 0;
 				FlexError				= FLEX_ERRS.FLEX_OK ;
 				ErrorMsg				= String.Empty ;
 

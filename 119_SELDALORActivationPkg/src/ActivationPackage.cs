@@ -152,7 +152,7 @@ namespace SELDALOR.ActivationPkg
         {
             base.Initialize();
             
-            IServiceContainer container = this as IServiceContainer;
+            IServiceContainer container = this;
             ServiceCreatorCallback callback = new ServiceCreatorCallback(CreateService);
             // The third argument promotes the service to the parent container, which makes it
             // visible beyond this package.

@@ -114,7 +114,7 @@ namespace SELDALOR.ActivationPkg
                     // The field must be assigned before the AddFeature calls, because AddFeature
                     // throws InvalidOperationException while it is still null.
                     acfLocalFeatureMatrix =
-                        AcfGlobalFeatureMatrix.GetLocalFeatureMatrix(((IAcfIdFactory)AcfGlobalFeatureMatrix).New(AcfLicenseModuleGuid));
+                        AcfGlobalFeatureMatrix.GetLocalFeatureMatrix(AcfGlobalFeatureMatrix.New(AcfLicenseModuleGuid));
 
                     AddFeature(DictionaryFeatureDefinition.GuidDictionaryModule, "Structure Access");
                     AddFeature(SpyListFeatureDefinition.GuidSpyListModule, "SpyList Access");
@@ -158,13 +158,13 @@ namespace SELDALOR.ActivationPkg
                 throw new InvalidOperationException("acfLocalFeatureMatrix");
             }
 
-            IAcfId featureId = ((IAcfIdFactory)acfLocalFeatureMatrix).New(moduleId, id);
+            IAcfId featureId = acfLocalFeatureMatrix.New(moduleId, id);
 
             // Registering an id that already exists is skipped, so the same feature never gets a
             // second permission entry.
             if (acfLocalFeatureMatrix.ContainsKey(featureId) == false)
             {
-                ((IAcfFeaturePermissionFactory)acfLocalFeatureMatrix).New(featureId);
+                acfLocalFeatureMatrix.New(featureId);
             }
         }
     }

@@ -257,7 +257,7 @@ namespace SELDALOR.PVC.vsx
                 {
                     //Currently, new solution is created but still not saved yet.
                     //Get through the solution property.
-                    theFullName = ((EnvDTE.Solution)m_objDTE.Solution).Properties.Item("Path").Value.ToString();
+                    theFullName = m_objDTE.Solution.Properties.Item("Path").Value.ToString();
                 }
 
                 System.IO.FileInfo fSlnFileInfo = new System.IO.FileInfo(theFullName);
@@ -353,7 +353,7 @@ namespace SELDALOR.PVC.vsx
 
                 tempPath = System.IO.Path.Combine(asmLocation, @"Templates\ProjectTemplatesCache\Fenlevio Automation\EmptyPvcProject.zip\Project.vstemplate");
                 tempDir = "PVc Project";
-                ((EnvDTE.Solution)dte.Solution).AddFromTemplate(tempPath, prDestFolder, tempDir, false);
+                dte.Solution.AddFromTemplate(tempPath, prDestFolder, tempDir, false);
             }
             catch (SystemException)
             {

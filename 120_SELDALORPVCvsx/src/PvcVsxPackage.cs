@@ -147,7 +147,7 @@ namespace SELDALOR.PVC.vsx
             {
                 // Uses the shared file import/export command set, so this handler answers the
                 // generic Import Application command.
-                CommandID menuCommandID = new CommandID(VSCT.GuidCCWShellFileImportExportCmdSet, (int)VSCT.CMD_ImportApplicationCommand);
+                CommandID menuCommandID = new CommandID(VSCT.GuidCCWShellFileImportExportCmdSet, VSCT.CMD_ImportApplicationCommand);
                 OleMenuCommand imPvcAppCommand = new OleMenuCommand(new EventHandler(OnImportPvcApplication), menuCommandID);
                 // Visibility is worked out on every menu query, so it can follow the debugging
                 // state of the controller.
@@ -338,7 +338,7 @@ namespace SELDALOR.PVC.vsx
                 IWbVariableSelectorManager manager = GetService(typeof(IWbVariableSelectorManager)) as IWbVariableSelectorManager;
                 // Global, local, I/O and iterated variables are all offered. Cancelling the dialog
                 // yields null and ends the handler quietly.
-                IAcfVariableAccess variableAccess = manager.ShowSelectionDialog(selectedResource as IAcfElement, (IAcfElementAccess)null, false, WbVisibleGridType.VisibleGlobal | WbVisibleGridType.VisibleLocal | WbVisibleGridType.VisibleIO | WbVisibleGridType.VisibleIterated) as IAcfVariableAccess;
+                IAcfVariableAccess variableAccess = manager.ShowSelectionDialog(selectedResource, null, false, WbVisibleGridType.VisibleGlobal | WbVisibleGridType.VisibleLocal | WbVisibleGridType.VisibleIO | WbVisibleGridType.VisibleIterated) as IAcfVariableAccess;
                 if (variableAccess == null)
                     return;
 

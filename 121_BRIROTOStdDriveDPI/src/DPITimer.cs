@@ -89,7 +89,7 @@ namespace BRIROTO.StdDrive.DPI
 
                 // The descriptor must be read before the type is chosen, because the type comes
                 // from TimerDescriptor.LastRead, which OpeningRead fills.
-                ResponseMessage<KindredData<DpiTimerDescriptorOptions>> descriptorResponse = UpdateValue.OpeningRead(m_descriptorBits as IReadableValue<DpiTimerDescriptorOptions>, MessagePriority.Low);
+                ResponseMessage<KindredData<DpiTimerDescriptorOptions>> descriptorResponse = UpdateValue.OpeningRead(m_descriptorBits, MessagePriority.Low);
                 if (!descriptorResponse.ResultInfo.IsSuccess)
                 {
                     return descriptorResponse.ResultInfo;

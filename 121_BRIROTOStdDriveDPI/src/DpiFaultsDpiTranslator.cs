@@ -49,9 +49,9 @@ namespace BRIROTO.StdDrive.DPI
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
             // Keep the class number in step with the other fault messages; only AttributeNumber
             // differs between the instance-0 requests.
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)2;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 2;
             message.Priority = priority;
 
             return message;
@@ -84,9 +84,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.SetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)3;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 3;
             // The fault service is sent as a single byte, so only the low byte of the enum value
             // reaches the drive.
             message.ServiceData = new byte[] { (byte)data };
@@ -120,9 +120,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)4;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 4;
             message.Priority = priority;
 
             return message;
@@ -185,9 +185,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)5;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 5;
             message.Priority = priority;
 
             return message;
@@ -217,9 +217,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)6;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 6;
             message.Priority = priority;
 
             return message;
@@ -251,9 +251,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
-            message.InstanceNumber = (ushort)0;
-            message.AttributeNumber = (byte)7;
+            message.ClassNumber = 19;
+            message.InstanceNumber = 0;
+            message.AttributeNumber = 7;
             message.Priority = priority;
 
             return message;
@@ -349,9 +349,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
+            message.ClassNumber = 19;
             message.InstanceNumber = instance;
-            message.AttributeNumber = (byte)0;
+            message.AttributeNumber = 0;
             message.Priority = priority;
 
             return message;
@@ -380,11 +380,11 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage message = new DpiMessage();
             message.ServiceType = DpiService.GetAttributeSingle;
             message.Path = DpiCommTranslator.MessagePath( portNumber, virtualPort );
-            message.ClassNumber = (byte)19;
+            message.ClassNumber = 19;
             message.InstanceNumber = instance;
             // This is attribute 2 of a fault instance. On instance 0 the same attribute number is
             // read as the instance count.
-            message.AttributeNumber = (byte)2;
+            message.AttributeNumber = 2;
             message.Priority = priority;
 
             return message;

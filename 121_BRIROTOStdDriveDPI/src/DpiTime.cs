@@ -266,7 +266,7 @@ namespace BRIROTO.StdDrive.DPI
             List<DpiTimeZoneDefinitionData> defTimeZone = dbData.TimeZones;
             // Without language data, zones get empty display names. Otherwise the language list is
             // read by the same index and must be at least as long as the zone list.
-            if (langData.IsNull() || ((uint)langCanInitFrom == 0))
+            if (langData.IsNull() || (langCanInitFrom == 0))
             {
               for (int i = 0; i < dbData.TimeZones.Count; ++i)
               {
@@ -301,7 +301,7 @@ namespace BRIROTO.StdDrive.DPI
             {
               (timer.TimerValue as DpiTimerValue).SetLastRead(DpiTimerValueData.DefaultSystemTimerValue, DateTime.UtcNow);
             }
-            else if ((ushort)timer.TimerType == 0) //set predefined timer to RTC
+            else if (timer.TimerType == 0) //set predefined timer to RTC
             {
               (timer.TimerValue as DpiTimerValue).SetLastRead(DpiTimerValueData.DefaultRTCTimerValue, DateTime.UtcNow);
             }

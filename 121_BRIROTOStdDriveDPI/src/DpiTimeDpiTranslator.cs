@@ -43,9 +43,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.NumberOfInstances;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.NumberOfInstances;
             msg.Priority = priority;
             return msg;
         }
@@ -77,9 +77,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.FirstDeviceSpecificTimer;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.FirstDeviceSpecificTimer;
             msg.Priority = priority;
             return msg;
         }
@@ -114,10 +114,10 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectSetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.TimeCommandWrite;
-            msg.ServiceData = BitConverter.GetBytes((short)data); // since the SintL is this data's format; 2byte (short) vs. 1 byte(SINT) is specified in the ODVA
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.TimeCommandWrite;
+            msg.ServiceData = BitConverter.GetBytes(data); // since the SintL is this data's format; 2byte (short) vs. 1 byte(SINT) is specified in the ODVA
             msg.Priority = priority;
             return msg;
         }
@@ -170,9 +170,9 @@ namespace BRIROTO.StdDrive.DPI
                 ServiceType = DpiService.DeviceSpecificObjectSetAttributeSingle,
                 ServiceData = serviceData,
                 Path = MessagePath(port, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
-                InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer,
-                AttributeNumber = (byte)(DpiTimeObjectAttributes.TimeCommandWrite)
+                ClassNumber = InternalDeviceObjectClasses.Time,
+                InstanceNumber = DpiTimeObjectInstances.DpiTimer,
+                AttributeNumber = DpiTimeObjectAttributes.TimeCommandWrite
             };
         }
 
@@ -203,9 +203,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.NumberOfSupportedTimeZones;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.NumberOfSupportedTimeZones;
             msg.Priority = priority;
             return msg;
         }
@@ -274,9 +274,9 @@ namespace BRIROTO.StdDrive.DPI
                 ServiceData = sData,
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)InternalDeviceObjectClasses.Time,
-                InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer,
-                AttributeNumber = (byte)DpiTimeObjectAttributes.TimeZoneList
+                ClassNumber = InternalDeviceObjectClasses.Time,
+                InstanceNumber = DpiTimeObjectInstances.DpiTimer,
+                AttributeNumber = DpiTimeObjectAttributes.TimeZoneList
             };
         }
         #endregion
@@ -327,9 +327,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.ActiveTimeZoneID;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.ActiveTimeZoneID;
             msg.Priority = priority;
             return msg;
         }
@@ -339,9 +339,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectSetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.ActiveTimeZoneID;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.ActiveTimeZoneID;
             msg.ServiceData = BitConverter.GetBytes(data);
             msg.Priority = priority;
             return msg;
@@ -427,9 +427,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.ActiveTimeZoneData;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.ActiveTimeZoneData;
             msg.Priority = priority;
             return msg;
         }
@@ -493,9 +493,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.CustomTimeZoneData;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.CustomTimeZoneData;
             msg.Priority = priority;
             return msg;
         }
@@ -530,9 +530,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectSetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.CustomTimeZoneData;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.CustomTimeZoneData;
             msg.ServiceData = serviceData;
             msg.Priority = priority;
             return msg;
@@ -563,9 +563,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
-            msg.InstanceNumber = (UInt16)DpiTimeObjectInstances.DpiTimer;
-            msg.AttributeNumber = (byte)DpiTimeObjectAttributes.ActiveTimeZoneListIndex;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
+            msg.InstanceNumber = DpiTimeObjectInstances.DpiTimer;
+            msg.AttributeNumber = DpiTimeObjectAttributes.ActiveTimeZoneListIndex;
             msg.Priority = priority;
             return msg;
         }
@@ -602,9 +602,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
             msg.InstanceNumber = instance;
-            msg.AttributeNumber = (byte)DpiTimeDeviceSpecificTimerAttributes.TimerText;
+            msg.AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.TimerText;
             msg.Priority = priority;
             return msg;
         }
@@ -802,9 +802,9 @@ namespace BRIROTO.StdDrive.DPI
             {
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(port, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
+                ClassNumber = InternalDeviceObjectClasses.Time,
                 InstanceNumber = timerInstance,
-                AttributeNumber = (byte)(DpiTimeDeviceSpecificTimerAttributes.TimerValue),
+                AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.TimerValue,
                 Priority = priority
             };
         }
@@ -834,9 +834,9 @@ namespace BRIROTO.StdDrive.DPI
             {
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(port, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
+                ClassNumber = InternalDeviceObjectClasses.Time,
                 InstanceNumber = timerInstance,
-                AttributeNumber = (byte)(DpiTimeDeviceSpecificTimerAttributes.TimerDescriptorOptions),
+                AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.TimerDescriptorOptions,
                 Priority = priority
             };
         }
@@ -877,9 +877,9 @@ namespace BRIROTO.StdDrive.DPI
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)InternalDeviceObjectClasses.Time;
+            msg.ClassNumber = InternalDeviceObjectClasses.Time;
             msg.InstanceNumber = instance;
-            msg.AttributeNumber = (byte)DpiTimeDeviceSpecificTimerAttributes.InternationalTimerText;
+            msg.AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.InternationalTimerText;
             msg.Priority = priority;
             return msg;
         }
@@ -909,9 +909,9 @@ namespace BRIROTO.StdDrive.DPI
             {
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
+                ClassNumber = InternalDeviceObjectClasses.Time,
                 InstanceNumber = timerInstance,
-                AttributeNumber = (byte)(DpiTimeDeviceSpecificTimerAttributes.ClockStatusBit),
+                AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.ClockStatusBit,
                 Priority = priority
             };
         }
@@ -948,9 +948,9 @@ namespace BRIROTO.StdDrive.DPI
             {
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
+                ClassNumber = InternalDeviceObjectClasses.Time,
                 InstanceNumber = timerInstance,
-                AttributeNumber = (byte)(DpiTimeDeviceSpecificTimerAttributes.ClockOptionsBit),
+                AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.ClockOptionsBit,
                 Priority = priority
             };
         }
@@ -998,9 +998,9 @@ namespace BRIROTO.StdDrive.DPI
             {
                 ServiceType = DpiService.DeviceSpecificObjectGetAttributeSingle,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)(InternalDeviceObjectClasses.Time),
+                ClassNumber = InternalDeviceObjectClasses.Time,
                 InstanceNumber = timerInstance,
-                AttributeNumber = (byte)(DpiTimeDeviceSpecificTimerAttributes.ClockOptionsEnableBit),
+                AttributeNumber = DpiTimeDeviceSpecificTimerAttributes.ClockOptionsEnableBit,
                 Priority = priority
             };
         }

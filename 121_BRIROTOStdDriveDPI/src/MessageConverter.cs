@@ -364,7 +364,7 @@ namespace BRIROTO.StdDrive.DPI
                 return DpiToCipClassViaRouter(message);
             }
 
-            byte[] ioiPath = CipMessage.CreateIoi((uint)classNumber, (uint)message.InstanceNumber, (uint)message.AttributeNumber, true);
+            byte[] ioiPath = CipMessage.CreateIoi(classNumber, message.InstanceNumber, message.AttributeNumber, true);
             CipMessage msg = new CipMessage()
             {
                 IOI = ioiPath,
@@ -388,7 +388,7 @@ namespace BRIROTO.StdDrive.DPI
             serviceData.AddRange(message.Path);
             serviceData.Add((byte)message.ServiceType);
             serviceData.AddRange(BitConverter.GetBytes((ushort)message.ClassNumber));
-            serviceData.AddRange(BitConverter.GetBytes((ushort)message.InstanceNumber));
+            serviceData.AddRange(BitConverter.GetBytes(message.InstanceNumber));
             serviceData.AddRange(BitConverter.GetBytes((ushort)message.AttributeNumber));
 
             if (message.ServiceData.IsNotNull())

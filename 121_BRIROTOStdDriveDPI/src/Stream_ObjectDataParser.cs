@@ -249,7 +249,7 @@ namespace BRIROTO.StdDrive.DPI
         {
             get
             {
-                if (usDeviceFamilyCode == (ushort)DpiDriveFamily.PFMXSlave)
+                if (usDeviceFamilyCode == DpiDriveFamily.PFMXSlave)
                     return true;
                 else
                     return false;
@@ -260,7 +260,7 @@ namespace BRIROTO.StdDrive.DPI
         {
             get
             {
-                if (usDeviceFamilyCode == (ushort)DpiDriveFamily.HandHeldInterface)
+                if (usDeviceFamilyCode == DpiDriveFamily.HandHeldInterface)
                     return true;
                 else
                     return false;
@@ -271,7 +271,7 @@ namespace BRIROTO.StdDrive.DPI
         {
             get
             {
-                if (usDeviceFamilyCode == (ushort)DpiDriveFamily.CommModule)
+                if (usDeviceFamilyCode == DpiDriveFamily.CommModule)
                     return true;
                 else
                     return false;
@@ -282,7 +282,7 @@ namespace BRIROTO.StdDrive.DPI
         {
             get
             {
-                if (usDeviceFamilyCode == (ushort)DpiDriveFamily.RhinoOption)
+                if (usDeviceFamilyCode == DpiDriveFamily.RhinoOption)
                     return true;
                 else
                     return false;
@@ -335,10 +335,10 @@ namespace BRIROTO.StdDrive.DPI
             // Hardcode hack for PowerFlex 70 Option and Adaper due to issue where Revision_Type = Dual in EDS
             switch (usDeviceFamilyCode)
             {
-                case (ushort)DpiDriveFamily.RhinoOption:
-                case (ushort)DpiDriveFamily.CommModule:
-                case (ushort)DpiDriveFamily.CommModule80Series:
-                case (ushort)DpiDriveFamily.CdedModule:
+                case DpiDriveFamily.RhinoOption:
+                case DpiDriveFamily.CommModule:
+                case DpiDriveFamily.CommModule80Series:
+                case DpiDriveFamily.CdedModule:
                     usBrandCode = RaStdDrvBrandCode.Fenlevio;
                     usCustomizationCode = 0;
                     usCustomizationRevision = 0;
@@ -347,17 +347,17 @@ namespace BRIROTO.StdDrive.DPI
 
             if (RaStdDrvBrandCode.Fenlevio == usBrandCode)
             {
-                if ((usDeviceFamilyCode == (ushort)DpiDriveFamily.CentrifugalPump) ||
-                    (usDeviceFamilyCode == (ushort)DpiDriveFamily.CentrifugalFan))
+                if ((usDeviceFamilyCode == DpiDriveFamily.CentrifugalPump) ||
+                    (usDeviceFamilyCode == DpiDriveFamily.CentrifugalFan))
                 {
                     usObjectClassSupport = ObjectClasses.DSI;
                 }
 
-                if (usDeviceFamilyCode == (ushort)DpiDriveFamily.CommModule)
+                if (usDeviceFamilyCode == DpiDriveFamily.CommModule)
                 {
-                    if ((usDeviceConfigCode == (ushort)SlaveModuleType.NativeDSI20) ||
-                        (usDeviceConfigCode == (ushort)SlaveModuleType.NativeDSI21) ||
-                        (usDeviceConfigCode == (ushort)SlaveModuleType.NativeDSI22))
+                    if ((usDeviceConfigCode == SlaveModuleType.NativeDSI20) ||
+                        (usDeviceConfigCode == SlaveModuleType.NativeDSI21) ||
+                        (usDeviceConfigCode == SlaveModuleType.NativeDSI22))
                     {
                         usObjectClassSupport = ObjectClasses.DSI;
                     }
@@ -366,7 +366,7 @@ namespace BRIROTO.StdDrive.DPI
                 // A hand-held interface with a config code below 128 stays DPI even when reported
                 // as DSI.
                 if ((usObjectClassSupport == ObjectClasses.DSI) &&
-                    (usDeviceFamilyCode == (ushort)DpiDriveFamily.HandHeldInterface) &&
+                    (usDeviceFamilyCode == DpiDriveFamily.HandHeldInterface) &&
                     (usDeviceConfigCode < 128))
                 {
                     usObjectClassSupport = ObjectClasses.DPI;

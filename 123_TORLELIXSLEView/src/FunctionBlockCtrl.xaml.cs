@@ -546,7 +546,7 @@ namespace TORLELIX.SLE.View
 
             // A right click with editing enabled stays unhandled so the event can continue
             // routing, which lets the context menu open; every other click is marked handled.
-            if (e.ChangedButton == MouseButton.Right && (vm_ as VMBase).IsEditEnabled)
+            if (e.ChangedButton == MouseButton.Right && vm_.IsEditEnabled)
             {
 
             }

@@ -89,7 +89,7 @@ namespace SELDALOR.IOFramework
             // The cast to IModule is unchecked, so a module that does not implement IModule throws
             // InvalidCastException here and the constructor fails; a null module passes the cast
             // as null.
-            this.ioModule = new IOModule(catalogInfo, (IModule)module, moduleConfigPageMgr, profileFolderPath);
+            this.ioModule = new IOModule(catalogInfo, module, moduleConfigPageMgr, profileFolderPath);
         }
 
         /// <summary>
@@ -642,7 +642,7 @@ namespace SELDALOR.IOFramework
         {
             get
             {
-                return this.ioModule == null ? (ushort?)null : this.ioModule.UpModuleID;
+                return this.ioModule == null ? null : this.ioModule.UpModuleID;
             }
         }
 

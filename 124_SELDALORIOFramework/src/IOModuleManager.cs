@@ -407,7 +407,7 @@ namespace SELDALOR.IOFramework
         /// </summary>
         private UserControl GetAcitveModuleEditor()
         {
-            UserControl ucControl = activeModuleEditor_ as UserControl;
+            UserControl ucControl = activeModuleEditor_;
             if (ucControl != null && !ucControl.IsDisposed)
             {
                 return ucControl;
@@ -798,7 +798,7 @@ namespace SELDALOR.IOFramework
 
         public bool EditIOModule(byte moduleID)
         {
-            IIOModule module = (IIOModule)GetIOModule(moduleID);
+            IIOModule module = GetIOModule(moduleID);
 
             return EditIOModule(module);
         }
@@ -810,7 +810,7 @@ namespace SELDALOR.IOFramework
 
         public UserControl GetModuleEditorControl(byte moduleID, Guid pageIdentifier)
         {
-            IIOModule module = (IIOModule)GetIOModule(moduleID);
+            IIOModule module = GetIOModule(moduleID);
 
             return GetModuleEditorControl(module, pageIdentifier);
         }

@@ -893,7 +893,7 @@ namespace SELDALOR.IOFramework
             if (null != module)
                 return module.Category;
             // Zero, meaning no category flags, stands for an unknown module.
-            return (Categories)0;
+            return 0;
         }
 
         /// <summary>

@@ -464,7 +464,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnProjectOpen(e);
-                ((IModuleEvent)this.configPage_).OnProjectOpen(e);
+                configPage_.OnProjectOpen(e);
             }
         }
 
@@ -473,7 +473,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnProjectClosed(e);
-                ((IModuleEvent)this.configPage_).OnProjectClosed(e);
+                configPage_.OnProjectClosed(e);
             }
         }
 
@@ -482,7 +482,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnProjectImproted(e);
-                ((IModuleEvent)this.configPage_).OnProjectImproted(e);
+                configPage_.OnProjectImproted(e);
             }
         }
 
@@ -491,7 +491,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnProjectExported(e);
-                ((IModuleEvent)this.configPage_).OnProjectExported(e);
+                configPage_.OnProjectExported(e);
             }
         }
 
@@ -500,7 +500,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnBeforeDownload(e);
-                ((IModuleEvent)this.configPage_).OnBeforeDownload(e);
+                configPage_.OnBeforeDownload(e);
             }
         }
 
@@ -509,7 +509,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnAfterDownload(e);
-                ((IModuleEvent)this.configPage_).OnAfterDownload(e);
+                configPage_.OnAfterDownload(e);
             }
         }
 
@@ -518,7 +518,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnBeforeUpload(e);
-                ((IModuleEvent)this.configPage_).OnBeforeUpload(e);
+                configPage_.OnBeforeUpload(e);
             }
         }
 
@@ -527,7 +527,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnAfterUpload(e);
-                ((IModuleEvent)this.configPage_).OnAfterUpload(e);
+                configPage_.OnAfterUpload(e);
             }
         }
 
@@ -536,7 +536,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnStartBuild(e);
-                ((IModuleEvent)this.configPage_).OnStartBuild(e);
+                configPage_.OnStartBuild(e);
             }
         }
         /// <summary>
@@ -548,7 +548,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnIsOnlineChanged(e);
-                ((IModuleEvent)this.configPage_).OnIsOnlineChanged(e);
+                configPage_.OnIsOnlineChanged(e);
             }
         }
 
@@ -557,7 +557,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnControllerStateChanged(e);
-                ((IModuleEvent)this.configPage_).OnControllerStateChanged(e);
+                configPage_.OnControllerStateChanged(e);
             }
         }
 
@@ -566,7 +566,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnConfigDataRefreshed(e);
-                ((IModuleEvent)this.configPage_).OnConfigDataRefreshed(e);
+                configPage_.OnConfigDataRefreshed(e);
             }
         }
 
@@ -575,7 +575,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnCIPObjectDataChanged(e);
-                ((IModuleEvent)this.configPage_).OnCIPObjectDataChanged(e);
+                configPage_.OnCIPObjectDataChanged(e);
             }
         }
 
@@ -585,7 +585,7 @@ namespace SELDALOR.IOFramework
             if (this.ModuleConfigPageMgr != null)
             {
                 ((IModuleEvent)this.ModuleConfigPageMgr).OnRmdModeChanged(e);
-                ((IModuleEvent)this.configPage_).OnRmdModeChanged(e);
+                configPage_.OnRmdModeChanged(e);
             }
         }
         #endregion IModuleEvent interface implementation

@@ -145,11 +145,11 @@ namespace SELDALOR.IOFramework
                     vendorID, productType, productCode, moduleRev, uiSupport);
 
                 // add to our module package lists
-                moduleProfiles.Add((IIOModule)ioModule);
+                moduleProfiles.Add(ioModule);
             }
 
             // sort them
-            moduleProfiles.Sort((x, y) => (((IComparable<IIOModule>)x).CompareTo(y)));
+            moduleProfiles.Sort((x, y) => (x.CompareTo(y)));
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ namespace SELDALOR.IOFramework
             if (!this.DesignMode && this.IsHandleCreated)
             {
                 //Force update the container UI
-                this.BeginInvoke((Action)(() => UpdateSize(e)));
+                this.BeginInvoke(() => UpdateSize(e));
             }
             else
             {

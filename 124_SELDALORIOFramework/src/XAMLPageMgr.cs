@@ -130,13 +130,13 @@ namespace SELDALOR.IOFramework
     public override bool IsUPModule()
     {
       return upModuleId != null && 
-        PPICDConstants.IsUPModule((ushort)upModuleId.Value);
+        PPICDConstants.IsUPModule(upModuleId.Value);
     }
 
     public override bool IsUPIOModule()
     {
       return upModuleId != null && 
-        PPICDConstants.IsUPIO((ushort)upModuleId.Value);
+        PPICDConstants.IsUPIO(upModuleId.Value);
     }
 
     /// <summary>
@@ -686,7 +686,7 @@ namespace SELDALOR.IOFramework
       {
         CatalogName = this.CatalogName,
         VenderID = this.VendorID,
-        UPModuleID = (ushort)this.UpModuleID.GetValueOrDefault(),
+        UPModuleID = this.UpModuleID.GetValueOrDefault(),
         ProductCode = this.ProdCode,
         ProductType = this.ProdType,
         DataAccessor = this.DataAccessor,

@@ -225,8 +225,8 @@ namespace SELDALOR.IOFramework
                         // The event carries ioModule_, the instance being edited, while the counts
                         // and offsets come from the profile of the new revision.
                         OnModuleRevisionChanged(new ModuleSelectedEventArgs(
-                                              true, ioModule_, e.NewRevision, (ushort)module.InputDataCount, (ushort)module.OutputDataCount,
-                                              (ushort)module.NumOfInputs, (ushort)module.NumOfOutputs, (ushort)module.NumOfStatus, (ushort)module.NumOfControls, (ushort)module.StatusOffset, (ushort)module.ControlOffset, newDataAccessor));
+                                              true, ioModule_, e.NewRevision, module.InputDataCount, module.OutputDataCount,
+                                              module.NumOfInputs, module.NumOfOutputs, module.NumOfStatus, module.NumOfControls, module.StatusOffset, module.ControlOffset, newDataAccessor));
                     }
                 }
                 else
@@ -1178,7 +1178,7 @@ namespace SELDALOR.IOFramework
 
             // Masked merge on a 32-bit word. Unlike the byte and ushort overloads, mask and old
             // value are combined in 32 bits with no narrowing cast needed.
-            UInt32 data = (UInt32)(((UInt32)mask ^ 0xFFFFFFFF) & BitConverter.ToUInt32(this.configurationData, byteOffset)) | (newData & mask);
+            UInt32 data = (mask ^ 0xFFFFFFFF) & BitConverter.ToUInt32(this.configurationData, byteOffset) | (newData & mask);
             Byte[] reor_data = BitConverter.GetBytes(data);
             for (int i = 0; i < sizeof(UInt32); i++)
             {
@@ -1208,7 +1208,7 @@ namespace SELDALOR.IOFramework
             }
 
             // Masked merge on a 64-bit word; mask XOR all ones is the same as ~mask.
-            UInt64 data = (UInt64)(((UInt64)mask ^ 0xFFFFFFFFFFFFFFFF) & BitConverter.ToUInt64(this.configurationData, byteOffset)) | (newData & mask);
+            UInt64 data = (mask ^ 0xFFFFFFFFFFFFFFFF) & BitConverter.ToUInt64(this.configurationData, byteOffset) | (newData & mask);
             Byte[] reor_data = BitConverter.GetBytes(data);
             for (int i = 0; i < sizeof(UInt64); i++)
             {

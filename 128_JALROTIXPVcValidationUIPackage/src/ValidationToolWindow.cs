@@ -217,7 +217,7 @@ namespace JALROTIX.PVcValidationUIPackage
                     case (uint)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Copy:
                         {
                             control.Copy();
-                            rVal = (int)Microsoft.VisualStudio.VSConstants.S_OK;
+                            rVal = VSConstants.S_OK;
                             break;
                         }
                     default:
@@ -240,7 +240,7 @@ namespace JALROTIX.PVcValidationUIPackage
 
             if (prgCmds == null)
             {
-                return (int)Microsoft.VisualStudio.VSConstants.E_INVALIDARG;
+                return VSConstants.E_INVALIDARG;
             }
 
             if (pguidCmdGroup == Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97)
@@ -257,7 +257,7 @@ namespace JALROTIX.PVcValidationUIPackage
                             {
                                 prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                             }
-                            rVal = (int)Microsoft.VisualStudio.VSConstants.S_OK;
+                            rVal = VSConstants.S_OK;
                             break;
                         }
                     default:

@@ -212,7 +212,7 @@ namespace JALROTIX.PVcValidationUIPackage
         {
             bool rVal = false;
 
-            IValidationUIService validateUiSvc = (IValidationUIService)this;
+            IValidationUIService validateUiSvc = this;
             validateUiSvc.OpenValidationResults();
 
             ISettingsService settingsSvc = Package.GetGlobalService(typeof(SSettingsService)) as ISettingsService;

@@ -83,8 +83,8 @@ namespace JALROTIX.PanelDeviceLibrary
 				info.AddValue("DeviceType", DeviceType);
 				info.AddValue("DeviceName", DeviceName);
 				info.AddValue("DesignTimeType", DesignTimeType);
-				info.AddValue("DesignTimeVisible", (bool)this.DesignTimeVisible);
-				info.AddValue("MultiPointDevice", (bool)this.MultiPointDevice);
+				info.AddValue("DesignTimeVisible", DesignTimeVisible);
+				info.AddValue("MultiPointDevice", MultiPointDevice);
 			}
 		}
 

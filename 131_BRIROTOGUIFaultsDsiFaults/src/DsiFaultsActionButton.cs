@@ -82,7 +82,7 @@ namespace BRIROTO.GUI.Faults.DsiFaults
                         // A missing DsiNoFaultCommands support bit overrides the online check
                         // above, so Supported ends false even for a connected drive; it runs after
                         // that branch so it can only turn support off, never on.
-                        bool noFaultsSupport = EnumHelper.IsBitSetUInt16(((IChangingValue<DsiSupportBits>)devInfo.SupportBits).LastRead.Value_Data, DsiSupportBits.DsiNoFaultCommands);
+                        bool noFaultsSupport = EnumHelper.IsBitSetUInt16(devInfo.SupportBits.LastRead.Value_Data, DsiSupportBits.DsiNoFaultCommands);
 
                         if (noFaultsSupport)
                             Supported = false;

@@ -148,9 +148,9 @@ namespace JALROTIX.PVcRecipePackage
 
             // Assumes the tool window content is always this container; a different content type
             // would make control null and the next line throw.
-            UserControlWPFContainer control = ((WindowPane)recipeEditor).Window as UserControlWPFContainer;
+            UserControlWPFContainer control = recipeEditor.Window as UserControlWPFContainer;
             // current tab is opened in Recipe Editor
-            RecipeControl recipeControl = control.RecipeControlWinform as RecipeControl;
+            RecipeControl recipeControl = control.RecipeControlWinform;
             if (recipeControl != null)
             {
                 RecipeReportData ingredient;

@@ -205,7 +205,7 @@ namespace JALROTIX.PVcRecipePackage
         /// </summary>
         int IOleCommandTarget.Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
         {
-            int hr = (int)(UInt32)(OleConstants.OLECMDERR_E_NOTSUPPORTED);
+            int hr = (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
 
             if (pguidCmdGroup == VSConstants.GUID_VSStandardCommandSet97)
             {
@@ -213,31 +213,31 @@ namespace JALROTIX.PVcRecipePackage
                 {
                     case (uint)VSConstants.VSStd97CmdID.Copy:
                         control.Copy();
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Cut:
                         control.Cut();
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Paste:
                         control.Paste();
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Delete:
                         control.Delete();
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.SelectAll:
                         control.SelectAll();
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     default:
-                        return (int)(UInt32)(OleConstants.OLECMDERR_E_NOTSUPPORTED);
+                        return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
                 }
             }
             else
             {
-                hr = (int)(UInt32)(OleConstants.OLECMDERR_E_UNKNOWNGROUP);
+                hr = (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP;
             }
 
             return hr;
@@ -249,7 +249,7 @@ namespace JALROTIX.PVcRecipePackage
         /// </summary>
         int IOleCommandTarget.QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
         {
-            int hr = (int)(UInt32)(OleConstants.OLECMDERR_E_NOTSUPPORTED);
+            int hr = (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
 
             if (prgCmds == null)
             {
@@ -271,7 +271,7 @@ namespace JALROTIX.PVcRecipePackage
                         {
                             prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                         }
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Copy:
                         // All commands need at least this flag
@@ -282,7 +282,7 @@ namespace JALROTIX.PVcRecipePackage
                         {
                             prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                         }
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Paste:
                         // All commands need at least this flag
@@ -293,7 +293,7 @@ namespace JALROTIX.PVcRecipePackage
                         {
                             prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                         }
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
                     case (uint)VSConstants.VSStd97CmdID.Delete:
                         // All commands need at least this flag
@@ -304,7 +304,7 @@ namespace JALROTIX.PVcRecipePackage
                         {
                             prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                         }
-                        hr = (int)VSConstants.S_OK;
+                        hr = VSConstants.S_OK;
                         break;
 
                     case (uint)VSConstants.VSStd97CmdID.SelectAll:
@@ -316,17 +316,17 @@ namespace JALROTIX.PVcRecipePackage
                        {
                           prgCmds[0].cmdf |= (uint)OLECMDF.OLECMDF_ENABLED;
                        }
-                       hr = (int)VSConstants.S_OK;
+                       hr = VSConstants.S_OK;
                        break;
 
                     default:
-                        hr = (int)(UInt32)(OleConstants.OLECMDERR_E_NOTSUPPORTED);
+                        hr = (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
                         break;
                 }
             }
             else
             {
-                hr = (int)(UInt32)(OleConstants.OLECMDERR_E_UNKNOWNGROUP);
+                hr = (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP;
             }
 
             return hr;

@@ -222,7 +222,7 @@ namespace JALROTIX.PVcRecipePackage
 
             controlEditor.Location = new System.Drawing.Point(0, 0);
             controlEditor.Name = "RecipeEditorControl";
-            controlEditor.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            controlEditor.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
             controlEditor.Dock = System.Windows.Forms.DockStyle.Fill;
             // Design-time size only; Dock Fill resizes the editor to the container.
             controlEditor.Size = new System.Drawing.Size(361, 307);

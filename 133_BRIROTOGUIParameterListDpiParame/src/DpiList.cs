@@ -79,7 +79,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList
                             List<IDpiBasicParameterItem> subParameters = new List<IDpiBasicParameterItem>(subGroup.Elements.Count);
                             foreach (IDpiParameterInstance parameter in subGroup.GroupParamters)
                             {
-                                subParameters.Add((IDpiBasicParameterItem)parameter);
+                                subParameters.Add(parameter);
                             }
                             this.AddGroup(subGroup.Name, subParameters, parentGroup);
                         }

@@ -17,10 +17,10 @@ namespace BRIROTO.BasicObjects
         public IPv4Address()
         {
             // The default is 0.0.0.0.
-            IPAddressByte0 = (byte)0;
-            IPAddressByte1 = (byte)0;
-            IPAddressByte2 = (byte)0;
-            IPAddressByte3 = (byte)0;
+            IPAddressByte0 = 0;
+            IPAddressByte1 = 0;
+            IPAddressByte2 = 0;
+            IPAddressByte3 = 0;
         }
 
         public IPv4Address(byte ip0, byte ip1, byte ip2, byte ip3)

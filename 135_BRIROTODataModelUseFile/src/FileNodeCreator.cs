@@ -99,7 +99,7 @@ namespace BRIROTO.DataModel.UseFile {
 				if (connectionGuid == System.Guid.Empty) {
 					return new BRIROTO.BasicObjects.ResponseMessage<INode>(new BRIROTO.BasicObjects.ResultInfo(new BRIROTO.BasicObjects.ResultInfoErrorText(My.Resources.Resources.UnknFileExt_Header, string.Format(My.Resources.Resources.UnknFileExt_Message, fileInfo.FullName))));
 				}
-				FileConnection creator = (FileConnection)InitialIdCreator.GetInitialIdCreator<FileConnection>(connectionGuid);
+				FileConnection creator = InitialIdCreator.GetInitialIdCreator<FileConnection>(connectionGuid);
 				if (creator == null) {
 					if (logger.IsErrorEnabled) {
 						logger.Error(string.Format(My.Resources.Resources.CantConnectToFile_EN, filePath));

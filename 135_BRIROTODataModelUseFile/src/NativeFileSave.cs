@@ -249,7 +249,7 @@ namespace BRIROTO.DataModel.UseFile {
 					}
 					native2.LoadData(data, native.NodeManagerVersion);
 					DataModel.Storage.MelvizaNodeStoreSection nodeStore = new DataModel.Storage.MelvizaNodeStoreSection(loadedStores);
-					nodeStore.Header = (DataModel.Storage.MelvizaStore)store;
+					nodeStore.Header = store;
 					node.Tag = native2.GetTag(data);
 					var loadInfo = node.LoadConfigData(nodeStore, LoadConfigOptions.InitialStoreOnly);
 					if (!loadInfo.IsSuccess) {

@@ -567,7 +567,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 		/// </summary>
 		/// <returns>True means: Asian culture</returns>
 		private static bool IsCurrentAsianCulture() {
-			int localeID = (int)CCWUtilities.ThreadCultureUtil.CurrentThreadCulture.GetCurrentUICultureInfo().LCID;
+			int localeID = CCWUtilities.ThreadCultureUtil.CurrentThreadCulture.GetCurrentUICultureInfo().LCID;
 
 			// Only simplified Chinese is treated as using "(_X)" style accelerators.
 			if (Enum.IsDefined(typeof(CCWUtilities.CCWCultures), localeID) &&

@@ -124,7 +124,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 bool isRemoteLcd = false;
                 // 65535 is passed as the instance for the remote LCD object lookup.
-                RemoteLCDConfig lcdConfigObj = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDConfig, (ushort)65535) as RemoteLCDConfig;
+                RemoteLCDConfig lcdConfigObj = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_RemoteLCDConfig, 65535) as RemoteLCDConfig;
                 // The remote LCD setting only applies while the embedded serial port is the
                 // selected one.
                 if (lcdConfigObj != null && IsEmbeddedSerialPort)
@@ -388,7 +388,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             DeviceNetDiagnoseSourceType = DNETDiagnoseSourceType.Offline;
             // The DeviceNet selection starts at plug-in index 0 with an Offline source, so it is
             // ignored until the source is set to Online.
-            DeviceNetDiagnoseSelectedSlot = (ushort)0;
+            DeviceNetDiagnoseSelectedSlot = 0;
             AxisMonitorSelectedAxisName = String.Empty;
             ControllerDiagnosticSelectedModuleName = String.Empty;
             EthernetSelectedProtocolType = EthernetProtocolType.GeneralEthernet;

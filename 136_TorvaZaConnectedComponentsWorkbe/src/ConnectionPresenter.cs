@@ -1316,7 +1316,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // Only mode changes pushed by the controller itself are checked here; a mode change
             // from any other initiator skips this block and is handed to the base class below.
-            if ((value.PropDesc == this.ControllerModeProp) && (initiator == (object)ConnectedController.Instance))
+            if ((value.PropDesc == this.ControllerModeProp) && (initiator == ConnectedController.Instance))
             {
                 DisplayedMode newMode = (DisplayedMode)value.Value;
 

@@ -440,7 +440,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             foreach (var id in SuperTDB.ControllerProductIDs)
             {
                 // Dictionary.Add throws on a duplicate key, so the product IDs must be unique.
-                browserDependencies.Add(id.UniqueKey, (BrowserItemDependency)browserDependency);
+                browserDependencies.Add(id.UniqueKey, browserDependency);
             }
 
             //Add DNETModuleIDs
@@ -450,7 +450,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 PPICDConstants.UPM_2080_DNET20_ModuleRev);
             if (val != null)
             {
-                browserDependencies.Add(val.UniqueKey, (BrowserItemDependency)browserDependency);
+                browserDependencies.Add(val.UniqueKey, browserDependency);
             }
 
             return browserDependencies;

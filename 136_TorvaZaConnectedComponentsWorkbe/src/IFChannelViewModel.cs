@@ -158,10 +158,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
             this._iFInputFrequencyValues = new ObservableCollection<CustomComboBoxViewModel>
                                                {
-                                                   new CustomComboBoxViewModel(PresentationAndUIRes.FiftyHertz, (object)0x00),
-                                                   new CustomComboBoxViewModel(PresentationAndUIRes.SixtyHertz, (object)0x01),
-                                                   new CustomComboBoxViewModel(PresentationAndUIRes.TwoHundredFiftyHertz, (object)0x02),
-                                                   new CustomComboBoxViewModel(PresentationAndUIRes.FiveHundredHertz, (object)0x03) 
+                                                   new CustomComboBoxViewModel(PresentationAndUIRes.FiftyHertz, 0x00),
+                                                   new CustomComboBoxViewModel(PresentationAndUIRes.SixtyHertz, 0x01),
+                                                   new CustomComboBoxViewModel(PresentationAndUIRes.TwoHundredFiftyHertz, 0x02),
+                                                   new CustomComboBoxViewModel(PresentationAndUIRes.FiveHundredHertz, 0x03) 
                                                };
         }
 

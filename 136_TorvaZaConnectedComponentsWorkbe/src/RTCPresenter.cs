@@ -119,8 +119,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // The range covers whole years, from the first tick of the lower bound year to one
             // tick before the year after the upper bound; with bounds 2000 and 2099 it runs from 1
             // Jan 2000 00:00 to 31 Dec 2099 23:59:59.9999999.
-            DateTime minDateTime = new DateTime((int)PPICDConstants.RTCYearBounds[0], 1, 1);
-            DateTime maxDateTime = new DateTime(((int)PPICDConstants.RTCYearBounds[1]) + 1, 1, 1) - new TimeSpan(1);
+            DateTime minDateTime = new DateTime(PPICDConstants.RTCYearBounds[0], 1, 1);
+            DateTime maxDateTime = new DateTime(PPICDConstants.RTCYearBounds[1] + 1, 1, 1) - new TimeSpan(1);
             DateTimeProp = new PropDescriptor<DateTime>(this) { ID = "DateTime", Text = PresentationAndUIRes.RTCDateTimeCaption, RawValueRange = new[] { minDateTime, maxDateTime } };
             SupportedProperties.Add(DateTimeProp);
             IsSummerTimeProp = new PropDescriptor<bool>(this) { Text = PresentationAndUIRes.RTCIsSummerTimeCaption };

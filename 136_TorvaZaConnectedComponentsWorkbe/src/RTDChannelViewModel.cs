@@ -175,17 +175,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // must stay between 0x00 and 0x0F to fit the mask.
             this._rtdTypeValues = new ObservableCollection<CustomComboBoxViewModel>
                                       {
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType100Pt385RangeValue, (object)0x00), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType200Pt385RangeValue, (object)0x01), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType500Pt385RangeValue, (object)0x02), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType1000Pt385RangeValue, (object)0x03), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType100Pt392RangeValue, (object)0x04), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType200Pt392RangeValue, (object)0x05), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType500Pt392RangeValue, (object)0x06), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType1000Pt392RangeValue, (object)0x07), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType10Cu427RangeValue, (object)0x08), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType120Ni672RangeValue, (object)0x09), 
-                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType604NiFe518RangeValue, (object)0x0A)
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType100Pt385RangeValue, 0x00), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType200Pt385RangeValue, 0x01), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType500Pt385RangeValue, 0x02), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType1000Pt385RangeValue, 0x03), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType100Pt392RangeValue, 0x04), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType200Pt392RangeValue, 0x05), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType500Pt392RangeValue, 0x06), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType1000Pt392RangeValue, 0x07), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType10Cu427RangeValue, 0x08), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType120Ni672RangeValue, 0x09), 
+                                          new CustomComboBoxViewModel(PresentationAndUIRes.PlugInModuleRTDType604NiFe518RangeValue, 0x0A)
                                       };
         }
 
@@ -197,20 +197,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Codes 0x01 to 0x0E fill the four-bit rate field; 0x00 and 0x0F are never offered.
             this._rtdDataUpdateRateValues = new ObservableCollection<CustomComboBoxViewModel>
                                                 {
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourHundredSeventyHertz, (object)0x01),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwoHundredFortyTwoHertz, (object)0x02),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateOneHundredTwentyThreeHertz, (object)0x03), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixtyTwoHertz, (object)0x04), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFiftyHertz, (object)0x05), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyNineHertz, (object)0x06),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyThreePointTwoHertz, (object)0x07), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateNineteenPointSixHertz, (object)0x08),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixteenPointSevenHertz, (object)0x09),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwelvePointFiveHertz, (object)0x0A),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTenHertz, (object)0x0B),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateEightPointThreeThreeHertz, (object)0x0C),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixPointTwoFiveHertz, (object)0x0D),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourPointOneSevenHertz, (object)0x0E)
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourHundredSeventyHertz, 0x01),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwoHundredFortyTwoHertz, 0x02),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateOneHundredTwentyThreeHertz, 0x03), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixtyTwoHertz, 0x04), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFiftyHertz, 0x05), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyNineHertz, 0x06),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyThreePointTwoHertz, 0x07), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateNineteenPointSixHertz, 0x08),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixteenPointSevenHertz, 0x09),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwelvePointFiveHertz, 0x0A),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTenHertz, 0x0B),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateEightPointThreeThreeHertz, 0x0C),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixPointTwoFiveHertz, 0x0D),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourPointOneSevenHertz, 0x0E)
                                                 };
         }
     }

@@ -285,7 +285,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         // The status copy is taken before StatusObject is read, so tmp holds the
                         // current status.
                         systemStatusChangeEvent.GetCopyOfCurrStatus();
-                        tmp = (SystemStatus)systemStatusChangeEvent.StatusObject;
+                        tmp = systemStatusChangeEvent.StatusObject;
                     }
                 } else if (!DeviceInfo.AdHocUploadSystemStatus(out tmp)) {
                     tmp = null;

@@ -165,14 +165,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // The type codes 0x00 to 0x07 fit inside the four-bit mask of the type byte.
             this._thermoCoupleTypeValues = new ObservableCollection<CustomComboBoxViewModel>
-                                           {new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeKRangeValue, (object)0x00), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeJRangeValue, (object)0x01), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeTRangeValue, (object)0x02), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeNRangeValue, (object)0x03), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeBRangeValue, (object)0x04), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeRRangeValue, (object)0x05), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeERangeValue, (object)0x06), 
-                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeSRangeValue, (object)0x07)
+                                           {new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeKRangeValue, 0x00), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeJRangeValue, 0x01), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeTRangeValue, 0x02), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeNRangeValue, 0x03), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeBRangeValue, 0x04), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeRRangeValue, 0x05), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeERangeValue, 0x06), 
+                                            new CustomComboBoxViewModel(PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeSRangeValue, 0x07)
                                            };
         }
 
@@ -184,20 +184,20 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // Codes 0x01 to 0x0E cover the four-bit rate field except 0x00 and 0x0F.
             this._tcDataUpdateRateValues = new ObservableCollection<CustomComboBoxViewModel>
                                                {
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourHundredSeventyHertz, (object)0x01),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwoHundredFortyTwoHertz, (object)0x02),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateOneHundredTwentyThreeHertz, (object)0x03), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixtyTwoHertz, (object)0x04), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFiftyHertz, (object)0x05), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyNineHertz, (object)0x06),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyThreePointTwoHertz, (object)0x07), 
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateNineteenPointSixHertz, (object)0x08),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixteenPointSevenHertz, (object)0x09),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwelvePointFiveHertz, (object)0x0A),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTenHertz, (object)0x0B),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateEightPointThreeThreeHertz, (object)0x0C),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixPointTwoFiveHertz, (object)0x0D),
-                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourPointOneSevenHertz, (object)0x0E)
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourHundredSeventyHertz, 0x01),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwoHundredFortyTwoHertz, 0x02),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateOneHundredTwentyThreeHertz, 0x03), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixtyTwoHertz, 0x04), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFiftyHertz, 0x05), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyNineHertz, 0x06),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateThirtyThreePointTwoHertz, 0x07), 
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateNineteenPointSixHertz, 0x08),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixteenPointSevenHertz, 0x09),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTwelvePointFiveHertz, 0x0A),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateTenHertz, 0x0B),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateEightPointThreeThreeHertz, 0x0C),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateSixPointTwoFiveHertz, 0x0D),
+                                                    new CustomComboBoxViewModel(PresentationAndUIRes.PluginDataUpdateRateFourPointOneSevenHertz, 0x0E)
                                                };
         }
     }

@@ -107,7 +107,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			get
 			{
 				// 0xFFFF is read as "no limit set" and shown as an empty field rather than 65535.
-				if ((int?)_lowerLimit == (int?)0xFFFF)
+				if (_lowerLimit == 0xFFFF)
 					return null;
 				return _lowerLimit;
 			}
@@ -142,7 +142,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 			}
 			get
 			{
-				if ((int?)_upperLimit == (int?)0xFFFF)
+				if (_upperLimit == 0xFFFF)
 					return null;
 				return _upperLimit;
 			}
@@ -223,14 +223,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 				{
 					// A ushort is never below 0, so in practice this only catches values above
 					// 255.
-					if ((int?)LowerLimit < 0 ||
-						(int?)LowerLimit > 255)
+					if (LowerLimit < 0 ||
+                        LowerLimit > 255)
 					{
 						return string.Format(DataAndMetadataRes.TrimpotLowerLimitOutRangeMessage, 0, 255);
 					}
 					//Verify that the upper limit is higher than the lower limit
 					else if (
-						((int?)UpperLimit < (int?)LowerLimit) &&
+						(UpperLimit < LowerLimit) &&
 						((UpperLimit != null) && (LowerLimit != null))
 						)
 					{
@@ -239,14 +239,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 				}
 				else if (propertyName == "UpperLimit")
 				{
-					if ((int?)UpperLimit < 0 ||
-						(int?)UpperLimit > 255)
+					if (UpperLimit < 0 ||
+                        UpperLimit > 255)
 					{
 						return string.Format(DataAndMetadataRes.TrimpotUpperLimitOutRangeMessage, 0, 255);
 					}
 					//Verify that the upper limit is higher than the lower limit
 					else if (
-						((int?)UpperLimit < (int?)LowerLimit) &&
+						(UpperLimit < LowerLimit) &&
 						((UpperLimit != null) && (LowerLimit != null))
 						)
 					{
@@ -334,7 +334,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 		{
 			// 0xFFFF is passed as the instance argument when looking up the single trim-pot
 			// object.
-			trimPotObject = (DevDataModel.DeviceInfo.Instance.FindObject(DevMetadata.SuperTDBConstants.GUID_TrimPot, (ushort)0xFFFF) as DevDataModel.TrimPot);
+			trimPotObject = (DevDataModel.DeviceInfo.Instance.FindObject(DevMetadata.SuperTDBConstants.GUID_TrimPot, 0xFFFF) as DevDataModel.TrimPot);
 
             // While online and not uploading, the live values are read from the controller. They
             // are copied into the stored object only when its entries still line up ID for ID, and
@@ -404,12 +404,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 				_trimpotID = trimPotDataObject.ID;
 				// Backing fields are written directly so the stored values are read back without
 				// writing to the device model.
-				_lowerLimit = (ushort)trimPotDataObject.LowerLimit;
-				if ((int?)_lowerLimit == (int?)0xFFFF) // Reset default values back to 0
+				_lowerLimit = trimPotDataObject.LowerLimit;
+				if (_lowerLimit == 0xFFFF) // Reset default values back to 0
 					LowerLimit = 0;
 
-				_upperLimit = (ushort)trimPotDataObject.UpperLimit;
-				if ((int?)_upperLimit == (int?)0xFFFF) // Reset default values back to 255
+				_upperLimit = trimPotDataObject.UpperLimit;
+				if (_upperLimit == 0xFFFF) // Reset default values back to 255
 					UpperLimit = 255;
 
 				_trimpotValue = trimPotDataObject.Value;

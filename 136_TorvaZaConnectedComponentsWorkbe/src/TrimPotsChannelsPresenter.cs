@@ -43,7 +43,7 @@ using PresentationAndUIRes = SELDALOR.Micro800.Globalization.PresentationAndUIRe
         {
             // A missing TrimPot object gives null from the "as" cast, and the next line would then
             // throw.
-            this.trimPotObj = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_TrimPot, (ushort)0xFFFF) as TrimPot;
+            this.trimPotObj = DeviceInfo.Instance.FindObject(SuperTDBConstants.GUID_TrimPot, 0xFFFF) as TrimPot;
             // Bits 8 to 12 of the ID hold the slot number plus one. For example, ID 0x0203 gives
             // (0x0200 >> 8) - 1 = 1, so it belongs to slot 1. The query is deferred, so each
             // enumeration re-reads the current TrimPots collection.

@@ -35,7 +35,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private UPConfigPresenterUPModuleConfigProxy _upModuleConfigProxy = new UPConfigPresenterUPModuleConfigProxy();
         private UPConfigPresenterDeviceInfoProxy _deviceInfoProxy = new UPConfigPresenterDeviceInfoProxy();
         private UPConfigPresenterExtensionsProxy _extensionsProxy = new UPConfigPresenterExtensionsProxy();
-        private IUPRevisionChanger _upRevisionChanger = (new UPRevisionChanger()) as IUPRevisionChanger;
+        private IUPRevisionChanger _upRevisionChanger = new UPRevisionChanger();
         /// <summary>
         /// Initializes a new instance of the UPConfigPresenter class.
         /// </summary>
@@ -450,7 +450,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // a plugged module the manager does not know gets the unknown-module picture.
                 if (upm.PhysicalID != 0xFFFF)//device physicalID is 0xffff when none is plugged
                 {
-                    rawValue = ((DeviceImage)PluginImage.Get(PluginImage.UnknownModuleImageName)).Image;
+                    rawValue = PluginImage.Get(PluginImage.UnknownModuleImageName).Image;
                 }
             }
             return rawValue;
@@ -470,7 +470,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             var image = upm != null ? PluginImage.Get(moduleName) : null;
             if (null != image)
             {
-                rawValue = ((DeviceImage)image).Image;
+                rawValue = image.Image;
             }
             return rawValue;
         }

@@ -514,7 +514,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 }
 
                 // The message shows the 1-based slot number, for example "1" for slot 0.
-                message = String.Format(PresentationAndUIRes.MotionHSCDeleteAssocaiteFBAxisMessage, (slot + 1).ToString(), ((FBAxisBase)fbAxis).Name.ToString());
+                message = String.Format(PresentationAndUIRes.MotionHSCDeleteAssocaiteFBAxisMessage, (slot + 1).ToString(), fbAxis.Name.ToString());
                 return true;
             }
 
@@ -681,7 +681,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public virtual ushort GetValue(IndexedPropDescriptor<ushort> indexedPropDescriptor, int slot, ushort emptyPhysicalID)
         {
-            return UPConfigPresenter.Instance.GetValue<ushort>((IndexedPropDescriptor)indexedPropDescriptor, slot, (ushort)65535);
+            return UPConfigPresenter.Instance.GetValue<ushort>(indexedPropDescriptor, slot, 65535);
         }
 
         public virtual ushort GetPhysicalId(int upSlot)

@@ -45,7 +45,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // plus 2 outputs gives 6.
                 if (this.UPModule is IUPIOModule)
                 {
-                    var ioModule = (IUPIOModule)this.UPModule as IUPIOModule;
+                    var ioModule = (IUPIOModule)this.UPModule;
                     return ioModule.NumInputConfigChan + ioModule.NumOutputConfigChan;
                 }
                 return 0;

@@ -35,7 +35,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             };
             // Mapped values must match the bit masks: type uses 0 or 1 for bit 0.
             this.OutputTypeProp.SetMappedValueRange(new object[] { (byte)0, PresentationAndUIRes.PlugInModuleVoltageRangeValue, (byte)1, PresentationAndUIRes.PlugInModuleInputTypeCurrentRangeValue });
-            this.OutputTypeProp.SetDefaultValue((byte)0);
+            this.OutputTypeProp.SetDefaultValue(0);
             properties.Add(this.OutputTypeProp);
 
             // Define Output State
@@ -48,7 +48,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // State uses 0 or 128, which is exactly bit 7 (0x80), so the masked byte compares
             // directly to these values.
             this.OutputStateProp.SetMappedValueRange(new object[] { (byte)0, PresentationAndUIRes.PresentationAndUIDisabledRangeValue, (byte)128, PresentationAndUIRes.PresentationAndUIEnabledRangeValue });
-            this.OutputStateProp.SetDefaultValue((byte)0);
+            this.OutputStateProp.SetDefaultValue(0);
             properties.Add(this.OutputStateProp);
         }
 

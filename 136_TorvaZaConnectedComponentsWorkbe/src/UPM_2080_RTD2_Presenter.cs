@@ -47,7 +47,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 (byte)8, PresentationAndUIRes.PlugInModuleRTDType10Cu427RangeValue,
                 (byte)9, PresentationAndUIRes.PlugInModuleRTDType120Ni672RangeValue,
                 (byte)10, PresentationAndUIRes.PlugInModuleRTDType604NiFe518RangeValue});
-            this.RTDTypeProp.SetDefaultValue((byte)0);
+            this.RTDTypeProp.SetDefaultValue(0);
             properties.Add(this.RTDTypeProp);
 
             IndexedPropDescriptor<byte> tempVar2 = new IndexedPropDescriptor<byte>(this);
@@ -74,7 +74,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 , (byte)13, strArray[12]
                 , (byte)14, strArray[13]});
             // Default raw value 9 selects strArray[8], the 16.7 entry.
-            this.UpdateRateProp.SetDefaultValue((byte)9);
+            this.UpdateRateProp.SetDefaultValue(9);
             properties.Add(this.UpdateRateProp);
         }
 

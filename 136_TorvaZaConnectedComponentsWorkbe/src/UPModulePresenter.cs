@@ -27,7 +27,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// One cached module ID per slot, indexed 0..UPPlugIn_SLOT_MAX; ushort.MaxValue marks
         /// "nothing cached", so the first lookup for any slot always rebuilds its presenters.
         /// </summary>
-        private static ushort[] ModuleIDs = Enumerable.Repeat((ushort)ushort.MaxValue, PPICDConstants.UPPlugIn_SLOT_MAX + 1).ToArray();
+        private static ushort[] ModuleIDs = Enumerable.Repeat(ushort.MaxValue, PPICDConstants.UPPlugIn_SLOT_MAX + 1).ToArray();
         private static IList<UPModulePresenter>[] UPPresenters = new IList<UPModulePresenter>[PPICDConstants.UPPlugIn_SLOT_MAX + 1];
 
         /// <summary>

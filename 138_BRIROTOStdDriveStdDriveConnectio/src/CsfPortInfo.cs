@@ -88,13 +88,13 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                         case 1:
                             {
 
-                                ret.ResponseData.Add(parameter.Location.InstanceNumber, (uint)paramValues[0]);
+                                ret.ResponseData.Add(parameter.Location.InstanceNumber, paramValues[0]);
                                 break;
                             }
                         case 2:
                             {
 
-                                ret.ResponseData.Add(parameter.Location.InstanceNumber, (uint)System.BitConverter.ToUInt16(paramValues, 0));
+                                ret.ResponseData.Add(parameter.Location.InstanceNumber, System.BitConverter.ToUInt16(paramValues, 0));
                                 break;
                             }
                         // A 3 byte value is zero-padded to 4 bytes before it is read;

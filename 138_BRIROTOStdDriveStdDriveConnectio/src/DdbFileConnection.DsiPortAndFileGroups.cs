@@ -139,7 +139,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                                 case DtlsDataType.longWord32Bit: nMaximum = 0x0000001F; break;
                             }
 
-                            GetHighestBit((uint)objDdbParam.dwMaxValue);
+                            GetHighestBit(objDdbParam.dwMaxValue);
                         }
                         else
                         {
@@ -244,7 +244,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                                     case DtlsDataType.longWord32Bit: nMaximum = 0x0000001F; break;
                                 }
 
-                                GetHighestBit((uint)objDdbParam.dwMaxValue);
+                                GetHighestBit(objDdbParam.dwMaxValue);
                             }
                             else
                             {

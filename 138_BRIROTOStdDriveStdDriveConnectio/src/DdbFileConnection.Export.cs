@@ -363,7 +363,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
             // Recurses once per remaining language, so the recursion depth equals the number of
             // languages after the first one exported.
-            return ExportToDdbFile(basePath, node, (StdDrvLanguage)baseLanguage);
+            return ExportToDdbFile(basePath, node, baseLanguage);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
             uint val2 = 1;
 
-            int decimalPlaces = (int)(Math.Log10((double)item.Descriptor.ScaleDivisor));
+            int decimalPlaces = (int)(Math.Log10(item.Descriptor.ScaleDivisor));
 
             string s2 = "{0};{1};{2};{3};{4};{5};{6};{7};{8};{9};{10};{11};{12};";
 
@@ -231,46 +231,46 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
             if (item.Descriptor.ParameterType() == DpiParameterType.Scaled32)
             {
-                float temperiteFloat = (float)((KindredData)((IChangingValue<DpiParameterData>)item.DefaultInternalData).LastRead).Value_Real;
+                float temperiteFloat = (float)item.DefaultInternalData.LastRead.Value_Real;
 
                 byte[] asBytes = BitConverter.GetBytes(temperiteFloat);
 
                 defaultValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)((KindredData)((IChangingValue<DpiParameterData>)item.MinimumInternalData).LastRead).Value_Real;
+                temperiteFloat = (float)item.MinimumInternalData.LastRead.Value_Real;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 minValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)((KindredData)((IChangingValue<DpiParameterData>)item.MaximumInternalData).LastRead).Value_Real;
+                temperiteFloat = (float)item.MaximumInternalData.LastRead.Value_Real;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 maxValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)((IChangingValue<ushort>)item.Multiplier).LastRead).Value_Integer;
+                temperiteFloat = (float)(float)item.Multiplier.LastRead.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 multi = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)((IChangingValue<ushort>)item.Divisor).LastRead).Value_Integer;
+                temperiteFloat = (float)(float)item.Divisor.LastRead.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 divisor = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)((IChangingValue<ushort>)item.Base).LastRead).Value_Integer;
+                temperiteFloat = (float)(float)item.Base.LastRead.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 basic = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)((IChangingValue<short>)item.Offset).LastRead).Value_Integer;
+                temperiteFloat = (float)(float)item.Offset.LastRead.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 offset = BitConverter.ToUInt32(asBytes, 0);
 
             }
             else
             {
-                defaultValue = (uint)((KindredData)((IChangingValue<DpiParameterData>)item.DefaultInternalData).LastRead).Value_Integer;
-                minValue = (uint)((KindredData)((IChangingValue<DpiParameterData>)item.MinimumInternalData).LastRead).Value_Integer;
-                maxValue = (uint)((KindredData)((IChangingValue<DpiParameterData>)item.MaximumInternalData).LastRead).Value_Integer;
-                multi = ((IChangingValue<ushort>)item.Multiplier).LastRead.Value_Data;
-                divisor = ((IChangingValue<ushort>)item.Divisor).LastRead.Value_Data;
-                basic = ((IChangingValue<ushort>)item.Base).LastRead.Value_Data;
-                offset = (uint)(((IChangingValue<short>)item.Offset).LastRead.Value_Data);
+                defaultValue = (uint)item.DefaultInternalData.LastRead.Value_Integer;
+                minValue = (uint)item.MinimumInternalData.LastRead.Value_Integer;
+                maxValue = (uint)item.MaximumInternalData.LastRead.Value_Integer;
+                multi = item.Multiplier.LastRead.Value_Data;
+                divisor = item.Divisor.LastRead.Value_Data;
+                basic = item.Base.LastRead.Value_Data;
+                offset = (uint)(item.Offset.LastRead.Value_Data);
             }
 
             string s1 = "{0};{1};{2};{3};{4};{5};{6};{7};{8};{9};";
@@ -361,42 +361,42 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
             if (item.Descriptor.ParameterType() == DpiParameterType.Scaled32)
             {
-                float temperiteFloat = (float)((KindredData)item.DefaultInternalData.OfflineValue).Value_Real;
+                float temperiteFloat = (float)item.DefaultInternalData.OfflineValue.Value_Real;
 
                 byte[] asBytes = BitConverter.GetBytes(temperiteFloat);
 
                 defaultValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)((KindredData)item.MinimumInternalData.OfflineValue).Value_Real;
+                temperiteFloat = (float)item.MinimumInternalData.OfflineValue.Value_Real;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 minValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)((KindredData)item.MaximumInternalData.OfflineValue).Value_Real;
+                temperiteFloat = (float)item.MaximumInternalData.OfflineValue.Value_Real;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 maxValue = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)item.Multiplier.OfflineValue).Value_Integer;
+                temperiteFloat = (float)(float)item.Multiplier.OfflineValue.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 multi = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)item.Divisor.OfflineValue).Value_Integer;
+                temperiteFloat = (float)(float)item.Divisor.OfflineValue.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 divisor = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)item.Base.OfflineValue).Value_Integer;
+                temperiteFloat = (float)(float)item.Base.OfflineValue.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 basic = BitConverter.ToUInt32(asBytes, 0);
 
-                temperiteFloat = (float)(float)((KindredData)item.Offset.OfflineValue).Value_Integer;
+                temperiteFloat = (float)(float)item.Offset.OfflineValue.Value_Integer;
                 asBytes = BitConverter.GetBytes(temperiteFloat);
                 offset = BitConverter.ToUInt32(asBytes, 0);
 
             }
             else
             {
-                defaultValue = (uint)((KindredData)item.DefaultInternalData.OfflineValue).Value_Integer;
-                minValue = (uint)((KindredData)item.MinimumInternalData.OfflineValue).Value_Integer;
-                maxValue = (uint)((KindredData)item.MaximumInternalData.OfflineValue).Value_Integer;
+                defaultValue = (uint)item.DefaultInternalData.OfflineValue.Value_Integer;
+                minValue = (uint)item.MinimumInternalData.OfflineValue.Value_Integer;
+                maxValue = (uint)item.MaximumInternalData.OfflineValue.Value_Integer;
                 multi = item.Multiplier.OfflineValue.Value_Data;
                 divisor = item.Divisor.OfflineValue.Value_Data;
                 basic = item.Base.OfflineValue.Value_Data;

@@ -752,7 +752,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 				// The node is returned even if UploadConfigData fails. Its result is carried in
 				// the ResultInfo only.
 				return new ResponseMessage<INode>(null,
-				                                  ((INode) nodeDSilink).UploadConfigData(
+                                                  nodeDSilink.UploadConfigData(
 				                                  	new LongTaskData(progressTask), forceRecreate).ResultInfo,
 				                                  (INode)nodeDSilink as Node, DateTime.UtcNow);
 			}
@@ -773,7 +773,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 				}
 				IDpiNode nodeDPilink = (IDpiNode)rModuleMessage.ResponseData;
 				return new ResponseMessage<INode>(null,
-				                                  ((INode) nodeDPilink).UploadConfigData(
+                                                  nodeDPilink.UploadConfigData(
 				                                  	new LongTaskData(progressTask), forceRecreate).ResultInfo,
 				                                  (INode)nodeDPilink as Node, DateTime.UtcNow);
 			}
@@ -939,7 +939,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
                 // The replacement is applied before the port is read back below. Each pair in the
                 // list replaces the previous one on the same port.
-                displaceMessage = dpiNode.PortManagement.ForceModuleReplacement((int)dpiNode.GetPort(node.PrimaryModule, out sideMismatch).Number, port);
+                displaceMessage = dpiNode.PortManagement.ForceModuleReplacement(dpiNode.GetPort(node.PrimaryModule, out sideMismatch).Number, port);
                 if (!displaceMessage.ResultInfo.IsSuccess)
                 {
                     return new ResponseMessage<List<DpiPort>>(displaceMessage.ResultInfo);

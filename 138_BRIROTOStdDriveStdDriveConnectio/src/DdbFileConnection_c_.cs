@@ -129,7 +129,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
                     // Defaults to no extended bits so older or shorter files still give a defined
                     // value.
-                    streamData.ExtendedSupportBits = (DpiProductExtendedSupportOptions)0;
+                    streamData.ExtendedSupportBits = 0;
                     if (nStorageVersion >= 6)     // There was no ExtendedSupportBits in version 5 of the ddb file
                     {
                         // Reading past the end would throw, so the optional extended bits are read

@@ -471,7 +471,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 node.Initialize(this, null,null);
                 byte portNumber = 0;
                 // Port 5, when present, supplies the ID instead of port 0.
-                if (parseResp.ResponseData.PortList.Contains((byte)5))
+                if (parseResp.ResponseData.PortList.Contains(5))
                 {
                     portNumber = 5;
                 }
@@ -482,7 +482,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 }
                 // When the ID comes from port 5, a non-zero family code is rejected as a bad
                 // multidrive file.
-                if (portNumber == 5 && ((RaStdDriveId)(DsiId)respId.ResponseData).FamilyCode != 0)
+                if (portNumber == 5 && ((DsiId)respId.ResponseData).FamilyCode != 0)
                 {
                     return new ResponseMessage<INode>(new ResultInfo(new ResultInfoErrorText(My.Resources.Resources.BadMultidrive_Header, My.Resources.Resources.BadMultidrive_Message)));
                 }
@@ -494,7 +494,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                 IDsiNode nodeToUpLoad = (IDsiNode)respNode.ResponseData;
                 // The node comes back even when the upload fails; the upload's result info is what
                 // tells the caller.
-                return new ResponseMessage<INode>(null, nodeToUpLoad.UploadConfigData(new LongTaskData(progressTask), forceRecreate).ResultInfo, (INode)(nodeToUpLoad as Node), DateTime.UtcNow);
+                return new ResponseMessage<INode>(null, nodeToUpLoad.UploadConfigData(new LongTaskData(progressTask), forceRecreate).ResultInfo, nodeToUpLoad as Node, DateTime.UtcNow);
             }
             else if (dpiDriveId != null)
             {
@@ -511,7 +511,7 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     return new ResponseMessage<INode>(respNode);
                 }
                 BRIROTO.StdDrive.DPI.Node.IDpiNode nodeToUpLoad = (BRIROTO.StdDrive.DPI.Node.IDpiNode)respNode.ResponseData;
-                return new ResponseMessage<INode>(null, nodeToUpLoad.UploadConfigData(new LongTaskData(progressTask), forceRecreate).ResultInfo, (INode)(nodeToUpLoad as Node), DateTime.UtcNow);
+                return new ResponseMessage<INode>(null, nodeToUpLoad.UploadConfigData(new LongTaskData(progressTask), forceRecreate).ResultInfo, nodeToUpLoad as Node, DateTime.UtcNow);
             }
             else
             {

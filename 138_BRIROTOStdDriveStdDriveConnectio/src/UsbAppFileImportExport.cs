@@ -268,9 +268,9 @@ namespace BRIROTO.StdDrive.StdDriveConnections
         {
             // LoadId reads Brand back as a byte and Family, Config, MajorRev and MinorRev as
             // ushort, so values written here must fit those ranges to reload.
-            writer.WriteAttributeString("Brand", ((int)((RaStdDriveId)usbAppFileModule.ID).BrandCode).ToString(System.Globalization.CultureInfo.InvariantCulture));
-            writer.WriteAttributeString("Family", ((RaStdDriveId)usbAppFileModule.ID).FamilyCode.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            writer.WriteAttributeString("Config", ((RaStdDriveId)usbAppFileModule.ID).ConfigCode.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("Brand", ((int)usbAppFileModule.ID.BrandCode).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("Family", usbAppFileModule.ID.FamilyCode.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("Config", usbAppFileModule.ID.ConfigCode.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteAttributeString("MajorRev", usbAppFileModule.ID.Version.Major.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteAttributeString("MinorRev", usbAppFileModule.ID.Version.Minor.ToString(System.Globalization.CultureInfo.InvariantCulture));
             // An empty collection writes no element, and loading then leaves it empty, so the
@@ -548,9 +548,9 @@ namespace BRIROTO.StdDrive.StdDriveConnections
 
             Module module;
             // Port 0 receives the Drive section.
-            if (node.Ports.TryGetValue((byte)0, out module))
+            if (node.Ports.TryGetValue(0, out module))
             {
-                module = node.Ports[(byte)0];
+                module = node.Ports[0];
                 result = LoadModule(module, data.Drive);
                 if (!result.IsSuccess)
                 {

@@ -288,7 +288,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 }
                 // Set after the guard is released so ErrorForCurrentValue reflects this attempt
                 // even if an exception escapes.
-                ErrorForCurrentValue = ((ResponseMessage)responseMessage).ResultInfo;
+                ErrorForCurrentValue = responseMessage.ResultInfo;
             }
 
             // Raised outside the guard, so a listener that sets Value back refreshes the

@@ -204,7 +204,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 // On a dual-port virtual device the topic gets one of two offsets, and otherwise
                 // diagnostic instances get a third; for example Number 12 on a diagnostic instance
                 // outside that case gives 196620.
-                if(((IDpiModuleData)this.m_parameterItem.Owner).Port.IsDual && ((IDpiModuleData)this.m_parameterItem.Owner).IsVirtualDevice)
+                if(m_parameterItem.Owner.Port.IsDual && m_parameterItem.Owner.IsVirtualDevice)
                 {
                     if(this.ParameterItem is IDpiDiagnosticInstance)
                     {
@@ -302,11 +302,11 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
             this.m_mainInvoker.BeginThreadInvoke((Action<string>)(s => this.infoProvider.SetError(this.scaledValuePanel, s)), readOnlyCause);
             if (readOnly)
             {
-                this.m_mainInvoker.BeginThreadInvoke((Action)(() =>
+                this.m_mainInvoker.BeginThreadInvoke(() =>
                 {
                     this.errorProvider1.SetError(this.scaledValuePanel, string.Empty);
                     this.errorProvider1.SetError(this.internalValue, string.Empty);
-                }));                
+                });                
             }
             else
             {
@@ -336,7 +336,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
         {
             // Writes the internal editor's value, not the scaled one; the scaled side only reaches
             // the device through the conversion done on each edit.
-            return ((IWritableValue<DpiParameterData>)this.m_parameterItem.InternalValue).SynchronousWrite(this.internalValue.Value).ResultInfo;
+            return m_parameterItem.InternalValue.SynchronousWrite(this.internalValue.Value).ResultInfo;
         }
         #endregion
 

@@ -162,7 +162,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                 //set values to display to match m_indValue
                 portUpDown.Value = m_indValue.Slot;
                 parameterUpDown.Value = m_indValue.Parameter;
-                bitUpDown.Value = (decimal)m_indValue.Bit;
+                bitUpDown.Value = m_indValue.Bit;
                 fullValueTextBox.Text = m_indValue.ToString();
 
 

@@ -166,7 +166,7 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
                }
 
             default: {
-                  DpiParameterData Temp = new DpiBitArray((UInt32)value);
+                  DpiParameterData Temp = new DpiBitArray(value);
                   return (DpiBitArray)Temp.ScaleValue(1, 1, 1, 0, 0);
                }
          }

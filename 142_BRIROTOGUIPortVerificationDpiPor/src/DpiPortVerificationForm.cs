@@ -90,7 +90,7 @@ namespace BRIROTO.GUI.PortVerification.DpiPortVerification
         void PortVerificationInfoCallback(ResponseMessage<KindredData<DpiPortVerifDeviceInfo>> response)
         {
             ThreadInvoker threadInvoker = m_mainInvoker;
-            threadInvoker.TryThreadInvoke(TimeSpan.FromSeconds((double)(5)), (Action<ResponseMessage<KindredData<DpiPortVerifDeviceInfo>>>)PortVerificationInfoCallback2, new object[]
+            threadInvoker.TryThreadInvoke(TimeSpan.FromSeconds(5), PortVerificationInfoCallback2, new object[]
             {
                 response
             });
@@ -295,7 +295,7 @@ namespace BRIROTO.GUI.PortVerification.DpiPortVerification
         {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<ResponseMessage<KindredData<PortBitFlags>>>)PortAcceptCommandCallback, response);
+                BeginInvoke(PortAcceptCommandCallback, response);
                 return;
             }
             if (response.ResultInfo.IsSuccess)

@@ -46,7 +46,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             NumAppendChars = 2;
             AppendChars = new byte[] { 13, 10 };
             // This evaluates to 58 * 1 + 24 = 82 bytes.
-            BufferSize = (ushort)58 * 1 + 24;
+            BufferSize = 58 * 1 + 24;
         }
 
         public ASCIIComDriverObject(ushort instance) : base(163, instance)
@@ -58,7 +58,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             TermiChars = new byte[] { 13, 10 };
             NumAppendChars = 2;
             AppendChars = new byte[] { 13, 10 };
-            BufferSize = (ushort)58 * 1 + 24;
+            BufferSize = 58 * 1 + 24;
         }
 
 

@@ -494,7 +494,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// changed later through the property.
         /// </summary>
         public CIPFile(ushort fileInstance, uint fileSize) :
-        base((ushort)eCIPClass.File, (ushort)fileInstance)
+        base((ushort)eCIPClass.File, fileInstance)
         {
             ActionDictionary.Add(SuperTDBConstants.GUID_Upload, this.PerformUpload);
             ActionDictionary.Add(SuperTDBConstants.GUID_Download, this.PerformDownload);

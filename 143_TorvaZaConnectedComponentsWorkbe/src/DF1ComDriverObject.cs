@@ -414,7 +414,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 byte[] pollingMode = { (byte)PollingMode };
                 byte[] normalPollGroupSize = BitConverter.GetBytes(NormalPollGroupSize);
                 byte[] slavePollTimeout = BitConverter.GetBytes(SlavePollTimeout);
-                byte[] EOTSupression = (byte[])(this.EOTSupression ? new byte[] { 1 } : new byte[] { 0 });
+                byte[] EOTSupression = this.EOTSupression ? new byte[] { 1 } : new byte[] { 0 };
 
                 listAction.Add(SetAttributeSingle(Instance, 111, replyMessageWaitConfig));
                 listAction.Add(SetAttributeSingle(Instance, 112, pollingMode));

@@ -1855,7 +1855,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
                     // The controller header (name, catalog, firmware major and minor) is written
                     // before the objects.
-                    dataStore.Write(this.Controller.UserName, this.Controller.CatalogID, (int)this.Controller.FWOSRevision.MajorRev, (int)this.Controller.FWOSRevision.MinorRev);
+                    dataStore.Write(this.Controller.UserName, this.Controller.CatalogID, Controller.FWOSRevision.MajorRev, Controller.FWOSRevision.MinorRev);
 
                     // All objects are stored under the controller's user name. Read later looks
                     // them up by that name.

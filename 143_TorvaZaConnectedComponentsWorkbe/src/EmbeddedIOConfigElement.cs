@@ -249,7 +249,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public void SetControllerPowerSupply(byte ps)
         {
             GetControlTypeBitSession();
-            BitVector32 temp = new BitVector32((Int32)bvControllerTypeValue_);
+            BitVector32 temp = new BitVector32(bvControllerTypeValue_);
             temp[controllerPowerSupply_] = ps;
             // Convert.ToUInt16 throws OverflowException if the vector's data does not fit in 16
             // bits.
@@ -260,7 +260,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
 
             GetControlTypeBitSession();
-            BitVector32 temp = new BitVector32((Int32)bvControllerTypeValue_);
+            BitVector32 temp = new BitVector32(bvControllerTypeValue_);
             temp[controllerInputType_] = ps;
             SetControllerType(Convert.ToUInt16(temp.Data));
         }
@@ -269,7 +269,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
 
             GetControlTypeBitSession();
-            BitVector32 temp = new BitVector32((Int32)bvControllerTypeValue_);
+            BitVector32 temp = new BitVector32(bvControllerTypeValue_);
             temp[controllerOutputType_] = ps;
             SetControllerType(Convert.ToUInt16(temp.Data));
         }

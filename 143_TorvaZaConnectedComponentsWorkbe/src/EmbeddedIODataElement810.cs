@@ -221,7 +221,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             // AddressOffset is counted in 16-bit words, so it is doubled to get a byte position;
             // an offset of 10 seeks to byte 20.
-            reader.BaseStream.Seek((long)(m_Embedded.GetConfigElement().AddressOffset * 2), SeekOrigin.Begin);
+            reader.BaseStream.Seek(m_Embedded.GetConfigElement().AddressOffset * 2, SeekOrigin.Begin);
 
             byte calibrationGroups = reader.ReadByte();
             byte debounceGroups = reader.ReadByte();

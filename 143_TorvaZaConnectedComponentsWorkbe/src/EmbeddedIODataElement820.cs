@@ -181,9 +181,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             switch (configGroupsID)
             {
                 case 1:
-                    return (ushort)m_DebounceGroupNumber;
+                    return m_DebounceGroupNumber;
                 case 2:
-                    return (ushort)m_CalibrationGroupNumber;
+                    return m_CalibrationGroupNumber;
                 default:
                     return 0;
             }

@@ -200,7 +200,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			// then reading embedded input filter
 			for( int i = 0; i < inputFilters_.Count; i++ )
 			{
-				(inputFilters_[i] as InputFilterConfigurationElement).FromPacket( reader );
+				inputFilters_[i].FromPacket( reader );
 			}
 
 			// read embedded input latch

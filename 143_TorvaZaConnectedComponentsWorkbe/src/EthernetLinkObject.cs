@@ -109,7 +109,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 get
                 {
                     // Bit 1 shifted down gives 0 for half or 1 for full, matching eDuplexMode.
-                    return (eDuplexMode)((uint)(interFlagData & 0x0002) >> 1);
+                    return (eDuplexMode)((interFlagData & 0x0002) >> 1);
                 }
                 set
                 {
@@ -136,7 +136,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 {
                     // The field is three bits wide, so this cast can yield 5 to 7, which have no
                     // eNegotiationStatus name.
-                    return (eNegotiationStatus)((uint)(interFlagData & 0x001C) >> 2);
+                    return (eNegotiationStatus)((interFlagData & 0x001C) >> 2);
                 }
                 set
                 {
@@ -1042,8 +1042,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                     if (onlineLinkObj.InterfaceControl.ForcedInfSpeed != offlineLinkObj.InterfaceControl.ForcedInfSpeed)
                     {
                         // 0 and 10 are the same to us.
-                        if (((uint)onlineLinkObj.InterfaceControl.ForcedInfSpeed != 0 || (uint)offlineLinkObj.InterfaceControl.ForcedInfSpeed != 10) &&
-                           (onlineLinkObj.InterfaceControl.ForcedInfSpeed != EthernetLinkObject.eInfSpeed.Speed_10 || (uint)offlineLinkObj.InterfaceControl.ForcedInfSpeed != 0))
+                        if ((onlineLinkObj.InterfaceControl.ForcedInfSpeed != 0 || (uint)offlineLinkObj.InterfaceControl.ForcedInfSpeed != 10) &&
+                           (onlineLinkObj.InterfaceControl.ForcedInfSpeed != EthernetLinkObject.eInfSpeed.Speed_10 || offlineLinkObj.InterfaceControl.ForcedInfSpeed != 0))
                         {
                             changeBuilder.Append(String.Format(SELDALOR.Micro800.Globalization.DataAndMetadataRes.DeviceInfoSpeedChangeFormat, changeNumber));
                             ++changeNumber;

@@ -53,7 +53,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             {
                 // These elements get a null fixup table, so they can be read but calling ToPacket
                 // on them would fail.
-                IOObjectAutoStructureElements[i] = new IOObjectStructureElement((FixupTable)null, IOObjectStructureElement.eIOType.Expansion, (ushort)0);
+                IOObjectAutoStructureElements[i] = new IOObjectStructureElement(null, IOObjectStructureElement.eIOType.Expansion, 0);
                 IOObjectAutoStructureElements[i].FromPacket(reader);
             }
         

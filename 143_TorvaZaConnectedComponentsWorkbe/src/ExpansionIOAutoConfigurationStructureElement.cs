@@ -47,7 +47,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             reader.ReadByte(); //byte Reserved
             // Only bit 1 of the flag byte is kept, so a set bit yields the value 2, which is not
             // the named EchoOn (1).
-            DataEcho = (eDataEcho)((int)reader.ReadByte() & 2);
+            DataEcho = (eDataEcho)(reader.ReadByte() & 2);
             FeaturesWord0 = reader.ReadUInt16();
             FeaturesWord1 = reader.ReadUInt16();
             reader.ReadUInt16(); //word Reserved

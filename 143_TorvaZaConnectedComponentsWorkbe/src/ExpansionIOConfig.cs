@@ -398,7 +398,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
                         slidingActions.Add(new NEOConfigChangedEventArgs.SlidingAction(oldSlot - 1, newSlot - 1));
 
-                        lastModule.ModuleID = (ushort)GetNEOModuleID((uint)newSlot);
+                        lastModule.ModuleID = GetNEOModuleID((uint)newSlot);
 
                         // Scanning downward, this ends on the lowest shifted module, and the new
                         // module goes before it.
@@ -435,7 +435,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
                             slidingActions.Add(new NEOConfigChangedEventArgs.SlidingAction(oldSlot - 1, newSlot - 1));
 
-                            currModule.ModuleID = (ushort)GetNEOModuleID((uint)newSlot);
+                            currModule.ModuleID = GetNEOModuleID((uint)newSlot);
                         }
                         else
                         {
@@ -592,7 +592,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                     int newSlot = i + 1;
 
                     slidingActions.Add(new NEOConfigChangedEventArgs.SlidingAction(oldSlot - 1, newSlot - 1));
-                    module.ModuleID = (ushort)GetNEOModuleID((uint)newSlot);
+                    module.ModuleID = GetNEOModuleID((uint)newSlot);
                 }
             }
 

@@ -161,7 +161,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             configData.Add(ConfigKeyProductType,                0);
             configData.Add(ConfigKeyProductCode,                0);
             configData.Add(ConfigKeySeriesRev,                  0);
-            configData.Add(ConfigKeyData,                       (byte[])(new byte[0]));
+            configData.Add(ConfigKeyData, new byte[0]);
             return configData;
         }
 

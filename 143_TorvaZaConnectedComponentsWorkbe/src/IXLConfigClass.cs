@@ -106,7 +106,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                         revision_ = ParseItem(data, 0, 2,
                         (array, index, size) =>
                         {
-                            return (IXLConfigurationClass_Revision)IXLConfigStandardHelper.ParseIXLConfigurationClass_Revision(array, index, size);
+                            return IXLConfigStandardHelper.ParseIXLConfigurationClass_Revision(array, index, size);
                         }, this, "Revision");
                         break;
 

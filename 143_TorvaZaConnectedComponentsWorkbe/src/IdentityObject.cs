@@ -328,7 +328,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 {
                     if (languageItem != eLanguage.UNKOWN)
                     {
-                        currentBuilder = new StringBuilder((int)LanguageDataLength);
+                        currentBuilder = new StringBuilder(LanguageDataLength);
                         currentBuilder.Append(CovertEnumToLanguageString(languageItem));
                         supportedLanguagelist.Add(currentBuilder);
                     }
@@ -446,7 +446,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             {
                 // This is built fresh on every read from the two byte fields, so changing it has
                 // no effect on this object.
-                return new MajorMinorRevision((UInt16)MajorRevision, (UInt16)MinorRevision);
+                return new MajorMinorRevision(MajorRevision, MinorRevision);
             }
         }
 
@@ -580,14 +580,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 
                         // If fewer than 3 bytes remain, the active and supported languages keep
                         // their previous values.
-                        if (realDataLen < dataIndex + (int)LanguageDataLength)
+                        if (realDataLen < dataIndex + LanguageDataLength)
                         {
                             return;
                         }
                         // Start to DeCode LanguageBytes into the Active Language 
 
-                        activeLanguage_ = new StringBuilder(ASCIIEncoder.GetString(data, dataIndex, (int)LanguageDataLength));
-                        dataIndex = dataIndex + (int)LanguageDataLength;
+                        activeLanguage_ = new StringBuilder(ASCIIEncoder.GetString(data, dataIndex, LanguageDataLength));
+                        dataIndex = dataIndex + LanguageDataLength;
 
                         bool bSupoorted = false;
                         // The supported list is only replaced once an active language has been
@@ -606,7 +606,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                                 dataLeft % LanguageDataLength == 0)
                             {
                                 StringBuilder languageBuilder = new StringBuilder();
-                                languageBuilder.Append(ASCIIEncoder.GetString(data, dataIndex, (int)LanguageDataLength));
+                                languageBuilder.Append(ASCIIEncoder.GetString(data, dataIndex, LanguageDataLength));
                                 supportedLanguagelist.Add(languageBuilder);
                                 bSupoorted = true;
 
@@ -895,7 +895,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             StringBuilder languageBuilder = new StringBuilder();
             StringBuilder contentBuilder = new StringBuilder();
 
-            languageBuilder.Capacity = (int)LanguageDataLength;
+            languageBuilder.Capacity = LanguageDataLength;
 
             bool bFoundActiveString = false;
             UnicodeEncoding unicodeBytesEncoder = new UnicodeEncoding();
@@ -903,7 +903,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             for (; stringCountInTotal > 0; stringCountInTotal--)
             {
                 // Each entry header: language(3) + pad(1) + charset(2) + string length(2)
-                if (currentIndex + (int)LanguageDataLength + 1 + 2 + 2 > data.Length)
+                if (currentIndex + LanguageDataLength + 1 + 2 + 2 > data.Length)
                 {
                     break;
                 }
@@ -914,7 +914,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 }
                 // The language is compared against activeLanguage_ as raw ASCII, so matching is
                 // exact and case-sensitive.
-                languageBuilder.Append(ASCIIEncoder.GetString(data, currentIndex, (int)LanguageDataLength));
+                languageBuilder.Append(ASCIIEncoder.GetString(data, currentIndex, LanguageDataLength));
 
                 currentIndex = currentIndex + LanguageDataLength;
 

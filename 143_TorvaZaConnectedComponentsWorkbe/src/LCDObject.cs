@@ -336,7 +336,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             if (data == null || data.Length <= 0 || data.Length != (int)FileSize)
                 throw new ArgumentException();
             MemoryStream memDataStream = new MemoryStream(data);
-            OptimusReader reader = new OptimusReader((Stream)memDataStream);
+            OptimusReader reader = new OptimusReader(memDataStream);
             // The read order must match the write order in ToPacket, since fields are identified
             // only by their position.
             this.Control.ControlData = reader.ReadUInt16();
@@ -349,7 +349,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             byte[] encodedBytes = new byte[64];
             int i = 0;
             for (; i < 64; i++)
-                encodedBytes[i] = (byte)reader.ReadByte();
+                encodedBytes[i] = reader.ReadByte();
             ASCIIEncoding enc = new ASCIIEncoding();
             StringBuilder sb = new StringBuilder(enc.GetString(encodedBytes, 0, 64));
             // Trailing and leading NUL padding is removed, so text sent shorter than 64 bytes
@@ -377,7 +377,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             for(; i< 64; i++)
             {
                 if(i >= cbsBytes.Length)
-                    writer.Add((byte)0);
+                    writer.Add(0);
                 else
                     writer.Add(cbsBytes[i]);   
             }

@@ -250,7 +250,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                     {
                         // find any array variable
                         IAcfVariable arrayVariable = allGlobalVariables.First();
-                        foreach (IAcfField field in (((IAcfVariable)arrayVariable).DataType as IAcfFieldCollectionProvider).Fields)
+                        foreach (IAcfField field in (arrayVariable.DataType as IAcfFieldCollectionProvider).Fields)
                         {
                             string subVariableName = parentArray + field.Name;
                             if (string.Equals(subVariableName, variable, StringComparison.OrdinalIgnoreCase))
@@ -301,7 +301,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                     {
                         // find any array variable
                         IAcfVariable arrayVariable = arrayVariables.First();
-                        foreach (IAcfField field in (((IAcfVariable)arrayVariable).DataType as IAcfFieldCollectionProvider).Fields)
+                        foreach (IAcfField field in (arrayVariable.DataType as IAcfFieldCollectionProvider).Fields)
                         {
                             string subVariableName = parentArray + field.Name;
                             if (string.Equals(subVariableName, variable, StringComparison.OrdinalIgnoreCase))
@@ -935,7 +935,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                         dataTypeConversion = (int)ModbusDataTypeConversion.BITS_64_COPY; // 64 bits to 64 bits
                         break;
                 }
-                return (int)dataTypeConversion;
+                return dataTypeConversion;
             }
         }
 

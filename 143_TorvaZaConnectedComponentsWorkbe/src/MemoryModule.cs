@@ -253,7 +253,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             // transaction id as a second byte.
             byte[] ucServicePath = new byte[1];
             ucServicePath[0] = MemoryModule.RestorePar;
-            ICIPServiceCommand fl = new CIPServiceRequestNoReply("Restore", (byte)0x15, ClassCode, InstanceID, UInt16.MaxValue, ucServicePath);
+            ICIPServiceCommand fl = new CIPServiceRequestNoReply("Restore", 0x15, ClassCode, InstanceID, UInt16.MaxValue, ucServicePath);
 
             return fl;
         }
@@ -262,7 +262,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         {
             byte[] ucServicePath = new byte[1];
             ucServicePath[0] = MemoryModule.BackupPar;
-            ICIPServiceCommand fl = new CIPServiceRequestNoReply("Backup", (byte)0x16, ClassCode, InstanceID, UInt16.MaxValue, ucServicePath);
+            ICIPServiceCommand fl = new CIPServiceRequestNoReply("Backup", 0x16, ClassCode, InstanceID, UInt16.MaxValue, ucServicePath);
 
             return fl;
         }
@@ -426,7 +426,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             ucServicePath[1] = transactionId;
 
             CIPFileConnectionWrapper cip = new CIPFileConnectionWrapper(this);
-            result = cip.SendCIPServiceCode2("Backup", (byte)0x16, ClassCode, instance, UInt16.MaxValue, ucServicePath, out receivedData);
+            result = cip.SendCIPServiceCode2("Backup", 0x16, ClassCode, instance, UInt16.MaxValue, ucServicePath, out receivedData);
 
             // Progress is read only from 0x0B replies that carry at least two bytes; its
             // percentage is in byte 1. In any other case the caller's value is left unchanged.
@@ -448,7 +448,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             ucServicePath[1] = transactionId;
 
             CIPFileConnectionWrapper cip = new CIPFileConnectionWrapper(this);
-            result = cip.SendCIPServiceCode2("Restore", (byte)0x15, ClassCode, instance, UInt16.MaxValue, ucServicePath, out receivedData);
+            result = cip.SendCIPServiceCode2("Restore", 0x15, ClassCode, instance, UInt16.MaxValue, ucServicePath, out receivedData);
 
             if (result == 0x0B && receivedData != null && receivedData.Length >= 2)
             {

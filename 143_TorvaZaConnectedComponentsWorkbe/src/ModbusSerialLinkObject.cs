@@ -496,7 +496,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         /// </summary>
         public bool VerifyUnitAddress()
         {
-            if ((byte)ModbusRole != 0)
+            if (ModbusRole != 0)
             {
                 // if we are slave
                 if (UnitAddress < PPICDConstants.MBChanelConfigUnitAddressMin ||

@@ -57,8 +57,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public void FromPacket(OptimusReader reader)
         {
             // Byte order must match ToPacket: multiplier first, then offset.
-            Multiplier = ((BinaryReader)reader).ReadByte();
-            OffsetValue = ((BinaryReader)reader).ReadByte();
+            Multiplier = reader.ReadByte();
+            OffsetValue = reader.ReadByte();
         }
 
         /// <summary>

@@ -280,7 +280,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 				RTCEnable = true;
 				RTCPresent = false;
 			}
-			SummerTime = reader.ReadUInt16() == (ushort)0 ? false : true;
+			SummerTime = reader.ReadUInt16() == 0 ? false : true;
 		}
 
 		public void Clear()
@@ -288,12 +288,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			// On other controllers every field is zero, which is not a valid date until clipped.
 			if( !DeviceInfo.Instance.Controller.IsMicro810() && !DeviceInfo.Instance.Controller.IsMicro820() )
 			{
-				Year = (ushort)0;
-				Month = (ushort)0;
-				Day = (ushort)0;
-				Hours = (ushort)0;
-				Minutes = (ushort)0;
-				Seconds = (ushort)0;
+				Year = 0;
+				Month = 0;
+				Day = 0;
+				Hours = 0;
+				Minutes = 0;
+				Seconds = 0;
 				DayOfWeek = eWeek.Sunday;
 				BatteryLow = false;
 				RTCEnable = false;
@@ -304,12 +304,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			{
 				// Micro810 and Micro820 start at the lowest allowed year, January 1. DayOfWeek is
 				// left as it is.
-				Year = (ushort)PPICDConstants.RTCYearBounds[(int)eIndex.Low];
-				Month = (ushort)1;
-				Day = (ushort)1;
-				Hours = (ushort)0;
-				Minutes = (ushort)0;
-				Seconds = (ushort)0;
+				Year = PPICDConstants.RTCYearBounds[(int)eIndex.Low];
+				Month = 1;
+				Day = 1;
+				Hours = 0;
+				Minutes = 0;
+				Seconds = 0;
 				BatteryLow = false;
 				RTCEnable = true;
 				RTCPresent = false;
@@ -323,22 +323,22 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		/// </summary>
 		public void ClipDateTime()
 		{
-			var clippedYear = MathUtils.Clip( Year, (ushort)PPICDConstants.RTCYearBounds[(int)eIndex.Low], (ushort)PPICDConstants.RTCYearBounds[(int)eIndex.High] );
+			var clippedYear = MathUtils.Clip( Year, PPICDConstants.RTCYearBounds[(int)eIndex.Low], PPICDConstants.RTCYearBounds[(int)eIndex.High]);
 			if( Year != clippedYear )
 			{
-				Year = (ushort)clippedYear;
+				Year = clippedYear;
 			}
 
 			var clippedMonth = MathUtils.Clip( Month, (ushort)1, (ushort)12 );
 			if( Month != clippedMonth )
 			{
-				Month = (ushort)clippedMonth;
+				Month = clippedMonth;
 			}
 
 			var clippedDay = MathUtils.Clip( Day, (ushort)1, (ushort)DateTime.DaysInMonth( clippedYear, clippedMonth ) );
 			if( Day != clippedDay )
 			{
-				Day = (ushort)clippedDay;
+				Day = clippedDay;
 			}
 
 			var clippedHours = MathUtils.Clip( Hours, 0, 23 );

@@ -379,7 +379,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             }
             else
             {
-                tempControlLine = (int)data[14];
+                tempControlLine = data[14];
             }
 
             this.ControlLine = (eControlLine)tempControlLine;

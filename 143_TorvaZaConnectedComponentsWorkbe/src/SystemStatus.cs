@@ -677,21 +677,21 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
       Buffer.BlockCopy(BitConverter.GetBytes(BigEndian.SwapUInt16(this.OSMinorRev)), 0, returnValue, 8, 2);
       // Single-byte fields go through a short and copy only its first byte; on a little-endian
       // host that byte is the value itself, e.g. 5 becomes 05 00 and only 05 is kept.
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.RunOnPowerUp), 0, returnValue, 10, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.OverrideFaultOnPowerUp), 0, returnValue, 11, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.RunStartupProtectionPOU), 0, returnValue, 12, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.MajorErrorHalted), 0, returnValue, 13, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(RunOnPowerUp), 0, returnValue, 10, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(OverrideFaultOnPowerUp), 0, returnValue, 11, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(RunStartupProtectionPOU), 0, returnValue, 12, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(MajorErrorHalted), 0, returnValue, 13, 1);
       Buffer.BlockCopy(BitConverter.GetBytes(BigEndian.SwapUInt16(this.MajorErrorCode)), 0, returnValue, 14, 2);
       // Offset 17 is never written and stays zero; the POU number starts at 18 and keeps its
       // two-byte alignment.
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.MajorErrorDuringRunningUserFaultRoutine), 0, returnValue, 16, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(MajorErrorDuringRunningUserFaultRoutine), 0, returnValue, 16, 1);
       Buffer.BlockCopy(BitConverter.GetBytes(BigEndian.SwapUInt16(this.UserFaultRoutinePOUNumber)), 0, returnValue, 18, 2);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.MMLoadAlways), 0, returnValue, 20, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.MMLoadOnError), 0, returnValue, 21, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.MMPasswordMismatch), 0, returnValue, 22, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(MMLoadAlways), 0, returnValue, 20, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(MMLoadOnError), 0, returnValue, 21, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(MMPasswordMismatch), 0, returnValue, 22, 1);
       // The whole ignore-port byte is sent, including bits other than the one
       // IgnoreEthernetSettings controls.
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.ignorePort_), 0, returnValue, 23, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(ignorePort_), 0, returnValue, 23, 1);
 
       // if controller is micro810, clock and forces are written as zeros
       if (DeviceInfo.Instance.Controller.IsMicro810())
@@ -706,18 +706,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
       else
       {
         Buffer.BlockCopy(BitConverter.GetBytes(BigEndian.SwapUInt16(this.FreeRunClock)), 0, returnValue, 24, 2);
-        Buffer.BlockCopy(BitConverter.GetBytes((short)this.ForcesInstalled), 0, returnValue, 26, 1);
+        Buffer.BlockCopy(BitConverter.GetBytes(ForcesInstalled), 0, returnValue, 26, 1);
       }
 
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.EmbeddedInputFilterModified), 0, returnValue, 27, 1);
-      Buffer.BlockCopy(BitConverter.GetBytes((short)this.InternalCM), 0, returnValue, 28, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(EmbeddedInputFilterModified), 0, returnValue, 27, 1);
+      Buffer.BlockCopy(BitConverter.GetBytes(InternalCM), 0, returnValue, 28, 1);
       // Each call to GetBytes returns a new array, so reusing buffer here does not touch the bytes
       // already copied.
-      buffer = BitConverter.GetBytes((short)this.MechSW);
+      buffer = BitConverter.GetBytes(MechSW);
       Buffer.BlockCopy(buffer, 0, returnValue, 29, 1);
-      buffer = BitConverter.GetBytes((short)this.PwdProtect);
+      buffer = BitConverter.GetBytes(PwdProtect);
       Buffer.BlockCopy(buffer, 0, returnValue, 30, 1);
-      buffer = BitConverter.GetBytes((short)this.SoftModeChangeAttrib);
+      buffer = BitConverter.GetBytes(SoftModeChangeAttrib);
       Buffer.BlockCopy(buffer, 0, returnValue, 31, 1);
 
       return returnValue;

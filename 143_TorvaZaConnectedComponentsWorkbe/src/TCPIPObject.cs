@@ -1374,7 +1374,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             cmdList.Add(SetAttributeSingle(Instance, (byte)(ePacketAttribute.AttributeInterfaceControl), tcpipconfigctrl));
             // The address block is written only for static startup; with BOOTP or DHCP the device
             // obtains its addresses itself, so the project values are not sent.
-            if (((eStartupConfig)this.ConfControl.StartupConfig == eStartupConfig.StoreStartup))
+            if ((ConfControl.StartupConfig == eStartupConfig.StoreStartup))
             {
                 cmdList.Add(SetAttributeSingle(Instance, (byte)(ePacketAttribute.AttributeInterfaceConfig), tcpipconfig));
             }

@@ -143,7 +143,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 if (Size % 2 == 1)
                 {
                     // ALWAYS output an even number of bytes
-                    writer.Add((byte)0);
+                    writer.Add(0);
                 }
             }
         }

@@ -109,9 +109,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 		{
 			T result = new T();
 			result.Name = PresentationAndUIRes.UPM2080Unknown;
-			result.PhysicalID = (int)upPhysicalID;
-			result.VendorID = (int)vendorID;
-			result.ModuleRev = (int)revision;
+			result.PhysicalID = upPhysicalID;
+			result.VendorID = vendorID;
+			result.ModuleRev = revision;
 			result.FWOSRevision = new MajorMinorRevision( "0.1" );
 
 			return result;
@@ -187,7 +187,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
 			var ioModuleKeeper = CCWSingletons.CCWSingleton.Instance.GetServiceProvider( CCWSingletons.CCWSingleton.Provider_IOModuleKeeper ) as SELDALOR.IOFramework.IModuleKeeper;
 			var ioModuleMgr = ioModuleKeeper.IOModuleMgr;
 
-			var module = ioModuleMgr.GetIOModule( (ushort?)null, venderID, productType, productCode, seriesRevision );
+			var module = ioModuleMgr.GetIOModule(null, venderID, productType, productCode, seriesRevision );
 
 			return module;
 		}

@@ -96,7 +96,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             {
                 // The count comes from the list itself so the header agrees with the objects that
                 // follow.
-                NumberOfUPModules = (UInt16)((List<IOObject>)UniversalIO).Count;
+                NumberOfUPModules = (UInt16)UniversalIO.Count;
             }
 
             NumberOfExpansionObjects = 0;

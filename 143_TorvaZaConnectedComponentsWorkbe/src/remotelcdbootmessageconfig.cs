@@ -57,9 +57,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
         public RemoteLCDBootMessageConfig() : base(346, 520u)
         {
             CBMFont = 2;
-            CBM_Time = (UInt16)RemoteLCD_PPICD_Constants.RemoteLCD_BootMessageTimeDefault;
-            Reserved02 = (UInt16)0;
-            Reserved03 = (UInt16)0;
+            CBM_Time = RemoteLCD_PPICD_Constants.RemoteLCD_BootMessageTimeDefault;
+            Reserved02 = 0;
+            Reserved03 = 0;
             BootMessage = PresentationAndUIRes.RemoteLCDDefaultBootMessage;
         }
 

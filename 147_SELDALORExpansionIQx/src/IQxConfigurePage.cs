@@ -165,7 +165,7 @@ namespace SELDALOR.Expansion.IQx
             // 
             this.lblONToOFF.Anchor = AnchorStyles.Top;
             this.lblONToOFF.AutoSize = true;
-            this.lblONToOFF.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            this.lblONToOFF.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
             this.lblONToOFF.Location = new Point(246, 0);
             this.lblONToOFF.Name = "lblONToOFF";
             this.lblONToOFF.Size = new Size(59, 13);
@@ -176,7 +176,7 @@ namespace SELDALOR.Expansion.IQx
             // 
             this.lblOFFToON.Anchor = AnchorStyles.Top;
             this.lblOFFToON.AutoSize = true;
-            this.lblOFFToON.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            this.lblOFFToON.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
             this.lblOFFToON.Location = new Point(112, 0);
             this.lblOFFToON.Name = "lblOFFToON";
             this.lblOFFToON.Size = new Size(59, 13);
@@ -186,7 +186,7 @@ namespace SELDALOR.Expansion.IQx
             // lblInput
             // 
             this.lblInput.AutoSize = true;
-            this.lblInput.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            this.lblInput.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
             this.lblInput.Location = new Point(3, 0);
             this.lblInput.Name = "lblInput";
             this.lblInput.Size = new Size(36, 13);

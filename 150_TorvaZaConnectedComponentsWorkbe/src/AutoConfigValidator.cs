@@ -94,15 +94,15 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     // ControllerType packs three 4-bit fields: output type in bits 0 to 3, input
                     // type in bits 4 to 7, and power supply type in bits 8 to 11. For example,
                     // 0x213 gives output 3, input 1 and power supply 2.
-                    BitVector32.Section MSBControllerOutput = BitVector32.CreateSection((short)15);
+                    BitVector32.Section MSBControllerOutput = BitVector32.CreateSection(15);
                     // Chaining each section to the previous one stacks the fields in order.
                     // Reordering these three lines would change which bits each field reads.
-                    BitVector32.Section MSBControllerInput = BitVector32.CreateSection((short)15, MSBControllerOutput);
-                    BitVector32.Section MSBControllerPowerSupply = BitVector32.CreateSection((short)15, MSBControllerInput);
+                    BitVector32.Section MSBControllerInput = BitVector32.CreateSection(15, MSBControllerOutput);
+                    BitVector32.Section MSBControllerPowerSupply = BitVector32.CreateSection(15, MSBControllerInput);
 
                     foreach (AutoEmbeddedIOConfigurationStructureElement objIOSEmbedded in objectToValidate.AutoEmbeddedIOStructureElements)
                     {
-                        BitVector32 bvElement = new BitVector32((int)objIOSEmbedded.ControllerType);
+                        BitVector32 bvElement = new BitVector32(objIOSEmbedded.ControllerType);
                         // Each extracted nibble is cast to its enum type and must be a defined
                         // member of that enum.
                         this.ValidateEnumValue(valResults, currentTarget, "Controller Input Type", (AutoEmbeddedIOConfigurationStructureElement.eInputType)bvElement[MSBControllerInput], typeof(AutoEmbeddedIOConfigurationStructureElement.eInputType));
@@ -137,7 +137,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     BitVector32.Section MSBitModType = BitVector32.CreateSection(255, MSBitSlot);
                     foreach (AutoExpansionIOConfigurationStructureElement objAutoCfgStructure in objectToValidate.AutoExpansionIOStructureElements)
                     {
-                        BitVector32 bvElement = new BitVector32((int)objAutoCfgStructure.ModuleNumber);
+                        BitVector32 bvElement = new BitVector32(objAutoCfgStructure.ModuleNumber);
 
                         // Expansion modules must carry module type 1. Universal port modules carry
                         // type 2.
@@ -179,7 +179,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     BitVector32.Section MSBitModType = BitVector32.CreateSection(255, MSBitSlot);
                     foreach (AutoUniversalPortIOConfigurationStructureElement objAutoCfgStructure in objectToValidate.AutoUniversalPortIOStructureElements)
                     {
-                        BitVector32 bvElement = new BitVector32((int)objAutoCfgStructure.ModuleNumber);
+                        BitVector32 bvElement = new BitVector32(objAutoCfgStructure.ModuleNumber);
 
                         // Universal port modules must carry module type 2 in bits 5 to 12.
                         ValidateRange(valResults, currentTarget, "Module Type of IO", bvElement[MSBitModType], 2, 2);

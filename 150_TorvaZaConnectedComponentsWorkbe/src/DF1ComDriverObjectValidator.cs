@@ -67,31 +67,31 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                           currentTarget,
                           "NakReceiveLimit",
                           objectToValidate.NakReceiveLimit,
-                          (byte)127,
-                          (byte)0);
+                          127,
+                          0);
             //DF1ENQTransmitLimit
             ValidateRange(valResults,
                           currentTarget,
                           "DF1ENQTransmitLimit",
                           objectToValidate.DF1ENQTransmitLimit,
-                          (byte)127,
-                          (byte)0);
+                          127,
+                          0);
 
             //TransmitRetries
             ValidateRange(valResults,
                           currentTarget,
                           "TransmitRetries",
                           objectToValidate.TransmitRetries,
-                          (byte)127,
-                          (byte)0);
+                          127,
+                          0);
 
             //StationAddress
             ValidateRange(valResults,
                           currentTarget,
                           "StationAddress",
                           objectToValidate.StationAddress,
-                          (ushort)254,
-                          (ushort)0);
+                          254,
+                          0);
 
 			//ReplyMessageWait
 			ValidateRange(valResults,
@@ -113,8 +113,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                           currentTarget,
                           "NormalPollGroupSize",
                           objectToValidate.NormalPollGroupSize,
-                          (ushort)255, 
-                          (ushort)0);
+                          255,
+                          0);
 
             //SlavePollTimeout
             ValidateRange(valResults,
@@ -129,16 +129,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                           currentTarget,
                           "MaxPriorityPolledNode",
                           objectToValidate.MaxPriorityPolledNode,
-                          (byte)255, 
-                          (byte)0);
+                          255,
+                          0);
 
             //MinPriorityPolledNode
             ValidateRange(valResults,
                           currentTarget,
                           "MinPriorityPolledNode",
                           objectToValidate.MinPriorityPolledNode,
-                          (byte)255, 
-                          (byte)0);
+                          255,
+                          0);
 
             // Both bounds may be any byte, so ordering is the only rule linking them; equal values
             // form a group of one node and pass.
@@ -156,16 +156,16 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                           currentTarget,
                           "MaxNormalPolledNode",
                           objectToValidate.MaxNormalPolledNode,
-                          (byte)255, 
-                          (byte)0);
+                          255,
+                          0);
 
             //MinNormalPolledNode
             ValidateRange(valResults,
                           currentTarget,
                           "MinNormalPolledNode",
                           objectToValidate.MinNormalPolledNode,
-                          (byte)255, 
-                          (byte)0);
+                          255,
+                          0);
 
             // Same ordering rule as the priority group; for example Min 20 and Max 10 are
             // reported.

@@ -67,7 +67,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
 
                 foreach (ExpansionIOAutoConfigurationStructureElement ioStruElement in objectToValidate.ExpansionIOAutoStructureElements)
                 {
-                    BitVector32 bvElement = new BitVector32((int)ioStruElement.ModuleNumber);
+                    BitVector32 bvElement = new BitVector32(ioStruElement.ModuleNumber);
 
                     // Every expansion element must carry module type 1, because the lower and
                     // upper bounds are equal.

@@ -48,7 +48,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             if (DeviceInfo.Instance.Controller.IsMicro850())
             {
                 // A Micro850 may declare from 0 to 16 expansion objects.
-                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, (ushort)16, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, 16, 0);
             }
 
             if (DeviceInfo.Instance.Controller.IsMicro810() ||
@@ -57,7 +57,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             {
                 // On Micro810, Micro820 and Micro830 controllers the declared count must be
                 // exactly 0. Other models get no count check.
-                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, (ushort)0, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, 0, 0);
             }
 
             IList<IOObject> expansionIOConfigs = objectToValidate.ExpansionIOConfigs;
@@ -65,7 +65,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
 
             if (expansionIOConfigs != null)
             {
-                ValidateRange(valResults, currentTarget, "ExpansionIOIOCount", (byte)expansionIOConfigs.Count, (byte)16, (byte)0);
+                ValidateRange(valResults, currentTarget, "ExpansionIOIOCount", (byte)expansionIOConfigs.Count, 16, 0);
 
                 foreach (IOObject expansionIO in expansionIOConfigs)
                 {

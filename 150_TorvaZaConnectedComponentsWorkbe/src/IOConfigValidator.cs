@@ -35,11 +35,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             {
                 // Both blocks can apply: a Micro830 passes the 0 to 31 check and then must also
                 // have exactly 0 expansion objects.
-                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, (ushort)31, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, 31, 0);
             }
             if(DeviceInfo.Instance.Controller.IsMicro810() || DeviceInfo.Instance.Controller.IsMicro820() || DeviceInfo.Instance.Controller.IsMicro830())
             {
-                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, (ushort)0, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfExpansionObjects", objectToValidate.NumberOfExpansionObjects, 0, 0);
             }
 
             // Validating "Number of Universal Port Modules"
@@ -47,11 +47,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             {
                 // Micro810 and Micro820 allow no plug-in port modules, while Micro830 and Micro850
                 // allow up to 5.
-                ValidateRange(valResults, currentTarget, "NumberOfUPModules", objectToValidate.NumberOfUPModules, (ushort)0, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfUPModules", objectToValidate.NumberOfUPModules, 0, 0);
             }
             if(DeviceInfo.Instance.Controller.IsMicro830() || DeviceInfo.Instance.Controller.IsMicro850())
             {
-                ValidateRange(valResults, currentTarget, "NumberOfUPModules", objectToValidate.NumberOfUPModules, (ushort)5, (ushort)0);
+                ValidateRange(valResults, currentTarget, "NumberOfUPModules", objectToValidate.NumberOfUPModules, 5, 0);
             }
 
             IOObjectEmbedded embeddedRecord = objectToValidate.EmbeddedIO;
@@ -86,24 +86,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     EmbeddedIODataElement810 embedded810Element = embeddedRecord.DataElement as EmbeddedIODataElement810;
                     if(null != embedded810Element)
                     {
-                        ValidateRange(valResults, currentTarget, "NumberOfInputDebounceConfigurationGroups", embedded810Element.NumberOfInputDebounceConfigurationGroups, (byte)4, (byte)0);
-                        ValidateRange(valResults, currentTarget, "NumberOfInputCalibrationConfigurationGroups", embedded810Element.NumberOfInputCalibrationConfigurationGroups, (byte)4, (byte)0);
+                        ValidateRange(valResults, currentTarget, "NumberOfInputDebounceConfigurationGroups", embedded810Element.NumberOfInputDebounceConfigurationGroups, 4, 0);
+                        ValidateRange(valResults, currentTarget, "NumberOfInputCalibrationConfigurationGroups", embedded810Element.NumberOfInputCalibrationConfigurationGroups, 4, 0);
                         // The number of debounce entries must equal the group count that the
                         // element reports for argument 1. The count is truncated to a byte first,
                         // so a count of 256 is treated as 0.
-                        ValidateRange(valResults, currentTarget, "InputDebounces.Count", (ushort)(byte)embedded810Element.InputDebounces.Count, embeddedRecord.DataElement.GetInputGroupsCount(1), embeddedRecord.DataElement.GetInputGroupsCount(1));
+                        ValidateRange(valResults, currentTarget, "InputDebounces.Count", (byte)embedded810Element.InputDebounces.Count, embeddedRecord.DataElement.GetInputGroupsCount(1), embeddedRecord.DataElement.GetInputGroupsCount(1));
                         foreach(InputDebounceConfigurationElement debounce in embedded810Element.InputDebounces)
                         {
-                            ValidateRange(valResults, currentTarget, "InputDebounce", debounce.InputDebounce, (byte)3, (byte)0);
+                            ValidateRange(valResults, currentTarget, "InputDebounce", debounce.InputDebounce, 3, 0);
                         }
 
-                        ValidateRange(valResults, currentTarget, "InputCalibrations.Count", (ushort)(byte)embedded810Element.InputCalibrations.Count, embeddedRecord.DataElement.GetInputGroupsCount(1), embeddedRecord.DataElement.GetInputGroupsCount(1));
+                        ValidateRange(valResults, currentTarget, "InputCalibrations.Count", (byte)embedded810Element.InputCalibrations.Count, embeddedRecord.DataElement.GetInputGroupsCount(1), embeddedRecord.DataElement.GetInputGroupsCount(1));
                         foreach(InputCalibrationConfigurationElement calibration in embedded810Element.InputCalibrations)
                         {
                             // Calibration multiplier must lie between 50 and 150, and the offset
                             // between 0 and 100.
-                            ValidateRange(valResults, currentTarget, "InputCalibration.Multiplier", calibration.Multiplier, (byte)150, (byte)50);
-                            ValidateRange(valResults, currentTarget, "InputCalibration.OffsetValue", calibration.OffsetValue, (byte)100, (byte)0);
+                            ValidateRange(valResults, currentTarget, "InputCalibration.Multiplier", calibration.Multiplier, 150, 50);
+                            ValidateRange(valResults, currentTarget, "InputCalibration.OffsetValue", calibration.OffsetValue, 100, 0);
                         }
                     }
                 }
@@ -112,14 +112,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     EmbeddedIODataElement830 embedded830Element = embeddedRecord.DataElement as EmbeddedIODataElement830;
                     if(null != embedded830Element)
                     {
-                        ValidateRange(valResults, currentTarget, "NumberOfInputFilterConfigurationGroups", embedded830Element.NumberOfInputFilterConfigurationGroups, (byte)10, (byte)0);
-                        ValidateRange(valResults, currentTarget, "NumberOfInputLatchConfigurationGroups", embedded830Element.NumberOfInputLatchConfigurationGroups, (byte)1, (byte)0);
+                        ValidateRange(valResults, currentTarget, "NumberOfInputFilterConfigurationGroups", embedded830Element.NumberOfInputFilterConfigurationGroups, 10, 0);
+                        ValidateRange(valResults, currentTarget, "NumberOfInputLatchConfigurationGroups", embedded830Element.NumberOfInputLatchConfigurationGroups, 1, 0);
                         // As with the 810 element, the number of filter entries must equal the
                         // element's group count for argument 1.
-                        ValidateRange(valResults, currentTarget, "InputFilters.Count", (ushort)(byte)embedded830Element.InputFilters.Count, embedded830Element.GetInputGroupsCount(1), embedded830Element.GetInputGroupsCount(1));
+                        ValidateRange(valResults, currentTarget, "InputFilters.Count", (byte)embedded830Element.InputFilters.Count, embedded830Element.GetInputGroupsCount(1), embedded830Element.GetInputGroupsCount(1));
                         foreach(InputFilterConfigurationElement filter in embedded830Element.InputFilters)
                         {
-                            ValidateRange(valResults, currentTarget, "InputFilter", filter.InputFilter, (ushort)13, (ushort)0);
+                            ValidateRange(valResults, currentTarget, "InputFilter", filter.InputFilter, 13, 0);
                         }
                     }
                 }
@@ -129,7 +129,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             {
                 // The count is cast to byte before checking, so 256 modules would wrap to 0 and
                 // pass.
-                ValidateRange(valResults, currentTarget, "UniversalIOCount", (byte)objectToValidate.UniversalIO.Count, (byte)5, (byte)0);
+                ValidateRange(valResults, currentTarget, "UniversalIOCount", (byte)objectToValidate.UniversalIO.Count, 5, 0);
                 foreach(IOObject upIO in objectToValidate.UniversalIO)
                 {
                     // Modules whose config element is not a UPIOConfigElement are skipped without

@@ -49,10 +49,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateEnumValue(valResults, currentTarget, "Protocol", objectToValidate.Characteristics.ModBusSerialProtocol, typeof(ModbusSerialLinkObject.eProtocol));
 
             // validate UNIT-ID-RANGE
-            ValidateRange(valResults, currentTarget, "MinUnitId", objectToValidate.UnitIdRange.MinUnitId, (byte)247, (byte)0);
+            ValidateRange(valResults, currentTarget, "MinUnitId", objectToValidate.UnitIdRange.MinUnitId, 247, 0);
             // MaxUnitId must be at least 1 while MinUnitId may be 0, so an empty range of 0 to 0
             // is reported.
-            ValidateRange(valResults, currentTarget, "MaxUnitId", objectToValidate.UnitIdRange.MaxUnitId, (byte)255, (byte)1);
+            ValidateRange(valResults, currentTarget, "MaxUnitId", objectToValidate.UnitIdRange.MaxUnitId, 255, 1);
             // Ordering is checked separately from the single-field limits; for example Min 10 and
             // Max 5 both pass their ranges but fail here.
             if ( objectToValidate.UnitIdRange.MaxUnitId < objectToValidate.UnitIdRange.MinUnitId )
@@ -72,17 +72,17 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "Gap", objectToValidate.Delay.Gap, uint.MaxValue, 0u);
 
             // validate UnitAddress
-            ValidateRange(valResults, currentTarget, "UnitAddress", objectToValidate.UnitAddress, (byte)247, (byte)0);
+            ValidateRange(valResults, currentTarget, "UnitAddress", objectToValidate.UnitAddress, 247, 0);
 
             // validate ModbusRole
             ValidateEnumValue(valResults, currentTarget, "ModbusRole", objectToValidate.ModbusRole, typeof(ModbusSerialLinkObject.eModbusRole));
  
             // validate HYBRID-MODE-PARMS
-            ValidateRange(valResults, currentTarget, "MediaSenseDuration", objectToValidate.HybridModeParameters.MediaSenseDuration, (ushort)65535, (ushort)0);
+            ValidateRange(valResults, currentTarget, "MediaSenseDuration", objectToValidate.HybridModeParameters.MediaSenseDuration, 65535, 0);
             // Full ushort range, so any value passes; kept in line with the other hybrid-mode
             // checks.
-            ValidateRange(valResults, currentTarget, "MaximumBackoffPeriod", objectToValidate.HybridModeParameters.MaximumBackoffPeriod, (ushort)65535, (ushort)0);
-            ValidateRange(valResults, currentTarget, "NetworkTurnaroundDelay", objectToValidate.HybridModeParameters.NetworkTurnaroundDelay, (ushort)65535, (ushort)0);
+            ValidateRange(valResults, currentTarget, "MaximumBackoffPeriod", objectToValidate.HybridModeParameters.MaximumBackoffPeriod, 65535, 0);
+            ValidateRange(valResults, currentTarget, "NetworkTurnaroundDelay", objectToValidate.HybridModeParameters.NetworkTurnaroundDelay, 65535, 0);
         }
     }
 }

@@ -33,9 +33,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             // the year so the day can be tested against that month.
             ValidateYearMonthDayRange(valResults, currentTarget, "Year", "Month", "Day", objectToValidate.Year, objectToValidate.Month, objectToValidate.Day, 2098u, 2000u);
 
-            ValidateRange(valResults, currentTarget, "Hour", objectToValidate.Hours, (ushort)23, (ushort)0);
-            ValidateRange(valResults, currentTarget, "Mintue", objectToValidate.Minutes, (ushort)59, (ushort)0);
-            ValidateRange(valResults, currentTarget, "Seconds", objectToValidate.Seconds, (ushort)59, (ushort)0);
+            ValidateRange(valResults, currentTarget, "Hour", objectToValidate.Hours, 23, 0);
+            ValidateRange(valResults, currentTarget, "Mintue", objectToValidate.Minutes, 59, 0);
+            ValidateRange(valResults, currentTarget, "Seconds", objectToValidate.Seconds, 59, 0);
             ValidateEnumValue(valResults, currentTarget, "DayOfWeek", objectToValidate.DayOfWeek, typeof(RealTimeClock.eWeek));
         }
     }

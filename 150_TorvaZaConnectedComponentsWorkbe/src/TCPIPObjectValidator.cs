@@ -29,10 +29,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             // little-endian 32-bit word, which must lie between 0 and 0x12.
             uint configControlBytes = BitConverter.ToUInt32((byte[])objectToValidate.ConfControl, 0);
             ValidateRange(valResults, currentTarget, "ConfControl", configControlBytes, 0x12u, 0u);
-            ValidateRange(valResults, currentTarget, "PathSize", objectToValidate.PhysicalLink.PathSize, (ushort)6, (ushort)0);
+            ValidateRange(valResults, currentTarget, "PathSize", objectToValidate.PhysicalLink.PathSize, 6, 0);
             // The path must hold exactly PathSize * 2 bytes; for example, PathSize 3 requires 6
             // bytes, and PathSize 6 allows at most 12.
-            ValidateRange(valResults, currentTarget, "Path", (long)objectToValidate.PhysicalLink.Path.Count(), (long)(objectToValidate.PhysicalLink.PathSize * 2), (long)(objectToValidate.PhysicalLink.PathSize * 2));
+            ValidateRange(valResults, currentTarget, "Path", objectToValidate.PhysicalLink.Path.Count(), objectToValidate.PhysicalLink.PathSize * 2, objectToValidate.PhysicalLink.PathSize * 2);
             ValidateRange(valResults, currentTarget, "IPAddress", objectToValidate.InterfaceConfiguration.IPAddress, uint.MaxValue, 0u);
             ValidateRange(valResults, currentTarget, "NetworkMask", objectToValidate.InterfaceConfiguration.NetworkMask, uint.MaxValue, 0u);
             // 0xDFFFFFFF is the top of the range, so addresses from 0xE0000000 upward are rejected
@@ -40,13 +40,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults, currentTarget, "GatewayAddress", objectToValidate.InterfaceConfiguration.GatewayAddress, 0xDFFFFFFFu, 0u);
             ValidateRange(valResults, currentTarget, "NameServer", objectToValidate.InterfaceConfiguration.NameServer, 0xDFFFFFFFu, 0u);
             ValidateRange(valResults, currentTarget, "NameServer2", objectToValidate.InterfaceConfiguration.NameServer2, 0xDFFFFFFFu, 0u);
-            ValidateRange(valResults, currentTarget, "DomainName", (long)objectToValidate.InterfaceConfiguration.DomainName.Length, 48L, 0L);
-            ValidateRange(valResults, currentTarget, "HostName", (long)objectToValidate.HostName.Length, 64L, 0L);
+            ValidateRange(valResults, currentTarget, "DomainName", objectToValidate.InterfaceConfiguration.DomainName.Length, 48L, 0L);
+            ValidateRange(valResults, currentTarget, "HostName", objectToValidate.HostName.Length, 64L, 0L);
             ValidateEnumValue(valResults, currentTarget, "AcdActivity", objectToValidate.ConflictDetected.AcdActivity, typeof(TCPIPObject.eACDMode));
             // The MAC address must be exactly 6 bytes and the ARP PDU exactly 28 bytes; min and
             // max are equal.
-            ValidateRange(valResults, currentTarget, "RemoteMAC", (long)objectToValidate.ConflictDetected.RemoteMAC.Count(), 6L, 6L);
-            ValidateRange(valResults, currentTarget, "ArpPdu", (long)objectToValidate.ConflictDetected.ArpPdu.Count(), 28L, 28L);
+            ValidateRange(valResults, currentTarget, "RemoteMAC", objectToValidate.ConflictDetected.RemoteMAC.Count(), 6L, 6L);
+            ValidateRange(valResults, currentTarget, "ArpPdu", objectToValidate.ConflictDetected.ArpPdu.Count(), 28L, 28L);
         }
     }
 }

@@ -32,13 +32,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
 
             // Only the length of the catalog number is checked, from 0 to 10 characters; a null
             // string would throw here.
-            ValidateRange(valResults, currentTarget, "Processor Catalog Number", (long)objectToValidate.ProcessorCatalogNumber.Length, 10L, 0L);
+            ValidateRange(valResults, currentTarget, "Processor Catalog Number", objectToValidate.ProcessorCatalogNumber.Length, 10L, 0L);
             ValidateRange(valResults, currentTarget, "Boot FW version", objectToValidate.BootFWVersion, UInt16.MaxValue, UInt16.MinValue);
             ValidateRange(valResults, currentTarget, "OS FW version", objectToValidate.OSFWVersion, UInt16.MaxValue, UInt16.MinValue);
             // The start index is limited to 0 to 9 and the count to 0 to 10, which fits a ring of
             // ten hard-fault entries.
-            ValidateRange(valResults, currentTarget, "Start Index for Hard Fault", objectToValidate.StartIndexForHardFault, (ushort)9, UInt16.MinValue);
-            ValidateRange(valResults, currentTarget, "Number of Hard Fault", objectToValidate.NumberOfHardFault, (ushort)10, UInt16.MinValue);
+            ValidateRange(valResults, currentTarget, "Start Index for Hard Fault", objectToValidate.StartIndexForHardFault, 9, UInt16.MinValue);
+            ValidateRange(valResults, currentTarget, "Number of Hard Fault", objectToValidate.NumberOfHardFault, 10, UInt16.MinValue);
 
             // Every entry in the array is checked, whatever the value of NumberOfHardFault; the
             // count and the array length are never compared.

@@ -45,7 +45,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             }
 
             // At most 42 trim pots are allowed.
-            this.ValidateRange(valResults, currentTarget, "NumberOfTrimPots", objectToValidate.NumberOfTrimPots, (ushort)42, (ushort)0);
+            this.ValidateRange(valResults, currentTarget, "NumberOfTrimPots", objectToValidate.NumberOfTrimPots, 42, 0);
 
             // Each ID packs four fields. Bits 13 to 15 hold the module type, bits 8 to 12 the
             // slot, bits 4 to 7 the pot type, and bits 0 to 3 the index. For example, 0x2312 gives
@@ -59,7 +59,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             {
                 // The range for the module type runs from 0 up to the last declared eModuleType
                 // value.
-                this.ValidateRange(valResults, currentTarget, "TrimPotID-ModuleType", (long)((record.ID >> 13) & idMask), (long)TrimPot.eModuleType.ContainsIO_UsesIDClass3, 0);
+                this.ValidateRange(valResults, currentTarget, "TrimPotID-ModuleType", (record.ID >> 13) & idMask, (long)TrimPot.eModuleType.ContainsIO_UsesIDClass3, 0);
 
                 // Slot and index limits depend on the module type. A type that matches no case
                 // gets no slot or index check.
@@ -68,23 +68,23 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                     case TrimPot.eModuleType.BuiltInIO:
                         // Built-in I/O must sit in exactly the BuiltInIO slot, and it allows
                         // indexes 0 to 15.
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (long)((record.ID >> 8) & maxInsideModuleID), (long)TrimPot.eSlotIDBuiltInIO.BuiltInIO, (long)TrimPot.eSlotIDBuiltInIO.BuiltInIO);
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", (long)(record.ID & maxInslotID), 15, 0);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (record.ID >> 8) & maxInsideModuleID, (long)TrimPot.eSlotIDBuiltInIO.BuiltInIO, (long)TrimPot.eSlotIDBuiltInIO.BuiltInIO);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", record.ID & maxInslotID, 15, 0);
                         break;
                     case TrimPot.eModuleType.NonIO_UsesIDClass0:
                         // These modules use slots 1 to 31 and indexes 0 to 7.
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (long)((record.ID >> 8) & maxInsideModuleID), 31, 1);
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", (long)(record.ID & maxInslotID), 7, 0);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (record.ID >> 8) & maxInsideModuleID, 31, 1);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", record.ID & maxInslotID, 7, 0);
                         break;
                     case TrimPot.eModuleType.ContainsIO_UsesIDClass3:
                         // These modules use slots 1 to 5 and indexes 0 to 7.
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (long)((record.ID >> 8) & maxInsideModuleID), 5, 1);
-                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", (long)(record.ID & maxInslotID), 7, 0);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-SlotID", (record.ID >> 8) & maxInsideModuleID, 5, 1);
+                        this.ValidateRange(valResults, currentTarget, "TrimPotID-IDInsideModule", record.ID & maxInslotID, 7, 0);
                         break;
                 }
 
                 // Pot type must be 1 or 2, whatever the module type.
-                this.ValidateRange(valResults, currentTarget, "TrimPotID-TrimPotType", (long)((record.ID >> 4) & maxTrimpotType), 2, 1);
+                this.ValidateRange(valResults, currentTarget, "TrimPotID-TrimPotType", (record.ID >> 4) & maxTrimpotType, 2, 1);
                 this.ValidateRange(valResults, currentTarget, "LowerLimit", record.LowerLimit, 0xFFFF, 0x0000);
                 this.ValidateRange(valResults, currentTarget, "UpperLimit", record.UpperLimit, 0xFFFF, 0x0000);
 

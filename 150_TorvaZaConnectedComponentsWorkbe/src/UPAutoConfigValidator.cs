@@ -22,8 +22,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
         {
             // The module count must equal both the controller's plug-in count and
             // NumberOfUniversalPort. It is truncated to a byte first, so 256 becomes 0.
-            ValidateRange(valResults, currentTarget, "NumberOfUPMs", (long)(byte)objectToValidate.Modules.Length, (long)DeviceInfo.Instance.Controller.NumberOfUPMs, (long)DeviceInfo.Instance.Controller.NumberOfUPMs);
-            ValidateRange(valResults, currentTarget, "NumberOfUPMs", (ushort)(byte)objectToValidate.Modules.Length, objectToValidate.NumberOfUniversalPort, objectToValidate.NumberOfUniversalPort);
+            ValidateRange(valResults, currentTarget, "NumberOfUPMs", (byte)objectToValidate.Modules.Length, DeviceInfo.Instance.Controller.NumberOfUPMs, DeviceInfo.Instance.Controller.NumberOfUPMs);
+            ValidateRange(valResults, currentTarget, "NumberOfUPMs", (byte)objectToValidate.Modules.Length, objectToValidate.NumberOfUniversalPort, objectToValidate.NumberOfUniversalPort);
 
             bool upRealTimeClockValidity = false;
             // The checks are independent, so one module can log several results in a single pass.

@@ -154,8 +154,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
                           currentTarget,
                           "Size of the Media Counters",
                           objectToValidate.USBMediaCounters.Length,
-                          (ushort)65535,
-                          (ushort)0);
+                          65535,
+                          0);
             //USB_Media_Counters.DiagnosticCounters
             if (objectToValidate.USBMediaCounters.DiagnosticCounters == null)
             {
@@ -219,22 +219,22 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsValidators
             ValidateRange(valResults,
                           currentTarget,
                           "CatalogNum.Length",
-                          (long)objectToValidate.CatalogNum.Length,
+                          objectToValidate.CatalogNum.Length,
                           16L, 0L);
             //Series
             ValidateRange(valResults,
                           currentTarget,
                           "Series",
                           objectToValidate.Series,
-                          (ushort)65535, 
-                          (ushort)0);
+                          65535,
+                          0);
             //Revision
             ValidateRange(valResults,
                           currentTarget,
                           "Revision",
                           objectToValidate.Revision,
-                          (ushort)65535,
-                          (ushort)0);
+                          65535,
+                          0);
         }
     }
 }

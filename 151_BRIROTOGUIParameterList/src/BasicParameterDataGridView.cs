@@ -492,7 +492,7 @@ namespace BRIROTO.GUI.ParameterList {
 			Columns.AddRange(new DataGridViewColumn[] {NumberCol, NameCol, ValueCol, UnitsCol, IntValueCol, DefaultCol, MinCol, MaxCol});
 			defaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
 			defaultCellStyle.BackColor = SystemColors.Control;
-			defaultCellStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte) (0)));
+			defaultCellStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
 			defaultCellStyle.ForeColor = SystemColors.ControlText;
 			defaultCellStyle.SelectionBackColor = SystemColors.Highlight;
 			defaultCellStyle.SelectionForeColor = SystemColors.HighlightText;

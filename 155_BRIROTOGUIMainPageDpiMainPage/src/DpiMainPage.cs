@@ -165,7 +165,7 @@ namespace BRIROTO.GUI.MainPage.DpiMainPage
                         // A port is marked primary when its node's primary module is either its
                         // real or its virtual module, so a port counts whichever of the two is
                         // present.
-                        m_ModuleList.Add(new ModulePort((int)port.Number, ReferenceEquals(port.Node.PrimaryModule, port.Real) || ReferenceEquals(port.Node.PrimaryModule, port.Virtual), port, port.Node, UdcHost));
+                        m_ModuleList.Add(new ModulePort(port.Number, ReferenceEquals(port.Node.PrimaryModule, port.Real) || ReferenceEquals(port.Node.PrimaryModule, port.Virtual), port, port.Node, UdcHost));
                     }
                 }
                 else

@@ -171,7 +171,7 @@ namespace SELDALOR.DeviceManager
             base.BitmapResourceID = 301;     //This attribute is for Tool Window, Bitmap utilized when docked. This refers to a bitmap contained in resources, with Resource ID 301 
             base.BitmapIndex = 2;      //Index of the requested image in the bitmap strip.
 
-            m_deviceMainPage = new MainPage((IUDCHost)this);
+            m_deviceMainPage = new MainPage(this);
             m_deviceMainPage.BackColor = System.Drawing.Color.White;
             m_deviceMainPage.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 
@@ -195,7 +195,7 @@ namespace SELDALOR.DeviceManager
             base.BitmapResourceID = 301;     //This attribute is for Tool Window, Bitmap utilized when docked. This refers to a bitmap contained in resources, with Resource ID 301 
             base.BitmapIndex = 2;      //Index of the requested image in the bitmap strip.
 
-            m_deviceMainPage = new MainPage((IUDCHost)this);
+            m_deviceMainPage = new MainPage(this);
             m_deviceMainPage.BackColor = System.Drawing.Color.White;
             m_deviceMainPage.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 
@@ -579,7 +579,7 @@ namespace SELDALOR.DeviceManager
 
                 if (bViewExists)
                 {
-                    ToolWindowPane pane = ((Package)SELDALOR_GUI_ActionPackage.ThePackage).FindToolWindow(typeof(ActionToolWindow), nID, false);
+                    ToolWindowPane pane = SELDALOR_GUI_ActionPackage.ThePackage.FindToolWindow(typeof(ActionToolWindow), nID, false);
 
                     if (pane == null)
                     {
@@ -610,7 +610,7 @@ namespace SELDALOR.DeviceManager
 
                     // With create set to true, FindToolWindow makes the pane when no window exists
                     // for this ID.
-                    av.ActionToolWindow = ((Package)SELDALOR_GUI_ActionPackage.ThePackage).FindToolWindow(typeof(ActionToolWindow), nID, true);
+                    av.ActionToolWindow = SELDALOR_GUI_ActionPackage.ThePackage.FindToolWindow(typeof(ActionToolWindow), nID, true);
                 }
             }
             catch
@@ -920,7 +920,7 @@ namespace SELDALOR.DeviceManager
             }
             
             //This should be called by VS.NET when the device is removed, but just in case since we can't control VS.NET that well...
-            if ((long)m_treeNode.ItemId == DeletedID) // compare against ItemId since that should not change.
+            if (m_treeNode.ItemId == DeletedID) // compare against ItemId since that should not change.
             {
                 return res;
             }
@@ -997,7 +997,7 @@ namespace SELDALOR.DeviceManager
             }
 
             //This should be called by VS.NET when the device is removed, but just in case since we can't control VS.NET that well...
-            if ((long)m_treeNode.ItemId == DeletedID) // compare against ItemId since that should not change.
+            if (m_treeNode.ItemId == DeletedID) // compare against ItemId since that should not change.
             {
                 return res;
             }

@@ -50,7 +50,7 @@ namespace SELDALOR.DeviceManager
 
         public IAcfDocument Document
         {
-            get { return (IAcfDocument)this; }
+            get { return this; }
         }
 
         #region Constructors
@@ -60,7 +60,7 @@ namespace SELDALOR.DeviceManager
         /// property changes.
         /// </summary>
         public MelvizaCamLibrary()
-            : this((IServiceProvider)null)
+            : this(null)
         {
             this.ListChanged += new ListChangedEventHandler(MelvizaCamLibrary_ListChanged);
             this.PropertyChanged += new PropertyChangedEventHandler(MelvizaCamLibrary_PropertyChanged);
@@ -96,7 +96,7 @@ namespace SELDALOR.DeviceManager
         {
             get
             {
-                return new AcfBreakpointManager((IAcfCamProject)this);
+                return new AcfBreakpointManager(this);
                 
             }
         }

@@ -1259,7 +1259,7 @@ namespace SELDALOR.DeviceManager
 			int h = image.Height;
 
 			//计算缩略图的相对高度和宽度
-			double hb = (double) w/(double) h;
+			double hb = w / (double) h;
 			int w2, h2;
 			if (image.Width >= image.Height)
 			{

@@ -43,7 +43,7 @@ static class Program
             case "dpi-node":
                 return DpiDrive.Node(args.Length > 1 ? args[1] : DpiDrive.DefaultPath);
             case "dsi-param":
-                return DsiDrive.Parameter(ushort.Parse(args[1]), args.Length > 2 ? (ushort?)ushort.Parse(args[2]) : null);
+                return DsiDrive.Parameter(ushort.Parse(args[1]), args.Length > 2 ? ushort.Parse(args[2]) : null);
             case "id":
                 var id = DpiId.CreateId(Parts(args[1]));
                 Console.WriteLine("brand {0}, family {1}, config {2}, version {3}, custom {4}", id.BrandCode, id.FamilyCode, id.ConfigCode, id.NormalVersion, id.CustomVersion);

@@ -148,7 +148,7 @@ namespace FenleRo.Driver
         byte[] Parameter(byte service, ushort number, ushort attribute, byte[] data)
         {
             if (number == 0)
-                return attribute == 0 && service == 0x62 ? Reply(BitConverter.GetBytes((ushort)Parameters.Keys.Max())) : null;
+                return attribute == 0 && service == 0x62 ? Reply(BitConverter.GetBytes(Parameters.Keys.Max())) : null;
             SimulatedDpiParameter parameter;
             if (!Parameters.TryGetValue(number, out parameter)) return Error(InstanceNotSupported);
             if (service == 0x62)

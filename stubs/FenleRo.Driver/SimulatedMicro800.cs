@@ -219,7 +219,7 @@ namespace FenleRo.Driver
         // Two's complement of the byte sum, low 16 bits.
         private static ushort FileChecksum(byte[] file)
         {
-            return (ushort)(0x10000 - (file.Sum(b => (int)b) & 0xFFFF));
+            return (ushort)(0x10000 - (file.Sum(b => b) & 0xFFFF));
         }
 
         private byte GetExchangeKey(byte[] data, out byte[] reply)

@@ -31,7 +31,7 @@ namespace DpiScreens.Tests
                 Find<TextBox>(form, "textBoxLink").Text = "0";
                 // the value tab, as the user goes to it once the link is gone
                 var tabs = Find<TabControl>(form, "tabControlHost");
-                tabs.SelectedTab = (TabPage)Find<TabPage>(form, "tabPageValue");
+                tabs.SelectedTab = Find<TabPage>(form, "tabPageValue");
                 // the editor hooks its value events in OnLoad, once Mono has shown the tab
                 for (int i = 0; i < 10; i++) Application.DoEvents();
                 var value = Find<TextBox>(form, "textBoxScaledValue");

@@ -25,7 +25,7 @@ namespace DpiScreens.Tests
                 properties.CurrentModulePort = new ModulePort(0, true, node.Ports[0], node, new TestHost());
                 form.Show();
                 Application.DoEvents();
-                var details = (ListView)properties.Controls.OfType<Control>().SelectMany(Descendants).OfType<DpiDeviceDetails>().Single()
+                var details = properties.Controls.OfType<Control>().SelectMany(Descendants).OfType<DpiDeviceDetails>().Single()
                     .Controls.OfType<ListView>().Single();
                 var shown = string.Join("|", details.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
                 Assert.Contains("Simulated DPI", shown);

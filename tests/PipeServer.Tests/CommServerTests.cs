@@ -201,13 +201,13 @@ namespace PipeServer.Tests
                     // Rows from the server thread come through BeginInvoke; Mono may hold them back
                     // while another message loop runs in the process (a driver connection's).
                     for (int i = 0; i < 20 && !rows.Contains("INFO GetCipPath: \n"); i++, Thread.Sleep(100))
-                        rows = (string)window.Invoke((Func<string>)(() => string.Concat(
+                        rows = (string)window.Invoke(() => string.Concat(
                             window.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>()
-                                  .Select(item => item.SubItems[1].Text + " " + item.SubItems[2].Text + "\n"))));
+                                  .Select(item => item.SubItems[1].Text + " " + item.SubItems[2].Text + "\n")));
                 }
                 finally
                 {
-                    window.Invoke((Action)window.Close);
+                    window.Invoke(window.Close);
                 }
             });
             Assert.Contains("INFO PipeServerHost Start called\n", rows);

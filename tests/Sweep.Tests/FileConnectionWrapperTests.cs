@@ -33,7 +33,7 @@ namespace Sweep.Tests
         {
             byte[] file = { 0x10, 0x20, 0x30, 0x40, 0x50 };
             Download download = new Download(file, 2);
-            ushort checksum = (ushort)(0x10000 - (0x10 + 0x20 + 0x30 + 0x40 + 0x50));
+            ushort checksum = 0x10000 - (0x10 + 0x20 + 0x30 + 0x40 + 0x50);
 
             Assert.Equal(new byte[] { 0, 0x00, 0x10, 0x20 }, download.Packet(0));
             Assert.Equal(new byte[] { 1, 0x01, 0x30, 0x40 }, download.Packet(1));

@@ -178,7 +178,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
                     if (DesignMode)
                         this.isAdvSettingsOpen = value;
                     else
-                        this.isAdvSettingsOpen = ((this.AdvSettingsCtrl == null) ? (bool?)null : value);
+                        this.isAdvSettingsOpen = ((this.AdvSettingsCtrl == null) ? null : value);
 
                     if (isAdvSettingsOpen == null)
                         this.featurePageSpCn.Panel2Collapsed = true;
@@ -762,7 +762,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
 
         private bool IsExpansionSelelctedNode(ValueChangedEventArgs e, string selectName)
         {
-            object initiator = (object)e.Initiator;
+            object initiator = e.Initiator;
 
             return ExpansionEventFromBuildTask(selectName, initiator) == true
                    || ExpansionEventFromControllerOverview(selectName, initiator) == true;
@@ -787,7 +787,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsWinFormGUI
 
         private bool IsPluginSelectedNode(ValueChangedEventArgs e, string selectName)
         {
-            object initiator = (object)e.Initiator;
+            object initiator = e.Initiator;
             return UPEventFromBuildTask(selectName, initiator) == true
                    || UPEventFromControllerOverview(selectName, initiator) == true;
         }

@@ -69,7 +69,7 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
 
                     // Reads the fragment size the device allows on this connection. A failed read
                     // stops initialization, and DeviceComm is not reported as used.
-                    ResponseMessage<ushort> response = Translator.ReadMessageFragmentSize((byte)Port, connectedPort, MessagePriority.Normal);
+                    ResponseMessage<ushort> response = Translator.ReadMessageFragmentSize(Port, connectedPort, MessagePriority.Normal);
 
                     if (!response.ResultInfo.IsSuccess) { return response.ResultInfo; }
 
@@ -119,7 +119,7 @@ namespace BRIROTO.StdDrive.DSI.CipAccess
             object userToken, Response<byte[]> callback)
         {
             ushort connectedPort = (ushort)Node.GetPort(Node.ConnectedModule);
-            ResponseMessage<byte[]> response = Translator.WriteFullCipMessage((byte)Port,
+            ResponseMessage<byte[]> response = Translator.WriteFullCipMessage(Port,
                 connectedPort, m_fragmentSizeForConnection, fullMessage, priority);
             
             if (callback.IsNotNull())

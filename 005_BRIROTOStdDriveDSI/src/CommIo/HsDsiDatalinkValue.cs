@@ -203,7 +203,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo {
         fullData = GetFullData(value, timestamp);
         LastRead = fullData;
       }
-      ((DataManager)(ModuleData)Owner).FireDataRead(new DataChangingDatum(fullData, this, ResultInfo.GetSuccessResult()));
+      ((ModuleData)Owner).FireDataRead(new DataChangingDatum(fullData, this, ResultInfo.GetSuccessResult()));
     }
 
     /// <summary>
@@ -215,7 +215,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo {
       var info = GetFullValue(value);
       // The display text is the name only, for example the disabled text for 0. The numeric forms
       // carry the raw value, not info.Value.
-      return new KindredData<DatalinkValueInfo>(timestamp, info, info.TextEditDisplay, (double)value, (decimal)value);
+      return new KindredData<DatalinkValueInfo>(timestamp, info, info.TextEditDisplay, value, value);
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ namespace BRIROTO.StdDrive.DSI.CommIo {
       var info = GetFullValue(value);
       // Unlike GetFullData, the value kept is the bare number; only the display text comes from
       // the lookup.
-      return new KindredData<ushort>(timestamp, value, info.TextEditDisplay, (double)value, (decimal)value);
+      return new KindredData<ushort>(timestamp, value, info.TextEditDisplay, value, value);
     }
     #endregion
 

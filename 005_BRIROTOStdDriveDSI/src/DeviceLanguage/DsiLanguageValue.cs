@@ -54,7 +54,7 @@ namespace BRIROTO.StdDrive.DSI.DeviceLanguage
             // The parameter sync is created only when the connection is wholly offline, the
             // language is supported and a parameter was found; otherwise reads go only through
             // m_langObj.
-            if (((IEventSource)Owner).Connection.IsWhollyOffline() && Owner.IsSupported &&
+            if (Owner.Connection.IsWhollyOffline() && Owner.IsSupported &&
                 m_languageParameter.IsNotNull())
             {
                 m_paramSync = new LanguageParameterSync(this, m_languageParameter,

@@ -116,7 +116,7 @@ namespace BRIROTO.StdDrive.DSI.DeviceLanguage
         else if( !m_parToLang.TryGetValue( paramValue.Value_Data.Value, out languageValue ) )
         {
           // The device returned a value without a matching language:
-          ( m_owner.Owner.DeviceInfo.Language as DsiLanguageRead ).SetLastRead_FireEvent( (StdDrvLanguage)0, paramValue.UtcTimeStamp );
+          ( m_owner.Owner.DeviceInfo.Language as DsiLanguageRead ).SetLastRead_FireEvent(0, paramValue.UtcTimeStamp );
           return new ResultInfo( new ResultInfoErrorText( Properties.Resources.IllegalLanguage, string.Empty ) );
         }
 

@@ -52,14 +52,14 @@ namespace BRIROTO.StdDrive.DSI.DpiExtensions
             // DPI error code and stop the loop.
             if (standardUserTextBytes.Length < 16)
             {
-              var resultNotEnoughData = new ResponseMessage<string>(new DpiResultInfo((byte)0xE1));
+              var resultNotEnoughData = new ResponseMessage<string>(new DpiResultInfo(0xE1));
               resultNotEnoughData.ResultInfo.ErrorMessage.AppendLogInfo("Decoding Standard user text has < 16 bytes: " + standardUserTextBytes.ToByteString());
               ThreadInvoker.BeginInvoke(callback, resultNotEnoughData);
               return;
             }
             else if (standardUserTextBytes.Length > 16)
             {
-              var resultTooMuchData = new ResponseMessage<string>(new DpiResultInfo((byte)0x09));
+              var resultTooMuchData = new ResponseMessage<string>(new DpiResultInfo(0x09));
               // The log dump is limited to 25 bytes so long data does not flood the message.
               resultTooMuchData.ResultInfo.ErrorMessage.AppendLogInfo("Decoding Standard user text has > 16 bytes: " + standardUserTextBytes.ToByteString(25));
               ThreadInvoker.BeginInvoke(callback, resultTooMuchData);

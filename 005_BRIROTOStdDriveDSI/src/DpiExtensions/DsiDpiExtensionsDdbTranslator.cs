@@ -74,7 +74,7 @@ namespace BRIROTO.StdDrive.DSI.DpiExtensions
     {
       // Zero components is reported, so callers that loop over components never reach the
       // component reads that throw.
-      ThreadInvoker.BeginInvoke(callback, new ResponseMessage<byte>(userToken, ResultInfo.GetSuccessResult(), (byte)0, DateTime.UtcNow));
+      ThreadInvoker.BeginInvoke(callback, new ResponseMessage<byte>(userToken, ResultInfo.GetSuccessResult(), 0, DateTime.UtcNow));
     }
 
     public void ReadDpiComponentName( byte portNumber, ushort dpiComponentInstance, object userToken, MessagePriority priority, Response<string> callback )

@@ -60,7 +60,7 @@ namespace BRIROTO.StdDrive.DSI.DriveInfo
 				LastRead = update;
 			}
 
-			((DataManager)(ModuleData)Owner).FireDataRead(new DataChangingDatum(update, this, ResultInfo.GetSuccessResult()));
+			((ModuleData)Owner).FireDataRead(new DataChangingDatum(update, this, ResultInfo.GetSuccessResult()));
 		}
 
 		#endregion

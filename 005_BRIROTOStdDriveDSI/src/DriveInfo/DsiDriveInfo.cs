@@ -35,7 +35,7 @@ namespace BRIROTO.StdDrive.DSI.DriveInfo
 
 			// In boot mode there are no parameter definitions, so loading stops with success and
 			// didInitializeFrom stays None, leaving both port selects null.
-			if (((KindredData<DsiSupportBits>)(DeviceInfo.SupportBits.LastRead)).Value_Data.HasBit(DsiSupportBits.BootMode) == true)
+			if (DeviceInfo.SupportBits.LastRead.Value_Data.HasBit(DsiSupportBits.BootMode) == true)
 			{	// In download mode. No Parameter definitions support
 
 				return ResultInfo.GetSuccessResult();

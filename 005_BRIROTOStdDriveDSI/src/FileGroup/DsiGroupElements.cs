@@ -29,7 +29,7 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
 
         public bool CanUse(bool ignoreOfflineComm)
             {
-            var node = ((IDsiModuleData)this.Owner.Owner.Owner).Node;
+            var node = Owner.Owner.Owner.Node;
             // When offline is ignored and the link is wholly offline, the speed check is skipped
             // and the module counts as usable.
             if (!ignoreOfflineComm || !node.Connection.IsWhollyOffline())
@@ -103,7 +103,7 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
                         // identical data leaves the configuration unmarked.
                         if (!lastReadData.Value_Data.ArrayEquals(value.Value_Data))
                         {
-                            ((IDsiModuleData)this.Owner.Owner.Owner).DeviceInfo.ConfigValueChanged(value.UtcTimeStamp);
+                        Owner.Owner.Owner.DeviceInfo.ConfigValueChanged(value.UtcTimeStamp);
                         }
                     }
                 }

@@ -256,7 +256,7 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
                 }
             };
             // Fills the rest of the stored data from the module before returning.
-            configData.UpdateMelvizaData((IModuleData) Owner.Owner.Owner, true);
+            configData.UpdateMelvizaData(Owner.Owner.Owner, true);
             return configData;
         }
     }

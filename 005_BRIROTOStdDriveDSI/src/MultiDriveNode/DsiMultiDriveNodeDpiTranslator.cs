@@ -126,7 +126,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDriveNode
                 if(!toWrite.TryGetValue(i, out dataIn))
                     dataIn = new DsiCmdRefData()
                                 {
-                                    Command = new KindredData<DsiNetworkCommands>((DsiNetworkCommands) 0),
+                                    Command = new KindredData<DsiNetworkCommands>(0),
                                     InternalRef = new KindredData<DsiInternalValue>(new DsiInternalValue(0, DsiParameterType.SignedShort))
                                 };
                 dataOut.Add((Int16)dataIn.Command.Value_Data);

@@ -80,7 +80,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
         /// </summary>
         public int GetParValue(bool valid)
         {
-            return valid ? (int)m_validInternalValue : Parameter.DefaultInternalData.Value_Data.Value;
+            return valid ? m_validInternalValue : Parameter.DefaultInternalData.Value_Data.Value;
         }
 
         public IDsiDriveModbus Owner

@@ -37,7 +37,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
 			m_validInternalValue = validValue;
 
             // Read last known value from configuration database and translate into the external value
-            var lastRead = ((IChangingValue<DsiInternalValue>)parameter.InternalValue).LastRead;
+            var lastRead = parameter.InternalValue.LastRead;
             // The stored value is translated through GetIsValid, so LastRead is a bool from
             // construction on and the owner is told of it at once; m_validInternalValue must
             // already be set above this call.

@@ -116,7 +116,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
                             // below FirstSlave.
                             for (driveAddr = 0; driveAddr < firstSlave; driveAddr++)
                             {
-                                tmpDcsAddrList.Add((IDsiCommNodeAddr)null); 
+                                tmpDcsAddrList.Add(null); 
                             }
                             // The list always ends up with 5 entries. Addresses from FirstSlave to
                             // 4 map to consecutive parameters starting at parameterNumb. For

@@ -151,7 +151,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
         {
             // The address widens to ushort without loss; the range 1 to 247 is not checked here,
             // only in Validate.
-            var parData = new DsiInternalValue((ushort)data, Parameter.Descriptor.ParameterType);
+            var parData = new DsiInternalValue(data, Parameter.Descriptor.ParameterType);
             Parameter.InternalValue.BeginWrite(parData, priority, new UpdateToken<byte>(userToken, callback), WriteCallback);
         }
 
@@ -198,7 +198,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
                 // An address of 0 is taken as "no stored value": the parameter is reset and its
                 // value after the reset is used instead, unless the module data is flagged
                 // invalid, in which case the 0 is kept.
-                data = (byte)((IChangingValue<DsiInternalValue>)Parameter.InternalValue).LastRead.Value_Data.Value;
+                data = (byte)Parameter.InternalValue.LastRead.Value_Data.Value;
             }
 
             ((DsiParameterItem)Parameter).LoadConfigData(new DsiParameterItemConfigDataV2 { Value = data }, utcTimeStamp, options);
@@ -210,7 +210,7 @@ namespace BRIROTO.StdDrive.DSI.MultiDrive_Modbus
         /// <inheritdoc />
         public ResponseMessage<KindredData<byte>> SynchronousWrite(byte data, MessagePriority priority)
         {
-            var parData = new DsiInternalValue((ushort)data, Parameter.Descriptor.ParameterType);
+            var parData = new DsiInternalValue(data, Parameter.Descriptor.ParameterType);
             var response = Parameter.InternalValue.SynchronousWrite(parData, priority);
             return InterpretWriteResponse(response);
         }

@@ -71,7 +71,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             // This reads the cached internal value, not the update's payload. A value matching
             // neither the enabled nor the disabled value raises no callback, so the last reported
             // state stands.
-            int val = (int)(this.m_bootP.InternalValue.LastRead as KindredData).Value_Integer;
+            int val = (int)m_bootP.InternalValue.LastRead.Value_Integer;
 
             if (val == m_disabledValue)
             {
@@ -100,7 +100,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             }
             else
             {
-                val = (int)(this.m_bootP.InternalValue.LastRead as KindredData).Value_Integer;
+                val = (int)m_bootP.InternalValue.LastRead.Value_Integer;
             }
 
             if (val == m_disabledValue)

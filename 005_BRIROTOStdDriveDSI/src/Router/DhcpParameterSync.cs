@@ -68,7 +68,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             {
                 return;
             }
-            int val = (int)(this.m_dhcp.InternalValue.LastRead as KindredData).Value_Integer;
+            int val = (int)m_dhcp.InternalValue.LastRead.Value_Integer;
             // If two of the configured values are the same, the first match in the order
             // Parameters, BootP, DHCP wins. For example, if the BootP and DHCP values are both 2,
             // then 2 reads back as BootP.
@@ -115,7 +115,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             }
             else
             {
-                val = (byte)(this.m_dhcp.InternalValue.LastRead as KindredData).Value_Integer;
+                val = (byte)m_dhcp.InternalValue.LastRead.Value_Integer;
             }
 
             if (val == m_paramtersValue)

@@ -77,9 +77,9 @@ namespace BRIROTO.StdDrive.DSI.Router
                                 new SingleByteParameterSync((DsiParameterItem) item, UpdateSingleByteAddress, this);
                             // Change limits if possible
                             MinimumAddress =
-                                (byte) ((KindredData) ((DsiParameterItem) item).MinimumScaledData).Value_Integer;
+                                (byte)((DsiParameterItem)item).MinimumScaledData.Value_Integer;
                             MaximumAddress =
-                                (byte) ((KindredData) ((DsiParameterItem) item).MaximumScaledData).Value_Integer;
+                                (byte)((DsiParameterItem)item).MaximumScaledData.Value_Integer;
                         }
                         break;
 
@@ -890,7 +890,7 @@ namespace BRIROTO.StdDrive.DSI.Router
                     // The default node address is the drive parameter's default, shown as text.
                     // This requires m_configByteAddressSync to exist.
                     table.Rows.Add(Resources.Configured, SingleByteAddress.ToString(),
-                                   ((KindredData) m_configByteAddressSync.Parameter.DefaultInternalData).Value_String);
+                                   m_configByteAddressSync.Parameter.DefaultInternalData.Value_String);
                     break;
 
                 case NetworkType.EthernetIP:
@@ -913,14 +913,14 @@ namespace BRIROTO.StdDrive.DSI.Router
                             // the catalog attributes. For example, with default attributes a
                             // parameter default of 2 shows as DHCP. If there is no sync object,
                             // the default column is left empty.
-                            defType = ((KindredData) m_dhcpSync.Parameter.DefaultInternalData).Value_Integer ==
+                            defType = m_dhcpSync.Parameter.DefaultInternalData.Value_Integer ==
                                       m_dhcpSync.ParamtersValue
                                           ? Resources.Manual
-                                          : ((KindredData) m_dhcpSync.Parameter.DefaultInternalData).Value_Integer ==
+                                          : m_dhcpSync.Parameter.DefaultInternalData.Value_Integer ==
                                             m_dhcpSync.BootPValue
                                                 ? Resources.BootP
                                                 :
-                                                    ((KindredData) m_dhcpSync.Parameter.DefaultInternalData).Value_Integer
+                                                    m_dhcpSync.Parameter.DefaultInternalData.Value_Integer
                                                     ==
                                                     m_dhcpSync.DHCPValue
                                                         ? Resources.DHCP
@@ -934,10 +934,10 @@ namespace BRIROTO.StdDrive.DSI.Router
                         {
                             // When BootP is off, the default source column stays empty even if a
                             // BootP sync exists.
-                            defType = ((KindredData) m_bootPSync.Parameter.DefaultInternalData).Value_Integer ==
+                            defType = m_bootPSync.Parameter.DefaultInternalData.Value_Integer ==
                                       m_bootPSync.DisabledValue
                                           ? Resources.Manual
-                                          : ((KindredData) m_bootPSync.Parameter.DefaultInternalData).Value_Integer ==
+                                          : m_bootPSync.Parameter.DefaultInternalData.Value_Integer ==
                                             m_bootPSync.EnabledValue
                                                 ? Resources.BootP
                                                 : Resources.Unknown;

@@ -143,13 +143,13 @@ namespace BRIROTO.StdDrive.DSI.Router
             synchronizing = true;
             //convert from DSI address value to the actual internal data
             DsiParameterInternalValue internalValue = (DsiParameterInternalValue)this.IP1.InternalValue;
-            internalValue.LastRead = this.IP1.GetFullInternalData((ushort)address.IPAddressByte0, utcTimeStamp);
+            internalValue.LastRead = this.IP1.GetFullInternalData(address.IPAddressByte0, utcTimeStamp);
             internalValue = (DsiParameterInternalValue)this.IP2.InternalValue;
-            internalValue.LastRead = this.IP2.GetFullInternalData((ushort)address.IPAddressByte1, utcTimeStamp);
+            internalValue.LastRead = this.IP2.GetFullInternalData(address.IPAddressByte1, utcTimeStamp);
             internalValue = (DsiParameterInternalValue)this.IP3.InternalValue;
-            internalValue.LastRead = this.IP3.GetFullInternalData((ushort)address.IPAddressByte2, utcTimeStamp);
+            internalValue.LastRead = this.IP3.GetFullInternalData(address.IPAddressByte2, utcTimeStamp);
             internalValue = (DsiParameterInternalValue)this.IP4.InternalValue;
-            internalValue.LastRead = this.IP4.GetFullInternalData((ushort)address.IPAddressByte3, utcTimeStamp);
+            internalValue.LastRead = this.IP4.GetFullInternalData(address.IPAddressByte3, utcTimeStamp);
             synchronizing = false;
         }
 

@@ -53,7 +53,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             }
             // The value is truncated to a byte, not range-checked. For example, 258 is reported as
             // 2.
-            byte address = (byte)(this.m_nodeAddress.ScaledValue.LastRead as KindredData).Value_Integer;
+            byte address = (byte)m_nodeAddress.ScaledValue.LastRead.Value_Integer;
             m_callback.Invoke(address);
         }
 
@@ -75,7 +75,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             {
                 // Offline, the last cached value is reported, with the same byte truncation as the
                 // update handler.
-                address = (byte)(this.m_nodeAddress.ScaledValue.LastRead as KindredData).Value_Integer;
+                address = (byte)m_nodeAddress.ScaledValue.LastRead.Value_Integer;
             }
             m_callback.Invoke(address);
         }
@@ -107,7 +107,7 @@ namespace BRIROTO.StdDrive.DSI.Router
             synchronizing = true;
             //convert from DSI address value to the actual internal data
             DsiParameterInternalValue internalValue = (DsiParameterInternalValue)this.m_nodeAddress.InternalValue;
-            internalValue.LastRead = this.m_nodeAddress.GetFullInternalData((ushort)address, utcTimeStamp);
+            internalValue.LastRead = this.m_nodeAddress.GetFullInternalData(address, utcTimeStamp);
             synchronizing = false;
         }
 

@@ -816,7 +816,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             // A Boolean value that does not parse becomes false. A String keeps the text as it is.
             if (dataType == DataType.Boolean)
             {
-                value = (bool)false;
+                value = false;
                 bool rtValue;
                 if (bool.TryParse(input, out rtValue))
                 {
@@ -1386,8 +1386,8 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
             // Null bounds from the runtime are shown as the full range of the type, which matches
             // the null bounds written for Boolean and String tags.
-            double _minValue = UpdateNullToDefaultValueForMin((double?)extTag.MinValue, _dataType);
-            double _maxValue = UpdateNullToDefaultValueForMax((double?)extTag.MaxValue, _dataType);
+            double _minValue = UpdateNullToDefaultValueForMin(extTag.MinValue, _dataType);
+            double _maxValue = UpdateNullToDefaultValueForMax(extTag.MaxValue, _dataType);
             string _address = extTag.Address;
             string _controller = extTag.Controller;
             string _description = extTag.Description;

@@ -266,7 +266,7 @@ namespace BRIROTO.GUI.Properties.DpiProperties.CommEditControls
             // Backspace must pass the filter, or the user could not delete digits.
             char nonNumberEntered = '\b';
             // Allows only digits and Backspace
-            e.Handled = !char.IsDigit(e.KeyChar) && e.KeyChar != (char)nonNumberEntered;
+            e.Handled = !char.IsDigit(e.KeyChar) && e.KeyChar != nonNumberEntered;
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace JALROTIX.PVcSettingsPackage.Communication
                         if (null != moduleContent)
                         {
                             var strContent = moduleContent.ToString();
-                            var newRow = _propDataGrid.Rows[rowIdx] as DataGridViewRow;
+                            var newRow = _propDataGrid.Rows[rowIdx];
                             foreach (var subProp in subProperties)
                             {
                                 FillValueForProperties(strContent, newRow, subProp);

@@ -604,7 +604,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                     {
                         for (int i = 0; i < jBlockResponses.Count; i++)
                         {
-                            string resp = ((object)jBlockResponses[i]).ToString();
+                            string resp = jBlockResponses[i].ToString();
                             if (!IsResponseError(resp))
                             {
                                 JToken jcmdData = jBlockResponses[i].SelectToken("cmdData");
@@ -689,7 +689,7 @@ namespace JALROTIX.PVcBridgePackage.Services
                     {
                         for (int i = 0; i < jBlockResponses.Count; i++)
                         {
-                            string resp = ((object)jBlockResponses[i]).ToString();
+                            string resp = jBlockResponses[i].ToString();
                             if (!IsResponseError(resp))
                             {
                                 results[i] = true;

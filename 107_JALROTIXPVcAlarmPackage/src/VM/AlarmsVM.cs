@@ -37,7 +37,7 @@ namespace JALROTIX.PVcAlarmPackage.VM
         /// </summary>
         public static int MAX_ALARMS
         {
-            get { return (int)1000; }
+            get { return 1000; }
         }
         #endregion
 

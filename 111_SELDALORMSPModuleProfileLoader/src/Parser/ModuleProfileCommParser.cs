@@ -791,8 +791,8 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             // are truncated, and shorter lists were already zero-padded above. For example, RAWord
             // values "1" and "0x0203" with NumOfBytes 6 give 01 00 03 02 00 00 on a little-endian
             // machine. With NumOfBytes 3, the same values give only 01 00 03.
-            Array.Resize(ref defConfigDataMaxLength, (int)configDataNum);
-            defConfigData.CopyTo(0, defConfigDataMaxLength, 0, (int)configDataNum);
+            Array.Resize(ref defConfigDataMaxLength, configDataNum);
+            defConfigData.CopyTo(0, defConfigDataMaxLength, 0, configDataNum);
             return defConfigDataMaxLength.ToList();
         }
 

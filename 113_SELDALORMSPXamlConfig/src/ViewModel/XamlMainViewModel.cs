@@ -52,7 +52,7 @@ namespace SELDALOR.MSP.XamlConfig.ViewModel
         /// </summary>
         public void InitializedHandler(object sender, RoutedEventArgs e)
         {
-            XamlPageStyleHelper.UpdateXamlPageStyle(sender, (IXamlMainViewModel)this);
+            XamlPageStyleHelper.UpdateXamlPageStyle(sender, this);
         }
     }
 }

@@ -165,7 +165,7 @@ namespace BRIROTO.GUI.Properties.DsiProperties.ConfigRev
             //grab exchanges and build our list
             if (m_validCfgRev.Count == 0)
             {
-                ResponseMessage<List<IDsiExchangeModule>> response = ((IDsiNode)m_devInfo.Node).ModuleManagement.GetModuleExchanges((int)m_devInfo.Port);
+                ResponseMessage<List<IDsiExchangeModule>> response = ((IDsiNode)m_devInfo.Node).ModuleManagement.GetModuleExchanges(m_devInfo.Port);
                 if (response.ResultInfo.IsSuccess)
                 {
                     m_availableConfig = new List<DsiConfigInfo>();

@@ -238,7 +238,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 
             (Selection.Tag as PvcNodeProperties).PropertyChanged += new PropertyChangedEventHandler(PvcPropertyChanged);
 
-            IAcfDocument pDoc = Selection.Library as IAcfDocument;
+            IAcfDocument pDoc = Selection.Library;
             // Subscribed here and removed in Delete, so each node must be post-initialized at most
             // once or the handlers run twice.
             pDoc.DocumentSaving += new EventHandler<AcfDocumentSavingEventArgs>(OnDocumentSaving);
@@ -446,7 +446,7 @@ namespace SELDALOR.PVC.vsx.Nodes
 
             if (Selection != null)
             {
-            IAcfDocument pDoc = Selection.Library as IAcfDocument;
+            IAcfDocument pDoc = Selection.Library;
             // Detaches the save handlers added in PostInit; a new delegate on the same target and
             // method still matches.
             pDoc.DocumentSaving -= new EventHandler<AcfDocumentSavingEventArgs>(OnDocumentSaving);

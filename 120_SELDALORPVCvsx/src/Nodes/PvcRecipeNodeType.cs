@@ -111,7 +111,7 @@ namespace SELDALOR.PVC.vsx.Nodes
             acfResourceTreeNode.SetUniqueID(name);                      
 
             // The library should know about the RecipeNode that is being added...
-            ((acfPvcNode.Selection.CamProject as PvcLibrary).PvcRecipeNode) = (acfResourceTreeNode as PvcRecipeNode);
+            ((acfPvcNode.Selection.CamProject as PvcLibrary).PvcRecipeNode) = acfResourceTreeNode;
             // The isDirty flag is used to determine whether or not we should write the PVC file.
             (acfPvcNode.Selection.CamProject as PvcLibrary).IsDirty = true;
             // The hierarchy update is skipped when the organizer service is absent; the node stays

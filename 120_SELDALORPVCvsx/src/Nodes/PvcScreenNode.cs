@@ -204,7 +204,7 @@ namespace SELDALOR.PVC.vsx.Nodes
                }
          
                {
-                  PvcScreenNode screenNode = this as PvcScreenNode;
+                  PvcScreenNode screenNode = this;
                   if (screenNode != null)
                   {
                      PvcScreenNodeProperties properties = screenNode.Selection.Tag as PvcScreenNodeProperties;

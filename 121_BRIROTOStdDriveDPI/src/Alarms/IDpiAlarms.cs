@@ -61,7 +61,7 @@ namespace BRIROTO.StdDrive.DPI.Alarms
         {
             // Only the two clear commands and the zero value are accepted; any other value fails
             // validation before a write is attempted.
-            if( data == DpiAlarmService.ClearAlarmQueue || data == DpiAlarmService.ClearAlarms || (Byte)data == 0 )
+            if( data == DpiAlarmService.ClearAlarmQueue || data == DpiAlarmService.ClearAlarms || data == 0 )
             {
                 return new ValidateResponse<DpiAlarmService>(data);
             }

@@ -213,7 +213,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
         /// </summary>
         private ResultInfo TryCreateInternalFromString(string value, IFormatProvider formatProvider, out DpiParameterData result)
         {
-            result = new DpiBitArray((byte)0);
+            result = new DpiBitArray(0);
 
             uint tryUInt;
             var success = uint.TryParse(value, NumberStyles.Integer, formatProvider, out tryUInt);

@@ -101,7 +101,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
 			{
 				// Packs as slot*10000 + parameter, e.g. slot 2, parameter 145 gives 20145; the
 				// cast keeps only the low 16 bits, so an invalid instance's -1 becomes 65535.
-				uint result = ((uint)m_Slot) * ParamOffset + (ushort)m_Parameter;
+				uint result = m_Slot * ParamOffset + (ushort)m_Parameter;
 				if (m_Bit.HasValue)
 				{
 					// With a bit the packed value gains two decimal digits, e.g. 20145 with bit 3

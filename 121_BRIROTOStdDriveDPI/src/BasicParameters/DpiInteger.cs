@@ -260,21 +260,21 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
          {
             // Negative values are written as the two's complement of the magnitude held in lo.
             // Only the low 32 bits of the mantissa are used.
-            if (m_value.IsNegative) { return new byte[] { (byte)-(long)m_value.lo }; }
+            if (m_value.IsNegative) { return new byte[] { (byte)-m_value.lo }; }
             return new byte[] { (byte)m_value.lo };
          }
          else if (DataType == DpiParameterType.Int16)
          {
-            if (m_value.IsNegative) { return BitConverter.GetBytes((short)-(long)m_value.lo); }
+            if (m_value.IsNegative) { return BitConverter.GetBytes((short)-m_value.lo); }
             return BitConverter.GetBytes((ushort)m_value.lo);
          }
-         if (m_value.IsNegative) { return BitConverter.GetBytes((int)(-(long)m_value.lo)); }
-         return BitConverter.GetBytes((uint)m_value.lo);
+         if (m_value.IsNegative) { return BitConverter.GetBytes((int)(-m_value.lo)); }
+         return BitConverter.GetBytes(m_value.lo);
       }
 
       public override uint GetUIntToWrite()
       {
-         if (m_value.IsNegative) { return (uint)(-(long)m_value.lo); }
+         if (m_value.IsNegative) { return (uint)(-m_value.lo); }
          return m_value.lo;
       }
 
@@ -297,7 +297,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
          ushort wValue;
          // Uses the magnitude truncated to 16 bits. A result of zero is forced to 1 so the value
          // can serve as a multiplier or divisor without yielding zero.
-         if (m_value.IsNegative) { wValue = (ushort)-(long)m_value.lo; }
+         if (m_value.IsNegative) { wValue = (ushort)-m_value.lo; }
          else { wValue = (ushort)m_value.lo; }
 
          if (wValue == 0)
@@ -313,7 +313,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
 
       protected override short GetArithmaticScaler()
       {
-         if (m_value.IsNegative) { return (short)-(long)m_value.lo; }
+         if (m_value.IsNegative) { return (short)-m_value.lo; }
          return (short)m_value.lo;
       }
 
@@ -350,7 +350,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
          get
          {
             // Built from lo alone, so it ignores decimal places and any higher mantissa bits.
-            if (m_value.IsNegative) { return -(long)m_value.lo; }
+            if (m_value.IsNegative) { return -m_value.lo; }
             return m_value.lo;
          }
       }
@@ -483,7 +483,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
             // Goes through double, so large mantissas can lose precision. A negative shift
             // truncates, for example 12.345 to 2 places gives 12.34. The method always returns
             // true.
-            ulong shiftedValue = (ulong)((double)lowerLong * Math.Pow(10.0F, shift));
+            ulong shiftedValue = (ulong)(lowerLong * Math.Pow(10.0F, shift));
             dValue = new CustomDecimal(shiftedValue, decimalPlaces, IsNegative).m_value;
             return true;
          }

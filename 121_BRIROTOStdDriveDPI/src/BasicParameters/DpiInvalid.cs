@@ -40,7 +40,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
     /// <summary>
     /// Always writes four zero bytes, even though the declared size is 0.
     /// </summary>
-    public override byte[] GetBytesToWrite() { return BitConverter.GetBytes((int)0); }
+    public override byte[] GetBytesToWrite() { return BitConverter.GetBytes(0); }
 
     public override uint GetUIntToWrite()
     {

@@ -167,7 +167,7 @@ namespace BRIROTO.StdDrive.DPI.BasicParameters
                // correctly. The cast assumes the other value is a DpiInteger.
                return ((double)Value).CompareTo((double)(other as DpiInteger).Value);
             case DpiParameterType.Char:
-               return Value.CompareTo((float)(other as DpiChar).Value);
+               return Value.CompareTo((other as DpiChar).Value);
             case DpiParameterType.Invalid:
                return Value.CompareTo(0);
             case DpiParameterType.Single:

@@ -77,7 +77,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
 
           // The port number is narrowed to a byte before widening, so only the low 8 bits are used
           // as the node address.
-          var response = Translator.ReadMessageFragmentSize(this.Port.Number, IsVirtualDevice, (ushort)(byte)portNumber, MessagePriority.Low);
+          var response = Translator.ReadMessageFragmentSize(this.Port.Number, IsVirtualDevice, (byte)portNumber, MessagePriority.Low);
           if (!response.ResultInfo.IsSuccess)
           {
             // Should fail or not?  I think we should fail - because config sync alerts and device header (both using messaging)

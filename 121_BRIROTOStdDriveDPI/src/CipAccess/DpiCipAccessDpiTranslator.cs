@@ -61,9 +61,9 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.READ_CMD;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)CipClassType.CipAccess;
+            msg.ClassNumber = CipClassType.CipAccess;
             msg.InstanceNumber = 0x0000;
-            msg.AttributeNumber = (byte)CipAccessAttribute.MaxInstance;
+            msg.AttributeNumber = CipAccessAttribute.MaxInstance;
             msg.Priority = priority;
             return msg;
         }
@@ -87,9 +87,9 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.READ_CMD;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)CipClassType.CipAccess;
+            msg.ClassNumber = CipClassType.CipAccess;
             msg.InstanceNumber = instance;
-            msg.AttributeNumber = (byte)CipAccessAttribute.MessageFragmentSize;
+            msg.AttributeNumber = CipAccessAttribute.MessageFragmentSize;
             msg.Priority = priority;
             return msg;
         }
@@ -134,9 +134,9 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.WRITE_CMD;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)CipClassType.CipAccess;
+            msg.ClassNumber = CipClassType.CipAccess;
             msg.InstanceNumber = connectedPort;
-            msg.AttributeNumber = (byte)CipAccessAttribute.DataToSend;
+            msg.AttributeNumber = CipAccessAttribute.DataToSend;
             msg.ServiceData = dataToSend.ToArray();
             msg.Priority = priority;
             return msg;
@@ -256,7 +256,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
             int bytesLeft = cipSourceData.Length;
             // Rounded up so a partial final chunk still gets its own fragment; a zero
             // maxFragmentSize would make this division meaningless.
-            uint totalPackets = (uint)Math.Ceiling((double)bytesLeft / (double)maxFragmentSize);
+            uint totalPackets = (uint)Math.Ceiling(bytesLeft / (double)maxFragmentSize);
             for (ushort fragmentIndex = 0; fragmentIndex < totalPackets; fragmentIndex++)
             {
                 CipAccessSendMessageData sendData = new CipAccessSendMessageData();
@@ -303,7 +303,7 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
                 // Each write also carries the two-byte fragment id, so a fragment holds at most
                 // maxFragmentSize minus 2 bytes.
                 int payloadSize = maxFragmentSize - 2;
-                uint totalPackets = (uint)Math.Ceiling((double)cipSourceData.Length / (double)payloadSize);
+                uint totalPackets = (uint)Math.Ceiling(cipSourceData.Length / (double)payloadSize);
                 for (ushort fragmentIndex = 0; fragmentIndex < totalPackets; fragmentIndex++)
                 {
                     CipAccessSendMessageData sendData = new CipAccessSendMessageData();
@@ -434,9 +434,9 @@ namespace BRIROTO.StdDrive.DPI.CipAccess
             DpiMessage msg = new DpiMessage();
             msg.ServiceType = DpiService.READ_CMD;
             msg.Path = MessagePath(portNumber, virtualPort);
-            msg.ClassNumber = (byte)CipClassType.CipAccess;
+            msg.ClassNumber = CipClassType.CipAccess;
             msg.InstanceNumber = connectedPort;
-            msg.AttributeNumber = (byte)CipAccessAttribute.ReceivedData;
+            msg.AttributeNumber = CipAccessAttribute.ReceivedData;
             msg.Priority = priority;
             // The fragment to fetch goes as two bytes in BitConverter's machine byte order.
             msg.ServiceData = BitConverter.GetBytes(fragmentNumber);

@@ -148,7 +148,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
         {
             // The typed response is returned through the untyped interface, where callers receive
             // it as the base type.
-            return this.SynchronousRead( priority ) as ResponseMessage;
+            return this.SynchronousRead( priority );
         }
         #endregion IChangingValue Members
 

@@ -143,7 +143,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
 
         ResponseMessage IReadableValue.SynchronousRead( MessagePriority priority )
         {
-            return this.SynchronousRead( priority ) as ResponseMessage;
+            return this.SynchronousRead( priority );
         }
         #endregion IChangingValue Members
 

@@ -37,7 +37,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
 
 
          //set up updatable info from parameter's last read
-         KindredData<DpiParameterData> raw = ((IChangingValue<DpiParameterData>)parameter.InternalValue).LastRead;
+         KindredData<DpiParameterData> raw = parameter.InternalValue.LastRead;
          // Seeds LastRead from the parameter's cached read so the value has data before any bus
          // traffic. This also fires a data-read event on the owner during construction.
          UpdateValue(raw.Value_Data.GetUIntToWrite(), raw.UtcTimeStamp);

@@ -36,7 +36,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
 
 
          //set up updatable info from parameter's last read
-         KindredData<DpiParameterData> raw = ((IChangingValue<DpiParameterData>)parameter.InternalValue).LastRead;
+         KindredData<DpiParameterData> raw = parameter.InternalValue.LastRead;
          // Seeds LastRead from the parameter's cached read. This fires a data-read event on the
          // owning comm class while the peer I/O object is still being built.
          UpdateValue(raw.Value_Data.GetUIntToWrite(), raw.UtcTimeStamp);

@@ -160,7 +160,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
             DatalinkValueInfo parameter = GetFullValue(value);
 
             return new KindredData<DatalinkValueInfo>(timestamp, parameter,
-                parameter.TextEditDisplay, (double)value, (decimal)value);
+                parameter.TextEditDisplay, value, value);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace BRIROTO.StdDrive.DPI.CommIo
             DatalinkValueInfo parameter = GetFullValue(value);
 
             return new KindredData<uint>(timestamp, value,
-                parameter.TextEditDisplay, (double)value, (decimal)value);
+                parameter.TextEditDisplay, value, value);
         }
 
         /// <summary>

@@ -362,7 +362,7 @@ namespace BRIROTO.StdDrive.DPI.Config {
 					if (instances[i].Descriptor.IsBitSetUInt32(DpiConfigInstanceDescriptor.StorageInstance)) {
 						readResult = taskData.TryTask(instances[i].NumberOfBlocks.SynchronousRead, priority).ResultInfo;
 						if (!readResult.IsSuccess) { return new ResponseMessage<uint>(readResult); }
-						requiredLoadRatio += (uint)instances[i].NumberOfBlocks.LastRead.Value_Data;
+						requiredLoadRatio += instances[i].NumberOfBlocks.LastRead.Value_Data;
 					}
 				}
 			}
@@ -404,7 +404,7 @@ namespace BRIROTO.StdDrive.DPI.Config {
 			for (int i = 1; i < instances.Count; i++) {
 				if (instances[i].Descriptor.IsBitSetUInt32(DpiConfigInstanceDescriptor.StorageInstance) && instances[i].NumberOfBlocks.LastRead.Value_Data != 0) {
 					needReading.Add(instances[i]);
-					loadList.Add((uint)instances[i].NumberOfBlocks.LastRead.Value_Data);
+					loadList.Add(instances[i].NumberOfBlocks.LastRead.Value_Data);
 				}
 			}
 			ResultInfo result;

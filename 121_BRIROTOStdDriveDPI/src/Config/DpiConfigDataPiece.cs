@@ -17,11 +17,11 @@ namespace BRIROTO.StdDrive.DPI.Config
 		/// A shared mutable instance; GetDefault returns a fresh one each call.
 		/// </summary>
 		[Obsolete("Use GetDefault instead")]
-		public static DpiConfigDataPiece Default = new DpiConfigDataPiece(new DpiConfigId(0, 0, 0), (byte)0, string.Empty, string.Empty);
+		public static DpiConfigDataPiece Default = new DpiConfigDataPiece(new DpiConfigId(0, 0, 0), 0, string.Empty, string.Empty);
 
 		public static DpiConfigDataPiece GetDefault()
 		{
-			return new DpiConfigDataPiece(new DpiConfigId(0, 0, 0), (byte)0, string.Empty, string.Empty);
+			return new DpiConfigDataPiece(new DpiConfigId(0, 0, 0), 0, string.Empty, string.Empty);
 		}
 
 		/////////////////////////////////////////////////////////////////////////////

@@ -55,7 +55,7 @@ namespace BRIROTO.StdDrive.DPI.Config
         {
             // Reads a bit flag from the device's download options. When it is set,
             // reset-to-defaults data is left out of the download.
-            Boolean excludeResetToDefaults = EnumHelper.IsBitSetUInt32(((IDpiModuleData)Owner).DeviceInfo.DownloadXmlOptions, DpiXmlLoadOptions.ExcludeResetToDefault);
+            Boolean excludeResetToDefaults = EnumHelper.IsBitSetUInt32(Owner.DeviceInfo.DownloadXmlOptions, DpiXmlLoadOptions.ExcludeResetToDefault);
 
             downloadPieces = new List<DpiConfigDataPiece>();
             DpiConfigId resetLocation = DpiConfigDataPiece.GetDefault().Location;
@@ -210,7 +210,7 @@ namespace BRIROTO.StdDrive.DPI.Config
                     results.Add(new DpiConfigBlock((UInt16)results.Count, blockData));
                 }
             }
-            else if(!excludeResetToDefaults && !EnumHelper.IsBitSetUInt32(((IDpiModuleData)Owner).DeviceInfo.DownloadXmlOptions, DpiXmlLoadOptions.ResetInIndividualMessage))
+            else if(!excludeResetToDefaults && !EnumHelper.IsBitSetUInt32(Owner.DeviceInfo.DownloadXmlOptions, DpiXmlLoadOptions.ResetInIndividualMessage))
             {
                 // Slot 0 holds a default placeholder that the packing loop skips. Here it becomes
                 // the real reset-to-defaults piece, but only when no order-dependant layout
@@ -486,11 +486,11 @@ namespace BRIROTO.StdDrive.DPI.Config
             // A real module accepts only real or dual-port data, and a virtual module only virtual
             // or dual-port data. Any other load type is a caller error, so an exception is thrown
             // rather than a failure result returned.
-            if (((IDpiModuleData)m_owner.DeviceInfo).IsRealDevice && parsed.LoadType != DpiConfigLoadType.RealData && parsed.LoadType != DpiConfigLoadType.DualPort)
+            if (m_owner.DeviceInfo.IsRealDevice && parsed.LoadType != DpiConfigLoadType.RealData && parsed.LoadType != DpiConfigLoadType.DualPort)
             {
                 throw new ArgumentException("cannot apply config data to module.  You can only apply real data");
             }
-            if (((IDpiModuleData)m_owner.DeviceInfo).IsVirtualDevice && parsed.LoadType != DpiConfigLoadType.VirtualData && parsed.LoadType != DpiConfigLoadType.DualPort)
+            if (m_owner.DeviceInfo.IsVirtualDevice && parsed.LoadType != DpiConfigLoadType.VirtualData && parsed.LoadType != DpiConfigLoadType.DualPort)
             {
                 throw new ArgumentException("cannot apply config data to module.  You can only apply virtual data");
             }

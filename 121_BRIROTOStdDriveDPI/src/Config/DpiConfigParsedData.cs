@@ -188,11 +188,11 @@ namespace BRIROTO.StdDrive.DPI.Config
 
          if (HeaderBlock1.IsNotNull() && HeaderBlock2.IsNotNull() && SubDataStores.Count == 0)
          {
-            if((byte)HeaderBlock2.SourceType == 0 || HeaderBlock2.SourceType == DpiConfigSourceType.RealData)
+            if(HeaderBlock2.SourceType == 0 || HeaderBlock2.SourceType == DpiConfigSourceType.RealData)
             {
                LoadType = DpiConfigLoadType.RealData;
                return;
-            } else if(HeaderBlock2.SourceType == DpiConfigSourceType.VirtualData && (ModuleId)HeaderBlock2.HostId != (ModuleId)null)
+            } else if(HeaderBlock2.SourceType == DpiConfigSourceType.VirtualData && HeaderBlock2.HostId != null)
             {
                LoadType = DpiConfigLoadType.VirtualData;
                return;

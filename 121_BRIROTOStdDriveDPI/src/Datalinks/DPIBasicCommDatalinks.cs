@@ -158,7 +158,7 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
 
             if (targetAccessable)
             {
-                IDpiBasicCommDatalinks targetDataLinksBasic = targetDataLinks as IDpiBasicCommDatalinks;
+                IDpiBasicCommDatalinks targetDataLinksBasic = targetDataLinks;
                 // Refreshes the target from its latest reads so both sides are compared on current
                 // values.
                 targetDataLinksBasic.SetupDatalinks();

@@ -96,7 +96,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
         {
             // With the example above, 15 + (10 << 8) + (2020 << 16) = 132384783. The sum fits in
             // an int because the year is at most 9999.
-            decimal encodedData = (decimal)((data.Day + (data.Month << 8 )+ (data.Year << 16)));
+            decimal encodedData = (data.Day + (data.Month << 8) + (data.Year << 16));
             return new KindredData<DateTime>(timeStamp, data, data.ToShortDateString(), encodedData);
         }
 

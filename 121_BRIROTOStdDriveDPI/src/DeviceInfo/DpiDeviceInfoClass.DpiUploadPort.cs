@@ -405,7 +405,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
           // device's upload options nor the caller force piecemeal. Otherwise configuration data
           // is read part by part instead.
           if (configClass.IsSupported &&
-            !EnumHelper.IsBitSetUInt32(((IDpiModuleData)Owner).DeviceInfo.UploadXmlOptions, DpiXmlLoadOptions.ForcePiecemeal) &&
+            !EnumHelper.IsBitSetUInt32(Owner.DeviceInfo.UploadXmlOptions, DpiXmlLoadOptions.ForcePiecemeal) &&
             !EnumHelper.IsBitSetUInt32(uploadData.Options, DpiUploadOptions.Piecemeal))
           {
             performSerialConfigRead = true;
@@ -607,10 +607,10 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
           }
 
           // Everything looks good, so push to the base-cache
-          if (!object.ReferenceEquals(((IModuleData)Owner).BaseCache, null) &&
+          if (!object.ReferenceEquals(Owner.BaseCache, null) &&
             EnumHelper.IsBitSetUInt32(uploadData.Options, DpiUploadOptions.PushToBaseCache))
           {
-            ((IModuleData)Owner).Owner.PushConfigDataToBaseCache(LoadConfigOptions.Alias);
+                        Owner.Owner.PushConfigDataToBaseCache(LoadConfigOptions.Alias);
           }
 
           return responseData;

@@ -193,7 +193,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
 			{
 				// Completion is set before each piece is sent, so the value runs from 0 up to
 				// (n-1)/n; with 4 pieces it shows 0, 0.25, 0.5, 0.75.
-				downloadData.TaskData.ProgressTask.UpdateCompletion((double)i / (double)downloadPieces.Count, downloadPieces[i].WriteProgressText);
+				downloadData.TaskData.ProgressTask.UpdateCompletion(i / (double)downloadPieces.Count, downloadPieces[i].WriteProgressText);
 				var writeResult = taskData.TryTask(WritePiece, downloadPieces[i], downloadData.Priority).ResultInfo;
 				// Stops at the first failed piece; earlier pieces stay written on the drive.
 				if (!writeResult.IsSuccess)

@@ -128,13 +128,13 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
             // different result codes so the log shows which side of 16 the data fell on.
             if (bytes.Length < 16)
             {
-                ResponseMessage<string> lowResponse = new ResponseMessage<string>(new DpiResultInfo((byte)0xE1));
+                ResponseMessage<string> lowResponse = new ResponseMessage<string>(new DpiResultInfo(0xE1));
                 lowResponse.ResultInfo.ErrorMessage.AppendLogInfo("Decoding Standard user text has < 16 bytes: " + bytes.ToByteString());
                 return lowResponse;
             }
             if (bytes.Length > 16)
             {
-                ResponseMessage<string> highResponse = new ResponseMessage<string>(new DpiResultInfo((byte)0x09));
+                ResponseMessage<string> highResponse = new ResponseMessage<string>(new DpiResultInfo(0x09));
                 // Longer input is cut off at 25 bytes in the log text, so a large buffer does not
                 // flood the log.
                 highResponse.ResultInfo.ErrorMessage.AppendLogInfo("Decoding Standard user text has > 16 bytes: " + bytes.ToByteString(25));
@@ -670,7 +670,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
             // 0x09 instead of a partly read text.
             if (index != bytes.Length)
             {
-                stringResponse = new ResponseMessage<string>(new DpiResultInfo((byte)0x09));
+                stringResponse = new ResponseMessage<string>(new DpiResultInfo(0x09));
                 stringResponse.ResultInfo.ErrorMessage.AppendLogInfo("Decoding International user text didn't use all of expected data: " +
                     bytes.ToByteString(44));
             }

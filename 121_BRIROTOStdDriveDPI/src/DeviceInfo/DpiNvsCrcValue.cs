@@ -166,7 +166,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo
         {
           // "Any CRC changes in the system voids the signature"
           ((DpiAdcConfigSignatureValue)m_owner.AdcConfigSignature).SetInvalidSignature();
-          ((IDpiModuleData)Owner).Node.IsDirty = true;
+                    Owner.Node.IsDirty = true;
         }
 
         // IsValid becomes true on every assignment, including the one from SetLastRead; that

@@ -30,7 +30,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
             string text;
             // The language is reset to 0 before reading, so it stays 0 when the Language element
             // is missing.
-            Language = (StdDrvLanguage)0;
+            Language = 0;
 
             // Child elements with other names are skipped. If Language appears twice, the last
             // value wins.

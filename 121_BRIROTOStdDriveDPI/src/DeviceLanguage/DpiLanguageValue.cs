@@ -410,7 +410,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
          KindredData<StdDrvLanguage> typedData = (KindredData<StdDrvLanguage>)d;
          var config = new DpiDeviceLanguageConfigData {Language = typedData.Value_Data};
 
-         config.UpdateMelvizaData((IModuleData)this.Owner, true);
+         config.UpdateMelvizaData(Owner, true);
 
          return config;
       }

@@ -66,8 +66,8 @@ namespace BRIROTO.StdDrive.DPI.DeviceLanguage
                 // CachedDatabase.
                 didInitializeFrom |= InitializeFrom.Default;
             }
-            else if (canInitializeFrom.IsBitSetUInt32(InitializeFrom.CachedDatabase) && 
-                     ((IModuleData)Owner).Translator.DataSourceVersion >= DpiModuleData.Version1)
+            else if (canInitializeFrom.IsBitSetUInt32(InitializeFrom.CachedDatabase) &&
+                     Owner.Translator.DataSourceVersion >= DpiModuleData.Version1)
             {
                 //  load the data synchronously
                 ResultInfo result = base.SynchronousRead(MessagePriority.Initialization).ResultInfo;

@@ -906,7 +906,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
             //
             // CipRequestPath has (CipRequestPathSize * 2) bytes
             //
-            int length = (int)Csm.CipRequestPathSize * 2;
+            int length = Csm.CipRequestPathSize * 2;
             // The "+ 2" also guarantees the data-size field is present before BitConverter reads
             // it at the new offset.
             if (fullData.Length < i + length + 2)

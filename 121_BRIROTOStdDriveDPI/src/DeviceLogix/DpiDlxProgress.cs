@@ -192,7 +192,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceLogix
                     ((DpiDlxEditorMessaging)m_owner.CommAccess).UserCanceled = true;
                 }
                 TaskData.ProgressTask.UpdateCompletion(
-                        ((1.0) * ((double)m_currentPos / (double)(m_rangeMax - m_rangeMin))), m_message);
+                        ((1.0) * (m_currentPos / (double)(m_rangeMax - m_rangeMin))), m_message);
             }
 
             return HResult.S_OK;

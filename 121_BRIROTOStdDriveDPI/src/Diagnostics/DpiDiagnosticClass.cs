@@ -529,7 +529,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
 
         // The target's keys come from its Parameters list, and each item is looked up in Items.
         // The two are expected to hold the same keys.
-        foreach (ushort i in ((IDpiBasicParameters)diag).Parameters.Keys)
+        foreach (ushort i in diag.Parameters.Keys)
         {
           targetItems.Add(i, diag.Items[i]);
         }
@@ -743,7 +743,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
 
     public MelvizaModuleDataStore SaveConfigData()
     {
-      return SaveConfigData((SaveConfigOptions)0);
+      return SaveConfigData(0);
     }
 
     public MelvizaModuleDataStore SaveConfigData(SaveConfigOptions options)

@@ -471,12 +471,12 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 if (InternalOwner.IsInternational)
                 {
                     response = InternalOwner.Translator.ReadIntnlEnumText(InternalOwner.Port.Number,
-                        InternalOwner.IsVirtualDevice, Number, (byte)0, (byte)maxIndex, progressTask);
+                        InternalOwner.IsVirtualDevice, Number, 0, (byte)maxIndex, progressTask);
                 }
                 else
                 {
                     response = InternalOwner.Translator.ReadEnumText(InternalOwner.Port.Number,
-                        InternalOwner.IsVirtualDevice, Number, (byte)0, (byte)maxIndex, progressTask);
+                        InternalOwner.IsVirtualDevice, Number, 0, (byte)maxIndex, progressTask);
                 }
                 if (!response.ResultInfo.IsSuccess)
                 {

@@ -208,7 +208,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
             {
                 if (string.Compare(scaledString, EnumValues.Values[i], StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    scaledData = GetFullScaledData(DpiParameterData.Create((uint)EnumValues.Keys[i], (DpiParameterDescriptor)Descriptor), false, DateTime.UtcNow);
+                    scaledData = GetFullScaledData(DpiParameterData.Create(EnumValues.Keys[i], (DpiParameterDescriptor)Descriptor), false, DateTime.UtcNow);
                     return ResultInfo.GetSuccessResult();
                 }
             }

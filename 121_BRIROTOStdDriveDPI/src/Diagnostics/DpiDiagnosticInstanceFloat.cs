@@ -94,8 +94,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
             {
                 //Handle the returned error
                 r.ErrorMessage.Header = String.Format(
-                    ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                    ((IDpiModuleData)Owner).Port.Number,
+                    Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                    Owner.Port.Number,
                     Number);
                 return r;
             }
@@ -126,8 +126,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
             {
                 //Handle the returned error
                 r.ErrorMessage.Header = String.Format(
-                    ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                    ((IDpiModuleData)Owner).Port.Number,
+                    Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                    Owner.Port.Number,
                     Number);
                 return r;
             }
@@ -165,8 +165,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 {
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.AboveMaximum,
                         new ResultInfoErrorText(String.Format(
-                        ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                        ((IDpiModuleData)Owner).Port.Number,
+                        Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                        Owner.Port.Number,
                         Number),
                         String.Format(Resources.BeyondMax, value.ToString(), m_InternalMaximum.Current_Unlocked.Value_Data.ToString()))));
                 }
@@ -176,8 +176,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 {
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BelowMinimum,
                         new ResultInfoErrorText(String.Format(
-                        ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                        ((IDpiModuleData)Owner).Port.Number,
+                        Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                        Owner.Port.Number,
                         Number),
                         String.Format(Resources.BeyondMin, value.ToString(), m_InternalMinimum.Current_Unlocked.Value_Data.ToString()))));
                 }
@@ -211,8 +211,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 {
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.AboveMaximum,
                         new ResultInfoErrorText(String.Format(
-                        ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                        ((IDpiModuleData)Owner).Port.Number,
+                        Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                        Owner.Port.Number,
                         Number),
                         String.Format(Resources.BeyondMax, value.ToString(), m_ScaledMaximum.Current_Unlocked.Value_Data.ToString()))));
                 }
@@ -220,8 +220,8 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 {
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BelowMinimum,
                         new ResultInfoErrorText(String.Format(
-                        ((IDpiModuleData)Owner).IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
-                        ((IDpiModuleData)Owner).Port.Number,
+                        Owner.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header,
+                        Owner.Port.Number,
                         Number),
                         String.Format(Resources.BeyondMin, value.ToString(), m_ScaledMinimum.Current_Unlocked.Value_Data.ToString()))));
                 }

@@ -51,7 +51,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
         /// </summary>
         private string GetOutOfRangeHeader()
         {
-            IDpiModuleData module = (IDpiModuleData)Owner;
+            IDpiModuleData module = Owner;
             // Owner is cast to IDpiModuleData with no check, so an owner of any other type throws
             // InvalidCastException here.
             return string.Format(module.IsVirtualDevice ? Resources.DiagnosticHostOutOfRange_Header : Resources.DiagnosticOutOfRange_Header, module.Port.Number, Number);

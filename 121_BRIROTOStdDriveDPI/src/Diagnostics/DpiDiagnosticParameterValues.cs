@@ -76,16 +76,16 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                 var newReadData = new DpiDiagnosticOnlineFull
                     {
                     Base = m_owner.Base.LastRead.Value_Data,
-                    Default = ((IChangingValue<DpiParameterData>)m_owner.DefaultInternalData).LastRead.Value_Data.GetUIntToWrite(),
+                    Default = m_owner.DefaultInternalData.LastRead.Value_Data.GetUIntToWrite(),
                     Divisor = m_owner.Divisor.LastRead.Value_Data,
                     DpiDiagnosticDescriptor = m_owner.Descriptor,
                     DpiDiagnosticExtendedDescriptor = m_owner.ExtendedDescriptor,
-                    Maximum = ((IChangingValue<DpiParameterData>)m_owner.MaximumInternalData).LastRead.Value_Data.GetUIntToWrite(),
-                    Minimum = ((IChangingValue<DpiParameterData>)m_owner.MinimumInternalData).LastRead.Value_Data.GetUIntToWrite(),
+                    Maximum = m_owner.MaximumInternalData.LastRead.Value_Data.GetUIntToWrite(),
+                    Minimum = m_owner.MinimumInternalData.LastRead.Value_Data.GetUIntToWrite(),
                     Multiplier = m_owner.Multiplier.LastRead.Value_Data,
                     Offset = m_owner.Offset.LastRead.Value_Data,
                     DiagnosticName = m_owner.Name.LastRead.Value_Data,
-                    DiagnosticValue = ((IChangingValue<DpiParameterData>)m_owner.InternalValue).LastRead.Value_Data.GetUIntToWrite(),
+                    DiagnosticValue = m_owner.InternalValue.LastRead.Value_Data.GetUIntToWrite(),
                     Units = m_owner.Units.LastRead.Value_Data,
                     };
                 // Both the record and LastRead take the caller's time stamp, not the item times.

@@ -246,7 +246,7 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
 
             // The expected size comes from the descriptor's data size, so the descriptor must
             // match the item's real type or the value is decoded wrongly.
-            ResponseMessage<DpiParameterData> result = InterpretBaseDpi<DpiParameterData>(response, null, (Int32)DpiParameterExtensions.GetDataSize(descriptor), ref baseOffset);
+            ResponseMessage<DpiParameterData> result = InterpretBaseDpi<DpiParameterData>(response, null, descriptor.GetDataSize(), ref baseOffset);
 
             if (result.ResultInfo.IsSuccess)
             {

@@ -324,7 +324,7 @@ namespace BRIROTO.StdDrive.DPI.Faults
         {
             // Text, double and decimal forms are all taken from the raw ushort, for example 7
             // gives "7", 7.0 and 7m.
-            return new KindredData<ushort>(timeStamp, data, data.ToString(), (double)data, (decimal)data);
+            return new KindredData<ushort>(timeStamp, data, data.ToString(), data, data);
         }
 
         protected override void AsyncRead(MessagePriority priority, object userToken, Response<KindredData<ushort>> callback)

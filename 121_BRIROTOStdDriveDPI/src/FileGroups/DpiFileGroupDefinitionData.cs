@@ -128,7 +128,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
                     writer.WriteStartElement(XmlFile);
                     // A descriptor of 0 is left out, which matches the load side, where a missing
                     // Desc reads back as 0.
-                    if ((byte)fileData.Descriptor != 0)
+                    if (fileData.Descriptor != 0)
                     {
                         writer.WriteAttributeString(XmlDesc, Math2.ToHexString((byte)fileData.Descriptor));
                     }
@@ -147,7 +147,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
             foreach (var groupData in dpiFileDefinitionData.Groups)
             {
                 writer.WriteStartElement(XmlGroup);
-                if ((byte)groupData.Descriptor != 0)
+                if (groupData.Descriptor != 0)
                 {
                     writer.WriteAttributeString(XmlDesc, Math2.ToHexString((byte)groupData.Descriptor));
                 }

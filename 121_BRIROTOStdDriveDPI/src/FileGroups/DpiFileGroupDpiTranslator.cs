@@ -41,7 +41,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             // Instance 0 addresses the class as a whole, and its attribute 2 holds the number of
             // files.
             message.InstanceNumber = 0;
@@ -96,7 +96,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             // The file number sits in the high byte of the instance and the group number in the
             // low byte; here the group is 0, so file 3 gives instance 0x0300, which addresses the
             // file itself.
@@ -112,7 +112,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber);
             message.AttributeNumber = 2;
 
@@ -125,7 +125,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber);
             message.AttributeNumber = 5;
 
@@ -179,7 +179,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             // File number in the high byte, group number in the low byte; file 3, group 5 gives
             // instance 0x0305.
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
@@ -195,7 +195,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             message.AttributeNumber = 2;
 
@@ -209,7 +209,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             message.AttributeNumber = 5;
 
@@ -242,7 +242,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.FileObjectClass;
+            message.ClassNumber = DpiClasses.FileObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             // Element attributes start after attribute 6, so element 1 is read from attribute 7
             // and element 10 from attribute 16; elements above 249 overflow the byte cast.
@@ -272,7 +272,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             // Instance 0 addresses the internal class as a whole, and its attribute 2 holds the
             // number of internal files.
             message.InstanceNumber = 0;
@@ -321,7 +321,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber);
             message.AttributeNumber = 1;
 
@@ -334,7 +334,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber);
             message.AttributeNumber = 2;
 
@@ -347,7 +347,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber);
             message.AttributeNumber = 5;
 
@@ -397,7 +397,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             message.AttributeNumber = 1;
 
@@ -411,7 +411,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             message.AttributeNumber = 2;
 
@@ -425,7 +425,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             message.AttributeNumber = 5;
 
@@ -455,7 +455,7 @@ namespace BRIROTO.StdDrive.DPI.FileGroups
 
             message.ServiceType = DpiService.GenericService;
             message.Path = MessagePath(portNumber, virtualPort);
-            message.ClassNumber = (byte)DpiClasses.InternalDeviceObjectClass;
+            message.ClassNumber = DpiClasses.InternalDeviceObjectClass;
             message.InstanceNumber = (ushort)(0x0100 * fileNumber + groupNumber);
             // Element attributes start after attribute 6, so element 1 is read from attribute 7;
             // elements above 249 overflow the byte cast.

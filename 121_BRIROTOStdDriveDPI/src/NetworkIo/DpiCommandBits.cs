@@ -165,7 +165,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         public IEventSource EventSource
         {
             [DebuggerStepThrough]
-            get { return ((NodeCacheable)m_owner.Owner).Node; }
+            get { return m_owner.Owner.Node; }
         }
         #endregion
 
@@ -182,7 +182,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
             // number.
             return new KindredData<uint>(timestamp, command, 
                 (m_owner.IsSI ?  ElnoVan.Math2.ToBitString(command) : ElnoVan.Math2.ToBitString((ushort)command)),
-                (double)command, (decimal)command);
+                command, command);
         }
     }
 }

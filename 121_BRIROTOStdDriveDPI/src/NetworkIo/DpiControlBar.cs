@@ -67,7 +67,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         {
             // The read runs on another thread, so the caller returns before PerformRead sets
             // LastRead.
-            ThreadInvoker.BeginInvoke((Func<object, Response<KindredData<IStdDrvControlBarInfo>>, ResponseMessage<KindredData<IStdDrvControlBarInfo>>>)PerformRead, userToken, callback);
+            ThreadInvoker.BeginInvoke(PerformRead, userToken, callback);
         }
 
         public ResponseMessage<KindredData<IStdDrvControlBarInfo>> SynchronousRead(MessagePriority priority)
@@ -83,7 +83,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         {
             // The untyped callback is wrapped so that both BeginRead overloads share one
             // PerformRead.
-            ThreadInvoker.BeginInvoke((Func<object, Response<KindredData<IStdDrvControlBarInfo>>, ResponseMessage<KindredData<IStdDrvControlBarInfo>>>)PerformRead, userToken,
+            ThreadInvoker.BeginInvoke(PerformRead, userToken,
                 callback == null ? null : new Response<KindredData<IStdDrvControlBarInfo>>(response => callback(response))
                 );
         }

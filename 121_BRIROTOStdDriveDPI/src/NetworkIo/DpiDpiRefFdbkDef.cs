@@ -27,7 +27,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
     // Methods
 
-    public CanWorkResult CanRead() { return ((IEventSource)Owner).CanRead(); }
+    public CanWorkResult CanRead() { return Owner.CanRead(); }
 
     /// <summary>
     /// Must be called before any read; ReadRefFdbkInfo and EventSource dereference
@@ -61,7 +61,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         IDpiPeripheralPortInstance peripheralPort = null;
         // With no connected port or no entry for its number, found stays false and an error
         // response is built below.
-        if (devicePort.IsNotNull() && m_peripheralPorts.PeripheralPorts.TryGetValue((ushort)devicePort.Number, out peripheralPort))
+        if (devicePort.IsNotNull() && m_peripheralPorts.PeripheralPorts.TryGetValue(devicePort.Number, out peripheralPort))
         {
           readMessage = peripheralPort.ReferenceAndFeedbackInformation.SynchronousRead(priority);
           found = true;

@@ -25,8 +25,8 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
       LastRead= new KindredData<DpiParameterData>(System.DateTime.MinValue
                                                 , new DpiReal(0.0f, m_isInternal)
                                                 , 0.ToString()
-                                                , (double) 0
-                                                , (decimal) 0);
+                                                , 0
+                                                , 0);
       // This starts as Writing. The setter is internal, so other code in this assembly can change
       // the usage later.
       DataUsage= DataUsage.Writing;

@@ -282,7 +282,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
             byte decimalPlaces = refDescriptor.GetDecimalPlaces();
 
-            DpiParameterData scaledValue = (DpiParameterData)unscaledValue.ScaleValue(
+            DpiParameterData scaledValue = unscaledValue.ScaleValue(
                 refFdbkInfo.ReferenceBase,
                 refFdbkInfo.ReferenceMultiplier,
                 refFdbkInfo.ReferenceDivisor,

@@ -92,7 +92,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
     KindredData IChangingValue.LastRead { [System.Diagnostics.DebuggerStepThrough] get { return this.LastRead; } }
 
     // IUpdateValue Members
-    public IEventSource EventSource { [System.Diagnostics.DebuggerStepThrough] get { return ((IUpdateValue)ReadSource).EventSource; } }
+    public IEventSource EventSource { [System.Diagnostics.DebuggerStepThrough] get { return ReadSource.EventSource; } }
 
     // ITrendable Members
 

@@ -45,7 +45,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
         public CanWorkResult CanWrite()
         {
-            return ((IEventSource)Owner.Owner).CanWrite();
+            return Owner.Owner.CanWrite();
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         {
             // The cast assumes the node's CommandReference is a DpiCommandReferenceValue. Any
             // other type throws InvalidCastException here.
-            m_cmdRef = (DpiCommandReferenceValue)( ( (IDpiModuleData)m_owner.Owner ).Node.CommandReference );
+            m_cmdRef = (DpiCommandReferenceValue)(m_owner.Owner.Node.CommandReference );
         }
         #region IDpiReferenceValue Members
 
@@ -539,7 +539,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
         public IEventSource EventSource
         {
             [System.Diagnostics.DebuggerStepThrough]
-            get { return ((IDpiModuleData)m_owner.Owner).Node; }
+            get { return m_owner.Owner.Node; }
         }
         #endregion
 

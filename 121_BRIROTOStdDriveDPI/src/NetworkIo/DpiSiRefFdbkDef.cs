@@ -44,7 +44,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
     public IEventSource EventSource
     { get { return m_peripheralPorts; } }
     public CanWorkResult CanRead()
-    { return ((IEventSource) Owner).CanRead(); }
+    { return Owner.CanRead(); }
 
     // ---------- ---------- ---------- ---------- ---------- ----------
     private ResponseMessage<KindredData<SIReferenceAndFeedbackInformation>> ReadRefFdbkInfo(MessagePriority    priority

@@ -31,7 +31,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
     { m_peripheralPorts= (DpiPeripheralPortClass) peripheralPorts; }
 
     public CanWorkResult CanRead()
-    { return ((IEventSource) Owner).CanRead(); }
+    { return Owner.CanRead(); }
 
     // ---------- ---------- ---------- ---------- ---------- ----------
     public IDpiNetworkIo Owner
@@ -110,7 +110,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
       {
         bool portFlag;
         // portFlag is not used; only the port and its Virtual member decide the kind.
-        DpiPort port= m_owner.Node.GetPort(((INode) m_owner.Node).ConnectedModule, out portFlag);
+        DpiPort port= m_owner.Node.GetPort(m_owner.Node.ConnectedModule, out portFlag);
         if (ReferenceEquals(port, null))
         { return false; }
         if (ReferenceEquals(port.Virtual, null))
@@ -123,7 +123,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
       get
       {
         bool portFlag;
-        DpiPort port= m_owner.Node.GetPort(((INode) m_owner.Node).ConnectedModule, out portFlag);
+        DpiPort port= m_owner.Node.GetPort(m_owner.Node.ConnectedModule, out portFlag);
         if (ReferenceEquals(port, null))
         { return false; }
         if (ReferenceEquals(port.Virtual, null))
@@ -156,7 +156,7 @@ namespace BRIROTO.StdDrive.DPI.NetworkIo
 
       // We only modify the reference normalization paramater if these are used with the Extended Diagnostics as its
       // reference normalization is held as an Option Word.
-      EventSourceBase module= (EventSourceBase) Owner.Node.ConnectedModule;
+      EventSourceBase module= Owner.Node.ConnectedModule;
       // The default normalization is 0 with a DateTime.MinValue timestamp. It is used when there
       // is no module, no diagnostic data, no DiagnosticObj support bit, no item 3, or a failed
       // read.

@@ -244,11 +244,11 @@ namespace BRIROTO.StdDrive.DPI.Node
                             origStr = Resources.UnkDevice;
                         }
 
-                        string origVerStr = (origInfo.Value1 != null) ? ((DpiId) origInfo.Value1).Version.ToString()
-                                                                     : ((DpiSiId) origInfo.Value2).Version.ToString();
+                        string origVerStr = (origInfo.Value1 != null) ? origInfo.Value1.Version.ToString()
+                                                                     : origInfo.Value2.Version.ToString();
 
-                        string changeVerStr = (change.ID.Value1 != null) ? ((DpiId) change.ID.Value1).Version.ToString()
-                                                                        : ((DpiSiId) change.ID.Value2).Version.ToString();
+                        string changeVerStr = (change.ID.Value1 != null) ? change.ID.Value1.Version.ToString()
+                                                                        : change.ID.Value2.Version.ToString();
 
                         // The exchange is still recorded for a host-driven change. Only its
                         // message is left out.
@@ -284,12 +284,12 @@ namespace BRIROTO.StdDrive.DPI.Node
             if (change.ID.Value2 != null)
             {
                 origV2 = new DpiId
-                    (((DpiId)change.ID.Value2).Version, ((DpiId)change.ID.Value2).BrandCode, ((DpiId)change.ID.Value2).FamilyCode, ((DpiId)change.ID.Value2).ConfigCode, ((DpiId)change.ID.Value2).CustomCode, ((DpiId)change.ID.Value2).CustomVersion);
+                    (change.ID.Value2.Version, change.ID.Value2.BrandCode, change.ID.Value2.FamilyCode, change.ID.Value2.ConfigCode, change.ID.Value2.CustomCode, change.ID.Value2.CustomVersion);
             }
             if (origInfo.Value2 != null)
             {
                 newV2 = new DpiId
-                    (((DpiId)origInfo.Value2).Version, ((DpiId)origInfo.Value2).BrandCode, ((DpiId)origInfo.Value2).FamilyCode, ((DpiId)origInfo.Value2).ConfigCode, ((DpiId)origInfo.Value2).CustomCode, ((DpiId)origInfo.Value2).CustomVersion);
+                    (origInfo.Value2.Version, origInfo.Value2.BrandCode, origInfo.Value2.FamilyCode, origInfo.Value2.ConfigCode, origInfo.Value2.CustomCode, origInfo.Value2.CustomVersion);
             }
 
             // Drag condition

@@ -173,7 +173,7 @@ namespace BRIROTO.StdDrive.DPI.Node
         {
             var writeToken = (WriteToken)response.UserToken;
 
-            var writeResponse = new ResponseMessage<KindredData<CommandReference>>((ResponseMessage)response);
+            var writeResponse = new ResponseMessage<KindredData<CommandReference>>(response);
             writeResponse.UserToken = writeToken.UserToken;
             writeResponse.ResponseData = this.GetFullData(response.ResponseData, response.ReceiveTimeStamp);
 

@@ -177,7 +177,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_uploadNode as IDpiUploadNode;
+                return m_uploadNode;
             }
         }
 
@@ -192,7 +192,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_downloadNode as IDpiDownloadNode;
+                return m_downloadNode;
             }
         }
 
@@ -205,7 +205,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_writeEnabled as IDpiWriteEnabledValue;
+                return m_writeEnabled;
             }
         }
 
@@ -281,10 +281,10 @@ namespace BRIROTO.StdDrive.DPI.Node
                 // and brand only. For example, brand 1, family 0x20, custom 5 and config 2 first
                 // try "0120000502.gif".
                 var file = string.Format( "{0:X2}{1:X2}{2:X4}{3:X2}.gif", 
-                    (byte)( (RaStdDriveId)id ).BrandCode,
-                    (byte)( (RaStdDriveId)id ).FamilyCode, 
-                    (ushort)( (RaStdDriveId)id ).CustomCode,
-                    (byte)( (RaStdDriveId)id ).ConfigCode );
+                    (byte)id.BrandCode,
+                    (byte)id.FamilyCode, 
+                    (ushort)id.CustomCode,
+                    (byte)id.ConfigCode );
 
                 FileInfo fi = new FileInfo( xmlImagePath + file );
                 
@@ -294,9 +294,9 @@ namespace BRIROTO.StdDrive.DPI.Node
                 }
 
                 file = string.Format( "{0:X2}{1:X2}{2:X4}.gif", 
-                    (byte)( (RaStdDriveId)id ).BrandCode, 
-                    (byte)( (RaStdDriveId)id ).FamilyCode,
-                    (ushort)( (RaStdDriveId)id ).CustomCode );
+                    (byte)id.BrandCode, 
+                    (byte)id.FamilyCode,
+                    (ushort)id.CustomCode );
 
                 fi = new FileInfo( xmlImagePath + file );
 
@@ -306,8 +306,8 @@ namespace BRIROTO.StdDrive.DPI.Node
                 }
 
                 file = string.Format( "{0:X2}{1:X2}.gif",
-                    (byte)( (RaStdDriveId)id ).BrandCode,
-                    (byte)( (RaStdDriveId)id ).FamilyCode );
+                    (byte)id.BrandCode,
+                    (byte)id.FamilyCode );
 
                 fi = new FileInfo( xmlImagePath + file );
 
@@ -316,7 +316,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     return Image.FromFile( fi.FullName );
                 }
 
-                file = string.Format( "{0:X2}.gif", (byte)( (RaStdDriveId)id ).BrandCode );
+                file = string.Format( "{0:X2}.gif", (byte)id.BrandCode );
 
                 fi = new FileInfo( xmlImagePath + file ); 
 
@@ -355,7 +355,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
                 // When the id's range covers several config codes, config 0 is used in the file
                 // name, so one help file serves all configs.
-                byte configCode = (byte)0;
+                byte configCode = 0;
 
                 if( !IdHasMultipleConfigCodes( id ) )
                 {
@@ -673,7 +673,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_statusFeedback as IDpiStatusFeedbackValue;
+                return m_statusFeedback;
             }
         }
 
@@ -689,7 +689,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_commandReference as IDpiCommandReferenceValue;
+                return m_commandReference;
             }
         }
 
@@ -703,7 +703,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             [DebuggerStepThrough]
             get
             {
-                return m_control as IDpiControl;
+                return m_control;
             }
         }
 
@@ -835,7 +835,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     return ReconnectType.DifferentType;
                 }
 
-                if( (ModuleId)otherPort.DpiId != (ModuleId)port.Value.DpiId )
+                if(otherPort.DpiId != port.Value.DpiId)
                 {
                     return ReconnectType.DifferentType;
                 }
@@ -858,7 +858,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     return ReconnectType.DifferentType;
                 }
 
-                if( (ModuleId)otherPort.DpiId != (ModuleId)port.Value.DpiId )
+                if(otherPort.DpiId != port.Value.DpiId)
                 {
                     return ReconnectType.DifferentType;
                 }
@@ -1248,7 +1248,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             // A host difference in version only is reported as HostRevision alongside the other
             // flags. Brand, family or custom differences, or a config difference in config-level
             // ranges, return HostType at once.
-            if( (ModuleId)first.HostId != (ModuleId)second.HostId )
+            if(first.HostId != second.HostId)
             {
                 if( first.HostId.Version != second.HostId.Version )
                 {
@@ -2129,7 +2129,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     {
                         // In boot mode the device is never asked for its ports. Only real port 0
                         // is assumed and the virtual list is empty.
-                        realPowerPortsResponse = new ResponseMessage<List<byte>>( new List<byte>( new byte[] { (byte)0 } ), DateTime.UtcNow );
+                        realPowerPortsResponse = new ResponseMessage<List<byte>>( new List<byte>( new byte[] { 0 } ), DateTime.UtcNow );
                         virtualPowerPortsResponse = new ResponseMessage<List<byte>>( new List<byte>(), DateTime.UtcNow );
                     }
                     else
@@ -3096,8 +3096,8 @@ namespace BRIROTO.StdDrive.DPI.Node
                     idOfInterest = dataBase.Value1 == null ? dataBase.Value2 : dataBase.Value1;
                     if( idOfInterest.RefEquals( null ) ) { continue; }
 
-                    var family = (uint)idOfInterest.FamilyCode;
-                    var code = (uint)idOfInterest.ConfigCode;
+                    var family = idOfInterest.FamilyCode;
+                    var code = idOfInterest.ConfigCode;
                     // The family goes into the upper 32 bits and config into the lower 32, so each
                     // family/config pair gets a distinct key. For example, family 0x12 with config
                     // 3 gives 0x0000001200000003.
@@ -3335,7 +3335,7 @@ namespace BRIROTO.StdDrive.DPI.Node
         public override ResultInfo CreateLanguageDbs( LongTaskData taskData, DbLanguagesToCreate langs, bool forceRecreate, bool recreateCurrentLang )
         {
             // Zero languages with no recreate request is a no-op that succeeds even when offline.
-            if( (int)langs == 0 && !recreateCurrentLang )
+            if(langs == 0 && !recreateCurrentLang )
             {
                 return ResultInfo.GetSuccessResult();
             }
@@ -3367,7 +3367,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                 return new ResultInfo( new ResultInfoErrorText( Resources.CannotCreateDatabases, Resources.FailedToAccessLanguageData ) );                
             }
 
-            var curLanguage = ( (IChangingValue<StdDrvLanguage>)drvLanguages.Language ).LastRead.Value_Data;
+            var curLanguage = drvLanguages.Language.LastRead.Value_Data;
 
             var langsToCreate = new List<StdDrvLanguage>();
 
@@ -3449,9 +3449,9 @@ namespace BRIROTO.StdDrive.DPI.Node
                 {
                     if( item != curLanguage )
                     {
-                        result0 = ( (IWritableValue<StdDrvLanguage>)drvLanguages.Language ).SynchronousWrite( item, MessagePriority.Priority2 ).ResultInfo;
+                        result0 = drvLanguages.Language.SynchronousWrite( item, MessagePriority.Priority2 ).ResultInfo;
                         if( !result0.IsSuccess ) { break; }
-                        currentLangResult = ( (IReadableValue<StdDrvLanguage>)drvLanguages.Language ).SynchronousRead( MessagePriority.Priority2 );
+                        currentLangResult = drvLanguages.Language.SynchronousRead( MessagePriority.Priority2 );
                         if( !currentLangResult.ResultInfo.IsSuccess ) { result0 = currentLangResult.ResultInfo; break; }
                         // The language is read back after each write. If it did not take effect,
                         // creation stops at once.
@@ -3469,7 +3469,7 @@ namespace BRIROTO.StdDrive.DPI.Node
             finally
             {
                 //  Put back to current language
-                ( (IWritableValue<StdDrvLanguage>)drvLanguages.Language ).SynchronousWrite( curLanguage, MessagePriority.Priority2 );
+                drvLanguages.Language.SynchronousWrite( curLanguage, MessagePriority.Priority2 );
             }
 
 

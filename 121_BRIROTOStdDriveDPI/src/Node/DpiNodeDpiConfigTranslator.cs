@@ -54,7 +54,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                 {
                     // A source type of 0 counts as real data, so headers without a set type still
                     // list as real ports.
-                    if ((byte)port.HeaderBlock2.SourceType == 0 || port.HeaderBlock2.SourceType == DpiConfigSourceType.RealData)
+                    if (port.HeaderBlock2.SourceType == 0 || port.HeaderBlock2.SourceType == DpiConfigSourceType.RealData)
                     {
                         realPorts.Add(port.HeaderBlock2.SourcePortNumber);
                     }

@@ -263,7 +263,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     // enabled. It is always returned as an ExceptionResult and never rethrown.
                     Logger.Error ("Unexpected exception: GetID", e);
                 }
-                return new ResponseMessage<DpiId> ((ResultInfo) new ExceptionResult (e));
+                return new ResponseMessage<DpiId> (new ExceptionResult(e));
             }
 
             // Several replies make up this result, so the local UTC time is used instead of a
@@ -642,7 +642,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                         data = new CommandReference (messageData.Command,
                                                      messageData.Reference.HasValue
                                                          ? (messageData.Reference.Value & 0xFFFF) << 16
-                                                         : (uint?) null);
+                                                         : null);
                         break;
 
                 }

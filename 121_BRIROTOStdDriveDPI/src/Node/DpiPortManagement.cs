@@ -892,7 +892,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 			List<DeviceImageInfo> results = new List<DeviceImageInfo>();
 			foreach (var family in allFamilies)
 			{
-				if (!this.m_dpiNodeXml.CanBePeripheralModule(((RaStdDriveId)family.Value1).FamilyCode, out groupName))
+				if (!this.m_dpiNodeXml.CanBePeripheralModule(family.Value1.FamilyCode, out groupName))
 					continue;
 
 				if (this.m_dpiNodeXml.ModulesByConfig.IsIdInRange(family.Value1))
@@ -900,7 +900,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 					var config = DpiId.GetAllConfigs(family.Value2, family.Value1);
 					foreach (var cfg in config)
 					{
-						if (!this.m_dpiNodeXml.CanBePeripheralModule(((RaStdDriveId)cfg.Value1).FamilyCode, ((RaStdDriveId)cfg.Value1).ConfigCode, out groupName))
+						if (!this.m_dpiNodeXml.CanBePeripheralModule(cfg.Value1.FamilyCode, cfg.Value1.ConfigCode, out groupName))
 							continue;
 
 						if (DpiId.TryGetFirstDatabaseInConfig(cfg.Value2, nodeForSearch.PrimaryModule.ModuleID as DpiId, cfg.Value1, false, DpiIdType.SiCompatible, out result))
@@ -908,7 +908,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 							// A non-zero version on Value2 means the first match already fits. A
 							// zero version means no fixed match, so every database in the config
 							// is scanned and the highest version is taken.
-							if (((ModuleId)result.Value2).Version == noVersion)
+							if (result.Value2.Version == noVersion)
 							{
 
 							// This is a pass through config, look for largest Rev
@@ -926,20 +926,20 @@ namespace BRIROTO.StdDrive.DPI.Node
 								// the newest entry of any kind. selectedSi takes the newest entry
 								// whose Value2 has a real version. The second is preferred when it
 								// exists.
-								if (((ModuleId)db.Value1).Version >= currentVirtualVersion)
+								if (db.Value1.Version >= currentVirtualVersion)
 								{
 									selectedVirtual = db;
-									currentVirtualVersion = ((ModuleId)db.Value1).Version;
+									currentVirtualVersion = db.Value1.Version;
 									hasResultVirtual = true;
 								}
 
-								if (((ModuleId)db.Value2).Version == noVersion)
+								if (db.Value2.Version == noVersion)
 									continue;
 
-								if (((ModuleId)db.Value1).Version >= currentSiVersion)
+								if (db.Value1.Version >= currentSiVersion)
 								{
 									selectedSi = db;
-									currentSiVersion = ((ModuleId)db.Value1).Version;
+									currentSiVersion = db.Value1.Version;
 									hasResultSi = true;
 								}
 							}
@@ -962,9 +962,9 @@ namespace BRIROTO.StdDrive.DPI.Node
 							{
 								Version theVersion;
 								if (!ReferenceEquals(db.Value1, null))
-									theVersion = ((ModuleId)db.Value1).Version;
+									theVersion = db.Value1.Version;
 								else if (!ReferenceEquals(db.Value2, null))
-									theVersion = ((ModuleId)db.Value2).Version;
+									theVersion = db.Value2.Version;
 								else
 									theVersion = null;
 
@@ -1513,7 +1513,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
 			// These are the same bit-per-port flags as the available ports. Ports 1 to 14 are
 			// read, for example 0x0010 requires port 4.
-			if ((ushort)ports.RequiredVirtualDevs == 0)
+			if (ports.RequiredVirtualDevs == 0)
 				return new ResponseMessage<List<byte>>(results, DateTime.UtcNow);
 
 			for (byte index = 1; index < 15; ++index)
@@ -1925,7 +1925,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
 				DpiSiId theId = kvp.Value.ID.Value2;
 				// Virtual modules that already belong to the new host are kept.
-				if (((ModuleId)theId.HostId).Equals(newHostId))
+				if (theId.HostId.Equals(newHostId))
 					continue;
 				
 				toChange = this.DoRemove(toAdjust, kvp.Key);
@@ -1936,7 +1936,7 @@ namespace BRIROTO.StdDrive.DPI.Node
                     this.DoAdd(toAdjust, temp, kvp.Key);
                 }
                 else
-                    toAdjust.newPortInfo[(int)kvp.Key].Description = toChange.Description;
+                    toAdjust.newPortInfo[kvp.Key].Description = toChange.Description;
 
 				// The scan is restarted after each change, for the same reason as the rating
 				// check.
@@ -1988,7 +1988,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 				var possibilites = new List<DpiPort>();
                 foreach (DpiPort check in allPort)
 				{
-                    if(check.Real.ModuleID.Version == ((ModuleId)oldPort.ID.Value1).Version)
+                    if(check.Real.ModuleID.Version == oldPort.ID.Value1.Version)
 						possibilites.Add(check);
 				}
 
@@ -2001,7 +2001,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 				DpiSiId currentVersion2 = (DpiSiId)port.Virtual.ModuleID;
 				// An exact match on the virtual version wins immediately. Otherwise the highest
 				// virtual version is used.
-				if (((ModuleId)currentVersion2).Version == ((ModuleId)currentVersion).Version)
+				if (currentVersion2.Version == currentVersion.Version)
 				{
 					toUse = port;
 					break;
@@ -2009,7 +2009,7 @@ namespace BRIROTO.StdDrive.DPI.Node
 
 				if (toUse == null)
 					toUse = port;
-				else if (((ModuleId)currentVersion2).Version > toUse.Virtual.ModuleID.Version)
+				else if (currentVersion2.Version > toUse.Virtual.ModuleID.Version)
 					toUse = port;
 			}
 
@@ -2057,13 +2057,13 @@ namespace BRIROTO.StdDrive.DPI.Node
 			byte currentPort = port.Number;
             // The host is replaced first, and its peripherals are rebound, so that the checks on
             // later ports compare against the new host.
-            if (portsToCheck.Contains(currentPort) && toAdjust.NewPortInfo[(int)currentPort].ID.Value1 != nodeToMatch.Ports[currentPort].BasicId)
+            if (portsToCheck.Contains(currentPort) && toAdjust.NewPortInfo[currentPort].ID.Value1 != nodeToMatch.Ports[currentPort].BasicId)
 			{
 				results = this.CreateValidReplacement(ref toAdjust, nodeToMatch.Ports[currentPort], currentPort, false);
 				if (!results.IsSuccess)
 					return results;
 
-				var newHost = toAdjust.NewPortInfo[(int)currentPort].ID.Value1;
+				var newHost = toAdjust.NewPortInfo[currentPort].ID.Value1;
 				CheckPeripheralsWithNewHost(ref toAdjust, currentPort, newHost);
 				toAdjust.UpdateChanges(this.m_Owner);
             }
@@ -2071,16 +2071,16 @@ namespace BRIROTO.StdDrive.DPI.Node
 			foreach (byte key in portsToCheck)
 			{
                 DpiPort replacement = nodeToMatch.Ports[key];
-                DpiPortInfo existing = toAdjust.NewPortInfo[(int)key];
+                DpiPortInfo existing = toAdjust.NewPortInfo[key];
                 DpiId replacementId = null;
                 if (existing.ID.Value1 != null || existing.ID.Value2 != null)
                 {
-                    replacementId = existing.ID.Value1 == null ? (DpiId)existing.ID.Value2.GetMainId() : existing.ID.Value1;
+                    replacementId = existing.ID.Value1 == null ? existing.ID.Value2.GetMainId() : existing.ID.Value1;
                 }
 
                 // A port is skipped when its basic ID already matches and any virtual module
                 // already belongs to the current host.
-                if (replacementId == (DpiId)replacement.BasicId && (existing.ID.Value2 == null || existing.ID.Value2.HostId == toAdjust.NewPortInfo[currentPort].ID.Value1))
+                if (replacementId == replacement.BasicId && (existing.ID.Value2 == null || existing.ID.Value2.HostId == toAdjust.NewPortInfo[currentPort].ID.Value1))
                     continue;
 
                 results = this.CreateValidReplacement(ref toAdjust, replacement, key, false);

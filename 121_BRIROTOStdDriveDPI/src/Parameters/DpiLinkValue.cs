@@ -157,7 +157,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                     links.Add(link);
                     // The walk follows the last read value of each link, not a pending write, so
                     // the check is only as current as the most recent read.
-                    link = ((IChangingValue<ushort>)m_owner.InternalOwner.Parameters[link].Link).LastRead.Value_Data;
+                    link = m_owner.InternalOwner.Parameters[link].Link.LastRead.Value_Data;
                 }
             }
             return new ValidateResponse<ushort>(data);

@@ -104,7 +104,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // LoadHostAndSIDefaults sent to the primary module also resets data on every
                 // virtual port. Any other command, or a non-primary module, resets only this
                 // module.
-                if (ReferenceEquals(m_owner.Owner, ((INode)m_owner.Node).PrimaryModule) && writeResponse.ResponseData.Value_Data == NVSWriteCommand.LoadHostAndSIDefaults)
+                if (ReferenceEquals(m_owner.Owner, m_owner.Node.PrimaryModule) && writeResponse.ResponseData.Value_Data == NVSWriteCommand.LoadHostAndSIDefaults)
                 {
                     foreach (DpiPort port in m_owner.Node.Ports.Values)
                     {

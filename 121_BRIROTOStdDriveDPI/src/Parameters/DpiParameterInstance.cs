@@ -948,14 +948,14 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 		/// </summary>
 		private ResultInfo InitializeDefaultLink(ItemInitializeInfo itemInfo)
 		{
-			if ((((IDpiModuleData)Owner).DeviceInfo.SupportBits.ConstantOptions & DpiProductSupportOptions.ParmSupportsLinks) != 0
+			if ((Owner.DeviceInfo.SupportBits.ConstantOptions & DpiProductSupportOptions.ParmSupportsLinks) != 0
 				&& (Descriptor & DpiParameterDescriptor.NotALinkSink) == 0)
 			{
 				// If the file was saved from a virtual device with an older file version
 				// and the file opened online, we want to use the translator to get the 
 				// values because this combination of versions use different data
 				// for the default link.
-				if ((InternalOwner.IsVirtualDevice && !itemInfo.FullData.IsNull() && ((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection)
+				if ((InternalOwner.IsVirtualDevice && !itemInfo.FullData.IsNull() && itemInfo.FullData.SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection)
 					|| itemInfo.DbFromSaved == false)
 				{
 					ResponseMessage<LinkDefault> linkResponse = InternalOwner.Translator.ReadDpiLinkDefault(

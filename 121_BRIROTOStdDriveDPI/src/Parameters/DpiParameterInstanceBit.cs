@@ -75,7 +75,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         /// </summary>
         private ResultInfo UpdateItemInfo(ItemInitializeInfo itemInfo)
         {
-            if (itemInfo.FullData.IsNull() || ((MelvizaStore)itemInfo.FullData).SavedVersion >= DpiModuleData.Version1 ||
+            if (itemInfo.FullData.IsNull() || itemInfo.FullData.SavedVersion >= DpiModuleData.Version1 ||
                 InternalOwner.Translator.IsNull() || (InternalOwner.Translator.GetType() == typeof(DpiParameterCsfTranslator)))
                 return ResultInfo.GetSuccessResult();
 
@@ -99,7 +99,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // The mask is read from the device when no bit definition data was stored, or when
                 // an old (pre-Version1) store is being rebuilt from a live connection. Otherwise
                 // the stored mask is used.
-                if (ReferenceEquals(defData, null) || (!itemInfo.FullData.IsNull() && ((MelvizaStore)itemInfo.FullData).SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection))
+                if (ReferenceEquals(defData, null) || (!itemInfo.FullData.IsNull() && itemInfo.FullData.SavedVersion < DpiModuleData.Version1 && itemInfo.DbFromConnection))
                 {
                     var response = InternalOwner.Translator.ReadBitEnumMask(InternalOwner.Port.Number, InternalOwner.IsVirtualDevice, Number);
                     if (!response.ResultInfo.IsSuccess)
@@ -306,8 +306,8 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // On failure only the header is replaced. It names the port and parameter number,
                 // with separate wording for a virtual (host) device.
                 result.ErrorMessage.Header =
-                    String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
-                                    BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                    String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                    BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             // A parsed value gets the current UTC time, not a device read time.
@@ -324,8 +324,8 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             if (!result.IsSuccess)
             {
                 result.ErrorMessage.Header =
-                    String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
-                                    BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                    String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                    BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             scaledData = GetFullScaledData(scaledValue, false, DateTime.UtcNow);
@@ -347,17 +347,17 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 if (value > this.m_InternalMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.ErrorIsMax,
                                                     new ResultInfoErrorText(
-                                                            String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                                            String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
                                                                                     BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header,
-                                                                                ((IDpiModuleData)Owner).Port.Number, Number),
+                                                                                Owner.Port.Number, Number),
                                                             String.Format(BRIROTO.StdDrive.DPI.Properties.Resources.BeyondMax,
                                                                             value.ToString(), this.m_InternalMaximum.LastRead.Value_Data.ToString()))));
                 else if (value < this.m_InternalMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.ErrorIsMin,
                                                     new ResultInfoErrorText(
-                                                            String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                                            String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
                                                                                     BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header,
-                                                                                ((IDpiModuleData)Owner).Port.Number, Number),
+                                                                                Owner.Port.Number, Number),
                                                             String.Format(BRIROTO.StdDrive.DPI.Properties.Resources.BeyondMin,
                                                                             value.ToString(), this.m_InternalMinimum.LastRead.Value_Data.ToString()))));
             }
@@ -390,17 +390,17 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 if (scaledData.Value_Data > this.m_ScaledMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.ErrorIsMax,
                                                     new ResultInfoErrorText(
-                                                            String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                                            String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
                                                                                     BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header,
-                                                                                ((IDpiModuleData)Owner).Port.Number, Number),
+                                                                                Owner.Port.Number, Number),
                                                             String.Format(BRIROTO.StdDrive.DPI.Properties.Resources.BeyondMax,
                                                                             scaledData.Value_Data.ToString(), this.m_ScaledMaximum.LastRead.Value_Data.ToString()))));
                 else if (scaledData.Value_Data < this.m_ScaledMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.ErrorIsMin,
                                                     new ResultInfoErrorText(
-                                                            String.Format(((IDpiModuleData)Owner).IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
+                                                            String.Format(Owner.IsVirtualDevice ? BRIROTO.StdDrive.DPI.Properties.Resources.ParamHostOutOfRange_Header :
                                                                                     BRIROTO.StdDrive.DPI.Properties.Resources.ParamOutOfRange_Header,
-                                                                                ((IDpiModuleData)Owner).Port.Number, Number),
+                                                                                Owner.Port.Number, Number),
                                                             String.Format(BRIROTO.StdDrive.DPI.Properties.Resources.BeyondMin,
                                                                             scaledData.Value_Data.ToString(), this.m_ScaledMinimum.LastRead.Value_Data.ToString()))));
             }

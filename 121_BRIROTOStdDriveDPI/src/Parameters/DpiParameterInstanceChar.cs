@@ -34,7 +34,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             // GetBytes yields at least one byte, and only the first byte is decoded: 65 gives
             // bytes {65, 0} and decoding one byte gives a single character.
             if (value == decimal.Truncate(value) && value >= byte.MinValue && value <= byte.MaxValue)
-                return OtherEncoding.WestEurope.GetChars(BitConverter.GetBytes((short)(byte)value), 0, 1)[0].ToString();
+                return OtherEncoding.WestEurope.GetChars(BitConverter.GetBytes((byte)value), 0, 1)[0].ToString();
             return value.ToString();
         }
 
@@ -43,7 +43,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             // Same rule as the decimal overload; the truncate test rejects values like 65.5, which
             // then print as "65.5" instead of a character.
             if (value == Math.Truncate(value) && value >= byte.MinValue && value <= byte.MaxValue)
-                return OtherEncoding.WestEurope.GetChars(BitConverter.GetBytes((short)(byte)value), 0, 1)[0].ToString();
+                return OtherEncoding.WestEurope.GetChars(BitConverter.GetBytes((byte)value), 0, 1)[0].ToString();
             return value.ToString();
         }
 
@@ -65,7 +65,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             ResultInfo result = InternalValue.LastRead.Value_Data.TryCreateFromString(internalString, out value);
             if (!result.IsSuccess)
             {
-                result.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                result.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             // Parsed input is stamped with the current UTC time rather than a device read time.
@@ -82,7 +82,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             ResultInfo result = ScaledValue.LastRead.Value_Data.TryCreateFromString(scaledString, out value);
             if (!result.IsSuccess)
             {
-                result.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                result.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             scaledData = GetFullScaledData(value, false, DateTime.UtcNow);
@@ -107,11 +107,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // reported error would be above-max.
                 if (value > m_InternalMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_AboveMax_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMax, value.ToString(), m_InternalMaximum.LastRead.Value_Data.ToString()))));
                 if (value < m_InternalMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_BelowMin_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMin, value.ToString(), m_InternalMinimum.LastRead.Value_Data.ToString()))));
             }
 
@@ -132,11 +132,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             {
                 if (scaledData.Value_Data > m_ScaledMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_AboveMax_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMax, scaledData.Value_Data.ToString(), m_ScaledMaximum.LastRead.Value_Data.ToString()))));
                 if (scaledData.Value_Data < m_ScaledMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_BelowMin_Client, 
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMin, scaledData.Value_Data.ToString(), m_ScaledMinimum.LastRead.Value_Data.ToString()))));
             }
 

@@ -259,7 +259,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         {
             // Descriptor is always written, even when 0. ExtDesc is written only when nonzero.
             writer.WriteAttributeString(XmlDescriptor, Math2.ToHexString((uint)Descriptor));
-            if ((uint)ExtendedDescriptor != 0)
+            if (ExtendedDescriptor != 0)
             {
                 writer.WriteAttributeString(XmlExtendedDescriptor, Math2.ToHexString((uint) ExtendedDescriptor));
             }

@@ -215,7 +215,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             {
                 if(string.Compare(scaledString, EnumValues.Values[i], StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    KindredData<DpiParameterData> internalData = GetFullScaledData(DpiParameterData.Create((uint)EnumValues.Keys[i], Descriptor), false, DateTime.UtcNow);
+                    KindredData<DpiParameterData> internalData = GetFullScaledData(DpiParameterData.Create(EnumValues.Keys[i], Descriptor), false, DateTime.UtcNow);
                     return TryConvertInternalToScaled(internalData, false, out scaledData);
                 }
             }

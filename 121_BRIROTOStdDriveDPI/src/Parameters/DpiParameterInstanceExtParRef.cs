@@ -364,7 +364,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 List<ushort> diags = GetParameters(ipc, writableOnly);
                 // The key is the port number of the diagnostic class's module. Add throws if two
                 // devices report the same port, so each listed device must map to a distinct port.
-                internalReferences.Add(((IDpiModuleData)ipc).Port.Number, new DpiParRefList(pars, diags));
+                internalReferences.Add(ipc.Port.Number, new DpiParRefList(pars, diags));
             }
 
             return internalReferences;

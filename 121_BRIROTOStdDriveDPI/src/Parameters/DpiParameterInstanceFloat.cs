@@ -40,7 +40,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 			{
             // The value is rounded for display with the descriptor's decimal places, bounded by
             // the extended descriptor's maximum FP decimals, in the current UI culture.
-            return Math2.ToString(value, CultureInfo.CurrentUICulture, (ushort) Descriptor.GetDecimalPlaces(), (ushort) ExtendedDescriptor.GetFPMaxDecimals());
+            return Math2.ToString(value, CultureInfo.CurrentUICulture, Descriptor.GetDecimalPlaces(), ExtendedDescriptor.GetFPMaxDecimals());
 			}
 
 		#endregion Value manipulation
@@ -61,7 +61,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 {
                 // The header arguments are the port number and the parameter number, in that
                 // order.
-                operationResult.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                operationResult.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return operationResult;
                 }
             // Parsed values are stamped with the current UTC time and are never treated as min/max
@@ -77,7 +77,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             ResultInfo operationResult = ScaledValue.LastRead.Value_Data.TryCreateFromString(scaledString, out DpiParameterData scaledValue);
             if (!operationResult.IsSuccess)
                 {
-                operationResult.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                operationResult.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return operationResult;
                 }
             // As in TryParseInternal, the result is stamped now and flagged as not min/max.
@@ -89,7 +89,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 			{
             // A value of a different data type returns Error before any limit comparison.
             if (value.DataType != Descriptor.ParameterType())
-                return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Error, new ResultInfoErrorText(Resources.IllegalValue_Header, string.Format(Resources.NotInteger, ((object)value).ToString()))));
+                return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Error, new ResultInfoErrorText(Resources.IllegalValue_Header, string.Format(Resources.NotInteger, value.ToString()))));
 
             // Check maximum and minimum
             lock (LockObject_2)
@@ -98,9 +98,9 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // limit values. Max is checked first, so a value above the maximum reports
                 // BeyondMax even if the minimum is also violated.
                 if (value > m_InternalMaximum.LastRead.Value_Data)
-                    return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BeyondMax, new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number), string.Format(Resources.BeyondMax, ((object)value).ToString(), ((object)m_InternalMaximum.LastRead.Value_Data).ToString()))));
+                    return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BeyondMax, new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number), string.Format(Resources.BeyondMax, value.ToString(), m_InternalMaximum.LastRead.Value_Data.ToString()))));
                 if (value < m_InternalMinimum.LastRead.Value_Data)
-                    return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BeyondMin, new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number), string.Format(Resources.BeyondMin, ((object)value).ToString(), ((object)m_InternalMinimum.LastRead.Value_Data).ToString()))));
+                    return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BeyondMin, new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number), string.Format(Resources.BeyondMin, value.ToString(), m_InternalMinimum.LastRead.Value_Data.ToString()))));
                 }
             return new ValidateResponse<DpiParameterData>(value);
             }
@@ -111,7 +111,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             internalData = null;
             // Check value
             if (scaledData.Value_Data.DataType != Descriptor.ParameterType())
-                return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Error, new ResultInfoErrorText(Resources.IllegalValue_Header, string.Format(Resources.NotInteger, ((object)scaledData.Value_Data).ToString()))));
+                return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Error, new ResultInfoErrorText(Resources.IllegalValue_Header, string.Format(Resources.NotInteger, scaledData.Value_Data.ToString()))));
 
             // Check maximum and minimum
             lock (LockObject_2)
@@ -120,12 +120,12 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // before min.
                 if (scaledData.Value_Data > m_ScaledMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.BeyondMax,
-                                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
-                                                                    string.Format(Resources.BeyondMax, ((object)scaledData.Value_Data).ToString(), ((object)m_ScaledMaximum.LastRead.Value_Data).ToString()))));
+                                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
+                                                                    string.Format(Resources.BeyondMax, scaledData.Value_Data.ToString(), m_ScaledMaximum.LastRead.Value_Data.ToString()))));
                 if (scaledData.Value_Data < m_ScaledMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(
-                        new ValidateResultInfo(ValidateResult.BeyondMin, new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
-                                                string.Format(Resources.BeyondMin, ((object)scaledData.Value_Data).ToString(), ((object)m_ScaledMinimum.LastRead.Value_Data).ToString()))));
+                        new ValidateResultInfo(ValidateResult.BeyondMin, new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
+                                                string.Format(Resources.BeyondMin, scaledData.Value_Data.ToString(), m_ScaledMinimum.LastRead.Value_Data.ToString()))));
                 }
 
             //check for the possibility of conversion errors
@@ -183,13 +183,13 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             {
             // The display string uses CurrentCulture, whereas GetScaledPrintedValue uses
             // CurrentUICulture. The same value can print differently if the two cultures differ.
-            return new KindredData<DpiParameterData>(utcTime, internalValue, Math2.ToString(((DpiReal)internalValue).Value, CultureInfo.CurrentCulture, (ushort)Descriptor.GetDecimalPlaces(), (ushort)ExtendedDescriptor.GetFPMaxDecimals()), internalValue.Value_Real, internalValue.Value_Integer);
+            return new KindredData<DpiParameterData>(utcTime, internalValue, Math2.ToString(((DpiReal)internalValue).Value, CultureInfo.CurrentCulture, Descriptor.GetDecimalPlaces(), ExtendedDescriptor.GetFPMaxDecimals()), internalValue.Value_Real, internalValue.Value_Integer);
             }
 
         public override KindredData<DpiParameterData> GetFullScaledData(DpiParameterData scaledValue, bool isMinMax, DateTime utcTime)
             {
             // Same formatting as GetFullInternalData, applied to the scaled value.
-            return new KindredData<DpiParameterData>(utcTime, scaledValue, Math2.ToString(((DpiReal)scaledValue).Value, CultureInfo.CurrentCulture, (ushort)Descriptor.GetDecimalPlaces(), (ushort)ExtendedDescriptor.GetFPMaxDecimals()), scaledValue.Value_Real, scaledValue.Value_Integer);
+            return new KindredData<DpiParameterData>(utcTime, scaledValue, Math2.ToString(((DpiReal)scaledValue).Value, CultureInfo.CurrentCulture, Descriptor.GetDecimalPlaces(), ExtendedDescriptor.GetFPMaxDecimals()), scaledValue.Value_Real, scaledValue.Value_Integer);
             }
 		#endregion Conversion
 		}

@@ -319,7 +319,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // An out-of-range double is printed as a decimal built from its low 32 bits. The
                 // decimal uses two places for a digital reference, matching the multiplication
                 // above, and none otherwise.
-                Decimal maxValue = new Decimal((Int32)0, (Int32)0, (Int32)(UInt32)value, false, IsDigitalIndirect ? (Byte)2 : (Byte)0);
+                Decimal maxValue = new Decimal(0, 0, (Int32)(UInt32)value, false, IsDigitalIndirect ? (Byte)2 : (Byte)0);
                 return maxValue.ToString();
             }
 
@@ -606,7 +606,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                         // SortedList.Add throws if two ports report the same number. Ports that
                         // end up with no choices get no entry, so callers must handle a missing
                         // key.
-                        allRefLists.Add((UInt16)port.Number, new DpiParRefList(availableList, suppListedList));
+                        allRefLists.Add(port.Number, new DpiParRefList(availableList, suppListedList));
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             // behind.
             if (!Math2.TryParseHexList(s, out objList))
                 throw new Exception("Indirect Selector List can't be parsed: " + s);
-            this.SelectorList.AddRange((IEnumerable<ushort>)objList);
+            this.SelectorList.AddRange(objList);
         }
 
         protected internal override void SaveChildData(XmlWriter writer)
@@ -66,7 +66,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             // again.
             if (this.SelectorList.Count == 0)
                 return;
-            writer.WriteElementString(DpiParameterInstanceIndirectDefinitionData.XmlSelectorList, Math2.ToHexList((IEnumerable<ushort>)this.SelectorList));
+            writer.WriteElementString(DpiParameterInstanceIndirectDefinitionData.XmlSelectorList, Math2.ToHexList(SelectorList));
         }
     }
 }

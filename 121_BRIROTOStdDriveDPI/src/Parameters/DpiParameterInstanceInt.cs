@@ -65,7 +65,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             ResultInfo result = InternalValue.LastRead.Value_Data.TryCreateFromString(internalString, out value);
             if (!result.IsSuccess)
             {
-                result.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                result.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             internalData = GetFullInternalData(value, false, DateTime.UtcNow);
@@ -79,7 +79,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             ResultInfo result = ScaledValue.LastRead.Value_Data.TryCreateFromString(scaledString, out value);
             if (!result.IsSuccess)
             {
-                result.ErrorMessage.Header = string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number);
+                result.ErrorMessage.Header = string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number);
                 return result;
             }
             scaledData = GetFullScaledData(value, false, DateTime.UtcNow);
@@ -104,11 +104,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // above-max.
                 if (value > m_InternalMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_AboveMax_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMax, value.ToString(), m_InternalMaximum.LastRead.Value_Data.ToString()))));
                 if (value < m_InternalMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_BelowMin_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMin, value.ToString(), m_InternalMinimum.LastRead.Value_Data.ToString()))));
             }
 
@@ -129,11 +129,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             {
                 if (scaledData.Value_Data > m_ScaledMaximum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_AboveMax_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMax, scaledData.Value_Data.ToString(), m_ScaledMaximum.LastRead.Value_Data.ToString()))));
                 if (scaledData.Value_Data < m_ScaledMinimum.LastRead.Value_Data)
                     return new ValidateResponse<DpiParameterData>(new ValidateResultInfo(ValidateResult.Rejected_BelowMin_Client,
-                            new ResultInfoErrorText(string.Format(((IDpiModuleData)Owner).IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, ((IDpiModuleData)Owner).Port.Number, Number),
+                            new ResultInfoErrorText(string.Format(Owner.IsVirtualDevice ? Resources.ParamHostOutOfRange_Header : Resources.ParamOutOfRange_Header, Owner.Port.Number, Number),
                             string.Format(Resources.BeyondMin, scaledData.Value_Data.ToString(), m_ScaledMinimum.LastRead.Value_Data.ToString()))));
             }
 

@@ -36,7 +36,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
         }
       };
       // The owner's owner is cast to IModuleData before the MELVIZA data is updated.
-      parConfigData.UpdateMelvizaData((BRIROTO.DataModel.IModuleData)this.Owner.Owner, true);
+      parConfigData.UpdateMelvizaData(Owner.Owner, true);
       // Return the data...
       return parConfigData;
     }

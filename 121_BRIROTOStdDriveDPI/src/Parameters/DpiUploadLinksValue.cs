@@ -24,7 +24,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
         public CanWorkResult CanRead()
         {
-            return ((IEventSource)this.Owner).CanRead();
+            return Owner.CanRead();
         }
 
         public DpiUploadLinksValue(DpiParameterClass owner)

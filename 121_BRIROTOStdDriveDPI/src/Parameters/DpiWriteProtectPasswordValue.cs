@@ -95,7 +95,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
 
         protected override KindredData<ushort> GetFullData(ushort data, DateTime timeStamp)
         {
-            return new KindredData<ushort>(timeStamp, data, data.ToString(), (double)data, (decimal)data);
+            return new KindredData<ushort>(timeStamp, data, data.ToString(), data, data);
         }
 
         protected override void AsyncRead(MessagePriority priority, object userToken, Response<KindredData<ushort>> callback)
@@ -206,7 +206,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
             DpiParameterConfigData data2 = new DpiParameterConfigData {
                 Password = new ushort?(data.Value_Data)
             };
-            data2.UpdateMelvizaData((IModuleData)this.Owner, true);
+            data2.UpdateMelvizaData(Owner, true);
             return data2;
         }
     }

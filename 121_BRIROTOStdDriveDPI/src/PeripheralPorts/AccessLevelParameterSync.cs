@@ -77,7 +77,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 				if (langValue.UtcTimeStamp <= paramDataLastRead)
 					return ResultInfo.GetCanceledResult();
 
-				uint value = (uint)langValue.Value_Data;
+				uint value = langValue.Value_Data;
 
 				return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create(value, m_parameter.Descriptor), MessagePriority.User).ResultInfo;
 

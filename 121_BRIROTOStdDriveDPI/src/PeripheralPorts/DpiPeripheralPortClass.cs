@@ -324,13 +324,13 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
         {
             HashSet<uint> exclusionConfigs;
 
-            if (!this.m_excludedFamilyConfig.TryGetValue(((RaStdDriveId)id).FamilyCode, out exclusionConfigs))
+            if (!this.m_excludedFamilyConfig.TryGetValue(id.FamilyCode, out exclusionConfigs))
                 return false;
 
             if (exclusionConfigs.Count == 0)
                 return true;
 
-            return exclusionConfigs.Contains(((RaStdDriveId)id).ConfigCode);
+            return exclusionConfigs.Contains(id.ConfigCode);
         }
 
         protected override void ModulesInitialized(IList<ModuleData> moduleData)
@@ -1460,7 +1460,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
                         // In active-ports mode, every nonzero node port must have a matching
                         // peripheral instance. Otherwise the indexer lookup fails.
-                        funcList.Add(this.PeripheralPorts[(ushort)port.Number].AccessLevel.SynchronousRead);
+                        funcList.Add(this.PeripheralPorts[port.Number].AccessLevel.SynchronousRead);
                     }
                 }
                 else
@@ -1505,11 +1505,11 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
                         // use the same limit (<= 6 and < 7).
                         if (port.Number <= 6)
                         {
-                            funcList.Add(this.PeripheralPorts[(ushort)port.Number].PortAllocation.SynchronousRead);
+                            funcList.Add(this.PeripheralPorts[port.Number].PortAllocation.SynchronousRead);
 
                             if (this.DeviceInfo.SupportBits.ConstantOptions.IsBitSetUInt64(DpiProductSupportOptions.PeriphClassReference))
                             {
-                                funcList.Add(this.PeripheralPorts[(ushort)port.Number].ReferenceAndFeedbackInformation.SynchronousRead);
+                                funcList.Add(this.PeripheralPorts[port.Number].ReferenceAndFeedbackInformation.SynchronousRead);
                             }
                         }
                     }
@@ -1564,8 +1564,8 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
                     // Each access level is written back with its last read value. The first
                     // failure stops the download and is returned.
-                    resultInfo = taskData.TryTask(this.PeripheralPorts[(ushort)port.Number].AccessLevel.SynchronousWrite,
-                        this.PeripheralPorts[(ushort)port.Number].AccessLevel.LastRead.Value_Data, priority).ResultInfo;
+                    resultInfo = taskData.TryTask(this.PeripheralPorts[port.Number].AccessLevel.SynchronousWrite,
+                        this.PeripheralPorts[port.Number].AccessLevel.LastRead.Value_Data, priority).ResultInfo;
 
                     if (!resultInfo.IsSuccess)
                     {
@@ -1608,9 +1608,9 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 
                         // The config part is built for every port, but only the ports whose id was
                         // requested are added.
-                        defaultdata = ((DpiAccessLevelValue)this.PeripheralPorts[(ushort)port.Number].AccessLevel).GetConfigPart(requiredData, includeDefaultData);
+                        defaultdata = ((DpiAccessLevelValue)this.PeripheralPorts[port.Number].AccessLevel).GetConfigPart(requiredData, includeDefaultData);
 
-                        if (requiredData.Contains(((DpiAccessLevelValue)this.PeripheralPorts[(ushort)port.Number].AccessLevel).GetConfigId()))
+                        if (requiredData.Contains(((DpiAccessLevelValue)this.PeripheralPorts[port.Number].AccessLevel).GetConfigId()))
                         {
                             configData.Add(defaultdata);
                         }

@@ -367,7 +367,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
             // instead.
             if (!ddbPort.ResponseData.CompatibleDriversData.compatibleDrivers.ContainsKey(instance))
             {
-                return new ResponseMessage<ushort>(ddbPort, (UInt16)0);
+                return new ResponseMessage<ushort>(ddbPort, 0);
             }
             List<SDriverInfo> compatibleDrivers = ddbPort.ResponseData.CompatibleDriversData.compatibleDrivers[instance];
             return new ResponseMessage<ushort>(ddbPort, (UInt16)compatibleDrivers.Count());

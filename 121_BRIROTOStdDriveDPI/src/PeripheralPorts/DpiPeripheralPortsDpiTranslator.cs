@@ -102,7 +102,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
             return new ResponseMessage<uint>
             {
                 ReceiveTimeStamp = result.ReceiveTimeStamp, 
-                ResponseData = (UInt32)result.ResponseData, 
+                ResponseData = result.ResponseData, 
                 ResultInfo = result.ResultInfo,
 				UserToken = result.UserToken
             };
@@ -330,7 +330,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
             return new ResponseMessage<uint>
             {
                 ReceiveTimeStamp = result.ReceiveTimeStamp,
-                ResponseData = (UInt32)result.ResponseData,
+                ResponseData = result.ResponseData,
                 ResultInfo = result.ResultInfo,
                 UserToken = result.UserToken
             };
@@ -935,7 +935,7 @@ namespace BRIROTO.StdDrive.DPI.PeripheralPorts
 		               ClassNumber = 0x02,
 		               InstanceNumber = instance,
 		               AttributeNumber = 1,
-		               ServiceData = BitConverter.GetBytes((Int16)data),
+		               ServiceData = BitConverter.GetBytes(data),
 		               Priority   = priority,
 	               };
         }

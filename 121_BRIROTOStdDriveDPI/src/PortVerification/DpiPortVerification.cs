@@ -169,7 +169,7 @@ namespace BRIROTO.StdDrive.DPI.PortVerification
 
 			// With no device instances, only zero or SetAllPorts may be sent. Any other port
 			// selection is rejected before it is written.
-			if (m_owner.Instances.Count == 0 && (UInt16)data != 0 && data != PortBitFlags.SetAllPorts)
+			if (m_owner.Instances.Count == 0 && data != 0 && data != PortBitFlags.SetAllPorts)
 				return new ValidateResponse<PortBitFlags>(new ValidateResultInfo(ValidateResult.Error, new ResultInfoErrorText(CommonStrings.Header_InvalidValue(),
 				  string.Format(Resources.PortAcceptNoInst_Message, data.ToString()))));
 

@@ -119,14 +119,14 @@ namespace BRIROTO.StdDrive.DPI.ProcessDisplay
                 // The caller's token and callback go inside an UpdateToken, so WriteCallback can
                 // take them back out.
                 m_owner.m_owner.Translator.WriteInternationalReadFull(
-                    Owner.Owner.Port.Number, Owner.Owner.IsVirtualDevice, (UInt16)m_owner.Instance,
+                    Owner.Owner.Port.Number, Owner.Owner.IsVirtualDevice, m_owner.Instance,
                     data, new UpdateToken<DpiProcessDisplayFullAllInfo>(userToken, callback), priority,
                     new Response<DpiProcessDisplayFullAllInfo>(WriteCallback));
             }
             else
             {
                 m_owner.m_owner.Translator.WriteFullAllInfo(
-                    Owner.Owner.Port.Number, Owner.Owner.IsVirtualDevice, (UInt16)m_owner.Instance,
+                    Owner.Owner.Port.Number, Owner.Owner.IsVirtualDevice, m_owner.Instance,
                     data, new UpdateToken<DpiProcessDisplayFullAllInfo>(userToken, callback), priority,
                     new Response<DpiProcessDisplayFullAllInfo>(WriteCallback));
             }
@@ -149,14 +149,14 @@ namespace BRIROTO.StdDrive.DPI.ProcessDisplay
             if (m_owner.m_owner.IsInternational)
             {
                 m_owner.m_owner.Translator.ReadInternationalReadFull(Owner.Owner.Port.Number,
-                    Owner.Owner.IsVirtualDevice, (UInt16)m_owner.Instance,
+                    Owner.Owner.IsVirtualDevice, m_owner.Instance,
                     new UpdateToken<DpiProcessDisplayFullAllInfo>(userToken, callback), priority,
                     new Response<DpiProcessDisplayFullAllInfo>(ReadCallback));
             }
             else
             {
                 m_owner.m_owner.Translator.ReadFullAllInfo(Owner.Owner.Port.Number,
-                    Owner.Owner.IsVirtualDevice, (UInt16)m_owner.Instance,
+                    Owner.Owner.IsVirtualDevice, m_owner.Instance,
                     new UpdateToken<DpiProcessDisplayFullAllInfo>(userToken, callback), priority,
                     new Response<DpiProcessDisplayFullAllInfo>(ReadCallback));
             }

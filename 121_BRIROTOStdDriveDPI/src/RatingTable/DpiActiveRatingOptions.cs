@@ -125,7 +125,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
     protected override KindredData<byte> GetFullData(byte data, DateTime timeStamp) {
       // The same byte is exposed as text, double and decimal. For example, 12 gives "12", 12.0 and
       // 12m.
-      return new KindredData<byte>(timeStamp, data, data.ToString(), (double)data, (decimal)data);
+      return new KindredData<byte>(timeStamp, data, data.ToString(), data, data);
     }
     /// <summary>
     /// Start an asynchronous read for this data object.

@@ -84,7 +84,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
         if (base.LastRead.Value_Data != (string)value) {
           // Owner is cast to IDpiModuleData, which throws if the rating table does not implement
           // it. Device info of any other type is skipped without error.
-          var deviceInfoClass = ((IDpiModuleData)Owner).DeviceInfo as DpiDeviceInfoClass;
+          var deviceInfoClass = Owner.DeviceInfo as DpiDeviceInfoClass;
           if (deviceInfoClass != null) {
             deviceInfoClass.UpdateDeviceDescriptionForRatingChange(value.Value_Data);
           }

@@ -430,7 +430,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 
     public MelvizaModuleDataStore SaveConfigData ()
     {
-      return SaveConfigData ((SaveConfigOptions)0);
+      return SaveConfigData (0);
     }
 
     /// <summary>

@@ -66,7 +66,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
       public override void SaveData(XmlWriter writer) {
          // A mask of 0 is not written, which matches LoadData defaulting a missing element to
          // None.
-         if((byte)RatingOptionBitMask != 0)
+         if(RatingOptionBitMask != 0)
             writer.WriteElementString(XmlRatingOptionBitMask, Math2.ToHexString((byte)RatingOptionBitMask));
 
 

@@ -53,9 +53,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
-			msg.AttributeNumber = (byte)3;
+			msg.AttributeNumber = 3;
 			msg.Priority = priority;
 			return msg;
 		}
@@ -87,9 +87,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
-			msg.AttributeNumber = (byte)4;
+			msg.AttributeNumber = 4;
 			msg.Priority = priority;
 			return msg;
 		}
@@ -149,9 +149,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
-			msg.AttributeNumber = (byte)5;
+			msg.AttributeNumber = 5;
 			msg.Priority = priority;
 			return msg;
 		}
@@ -162,9 +162,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeSetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
-			msg.AttributeNumber = (byte)5;
+			msg.AttributeNumber = 5;
 			// The set request carries exactly one byte, the new active-options value, in attribute
 			// 5. This is the same attribute that ReadActiveRatingOptions reads.
 			msg.ServiceData = new byte[] {data};
@@ -199,7 +199,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
 			msg.AttributeNumber = 0x6;
 			msg.Priority = priority;
@@ -232,7 +232,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
 			msg.AttributeNumber = 0x7;
 			msg.Priority = priority;
@@ -264,7 +264,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
 			msg.AttributeNumber = 0x8;
 			msg.Priority = priority;
@@ -297,7 +297,7 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
 			msg.AttributeNumber = 0x9;
 			msg.Priority = priority;
@@ -333,9 +333,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = DpiInstance.InstanceZero;
-			msg.AttributeNumber = (byte)10;
+			msg.AttributeNumber = 10;
 			msg.Priority = priority;
 			// This has the same two-byte host-order encoding of bitIndex as the low text, but it
 			// reads attribute 10 instead of 9.
@@ -418,11 +418,11 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			// The size and data attributes use the caller's instance, while the rating code,
 			// option and text attributes always use instance zero.
 			msg.InstanceNumber = instance;
-			msg.AttributeNumber = (byte)1;
+			msg.AttributeNumber = 1;
 			msg.Priority = priority;
 			return msg;
 		}
@@ -479,9 +479,9 @@ namespace BRIROTO.StdDrive.DPI.RatingTable
 			DpiMessage msg = new DpiMessage();
 			msg.ServiceType = DpiService.ServiceCodeGetAttributeSingle;
 			msg.Path = MessagePath(portNumber, virtualPort);
-			msg.ClassNumber = (byte)47;
+			msg.ClassNumber = 47;
 			msg.InstanceNumber = instance;
-			msg.AttributeNumber = (byte)2;
+			msg.AttributeNumber = 2;
 			msg.Priority = priority;
 			// The block index goes into the request data as two bytes in host byte order. The
 			// instance is set in the message itself.

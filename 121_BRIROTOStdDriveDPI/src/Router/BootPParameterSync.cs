@@ -116,7 +116,7 @@ namespace BRIROTO.StdDrive.DPI.Router
             m_synchronizing = 1;
             try
             {
-                DateTime lastReadTime = ((IChangingValue<DpiParameterData>)m_parameter.InternalValue).LastRead.UtcTimeStamp;
+                DateTime lastReadTime = m_parameter.InternalValue.LastRead.UtcTimeStamp;
                 // Without a MinValue exception, a selection is written only when it is strictly
                 // newer than the parameter's last read.
                 if (bootPValue.UtcTimeStamp <= lastReadTime)
@@ -129,7 +129,7 @@ namespace BRIROTO.StdDrive.DPI.Router
                     return new ResultInfo(new ResultInfoErrorText(Resources.CantWriteBootP_Header, string.Empty));
                 }
                 // A polled synchronous write. Its result is returned to the caller unchanged.
-                return ((IWritableValue<DpiParameterData>)m_parameter.InternalValue).SynchronousWrite(DpiParameterData.Create((uint)converted, m_parameter.Descriptor), MessagePriority.Polled).ResultInfo;
+                return m_parameter.InternalValue.SynchronousWrite(DpiParameterData.Create((uint)converted, m_parameter.Descriptor), MessagePriority.Polled).ResultInfo;
             }
             finally
             {

@@ -44,7 +44,7 @@ namespace BRIROTO.StdDrive.DPI.Router
         /// </summary>
         public override ResultInfo TryParse(string strData, out KindredData<byte> data)
         {
-            data = new KindredData<byte>((byte)0, strData);
+            data = new KindredData<byte>(0, strData);
             return ResultInfo.GetSuccessResult();
         }
 

@@ -42,7 +42,7 @@ namespace BRIROTO.StdDrive.DPI.Router
         /// </summary>
         public override ResultInfo TryParse(string strData, out KindredData<DpiRouterNodeAddress> data)
         {
-            data = new KindredData<DpiRouterNodeAddress>((DpiRouterNodeAddress)null, strData);
+            data = new KindredData<DpiRouterNodeAddress>(null, strData);
             return ResultInfo.GetSuccessResult();
         }
 

@@ -40,9 +40,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NumberOfInstances,
+               AttributeNumber = RouterSmall.NumberOfInstances,
                Priority = priority };
          return message;
       }
@@ -72,9 +72,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NetworkText,
+               AttributeNumber = RouterSmall.NetworkText,
                Priority = priority
          };
          return message;
@@ -102,9 +102,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.DataSizeNetworkAddress,
+               AttributeNumber = RouterSmall.DataSizeNetworkAddress,
                Priority = priority
          };
          return message;
@@ -135,9 +135,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.MinAddr,
+               AttributeNumber = RouterSmall.MinAddr,
                Priority = priority
          };
          return message;
@@ -160,9 +160,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.MaxAddr,
+               AttributeNumber = RouterSmall.MaxAddr,
                Priority = priority
          };
          return message;
@@ -202,9 +202,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NetAddr,
+               AttributeNumber = RouterSmall.NetAddr,
                Priority = priority
          };
          return message;
@@ -220,9 +220,9 @@ namespace BRIROTO.StdDrive.DPI.Router
          {
             ServiceType = DpiService.SetAttributeList,
             Path = MessagePath(portNumber, virtualPort),
-            ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+            ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
             InstanceNumber = 0,
-            AttributeNumber = (byte)RouterSmall.NetAddr,
+            AttributeNumber = RouterSmall.NetAddr,
             ServiceData = data.GetBytesToWrite(),
             Priority = priority
          };
@@ -261,9 +261,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NetworkStatus,
+               AttributeNumber = RouterSmall.NetworkStatus,
                Priority = priority
          };
          return message;
@@ -301,9 +301,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NetworkDescriptorBits,
+               AttributeNumber = RouterSmall.NetworkDescriptorBits,
                Priority = priority
             };
          return message;
@@ -338,9 +338,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.NetworkMask,
+               AttributeNumber = RouterSmall.NetworkMask,
                Priority = priority
          };
          return message;
@@ -352,9 +352,9 @@ namespace BRIROTO.StdDrive.DPI.Router
          {
             ServiceType = DpiService.SetAttributeList,
             Path = MessagePath(portNumber, virtualPort),
-            ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+            ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
             InstanceNumber = 0,
-            AttributeNumber = (byte)RouterSmall.NetworkMask,
+            AttributeNumber = RouterSmall.NetworkMask,
             ServiceData = data.GetBytesToWrite(),
             Priority = priority
          };
@@ -390,9 +390,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.GatewayAddr,
+               AttributeNumber = RouterSmall.GatewayAddr,
                Priority = priority
          };
          return message;
@@ -404,9 +404,9 @@ namespace BRIROTO.StdDrive.DPI.Router
          {
             ServiceType = DpiService.SetAttributeList,
             Path = MessagePath(portNumber, virtualPort),
-            ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+            ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
             InstanceNumber = 0,
-            AttributeNumber = (byte)RouterSmall.GatewayAddr,
+            AttributeNumber = RouterSmall.GatewayAddr,
             ServiceData = data.GetBytesToWrite(),
             Priority = priority
          };
@@ -467,9 +467,9 @@ namespace BRIROTO.StdDrive.DPI.Router
             {
                ServiceType = DpiService.GetAttributeList,
                Path = MessagePath(portNumber, virtualPort),
-               ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+               ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                InstanceNumber = 0,
-               AttributeNumber = (byte)RouterSmall.RoutingSwitchMethod,
+               AttributeNumber = RouterSmall.RoutingSwitchMethod,
                Priority = priority
          };
          return message;
@@ -485,9 +485,9 @@ namespace BRIROTO.StdDrive.DPI.Router
               {
                  ServiceType = DpiService.SetAttributeList,
                  Path = MessagePath(portNumber, virtualPort),
-                 ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+                 ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                  InstanceNumber = 0,
-                 AttributeNumber = (byte)RouterSmall.RoutingSwitchMethod,
+                 AttributeNumber = RouterSmall.RoutingSwitchMethod,
                  ServiceData = byteData,
                  Priority = priority
            };
@@ -529,9 +529,9 @@ namespace BRIROTO.StdDrive.DPI.Router
              {
                 ServiceType = DpiService.GetAttributeList,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+                ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)RouterSmall.DHCPEnable,
+                AttributeNumber = RouterSmall.DHCPEnable,
                 Priority = priority
           };
           return message;
@@ -545,9 +545,9 @@ namespace BRIROTO.StdDrive.DPI.Router
              {
                 ServiceType = DpiService.SetAttributeList,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+                ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)RouterSmall.DHCPEnable,
+                AttributeNumber = RouterSmall.DHCPEnable,
                 ServiceData = byteData,
                 Priority = priority
           };
@@ -576,9 +576,9 @@ namespace BRIROTO.StdDrive.DPI.Router
              {
                 ServiceType = DpiService.GetAttributeList,
                 Path = MessagePath(portNumber, virtualPort),
-                ClassNumber = (byte)Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
+                ClassNumber = Dpi.AssemblyInstanceAtrributeSizeNetClass.Netclass,
                 InstanceNumber = 0,
-                AttributeNumber = (byte)RouterSmall.SwitchesActive,
+                AttributeNumber = RouterSmall.SwitchesActive,
                 Priority = priority
           };
           return message;

@@ -60,7 +60,7 @@ namespace BRIROTO.StdDrive.DPI.Router
             switch (other.AddressType)
             {
             case DpiNodeAddressType.Invalid:
-                return Value.CompareTo((byte)0);
+                return Value.CompareTo(0);
             case DpiNodeAddressType.SingleByteAddress:
                 // DataSize is not compared, so addresses with the same value but different sizes
                 // are equal.

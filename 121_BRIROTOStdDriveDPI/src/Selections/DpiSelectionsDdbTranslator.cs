@@ -60,8 +60,8 @@ namespace BRIROTO.StdDrive.DPI.Selections
                 ret = new ResponseMessage<SelectionChoice>(
                     new SelectionChoice
                     {
-                        ChoiceText = port.ResponseData.SchemaLevelData.AccessLevels.ElementAt((int)index).Value,
-                        ChoiceValue = (ushort)port.ResponseData.SchemaLevelData.AccessLevels.ElementAt((int)index).Key
+                        ChoiceText = port.ResponseData.SchemaLevelData.AccessLevels.ElementAt(index).Value,
+                        ChoiceValue = (ushort)port.ResponseData.SchemaLevelData.AccessLevels.ElementAt(index).Key
                     }, DateTime.UtcNow);
                 ret.ResultInfo = ResultInfo.GetSuccessResult();
                 return ret;
@@ -114,8 +114,8 @@ namespace BRIROTO.StdDrive.DPI.Selections
                 ret = new ResponseMessage<SelectionChoice>(
                     new SelectionChoice
                     {
-                        ChoiceText = port.ResponseData.SchemaLevelData.AccessLevels.ElementAt((int)index).Value,
-                        ChoiceValue = (ushort)port.ResponseData.SchemaLevelData.AccessLevels.ElementAt((int)index).Key
+                        ChoiceText = port.ResponseData.SchemaLevelData.AccessLevels.ElementAt(index).Value,
+                        ChoiceValue = (ushort)port.ResponseData.SchemaLevelData.AccessLevels.ElementAt(index).Key
                     }, DateTime.UtcNow);
                 ret.ResultInfo = ResultInfo.GetSuccessResult();
                 return ret;

@@ -146,7 +146,7 @@ namespace BRIROTO.StdDrive.DPI.Time
             {
                 if (!EqualityComparer<DpiTimerValueData>.Default.Equals(LastRead.Value_Data, (DpiTimerValueData)value))
                 {
-                    (Owner.Owner.Node as INode).IsDirty = true;
+                    Owner.Owner.Node.IsDirty = true;
                 }
                 
                 lock (this)

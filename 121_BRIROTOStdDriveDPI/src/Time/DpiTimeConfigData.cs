@@ -43,7 +43,7 @@ namespace BRIROTO.StdDrive.DPI.Time
         {
             // Resets every field before reading, so any element missing from the file leaves its
             // default: ID 0, an empty custom zone, and no timers.
-            ActiveTimeZoneID = (UInt16) 0;
+            ActiveTimeZoneID = 0;
 
             CustomTimeZoneData = new DpiTimeZoneConfigData();
 

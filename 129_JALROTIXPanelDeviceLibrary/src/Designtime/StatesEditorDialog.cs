@@ -688,7 +688,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime
                 this.dataGridViewStates.RowHeadersWidth = (int)(size.Width + 20f);
             }
             Brush b = SystemBrushes.ControlText;
-            e.Graphics.DrawString(str, this.Font, b, (float)(e.RowBounds.Location.X + 15),
+            e.Graphics.DrawString(str, this.Font, b, e.RowBounds.Location.X + 15,
                 e.RowBounds.Location.Y + ((e.RowBounds.Height - size.Height) / 2.0f));
         }
 

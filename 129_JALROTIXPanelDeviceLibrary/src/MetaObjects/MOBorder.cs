@@ -132,7 +132,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
             {
                 // Widened to int so one generic range check covers it; the allowed width is 1 to
                 // 100 inclusive, and zero is rejected.
-                this.ValidateWholeNumber<int>(1, 100, (int) value);
+                this.ValidateWholeNumber<int>(1, 100, value);
                 if (!this.SetValue<ushort>(ref this.m_BorderWidth, value, "BorderWidth"))
                 {
                     throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);
@@ -183,7 +183,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
             {
                 // Allowed radius is 0 to 9999 inclusive. The cast to int keeps a negative short
                 // negative, so it fails the check rather than wrapping.
-                this.ValidateWholeNumber<int>(0, 0x270f, (int) value);
+                this.ValidateWholeNumber<int>(0, 0x270f, value);
                 if (!this.SetValue<short>(ref this.m_CornerRadius, value, "CornerRadius"))
                 {
                     throw new Exception(PVcPanelDeviceLibStrRes.SetValueError);

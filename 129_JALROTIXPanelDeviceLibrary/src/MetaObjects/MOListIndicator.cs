@@ -130,7 +130,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
         public UInt32 CurrentDisplayedState
         {
             // The value is read live from States, so there is no separate field to keep in sync.
-            get { return (UInt32)States.CurrentItemIndex; }
+            get { return States.CurrentItemIndex; }
             // SetValue receives a local copy of the current index, so it does not write to States
             // itself. States.CurrentItemIndex is updated only after SetValue succeeds. On failure
             // the exception leaves States unchanged.

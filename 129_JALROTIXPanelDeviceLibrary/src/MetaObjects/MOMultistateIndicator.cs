@@ -112,7 +112,7 @@ namespace JALROTIX.PanelDeviceLibrary.MetaObjects
         [CategoryEx(typeof(PVcPanelDeviceLibStrRes), "Appearance")]
         public UInt32 CurrentDisplayedState
         {
-            get { return (UInt32)States.CurrentItemIndex; }
+            get { return States.CurrentItemIndex; }
             // SetValue works on a local copy of the index. States.CurrentItemIndex is written only
             // after SetValue succeeds, so a failure leaves States unchanged.
             set

@@ -509,7 +509,7 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
                 }
 				// Only the single SelectedRecipe is compared with the copy source, even though
 				// several recipes may be deleted.
-				if ((object)this._copyRecipeSource == (object)this.SelectedRecipe)
+				if (_copyRecipeSource == SelectedRecipe)
                 {                        
 					this._copyRecipeSource = null;
 				}               				

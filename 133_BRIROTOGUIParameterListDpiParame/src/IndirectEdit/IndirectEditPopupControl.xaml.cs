@@ -96,7 +96,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 string special;
                 special = m_item.GetTextForZero();
                 if (special.IsNull())
-                    special = ((int)0).ToString();
+                    special = 0.ToString();
 
                 #region if any part is not a PartValue, try and parse it
 
@@ -509,7 +509,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 {
                     Value = 0,
                     IsDisabled = true,
-                    FullText = (m_item.GetTextForZero() ?? ((int)0).ToString()).Trim(),
+                    FullText = (m_item.GetTextForZero() ?? 0.ToString()).Trim(),
                     TextEditDisplay = "-"
                 };
                 // A disabled current value selects the disabled entry, since port 0 in the list
@@ -548,8 +548,8 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 {
                     toSelect = new UserTypedChoiceValue()
                     {
-                        FullText = ((int)0).ToString(),
-                        TextEditDisplay = ((int)0).ToString()
+                        FullText = 0.ToString(),
+                        TextEditDisplay = 0.ToString()
                     };
                 }
             }
@@ -609,7 +609,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 string text;
 
                 DpiPort PortOut;
-                if (port.IsNotNull() && ((IDpiParameterInstance)m_item).Owner.Node.Ports.TryGetValue((byte)port.Value, out PortOut))
+                if (port.IsNotNull() && m_item.Owner.Node.Ports.TryGetValue((byte)port.Value, out PortOut))
                 {
                     // Port 0 reads its parameters from the real data and other ports from the
                     // virtual data. When none are found, parameters are listed by number only,
@@ -666,8 +666,8 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 {
                     toSelect = new UserTypedChoiceValue()
                     {
-                        FullText = ((int)0).ToString(),
-                        TextEditDisplay = ((int)0).ToString()
+                        FullText = 0.ToString(),
+                        TextEditDisplay = 0.ToString()
                     };
                 }
             }
@@ -689,7 +689,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
             PartValue port = m_portValue as PartValue;
             if (port.IsNull() || port.IsDisabled)
                 return null;
-            if (!((IDpiParameterInstance)m_item).Owner.Node.Ports.TryGetValue((byte)port.Value, out PortOut))
+            if (!m_item.Owner.Node.Ports.TryGetValue((byte)port.Value, out PortOut))
                 return null;
 
             IDpiParameterClass pclass;
@@ -819,8 +819,8 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.IndirectEdit
                 {
                     toSelect = new UserTypedChoiceValue()
                     {
-                        FullText = ((int)0).ToString(),
-                        TextEditDisplay = ((int)0).ToString()
+                        FullText = 0.ToString(),
+                        TextEditDisplay = 0.ToString()
                     };
                 }
             }

@@ -82,7 +82,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.InlineBitEdit
 
             // Bit count follows the parameter width; any type other than an 8, 16 or 32 bit
             // unsigned throws, so only those can be edited here.
-            switch (((IDpiBasicParameterItem)item).Descriptor.ParameterType())
+            switch (item.Descriptor.ParameterType())
             {
                 case DpiParameterType.Uint16:
                     m_bitCount = 16;

@@ -44,7 +44,7 @@ namespace BRIROTO.GUI.ParameterList.DpiParameterList.InlineBitEdit
                 // stored in the row's Tag.
                 value = new BitEditValue((IDpiBasicParameterItemBit)this.DataGridView.Rows[this.RowIndex].Tag, (string)value);
             }
-            ((BitEditDgvControl)ctl).EditingControlFormattedValue = value;
+            ctl.EditingControlFormattedValue = value;
         }
 
         public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)

@@ -250,7 +250,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if(_datalogObject.DLG_Manager.DatalogConfig.DLGRCP_Set == null)
                 {
                     _datalogObject.DLG_Manager.DatalogConfig.DLGRCP_Set = new ObservableCollection<DLGRCP_Set>();
-                    ((DLGRCP_Manager)_datalogObject.DLG_Manager).SubscribeCollectionChangedEvent();
+                    _datalogObject.DLG_Manager.SubscribeCollectionChangedEvent();
                 }
                 return _datalogObject.DLG_Manager.DatalogConfig.DLGRCP_Set;
             }
@@ -259,9 +259,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // The same order applies to VariableList.
             set
             {
-                ((DLGRCP_Manager)_datalogObject.DLG_Manager).UnsubscribeCollectionChangedEvent();
+                _datalogObject.DLG_Manager.UnsubscribeCollectionChangedEvent();
                 _datalogObject.DLG_Manager.DatalogConfig.DLGRCP_Set = value;
-                ((DLGRCP_Manager)_datalogObject.DLG_Manager).SubscribeCollectionChangedEvent();
+                _datalogObject.DLG_Manager.SubscribeCollectionChangedEvent();
                 NotifyPropertyChanged("DataSetList");
             }
         }
@@ -284,9 +284,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // VariableList was read as non-null.
             set
             {
-                ((DLGRCP_Manager)_datalogObject.DLG_Manager).UnsubscribeCollectionChangedEvent();
+                _datalogObject.DLG_Manager.UnsubscribeCollectionChangedEvent();
                 this.SelectedDataSet.DLGRCP_VarVA = value;
-                ((DLGRCP_Manager)_datalogObject.DLG_Manager).SubscribeCollectionChangedEvent();
+                _datalogObject.DLG_Manager.SubscribeCollectionChangedEvent();
                 this.NotifyPropertyChanged("VariableList");
             }
         }
@@ -531,9 +531,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         //get previous valid dataset id
                         currentDataSetId = GetPreviousDataSet(currentDataSetId);
                         //Check if it is valid
-                        if (DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)))
+                        if (DataSetList.Any(x => currentDataSetId.Equals(x.ID)))
                         {
-                            DLGRCP_Set selectedItem = DataSetList.Where(x => currentDataSetId.Equals((int)x.ID)).First();
+                            DLGRCP_Set selectedItem = DataSetList.Where(x => currentDataSetId.Equals(x.ID)).First();
                             if (selectedItem != null)
                             {
                                 this.SelectedDataSet = selectedItem;
@@ -561,9 +561,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         //get next valid dataset id
                         currentDataSetId = GetNextDataSet(currentDataSetId);
                         //Check if it is valid
-                        if (DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)))
+                        if (DataSetList.Any(x => currentDataSetId.Equals(x.ID)))
                         {
-                            DLGRCP_Set selectedItem = DataSetList.Where(x => currentDataSetId.Equals((int)x.ID)).First();
+                            DLGRCP_Set selectedItem = DataSetList.Where(x => currentDataSetId.Equals(x.ID)).First();
                             if (selectedItem != null)
                             {
                                 this.SelectedDataSet = selectedItem;
@@ -666,7 +666,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private int GetPreviousDataSet(int currentDataSetId)
         {
             //Check if it is valid
-            while (!DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)) && currentDataSetId >= 1)
+            while (!DataSetList.Any(x => currentDataSetId.Equals(x.ID)) && currentDataSetId >= 1)
             {
                 currentDataSetId--;
             }
@@ -682,7 +682,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private int GetNextDataSet(int currentDataSetId)
         {
             //Check if it is valid
-            while (!DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)) && currentDataSetId <= 10)
+            while (!DataSetList.Any(x => currentDataSetId.Equals(x.ID)) && currentDataSetId <= 10)
             {
                 currentDataSetId++;
             }
@@ -961,9 +961,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 {
                     dataSetToSelect = GetNextDataSet(removeID);
                 }
-                if (DataSetList.Any(x => dataSetToSelect.Equals((int)x.ID)))
+                if (DataSetList.Any(x => dataSetToSelect.Equals(x.ID)))
                 {
-                    DLGRCP_Set selectedItem = DataSetList.Where(x => dataSetToSelect.Equals((int)x.ID)).First();
+                    DLGRCP_Set selectedItem = DataSetList.Where(x => dataSetToSelect.Equals(x.ID)).First();
                     if (selectedItem != null)
                     {
                         this.SelectedDataSet = selectedItem;

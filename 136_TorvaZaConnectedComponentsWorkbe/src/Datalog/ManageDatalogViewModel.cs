@@ -501,7 +501,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                              TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DatalogObject;
                 if (DlgObj != null)
                 {
-                    DirectoryInfo directory = new DirectoryInfo(DataLogFilePath) as DirectoryInfo;
+                    DirectoryInfo directory = new DirectoryInfo(DataLogFilePath);
                     if (directory != null)
                     {
                         // Always writes the header under the fixed name data_log_header.txt inside

@@ -60,7 +60,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             GetConfigObjects();
             // 0xffff is passed as the instance argument of FindObject.
-            IOConfig modelEmbeddedIOCfg = DeviceInfoInstance.FindObject(SuperTDBConstants.GUID_IOConfig, (ushort)0xffff) as IOConfig;
+            IOConfig modelEmbeddedIOCfg = DeviceInfoInstance.FindObject(SuperTDBConstants.GUID_IOConfig, 0xffff) as IOConfig;
             if (modelEmbeddedIOCfg != null)
             {
                 m_embeddedIOObj = modelEmbeddedIOCfg.EmbeddedIO;
@@ -147,18 +147,18 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // The list is cleared and refilled in place rather than replaced, so views already
                 // bound to InputDebounceColumnValues see the new options.
                 _InputDebounceColumnValues.Clear();
-                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter__default, (byte)0));
+                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter__default, 0));
                 // AC controllers get only the default and the AC choices (values 0, 4, 5, 6);
                 // every other input type also gets DC values 1 to 3.
                 if (DeviceInfoInstance.Controller.InputType != ControllerInputType.AC_INPUTS)
                 {
-                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_8ms, (byte)1));
-                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_16ms, (byte)2));
-                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_32ms, (byte)3));
+                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_8ms, 1));
+                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_16ms, 2));
+                    _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_DC_32ms, 3));
                 }
-                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_8ms, (byte)4));
-                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_16ms, (byte)5));
-                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_28ms, (byte)6));
+                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_8ms, 4));
+                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_16ms, 5));
+                _InputDebounceColumnValues.Add(new InputDebounceColumnValue(PresentationAndUIRes.InputDebounceFilter_AC_28ms, 6));
             }
 
             // Cleared before fetching so a repeated UpdateDataObjects does not duplicate rows.

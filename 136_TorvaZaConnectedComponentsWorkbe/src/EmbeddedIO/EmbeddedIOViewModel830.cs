@@ -69,7 +69,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public override void UpdateDataObjects()
         {
             GetConfigObjects();
-            IOConfig modelEmbeddedIOCfg = DeviceInfoInstance.FindObject(SuperTDBConstants.GUID_IOConfig, (ushort)0xffff) as IOConfig;
+            IOConfig modelEmbeddedIOCfg = DeviceInfoInstance.FindObject(SuperTDBConstants.GUID_IOConfig, 0xffff) as IOConfig;
             if (modelEmbeddedIOCfg != null)
             {
                 m_embeddedIOObj = modelEmbeddedIOCfg.EmbeddedIO;
@@ -314,7 +314,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 if (value != Model.InputFilter)
                 {
-                    Model.InputFilter = (ushort)value;
+                    Model.InputFilter = value;
                     NotifyPropertyChanged("Filter");
                 }
             }
@@ -417,7 +417,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // Setting the group count to 1 is left to the data model to create the InputLatch
                 // element.
-                EmbeddedIODataElement.NumberOfInputLatchConfigurationGroups = ((byte)(1));
+                EmbeddedIODataElement.NumberOfInputLatchConfigurationGroups = 1;
             }
         }
     }

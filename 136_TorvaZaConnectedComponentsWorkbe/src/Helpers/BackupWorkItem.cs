@@ -55,7 +55,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // that it is still running.
                 actionresult = (int)MemoryModuleConstants.ErrorCode.AD_NO_ERROR;
             }
-            args.Percentage = (int)per;
+            args.Percentage = per;
             // Finished is set only at 100, so a cancel or error leaves it false.
             if (per == 100) _finished = true;
             return actionresult;
@@ -93,7 +93,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (per >= 95) per = 100;
                 actionresult = (int)MemoryModuleConstants.ErrorCode.AD_NO_ERROR;
             }
-            args.Percentage = (int)per;
+            args.Percentage = per;
             if (per == 100) _finished = true;
 
             return actionresult;

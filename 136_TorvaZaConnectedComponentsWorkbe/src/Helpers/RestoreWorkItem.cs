@@ -76,7 +76,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 Action = (int)COIStatus.Ok;
             }
 
-            args.Percentage = (int)ProgressValue;
+            args.Percentage = ProgressValue;
 
             if (ProgressValue == 100)
             {
@@ -140,7 +140,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 _canceled = true;
             }
 
-            args.Percentage = (int)progressValue;
+            args.Percentage = progressValue;
 
             if (progressValue == 100)
             {

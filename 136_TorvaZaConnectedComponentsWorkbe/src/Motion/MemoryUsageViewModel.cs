@@ -1229,10 +1229,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         void OnPostCompile(object unused)
         {
             //post the action to UI queue
-            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, () =>
             {
                 UpdateMemoryUsageObject();
-            }));
+            });
 
         }
 

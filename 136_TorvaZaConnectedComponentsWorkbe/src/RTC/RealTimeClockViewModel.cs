@@ -312,7 +312,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // Earliest date the picker allows: 1 January of the lower bound year in
                 // RTCYearBounds.
-                return new DateTime((int)PPICDConstants.RTCYearBounds[0], 1, 1);
+                return new DateTime(PPICDConstants.RTCYearBounds[0], 1, 1);
             }
         }
 
@@ -441,11 +441,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
                     if (isAutoUpdating)
                     {
-                        ConnectedControllerInstance.ScanManager.Add(SELDALOR.ScanManager.ScanManager.SCAN_RATE_SLOW_CLOCK, (ScanItemTransaction)UploadTransaction, this);
+                        ConnectedControllerInstance.ScanManager.Add(SELDALOR.ScanManager.ScanManager.SCAN_RATE_SLOW_CLOCK, UploadTransaction, this);
                     }
                     else
                     {
-                        ConnectedControllerInstance.ScanManager.Remove((ScanItemTransaction)UploadTransaction);
+                        ConnectedControllerInstance.ScanManager.Remove(UploadTransaction);
                     }
                 }
             }

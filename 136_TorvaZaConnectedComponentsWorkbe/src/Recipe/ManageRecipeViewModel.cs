@@ -360,7 +360,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // Online-state events can arrive on a non-UI thread, and the bound properties and
             // collection must be changed on the dispatcher.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, delegate ()
             {
                 base.ControllerIsOnlineChanged(sender, e);
 
@@ -381,7 +381,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         public override void SetProgressBarColor(Brush Color)
         {
             // Marshalled to the dispatcher because workers call this from their own threads.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate() { this.PBarColorBrush = Color; });
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, delegate () { this.PBarColorBrush = Color; });
         }
         /// <summary>
         /// This method creates a recipe_header file which stores recipe information in multiple block format
@@ -494,7 +494,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 //Exceptions like 'Calling thread cannot access this object because a different thread owns it' come
                 //when these instructions do not run on UI dispatcher
 
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, delegate ()
                 {
                     // Only the add is dispatched; the count below is read from the calling thread
                     // after Invoke returns.
@@ -706,7 +706,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
 
         private void OnMemoryModuleObjectChanged(object sender, EventArgs e)
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, delegate ()
             {
                 // Card removal only matters when no card is present: flags are reset so the UI
                 // does not stay busy.
@@ -767,7 +767,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                                 {
                                     // Local files are listed with size 0 and the current time as
                                     // they are added here.
-                                    this.SearchFileNames.Add(new DLGRCPFileViewModel(new FileParameters(file, (ulong)0, DateTime.Now)));
+                                    this.SearchFileNames.Add(new DLGRCPFileViewModel(new FileParameters(file, 0, DateTime.Now)));
                                 }
 
                             }

@@ -464,9 +464,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (currentDataSetId >= 1 && DataSetList.IndexOf(SelectedDataSet) != 0)
                 {
                     currentDataSetId = GetPreviousDataSet(currentDataSetId);
-                    if (DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)))
+                    if (DataSetList.Any(x => currentDataSetId.Equals(x.ID)))
                     {
-                        DLGRCP_Set datasetToSelect = DataSetList.Where(x => currentDataSetId.Equals((int)x.ID)).First();
+                        DLGRCP_Set datasetToSelect = DataSetList.Where(x => currentDataSetId.Equals(x.ID)).First();
                         if (datasetToSelect != null)
                         {
                             SelectedDataSet = datasetToSelect;
@@ -489,9 +489,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 if (currentDataSetId <= 10 && !IsSelectedElementLast(SelectedDataSet))
                 {
                     currentDataSetId = GetNextDataSet(currentDataSetId);
-                    if (DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)))
+                    if (DataSetList.Any(x => currentDataSetId.Equals(x.ID)))
                     {
-                        DLGRCP_Set datasetToSelect = DataSetList.Where(x => currentDataSetId.Equals((int)x.ID)).First();
+                        DLGRCP_Set datasetToSelect = DataSetList.Where(x => currentDataSetId.Equals(x.ID)).First();
                         if (datasetToSelect != null)
                         {
                             SelectedDataSet = datasetToSelect;
@@ -599,7 +599,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // Walks downward until an existing ID is found. It can stop at 0, which matches no
             // set, so callers must check with Any before selecting.
-            while (!DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)) && currentDataSetId >= 1)
+            while (!DataSetList.Any(x => currentDataSetId.Equals(x.ID)) && currentDataSetId >= 1)
             {
                 currentDataSetId--;
             }
@@ -615,7 +615,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private int GetNextDataSet(int currentDataSetId)
         {
             // Walks upward until an existing ID is found. It can stop at 11, which matches no set.
-            while (!DataSetList.Any(x => currentDataSetId.Equals((int)x.ID)) && currentDataSetId <= 10)
+            while (!DataSetList.Any(x => currentDataSetId.Equals(x.ID)) && currentDataSetId <= 10)
             {
                 currentDataSetId++;
             }
@@ -913,9 +913,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 // If the search runs past the ends (below 1 or above 10) and finds no set, the
                 // first remaining set is selected, or none when the list is empty. The selected
                 // variable belonged to the removed set, so it is cleared.
-                if (DataSetList.Any(x => dataSetToSelect.Equals((int)x.ID)))
+                if (DataSetList.Any(x => dataSetToSelect.Equals(x.ID)))
                 {
-                    DLGRCP_Set datasetToSelect = DataSetList.Where(x => dataSetToSelect.Equals((int)x.ID)).First();
+                    DLGRCP_Set datasetToSelect = DataSetList.Where(x => dataSetToSelect.Equals(x.ID)).First();
                     if (datasetToSelect != null)
                     {
                         SelectedDataSet = datasetToSelect;

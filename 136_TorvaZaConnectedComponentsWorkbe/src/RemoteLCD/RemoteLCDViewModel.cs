@@ -67,11 +67,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                         // this view model as the object that Execute receives. The same cached
                         // transaction instance is used for both Add and Remove, so it can be taken
                         // off the scan again.
-                        ConnectedControllerInstance.ScanManager.Add(ScanManager.SCAN_RATE_SLOW_CLOCK, (ScanItemTransaction)UploadTransaction, this);
+                        ConnectedControllerInstance.ScanManager.Add(ScanManager.SCAN_RATE_SLOW_CLOCK, UploadTransaction, this);
                     }
                     else
                     {                        
-                        ConnectedControllerInstance.ScanManager.Remove((ScanItemTransaction)UploadTransaction);
+                        ConnectedControllerInstance.ScanManager.Remove(UploadTransaction);
                     }
 
                     NotifyPropertyChanged("IsAutoUpdating");
@@ -218,9 +218,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // LCDStatus comes from the device and may hold a value the enum does not define.
                 // Any such value, and any value while offline, is shown as NotConnected.
-                if (IsOnline && Enum.GetValues(typeof(RemoteLCD_ConnectionStatus)).Cast<int>().Contains((int)remoteLCDObject.LCDStatus))
+                if (IsOnline && Enum.GetValues(typeof(RemoteLCD_ConnectionStatus)).Cast<int>().Contains(remoteLCDObject.LCDStatus))
                 {
-                    return (RemoteLCD_ConnectionStatus)(((RemoteLCD_ConnectionStatus)remoteLCDObject.LCDStatus));
+                    return ((RemoteLCD_ConnectionStatus)remoteLCDObject.LCDStatus);
                 }
                 return RemoteLCD_ConnectionStatus.NotConnected;
             }
@@ -307,7 +307,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // An undefined font code falls back to Font2 on read. The stored value stays
                 // unchanged until the setter writes it.
-                if (Enum.GetValues(typeof(RemoteLCD_CBM_FONT)).Cast<int>().Contains((int)remoteLCDCBM.CBMFont))
+                if (Enum.GetValues(typeof(RemoteLCD_CBM_FONT)).Cast<int>().Contains(remoteLCDCBM.CBMFont))
                 {
                     return ((RemoteLCD_CBM_FONT)(remoteLCDCBM.CBMFont));
                 }

@@ -384,7 +384,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 {
                     // Unknown maps to the specialty caption; an out-of-range value gives an empty
                     // string.
-                    return GetGenericModuleType(UPModuleExtensions.GetUPModuleProductType((int)uPIOModules[0].ProductType));
+                    return GetGenericModuleType(UPModuleExtensions.GetUPModuleProductType(uPIOModules[0].ProductType));
                 }
             }
 

@@ -193,7 +193,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // A separate motion object is built from the global motion data, and its default PTO
             // is picked by the target axis's PTO ID.
             CIPMotion motionObj = new CIPMotion(SuperTDB.Instance.Motion);
-            return motionObj.DefaultPtos[(int)this.currentPTOAxis.Pto.MotionPtoId];
+            return motionObj.DefaultPtos[currentPTOAxis.Pto.MotionPtoId];
         }
 
         private IAxisBase GetSourceAxis(string logicalID)

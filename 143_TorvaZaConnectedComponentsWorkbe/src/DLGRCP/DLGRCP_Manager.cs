@@ -650,7 +650,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
             // Convert.ToByte throws OverflowException above 255, so a config is limited to 255
             // sets. The same applies to ID, variable count and data type below.
             writer.Add(Convert.ToByte(numSets));
-            writer.Add((byte)0); //spare
+            writer.Add(0); //spare
             writer.Add(Convert.ToByte(VAFileMajorVersion));         //file major version
             writer.Add(Convert.ToByte(VAFileMinorVersion));         //file minor version
 
@@ -689,7 +689,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
                 writer.Add(Convert.ToByte(dlgSet.ID));
                 writer.Add(Convert.ToByte(dlgSet.DLGRCP_VarVA.Count));
                 writer.Add(Convert.ToByte(dlgSet.Separator));
-                writer.Add((byte)0);    //spare
+                writer.Add(0);    //spare
 
                 //while each datalog var is 4 bytes
                 foreach (DLGRCP_VarVA dlgVar in dlgSet.DLGRCP_VarVA.OrderBy(i => i.Index))
@@ -725,7 +725,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
                     try
                     {
                         // Replaces any existing download file.
-                        fs = File.Create(this.DownloadFile, (int)writer.Count, FileOptions.None);
+                        fs = File.Create(this.DownloadFile, writer.Count, FileOptions.None);
                         bw = new BinaryWriter(fs);
                         bw.Write(writer.Data);
                     }

@@ -98,7 +98,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel.DL
         public DLGRCP_Config DatalogConfig
         {
             get { return base.DataConfig; }
-            set { base.DataConfig = (DLGRCP_Config)value; }
+            set { base.DataConfig = value; }
         }
         #endregion
         #region Variable handling

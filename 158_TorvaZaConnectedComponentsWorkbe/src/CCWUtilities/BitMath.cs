@@ -55,12 +55,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
             if (bitValue == false)
             {
                 // Negate the mask, then and it with the value to clear the bit element.
-                return value & ~((int)1 << bitIndex);
+                return value & ~(1 << bitIndex);
             }
             else
             {
                 // OR the mask with the value to set the bit element.
-                return value | ((int)1 << bitIndex);
+                return value | (1 << bitIndex);
             }
         }
 
@@ -88,12 +88,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
             if (bitValue == false)
             {
                 // Negate the mask, then and it with the value to clear the bit element.
-                return (ushort)(value & ~((ushort)1 << bitIndex));
+                return (ushort)(value & ~(1 << bitIndex));
             }
             else
             {
                 // OR the mask with the value to set the bit element.
-                return (ushort)(value | ((ushort)1 << bitIndex));
+                return (ushort)(value | (1 << bitIndex));
             }
         }
 
@@ -103,12 +103,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
             if (bitValue == false)
             {
                 // Negate the mask, then and it with the value to clear the bit element.
-                return (byte)(value & ~((byte)1 << bitIndex));
+                return (byte)(value & ~(1 << bitIndex));
             }
             else
             {
                 // OR the mask with the value to set the bit element.
-                return (byte)(value | ((byte)1 << bitIndex));
+                return (byte)(value | (1 << bitIndex));
             }
         }
 

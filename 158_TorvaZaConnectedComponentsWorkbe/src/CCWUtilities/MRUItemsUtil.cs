@@ -122,7 +122,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 					if (fileInfo.Exists)
 					{
 						IVsSolution2 solution2 = Package.GetGlobalService(typeof(IVsSolution)) as IVsSolution2;
-						hr = solution2.OpenSolutionFile((uint)0, solutionPathName);
+						hr = solution2.OpenSolutionFile(0, solutionPathName);
 					}
 
 					// An unchanged E_FAIL means the file was missing; a reported success is also

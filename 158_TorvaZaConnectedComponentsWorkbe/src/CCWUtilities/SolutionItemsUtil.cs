@@ -147,7 +147,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
 
             for (int i = 1; i < numDocs; i++)
             {
-                Document doc = (Document)dte.Documents.Item(i);
+                Document doc = dte.Documents.Item(i);
                 if (doc != null && doc.Saved == false)
                 {
                     return true;

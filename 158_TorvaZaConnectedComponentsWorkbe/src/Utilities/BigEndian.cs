@@ -47,7 +47,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Utilities
 		{
 			// Swaps the bytes in each half, then exchanges the halves: 0x12345678 gives
 			// 0x78563412. The 0xffff masks stop a negative short from spreading sign bits.
-			return (int) ((BigEndian.SwapInt16((short)v) & 0xffff) << 0x10) | (BigEndian.SwapInt16((short)(v >> 0x10)) & 0xffff);
+			return (BigEndian.SwapInt16((short)v) & 0xffff) << 0x10 | (BigEndian.SwapInt16((short)(v >> 0x10)) & 0xffff);
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Utilities
 		{
 			// Uses the same halving pattern with 32-bit halves, and the masks block sign
 			// extension.
-			return ((long) ((BigEndian.SwapInt32((int)v) & 0xffffffffL) << 0x20)) | (BigEndian.SwapInt32((int)(v >> 0x20)) & 0xffffffffL);
+			return (BigEndian.SwapInt32((int)v) & 0xffffffffL) << 0x20 | (BigEndian.SwapInt32((int)(v >> 0x20)) & 0xffffffffL);
 		}
 
 		/// <summary>

@@ -33,7 +33,7 @@ namespace ZalveLia.Acf.Core.Authoring
 
         public IAcfCamProject CamProject
         {
-            get { return Project is IAcfProject ? ((IAcfProject)Project).CamProject : null; }
+            get { return Project is IAcfProject ? Project.CamProject : null; }
         }
 
         public object Element { get; internal set; }

@@ -3086,7 +3086,7 @@ namespace SELDALOR.Micro800Controller
 
         #region XLC / Password - functionalities
 
-        private static readonly ushort R6_MAJORVERSION = (ushort)6;
+        private static readonly ushort R6_MAJORVERSION = 6;
 
         public string MyOwnerIDString
         {

@@ -44,8 +44,8 @@ namespace SELDALOR.RunModeDownload.StateMachine.State
                         case EVerbs.Skip:
                             // Go and Skip both move on to the CRC check, and the result picks the
                             // match or mismatch branch.
-                            return IsCrcMatchWithCotroller() ? (IState)new CrcMatchState(_stateMgr)
-                                                             : (IState)new CrcMismatchState(_stateMgr);
+                            return IsCrcMatchWithCotroller() ? new CrcMatchState(_stateMgr)
+                                                             : new CrcMismatchState(_stateMgr);
                         case EVerbs.Stop:
                         case EVerbs.Restart:
                             return new IdleState(_stateMgr);

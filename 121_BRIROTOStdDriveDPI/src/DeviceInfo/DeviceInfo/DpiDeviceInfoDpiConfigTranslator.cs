@@ -104,8 +104,8 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo.DeviceInfo
             //Bit 4 of the Support bits has been reassinged - bit 4 is 0 if the device is a virtual comm adapter, 
             //otherwise it is 1.. Extened Support Bits redefines this more comprehensively, so we'll keep this silly code here.
             ResponseMessage<DpiProductSupportOptions> resMsg = 
-                new ResponseMessage<DpiProductSupportOptions>(userToken, ResultInfo.GetSuccessResult(), 
-                (DpiProductSupportOptions)0, DateTime.UtcNow);
+                new ResponseMessage<DpiProductSupportOptions>(userToken, ResultInfo.GetSuccessResult(),
+                0, DateTime.UtcNow);
             // The finally block delivers resMsg on every path, including the early return for
             // non-zero or virtual ports, so the callback always fires exactly once with either the
             // zero default or ExtendedProductOptions.
@@ -265,7 +265,7 @@ namespace BRIROTO.StdDrive.DPI.DeviceInfo.DeviceInfo
         {
             // A fixed zero is returned for every port instead of throwing, so callers that always
             // ask for a driver code keep working against stored data.
-            return new ResponseMessage<ushort>((ushort)0, DateTime.UtcNow);
+            return new ResponseMessage<ushort>(0, DateTime.UtcNow);
         }
 
         public ResponseMessage<string> ReadCustomizationText(byte portNumber, bool virtualPort)

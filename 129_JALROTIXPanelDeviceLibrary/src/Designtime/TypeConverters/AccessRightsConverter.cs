@@ -31,7 +31,7 @@ namespace JALROTIX.PanelDeviceLibrary.Designtime.TypeConverters
             // right.
             pAccessRightList.Sort();
             pAccessRightList.Insert(0, "");
-            return new StandardValuesCollection(pAccessRightList as System.Collections.ICollection);
+            return new StandardValuesCollection(pAccessRightList);
         }
 
         /// <summary>

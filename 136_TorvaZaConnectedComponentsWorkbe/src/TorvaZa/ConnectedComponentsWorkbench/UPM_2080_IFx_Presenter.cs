@@ -107,7 +107,7 @@ using SELDALOR.UI.Framework;
             // (0x04) and voltage is 0.
             InputTypeProp.SetMappedValueRange(new object[] { (byte)0, PresentationAndUIRes.PlugInModuleVoltageRangeValue,
                                                        (byte)4, PresentationAndUIRes.PlugInModuleInputTypeCurrentRangeValue });
-            InputTypeProp.SetDefaultValue((byte)4);
+            InputTypeProp.SetDefaultValue(4);
             properties.Add(InputTypeProp);
 
             IndexedPropDescriptor<byte> inputFreqProp = new IndexedPropDescriptor<byte>(this)
@@ -126,7 +126,7 @@ using SELDALOR.UI.Framework;
                 (byte)1, mappedValueStrings[1], 
                 (byte)2, mappedValueStrings[2],
                 (byte)3, mappedValueStrings[3]});
-            InputFreqProp.SetDefaultValue((byte)1);
+            InputFreqProp.SetDefaultValue(1);
             properties.Add(InputFreqProp);
 
             IndexedPropDescriptor<byte> inputStateProp = new IndexedPropDescriptor<byte>(this)
@@ -142,7 +142,7 @@ using SELDALOR.UI.Framework;
             // Enabled is stored as 0x80, the bit itself, matching InputStateMask.
             InputStateProp.SetMappedValueRange(new object[] { (byte)0x00, PresentationAndUIRes.PresentationAndUIDisabledRangeValue,
                                                        (byte)0x80, PresentationAndUIRes.PresentationAndUIEnabledRangeValue });
-            InputStateProp.SetDefaultValue((byte)0x00);
+            InputStateProp.SetDefaultValue(0x00);
             properties.Add(InputStateProp);
         }
 

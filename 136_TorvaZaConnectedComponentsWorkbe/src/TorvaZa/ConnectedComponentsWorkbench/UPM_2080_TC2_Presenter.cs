@@ -94,7 +94,7 @@ using SELDALOR.UI.Framework;
                 (byte)5, PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeRRangeValue, 
                 (byte)6, PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeERangeValue, 
                 (byte)7, PresentationAndUIRes.UPM2080TC2ThermocoupleTypeTypeSRangeValue});
-            ThermocoupleTypeProp.SetDefaultValue((byte)0);
+            ThermocoupleTypeProp.SetDefaultValue(0);
             properties.Add(ThermocoupleTypeProp);
 
             IndexedPropDescriptor<byte> updateRateProp = new IndexedPropDescriptor<byte>(this)
@@ -127,7 +127,7 @@ using SELDALOR.UI.Framework;
                 (byte)13, mappedValueStrings[12],
                 (byte)14, mappedValueStrings[13]});
             // Default code 9 selects the ninth rate in the array, 16.7.
-            UpdateRateProp.SetDefaultValue((byte)9);
+            UpdateRateProp.SetDefaultValue(9);
             properties.Add(UpdateRateProp);
         }
 

@@ -256,7 +256,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
          {
             // Marks the expansion config as edited so the device configuration records a pending
             // change.
-            DeviceInfo.Instance.EditedConfiguationChanged(expansionIOConfig as ICIPConfigObject);
+            DeviceInfo.Instance.EditedConfiguationChanged(expansionIOConfig);
          }
       }
 

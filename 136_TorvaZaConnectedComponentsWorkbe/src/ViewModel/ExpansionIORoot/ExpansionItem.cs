@@ -387,7 +387,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             {
                 // Read before the list changes, because the old selection is looked up in the list
                 // being replaced.
-                ScanPriority? oldValue = this.SelectedModuleScanInterval != null ? (ScanPriority)this.SelectedModuleScanInterval.Value : (ScanPriority?)null;
+                ScanPriority? oldValue = this.SelectedModuleScanInterval != null ? (ScanPriority)this.SelectedModuleScanInterval.Value : null;
                 this.UpdateAvailableScanIntervals();
                 // A slot on the minimum priority keeps it; any other slot follows the new custom
                 // interval, which also writes it to the configuration.

@@ -408,12 +408,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                     {
                         // Clearing is queued on the current dispatcher, so the lists still hold
                         // their items until the queued work runs.
-                        Dispatcher.CurrentDispatcher.BeginInvoke((Action)(()=> 
+                        Dispatcher.CurrentDispatcher.BeginInvoke(() =>
                         {
                             AxisList.Clear();
-                            PtoAxisStatusMonitorViewModel.AxisList.Clear(); 
-                            FBAxisStatusMonitorViewModel.FBAxisList.Clear();                            
-                        }));
+                            PtoAxisStatusMonitorViewModel.AxisList.Clear();
+                            FBAxisStatusMonitorViewModel.FBAxisList.Clear();
+                        });
                     }
                     IsAutoUpdating = false;
                 }
@@ -440,12 +440,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // it is reset when debug mode ends.
             if ((toolWindowFrame != null) && !isToolWindowClosing_)
             {
-                Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.CurrentDispatcher.BeginInvoke(() =>
                 {
                     // The close is deferred to the dispatcher rather than done during the debug
                     // mode change notification.
                     toolWindowFrame.CloseFrame(0x10100u);
-                }));
+                });
                 isToolWindowClosing_ = true;
             }
         }

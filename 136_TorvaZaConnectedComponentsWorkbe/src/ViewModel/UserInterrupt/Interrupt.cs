@@ -694,7 +694,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             var info = CCWSingleton.Instance.GetDeviceInfo();
 
             // 0xffff is passed to FindObject as the instance argument.
-            var ioConfigObject = info.FindObject(SuperTDBConstants.GUID_IOConfig,(ushort)0xffff) as IOConfig;
+            var ioConfigObject = info.FindObject(SuperTDBConstants.GUID_IOConfig, 0xffff) as IOConfig;
             if (ioConfigObject == null)
             {
                 return;

@@ -13,7 +13,7 @@ namespace SELDALOR.MSP.XamlConfig.DataSourceLoader
     {
         public const string CategoryName = "DataSourceLoaderFactory";
 
-        public DataSourceLoaderFactory() : base(CategoryName, (Logger.ICCWLogger)null)
+        public DataSourceLoaderFactory() : base(CategoryName, null)
         {
         }
 

@@ -14,7 +14,7 @@ namespace SELDALOR.MSP.XamlConfig.ResourceLoader
         /// <summary>
         /// A null logger is passed explicitly, with the cast choosing the constructor overload.
         /// </summary>
-        public ResourceLoaderFactory() : base(CategoryName, (Logger.ICCWLogger)null)
+        public ResourceLoaderFactory() : base(CategoryName, null)
         {
         }
 

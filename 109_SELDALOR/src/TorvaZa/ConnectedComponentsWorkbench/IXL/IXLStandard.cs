@@ -330,24 +330,24 @@ namespace TorvaZa.ConnectedComponentsWorkbench.IXL
         /// Every answer code is the request code with 0x80 set for success or 0xC0 for error, so
         /// the start dialog answers are 0x87 and 0xC7.
         /// </summary>
-        public const byte NORMAL_STARTDIALOG_ANS = (byte)0x80 | INL_ISXL_STARTDIALOG_QUE;
-        public const byte STARTDIALOG_ERROR_ANS = (byte)0xC0 | INL_ISXL_STARTDIALOG_QUE;
+        public const byte NORMAL_STARTDIALOG_ANS = 0x80 | INL_ISXL_STARTDIALOG_QUE;
+        public const byte STARTDIALOG_ERROR_ANS = 0xC0 | INL_ISXL_STARTDIALOG_QUE;
 
         public const byte INL_ISXL_STOPDIALOG_QUE = 0x08;
-        public const byte NORMAL_STOPDIALOG_ANS = (byte)0x80 | INL_ISXL_STOPDIALOG_QUE;
-        public const byte STOPDIALOG_ERROR_ANS = (byte)0xC0 | INL_ISXL_STOPDIALOG_QUE;
+        public const byte NORMAL_STOPDIALOG_ANS = 0x80 | INL_ISXL_STOPDIALOG_QUE;
+        public const byte STOPDIALOG_ERROR_ANS = 0xC0 | INL_ISXL_STOPDIALOG_QUE;
         
         public const byte INL_ISXL_READ_QUE = 0x01;
-        public const byte NORMAL_READ_ANS = (byte)0x80 | INL_ISXL_READ_QUE;
-        public const byte GENERIC_MSG_PROCREAD_ANS = (byte)0xC0 | INL_ISXL_READ_QUE;
+        public const byte NORMAL_READ_ANS = 0x80 | INL_ISXL_READ_QUE;
+        public const byte GENERIC_MSG_PROCREAD_ANS = 0xC0 | INL_ISXL_READ_QUE;
 
         public const byte INL_ISXL_WRITE_QUE = 0x02;
-        public const byte NORMAL_WRITE_ANS = (byte)0x80 | INL_ISXL_WRITE_QUE;
-        public const byte GENERIC_MSG_PROCWRITE_ANS = (byte)0xC0 | INL_ISXL_WRITE_QUE;
+        public const byte NORMAL_WRITE_ANS = 0x80 | INL_ISXL_WRITE_QUE;
+        public const byte GENERIC_MSG_PROCWRITE_ANS = 0xC0 | INL_ISXL_WRITE_QUE;
         
         public const byte INL_ISXS_MSG_PROC_QUE = 0x06; 
-        public const byte NORMAL_MSG_PROC_ANS = (byte)0x80 | INL_ISXS_MSG_PROC_QUE;
-        public const byte ERROR_MSG_PROC_ANS = (byte)0xC0 | INL_ISXS_MSG_PROC_QUE;
+        public const byte NORMAL_MSG_PROC_ANS = 0x80 | INL_ISXS_MSG_PROC_QUE;
+        public const byte ERROR_MSG_PROC_ANS = 0xC0 | INL_ISXS_MSG_PROC_QUE;
 
         public const byte ISA_RQ_CONFPASSWD_CHECK = 0x79;
         public const byte ISA_RQ_CONFPASSWD_CHANGE = 0x7A;

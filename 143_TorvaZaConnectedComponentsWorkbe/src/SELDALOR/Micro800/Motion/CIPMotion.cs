@@ -528,9 +528,9 @@ namespace SELDALOR.Micro800.Motion
             {
                 foreach (PTO defaultPto in DefaultPtos)
                 {
-                    if (!configuredAxis.Exists(axis => ((int)(axis.Pto.MotionPtoId) == defaultPto.MotionPtoId)))
+                    if (!configuredAxis.Exists(axis => (axis.Pto.MotionPtoId == defaultPto.MotionPtoId)))
                     {
-                        retVal = (int)(defaultPto.MotionPtoId);
+                        retVal = defaultPto.MotionPtoId;
                         break;
                     }
                 }
@@ -692,7 +692,7 @@ namespace SELDALOR.Micro800.Motion
             List<string> availablePTOs = new List<string>();
             foreach (PTO defaultPto in DefaultPtos)
             {
-                if (configuredAxis.Exists(axis => ((int)(axis.Pto.MotionPtoId) == defaultPto.MotionPtoId) && (axis.IsAxisUnAssigned == false)) == false)
+                if (configuredAxis.Exists(axis => (axis.Pto.MotionPtoId == defaultPto.MotionPtoId) && (axis.IsAxisUnAssigned == false)) == false)
                 {
                     availablePTOs.Add(defaultPto.MotionPtoId.ToString());
                 }

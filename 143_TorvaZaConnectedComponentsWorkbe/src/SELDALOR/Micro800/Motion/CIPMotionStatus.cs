@@ -32,7 +32,7 @@ namespace SELDALOR.Micro800.Motion
             AcceleratingFlag = false;
             DeceleratingFlag = false;
             // AxisHomedStatus is not set here, so it starts at false.
-            AxisState = (MotionControl)0;
+            AxisState = 0;
             ErrorID = 0;
             TargetPositionValue = 0.00f;
             CommandedPositionValue = 0.00f;

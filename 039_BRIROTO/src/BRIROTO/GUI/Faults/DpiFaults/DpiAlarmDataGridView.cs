@@ -384,7 +384,7 @@ namespace BRIROTO.GUI.Faults.DpiFaults
         {
             IDpiAlarm alarm = tag as IDpiAlarm;
             return ReferenceEquals(alarm, null)
-                || (alarm.FullAllInfo.LastRead as KindredData).UtcTimeStamp != DateTime.MinValue;
+                || alarm.FullAllInfo.LastRead.UtcTimeStamp != DateTime.MinValue;
         }
 
         HashSet<BasicDgvRowHeaderCell> m_rowHeadersToUpdate = new HashSet<BasicDgvRowHeaderCell>();
