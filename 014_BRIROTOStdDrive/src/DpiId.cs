@@ -507,9 +507,7 @@ namespace BRIROTO.StdDrive
 
         private static bool TryParseHostId(IDatabaseSearcher hostLevel1, IDatabaseSearcher hostLevel2, out DpiId hostId)
         {
-            ulong num1 = hostLevel1.CurrentLevel.Number;
-            ulong num2 = hostLevel2.CurrentLevel.Number;
-            return TryParseHostId(num1, num2, out hostId);
+            return TryParseHostId(hostLevel1.CurrentLevel.Number, hostLevel2.CurrentLevel.Number, out hostId);
         }
 
         protected static bool TryParseHostId(ulong hostNum, ulong hostNum2, out DpiId hostId)
