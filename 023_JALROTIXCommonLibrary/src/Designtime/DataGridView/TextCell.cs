@@ -72,39 +72,39 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             // padding.
             int buttonSize = DataGridView.Font.Height + 5;
             Rectangle BorderWidths = this.BorderWidths(DataGridView.AdjustColumnHeaderBorderStyle(DataGridView.AdvancedColumnHeadersBorderStyle, new DataGridViewAdvancedBorderStyle(), false, false));
-            int num2 = (1 + BorderWidths.Top) + BorderWidths.Height;
-            num2 += this.Style.Padding.Vertical;
-            bool flag = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
-            if (flag)
+            int bordersAndPadding = (1 + BorderWidths.Top) + BorderWidths.Height;
+            bordersAndPadding += this.Style.Padding.Vertical;
+            bool useVisualStyles = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
-            if (buttonSize > (DataGridView.ColumnHeadersHeight - num2))
+            if (buttonSize > (DataGridView.ColumnHeadersHeight - bordersAndPadding))
             {
-                buttonSize = DataGridView.ColumnHeadersHeight - num2;
+                buttonSize = DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (buttonSize > (cellBounds.Width - 2))
             {
                 buttonSize = cellBounds.Width - 2;
             }
-            int num3 = flag ? 4 : 1;
-            int y = (cellBounds.Bottom - buttonSize) - num3;
-            int num5 = flag ? 3 : 1;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - buttonSize) - bottomMargin;
+            int sideMargin = useVisualStyles ? 3 : 1;
             int x = 0;
             if (DataGridView.RightToLeft == RightToLeft.No)
             {
-                x = (cellBounds.Right - buttonSize) - num5;
+                x = (cellBounds.Right - buttonSize) - sideMargin;
             }
             else
             {
-                x = cellBounds.Left + num5;
+                x = cellBounds.Left + sideMargin;
             }
             rect = new Rectangle(x, y, buttonSize + 3, buttonSize);
             // The button is centered vertically in the cell instead of sitting at the bottom.
             rect.Y = cellBounds.Y + (cellBounds.Height - rect.Height) / 2;
             // This cell's paint path also changes padding, so painting a selected cell can alter
             // its style.
-            AdjustPadding(buttonSize + num5);
+            AdjustPadding(buttonSize + sideMargin);
             return rect;
         }
 
@@ -128,36 +128,36 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             Rectangle cellBounds = this.DataGridView.GetCellDisplayRectangle(this.ColumnIndex, this.RowIndex, false);
             int buttonSize = this.DataGridView.Font.Height + 5;
             Rectangle BorderWidths = this.BorderWidths(DataGridView.AdjustColumnHeaderBorderStyle(DataGridView.AdvancedColumnHeadersBorderStyle, new DataGridViewAdvancedBorderStyle(), false, false));
-            int num2 = (1 + BorderWidths.Top) + BorderWidths.Height;
-            num2 += this.Style.Padding.Vertical;
-            bool flag = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
-            if (flag)
+            int bordersAndPadding = (1 + BorderWidths.Top) + BorderWidths.Height;
+            bordersAndPadding += this.Style.Padding.Vertical;
+            bool useVisualStyles = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
-            if (buttonSize > (DataGridView.ColumnHeadersHeight - num2))
+            if (buttonSize > (DataGridView.ColumnHeadersHeight - bordersAndPadding))
             {
-                buttonSize = DataGridView.ColumnHeadersHeight - num2;
+                buttonSize = DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (buttonSize > (cellBounds.Width - 2))
             {
                 buttonSize = cellBounds.Width - 2;
             }
-            int num3 = flag ? 4 : 1;
-            int y = (cellBounds.Bottom - buttonSize) - num3;
-            int num5 = flag ? 3 : 1;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - buttonSize) - bottomMargin;
+            int sideMargin = useVisualStyles ? 3 : 1;
             int x = 0;
             if (DataGridView.RightToLeft == RightToLeft.No)
             {
-                x = (cellBounds.Right - buttonSize) - num5;
+                x = (cellBounds.Right - buttonSize) - sideMargin;
             }
             else
             {
-                x = cellBounds.Left + num5;
+                x = cellBounds.Left + sideMargin;
             }
             editButtonBoundsValue = new Rectangle(x, y, buttonSize + 3, buttonSize);
             editButtonBoundsValue.Y = cellBounds.Y + (cellBounds.Height - editButtonBoundsValue.Height) / 2;
-            AdjustPadding(buttonSize + num5);
+            AdjustPadding(buttonSize + sideMargin);
         }
 
         /// <summary>
