@@ -63,18 +63,18 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             // without changing the cell style.
             int buttonSize = this.InheritedStyle.Font.Height + 5;
             Rectangle BorderWidths = this.BorderWidths(DataGridView.AdjustColumnHeaderBorderStyle(DataGridView.AdvancedColumnHeadersBorderStyle, new DataGridViewAdvancedBorderStyle(), false, false));
-            int num2 = (1 + BorderWidths.Top) + BorderWidths.Height;
-            num2 += this.InheritedStyle.Padding.Vertical;
-            bool flag = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
-            if (flag)
+            int bordersAndPadding = (1 + BorderWidths.Top) + BorderWidths.Height;
+            bordersAndPadding += this.InheritedStyle.Padding.Vertical;
+            bool useVisualStyles = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
             // The button is kept within the column header height minus borders and padding, and at
             // most 2 pixels narrower than the cell.
-            if (buttonSize > (DataGridView.ColumnHeadersHeight - num2))
+            if (buttonSize > (DataGridView.ColumnHeadersHeight - bordersAndPadding))
             {
-                buttonSize = DataGridView.ColumnHeadersHeight - num2;
+                buttonSize = DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (buttonSize > (cellBounds.Width - 2))
             {
@@ -82,17 +82,17 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             }
             // With visual styles the button sits 4 pixels above the bottom and 3 from the edge;
             // otherwise 1 pixel each.
-            int num3 = flag ? 4 : 1;
-            int y = (cellBounds.Bottom - buttonSize) - num3;
-            int num5 = flag ? 3 : 1;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - buttonSize) - bottomMargin;
+            int sideMargin = useVisualStyles ? 3 : 1;
             int x = 0;
             if (DataGridView.RightToLeft == RightToLeft.No)
             {
-                x = (cellBounds.Right - buttonSize) - num5;
+                x = (cellBounds.Right - buttonSize) - sideMargin;
             }
             else
             {
-                x = cellBounds.Left + num5;
+                x = cellBounds.Left + sideMargin;
             }
             // The width is 3 pixels more than the height. For example, font height 13 gives a
             // button 18 high and 21 wide when no limit applies.
@@ -126,37 +126,37 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             Rectangle cellBounds = this.DataGridView.GetCellDisplayRectangle(this.ColumnIndex, this.RowIndex, false);
             int buttonSize = this.InheritedStyle.Font.Height + 5;
             Rectangle BorderWidths = this.BorderWidths(DataGridView.AdjustColumnHeaderBorderStyle(DataGridView.AdvancedColumnHeadersBorderStyle, new DataGridViewAdvancedBorderStyle(), false, false));
-            int num2 = (1 + BorderWidths.Top) + BorderWidths.Height;
-            num2 += this.InheritedStyle.Padding.Vertical;
-            bool flag = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
-            if (flag)
+            int bordersAndPadding = (1 + BorderWidths.Top) + BorderWidths.Height;
+            bordersAndPadding += this.InheritedStyle.Padding.Vertical;
+            bool useVisualStyles = System.Windows.Forms.Application.RenderWithVisualStyles && DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
-            if (buttonSize > (DataGridView.ColumnHeadersHeight - num2))
+            if (buttonSize > (DataGridView.ColumnHeadersHeight - bordersAndPadding))
             {
-                buttonSize = DataGridView.ColumnHeadersHeight - num2;
+                buttonSize = DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (buttonSize > (cellBounds.Width - 2))
             {
                 buttonSize = cellBounds.Width - 2;
             }
-            int num3 = flag ? 4 : 1;
-            int y = (cellBounds.Bottom - buttonSize) - num3;
-            int num5 = flag ? 3 : 1;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - buttonSize) - bottomMargin;
+            int sideMargin = useVisualStyles ? 3 : 1;
             int x = 0;
             if (DataGridView.RightToLeft == RightToLeft.No)
             {
-                x = (cellBounds.Right - buttonSize) - num5;
+                x = (cellBounds.Right - buttonSize) - sideMargin;
             }
             else
             {
-                x = cellBounds.Left + num5;
+                x = cellBounds.Left + sideMargin;
             }
             editButtonBoundsValue = new Rectangle(x, y, buttonSize + 3, buttonSize);
             // Right padding grows by the button width plus its margin so the cell content does not
             // run under the button.
-            AdjustPadding(buttonSize + num5);
+            AdjustPadding(buttonSize + sideMargin);
         }
 
         /// <summary>
