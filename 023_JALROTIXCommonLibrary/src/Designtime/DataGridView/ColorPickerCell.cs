@@ -58,7 +58,6 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
         /// <returns></returns>
         Rectangle GetEditButtonBounds(Rectangle cellBounds)
         {
-            Rectangle rect ;
             // This duplicates SetEditButtonBounds but does not touch padding, so Paint can call it
             // without changing the cell style.
             int buttonSize = this.InheritedStyle.Font.Height + 5;
@@ -96,8 +95,7 @@ namespace JALROTIX.CommonLibrary.Designtime.DataGridView
             }
             // The width is 3 pixels more than the height. For example, font height 13 gives a
             // button 18 high and 21 wide when no limit applies.
-            rect = new Rectangle(x, y, buttonSize + 3, buttonSize);
-            return rect;
+            return new Rectangle(x, y, buttonSize + 3, buttonSize);
         }
         Rectangle editButtonBoundsValue = Rectangle.Empty;
         int currentEditButtonPaddingOffset;
