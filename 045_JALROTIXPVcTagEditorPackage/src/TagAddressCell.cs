@@ -41,7 +41,7 @@ namespace JALROTIX.PVcTagEditorPackage
         {
             // The button size follows the font (height + 5), then shrinks to fit the header height
             // less borders and padding, and the cell width less 2. For example, font height 15
-            // gives 20, and with a header height of 23 and num2 of 5 it becomes 18.
+            // gives 20, and with a header height of 23 and bordersAndPadding of 5 it becomes 18.
             int width = this.InheritedStyle.Font.Height + 5;
             Rectangle borderWidths = this.BorderWidths(
                 DataGridView.AdjustColumnHeaderBorderStyle(
@@ -49,39 +49,39 @@ namespace JALROTIX.PVcTagEditorPackage
                     new DataGridViewAdvancedBorderStyle(),
                     false,
                     false));
-            int num2 = 1 + borderWidths.Top + borderWidths.Height + this.InheritedStyle.Padding.Vertical;
+            int bordersAndPadding = 1 + borderWidths.Top + borderWidths.Height + this.InheritedStyle.Padding.Vertical;
             // With visual styles the margin grows by 2 and the side inset is 7 instead of 1.
-            bool flag1 = Application.RenderWithVisualStyles && this.DataGridView.EnableHeadersVisualStyles;
-            if (flag1)
+            bool useVisualStyles = Application.RenderWithVisualStyles && this.DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
-            if (width > this.DataGridView.ColumnHeadersHeight - num2)
+            if (width > this.DataGridView.ColumnHeadersHeight - bordersAndPadding)
             {
-                width = this.DataGridView.ColumnHeadersHeight - num2;
+                width = this.DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (width > cellBounds.Width - 2)
             {
                 width = cellBounds.Width - 2;
             }
-            int num3 = flag1 ? 4 : 1;
-            int num4 = (cellBounds.Bottom - width) - num3;
-            int num5 = flag1 ? 7 : 1;
-            int num6 = 0;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - width) - bottomMargin;
+            int sideMargin = useVisualStyles ? 7 : 1;
+            int x = 0;
             if (this.DataGridView.RightToLeft == RightToLeft.No)
             {
-                num6 = (cellBounds.Right - width) - num5;
+                x = (cellBounds.Right - width) - sideMargin;
             }
             else
             {
-                num6 = (cellBounds.Left + num5);
+                x = (cellBounds.Left + sideMargin);
             }
             // The button is 3 pixels wider than tall. Y is then recomputed to centre it: a cell at
             // Y 40 with height 22 and an 18-pixel button puts it at Y 42.
-            m_CellBoundsValue = new Rectangle(num6, num4, width + 3, width);
+            m_CellBoundsValue = new Rectangle(x, y, width + 3, width);
             m_CellBoundsValue.Y = cellBounds.Y + (cellBounds.Height - m_CellBoundsValue.Height) / 2;
             // Reserves right padding for the button width plus the inset.
-            AdjustPadding(width + num5);
+            AdjustPadding(width + sideMargin);
             return m_CellBoundsValue;
         }
 
@@ -106,35 +106,35 @@ namespace JALROTIX.PVcTagEditorPackage
                     new DataGridViewAdvancedBorderStyle(),
                     false,
                     false));
-            int num2 = 1 + borderWidths.Top + borderWidths.Height + this.InheritedStyle.Padding.Vertical;
-            bool flag1 = Application.RenderWithVisualStyles && this.DataGridView.EnableHeadersVisualStyles;
-            if (flag1)
+            int bordersAndPadding = 1 + borderWidths.Top + borderWidths.Height + this.InheritedStyle.Padding.Vertical;
+            bool useVisualStyles = Application.RenderWithVisualStyles && this.DataGridView.EnableHeadersVisualStyles;
+            if (useVisualStyles)
             {
-                num2 += 2;
+                bordersAndPadding += 2;
             }
-            if (width > this.DataGridView.ColumnHeadersHeight - num2)
+            if (width > this.DataGridView.ColumnHeadersHeight - bordersAndPadding)
             {
-                width = this.DataGridView.ColumnHeadersHeight - num2;
+                width = this.DataGridView.ColumnHeadersHeight - bordersAndPadding;
             }
             if (width > cellBounds.Width - 2)
             {
                 width = cellBounds.Width - 2;
             }
-            int adj1 = flag1 ? 4 : 1;
-            int num4 = (cellBounds.Bottom - width) - adj1;
-            int adj2 = flag1 ? 3 : 1;
-            int num6 = 0;
+            int bottomMargin = useVisualStyles ? 4 : 1;
+            int y = (cellBounds.Bottom - width) - bottomMargin;
+            int sideMargin = useVisualStyles ? 3 : 1;
+            int x = 0;
             if (this.DataGridView.RightToLeft == RightToLeft.No)
             {
-                num6 = (cellBounds.Right - width) - adj2;
+                x = (cellBounds.Right - width) - sideMargin;
             }
             else
             {
-                num6 = (cellBounds.Left + adj2);
+                x = (cellBounds.Left + sideMargin);
             }
-            m_CellBoundsValue = new Rectangle(num6, num4, width + 3, width);
+            m_CellBoundsValue = new Rectangle(x, y, width + 3, width);
             m_CellBoundsValue.Y = cellBounds.Y + (cellBounds.Height - m_CellBoundsValue.Height) / 2;
-            AdjustPadding(width + adj2);
+            AdjustPadding(width + sideMargin);
         }
 
         private void AdjustPadding(int newEditorButtonPaddingOffset)
@@ -207,9 +207,9 @@ namespace JALROTIX.PVcTagEditorPackage
                     int tmpCellSize = Convert.ToInt32(sizeOfString.Width);
                     // Crops by width ratio with integer division. A 100-pixel cell and 250-pixel
                     // text give 40, so a 50-character address keeps 20 characters.
-                    int val1 = (100 * tmpGridwidth) / tmpCellSize;
-                    int val2 = (strTagAddr.Length * val1) / 100;
-                    strTagAddr = strTagAddr.Substring(0, val2);
+                    int widthPercent = (100 * tmpGridwidth) / tmpCellSize;
+                    int keptLength = (strTagAddr.Length * widthPercent) / 100;
+                    strTagAddr = strTagAddr.Substring(0, keptLength);
                 }
                 graphics.DrawString(strTagAddr, cellStyle.Font, Brushes.Black, rect);
             }
@@ -223,9 +223,9 @@ namespace JALROTIX.PVcTagEditorPackage
                 if (grdWidth < sizeOfString.Width)
                 {
                     int tmpCellSize = Convert.ToInt32(sizeOfString.Width);
-                    int val1 = (100 * grdWidth) / tmpCellSize;
-                    int val2 = (strTagAddr.Length * val1) / 100;
-                    strTagAddr = strTagAddr.Substring(0, Math.Max(0, val2));
+                    int widthPercent = (100 * grdWidth) / tmpCellSize;
+                    int keptLength = (strTagAddr.Length * widthPercent) / 100;
+                    strTagAddr = strTagAddr.Substring(0, Math.Max(0, keptLength));
                 }
                 // Selected text is white over the selection colour. Unselected text is black.
                 graphics.DrawString(strTagAddr, cellStyle.Font, Brushes.White, rect);
@@ -268,15 +268,15 @@ namespace JALROTIX.PVcTagEditorPackage
 
                 // When this is the first displayed cell, the hidden width of its partly scrolled
                 // column is subtracted so the click lines up with the button's position.
-                int num = 0;
+                int hiddenWidth = 0;
                 if ((this.DataGridView.RightToLeft == RightToLeft.No)
                     && ((this.DataGridView.FirstDisplayedScrollingColumnIndex == this.ColumnIndex)
                             && (this.DataGridView.FirstDisplayedScrollingRowIndex == this.RowIndex)))
                 {
-                    num = this.DataGridView.FirstDisplayedScrollingColumnHiddenWidth;
+                    hiddenWidth = this.DataGridView.FirstDisplayedScrollingColumnHiddenWidth;
                 }
 
-                if (EditorButtonBounds.Contains(e.X + cellBounds.Left - num, e.Y + cellBounds.Top))
+                if (EditorButtonBounds.Contains(e.X + cellBounds.Left - hiddenWidth, e.Y + cellBounds.Top))
                 {
                     try
                     {
