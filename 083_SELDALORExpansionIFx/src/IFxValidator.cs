@@ -281,19 +281,19 @@ namespace SELDALOR.Expansion.IFx
       string errDes = string.Empty;
       // The HH range check runs only if the H enable rule passed, and the LL check only if the L
       // rule passed. This avoids reporting the same bad pairing twice.
-      bool flag1 = true & ValidateHAlarmEnableSetting(ref errDes);
-      if (!flag1)
+      bool hAlarmEnableValid = true & ValidateHAlarmEnableSetting(ref errDes);
+      if (!hAlarmEnableValid)
         errorList.Add(GenerateNavigatePath(errDes));
-      bool flag2 = true & ValidateLAlarmEnableSetting(ref errDes);
-      if (!flag2)
+      bool lAlarmEnableValid = true & ValidateLAlarmEnableSetting(ref errDes);
+      if (!lAlarmEnableValid)
         errorList.Add(GenerateNavigatePath(errDes));
-      if (flag1 && !ValidateHHAlarmRange(ref errDes))
+      if (hAlarmEnableValid && !ValidateHHAlarmRange(ref errDes))
         errorList.Add(GenerateNavigatePath(errDes));
       if (!ValidateHAlarmRange(ref errDes))
         errorList.Add(GenerateNavigatePath(errDes));
       if (!ValidateLAlarmRange(ref errDes))
         errorList.Add(GenerateNavigatePath(errDes));
-      if (flag2 && !ValidateLLAlarmRange(ref errDes))
+      if (lAlarmEnableValid && !ValidateLLAlarmRange(ref errDes))
         errorList.Add(GenerateNavigatePath(errDes));
       if (errorList.Count != 0)
         return false;
@@ -472,20 +472,20 @@ namespace SELDALOR.Expansion.IFx
     /// </summary>
     private decimal CalcRawValueToUnit(int inputValue)
     {
-      decimal num1 = inputValue;
+      decimal unitValue = inputValue;
       if ((int) InputFormat == 1)
       {
-        int num2 = inputValue / 1000;
-        int num3 = inputValue % 1000;
-        num1 = (Decimal) (num2 + num3 * 0.001);
+        int wholeUnits = inputValue / 1000;
+        int fraction = inputValue % 1000;
+        unitValue = (Decimal) (wholeUnits + fraction * 0.001);
       }
       else if ((int) InputFormat == 3)
       {
-        int num2 = inputValue / 100;
-        int num3 = inputValue % 100;
-        num1 = (Decimal) (num2 + num3 * 0.01);
+        int wholeUnits = inputValue / 100;
+        int fraction = inputValue % 100;
+        unitValue = (Decimal) (wholeUnits + fraction * 0.01);
       }
-      return num1;
+      return unitValue;
     }
   }
 }
