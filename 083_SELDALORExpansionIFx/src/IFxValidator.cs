@@ -55,7 +55,7 @@ namespace SELDALOR.Expansion.IFx
       {
         // The range code sits in the upper nibble of the word's first byte. For example, 0x30
         // gives range 3.
-        return (byte) (((int) ConfigData[InputRangeOffset] & (int) InputRangeMask) >> 4);
+        return (byte) ((ConfigData[InputRangeOffset] & InputRangeMask) >> 4);
       }
     }
 
@@ -71,7 +71,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        return (byte) ((int) ConfigData[InputFormatOffset] & (int) InputFormatMask);
+        return (byte) (ConfigData[InputFormatOffset] & InputFormatMask);
       }
     }
 
@@ -91,7 +91,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        return ((int) ConfigData[ChannelEnableOffset] & (int) ChannelEanbleMask) != 0;
+        return (ConfigData[ChannelEnableOffset] & ChannelEanbleMask) != 0;
       }
     }
 
@@ -103,7 +103,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        return ChannelID * 2 + (int) OffsetOfAlarm;
+        return ChannelID * 2 + OffsetOfAlarm;
       }
     }
 
@@ -176,7 +176,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if ((int) HHAlarm == (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+        if (HHAlarm == maxHHAValueRange[InputFormatIndex, InputRangeIndex])
           return true;
         return false;
       }
@@ -186,7 +186,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if ((int) HAlarm == (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+        if (HAlarm == maxHHAValueRange[InputFormatIndex, InputRangeIndex])
           return true;
         return false;
       }
@@ -199,7 +199,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if ((int) LAlarm == (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+        if (LAlarm == minLLAValueRange[InputFormatIndex, InputRangeIndex])
           return true;
         return false;
       }
@@ -209,7 +209,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if ((int) LLAlarm == (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+        if (LLAlarm == minLLAValueRange[InputFormatIndex, InputRangeIndex])
           return true;
         return false;
       }
@@ -223,7 +223,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if ((int) InputFormat == 3)
+        if (InputFormat == 3)
           return (byte) ((uint) InputFormat - 1U);
         return InputFormat;
       }
@@ -309,18 +309,18 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (IsHHAlarmDisabled)
         return true;
-      if ((int) HHAlarm > (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (HHAlarm > maxHHAValueRange[InputFormatIndex, InputRangeIndex])
       {
         // The bound is shown in display units, for example a raw 21000 in format 1 shows as 21.
-        errDes = string.Format(IFxResources.IFxHHAlarmOutMaxRangeMessage, CalcRawValueToUnit((int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxHHAlarmOutMaxRangeMessage, CalcRawValueToUnit(maxHHAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) HHAlarm < (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (HHAlarm < minLLAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxHHAlarmOutMinRangeMessage, CalcRawValueToUnit((int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxHHAlarmOutMinRangeMessage, CalcRawValueToUnit(minLLAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) HHAlarm < (int) HAlarm && !IsHAlarmDisabled)
+      if (HHAlarm < HAlarm && !IsHAlarmDisabled)
       {
         errDes = IFxResources.IFxHHAarmUnderHAlarm;
         return false;
@@ -337,22 +337,22 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (IsHAlarmDisabled)
         return true;
-      if ((int) HAlarm > (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (HAlarm > maxHHAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxHAlarmOutMaxRangeMessage, CalcRawValueToUnit((int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxHAlarmOutMaxRangeMessage, CalcRawValueToUnit(maxHHAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) HAlarm < (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (HAlarm < minLLAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxHAlarmOutMinRangeMessage, CalcRawValueToUnit((int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxHAlarmOutMinRangeMessage, CalcRawValueToUnit(minLLAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if (!IsHHAlarmDisabled && (int) HAlarm > (int) HHAlarm)
+      if (!IsHHAlarmDisabled && HAlarm > HHAlarm)
       {
         errDes = IFxResources.IFxHAlarmOverHHAlarm;
         return false;
       }
-      if (!IsLAlarmDisabled && (int) HAlarm < (int) LAlarm)
+      if (!IsLAlarmDisabled && HAlarm < LAlarm)
       {
         errDes = IFxResources.IFxHAlarmUnderLAlarm;
         return false;
@@ -369,22 +369,22 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (IsLAlarmDisabled)
         return true;
-      if ((int) LAlarm > (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (LAlarm > maxHHAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxLAlarmOutMaxRangeMessage, CalcRawValueToUnit((int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxLAlarmOutMaxRangeMessage, CalcRawValueToUnit(maxHHAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) LAlarm < (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (LAlarm < minLLAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxLAlarmOutMinRangeMessage, CalcRawValueToUnit((int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxLAlarmOutMinRangeMessage, CalcRawValueToUnit(minLLAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if (!IsHAlarmDisabled && (int) LAlarm > (int) HAlarm)
+      if (!IsHAlarmDisabled && LAlarm > HAlarm)
       {
         errDes = IFxResources.IFxLAlarmOverHAlarm;
         return false;
       }
-      if (!IsLLAlarmDisabled && (int) LAlarm < (int) LLAlarm)
+      if (!IsLLAlarmDisabled && LAlarm < LLAlarm)
       {
         errDes = IFxResources.IFxLAlarmUnderLLAlarm;
         return false;
@@ -400,17 +400,17 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (IsLLAlarmDisabled)
         return true;
-      if ((int) LLAlarm > (int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (LLAlarm > maxHHAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxLLAlarmOutMaxRangeMessage, CalcRawValueToUnit((int) maxHHAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxLLAlarmOutMaxRangeMessage, CalcRawValueToUnit(maxHHAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) LLAlarm < (int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex])
+      if (LLAlarm < minLLAValueRange[InputFormatIndex, InputRangeIndex])
       {
-        errDes = string.Format(IFxResources.IFxLLAlarmOutMinRangeMessage, CalcRawValueToUnit((int) minLLAValueRange[(int) InputFormatIndex, (int) InputRangeIndex]));
+        errDes = string.Format(IFxResources.IFxLLAlarmOutMinRangeMessage, CalcRawValueToUnit(minLLAValueRange[InputFormatIndex, InputRangeIndex]));
         return false;
       }
-      if ((int) LLAlarm > (int) LAlarm && !IsLAlarmDisabled)
+      if (LLAlarm > LAlarm && !IsLAlarmDisabled)
       {
         errDes = IFxResources.IFxLLAlarmOverLAlarm;
         return false;
@@ -445,7 +445,7 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (!IsHHAlarmDisabled && IsHAlarmDisabled)
       {
-        errDes = string.Format(IFxResources.IFxHHAEnableMessage, (((int) ChannelID)).ToString());
+        errDes = string.Format(IFxResources.IFxHHAEnableMessage, ChannelID.ToString());
         return false;
       }
       return true;
@@ -459,7 +459,7 @@ namespace SELDALOR.Expansion.IFx
       errDes = string.Empty;
       if (!IsLLAlarmDisabled && IsLAlarmDisabled)
       {
-        errDes = string.Format(IFxResources.IFxLLAEnableMessage, (((int) ChannelID)).ToString());
+        errDes = string.Format(IFxResources.IFxLLAEnableMessage, ChannelID.ToString());
         return false;
       }
       return true;
@@ -473,13 +473,13 @@ namespace SELDALOR.Expansion.IFx
     private decimal CalcRawValueToUnit(int inputValue)
     {
       decimal unitValue = inputValue;
-      if ((int) InputFormat == 1)
+      if (InputFormat == 1)
       {
         int wholeUnits = inputValue / 1000;
         int fraction = inputValue % 1000;
         unitValue = (Decimal) (wholeUnits + fraction * 0.001);
       }
-      else if ((int) InputFormat == 3)
+      else if (InputFormat == 3)
       {
         int wholeUnits = inputValue / 100;
         int fraction = inputValue % 100;
