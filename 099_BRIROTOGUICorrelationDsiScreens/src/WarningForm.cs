@@ -63,12 +63,12 @@ namespace BRIROTO.GUI.Correlation.DsiScreens
         /// <returns></returns>
         protected static int SortByPortNumber(Mismatch mismatch1, Mismatch mismatch2)
         {
-            int num1, num2;
+            int port1, port2;
             // Numeric ports sort by value, so 2 comes before 10. If either port is not numeric,
             // the two are compared as strings.
-            if (int.TryParse(mismatch1.nPort, out num1) && int.TryParse(mismatch2.nPort, out num2))
+            if (int.TryParse(mismatch1.nPort, out port1) && int.TryParse(mismatch2.nPort, out port2))
             {
-                return num1.CompareTo(num2);
+                return port1.CompareTo(port2);
             }
             else
             {
