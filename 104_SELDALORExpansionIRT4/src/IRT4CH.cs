@@ -171,8 +171,7 @@ namespace SELDALOR.Expansion.IRT4
 		protected byte ChannelID;
 		protected override void Dispose(bool disposing)
 		{
-			bool flag = disposing && this.components != null;
-			if (flag)
+			if (disposing && this.components != null)
 			{
 				this.components.Dispose();
 			}
@@ -479,19 +478,16 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			byte[] array = null;
 			// A null accessor or a null item falls back to the manager's defaults.
-			bool flag = dataAccessor != null;
-			if (flag)
+			if (dataAccessor != null)
 			{
 				array = (byte[])dataAccessor.GetConfigItemValue("7DD0EB59-6620-4c2e-8BE3-29B3BBE332ED");
 			}
-			bool flag2 = array != null;
-			if (flag2)
+			if (array != null)
 			{
 				// When data already exists, only bytes 0 and 1 of this channel's word are taken
 				// from the accessor. Bytes 2 and 3 and the cable resistance keep their current
 				// values.
-				bool flag3 = this.configData_ == null;
-				if (flag3)
+				if (this.configData_ == null)
 				{
 					// The array is cloned so that edits on this page never write into the
 					// accessor's array.
@@ -521,29 +517,25 @@ namespace SELDALOR.Expansion.IRT4
 		private void InitPageID()
 		{
 			// A ChannelID outside 0 to 3 leaves pageID_ unchanged.
-			bool flag = this.ChannelID == 0;
-			if (flag)
+			if (this.ChannelID == 0)
 			{
 				this.pageID_ = new Guid("B7383479-D099-4451-8E17-062D64936119");
 			}
 			else
 			{
-				bool flag2 = this.ChannelID == 1;
-				if (flag2)
+				if (this.ChannelID == 1)
 				{
 					this.pageID_ = new Guid("89D647E4-D8FC-40E8-8DFB-A70D9A3A946E");
 				}
 				else
 				{
-					bool flag3 = this.ChannelID == 2;
-					if (flag3)
+					if (this.ChannelID == 2)
 					{
 						this.pageID_ = new Guid("275049C9-7A0C-4A6D-BBDC-633CBCEFB9F2");
 					}
 					else
 					{
-						bool flag4 = this.ChannelID == 3;
-						if (flag4)
+						if (this.ChannelID == 3)
 						{
 							this.pageID_ = new Guid("75FDA9F5-0B19-42E1-942B-EF2EEF464BC9");
 						}
@@ -555,29 +547,25 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			// A ChannelID outside 0 to 3 yields an empty channel part in the page name.
 			string text = string.Empty;
-			bool flag = this.ChannelID == 0;
-			if (flag)
+			if (this.ChannelID == 0)
 			{
 				text = IRT4Resources.CH0PageName;
 			}
 			else
 			{
-				bool flag2 = this.ChannelID == 1;
-				if (flag2)
+				if (this.ChannelID == 1)
 				{
 					text = IRT4Resources.CH1PageName;
 				}
 				else
 				{
-					bool flag3 = this.ChannelID == 2;
-					if (flag3)
+					if (this.ChannelID == 2)
 					{
 						text = IRT4Resources.CH2PageName;
 					}
 					else
 					{
-						bool flag4 = this.ChannelID == 3;
-						if (flag4)
+						if (this.ChannelID == 3)
 						{
 							text = IRT4Resources.CH3PageName;
 						}
@@ -612,8 +600,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				// The bytes are written in BitConverter's machine byte order, matching the getter.
 				byte[] bytes = BitConverter.GetBytes(value);
-				bool flag = bytes != null;
-				if (flag)
+				if (bytes != null)
 				{
 					this.configData_[this.ConfigWordOffset] = bytes[0];
 					this.configData_[this.ConfigWordOffset + 1] = bytes[1];
@@ -642,8 +629,7 @@ namespace SELDALOR.Expansion.IRT4
 			set
 			{
 				byte[] bytes = BitConverter.GetBytes(value);
-				bool flag = bytes != null;
-				if (flag)
+				if (bytes != null)
 				{
 					this.configData_[this.RTD2WCableOffset] = bytes[0];
 					this.configData_[this.RTD2WCableOffset + 1] = bytes[1];
@@ -832,8 +818,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in this.dataFormatRangeValue)
 			{
 				this.cmbDataFormat.Items.Add(keyValuePair.Value);
-				bool flag = (byte)keyValuePair.Value.Value == this.DataFormatValue;
-				if (flag)
+				if ((byte)keyValuePair.Value.Value == this.DataFormatValue)
 				{
 					// The key is usable as the combo index only because the items are added in key
 					// order from 0.
@@ -847,8 +832,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in this.unitsRangeValue)
 			{
 				this.cmbUnit.Items.Add(keyValuePair.Value);
-				bool flag = (byte)keyValuePair.Value.Value == this.UnitValue;
-				if (flag)
+				if ((byte)keyValuePair.Value.Value == this.UnitValue)
 				{
 					this.cmbUnit.SelectedIndex = keyValuePair.Key;
 				}
@@ -860,8 +844,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in this.openCircuitResRangeValue)
 			{
 				this.cmbOpenCircuitResponse.Items.Add(keyValuePair.Value);
-				bool flag = (byte)keyValuePair.Value.Value == this.OpenCircuitResponseValue;
-				if (flag)
+				if ((byte)keyValuePair.Value.Value == this.OpenCircuitResponseValue)
 				{
 					this.cmbOpenCircuitResponse.SelectedIndex = keyValuePair.Key;
 				}
@@ -873,8 +856,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in this.rtdWirtingTypeRangeValue)
 			{
 				this.cmbRTDWiringType.Items.Add(keyValuePair.Value);
-				bool flag = (byte)keyValuePair.Value.Value == this.RTDWiringTypeValue;
-				if (flag)
+				if ((byte)keyValuePair.Value.Value == this.RTDWiringTypeValue)
 				{
 					this.cmbRTDWiringType.SelectedIndex = keyValuePair.Key;
 				}
@@ -884,8 +866,7 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			// Out-of-range raw values display as 0. The maximum of 655.35 equals 65535 raw, so any
 			// ushort value passes this check.
-			bool flag = this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) >= this.numUDRTDCableOhmValue.Minimum && this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) <= this.numUDRTDCableOhmValue.Maximum;
-			if (flag)
+			if (this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) >= this.numUDRTDCableOhmValue.Minimum && this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) <= this.numUDRTDCableOhmValue.Maximum)
 			{
 				this.numUDRTDCableOhmValue.Value = this.ConvertRawValueToUnit((int)this.RTD2WCableOhm);
 			}
@@ -902,8 +883,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in filterUpdateTimeRangeValue)
 			{
 				this.cmbFilterUpdateTime.Items.Add(keyValuePair.Value);
-				bool flag = (int)keyValuePair.Value.Value == filterUpdateTime;
-				if (flag)
+				if ((int)keyValuePair.Value.Value == filterUpdateTime)
 				{
 					// The range list keys are sparse indexes, so the selection uses the position
 					// just added and not the key.
@@ -923,14 +903,12 @@ namespace SELDALOR.Expansion.IRT4
 				byte b2 = array2[i];
 				foreach (byte key in this.filterDict.Keys)
 				{
-					bool flag = b2 == key;
-					if (flag)
+					if (b2 == key)
 					{
 						// Several filter codes can share one update time, such as 144 and 160
 						// (both index 8, 120 ms), so duplicates are skipped.
 						int num = this.filterDict[key][0];
-						bool flag2 = !sortedList.Keys.Contains(num);
-						if (flag2)
+						if (!sortedList.Keys.Contains(num))
 						{
 							sortedList.Add(num, this.filterUpdateTimeRangeValue[num]);
 						}
@@ -953,8 +931,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				// Only the label is updated. The frequency is not chosen directly, because it
 				// follows from the filter code.
-				bool flag = (int)keyValuePair.Value.Value == filterFrequencey;
-				if (flag)
+				if ((int)keyValuePair.Value.Value == filterFrequencey)
 				{
 					this.lblFilterFrequencyValue.Text = keyValuePair.Value.Name;
 				}
@@ -967,12 +944,10 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (byte key in this.filterDict.Keys)
 			{
 				int[] array = this.filterDict[key];
-				bool flag = array[0] == filterUpdateTime;
-				if (flag)
+				if (array[0] == filterUpdateTime)
 				{
 					int num = this.filterDict[key][1];
-					bool flag2 = !sortedList.Keys.Contains(num);
-					if (flag2)
+					if (!sortedList.Keys.Contains(num))
 					{
 						sortedList.Add(num, this.filterFrequenceyRangeValue[num]);
 					}
@@ -992,8 +967,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in sensorRangeValue)
 			{
 				this.cmbSensor.Items.Add(keyValuePair.Value);
-				bool flag = (byte)keyValuePair.Value.Value == this.SensorValue;
-				if (flag)
+				if ((byte)keyValuePair.Value.Value == this.SensorValue)
 				{
 					this.cmbSensor.SelectedIndex = this.cmbSensor.Items.Count - 1;
 				}
@@ -1008,13 +982,11 @@ namespace SELDALOR.Expansion.IRT4
 				byte[] array = this.sensorAndFilterUpdateDict[key];
 				// Lists only the sensors that allow the current filter code. For example, filter
 				// 16 hides the 112 entry and all codes from 128 up.
-				bool flag = array.Contains(filterValue);
-				if (flag)
+				if (array.Contains(filterValue))
 				{
 					for (int i = 0; i < this.sensorRangeValue.Count; i++)
 					{
-						bool flag2 = key == (byte)this.sensorRangeValue[i].Value;
-						if (flag2)
+						if (key == (byte)this.sensorRangeValue[i].Value)
 						{
 							// Keyed by the position in the full sensor list, so the combo keeps
 							// the full list's order.
@@ -1033,8 +1005,7 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in updateReject5060HzRangeValue)
 			{
 				this.cmbReject5060Hz.Items.Add(keyValuePair.Value);
-				bool flag = (int)keyValuePair.Value.Value == num;
-				if (flag)
+				if ((int)keyValuePair.Value.Value == num)
 				{
 					this.cmbReject5060Hz.SelectedIndex = this.cmbReject5060Hz.Items.Count - 1;
 				}
@@ -1047,14 +1018,12 @@ namespace SELDALOR.Expansion.IRT4
 			foreach (byte key in this.filterDict.Keys)
 			{
 				int[] array = this.filterDict[key];
-				bool flag = array[0] == filterUpdateTime;
-				if (flag)
+				if (array[0] == filterUpdateTime)
 				{
 					// Column 2 separates filter codes that share an update time. For example, 144
 					// gives index 2 and 160 gives index 0, both at 120 ms.
 					int num = this.filterDict[key][2];
-					bool flag2 = !sortedList.Keys.Contains(num);
-					if (flag2)
+					if (!sortedList.Keys.Contains(num))
 					{
 						sortedList.Add(num, this.reject5060HzRangeValue[num]);
 					}
@@ -1647,8 +1616,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void UpdateRestoreButtonSatus()
 		{
-			bool flag = this.mgr_ != null && this.mgr_.DefaultConfigData != null;
-			if (flag)
+			if (this.mgr_ != null && this.mgr_.DefaultConfigData != null)
 			{
 				bool flag2 = this.ByteEquals(this.configData_, this.mgr_.DefaultConfigData);
 				// Restoring is offered only for an enabled channel whose own bytes differ from the
@@ -1658,16 +1626,14 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private bool ByteEquals(byte[] comp1, byte[] comp2)
 		{
-			bool flag = comp1 == null || comp2 == null;
 			bool result;
-			if (flag)
+			if (comp1 == null || comp2 == null)
 			{
 				result = false;
 			}
 			else
 			{
-				bool flag2 = comp1.Length != comp2.Length;
-				if (flag2)
+				if (comp1.Length != comp2.Length)
 				{
 					result = false;
 				}
@@ -1677,16 +1643,14 @@ namespace SELDALOR.Expansion.IRT4
 					// channels' differences do not count.
 					for (int i = 0; i < 4; i++)
 					{
-						bool flag3 = comp1[this.ConfigWordOffset + i] != comp2[this.ConfigWordOffset + i];
-						if (flag3)
+						if (comp1[this.ConfigWordOffset + i] != comp2[this.ConfigWordOffset + i])
 						{
 							return false;
 						}
 					}
 					for (int j = 0; j < 2; j++)
 					{
-						bool flag4 = comp1[this.RTD2WCableOffset + j] != comp2[this.RTD2WCableOffset + j];
-						if (flag4)
+						if (comp1[this.RTD2WCableOffset + j] != comp2[this.RTD2WCableOffset + j])
 						{
 							return false;
 						}
@@ -1698,8 +1662,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void chbEnableChannel_CheckedChanged(object sender, EventArgs e)
 		{
-			bool @checked = this.chbEnableChannel.Checked;
-			if (@checked)
+			if (this.chbEnableChannel.Checked)
 			{
 				this.ChannelEnable = true;
 			}
@@ -1714,8 +1677,7 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			// Acts only on a real change. This keeps the programmatic selection in
 			// UpdateDataFormatControls from rewriting the byte.
-			bool flag = this.DataFormatValue != (byte)(this.cmbDataFormat.SelectedItem as ComboBoxItem).Value;
-			if (flag)
+			if (this.DataFormatValue != (byte)(this.cmbDataFormat.SelectedItem as ComboBoxItem).Value)
 			{
 				this.DataFormatValue = (byte)(this.cmbDataFormat.SelectedItem as ComboBoxItem).Value;
 				this.UpdateRestoreButtonSatus();
@@ -1723,8 +1685,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void cmbUnit_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.UnitValue != (byte)(this.cmbUnit.SelectedItem as ComboBoxItem).Value;
-			if (flag)
+			if (this.UnitValue != (byte)(this.cmbUnit.SelectedItem as ComboBoxItem).Value)
 			{
 				this.UnitValue = (byte)(this.cmbUnit.SelectedItem as ComboBoxItem).Value;
 				this.UpdateRestoreButtonSatus();
@@ -1732,8 +1693,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void cmbOpenCircuitResponse_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.OpenCircuitResponseValue != (byte)(this.cmbOpenCircuitResponse.SelectedItem as ComboBoxItem).Value;
-			if (flag)
+			if (this.OpenCircuitResponseValue != (byte)(this.cmbOpenCircuitResponse.SelectedItem as ComboBoxItem).Value)
 			{
 				this.OpenCircuitResponseValue = (byte)(this.cmbOpenCircuitResponse.SelectedItem as ComboBoxItem).Value;
 				this.UpdateRestoreButtonSatus();
@@ -1741,8 +1701,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void cmbRTDWiringType_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.RTDWiringTypeValue != (byte)(this.cmbRTDWiringType.SelectedItem as ComboBoxItem).Value;
-			if (flag)
+			if (this.RTDWiringTypeValue != (byte)(this.cmbRTDWiringType.SelectedItem as ComboBoxItem).Value)
 			{
 				this.RTDWiringTypeValue = (byte)(this.cmbRTDWiringType.SelectedItem as ComboBoxItem).Value;
 				// Switching away from 2-wire disables the cable field and zeroes it. Zeroing fires
@@ -1754,12 +1713,10 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void cmbFilterUpdateTime_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.cmbFilterUpdateTime == null;
-			if (!flag)
+			if (this.cmbFilterUpdateTime != null)
 			{
 				ComboBoxItem comboBoxItem = this.cmbFilterUpdateTime.SelectedItem as ComboBoxItem;
-				bool flag2 = comboBoxItem == null;
-				if (!flag2)
+				if (comboBoxItem != null)
 				{
 					int[] array = null;
 					byte b = 0;
@@ -1768,16 +1725,14 @@ namespace SELDALOR.Expansion.IRT4
 						int[] array2 = this.filterDict[key];
 						// Takes the first filter code with the chosen update time. That code also
 						// fixes the frequency and the noise rejection.
-						bool flag3 = array2[0] == (int)comboBoxItem.Value && (int)comboBoxItem.Value != this.GetFilterUpdateTime();
-						if (flag3)
+						if (array2[0] == (int)comboBoxItem.Value && (int)comboBoxItem.Value != this.GetFilterUpdateTime())
 						{
 							array = array2;
 							b = key;
 							break;
 						}
 					}
-					bool flag4 = array != null && this.FilterValue != b;
-					if (flag4)
+					if (array != null && this.FilterValue != b)
 					{
 						this.FilterValue = b;
 						// All dependent controls are rebuilt, because the new filter code can
@@ -1794,15 +1749,12 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void cmbSensor_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.cmbSensor == null;
-			if (!flag)
+			if (this.cmbSensor != null)
 			{
 				ComboBoxItem comboBoxItem = this.cmbSensor.SelectedItem as ComboBoxItem;
-				bool flag2 = comboBoxItem == null;
-				if (!flag2)
+				if (comboBoxItem != null)
 				{
-					bool flag3 = this.SensorValue != (byte)comboBoxItem.Value;
-					if (flag3)
+					if (this.SensorValue != (byte)comboBoxItem.Value)
 					{
 						this.SensorValue = (byte)comboBoxItem.Value;
 						// The allowed update times depend on the sensor. This list is rebuilt
@@ -1821,36 +1773,31 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void ResetTempUnitValue()
 		{
-			bool flag = this.ChannelEnable && !this.CanTempUnitEnabled();
-			if (flag)
+			if (this.ChannelEnable && !this.CanTempUnitEnabled())
 			{
 				this.cmbUnit.SelectedIndex = this.TemperatureUnitCIndex;
 			}
 		}
 		private void ResetRTDWiringTypeValue()
 		{
-			bool flag = this.ChannelEnable && !this.CanRTDEnabled();
-			if (flag)
+			if (this.ChannelEnable && !this.CanRTDEnabled())
 			{
 				this.cmbRTDWiringType.SelectedIndex = this.RTD2WireTypeIndex;
 			}
 		}
 		private void ResetRTDWireCableValue()
 		{
-			bool flag = this.ChannelEnable && !this.CanRTDCableEnable();
-			if (flag)
+			if (this.ChannelEnable && !this.CanRTDCableEnable())
 			{
 				this.numUDRTDCableOhmValue.Value = new decimal(0);
 			}
 		}
 		private void cmbReject5060Hz_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			bool flag = this.cmbReject5060Hz == null;
-			if (!flag)
+			if (this.cmbReject5060Hz != null)
 			{
 				ComboBoxItem comboBoxItem = this.cmbReject5060Hz.SelectedItem as ComboBoxItem;
-				bool flag2 = comboBoxItem == null;
-				if (!flag2)
+				if (comboBoxItem != null)
 				{
 					int[] array = null;
 					byte b = 0;
@@ -1860,16 +1807,14 @@ namespace SELDALOR.Expansion.IRT4
 						// Looks only among codes with the current update time, such as 144 and 160
 						// at 120 ms, so the frequency stays the same and no other control needs
 						// refreshing.
-						bool flag3 = array2[0] == this.GetFilterUpdateTime() && (int)comboBoxItem.Value != this.GetUpdateReject5060Hz() && (int)comboBoxItem.Value == array2[2];
-						if (flag3)
+						if (array2[0] == this.GetFilterUpdateTime() && (int)comboBoxItem.Value != this.GetUpdateReject5060Hz() && (int)comboBoxItem.Value == array2[2])
 						{
 							array = array2;
 							b = key;
 							break;
 						}
 					}
-					bool flag4 = array != null && this.FilterValue != b;
-					if (flag4)
+					if (array != null && this.FilterValue != b)
 					{
 						this.FilterValue = b;
 						this.UpdateRestoreButtonSatus();
@@ -1880,13 +1825,11 @@ namespace SELDALOR.Expansion.IRT4
 		private void numUDRTDCableOhmValue_ValueChanged(object sender, EventArgs e)
 		{
 			NumericUpDown numericUpDown = sender as NumericUpDown;
-			bool flag = numericUpDown == null;
-			if (!flag)
+			if (numericUpDown != null)
 			{
 				// For example, 12.34 ohm becomes 1234 raw. The cast is safe because the control's
 				// maximum maps to 65535.
-				bool flag2 = this.RTD2WCableOhm != (ushort)this.ConvertUnitValueToRaw(numericUpDown.Value);
-				if (flag2)
+				if (this.RTD2WCableOhm != (ushort)this.ConvertUnitValueToRaw(numericUpDown.Value))
 				{
 					this.RTD2WCableOhm = (ushort)this.ConvertUnitValueToRaw(numericUpDown.Value);
 					this.UpdateRestoreButtonSatus();
@@ -1895,8 +1838,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private void restoreBtn_Click(object sender, EventArgs e)
 		{
-			bool flag = this.mgr_ != null && this.mgr_.DefaultConfigData != null;
-			if (flag)
+			if (this.mgr_ != null && this.mgr_.DefaultConfigData != null)
 			{
 				// Restores only this channel's word and cable value, then rebuilds every control
 				// from them.
@@ -1909,8 +1851,7 @@ namespace SELDALOR.Expansion.IRT4
 		private bool CanRTDEnabled()
 		{
 			bool result = false;
-			bool flag = !this.UnsupportedSensorForRTDAndFilter4.Contains(this.SensorValue);
-			if (flag)
+			if (!this.UnsupportedSensorForRTDAndFilter4.Contains(this.SensorValue))
 			{
 				result = true;
 			}
@@ -1919,8 +1860,7 @@ namespace SELDALOR.Expansion.IRT4
 		private bool CanTempUnitEnabled()
 		{
 			bool result = false;
-			bool flag = !this.UnsupportedSensorForTempUnit.Contains(this.SensorValue);
-			if (flag)
+			if (!this.UnsupportedSensorForTempUnit.Contains(this.SensorValue))
 			{
 				result = true;
 			}
@@ -1929,16 +1869,14 @@ namespace SELDALOR.Expansion.IRT4
 		private bool CanRTDCableEnable()
 		{
 			bool result = true;
-			bool flag = !this.CanRTDEnabled();
-			if (flag)
+			if (!this.CanRTDEnabled())
 			{
 				result = false;
 			}
 			else
 			{
 				// The cable resistance applies only to the 2-wire RTD wiring.
-				bool flag2 = this.cmbRTDWiringType.SelectedIndex != this.RTD2WireTypeIndex;
-				if (flag2)
+				if (this.cmbRTDWiringType.SelectedIndex != this.RTD2WireTypeIndex)
 				{
 					result = false;
 				}
@@ -1963,14 +1901,12 @@ namespace SELDALOR.Expansion.IRT4
 			// Returns false with value 0 when the list is null.
 			value = 0;
 			bool result = false;
-			bool flag = this.sensorRangeValue != null;
-			if (flag)
+			if (this.sensorRangeValue != null)
 			{
 				try
 				{
 					ComboBoxItem comboBoxItem = this.sensorRangeValue[index];
-					bool flag2 = comboBoxItem != null;
-					if (flag2)
+					if (comboBoxItem != null)
 					{
 						value = (byte)comboBoxItem.Value;
 						result = true;
@@ -1990,14 +1926,12 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			value = 0;
 			bool result = false;
-			bool flag = this.reject5060HzRangeValue != null;
-			if (flag)
+			if (this.reject5060HzRangeValue != null)
 			{
 				try
 				{
 					ComboBoxItem comboBoxItem = this.reject5060HzRangeValue[index];
-					bool flag2 = comboBoxItem != null;
-					if (flag2)
+					if (comboBoxItem != null)
 					{
 						value = (int)comboBoxItem.Value;
 						result = true;
@@ -2017,14 +1951,12 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			value = 0;
 			bool result = false;
-			bool flag = this.filterUpdateTimeRangeValue != null;
-			if (flag)
+			if (this.filterUpdateTimeRangeValue != null)
 			{
 				try
 				{
 					ComboBoxItem comboBoxItem = this.filterUpdateTimeRangeValue[index];
-					bool flag2 = comboBoxItem != null;
-					if (flag2)
+					if (comboBoxItem != null)
 					{
 						value = (int)comboBoxItem.Value;
 						result = true;
@@ -2044,8 +1976,7 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			base.UpdateCtrlEnableState(isOnline);
 			// Offline, the controls are rebuilt from configData_.
-			bool flag = !isOnline;
-			if (flag)
+			if (!isOnline)
 			{
 				this.UpdateUIElements();
 				this.UpdateRestoreButtonSatus();
