@@ -476,13 +476,13 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		protected override void InitializeConfigData(IConfigDataAccessor dataAccessor)
 		{
-			byte[] array = null;
+			byte[] storedConfig = null;
 			// A null accessor or a null item falls back to the manager's defaults.
 			if (dataAccessor != null)
 			{
-				array = (byte[])dataAccessor.GetConfigItemValue("7DD0EB59-6620-4c2e-8BE3-29B3BBE332ED");
+				storedConfig = (byte[])dataAccessor.GetConfigItemValue("7DD0EB59-6620-4c2e-8BE3-29B3BBE332ED");
 			}
-			if (array != null)
+			if (storedConfig != null)
 			{
 				// When data already exists, only bytes 0 and 1 of this channel's word are taken
 				// from the accessor. Bytes 2 and 3 and the cable resistance keep their current
@@ -491,12 +491,12 @@ namespace SELDALOR.Expansion.IRT4
 				{
 					// The array is cloned so that edits on this page never write into the
 					// accessor's array.
-					this.configData_ = (byte[])array.Clone();
+					this.configData_ = (byte[])storedConfig.Clone();
 				}
 				else
 				{
-					this.configData_[this.ConfigWordOffset] = array[this.ConfigWordOffset];
-					this.configData_[this.ConfigWordOffset + 1] = array[this.ConfigWordOffset + 1];
+					this.configData_[this.ConfigWordOffset] = storedConfig[this.ConfigWordOffset];
+					this.configData_[this.ConfigWordOffset + 1] = storedConfig[this.ConfigWordOffset + 1];
 				}
 			}
 			else
@@ -546,33 +546,33 @@ namespace SELDALOR.Expansion.IRT4
 		private void InitPageName()
 		{
 			// A ChannelID outside 0 to 3 yields an empty channel part in the page name.
-			string text = string.Empty;
+			string channelPageName = string.Empty;
 			if (this.ChannelID == 0)
 			{
-				text = IRT4Resources.CH0PageName;
+				channelPageName = IRT4Resources.CH0PageName;
 			}
 			else
 			{
 				if (this.ChannelID == 1)
 				{
-					text = IRT4Resources.CH1PageName;
+					channelPageName = IRT4Resources.CH1PageName;
 				}
 				else
 				{
 					if (this.ChannelID == 2)
 					{
-						text = IRT4Resources.CH2PageName;
+						channelPageName = IRT4Resources.CH2PageName;
 					}
 					else
 					{
 						if (this.ChannelID == 3)
 						{
-							text = IRT4Resources.CH3PageName;
+							channelPageName = IRT4Resources.CH3PageName;
 						}
 					}
 				}
 			}
-			this.pageName_ = string.Format(IRT4Resources.PageNameFormatStr, this.mgr_.CatalogName, text);
+			this.pageName_ = string.Format(IRT4Resources.PageNameFormatStr, this.mgr_.CatalogName, channelPageName);
 		}
 		protected virtual int ChannelCount
 		{
@@ -654,11 +654,11 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.ChannelEnableAttrOffset];
+				byte configByte = this.configData_[this.ChannelEnableAttrOffset];
 				// 127 clears bit 7 only, which leaves the unit and wiring bits intact.
-				b = (value ? (byte)(b | 128) : (byte)(b & 127));
-				this.configData_[this.ChannelEnableAttrOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.ChannelEnableAttrOffset, 128, b);
+				configByte = (value ? (byte)(configByte | 128) : (byte)(configByte & 127));
+				this.configData_[this.ChannelEnableAttrOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.ChannelEnableAttrOffset, 128, configByte);
 			}
 		}
 		protected int DataFormatOffset
@@ -676,12 +676,12 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.DataFormatOffset];
+				byte configByte = this.configData_[this.DataFormatOffset];
 				// Byte 2 is shared with the filter. 240 keeps the filter nibble while the low
 				// nibble is replaced.
-				b = (byte)(((int)(b & 240) | ((int)value & 15)) & 255);
-				this.configData_[this.DataFormatOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.DataFormatOffset, 15, b);
+				configByte = (byte)(((int)(configByte & 240) | ((int)value & 15)) & 255);
+				this.configData_[this.DataFormatOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.DataFormatOffset, 15, configByte);
 			}
 		}
 		protected int UnitOffset
@@ -700,10 +700,10 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.UnitOffset];
-				b = (byte)(((int)(b & 239) | ((int)value & 16)) & 255);
-				this.configData_[this.UnitOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.UnitOffset, 16, b);
+				byte configByte = this.configData_[this.UnitOffset];
+				configByte = (byte)(((int)(configByte & 239) | ((int)value & 16)) & 255);
+				this.configData_[this.UnitOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.UnitOffset, 16, configByte);
 			}
 		}
 		protected int OpenCircuitResponseOffset
@@ -721,10 +721,10 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.OpenCircuitResponseOffset];
-				b = (byte)(((int)(b & 252) | ((int)value & 3)) & 255);
-				this.configData_[this.OpenCircuitResponseOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.OpenCircuitResponseOffset, 3, b);
+				byte configByte = this.configData_[this.OpenCircuitResponseOffset];
+				configByte = (byte)(((int)(configByte & 252) | ((int)value & 3)) & 255);
+				this.configData_[this.OpenCircuitResponseOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.OpenCircuitResponseOffset, 3, configByte);
 			}
 		}
 		protected int RTDWiringTypeOffset
@@ -742,10 +742,10 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.RTDWiringTypeOffset];
-				b = (byte)(((int)(b & 252) | ((int)value & 3)) & 255);
-				this.configData_[this.RTDWiringTypeOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.RTDWiringTypeOffset, 3, b);
+				byte configByte = this.configData_[this.RTDWiringTypeOffset];
+				configByte = (byte)(((int)(configByte & 252) | ((int)value & 3)) & 255);
+				this.configData_[this.RTDWiringTypeOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.RTDWiringTypeOffset, 3, configByte);
 			}
 		}
 		protected int SensorOffset
@@ -763,11 +763,11 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.SensorOffset];
+				byte configByte = this.configData_[this.SensorOffset];
 				// Keeps bits 0 to 2 of byte 0. Sensor codes are multiples of 8.
-				b = (byte)(((int)(b & 7) | ((int)value & 248)) & 255);
-				this.configData_[this.SensorOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.SensorOffset, 248, b);
+				configByte = (byte)(((int)(configByte & 7) | ((int)value & 248)) & 255);
+				this.configData_[this.SensorOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.SensorOffset, 248, configByte);
 			}
 		}
 		protected int FilterOffset
@@ -785,11 +785,11 @@ namespace SELDALOR.Expansion.IRT4
 			}
 			set
 			{
-				byte b = this.configData_[this.FilterOffset];
+				byte configByte = this.configData_[this.FilterOffset];
 				// Keeps the data format nibble. Filter codes are multiples of 16, from 16 to 240.
-				b = (byte)(((int)(b & 15) | ((int)value & 240)) & 255);
-				this.configData_[this.FilterOffset] = b;
-				base.OnIsDirtyChanged<byte>(this.FilterOffset, 240, b);
+				configByte = (byte)(((int)(configByte & 15) | ((int)value & 240)) & 255);
+				this.configData_[this.FilterOffset] = configByte;
+				base.OnIsDirtyChanged<byte>(this.FilterOffset, 240, configByte);
 			}
 		}
 		private void UpdateUIElements()
@@ -894,23 +894,23 @@ namespace SELDALOR.Expansion.IRT4
 		private SortedList<int, ComboBoxItem> GetFilterUpdateTimeRangeValue()
 		{
 			SortedList<int, ComboBoxItem> sortedList = new SortedList<int, ComboBoxItem>();
-			byte b = this.SensorValue;
+			byte sensor = this.SensorValue;
 			// Throws if the current sensor code has no entry in sensorAndFilterUpdateDict.
-			byte[] array = this.sensorAndFilterUpdateDict[b];
-			byte[] array2 = array;
+			byte[] allowedFilters = this.sensorAndFilterUpdateDict[sensor];
+			byte[] array2 = allowedFilters;
 			for (int i = 0; i < array2.Length; i++)
 			{
-				byte b2 = array2[i];
+				byte filterCode = array2[i];
 				foreach (byte key in this.filterDict.Keys)
 				{
-					if (b2 == key)
+					if (filterCode == key)
 					{
 						// Several filter codes can share one update time, such as 144 and 160
 						// (both index 8, 120 ms), so duplicates are skipped.
-						int num = this.filterDict[key][0];
-						if (!sortedList.Keys.Contains(num))
+						int updateTimeIndex = this.filterDict[key][0];
+						if (!sortedList.Keys.Contains(updateTimeIndex))
 						{
-							sortedList.Add(num, this.filterUpdateTimeRangeValue[num]);
+							sortedList.Add(updateTimeIndex, this.filterUpdateTimeRangeValue[updateTimeIndex]);
 						}
 					}
 				}
@@ -943,13 +943,13 @@ namespace SELDALOR.Expansion.IRT4
 			int filterUpdateTime = this.GetFilterUpdateTime();
 			foreach (byte key in this.filterDict.Keys)
 			{
-				int[] array = this.filterDict[key];
-				if (array[0] == filterUpdateTime)
+				int[] filterIndexes = this.filterDict[key];
+				if (filterIndexes[0] == filterUpdateTime)
 				{
-					int num = this.filterDict[key][1];
-					if (!sortedList.Keys.Contains(num))
+					int frequencyIndex = this.filterDict[key][1];
+					if (!sortedList.Keys.Contains(frequencyIndex))
 					{
-						sortedList.Add(num, this.filterFrequenceyRangeValue[num]);
+						sortedList.Add(frequencyIndex, this.filterFrequenceyRangeValue[frequencyIndex]);
 					}
 				}
 			}
@@ -979,10 +979,10 @@ namespace SELDALOR.Expansion.IRT4
 			byte filterValue = this.FilterValue;
 			foreach (byte key in this.sensorAndFilterUpdateDict.Keys)
 			{
-				byte[] array = this.sensorAndFilterUpdateDict[key];
+				byte[] allowedFilters = this.sensorAndFilterUpdateDict[key];
 				// Lists only the sensors that allow the current filter code. For example, filter
 				// 16 hides the 112 entry and all codes from 128 up.
-				if (array.Contains(filterValue))
+				if (allowedFilters.Contains(filterValue))
 				{
 					for (int i = 0; i < this.sensorRangeValue.Count; i++)
 					{
@@ -1000,12 +1000,12 @@ namespace SELDALOR.Expansion.IRT4
 		private void UpdateReject5060HzControls()
 		{
 			this.cmbReject5060Hz.Items.Clear();
-			int num = this.GetUpdateReject5060Hz();
+			int reject5060Hz = this.GetUpdateReject5060Hz();
 			SortedList<int, ComboBoxItem> updateReject5060HzRangeValue = this.GetUpdateReject5060HzRangeValue();
 			foreach (KeyValuePair<int, ComboBoxItem> keyValuePair in updateReject5060HzRangeValue)
 			{
 				this.cmbReject5060Hz.Items.Add(keyValuePair.Value);
-				if ((int)keyValuePair.Value.Value == num)
+				if ((int)keyValuePair.Value.Value == reject5060Hz)
 				{
 					this.cmbReject5060Hz.SelectedIndex = this.cmbReject5060Hz.Items.Count - 1;
 				}
@@ -1017,15 +1017,15 @@ namespace SELDALOR.Expansion.IRT4
 			int filterUpdateTime = this.GetFilterUpdateTime();
 			foreach (byte key in this.filterDict.Keys)
 			{
-				int[] array = this.filterDict[key];
-				if (array[0] == filterUpdateTime)
+				int[] filterIndexes = this.filterDict[key];
+				if (filterIndexes[0] == filterUpdateTime)
 				{
 					// Column 2 separates filter codes that share an update time. For example, 144
 					// gives index 2 and 160 gives index 0, both at 120 ms.
-					int num = this.filterDict[key][2];
-					if (!sortedList.Keys.Contains(num))
+					int rejectIndex = this.filterDict[key][2];
+					if (!sortedList.Keys.Contains(rejectIndex))
 					{
-						sortedList.Add(num, this.reject5060HzRangeValue[num]);
+						sortedList.Add(rejectIndex, this.reject5060HzRangeValue[rejectIndex]);
 					}
 				}
 			}
@@ -1039,79 +1039,79 @@ namespace SELDALOR.Expansion.IRT4
 		private void InitDropDownListRangeValues()
 		{
 			this.dataFormatRangeValue = new SortedList<int, ComboBoxItem>();
-			int num = 0;
+			int index = 0;
 			// The item values are the raw data format codes and are not consecutive, so the combo
 			// position differs from the stored value.
-			this.dataFormatRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.DataFormatRawProportionalRangeValue, (byte)0));
-			this.dataFormatRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.DataFormatEngineeringUnits1RangeValue, (byte)1));
-			this.dataFormatRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.DataFormatEngineeringUnits10RangeValue, (byte)4));
-			this.dataFormatRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.DataFormatPercentRangeRangeValue, (byte)3));
-			num = 0;
+			this.dataFormatRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.DataFormatRawProportionalRangeValue, (byte)0));
+			this.dataFormatRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.DataFormatEngineeringUnits1RangeValue, (byte)1));
+			this.dataFormatRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.DataFormatEngineeringUnits10RangeValue, (byte)4));
+			this.dataFormatRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.DataFormatPercentRangeRangeValue, (byte)3));
+			index = 0;
 			this.unitsRangeValue = new SortedList<int, ComboBoxItem>();
-			this.TemperatureUnitCIndex = num;
-			this.unitsRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.UnitCRangeValue, (byte)0));
-			this.unitsRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.UnitFRangeValue, (byte)16));
-			num = 0;
+			this.TemperatureUnitCIndex = index;
+			this.unitsRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.UnitCRangeValue, (byte)0));
+			this.unitsRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.UnitFRangeValue, (byte)16));
+			index = 0;
 			this.openCircuitResRangeValue = new SortedList<int, ComboBoxItem>();
-			this.openCircuitResRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseUpscaleRangeValue, (byte)0));
-			this.openCircuitResRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseDownscaleRangeValue, (byte)1));
-			this.openCircuitResRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseHoldLastStateRangeValue, (byte)2));
-			this.openCircuitResRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseZeroRangeValue, (byte)3));
-			num = 0;
+			this.openCircuitResRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseUpscaleRangeValue, (byte)0));
+			this.openCircuitResRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseDownscaleRangeValue, (byte)1));
+			this.openCircuitResRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseHoldLastStateRangeValue, (byte)2));
+			this.openCircuitResRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.OpenCriuitResponseZeroRangeValue, (byte)3));
+			index = 0;
 			this.rtdWirtingTypeRangeValue = new SortedList<int, ComboBoxItem>();
-			this.RTD2WireTypeIndex = num;
-			this.rtdWirtingTypeRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.RTDWiringType2WireRangeValue, (byte)0));
-			this.rtdWirtingTypeRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.RTDWiringType3WireRangeValue, (byte)1));
-			this.rtdWirtingTypeRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.RTDWiringType4WireRangeValue, (byte)2));
-			num = 0;
+			this.RTD2WireTypeIndex = index;
+			this.rtdWirtingTypeRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.RTDWiringType2WireRangeValue, (byte)0));
+			this.rtdWirtingTypeRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.RTDWiringType3WireRangeValue, (byte)1));
+			this.rtdWirtingTypeRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.RTDWiringType4WireRangeValue, (byte)2));
+			index = 0;
 			this.filterUpdateTimeRangeValue = new SortedList<int, ComboBoxItem>();
-			List<string> list = Utility.ConvertFloatsToStrings(this.filterUpdateTimeRangeValueList);
-			foreach (string name in list)
+			List<string> updateTimeNames = Utility.ConvertFloatsToStrings(this.filterUpdateTimeRangeValueList);
+			foreach (string name in updateTimeNames)
 			{
 				// For update time, frequency and noise rejection, each item's Value is its own
 				// index, which is the same index filterDict stores.
-				this.filterUpdateTimeRangeValue.Add(num, new ComboBoxItem(name, num));
-				num++;
+				this.filterUpdateTimeRangeValue.Add(index, new ComboBoxItem(name, index));
+				index++;
 			}
-			num = 0;
+			index = 0;
 			this.filterFrequenceyRangeValue = new SortedList<int, ComboBoxItem>();
-			List<string> list2 = Utility.ConvertFloatsToStrings(this.filterFrequenceyFloatValueList);
-			foreach (string name2 in list2)
+			List<string> frequencyNames = Utility.ConvertFloatsToStrings(this.filterFrequenceyFloatValueList);
+			foreach (string name in frequencyNames)
 			{
-				this.filterFrequenceyRangeValue.Add(num, new ComboBoxItem(name2, num));
-				num++;
+				this.filterFrequenceyRangeValue.Add(index, new ComboBoxItem(name, index));
+				index++;
 			}
-			num = 0;
+			index = 0;
 			this.sensorRangeValue = new SortedList<int, ComboBoxItem>();
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor100Platinum385, (byte)0));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor200Platinum385, (byte)8));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor100Platinum3916, (byte)16));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor200Platinum3916, (byte)24));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor100Nickel618, (byte)32));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor200Nickel618, (byte)40));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor120Nickel672, (byte)48));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor10Copper427, (byte)56));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor0To500Ohm, (byte)80));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.Sensor0to100mV, (byte)112));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleB, (byte)128));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleC, (byte)136));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleE, (byte)144));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleJ, (byte)152));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleK, (byte)160));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleL, (byte)168));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleN, (byte)176));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleR, (byte)184));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleS, (byte)192));
-			this.sensorRangeValue.Add(num++, new ComboBoxItem(IRT4Resources.SensorThermocoupleT, (byte)200));
-			num = 0;
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor100Platinum385, (byte)0));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor200Platinum385, (byte)8));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor100Platinum3916, (byte)16));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor200Platinum3916, (byte)24));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor100Nickel618, (byte)32));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor200Nickel618, (byte)40));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor120Nickel672, (byte)48));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor10Copper427, (byte)56));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor0To500Ohm, (byte)80));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.Sensor0to100mV, (byte)112));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleB, (byte)128));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleC, (byte)136));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleE, (byte)144));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleJ, (byte)152));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleK, (byte)160));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleL, (byte)168));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleN, (byte)176));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleR, (byte)184));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleS, (byte)192));
+			this.sensorRangeValue.Add(index++, new ComboBoxItem(IRT4Resources.SensorThermocoupleT, (byte)200));
+			index = 0;
 			this.reject5060HzRangeValue = new SortedList<int, ComboBoxItem>();
-			this.reject5060HzRangeValue.Add(num, new ComboBoxItem(IRT4Resources.Reject5060HzYesRangeValue, num));
-			num++;
-			this.reject5060HzRangeValue.Add(num, new ComboBoxItem(IRT4Resources.Reject5060HzNoRangeValue, num));
-			num++;
-			this.reject5060HzRangeValue.Add(num, new ComboBoxItem(IRT4Resources.Reject5060Hz50OnlyRangeValue, num));
-			num++;
-			this.reject5060HzRangeValue.Add(num, new ComboBoxItem(IRT4Resources.Reject5060Hz60OnlyRangeValue, num));
+			this.reject5060HzRangeValue.Add(index, new ComboBoxItem(IRT4Resources.Reject5060HzYesRangeValue, index));
+			index++;
+			this.reject5060HzRangeValue.Add(index, new ComboBoxItem(IRT4Resources.Reject5060HzNoRangeValue, index));
+			index++;
+			this.reject5060HzRangeValue.Add(index, new ComboBoxItem(IRT4Resources.Reject5060Hz50OnlyRangeValue, index));
+			index++;
+			this.reject5060HzRangeValue.Add(index, new ComboBoxItem(IRT4Resources.Reject5060Hz60OnlyRangeValue, index));
 		}
 		private void UpdateModuleTypeInfo()
 		{
@@ -1618,10 +1618,10 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			if (this.mgr_ != null && this.mgr_.DefaultConfigData != null)
 			{
-				bool flag2 = this.ByteEquals(this.configData_, this.mgr_.DefaultConfigData);
+				bool matchesDefaults = this.ByteEquals(this.configData_, this.mgr_.DefaultConfigData);
 				// Restoring is offered only for an enabled channel whose own bytes differ from the
 				// defaults.
-				this.restoreBtn.Enabled = (!flag2 && this.chbEnableChannel.Checked);
+				this.restoreBtn.Enabled = (!matchesDefaults && this.chbEnableChannel.Checked);
 			}
 		}
 		private bool ByteEquals(byte[] comp1, byte[] comp2)
@@ -1718,23 +1718,23 @@ namespace SELDALOR.Expansion.IRT4
 				ComboBoxItem comboBoxItem = this.cmbFilterUpdateTime.SelectedItem as ComboBoxItem;
 				if (comboBoxItem != null)
 				{
-					int[] array = null;
-					byte b = 0;
+					int[] matchedIndexes = null;
+					byte matchedFilter = 0;
 					foreach (byte key in this.filterDict.Keys)
 					{
-						int[] array2 = this.filterDict[key];
+						int[] filterIndexes = this.filterDict[key];
 						// Takes the first filter code with the chosen update time. That code also
 						// fixes the frequency and the noise rejection.
-						if (array2[0] == (int)comboBoxItem.Value && (int)comboBoxItem.Value != this.GetFilterUpdateTime())
+						if (filterIndexes[0] == (int)comboBoxItem.Value && (int)comboBoxItem.Value != this.GetFilterUpdateTime())
 						{
-							array = array2;
-							b = key;
+							matchedIndexes = filterIndexes;
+							matchedFilter = key;
 							break;
 						}
 					}
-					if (array != null && this.FilterValue != b)
+					if (matchedIndexes != null && this.FilterValue != matchedFilter)
 					{
-						this.FilterValue = b;
+						this.FilterValue = matchedFilter;
 						// All dependent controls are rebuilt, because the new filter code can
 						// change the frequency label, the rejection choices and the sensors
 						// allowed.
@@ -1799,24 +1799,24 @@ namespace SELDALOR.Expansion.IRT4
 				ComboBoxItem comboBoxItem = this.cmbReject5060Hz.SelectedItem as ComboBoxItem;
 				if (comboBoxItem != null)
 				{
-					int[] array = null;
-					byte b = 0;
+					int[] matchedIndexes = null;
+					byte matchedFilter = 0;
 					foreach (byte key in this.filterDict.Keys)
 					{
-						int[] array2 = this.filterDict[key];
+						int[] filterIndexes = this.filterDict[key];
 						// Looks only among codes with the current update time, such as 144 and 160
 						// at 120 ms, so the frequency stays the same and no other control needs
 						// refreshing.
-						if (array2[0] == this.GetFilterUpdateTime() && (int)comboBoxItem.Value != this.GetUpdateReject5060Hz() && (int)comboBoxItem.Value == array2[2])
+						if (filterIndexes[0] == this.GetFilterUpdateTime() && (int)comboBoxItem.Value != this.GetUpdateReject5060Hz() && (int)comboBoxItem.Value == filterIndexes[2])
 						{
-							array = array2;
-							b = key;
+							matchedIndexes = filterIndexes;
+							matchedFilter = key;
 							break;
 						}
 					}
-					if (array != null && this.FilterValue != b)
+					if (matchedIndexes != null && this.FilterValue != matchedFilter)
 					{
-						this.FilterValue = b;
+						this.FilterValue = matchedFilter;
 						this.UpdateRestoreButtonSatus();
 					}
 				}
@@ -1885,11 +1885,11 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private decimal ConvertRawValueToUnit(int inputValue)
 		{
-			int num = inputValue / 100;
-			int num2 = inputValue % 100;
+			int wholeOhms = inputValue / 100;
+			int hundredths = inputValue % 100;
 			// Splits the value into whole ohms and hundredths. For example, 1234 gives 12 + 34 ×
 			// 0.01 = 12.34.
-			return (decimal)(num + num2 * DecreaseConvertUnit);
+			return (decimal)(wholeOhms + hundredths * DecreaseConvertUnit);
 		}
 		private decimal ConvertUnitValueToRaw(decimal inputValue)
 		{
