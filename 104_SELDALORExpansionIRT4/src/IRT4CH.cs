@@ -894,13 +894,11 @@ namespace SELDALOR.Expansion.IRT4
 		private SortedList<int, ComboBoxItem> GetFilterUpdateTimeRangeValue()
 		{
 			SortedList<int, ComboBoxItem> sortedList = new SortedList<int, ComboBoxItem>();
-			byte sensor = this.SensorValue;
 			// Throws if the current sensor code has no entry in sensorAndFilterUpdateDict.
-			byte[] allowedFilters = this.sensorAndFilterUpdateDict[sensor];
-			byte[] array2 = allowedFilters;
-			for (int i = 0; i < array2.Length; i++)
+			byte[] allowedFilters = this.sensorAndFilterUpdateDict[this.SensorValue];
+			for (int i = 0; i < allowedFilters.Length; i++)
 			{
-				byte filterCode = array2[i];
+				byte filterCode = allowedFilters[i];
 				foreach (byte key in this.filterDict.Keys)
 				{
 					if (filterCode == key)
@@ -920,8 +918,7 @@ namespace SELDALOR.Expansion.IRT4
 		private int GetFilterUpdateTime()
 		{
 			// Throws if the filter nibble is 0 or not one of the codes in filterDict.
-			int[] array = this.filterDict[this.FilterValue];
-			return array[0];
+			return this.filterDict[this.FilterValue][0];
 		}
 		private void UpdateFilterFrequenceyControls()
 		{
@@ -957,8 +954,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private int GetFilterFrequencey()
 		{
-			int[] array = this.filterDict[this.FilterValue];
-			return array[1];
+			return this.filterDict[this.FilterValue][1];
 		}
 		private void UpdateSensorControls()
 		{
@@ -1033,8 +1029,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private int GetUpdateReject5060Hz()
 		{
-			int[] array = this.filterDict[this.FilterValue];
-			return array[2];
+			return this.filterDict[this.FilterValue][2];
 		}
 		private void InitDropDownListRangeValues()
 		{
@@ -1893,8 +1888,7 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private decimal ConvertUnitValueToRaw(decimal inputValue)
 		{
-			decimal result = inputValue * 100m;
-			return result;
+			return inputValue * 100m;
 		}
 		private bool GetSensorTypeValue(int index, ref byte value)
 		{
