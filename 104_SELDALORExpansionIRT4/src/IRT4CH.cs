@@ -587,7 +587,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				// Each channel owns 4 consecutive bytes. For example, channel 2 uses bytes 8 to
 				// 11.
-				return (int)(this.ChannelID * 4);
+				return this.ChannelID * 4;
 			}
 		}
 		protected uint ConfigWord
@@ -617,7 +617,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				// The cable resistances follow the 16 bytes of channel words, 2 bytes per channel.
 				// For example, channel 3 uses bytes 54 and 55.
-				return (int)(this.ChannelID * 2 + 48);
+				return this.ChannelID * 2 + 48;
 			}
 		}
 		protected ushort RTD2WCableOhm
@@ -650,7 +650,7 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (int)(this.configData_[this.ChannelEnableAttrOffset] & 128) != 0;
+				return (this.configData_[this.ChannelEnableAttrOffset] & 128) != 0;
 			}
 			set
 			{
@@ -679,7 +679,7 @@ namespace SELDALOR.Expansion.IRT4
 				byte configByte = this.configData_[this.DataFormatOffset];
 				// Byte 2 is shared with the filter. 240 keeps the filter nibble while the low
 				// nibble is replaced.
-				configByte = (byte)(((int)(configByte & 240) | ((int)value & 15)) & 255);
+				configByte = (byte)(((configByte & 240) | (value & 15)) & 255);
 				this.configData_[this.DataFormatOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.DataFormatOffset, 15, configByte);
 			}
@@ -701,7 +701,7 @@ namespace SELDALOR.Expansion.IRT4
 			set
 			{
 				byte configByte = this.configData_[this.UnitOffset];
-				configByte = (byte)(((int)(configByte & 239) | ((int)value & 16)) & 255);
+				configByte = (byte)(((configByte & 239) | (value & 16)) & 255);
 				this.configData_[this.UnitOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.UnitOffset, 16, configByte);
 			}
@@ -722,7 +722,7 @@ namespace SELDALOR.Expansion.IRT4
 			set
 			{
 				byte configByte = this.configData_[this.OpenCircuitResponseOffset];
-				configByte = (byte)(((int)(configByte & 252) | ((int)value & 3)) & 255);
+				configByte = (byte)(((configByte & 252) | (value & 3)) & 255);
 				this.configData_[this.OpenCircuitResponseOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.OpenCircuitResponseOffset, 3, configByte);
 			}
@@ -743,7 +743,7 @@ namespace SELDALOR.Expansion.IRT4
 			set
 			{
 				byte configByte = this.configData_[this.RTDWiringTypeOffset];
-				configByte = (byte)(((int)(configByte & 252) | ((int)value & 3)) & 255);
+				configByte = (byte)(((configByte & 252) | (value & 3)) & 255);
 				this.configData_[this.RTDWiringTypeOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.RTDWiringTypeOffset, 3, configByte);
 			}
@@ -765,7 +765,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				byte configByte = this.configData_[this.SensorOffset];
 				// Keeps bits 0 to 2 of byte 0. Sensor codes are multiples of 8.
-				configByte = (byte)(((int)(configByte & 7) | ((int)value & 248)) & 255);
+				configByte = (byte)(((configByte & 7) | (value & 248)) & 255);
 				this.configData_[this.SensorOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.SensorOffset, 248, configByte);
 			}
@@ -787,7 +787,7 @@ namespace SELDALOR.Expansion.IRT4
 			{
 				byte configByte = this.configData_[this.FilterOffset];
 				// Keeps the data format nibble. Filter codes are multiples of 16, from 16 to 240.
-				configByte = (byte)(((int)(configByte & 15) | ((int)value & 240)) & 255);
+				configByte = (byte)(((configByte & 15) | (value & 240)) & 255);
 				this.configData_[this.FilterOffset] = configByte;
 				base.OnIsDirtyChanged<byte>(this.FilterOffset, 240, configByte);
 			}
@@ -866,9 +866,9 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			// Out-of-range raw values display as 0. The maximum of 655.35 equals 65535 raw, so any
 			// ushort value passes this check.
-			if (this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) >= this.numUDRTDCableOhmValue.Minimum && this.ConvertRawValueToUnit((int)this.RTD2WCableOhm) <= this.numUDRTDCableOhmValue.Maximum)
+			if (this.ConvertRawValueToUnit(this.RTD2WCableOhm) >= this.numUDRTDCableOhmValue.Minimum && this.ConvertRawValueToUnit(this.RTD2WCableOhm) <= this.numUDRTDCableOhmValue.Maximum)
 			{
-				this.numUDRTDCableOhmValue.Value = this.ConvertRawValueToUnit((int)this.RTD2WCableOhm);
+				this.numUDRTDCableOhmValue.Value = this.ConvertRawValueToUnit(this.RTD2WCableOhm);
 			}
 			else
 			{
