@@ -27,14 +27,14 @@ namespace TORLELIX.SLE.ViewModel
         protected override void CollectParameters()
         {
             // The base parameters are filled first. Param1 and Param2 are then overwritten from
-            // the SOF list, and param6 is not used.
+            // the SOF list, and the third byte is not used.
             base.CollectParameters();
 
             byte param1;
             byte param2;
-            byte param6;
+            byte unusedParam;
 
-            FWMatrixHelper.ConvertSMFListToLLAParams(sofInstancesList_, out param1, out param2, out param6);
+            FWMatrixHelper.ConvertSMFListToLLAParams(sofInstancesList_, out param1, out param2, out unusedParam);
             ((SixParamsType)SmfParams).Param2 = param2;
             ((SixParamsType)SmfParams).Param1 = param1;
         }
