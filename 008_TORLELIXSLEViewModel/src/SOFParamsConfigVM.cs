@@ -87,10 +87,8 @@ namespace TORLELIX.SLE.ViewModel
             // Values above 32767 overflow the ushort.
             ushort ConvertedTimeDelay = (ushort)(TimeDelay * 2);
             byte[] bytes = ConvertUtil.ToBigEndianBytes(ConvertedTimeDelay);
-            byte param1 = bytes[0];
-            byte param2 = bytes[1];
-            this.Param2 = param1;
-            this.Param1 = param2;
+            this.Param2 = bytes[0];
+            this.Param1 = bytes[1];
 
             if (this.FunctionBlockVm.InputPinCount > 0)
                 this.SofParams.Param0 = this.FunctionBlockVm.InputsConfigs[0] ?? 255;
