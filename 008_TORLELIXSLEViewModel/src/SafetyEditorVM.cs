@@ -611,19 +611,19 @@ namespace TORLELIX.SLE.ViewModel
                 throw new Exception(message);
             }
             byte pulseTesting = muteOverrideVM.PulseTesting;
-            SMFExtraParams param2 = new SMFExtraParams(uniqueId, pulseTesting);
+            SMFExtraParams firstRow = new SMFExtraParams(uniqueId, pulseTesting);
             // The first extra row holds the real unique id, and restore reads it from this slot to
             // decide that a mute block starts here.
-            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(param2, fbVM.InstanceID);
+            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(firstRow, fbVM.InstanceID);
 
 
             // The second and third extra rows of a mute block are written with fixed values at
             // InstanceID + 1 and InstanceID + 2. Restore never reads them back into the block.
-            SMFExtraParams param3 = new SMFExtraParams((byte)11, (byte)8);
-            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(param3, fbVM.InstanceID + 1);
+            SMFExtraParams secondRow = new SMFExtraParams((byte)11, (byte)8);
+            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(secondRow, fbVM.InstanceID + 1);
 
-            SMFExtraParams param4 = new SMFExtraParams((byte)0, pulseTesting);
-            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(param4, fbVM.InstanceID + 2);
+            SMFExtraParams thirdRow = new SMFExtraParams((byte)0, pulseTesting);
+            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(thirdRow, fbVM.InstanceID + 2);
 
             // The index is incremented by one for each block, whether it is a mute block or a
             // plain one. Nothing in this class reads it afterwards.
@@ -643,8 +643,8 @@ namespace TORLELIX.SLE.ViewModel
             }
 
             byte pulseTesting = smfParamsConfigVm.PulseTesting;
-            SMFExtraParams param2 = new SMFExtraParams(uniqueId, pulseTesting);
-            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(param2, fbVM.InstanceID);
+            SMFExtraParams extraParams = new SMFExtraParams(uniqueId, pulseTesting);
+            SafetyConfigDataModel.ExtraData.SetSmfExtraParams(extraParams, fbVM.InstanceID);
 
             index += 1;
         }
