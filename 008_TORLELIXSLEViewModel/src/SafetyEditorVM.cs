@@ -619,10 +619,10 @@ namespace TORLELIX.SLE.ViewModel
 
             // The second and third extra rows of a mute block are written with fixed values at
             // InstanceID + 1 and InstanceID + 2. Restore never reads them back into the block.
-            SMFExtraParams secondRow = new SMFExtraParams((byte)11, (byte)8);
+            SMFExtraParams secondRow = new SMFExtraParams(11, 8);
             SafetyConfigDataModel.ExtraData.SetSmfExtraParams(secondRow, fbVM.InstanceID + 1);
 
-            SMFExtraParams thirdRow = new SMFExtraParams((byte)0, pulseTesting);
+            SMFExtraParams thirdRow = new SMFExtraParams(0, pulseTesting);
             SafetyConfigDataModel.ExtraData.SetSmfExtraParams(thirdRow, fbVM.InstanceID + 2);
 
             // The index is incremented by one for each block, whether it is a mute block or a
@@ -801,7 +801,7 @@ namespace TORLELIX.SLE.ViewModel
                 SMFExtraParams extraParams = SafetyConfigDataModel.ExtraData.GetSmfExtraParams(i);
                 // This defaults to 0 so that a slot with no extra parameters is skipped by the
                 // check below.
-                byte? uniqueId = (byte)0;
+                byte? uniqueId = 0;
                 byte settingFromIo = 0;
                 if (extraParams != null)
                 {
