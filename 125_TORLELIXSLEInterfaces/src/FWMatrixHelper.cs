@@ -367,8 +367,7 @@ namespace TORLELIX.SLE.Interfaces
         {
             // The terminal number maps to one flag bit. Values 12-17 match the TestSourceTerminal
             // members, and any other value gives None.
-            byte value = tsValue;
-            switch (value)
+            switch (tsValue)
             {
                 case 12:
                     return TestSourceTerminal.Term12;
