@@ -99,7 +99,7 @@ namespace TORLELIX.SLE.Interfaces
             for (byte i = 0; i < 8; i++)
             {
                 byte value = (byte)(param0 & 0x01);
-                if (value == 1) { list.Add((byte)(i)); }
+                if (value == 1) { list.Add(i); }
                 // Shifting the copy right moves each higher bit down into bit 0 for the next pass,
                 // so loop index i is the bit position.
                 param0 = (byte)(param0 >> 1);
