@@ -175,12 +175,12 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                     port0.DefaultModule.Data_TryGetValue<IDpiHostDatalinks>(out hostDatalinks) &&
                     port0.DefaultModule.Data_TryGetValue<IDpiParameterClass>(out parameterList))
             {
-                IDpiParameterInstance param1;
-                IDpiParameterInstance param2;
+                IDpiParameterInstance inParameter;
+                IDpiParameterInstance outParameter;
                 foreach(KeyValuePair<char, IDpiDatalink> datalink in hostDatalinks.DataLinks)
                 {
-                    param1 = null;
-                    param2 = null;
+                    inParameter = null;
+                    outParameter = null;
                     string inText1 = Properties.Resources.DefaultDisabledText;
                     string outText1 = Properties.Resources.DefaultDisabledText;
                     // Three sources for the shown text: SI hosts give the scaled value as text,
@@ -203,17 +203,17 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                         if (datalink.Value.In1.ScaledValue.LastRead.Value_Integer != 0)
                         {
                             // A parameter number missing from the list also keeps the disabled
-                            // text, and param1 stays null.
-                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.In1.ScaledValue.LastRead.Value_Integer), out param1))
+                            // text, and inParameter stays null.
+                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.In1.ScaledValue.LastRead.Value_Integer), out inParameter))
                             {
-                                inText1 = param1.Name.LastRead.Value_String;
+                                inText1 = inParameter.Name.LastRead.Value_String;
                             }
                         }
                         if (datalink.Value.Out1.ScaledValue.LastRead.Value_Integer != 0)
                         {
-                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.Out1.ScaledValue.LastRead.Value_Integer), out param2))
+                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.Out1.ScaledValue.LastRead.Value_Integer), out outParameter))
                             {
-                                outText1 = param2.Name.LastRead.Value_String;
+                                outText1 = outParameter.Name.LastRead.Value_String;
                             }
                         }
                     }
@@ -238,17 +238,17 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                             Enabled = configuredValueEnabled[datalink.Key],
                             DatalinkID = datalink.Value.Character.ToString(),
                             InID = Properties.Resources.In1,
-                            InLink = param1,
+                            InLink = inParameter,
                             InText = inText1,
                             OutID = Properties.Resources.Out1,
-                            OutLink = param2,
+                            OutLink = outParameter,
                             OutText = outText1,
                         });
 
                     // Resets the parameter references so values from pair 1 are not carried into
                     // pair 2.
-                    param1 = null;
-                    param2 = null;
+                    inParameter = null;
+                    outParameter = null;
                     inText1 = outText1 = Properties.Resources.DefaultDisabledText;
                     string inText2 = Properties.Resources.DefaultDisabledText;
                     string outText2 = Properties.Resources.DefaultDisabledText;
@@ -267,16 +267,16 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                     {
                         if (datalink.Value.In2.ScaledValue.LastRead.Value_Integer != 0)
                         {
-                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.In2.ScaledValue.LastRead.Value_Integer), out param1))
+                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.In2.ScaledValue.LastRead.Value_Integer), out inParameter))
                             {
-                                inText2 = param1.Name.LastRead.Value_String;
+                                inText2 = inParameter.Name.LastRead.Value_String;
                             }
                         }
                         if (datalink.Value.Out2.ScaledValue.LastRead.Value_Integer != 0)
                         {
-                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.Out2.ScaledValue.LastRead.Value_Integer), out param2))
+                            if (parameterList.Parameters.TryGetValue((ushort)(datalink.Value.Out2.ScaledValue.LastRead.Value_Integer), out outParameter))
                             {
-                                outText2 = param2.Name.LastRead.Value_String;
+                                outText2 = outParameter.Name.LastRead.Value_String;
                             }
                         }
                     }
@@ -297,10 +297,10 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                         Enabled = configuredValueEnabled[datalink.Key],
                         DatalinkID = datalink.Value.Character.ToString(),
                         InID = Properties.Resources.In2,
-                        InLink = param1,
+                        InLink = inParameter,
                         InText = inText2,
                         OutID = Properties.Resources.Out2,
-                        OutLink = param2,
+                        OutLink = outParameter,
                         OutText = outText2,
                     });
                     // Each letter is counted once, not once per pair, so with four letters the
