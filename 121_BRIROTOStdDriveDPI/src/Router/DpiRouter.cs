@@ -684,33 +684,33 @@ namespace BRIROTO.StdDrive.DPI.Router
             // passed as null.
             Owner.Data_TryGetValue(out parameters);
 
-            byte param1;
-            byte.TryParse(childNodes[0].InnerText, out param1);
-            byte param2;
-            byte.TryParse(childNodes[1].InnerText, out param2);
-            byte param3;
-            byte.TryParse(childNodes[2].InnerText, out param3);
-            byte param4;
-            byte.TryParse(childNodes[3].InnerText, out param4);
+            byte paramNumber0;
+            byte.TryParse(childNodes[0].InnerText, out paramNumber0);
+            byte paramNumber1;
+            byte.TryParse(childNodes[1].InnerText, out paramNumber1);
+            byte paramNumber2;
+            byte.TryParse(childNodes[2].InnerText, out paramNumber2);
+            byte paramNumber3;
+            byte.TryParse(childNodes[3].InnerText, out paramNumber3);
 
             IDpiParameterInstance d;
             DpiParameterInstance part0 = null;
             DpiParameterInstance part1 = null;
             DpiParameterInstance part2 = null;
             DpiParameterInstance part3 = null;
-            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param1, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(paramNumber0, out d))
             {
                 part0 = d as DpiParameterInstance;
             }
-            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param2, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(paramNumber1, out d))
             {
                 part1 = d as DpiParameterInstance;
             }
-            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param3, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(paramNumber2, out d))
             {
                 part2 = d as DpiParameterInstance;
             }
-            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(param4, out d))
+            if (parameters.IsNotNull() && parameters.Parameters.TryGetValue(paramNumber3, out d))
             {
                 part3 = d as DpiParameterInstance;
             }
