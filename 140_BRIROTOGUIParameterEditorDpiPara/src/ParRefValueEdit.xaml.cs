@@ -736,23 +736,23 @@ namespace BRIROTO.GUI.ParameterEditor.DpiParameterEditor
 
                 // A target that is not a bit parameter gives an empty list, and the selection
                 // becomes a typed "0".
-                var param2 = GetCurrentValueParameter() as IDpiParameterInstanceBit;
+                var bitParameter = GetCurrentValueParameter() as IDpiParameterInstanceBit;
 
-                if (param2.IsNotNull())
+                if (bitParameter.IsNotNull())
                 {
                     string fullText;
                     int mask;
 
-                    var flags = param2.AvailableBits;
+                    var flags = bitParameter.AvailableBits;
                     // The loop runs up to the highest set bit and keeps only set bits. For
                     // example, available bits 0b1010 give highest 3 and list bits 1 and 3.
                     int highest = Math2.MostSignificantBitSet((uint)flags.Data);
                     for (int bit = 0; bit <= highest; ++bit)
                     {
                         mask = 1 << bit;
-                        if ((mask & param2.AvailableBits.Data) != 0)
+                        if ((mask & bitParameter.AvailableBits.Data) != 0)
                         {
-                            if (param2.EnumValues.TryGetValue((byte)bit, out fullText))
+                            if (bitParameter.EnumValues.TryGetValue((byte)bit, out fullText))
                             {
                                 // A bit with an enum name shows as "3 - Name"; otherwise only the
                                 // number is shown.
