@@ -650,15 +650,15 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (this.configData_[this.ChannelEnableAttrOffset] & 128) != 0;
+				return (this.configData_[this.ChannelEnableAttrOffset] & ChannelEanbleMask) != 0;
 			}
 			set
 			{
 				byte configByte = this.configData_[this.ChannelEnableAttrOffset];
 				// 127 clears bit 7 only, which leaves the unit and wiring bits intact.
-				configByte = (value ? (byte)(configByte | 128) : (byte)(configByte & 127));
+				configByte = (value ? (byte)(configByte | ChannelEanbleMask) : (byte)(configByte & 127));
 				this.configData_[this.ChannelEnableAttrOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.ChannelEnableAttrOffset, 128, configByte);
+				base.OnIsDirtyChanged<byte>(this.ChannelEnableAttrOffset, ChannelEanbleMask, configByte);
 			}
 		}
 		protected int DataFormatOffset
@@ -672,16 +672,16 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (byte)(this.configData_[this.DataFormatOffset] & 15);
+				return (byte)(this.configData_[this.DataFormatOffset] & DataFormatMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.DataFormatOffset];
 				// Byte 2 is shared with the filter. 240 keeps the filter nibble while the low
 				// nibble is replaced.
-				configByte = (byte)(((configByte & 240) | (value & 15)) & 255);
+				configByte = (byte)(((configByte & FilterMask) | (value & DataFormatMask)) & 255);
 				this.configData_[this.DataFormatOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.DataFormatOffset, 15, configByte);
+				base.OnIsDirtyChanged<byte>(this.DataFormatOffset, DataFormatMask, configByte);
 			}
 		}
 		protected int UnitOffset
@@ -696,14 +696,14 @@ namespace SELDALOR.Expansion.IRT4
 			get
 			{
 				// Returns 0 or 16, the same values the unit items carry, so no shift is needed.
-				return (byte)(this.configData_[this.UnitOffset] & 16);
+				return (byte)(this.configData_[this.UnitOffset] & UnitMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.UnitOffset];
-				configByte = (byte)(((configByte & 239) | (value & 16)) & 255);
+				configByte = (byte)(((configByte & 239) | (value & UnitMask)) & 255);
 				this.configData_[this.UnitOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.UnitOffset, 16, configByte);
+				base.OnIsDirtyChanged<byte>(this.UnitOffset, UnitMask, configByte);
 			}
 		}
 		protected int OpenCircuitResponseOffset
@@ -717,14 +717,14 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (byte)(this.configData_[this.OpenCircuitResponseOffset] & 3);
+				return (byte)(this.configData_[this.OpenCircuitResponseOffset] & OpenCircuitResponseMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.OpenCircuitResponseOffset];
-				configByte = (byte)(((configByte & 252) | (value & 3)) & 255);
+				configByte = (byte)(((configByte & 252) | (value & OpenCircuitResponseMask)) & 255);
 				this.configData_[this.OpenCircuitResponseOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.OpenCircuitResponseOffset, 3, configByte);
+				base.OnIsDirtyChanged<byte>(this.OpenCircuitResponseOffset, OpenCircuitResponseMask, configByte);
 			}
 		}
 		protected int RTDWiringTypeOffset
@@ -738,14 +738,14 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (byte)(this.configData_[this.RTDWiringTypeOffset] & 3);
+				return (byte)(this.configData_[this.RTDWiringTypeOffset] & RTDWiringTypeMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.RTDWiringTypeOffset];
-				configByte = (byte)(((configByte & 252) | (value & 3)) & 255);
+				configByte = (byte)(((configByte & 252) | (value & RTDWiringTypeMask)) & 255);
 				this.configData_[this.RTDWiringTypeOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.RTDWiringTypeOffset, 3, configByte);
+				base.OnIsDirtyChanged<byte>(this.RTDWiringTypeOffset, RTDWiringTypeMask, configByte);
 			}
 		}
 		protected int SensorOffset
@@ -759,15 +759,15 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (byte)(this.configData_[this.SensorOffset] & 248);
+				return (byte)(this.configData_[this.SensorOffset] & SensorMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.SensorOffset];
 				// Keeps bits 0 to 2 of byte 0. Sensor codes are multiples of 8.
-				configByte = (byte)(((configByte & 7) | (value & 248)) & 255);
+				configByte = (byte)(((configByte & 7) | (value & SensorMask)) & 255);
 				this.configData_[this.SensorOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.SensorOffset, 248, configByte);
+				base.OnIsDirtyChanged<byte>(this.SensorOffset, SensorMask, configByte);
 			}
 		}
 		protected int FilterOffset
@@ -781,15 +781,15 @@ namespace SELDALOR.Expansion.IRT4
 		{
 			get
 			{
-				return (byte)(this.configData_[this.FilterOffset] & 240);
+				return (byte)(this.configData_[this.FilterOffset] & FilterMask);
 			}
 			set
 			{
 				byte configByte = this.configData_[this.FilterOffset];
 				// Keeps the data format nibble. Filter codes are multiples of 16, from 16 to 240.
-				configByte = (byte)(((configByte & 15) | (value & 240)) & 255);
+				configByte = (byte)(((configByte & DataFormatMask) | (value & FilterMask)) & 255);
 				this.configData_[this.FilterOffset] = configByte;
-				base.OnIsDirtyChanged<byte>(this.FilterOffset, 240, configByte);
+				base.OnIsDirtyChanged<byte>(this.FilterOffset, FilterMask, configByte);
 			}
 		}
 		private void UpdateUIElements()
