@@ -1880,15 +1880,15 @@ namespace SELDALOR.Expansion.IRT4
 		}
 		private decimal ConvertRawValueToUnit(int inputValue)
 		{
-			int wholeOhms = inputValue / 100;
-			int hundredths = inputValue % 100;
+			int wholeOhms = inputValue / IncreaseConvertUnit;
+			int hundredths = inputValue % IncreaseConvertUnit;
 			// Splits the value into whole ohms and hundredths. For example, 1234 gives 12 + 34 ×
 			// 0.01 = 12.34.
 			return (decimal)(wholeOhms + hundredths * DecreaseConvertUnit);
 		}
 		private decimal ConvertUnitValueToRaw(decimal inputValue)
 		{
-			return inputValue * 100m;
+			return inputValue * IncreaseConvertUnit;
 		}
 		private bool GetSensorTypeValue(int index, ref byte value)
 		{
