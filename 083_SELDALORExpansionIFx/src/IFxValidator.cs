@@ -223,7 +223,7 @@ namespace SELDALOR.Expansion.IFx
     {
       get
       {
-        if (InputFormat == 3)
+        if (InputFormat == PercentUnitFormat)
           return (byte) ((uint) InputFormat - 1U);
         return InputFormat;
       }
@@ -473,17 +473,17 @@ namespace SELDALOR.Expansion.IFx
     private decimal CalcRawValueToUnit(int inputValue)
     {
       decimal unitValue = inputValue;
-      if (InputFormat == 1)
+      if (InputFormat == EngineerUnitFormat)
       {
-        int wholeUnits = inputValue / 1000;
-        int fraction = inputValue % 1000;
-        unitValue = (Decimal) (wholeUnits + fraction * 0.001);
+        int wholeUnits = inputValue / EngineerIncreaseConvertUnit;
+        int fraction = inputValue % EngineerIncreaseConvertUnit;
+        unitValue = (Decimal) (wholeUnits + fraction * EngineerDecreaseConvertUnit);
       }
-      else if (InputFormat == 3)
+      else if (InputFormat == PercentUnitFormat)
       {
-        int wholeUnits = inputValue / 100;
-        int fraction = inputValue % 100;
-        unitValue = (Decimal) (wholeUnits + fraction * 0.01);
+        int wholeUnits = inputValue / PercentIncreaseConvertUnit;
+        int fraction = inputValue % PercentIncreaseConvertUnit;
+        unitValue = (Decimal) (wholeUnits + fraction * PercentDecreaseConvertUnit);
       }
       return unitValue;
     }
