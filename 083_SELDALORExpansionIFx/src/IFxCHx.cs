@@ -1054,7 +1054,7 @@ namespace SELDALOR.Expansion.IFx
             set
             {
                 byte val = configData_[InputFilterOffset];
-                val = (byte)((val & 0xF0) | (value & 0x0F));
+                val = (byte)((val & InputRangeMask) | (value & InputFilterMask));
                 configData_[InputFilterOffset] = val;
 
                 OnIsDirtyChanged(InputFilterOffset, InputFilterMask, val);
@@ -1079,7 +1079,7 @@ namespace SELDALOR.Expansion.IFx
             set
             {
                 byte val = configData_[InputRangeOffset];
-                val = (byte)((val & 0x0F) | ((value << 4) & 0xF0));
+                val = (byte)((val & InputFilterMask) | ((value << 4) & InputRangeMask));
                 configData_[InputRangeOffset] = val;
 
                 OnIsDirtyChanged(InputRangeOffset, InputRangeMask, val);
@@ -1105,7 +1105,7 @@ namespace SELDALOR.Expansion.IFx
             set
             {
                 byte val = configData_[InputFormatOffset];
-                val = (byte)((val & 0xF8) | (value & 0x07));
+                val = (byte)((val & 0xF8) | (value & InputFormatMask));
                 configData_[InputFormatOffset] = val;
 
                 OnIsDirtyChanged(InputFormatOffset, InputFormatMask, val);
