@@ -44,7 +44,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.BuildTask
             //create the dictionary.
             serialPortObjs = new Dictionary<SerialPortObject, ushort>();
             //retrieve all serial port objects and save them to the dictionary, along with the instance of the port.
-            for (ushort commsChannel = 2; commsChannel <= PPICDConstants.COMMSChannelID_UNIV_SLOT_MAX; commsChannel++)
+            for (ushort commsChannel = PPICDConstants.COMMSChannelID_EMBD_SERIAL_1; commsChannel <= PPICDConstants.COMMSChannelID_UNIV_SLOT_MAX; commsChannel++)
             {
                 // Only channel 4 is skipped, because the condition is true for no other value in
                 // the loop. Every other channel from 2 up to COMMSChannelID_UNIV_SLOT_MAX is
