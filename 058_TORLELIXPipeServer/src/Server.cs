@@ -1,10 +1,12 @@
 #region Using Directives
 
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO.Pipes;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using TORLELIX.CommsException;
@@ -273,7 +275,7 @@ namespace TORLELIX.PipeServer
       {
         server.WaitForConnection();
 
-        var bf = new BinaryFormatter();
+        var bf = new BinaryFormatter { Binder = new PipeTransactionBinder() };
         // Free ServerReadyEvent ( <connection event> )
         // During this process client process waits up to 10 seconds.	
         ServerReadyEvent.Set();
@@ -496,6 +498,23 @@ namespace TORLELIX.PipeServer
 
     public override void Execute(IPipeServer server)
     {
+    }
+  }
+
+  /// <summary>
+  /// Reads from the pipe only the types a transaction holds: transactions, error objects, enum values and
+  /// the lists of status, data and transactions. Any other type is refused.
+  /// </summary>
+  internal class PipeTransactionBinder : SerializationBinder
+  {
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+      Type type = Type.GetType(typeName + ", " + assemblyName, true);
+      Type held = type.IsArray ? type.GetElementType() : type;
+      if (typeof(PipeTransaction).IsAssignableFrom(held) || typeof(BELMEMEXErrorObject).IsAssignableFrom(held) || held.IsEnum ||
+          type == typeof(List<uint>) || type == typeof(List<byte>) || type == typeof(List<PipeTransaction>))
+        return type;
+      throw new SerializationException("Unexpected type in a pipe transaction: " + type);
     }
   }
 } // namespace TORLELIX.PipeServer

@@ -142,6 +142,25 @@ namespace PipeServer.Tests
             });
         }
 
+        [Serializable]
+        class NoteTransaction : PipeTransaction
+        {
+            public List<string> Notes = new List<string> { "a note" }; // no pipe transaction holds one
+        }
+
+        [Fact]
+        public void TransactionHoldingAnUnexpectedTypeIsRefusedAndServerGoesOn()
+        {
+            string output = Serve("-diag", () =>
+            {
+                PipeTransaction note = new NoteTransaction();
+                Assert.False(new Client().SendMessage(ref note));
+                Assert.IsType<CCWExceptionErrorObject>(note.ErrorObject);
+                Assert.Equal("", new Client().GetCIPPath());
+            });
+            Assert.DoesNotContain("NoteTransaction", output);
+        }
+
         [Fact]
         public void HResultFromAdditionalStatus()
         {
