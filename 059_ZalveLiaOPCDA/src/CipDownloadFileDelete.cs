@@ -67,11 +67,11 @@ namespace ZalveLia.OPC.DA
         {
             bw.Write(reservedByte);
 
-            // Longer names are cut to 31 characters and shorter ones padded with spaces. This also
-            // overwrites FileName, so the property returns the adjusted name after a send.
+            // Longer names are cut to 31 characters and shorter ones padded with zeros, as in the init
+            // request. This also overwrites FileName, so the property returns the adjusted name after a send.
             if (fileName.Length > MAX_FILE_NAME)     // Max File Name 31 or 0x1F
                 fileName = fileName.Remove(MAX_FILE_NAME);
-            fileName = fileName.PadRight(MAX_FILE_NAME);
+            fileName = fileName.PadRight(MAX_FILE_NAME, '\0');
 
             // The name is written through BinaryWriter's default UTF-8 encoding, so non-ASCII
             // characters make the body longer than the fixed request size.

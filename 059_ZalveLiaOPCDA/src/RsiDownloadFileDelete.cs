@@ -70,7 +70,7 @@ namespace ZalveLia.OPC.DA
 			bw.Write(this.reservedByte);
 			
 			// The name field is always 31 characters. Longer names are cut and shorter ones are
-			// padded with spaces, so "a.txt" is sent as "a.txt" followed by 26 spaces.
+			// padded with zeros as in the init request, so "a.txt" is sent as "a.txt" followed by 26 zeros.
 			if (this.fileName.Length > MAX_FILE_NAME)
 			{
 				// This overwrites fileName, so FileName returns the cut or padded form once the
@@ -78,7 +78,7 @@ namespace ZalveLia.OPC.DA
 				this.fileName = this.fileName.Remove(MAX_FILE_NAME);
 			}
 			
-			this.fileName = this.fileName.PadRight(MAX_FILE_NAME);
+			this.fileName = this.fileName.PadRight(MAX_FILE_NAME, '\0');
 
 			// Write(char[]) encodes through the writer's encoding. The field stays 31 bytes only
 			// when every character encodes to a single byte.
