@@ -277,6 +277,21 @@ namespace DsiDrive.Tests
             }
         }
 
+        // Custom groups saved as messages for the connected drive, no HS DSI device: its own groups go out, the name
+        // as plain text padded to 16 characters, then one message a parameter reference.
+        [Fact]
+        public void TheConnectedDrivesCustomGroupsAreSavedAsMessages()
+        {
+            var fileGroups = OnlineNode(SimulatedDsiDrive.Path).PrimaryModule.Data_GetValue<IDsiFileGroups>();
+            var store = ((IDsiConfigModuleData)fileGroups).GetNewConfigObj();
+            store.LoadData(new ElnoVan.XmlReaderEx(System.Xml.XmlReader.Create(new StringReader(
+                "<FileGroups><Files><File Number='1'><Group Number='2' Name='Speed'><Element>1,3</Element></Group></File></Files></FileGroups>"))));
+            var messages = ((BRIROTO.StdDrive.DSI.AopSaveLoad.IModuleDataStoreDpiMessages)store).Save(fileGroups, false).Cast<DpiMessage>().ToList();
+            Assert.Equal(3, messages.Count);
+            Assert.Equal("Speed".PadRight(16), System.Text.Encoding.ASCII.GetString(messages[0].ServiceData));
+            Assert.Equal(new byte[] { 1, 0, 0, 0, 3, 0, 0, 0 }, messages[1].ServiceData.Concat(messages[2].ServiceData));
+        }
+
         // A value typed for a parameter keeps its number: internal text with an exponent, and a display value with
         // two decimals unscaled for the drive.
         [Fact]

@@ -141,8 +141,10 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
         {
             var msgList = new List<OnlineMessage>();
             var fileGroupsModuleData = (IDsiFileGroups)moduleData;
-            // Only HS DSI devices get messages; any other connected module gets an empty list.
-            if (fileGroupsModuleData.Node.ConnectedModule.IsNotNull() && !fileGroupsModuleData.Node.ConnectedModule.Data_GetValue<IDsiDeviceInfo>().ExtendedSupportBits.LastRead.Value_Data.HasBit(DsiExtendedSupportBits.IsHsDsiDevice))
+            // A connected module that is not an HS DSI device reaches only its own groups; any other
+            // module gets an empty list.
+            if (fileGroupsModuleData.Node.ConnectedModule.IsNotNull() && !fileGroupsModuleData.Node.ConnectedModule.Data_GetValue<IDsiDeviceInfo>().ExtendedSupportBits.LastRead.Value_Data.HasBit(DsiExtendedSupportBits.IsHsDsiDevice)
+                && !fileGroupsModuleData.Node.ConnectedModule.RefEquals(fileGroupsModuleData.Owner))
                 return msgList;
             var internationCharsSupported = fileGroupsModuleData.DeviceInfo.Unicode;
             if (fileGroupsModuleData.Node.ConnectedModule.IsNotNull() && !fileGroupsModuleData.Node.ConnectedModule.Data_GetValue<IDsiDeviceInfo>().ExtendedSupportBits.LastRead.Value_Data.HasBit(DsiExtendedSupportBits.IsHsDsiDevice))
