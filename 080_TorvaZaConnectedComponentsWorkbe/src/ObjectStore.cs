@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using TorvaZa.ConnectedComponentsWorkbench.Utilities;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -322,11 +323,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
                 {
                     case "application/octet-stream":
                         var binf = new BinaryFormatter();
+                        binf.Binder = new StoredTypeBinder();
                         obj = binf.Deserialize(part.GetStream());
                         break;
 
                     case "text/xml":
-                        var s = new XmlSerializer(entry.Type);
+                        var s = new XmlSerializer(StoredTypeBinder.Verify(entry.Type));
                         obj = s.Deserialize(part.GetStream());
                         break;
                     default:
@@ -442,6 +444,57 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
             if (Manifest.GetController(controllerID) == null)
             {
                 throw new InvalidOperationException(string.Format("No controller named '{0}' exists in the store.", controllerID));
+            }
+        }
+
+        /// <summary>
+        /// Lets a store file name only the types a controller's stored objects are made of: the
+        /// controller data model's own types, the framework types their fields hold, and the
+        /// delegates of their action tables. Any other type is refused.
+        /// </summary>
+        private sealed class StoredTypeBinder : SerializationBinder
+        {
+            private static readonly string[] storedNamespaces = { "TorvaZa.ConnectedComponentsWorkbench.", "SELDALOR.Micro800." };
+            private static readonly HashSet<string> frameworkTypes = new HashSet<string>
+            {
+                "System.String", "System.Guid", "System.Text.StringBuilder",
+                "System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2", "System.Collections.Generic.KeyValuePair`2",
+                "System.Collections.Generic.GenericEqualityComparer`1", "System.Collections.Generic.EnumEqualityComparer`1",
+                "System.Collections.Generic.ObjectEqualityComparer`1",
+                "System.Collections.ObjectModel.ObservableCollection`1", "System.Collections.ObjectModel.ObservableCollection`1+SimpleMonitor",
+                "System.DelegateSerializationHolder", "System.DelegateSerializationHolder+DelegateEntry",
+                "System.Reflection.MemberInfoSerializationHolder",
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                return Verify(Type.GetType(typeName + ", " + assemblyName, true));
+            }
+
+            internal static Type Verify(Type type)
+            {
+                if (type == null || !IsStoredType(type))
+                {
+                    throw new SerializationException(string.Format("Type '{0}' is not held in an object store.", type));
+                }
+
+                return type;
+            }
+
+            private static bool IsStoredType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsStoredType(type.GetElementType());
+                }
+
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsStoredType))
+                {
+                    return false;
+                }
+
+                string name = (type.IsGenericType ? type.GetGenericTypeDefinition() : type).FullName;
+                return type.IsPrimitive || type.IsEnum || frameworkTypes.Contains(name) || storedNamespaces.Any(name.StartsWith);
             }
         }
         #endregion
