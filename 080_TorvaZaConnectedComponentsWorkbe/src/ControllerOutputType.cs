@@ -4,14 +4,13 @@ namespace TorvaZa.ConnectedComponentsWorkbench.InfoModelBase
   {
     DontCare = 0,
     /// <summary>
-    /// X has no descriptive alias, and SourceRelay24 and SinkRelay24 are the same value as Y, so
-    /// they cannot be told apart.
+    /// Each letter code shares its value with a descriptive name, so the two are interchangeable.
     /// </summary>
     W = 1, Relay = 1,
     B = 2, Source24 = 2,
     V = 3, Sink24 = 3,
-    X = 4,
-    Y = 5, SourceRelay24 = 5,
+    X = 4, SourceRelay24 = 4,
+    Y = 5,
            SinkRelay24 = 5
   }
 }
