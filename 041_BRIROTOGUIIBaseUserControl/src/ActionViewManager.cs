@@ -139,11 +139,12 @@ namespace BRIROTO.GUI.IBaseUserControl
             }
             else
             {
-                // For an existing window only the port is updated; a newly created user control is
-                // not attached to it and the title is left unchanged.
-                if (baseUserControl.IsNotNull())
+                // For an existing window only the port of its shown control is updated; the newly
+                // created user control is not attached, so it is disposed, and the title is left unchanged.
+                actionUserControl.Dispose();
+                if (windowInfo.BaseUserControl.IsNotNull())
                 {
-                    baseUserControl.CurrentModulePort = currentModulePort;
+                    windowInfo.BaseUserControl.CurrentModulePort = currentModulePort;
                     if (!m_viewItems.ContainsKey(nWindowID))
                     {
                         // changing the baseUserControl.CurrentModulePort shut down the communications on the ViewItem, UI needs to be updated       
