@@ -63,22 +63,27 @@ namespace ElnoVan
             {
                 throw new ArgumentOutOfRangeException("period");
             }
-            Interval = period;
-            if (dueTime == ThreadInvoker.InfiniteTimeout)
+            // The queue's lock is held throughout, so the timer thread never dispatches this timer
+            // between the new values and the new entry.
+            lock (s_timerQueue)
             {
-                // DateTime.MinValue marks a timer that is not scheduled, and Add skips any timer
-                // carrying it.
-                NextTick = DateTime.MinValue;
-            }
-            else
-            {
-                NextTick = DateTime.UtcNow.Add(dueTime);
-            }
+                Interval = period;
+                if (dueTime == ThreadInvoker.InfiniteTimeout)
+                {
+                    // DateTime.MinValue marks a timer that is not scheduled, and Add skips any timer
+                    // carrying it.
+                    NextTick = DateTime.MinValue;
+                }
+                else
+                {
+                    NextTick = DateTime.UtcNow.Add(dueTime);
+                }
 
-            // The old entry is removed before the new one is added, so the queue holds at most one
-            // entry per timer.
-            Remove(this);
-            Add(this);
+                // The old entry is removed before the new one is added, so the queue holds at most one
+                // entry per timer.
+                Remove(this);
+                Add(this);
+            }
         }
 
         // Private Methods \\
@@ -189,13 +194,11 @@ namespace ElnoVan
                     }
 
                     s_timerQueue.Dequeue();
-                }
 
-                // BeginInvoke runs outside the lock, so Change calls from other threads are not
-                // blocked while the tick is dispatched.
-                now = t.BeginInvoke();
-                lock (s_timerQueue)
-                {
+                    // BeginInvoke runs inside the lock, between the dequeue and the re-enqueue, so a
+                    // Change from another thread cannot find the timer out of the queue; it only posts
+                    // the tick to the thread pool.
+                    now = t.BeginInvoke();
                     // Only periodic timers go back into the queue, keyed by their next tick.
                     if (t.Interval != ThreadInvoker.InfiniteTimeout)
                     {
