@@ -120,36 +120,36 @@ namespace TORLELIX.StateManager
     {
       UserAction newUserAction = UserAction.Connect;
 
-      InitiateUserAction(newUserAction);
+      Boolean isStarted = InitiateUserAction(newUserAction);
 
-      return IsUserActionSuccess;
+      return isStarted && IsUserActionSuccess;
     }
 
     public Boolean Download()
     {
       UserAction DownLoadUserAction = UserAction.Download;
 
-      InitiateUserAction(DownLoadUserAction);
+      Boolean isStarted = InitiateUserAction(DownLoadUserAction);
 
-      return IsUserActionSuccess;
+      return isStarted && IsUserActionSuccess;
     }
 
     public Boolean Upload()
     {
       UserAction newUserAction = UserAction.Upload;
 
-      InitiateUserAction(newUserAction);
+      Boolean isStarted = InitiateUserAction(newUserAction);
 
-      return IsUserActionSuccess;
+      return isStarted && IsUserActionSuccess;
     }
 
 		public Boolean Verify()
 		{
 			UserAction verifyUserAction = UserAction.Verify;
 
-			InitiateUserAction(verifyUserAction);
+			Boolean isStarted = InitiateUserAction(verifyUserAction);
 
-			return IsUserActionSuccess;
+			return isStarted && IsUserActionSuccess;
 		}
 
 		private bool Terminate()
@@ -162,7 +162,8 @@ namespace TORLELIX.StateManager
 
     /// <summary>
     /// Set to false when an action starts; nothing in this class sets it true, so the public action
-    /// methods report whatever the transactions or other callers leave here.
+    /// methods report false for an action that did not start, else whatever the transactions or
+    /// other callers leave here.
     /// </summary>
     public Boolean IsUserActionSuccess {
 			get;

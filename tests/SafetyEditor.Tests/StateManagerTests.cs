@@ -30,6 +30,22 @@ namespace SafetyEditor.Tests
         }
 
         [Fact]
+        public void ConnectWhileAnActionIsInProgressReportsFalseAfterASuccess()
+        {
+            DeviceConfiguration project = SafetyLogicSetup.RegisterProject();
+            var network = new Dictionary<string, SimulatedRelay> { { RelayPath, new SimulatedRelay() } };
+            BELMEMEXStateManager manager = new BELMEMEXStateManager(new OnlineSession(network, project, RelayPath));
+            Assert.True(manager.Connect());
+
+            // An action's first step leaves Idle, as its transaction does.
+            manager.ChangeOperation(StateMachineVerbs.NONE);
+            manager.ChangeState();
+            Assert.True(manager.InProgress);
+
+            Assert.False(manager.Connect());
+        }
+
+        [Fact]
         public void UploadCopiesTheRelaysFilesIntoTheProject()
         {
             DeviceConfiguration project = SafetyLogicSetup.RegisterProject();
