@@ -85,9 +85,9 @@ namespace SELDALOR.UI.Framework
 
       int[] IRawElementProviderFragment.GetRuntimeId()
       {
-         // Every header cell returns the same single-element id, so clients cannot tell two header
-         // cells apart by runtime id.
-         return new int[] { 3 };
+         // Like a data cell's id, the row (-1 for a header cell) and the column, so each header
+         // cell has its own id.
+         return new int[] { 3, cell.RowIndex, cell.ColumnIndex };
       }
 
       IRawElementProviderFragment IRawElementProviderFragment.Navigate(NavigateDirection direction)

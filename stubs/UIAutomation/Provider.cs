@@ -1,5 +1,6 @@
 // Stand-in for the members of WPF's UIAutomationProvider that the workbench's custom controls
-// (CCWUIAutoProvider: data grid, numeric up-down and their cells, rows and headers) implement or call.
+// (CCWUIAutoProvider: data grid, numeric up-down and their cells, rows and headers; the header cells of
+// SELDALOR.UI.Framework's data grid) implement or call.
 // Mono has no UI Automation and sends no WM_GETOBJECT: the providers are built and never asked.
 using System.Windows;
 
@@ -70,6 +71,12 @@ namespace System.Windows.Automation.Provider
         int RowSpan { get; }
         int ColumnSpan { get; }
         IRawElementProviderSimple ContainingGrid { get; }
+    }
+
+    public interface ITableItemProvider : IGridItemProvider
+    {
+        IRawElementProviderSimple[] GetRowHeaderItems();
+        IRawElementProviderSimple[] GetColumnHeaderItems();
     }
 
     public interface ISelectionProvider

@@ -1,6 +1,7 @@
 // Stand-in for the members of WPF's UIAutomationTypes that the workbench's custom controls
-// (CCWUIAutoProvider) read: the identifiers of the patterns, properties and control types they answer
-// (with UI Automation's published ids) and the enums and exception of the provider interfaces.
+// (CCWUIAutoProvider; SELDALOR.UI.Framework's grid header cells) read: the identifiers of the patterns,
+// properties and control types they answer (with UI Automation's published ids) and the enums and
+// exception of the provider interfaces.
 namespace System.Windows.Automation
 {
     public enum ScrollAmount
@@ -54,6 +55,7 @@ namespace System.Windows.Automation
         public static readonly ControlType DataGrid = new ControlType(50028);
         public static readonly ControlType DataItem = new ControlType(50029);
         public static readonly ControlType Header = new ControlType(50034);
+        public static readonly ControlType HeaderItem = new ControlType(50035);
     }
 
     public static class AutomationElementIdentifiers
@@ -107,6 +109,11 @@ namespace System.Windows.Automation
     public static class TablePatternIdentifiers
     {
         public static readonly AutomationPattern Pattern = new AutomationPattern(10012);
+    }
+
+    public static class TableItemPatternIdentifiers
+    {
+        public static readonly AutomationPattern Pattern = new AutomationPattern(10013);
     }
 
     public static class ScrollItemPatternIdentifiers

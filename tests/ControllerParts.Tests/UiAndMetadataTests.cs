@@ -1,4 +1,6 @@
+extern alias UIAutomationStub;
 using System;
+using System.Windows.Automation.Provider;
 using System.Windows.Forms;
 using SELDALOR.UI.Framework;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsMetadata;
@@ -51,6 +53,27 @@ namespace ControllerParts.Tests
                 Application.DoEvents();
                 Assert.True(box.IsExpanded);
                 form.Close();
+            }
+        }
+
+        [Fact]
+        public void GridHeaderCellsHaveTheirOwnRuntimeIds()
+        {
+            // Mono has no UI Automation: the stand-in answers for it, before the grid is loaded.
+            UIAutomationStub::UIAutomation.UIAutomationHost.Install();
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            int[][] ids = RuntimeIdsOfTheHeaderCellsOfATwoColumnGrid();
+            Assert.NotEqual(ids[0], ids[1]);
+        }
+
+        private static int[][] RuntimeIdsOfTheHeaderCellsOfATwoColumnGrid()
+        {
+            using (var grid = new DataGridCtrl())
+            {
+                grid.Columns.Add("Name", "Name");
+                grid.Columns.Add("Value", "Value");
+                IRawElementProviderFragment header = ((IRawElementProviderFragment)grid).Navigate(NavigateDirection.FirstChild);
+                return new[] { header.Navigate(NavigateDirection.FirstChild).GetRuntimeId(), header.Navigate(NavigateDirection.LastChild).GetRuntimeId() };
             }
         }
 
