@@ -68,10 +68,10 @@ namespace SELDALOR.UI.Framework
                 }
 
                 // See if the current value among our member controls.
+               bool valueWasFound = false;
                foreach (TObj obj in RadioObjects)
 
                {
-                    bool valueWasFound = false;
                     // The first object whose ValueXfm result equals the value is selected;
                     // ValueXfm must be set.
                     if (object.Equals(value, ValueXfm(obj)))
@@ -82,14 +82,14 @@ namespace SELDALOR.UI.Framework
                         break;
                     }
 
-                    if(!valueWasFound)
+               }
 
-                    {
-                        // Runs on each object that does not match before a match is found, moving
-                        // the selection to DefaultObject each time.
-                        SelectedObject = DefaultObject;
+               if(!valueWasFound)
 
-                    }
+               {
+                    // Runs only when no object holds the value, moving the selection to
+                    // DefaultObject.
+                    SelectedObject = DefaultObject;
 
                }
                // ValueChanged is raised here even if the selection change already raised it via
