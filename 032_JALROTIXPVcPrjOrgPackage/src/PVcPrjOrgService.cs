@@ -879,7 +879,8 @@ namespace JALROTIX.PVcPrjOrgPackage
                     if ((bIsTempApp == true) || (m_PVcShellEnvironment == PVcShellEnvironment.CCWEmbedded))
                     {
                         // We know the directory exists..But does the path exist?
-                        if (Directory.Exists(m_Application.Path))
+                        bResult = Directory.Exists(m_Application.Path);
+                        if (bResult == true)
                         {
                             bResult = svcAppManager.SaveApplication(m_Application.NewApplicationName);
                             if (bResult == true)
@@ -2150,6 +2151,10 @@ namespace JALROTIX.PVcPrjOrgPackage
             bResult = svcPrjOrg.SaveApplication(projectPath);
             if (false == bResult)
             {
+                if (requiresResave)
+                {
+                    svcSecurityManager.SetSecuritySessionProperty("DesignEnvironmentSecure", true);
+                }
                 return false;
             }
         
@@ -2162,6 +2167,10 @@ namespace JALROTIX.PVcPrjOrgPackage
             bResult = svcPrjOrg.CloseApplication();
             if (false == bResult)
             {
+                if (requiresResave)
+                {
+                    svcSecurityManager.SetSecuritySessionProperty("DesignEnvironmentSecure", true);
+                }
                 return false;
             }
 
@@ -2169,6 +2178,10 @@ namespace JALROTIX.PVcPrjOrgPackage
             bResult = svcPrjOrg.OpenApplication(name, path);
             if (false == bResult)
             {
+                if (requiresResave)
+                {
+                    svcSecurityManager.SetSecuritySessionProperty("DesignEnvironmentSecure", true);
+                }
                 return false;
             }
 

@@ -1,17 +1,22 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using JALROTIX.CommonLibrary.Runtime.ApplicationManager;
+using JALROTIX.CommonLibrary.Runtime.SecurityManager;
 using JALROTIX.CommonLibrary.Runtime.SystemInfo;
 using JALROTIX.CommonLibrary.Runtime.TagManager;
 using JALROTIX.PVcAlarmPackage.VM;
 using JALROTIX.PVcBridgePackage.Interfaces;
+using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
+using JALROTIX.PVcBridgePackage.Interfaces.PVcSecurityManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
 using JALROTIX.PVcGlobalDataService.Interfaces;
 using JALROTIX.PVcPrjOrgPackage;
 using JALROTIX.PVcPrjOrgPackage.Interfaces;
+using JALROTIX.PVcScreenEditorPackage;
 using JALROTIX.PVcTagEditorPackage.VM;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -38,7 +43,7 @@ namespace PanelDesigner.Tests
             var alarmPackage = new JALROTIX.PVcAlarmPackage.PVcAlarmPackagePackage();
             var prjOrgPackage = new PVcPrjOrgPackagePackage();
             foreach (Package package in new Package[] { new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage(),
-                new JALROTIX.PVcScreenEditorPackage.PVcScreenEditorPkgPackage(), tagPackage, alarmPackage, prjOrgPackage })
+                ScreenEditor(), tagPackage, alarmPackage, prjOrgPackage })
                 Assert.Equal(0, ((IVsPackage)package).SetSite(shell));
             var organizer = (IPVcPrjOrgService)Package.GetGlobalService(typeof(SPVcPrjOrgService));
 
@@ -90,6 +95,96 @@ namespace PanelDesigner.Tests
                 screen.EndEdit(false);
 
                 Assert.Equal("1 - Main", screen.Text);
+            }
+        }
+
+        // The embedded shell saves into the project's folder: a folder that is gone is a failed save.
+        [Fact]
+        public void SavingIntoAProjectFolderThatIsGoneFails()
+        {
+            IPVcSecurityManager security;
+            IPVcPrjOrgService organizer = EmbeddedOrganizer(out security);
+            string gone = Path.Combine(Path.GetTempPath(), "pvc-gone-" + Guid.NewGuid().ToString("N"));
+            AnsweringErrorBoxes(() => Assert.False(organizer.SaveApplication(gone)));
+        }
+
+        // A catalog change turns a secured application's design security off while it saves, and back on when the save fails.
+        [Fact]
+        public void ACatalogChangeWhoseSaveFailsTurnsDesignSecurityBackOn()
+        {
+            IPVcSecurityManager security;
+            IPVcPrjOrgService organizer = EmbeddedOrganizer(out security);
+            foreach (var property in new Dictionary<string, object> { { "SessionTimeout", 0 }, { "MaskPasswordEntry", false },
+                { "PreferNumeric", false }, { "DefaultRights", "" }, { "DesignEnvironmentSecure", true } })
+                Assert.True(security.SetSecuritySessionProperty(property.Key, property.Value));
+            organizer.SetApplicationSecure(true);
+            Assert.True(((IPVcApplicationManager)security).SetApplicationModified(false)); // nothing to save first
+            ApplicationInfo application;
+            Assert.True(organizer.GetCurrentApplicationInfo(out application));
+
+            // no project folder is known: the save fails
+            AnsweringErrorBoxes(() => Assert.False(organizer.ChangePVcCatalog("2711R-T10T_L", string.Empty, application.Name)));
+            var session = new SecuritySession();
+            Assert.True(security.GetSecuritySession(ref session));
+            Assert.True(session.DesignEnvironmentSecure);
+        }
+
+        /// <summary>
+        /// A new application in the organizer, which then serves the embedded shell (the application is made before:
+        /// that shell's settings editor is WPF).
+        /// </summary>
+        static IPVcPrjOrgService EmbeddedOrganizer(out IPVcSecurityManager bridge)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\AB\MVR\ApplicationConfigInfo"))
+                key.SetValue("InstallLocation", Path.Combine(Path.GetTempPath(), "pvc-runtime"));
+            ShellHost shell = ShellHost.Instance;
+            var services = BridgeTests.OpenBridge();
+            bridge = services;
+            shell.Add(typeof(SPVcBridgeServices), services);
+            shell.Add(typeof(SPVcGlobalDataService), new JALROTIX.PVcBridgePackage.PVcBridgePackagePackage());
+            foreach (Package package in new Package[] { new JALROTIX.PVcSettingsPackage.PVcSettingsPackagePackage(), ScreenEditor(), new PVcPrjOrgPackagePackage() })
+                Assert.Equal(0, ((IVsPackage)package).SetSite(shell));
+            var organizer = (IPVcPrjOrgService)Package.GetGlobalService(typeof(SPVcPrjOrgService));
+            Assert.True(organizer.CreateNewApplication("2711C-T10C"));
+            organizer.SetPVcShellEnvironment(PVcShellEnvironment.CCWEmbedded);
+            return organizer;
+        }
+
+        /// <summary>
+        /// A screen editor package. The shell stand-in closes no document, so a screen editor that the organizer opened
+        /// in another test stays open, and the organizer shows its screens there: that editor serves the new package,
+        /// as it would serve the shell's one package.
+        /// </summary>
+        static PVcScreenEditorPkgPackage ScreenEditor()
+        {
+            var package = new PVcScreenEditorPkgPackage();
+            IEnumWindowFrames frames;
+            ((IVsUIShell)Package.GetGlobalService(typeof(SVsUIShell))).GetDocumentWindowEnum(out frames);
+            var frame = new IVsWindowFrame[1];
+            uint fetched;
+            while (frames.Next(1, frame, out fetched) == 0)
+                if (((WindowFrame)frame[0]).DocData is EditorPane)
+                    package.SetScreenEditorServiceProvider((EditorPane)((WindowFrame)frame[0]).DocData);
+            return package;
+        }
+
+        /// <summary>Runs a step with its error boxes answered, then clears the embedded flag that the organizer sets process-wide.</summary>
+        static void AnsweringErrorBoxes(Action step)
+        {
+            EventHandler answer = (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    box.DialogResult = DialogResult.OK;
+            };
+            Application.Idle += answer;
+            try
+            {
+                step();
+            }
+            finally
+            {
+                Application.Idle -= answer;
+                JALROTIX.CommonLibrary.Designtime.SystemInfo.m_bCCW = false;
             }
         }
 
