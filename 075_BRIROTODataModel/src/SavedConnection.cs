@@ -58,6 +58,7 @@ namespace BRIROTO.DataModel
                 m_connectionSave = getConn.ResponseData,
                 m_nodeCreatorSave = getNode.ResponseData,
                 ConnectionPath = connection.ConnectionPath,
+                ConnectionUserPath = connection.ConnectionPath,
                 ConnectionName = connection.Name,
                 m_connectionGuid = connection.PrimaryConnectionType,
             };

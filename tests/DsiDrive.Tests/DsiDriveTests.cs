@@ -216,6 +216,16 @@ namespace DsiDrive.Tests
             File.Delete(file);
         }
 
+        // A connection saved from the live connection keeps the path the user gave, as one saved from its connection info.
+        [Fact]
+        public void AConnectionSavedFromTheLiveConnectionKeepsItsUserPath()
+        {
+            var connection = SimulatedDsiDrive.Connection;
+            var creator = new CommNodeCreator();
+            Assert.Equal(SimulatedDsiDrive.Path, SavedConnection.Create(ConnectionInfo.Create(connection, creator)).ConnectionUserPath);
+            Assert.Equal(SimulatedDsiDrive.Path, SavedConnection.Create(connection, creator).ConnectionUserPath);
+        }
+
         // The parameters' translator, created by its type name as the catalog creates it.
         static IDsiParametersTranslator ParameterTranslator(FenleRoCommConnection connection)
         {
