@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using BRIROTO.GUI.IBaseUserControl;
 using Xunit;
 
+// The test classes show forms; under Mono two threads making forms at once can hang: one class at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DriveGui1.Tests
 {
     // J041: the action views as forms; a view asked for again by its id is the window already shown.
