@@ -87,11 +87,13 @@ namespace BRIROTO.BasicObjects
             if (m_errorOccurred.IsNull())
                 return;
             TaskErrorInfo errorInfo = new TaskErrorInfo(error);
+            // Reset before raising the event so an earlier Set does not let the wait below pass
+            // straight through, while a handler that answers or a cancel during the event still
+            // releases it.
+            m_errorCallbackEvent.Reset();
             m_errorOccurred.Invoke(this, new EventArgs<TaskErrorInfo>(errorInfo));
             if (!errorInfo.UserWillHandle)
                 return;
-            // Reset first so an earlier Set does not let this wait pass straight through.
-            m_errorCallbackEvent.Reset();
             m_errorCallbackEvent.WaitOne();
             // Reads the reply after the wait, since the handler may have replaced it while the
             // thread was blocked.

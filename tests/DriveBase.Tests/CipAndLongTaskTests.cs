@@ -34,5 +34,20 @@ namespace DriveBase.Tests
             Assert.False(result.ResultInfo.IsSuccess);
             Assert.IsType<NonResult>(result.ResultInfo);
         }
+
+        [Fact]
+        public void ErrorHandledInsideTheEventReleasesTheTask()
+        {
+            // The handler answers at once, before ErrorEncountered starts waiting for it.
+            var data = new LongTaskData("token");
+            EventHandler<EventArgs<TaskErrorInfo>> handler = (s, e) => { e.Value.UserWillHandle = true; data.UserHandledError(); };
+            data.ErrorOccurred += handler;
+            var run = System.Threading.Tasks.Task.Run(() => data.ErrorEncountered(
+                new ReplyResponseMessage(null, new ResultInfo(new ResultInfoErrorText("Busy", "No")), DateTime.UtcNow)));
+            bool returned = run.Wait(10000);
+            data.ProgressTask.Cancel = true;
+            Assert.True(returned);
+            GC.KeepAlive(handler);
+        }
     }
 }
