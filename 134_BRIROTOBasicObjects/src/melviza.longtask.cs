@@ -26,11 +26,11 @@ namespace BRIROTO.BasicObjects
         }
 
         /// <summary>
-        /// Shared handler that marks a reply for retry by replacing it with a RetryResult.
+        /// Shared handler that aborts a reply: the error itself becomes the final result.
         /// </summary>
         public static Action<ReplyResponseMessage> AbortReply = delegate(ReplyResponseMessage r)
         {
-            r.Reply = new RetryResult();
+            r.Reply = r.ResultInfo;
         };
     }
 

@@ -49,5 +49,20 @@ namespace DriveBase.Tests
             Assert.True(returned);
             GC.KeepAlive(handler);
         }
+
+        [Fact]
+        public void AbortReplyEndsTheTaskWithItsError()
+        {
+            var data = new LongTaskData("token");
+            int attempts = 0;
+            EventHandler<EventArgs<TaskErrorInfo>> handler = (s, e) => ReplyResponseMessage.AbortReply(e.Value.ErrorReply);
+            data.ErrorOccurred += handler;
+            ResponseMessage response = data.TryTask(() => new ResponseMessage(null,
+                ++attempts < 2 ? new ResultInfo(new ResultInfoErrorText("Busy", "No")) : ResultInfo.GetSuccessResult(), DateTime.UtcNow));
+            Assert.Equal(1, attempts);
+            Assert.False(response.ResultInfo.IsSuccess);
+            Assert.Equal("Busy", response.ResultInfo.ErrorMessage.Header);
+            GC.KeepAlive(handler);
+        }
     }
 }
