@@ -319,10 +319,7 @@ namespace BRIROTO.BasicObjects
                 }
                 else
                 {
-                    ProgressUpdateInfo reply = new ProgressUpdateInfo();
-                    reply.CurrentTask = childTask;
-                    reply.PercentDone = this.PercentDone;
-                    reply.UserToken = UserToken;
+                    ProgressUpdateInfo reply = new ProgressUpdateInfo(childTask, this.PercentDone, UserToken);
                     m_update.Invoke(this, reply);
                 }
             }

@@ -64,5 +64,19 @@ namespace DriveBase.Tests
             Assert.Equal("Busy", response.ResultInfo.ErrorMessage.Header);
             GC.KeepAlive(handler);
         }
+
+        [Fact]
+        public void ProgressUpdateCarriesTheTopLevelTask()
+        {
+            var root = new ProgressTask(null, "token");
+            var tops = new System.Collections.Generic.List<string>();
+            EventHandler<ProgressUpdateInfo> handler = (s, e) => tops.Add(e.TopLevelTask);
+            root.Update += handler;
+            ProgressTask step = root.CreateSubTasks(new uint[] { 1, 1 })[0];
+            root.UpdateCompletion("Load");
+            step.UpdateCompletion(0.5, "Step 2");
+            Assert.Equal(new[] { "Load", "Load" }, tops);
+            GC.KeepAlive(handler);
+        }
     }
 }
