@@ -86,7 +86,7 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                 {
                     IDpiParameterClass parameterList;
                     // A parameter that is not found leaves its property null, and SetupDatalinks
-                    // then fails when it reads that property.
+                    // then returns a failure.
                     if (Owner.Data_TryGetValue<IDpiParameterClass>(out parameterList))
                     {
                         if (parameterList.Parameters.ContainsKey(dpiIOConfigParamID))
@@ -109,8 +109,7 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
                             MSOutput = parameterList.Parameters[msOutputParamID];
                         }
                     }
-                    SetupDatalinks();
-                    return ResultInfo.GetSuccessResult();
+                    return SetupDatalinks();
                 }
             }
             finally
@@ -148,8 +147,12 @@ namespace BRIROTO.StdDrive.DPI.Datalinks
             int configMask;
             int actualMask;
 
-             // Both masks rely on DpiIOConfig and DpiIOActual having been resolved during
-             // InitializeDpi.
+            // Both masks rely on DpiIOConfig and DpiIOActual having been resolved during
+            // InitializeDpi; without them the links stay empty and the setup fails.
+            if (DpiIOConfig == null || DpiIOActual == null)
+            {
+                return new ResultInfo(new ResultInfoErrorText(Properties.Resources.Datalinks, CommonStrings.UnableToRead(Properties.Resources.Datalinks)));
+            }
              configMask = (int)(DpiIOConfig.ScaledValue.LastRead.Value_Integer);
             actualMask = (int)(DpiIOActual.ScaledValue.LastRead.Value_Integer);
 
