@@ -204,6 +204,47 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                     m_owner.m_Units.LastRead = stringDatum;
                     dataChanging.Add(new DataChangingDatum(stringDatum, m_owner.m_Units, resultInfo));
 
+                    // Scaling factors are stored first, so the limits and default below are
+                    // scaled with the factors of this read.
+                    uIntData = m_owner.m_Base.GetFullData(
+                        readValue.Base,
+                        utcTimeStamp);
+                    m_owner.m_Base.LastRead = uIntData;
+                    dataChanging.Add(new DataChangingDatum(
+                        uIntData,
+                        m_owner.m_Base,
+                        resultInfo
+                        ));
+
+                    uIntData = m_owner.m_Divisor.GetFullData(
+                        readValue.Divisor,
+                        utcTimeStamp);
+                    m_owner.m_Divisor.LastRead = uIntData;
+                    dataChanging.Add(new DataChangingDatum(
+                        uIntData,
+                        m_owner.m_Divisor,
+                        resultInfo
+                        ));
+
+                    uIntData = m_owner.m_Multiplier.GetFullData(
+                        readValue.Multiplier,
+                        utcTimeStamp);
+                    m_owner.m_Multiplier.LastRead = uIntData;
+                    dataChanging.Add(new DataChangingDatum(
+                        uIntData,
+                        m_owner.m_Multiplier,
+                        resultInfo
+                        ));
+                    intDatum = m_owner.m_Offset.GetFullData(
+                        readValue.Offset,
+                        utcTimeStamp);
+                    m_owner.m_Offset.LastRead = intDatum;
+                    dataChanging.Add(new DataChangingDatum(
+                        intDatum,
+                        m_owner.m_Offset,
+                        resultInfo
+                        ));
+
                     // The raw limit is decoded with the diagnostic's descriptor before it is
                     // scaled.
                     paramData = DpiParameterData.Create(readValue.Minimum, m_owner.Descriptor);
@@ -273,47 +314,6 @@ namespace BRIROTO.StdDrive.DPI.Diagnostics
                             resultInfo
                             ));
                         }
-                    // Scaling factors are stored after the limits were converted, so those
-                    // conversions used the factors from before this read.
-                    uIntData = m_owner.m_Base.GetFullData(
-                        readValue.Base,
-                        utcTimeStamp);
-                    m_owner.m_Base.LastRead = uIntData;
-                    dataChanging.Add(new DataChangingDatum(
-                        uIntData,
-                        m_owner.m_Base,
-                        resultInfo
-                        ));
-
-                    uIntData = m_owner.m_Divisor.GetFullData(
-                        readValue.Divisor,
-                        utcTimeStamp);
-                    m_owner.m_Divisor.LastRead = uIntData;
-                    dataChanging.Add(new DataChangingDatum(
-                        uIntData,
-                        m_owner.m_Divisor,
-                        resultInfo
-                        ));
-
-                    uIntData = m_owner.m_Multiplier.GetFullData(
-                        readValue.Multiplier,
-                        utcTimeStamp);
-                    m_owner.m_Multiplier.LastRead = uIntData;
-                    dataChanging.Add(new DataChangingDatum(
-                        uIntData,
-                        m_owner.m_Multiplier,
-                        resultInfo
-                        ));
-                    intDatum = m_owner.m_Offset.GetFullData(
-                        readValue.Offset,
-                        utcTimeStamp);
-                    m_owner.m_Offset.LastRead = intDatum;
-                    dataChanging.Add(new DataChangingDatum(
-                        intDatum,
-                        m_owner.m_Offset,
-                        resultInfo
-                        ));
-
                     // The value goes into change records only; m_InternalValue and m_ScaledValue
                     // get no LastRead here.
                     paramData = DpiParameterData.Create(
