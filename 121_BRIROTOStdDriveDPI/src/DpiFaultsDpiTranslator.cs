@@ -306,9 +306,11 @@ namespace BRIROTO.StdDrive.DPI
 
             index += 32;
 
-            // is there fault data to follow?
-            bool onlyFirstInstance = ( response.UserToken as TranslatorToken ).SupportsOnlyFirstInstance;
-            ElnoVan.ReadOnlyDictionary<ushort, DpiParameterDescriptor> dataList = ( response.UserToken as TranslatorToken ).DataList;
+            // is there fault data to follow? The synchronous read sends no translator token, so
+            // it reads no fault data.
+            TranslatorToken translatorToken = response.UserToken as TranslatorToken;
+            bool onlyFirstInstance = translatorToken != null && translatorToken.SupportsOnlyFirstInstance;
+            ElnoVan.ReadOnlyDictionary<ushort, DpiParameterDescriptor> dataList = translatorToken != null ? translatorToken.DataList : null;
             SortedList<ushort, DpiParameterData> responseDataList = new SortedList<ushort, DpiParameterData>();
             // When only the first instance carries parameter data, later instances return an empty
             // FaultData and no bytes past the header are read.

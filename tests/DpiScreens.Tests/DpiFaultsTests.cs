@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using BRIROTO.BasicObjects;
+using BRIROTO.DataModel;
 using BRIROTO.GUI.Faults.DpiFaults;
 using BRIROTO.GUI.IBaseUserControl;
 using BRIROTO.StdDrive.DPI.Faults;
@@ -43,6 +44,24 @@ namespace DpiScreens.Tests
                 Assert.Empty(drive.Faults);
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("0", r.Cells[1].Value));
             }
+        }
+
+        // The translator's synchronous full read of a fault, which sends no token with the fault data list, gives
+        // the fault's code and text.
+        [Fact]
+        public void TheSynchronousFullReadOfAFaultGivesItsCodeAndText()
+        {
+            var node = (IDpiNode)SimulatedDpi.Node;
+            var drive = SimulatedDpi.Drive;
+            drive.Faults.Clear();
+            drive.Faults.Add(new SimulatedDpiFault { Code = 12, Text = "HW OverCurrent", Time = new DateTime(2026, 3, 4, 5, 6, 7) });
+            var translator = ((DataManager)node.Ports[0].DefaultModule.Data_GetValue<IDpiFaults>()).Translator;
+            var read = translator.GetType().GetMethod("ReadFullAllInfo", new[] { typeof(byte), typeof(bool), typeof(ushort), typeof(bool), typeof(MessagePriority) });
+            var response = (ResponseMessage<DpiFaultReadFullAllInfo>)read.Invoke(translator, new object[] { (byte)0, false, (ushort)1, false, MessagePriority.Normal });
+            drive.Faults.Clear();
+            Assert.True(response.ResultInfo.IsSuccess, response.ResultInfo.ErrorMessage.WholeMessage);
+            Assert.Equal(12, response.ResponseData.FaultCode);
+            Assert.StartsWith("HW OverCurrent", response.ResponseData.FaultText);
         }
 
         // J039: the rows the fault view prints for the faults chosen in the print selection: the queue's title, then
