@@ -11,8 +11,8 @@ namespace BRIROTO.StdDrive.DPI
     using System.Collections;
     /// <summary>
     /// Translates DPI peripheral messages to and from CIP messages. Classes with a one-to-one
-    /// mapping become direct CIP requests; any other class is wrapped inside a request to the
-    /// router object.
+    /// mapping become direct CIP requests; any other class, and a Set to the router's own
+    /// instance 1, attribute 1, is wrapped inside a request to the router object.
     /// </summary>
     public static class MessageConverter
     {
@@ -228,12 +228,13 @@ namespace BRIROTO.StdDrive.DPI
             // number.
             DpiService dpiService = GetDpiService(message.ServiceNumber);
 
-            // The mapped DPI class is compared against the router class number here. Instance 1,
-            // attribute 1 carries an embedded DPI request, which is unpacked instead of mapped
-            // field by field.
+            // The mapped DPI class is compared against the router class number here. A Set to
+            // instance 1, attribute 1 carries an embedded DPI request, which is unpacked instead of
+            // mapped field by field; a Get there is mapped as it is.
             if (dpiClassNumber == 0x17 // CIP Router Class to DPI Router Class can't translate 1:1
                 && instanceNumber == 1
                 && attributeNumber == 1
+                && dpiService == DpiService.SetAttributeSingle
                 )
             {
                 dpiMessage = CipToDpiViaRouter(message, portNumber);
@@ -358,8 +359,11 @@ namespace BRIROTO.StdDrive.DPI
 
             byte classNumber = DpiToCipClass(message.ClassNumber, isVirtual);
             // Classes with no CIP equivalent are sent through the router object instead of
-            // failing.
-            if (classNumber == 0) // class not found
+            // failing, and so is a Set to the router's own instance 1, attribute 1, whose direct
+            // form the conversion back would take for a routed request.
+            if (classNumber == 0 // class not found
+                || (message.ClassNumber == 0x17 && message.InstanceNumber == 1 && message.AttributeNumber == 1
+                    && message.ServiceType == DpiService.SetAttributeSingle))
             {
                 return DpiToCipClassViaRouter(message);
             }
