@@ -48,9 +48,9 @@ namespace BRIROTO.StdDrive.DSI
             if (!portInfo.ResultInfo.IsSuccess)
                 return new ResponseMessage<ushort>(0, DateTime.UtcNow);
 
-            // The TryGetValue result is ignored; an unknown parameter number leaves parameterInfo
-            // at its default.
-            portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo);
+            // An unknown parameter number is a failure.
+            if (!portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo))
+                return new ResponseMessage<ushort>(new ResultInfo(new ResultInfoErrorText()));
             // The stored value is cut to its low 16 bits.
             return new ResponseMessage<ushort>((ushort)parameterInfo.dwValue, DateTime.UtcNow);
         }
@@ -130,7 +130,8 @@ namespace BRIROTO.StdDrive.DSI
             if (!portInfo.ResultInfo.IsSuccess)
                 return new ResponseMessage<DsiParameterDescriptor>(portInfo);
 
-            portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo);
+            if (!portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo))
+                return new ResponseMessage<DsiParameterDescriptor>(new ResultInfo(new ResultInfoErrorText()));
             name = parameterInfo.strParameterName;
             units = parameterInfo.strEngUnits;
             // Limits and default are narrowed to 16 bits, and later to a byte for the enumeration
@@ -199,7 +200,8 @@ namespace BRIROTO.StdDrive.DSI
             if (!portInfo.ResultInfo.IsSuccess)
                 return new ResponseMessage<List<pair_byte>>(new List<pair_byte>(), DateTime.UtcNow);
 
-            portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo);
+            if (!portInfo.ResponseData.DiagnosticItemParameterData.ParameterData.TryGetValue(parameterNumber, out SParameter parameterInfo))
+                return new ResponseMessage<List<pair_byte>>(new ResultInfo(new ResultInfoErrorText()));
             // Returns the stored list itself; min and max are not applied as a filter.
             return new ResponseMessage<List<pair_byte>>(parameterInfo.EnumData, DateTime.UtcNow);
         }

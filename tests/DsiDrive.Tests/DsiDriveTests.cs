@@ -267,6 +267,29 @@ namespace DsiDrive.Tests
             }
         }
 
+        // A drive database file's diagnostic items read by the file's translator: a number its table lacks is refused.
+        // (The table is the file's parameter table: the export names no diagnostic items in the file's support bits.)
+        [Fact]
+        public void TheDatabaseFileRefusesADiagnosticItemItLacks()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dsi-ddb");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Assert.True(new DdbFileConnection().ExportToDdbFile(folder, OnlineNode(SimulatedDsiDrive.Path)).IsSuccess);
+            using (var file = new DdbFileConnection())
+            {
+                Assert.True(file.Open(Directory.GetFiles(folder, "*.ddb", SearchOption.AllDirectories).Single()).IsSuccess);
+                var port = file.ParseDdbPort(0).ResponseData;
+                port.DiagnosticItemTableStatistics = port.DataTableStatistics;
+                port.DiagnosticItemParameterData = port.BaseParameterData;
+                var created = new TypeInfo("BRIROTO.StdDrive.DSI.DsiDiagnosticsDdbTranslator", "BRIROTO.StdDrive.DSI").GetObject();
+                ((Translator)created.ResponseData).Initialize(file, null, null);
+                var diagnostics = (IDsiParametersTranslator)created.ResponseData;
+                Assert.True(diagnostics.GetValue(0, 3, MessagePriority.Normal).ResultInfo.IsSuccess);
+                Assert.False(diagnostics.GetValue(0, 4, MessagePriority.Normal).ResultInfo.IsSuccess);
+            }
+        }
+
         // A download or an upload the user has cancelled still answers its caller, with the cancel result.
         [Fact]
         public void ACancelledDownloadOrUploadAnswersWithTheCancel()
