@@ -400,9 +400,10 @@ namespace BRIROTO.StdDrive.DSI
                 return new ResponseMessage<List<KeyValuePair<byte, string>>>(new List<KeyValuePair<byte, string>>(), DateTime.UtcNow);
             }
             SParameter parameter;
-            parseResult.ResponseData.BaseParameterData.ParameterData.TryGetValue(parameterNumber, out parameter);
-            // No null check is made here: an unknown parameter number leaves parameter null, and
-            // this line then throws. A parse failure returns an empty list reported as success.
+            // An unknown parameter number is a failure. A parse failure returns an empty list
+            // reported as success.
+            if (!parseResult.ResponseData.BaseParameterData.ParameterData.TryGetValue(parameterNumber, out parameter))
+                return new ResponseMessage<List<KeyValuePair<byte, string>>>(new ResultInfo(new ResultInfoErrorText()));
             var response = new ResponseMessage<List<KeyValuePair<byte, string>>>(parameter.EnumData, DateTime.UtcNow);
 
             return response;

@@ -287,6 +287,10 @@ namespace DsiDrive.Tests
                 var diagnostics = (IDsiParametersTranslator)created.ResponseData;
                 Assert.True(diagnostics.GetValue(0, 3, MessagePriority.Normal).ResultInfo.IsSuccess);
                 Assert.False(diagnostics.GetValue(0, 4, MessagePriority.Normal).ResultInfo.IsSuccess);
+                // and the file's parameters translator, asked for the options of a parameter the file lacks
+                created = new TypeInfo("BRIROTO.StdDrive.DSI.DsiParametersDdbTranslator", "BRIROTO.StdDrive.DSI").GetObject();
+                ((Translator)created.ResponseData).Initialize(file, new System.Xml.XmlDocument().CreateElement("Revision"), null);
+                Assert.False(((IDsiParametersTranslator)created.ResponseData).GetEnumerations(0, 4, false, 0, 1, new ProgressTask(null, null)).ResultInfo.IsSuccess);
             }
         }
 
