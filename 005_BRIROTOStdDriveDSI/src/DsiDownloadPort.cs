@@ -269,10 +269,10 @@ namespace BRIROTO.StdDrive.DSI
     /// <returns>true if write is allowed</returns>
     private CanWorkResult CanWrite()
     {
-      // A timed-out device is reported as an offline download error instead of a timeout.
+      // A device whose configuration is offline only is refused with the offline download error.
       var result = m_owner.CanWrite();
       //Downloads cannot progress to offline status, so it is overriden here.
-      if (result.CanWork == CanWork.TimedOut)
+      if (result.CanWork == CanWork.OfflineOnly)
         return new CanWorkResult(CommonStrings.OfflineDownloadError());
       else
         return result;

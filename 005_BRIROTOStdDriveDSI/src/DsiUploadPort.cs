@@ -311,10 +311,10 @@ namespace BRIROTO.StdDrive.DSI
     /// <returns><see cref="ResultInfo"/></returns>
     public CanWorkResult CanRead()
     {
-      // A timed-out device is reported as an offline upload error instead of a timeout.
+      // A device whose configuration is offline only is refused with the offline upload error.
       var result = m_owner.CanRead();
       //Uploads cannot progress to offline status, so it is overriden here.
-      if (result.CanWork == CanWork.TimedOut)
+      if (result.CanWork == CanWork.OfflineOnly)
         return new CanWorkResult(CommonStrings.OfflineUploadError());
       else
         return result;

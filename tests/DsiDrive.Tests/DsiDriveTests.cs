@@ -314,6 +314,27 @@ namespace DsiDrive.Tests
             }
         }
 
+        // A node loaded from its store works offline only: its port refuses a download before it starts one, and an upload.
+        [Fact]
+        public void AnOfflineNodesPortRefusesTheDownload()
+        {
+            var stream = new MemoryStream();
+            OnlineNode(SimulatedDsiDrive.Path).Save(stream);
+            stream.Position = 0;
+            ResponseMessage<INode> loaded = null;
+            var done = new System.Threading.ManualResetEvent(false);
+            Node.Load(stream, null, r => { loaded = r; done.Set(); });
+            Assert.True(done.WaitOne(30000));
+            var taskData = new LongTaskData(null);
+            bool started = false;
+            taskData.ProgressTask.Update += (sender, update) => started = true;
+            var deviceInfo = loaded.ResponseData.PrimaryModule.Data_GetValue<IDsiDeviceInfo>();
+            Assert.False(deviceInfo.DownloadPort.SynchronousWrite(taskData).ResultInfo.IsSuccess);
+            Assert.False(started);
+            // and its upload
+            Assert.False(deviceInfo.UploadPort.CanRead().IsSuccess);
+        }
+
         // Custom groups saved as messages for the connected drive, no HS DSI device: its own groups go out, the name
         // as plain text padded to 16 characters, then one message a parameter reference.
         [Fact]
