@@ -303,7 +303,8 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
                 if (fileGroupsData.Files.TryGetValue(1, out file))
                 {
                     // USB groups are matched in order to the device's erasable groups in file 1
-                    // and take those groups' numbers; any left over keep their USB keys.
+                    // and take those groups' numbers; any left over keep their USB keys, and one
+                    // whose key a matched group took is dropped.
                     int index = 0;
                     foreach (var cGroup in file.Groups.Values)
                     {
@@ -316,7 +317,8 @@ namespace BRIROTO.StdDrive.DSI.FileGroup
                         }
                     }
                     foreach (var item in groupsCfgDataList)
-                        fileConfigData.GroupData.Add(item.Number, item);
+                        if (!fileConfigData.GroupData.ContainsKey(item.Number))
+                            fileConfigData.GroupData.Add(item.Number, item);
                     // Nothing is loaded unless the module has file-group data with a file 1.
                     FileData.Add(fileNum, fileConfigData);
                 }
