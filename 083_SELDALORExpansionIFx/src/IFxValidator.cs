@@ -269,12 +269,13 @@ namespace SELDALOR.Expansion.IFx
     }
 
     /// <summary>
-    /// A disabled channel always passes. Messages are returned as "message|pageID".
+    /// A disabled channel, or one whose format or range code has no row or column in the bound
+    /// tables, always passes. Messages are returned as "message|pageID".
     /// </summary>
     public bool Validate(out List<string> errorList)
     {
       errorList = new List<string>();
-      if (!ChannelEnable)
+      if (!ChannelEnable || InputFormatIndex >= maxHHAValueRange.GetLength(0) || InputRangeIndex >= maxHHAValueRange.GetLength(1))
         return true;
       // errDes is passed by ref and reset by every check, so each added message comes from the
       // check just made.

@@ -128,8 +128,9 @@ namespace SELDALOR.Expansion.OF4
         {
             errorList = new List<String>();
 
-            // If channel disabled, no need to validate.
-            if (!ChannelEnable) return true;
+            // If channel disabled, or its unit or range code has no row or column in the clamp
+            // range tables, there is nothing to validate against.
+            if (!ChannelEnable || OutputFormatIndex >= maxHAValueRange.GetLength(0) || OutputRangeIndex >= maxHAValueRange.GetLength(1)) return true;
 
             // Validation output clamp.
             String errDes = String.Empty;

@@ -151,5 +151,24 @@ namespace IOFramework.Tests
 
             Assert.Contains(errors, e => e.Contains("H Clamp Out Max Range"));
         }
+
+        /// <summary>
+        /// An enabled OF4 channel with its high clamp on, and an enabled IF4 channel, whose range code is 0
+        /// (none of the four ranges) have no bounds to be checked against: the validators report nothing.
+        /// </summary>
+        [Fact]
+        public void ExpansionValidators_PassAnEnabledChannelWithoutARange()
+        {
+            var of4 = new OF4PageMgr();
+            var output = (byte[])of4.DefaultConfigData.Clone();
+            output[0] = 0x80;
+            output[1] = 0x90;
+            Assert.Empty(of4.ValidateConfigData(output));
+
+            var if4 = new IF4PageMgr();
+            var input = (byte[])if4.DefaultConfigData.Clone();
+            input[1] = 0x81;
+            Assert.Empty(if4.ValidateConfigData(input));
+        }
     }
 }
