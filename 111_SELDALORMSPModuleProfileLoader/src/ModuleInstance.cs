@@ -27,9 +27,8 @@ namespace SELDALOR.MSP.ModuleProfileLoader
             this.MaxNumInSlots = maxNumInSlots;
 
             this.CipClass = cipClass;
-            // Note that DeviceImageName is taken from deviceImagePath; iconImage and
-            // deviceImageName are not stored.
-            this.DeviceImageName = deviceImagePath;
+            // Note that deviceImagePath and iconImage are not stored.
+            this.DeviceImageName = deviceImageName;
             this.DeviceIconName = deviceIconName;
             this.TargetFamilies = targetFamilies;
             this.TargetExceptions = targetExceptions;

@@ -563,7 +563,6 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
             bool defaultAttrValue = false;
             List<UInt16> moduleCIPClasses;
             string device, iconImage;
-            string device_ = string.Empty;
             List<string> targetFamilies;
             List<string> targetExceptions;
             string udfbLibrary, helpTopic;
@@ -638,7 +637,7 @@ namespace SELDALOR.MSP.ModuleProfileLoader.Parser
                 maxCfgData,         // max config data length module used.
                 channels,
                 defConfigData,
-                device_,
+                device,
                 iconImage);
 
             return true;
