@@ -1159,9 +1159,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="moduleRootNode">Module root node.</param>
         private void UpdateExpansionModuleRootNodeToEmpty(int slot, TreeNode moduleRootNode)
         {
-            // Relies on the cached expansion I/O node, so this throws if that node has not been
-            // cached yet.
-            DeviceInfoTreeTag expnNodeTag = (this.expansionIONode.Tag as DeviceInfoTreeTag);
+            // The module root node hangs under the expansion I/O node it is built on, which during
+            // a refresh is not cached yet.
+            DeviceInfoTreeTag expnNodeTag = (moduleRootNode.Parent.Tag as DeviceInfoTreeTag);
             if ((moduleRootNode.Tag is DeviceInfoTreeTagNEOPage)
                 && (expnNodeTag != null))
             {

@@ -15,10 +15,15 @@ namespace ControllerPresenters.Tests
         public static string NewFolder()
         {
             GC.KeepAlive(ShellHost.Instance);
+            GC.KeepAlive(Keeper);
             string folder = Path.Combine(Path.GetTempPath(), "ControllerPresenters.Tests." + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
+
+        // The module keeper of the controller's plug-in and expansion modules, which the Micro800 package creates when it
+        // loads, before any presenter takes its module manager.
+        private static readonly SELDALOR.IOFramework.ModuleKeeper Keeper = new SELDALOR.IOFramework.ModuleKeeper();
 
         // The bridge manager as the shell registers it, keeping its map files in the folder. It takes the shell's
         // service provider from the DTE it finds when first touched: the workbench's shell always has one.
