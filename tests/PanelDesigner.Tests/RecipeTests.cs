@@ -1,14 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using JALROTIX.CommonLibrary.Runtime.RecipeManager;
+using JALROTIX.PVcBridgePackage.Interfaces;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcRecipeManager;
 using JALROTIX.PVcBridgePackage.Services;
 using JALROTIX.PVcRecipePackage.ViewModel;
+using VsShellHost;
 using Xunit;
 
 namespace PanelDesigner.Tests
 {
     /// <summary>The recipe editor's view models over the bridge, as the recipe editor joins them.</summary>
+    [Collection("Shell")]
     public class RecipeTests
     {
         [Fact]
@@ -59,6 +62,21 @@ namespace PanelDesigner.Tests
 
             Assert.True(vm.DeleteDataset(last));
             Assert.Contains(vm.SelectedDataset, vm.GetDatasetList());
+        }
+
+        [Fact]
+        public void DatasetRenamedToAFreeNameReadsBack()
+        {
+            // The dataset view model reaches the bridge through the shell's global services.
+            PVcBridgeServices bridge = BridgeTests.StartBridge();
+            ShellHost.Instance.Add(typeof(SPVcBridgeServices), bridge);
+            var editor = new RecipeViewModel(bridge, bridge);
+            Recipe recipe = editor.CreateRecipe();
+            int id;
+            Assert.True(((IPVcRecipeManager)bridge).AddDataset(recipe.Id, out id));
+            new RecipeVM(editor, recipe).GetDatasetList().Last().Name = "Batch_A";
+
+            Assert.Contains("Batch_A", new RecipeVM(editor, recipe).GetDatasetList().Select(d => d.Name));
         }
     }
 }

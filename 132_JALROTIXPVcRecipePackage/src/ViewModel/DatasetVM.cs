@@ -67,8 +67,8 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
                 return _dataset.Name;
             }
             // The local name is stored even when validation fails, so a rejected name is shown but
-            // not saved at runtime. The duplicate check then sees the new name already on this
-            // dataset and reports a duplicate even when no other dataset has that name.
+            // not saved at runtime. The duplicate check counts this dataset, which already holds
+            // the new name.
             set
             {
                 // just set value in property setter

@@ -151,10 +151,10 @@ namespace JALROTIX.PVcRecipePackage.ViewModel
             }
 
             // test the reduplication between DatasetList
-            if (recipe.DatasetList.FirstOrDefault(o => o.Name == name) != null)
+            if (recipe.DatasetList.Count(o => o.Name == name) > 1)
             {
-                // Any existing dataset with this name counts, including the dataset being renamed
-                // when the name is unchanged.
+                // The dataset being renamed already holds the name, so only a second dataset
+                // with it counts.
                 return PVcRecipePkgStrRes.DuplicateDSNameError;
             }
             
