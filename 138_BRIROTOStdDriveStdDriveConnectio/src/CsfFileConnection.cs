@@ -343,9 +343,8 @@ namespace BRIROTO.StdDrive.StdDriveConnections
                     case 3: { TypeOfUpload = DPI.TypeOfUpload.CurrentDevice; break; }
                 }
 
-                // Offset 7 overlaps the high byte of the upload type at offset 6, so the two
-                // ushort reads share a byte.
-                ushort connectionProtocolInt = BitConverter.ToUInt16(m_dataArray, 7);
+                // The protocol is the two-byte word after the upload type.
+                ushort connectionProtocolInt = BitConverter.ToUInt16(m_dataArray, 8);
                 switch (connectionProtocolInt)
                 {
                     case 0: { ConnectionProtocol = DPI.ConnectionProtocol.PCCC; break; }
