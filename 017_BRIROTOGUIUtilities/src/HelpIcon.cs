@@ -93,9 +93,11 @@ namespace BRIROTO.GUI.Utilities
       {
         return;
       }
-      // Opens the topic by number first, then calls the help file again without a topic.
-      Help.ShowHelp( this , url , HelpNavigator.TopicId , topicid.ToString( ) );
-      Help.ShowHelp( this , url );
+      // Opens the topic by number; without a topic id, the help file at its default page.
+      if( topicid != 0 )
+        Help.ShowHelp( this , url , HelpNavigator.TopicId , topicid.ToString( ) );
+      else
+        Help.ShowHelp( this , url );
     }
   }
 }
