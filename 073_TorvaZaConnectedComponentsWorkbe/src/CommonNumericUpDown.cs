@@ -219,9 +219,8 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
             // The border is drawn on the parent's surface, one pen width outside the control's
             // bounds, because the control's own client area holds the text box and spin buttons.
             using (Pen pen = new Pen(this.currentBorderColor, penWidth))
+            using (Graphics graphics = this.Parent.CreateGraphics())
             {
-                Graphics graphics = this.Parent.CreateGraphics();
-
                 #region Draws a pane
 
                 graphics.DrawRectangle(
