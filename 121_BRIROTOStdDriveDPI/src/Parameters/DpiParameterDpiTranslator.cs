@@ -338,11 +338,11 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 OnlineResponseMessage response = SendSynchronous(message);
 
                 int index = 0;
-                // The last block may be short; the expected count passed to InterpretBaseDpi must
-                // match it or the reply is rejected.
+                // The last block may be short; the expected size passed to InterpretBaseDpi, two
+                // bytes a datalink, must match it or the reply is rejected.
                 int count = Math.Min(numberDatalinks - i, 16);
 
-                ResultInfo result = InterpretBaseDpi<int>(response, userToken, count, ref index).ResultInfo;
+                ResultInfo result = InterpretBaseDpi<int>(response, userToken, count * 2, ref index).ResultInfo;
                 if (!result.IsSuccess)
                 {
                     clientCallback(new ResponseMessage<List<ushort>>(userToken, result));
@@ -1490,7 +1490,7 @@ namespace BRIROTO.StdDrive.DPI.Parameters
                 // - 96, 48) = 4.
                 int count = Math.Min(m_numParameters - (listIndex * parsPerRsp), parsPerRsp);
 
-                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, count, ref startIndex).ResultInfo;
+                ResultInfo result = m_owner.InterpretBaseDpi<int>(response, null, count * 2, ref startIndex).ResultInfo;
                 if (!result.IsSuccess)
                 {
                     return new ResponseMessage<ushort[]>(result);
