@@ -31,12 +31,12 @@ namespace BRIROTO.StdDrive.DPI.RatingTable {
 
       /// <summary>
       /// Every field is reset before reading so a reused instance never keeps values from an
-      /// earlier load; elements missing from the XML leave codes and options at 0 and the texts
-      /// empty, not null.
+      /// earlier load; elements missing from the XML leave codes and options null (not set) and
+      /// the texts empty.
       /// </summary>
       public override void LoadData(XmlReaderEx reader) {
-         RatingCode = 0;
-         RatingOptions = 0;
+         RatingCode = null;
+         RatingOptions = null;
          RatingText = string.Empty;
          CatalogText = string.Empty;
          DescriptiveText = string.Empty;
