@@ -25,7 +25,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
         public override string ToString()
         {
             // Only Error, Information and Warning get a label; MessageType.Text and any unlisted
-            // value return null, so callers must handle a null string.
+            // value give the plain text.
             switch (Type)
             {
                 case MessageType.Error:
@@ -35,7 +35,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUtilities
                 case MessageType.Warning:
                     return InfoReporterBaseRes.OutPutMsgWarningType + ": " + Text;
                 default:
-                    return null;
+                    return Text;
             }
         }
 

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
+using TorvaZa.ConnectedComponentsWorkbench.CCWUtilities;
 using TorvaZa.ConnectedComponentsWorkbench.ControllerChange;
 using TorvaZa.ConnectedComponentsWorkbench.InfoModelBase;
 using TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel;
@@ -47,6 +49,19 @@ namespace ControllerPresenters.Tests
             string output = string.Concat(((DteToolWindows)dte.ToolWindows).DteOutputWindow.OutputWindowPanes.Cast<DteOutputWindowPane>().Select(p => p.Text));
             Assert.NotEmpty(output);
             Assert.DoesNotContain("Error", output);
+        }
+
+        [Fact]
+        public void A_plain_text_message_is_written_to_the_output_pane_as_it_is()
+        {
+            var dte = new Dte();
+            ShellHost.Instance.Add(typeof(EnvDTE.DTE), dte);
+            Assert.NotNull(SELDALOR.CCWShellUtilities.CCWShellUtilities.Instance); // registers the shell utilities, as the workbench does
+
+            ControllerChangeOutput.Instance.WriteToOutputWindowPane(new List<OutputMessage> { new OutputMessage("Plain line", MessageType.Text) }, true, string.Empty);
+
+            string output = string.Concat(((DteToolWindows)dte.ToolWindows).DteOutputWindow.OutputWindowPanes.Cast<DteOutputWindowPane>().Select(p => p.Text));
+            Assert.Equal("Plain line", output);
         }
     }
 }
