@@ -196,7 +196,7 @@ namespace SELDALOR.PVC.vsx.Nodes
                     break;
             }
 
-            text = ShellAndIFRes.PvcScreenNodeTypeDeleteScreenCaption;
+            text = ShellAndIFRes.StartupScreen;
         }
 
         /// <summary>
