@@ -40,12 +40,10 @@ namespace SELDALOR.RunModeDownload.StateMachine.State
                     switch (_stateMgr.StateMachineOperation)
                     {
                         case EVerbs.Go:
-                        // Skip still returns a connect transaction, but NextState sends Skip to
-                        // Idle.
-                        case EVerbs.Skip:
                             return new StateMachine.Transactions.ConnectTransaction(_stateMgr);
-                        // Any other operation gets an idle transaction, which lets the machine
-                        // wind down.
+                        // Skip and any other operation get an idle transaction, which lets the
+                        // machine wind down, as NextState sends them to Idle.
+                        case EVerbs.Skip:
                         default:
                             return new Transactions.IdleTransaction(_stateMgr);
                     }
