@@ -364,7 +364,7 @@ namespace SELDALOR.CommsUtility
                     Thread.Sleep(WaitOneTimeout);
                 }
                 logger.Info("Restart CCW Pipe Communication Server Process...");
-                string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                string path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 Process.Start(Path.Combine(path, "SELDALOR.CommServer.exe"), "");
             }
             catch (WaitHandleCannotBeOpenedException)
@@ -423,7 +423,7 @@ namespace SELDALOR.CommsUtility
             if (!serverRunning)
             {
                 logger.Info("Start CCW Pipe Communication Server Process...");
-                string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                string path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 Process.Start(Path.Combine(path, "SELDALOR.CommServer.exe"), "");
             }
             // Wait up to 10 second to connect to network server.
