@@ -8,7 +8,7 @@ namespace SELDALOR.RunModeDownload.Vsx
     static class GuidList
     {
         public const string guidRunModeDownloadVsxPkgString = "2075351f-509c-4a78-b8c1-cc7eecb7f6fb";
-        public const string guidRMDCmdSetString = "F7D232CD-B8F1-4195-B39A-57B6D2005E14";
+        public const string guidRMDCmdSetString = "B02AC670-F446-41f4-9AA9-9E392A8A1A1C";
 
         /// <summary>
         /// Parsed once from the string constant so the attribute string and the runtime Guid always
