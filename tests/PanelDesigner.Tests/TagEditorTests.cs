@@ -32,5 +32,24 @@ namespace PanelDesigner.Tests
             reread.InitRuntimeService();
             Assert.Equal("Tag2", reread.ExternalTags.Single().Name);
         }
+
+        [Fact]
+        public void RedoAfterANewEditDoesNotReplayTheUndoneChange()
+        {
+            ShellHost.Instance.Add(typeof(SPVcBridgeServices), BridgeTests.StartBridge());
+            var editor = new TagEditorVM();
+            editor.InitRuntimeService();
+            editor.AddVMExtTag();
+            VMExtTag tag = editor.ExternalTags[0];
+            string original = tag.Name;
+
+            tag.Name = "Speed";
+            editor.Undo("ExternalTag");
+            tag.Description = "Motor";
+            editor.Redo("ExternalTag");
+
+            Assert.Equal(original, tag.Name);
+            Assert.Equal("Motor", tag.Description);
+        }
     }
 }

@@ -41,6 +41,9 @@ namespace JALROTIX.PVcTagEditorPackage.VM
 
         private Stack<UndoableActions> _mtUndoStack = new Stack<UndoableActions>();
         private Stack<UndoableActions> _mtRedoStack = new Stack<UndoableActions>();
+        // Set while undo or redo applies property values: restoring an external tag's type turns
+        // scaling off through its setter, and that change is not a new edit that clears redo.
+        private bool _replayingChanges;
 
         private IPVcTagManager _tagService;
 
@@ -357,6 +360,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             UndoableActions actions = new UndoableActions(ActionType.ItemAdd);
             actions.Add(action);
             _etUndoStack.Push(actions);
+            _etRedoStack.Clear();
         }
 
         public void AddVMExtTags(List<VMExtTag> extTags)
@@ -385,6 +389,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             // The group is pushed even when the limit stopped the loop early or every create
             // failed, so one undo step may remove nothing.
             _etUndoStack.Push(actions);
+            _etRedoStack.Clear();
         }
 
         public void AddVMRawExtTags(List<List<string>> rawExtTags)
@@ -669,6 +674,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             // The group is pushed even when nothing was deleted; undoing an empty group then does
             // nothing.
             _etUndoStack.Push(undoActions);
+            _etRedoStack.Clear();
         }
 
         private void tag_PropertyChanged(object sender, TagPropertyChangedEventArgs e)
@@ -678,6 +684,10 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             UndoableActions actions = new UndoableActions(ActionType.ItemChange);
             actions.Add(action);
             _etUndoStack.Push(actions);
+            if (!_replayingChanges)
+            {
+                _etRedoStack.Clear();
+            }
         }
 
         private void memTag_PropertyChanged(object sender, TagPropertyChangedEventArgs e)
@@ -687,6 +697,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             UndoableActions actions = new UndoableActions(ActionType.ItemChange);
             actions.Add(action);
             _mtUndoStack.Push(actions);
+            _mtRedoStack.Clear();
         }
 
         public void AddVMMemTag()
@@ -704,6 +715,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             UndoableActions actions = new UndoableActions(ActionType.ItemAdd);
             actions.Add(action);
             _mtUndoStack.Push(actions);
+            _mtRedoStack.Clear();
         }
 
         public void AddVMMemTags(List<VMMemTag> memTags)
@@ -728,6 +740,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
                 }
             }
             _mtUndoStack.Push(actions);
+            _mtRedoStack.Clear();
         }
 
         public void AddVMRawMemTags(List<List<string>> rawMemTags)
@@ -885,6 +898,7 @@ namespace JALROTIX.PVcTagEditorPackage.VM
             }                       
 
             _mtUndoStack.Push(undoActions);
+            _mtRedoStack.Clear();
         }
 
         public List<string> ValidDataTypes
@@ -974,8 +988,8 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         }
 
         /// <summary>
-        /// New edits never clear the redo stack, so a redo after a later edit replays an older
-        /// change on top of it.
+        /// Each new edit clears the redo stack, so redo only replays changes undone since the
+        /// last edit.
         /// </summary>
         public void UndoTagChanges(Stack<UndoableActions> undoStack, Stack<UndoableActions> redoStack)
         {
@@ -1032,12 +1046,14 @@ namespace JALROTIX.PVcTagEditorPackage.VM
         private UndoableActions UndoPropertyChanges(UndoableActions actions)
         {
             UndoableActions opposingActions = new UndoableActions(ActionType.ItemChange);
+            _replayingChanges = true;
             foreach (UndoableAction action in actions)
             {
                 object newOldValue = UndoPropertyChange(action.Content, action.PropertyName, action.PropertyValue);
                 UndoableAction opposingAction = new UndoableAction(action.Content, "property change", action.PropertyName, newOldValue);
                 opposingActions.Add(opposingAction);
             }
+            _replayingChanges = false;
             return opposingActions;
         }
 
