@@ -7,6 +7,7 @@ using JALROTIX.PVcBridgePackage.Interfaces.PVcApplicationManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcEventPublisher;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcLocalServices;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcScreenManager;
+using JALROTIX.PVcBridgePackage.Interfaces.PVcSecurityManager;
 using JALROTIX.PVcBridgePackage.Interfaces.PVcTagManager;
 using JALROTIX.PVcBridgePackage.Services;
 using Xunit;
@@ -97,6 +98,16 @@ namespace PanelDesigner.Tests
             IPVcApplicationManager apps = StartBridge();
             int appId;
             Assert.False(apps.OpenExistingApplication("NoSuchApplication", out appId));
+        }
+
+        [Fact]
+        public void RightListReadsBackInOneCase()
+        {
+            IPVcSecurityManager security = StartBridge();
+            Assert.True(security.SetRightList(new List<string> { "Operator", "Maint" }));
+            var rights = new List<string>();
+            Assert.True(security.GetRightList(ref rights));
+            Assert.Equal(new[] { "OPERATOR", "MAINT" }, rights);
         }
     }
 }

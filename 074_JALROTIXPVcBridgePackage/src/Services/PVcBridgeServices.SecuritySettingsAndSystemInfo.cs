@@ -714,11 +714,10 @@ namespace JALROTIX.PVcBridgePackage.Services
                 string propValue = string.Empty;
                 if (rightList.Count > 0)
                 {
-                    propValue = rightList[0];
+                    propValue = rightList[0].ToUpper();
                     for (int i = 1; i < rightList.Count; i++)
                     {
-                        // Only the entries after the first are upper-cased; the first entry is
-                        // sent as given. For example, "a","b","c" becomes "a,B,C".
+                        // Every entry is upper-cased. For example, "a","b","c" becomes "A,B,C".
                         propValue += "," + rightList[i].ToUpper();
                     }
                 }
