@@ -310,8 +310,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 o.Fixup(writer);
             }
 
-            // The cast keeps only the low byte of the size, so a 300-byte packet records 44.
-            this.FileSize = (Byte)writer.Count;
+            this.FileSize = (uint)writer.Count;
             return writer.Data.ToArray();
         }
 

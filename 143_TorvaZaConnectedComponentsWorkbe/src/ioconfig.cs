@@ -317,7 +317,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             }
 
             // Hack it, maybe this is not necessary for all cases
-            FileSize = (byte)writer.Count;
+            FileSize = (uint)writer.Count;
 
             return writer.Data.ToArray();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TorvaZa.ConnectedComponentsWorkbench.CCWSingletons;
@@ -88,6 +89,32 @@ namespace ControllerData.Tests
             var copy = new SerialPortObject();
             copy.FromPacket(null, data);
             Assert.Equal(port, copy);
+        }
+
+        [Fact]
+        public void ExpansionIOConfig_ToPacket_records_the_whole_packet_size()
+        {
+            var config = new ExpansionIOConfig();
+            for (uint slot = 1; slot <= 4; slot++)
+            {
+                config.AddExpansionModule(new Dictionary<string, object>
+                {
+                    { IOObjectExpansion.ConfigKeyModuleID, ExpansionIOConfig.GetNEOModuleID(slot) },
+                    { IOObjectExpansion.ConfigKeyNumberOfOutputChannels, 0 },
+                    { IOObjectExpansion.ConfigKeyNumberOfInputChannels, 8 },
+                    { IOObjectExpansion.ConfigKeySizeOfIOData, 32 },
+                    { IOObjectExpansion.ConfigKeyVendorID, 1 },
+                    { IOObjectExpansion.ConfigKeyProductType, 10 },
+                    { IOObjectExpansion.ConfigKeyProductCode, 206 },
+                    { IOObjectExpansion.ConfigKeySeriesRev, 257 },
+                    { IOObjectExpansion.ConfigKeyData, new byte[64] },
+                });
+            }
+
+            byte[] packet = config.ToPacket(null);
+
+            Assert.True(packet.Length > 255);
+            Assert.Equal((uint)packet.Length, config.FileSize);
         }
     }
 }
