@@ -76,10 +76,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
                 // count is assigned again.
                 if (this.m_NumberOfDebounceConfigurationGroups != value)
                 {
-                    m_NumberOfDebounceConfigurationGroups = value;
-                    // ID 1 selects the debounce list; a value above 4 is stored as the count even
-                    // though ResetInputGroups then refuses to resize.
-                    ResetInputGroups(1, value);
+                    // ID 1 selects the debounce list; a value above 4 is refused by ResetInputGroups
+                    // and the count is kept.
+                    if (ResetInputGroups(1, value))
+                    {
+                        m_NumberOfDebounceConfigurationGroups = value;
+                    }
                 }
             }           
         }
@@ -91,9 +93,11 @@ namespace TorvaZa.ConnectedComponentsWorkbench.Micro800DeviceDetailsDataModel
             {
                 if (this.m_NumberOfCalibrationConfigurationGroups != value)
                 {
-                    m_NumberOfCalibrationConfigurationGroups = value;
                     // ID 2 selects the calibration list, under the same 4-group limit as debounce.
-                    ResetInputGroups(2, value);
+                    if (ResetInputGroups(2, value))
+                    {
+                        m_NumberOfCalibrationConfigurationGroups = value;
+                    }
                 }    
             }
         }

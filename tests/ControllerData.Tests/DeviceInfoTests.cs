@@ -116,5 +116,16 @@ namespace ControllerData.Tests
             Assert.True(packet.Length > 255);
             Assert.Equal((uint)packet.Length, config.FileSize);
         }
+
+        [Fact]
+        public void Micro810_debounce_group_count_above_four_keeps_count_and_list_alike()
+        {
+            var element = (EmbeddedIODataElement810)new IOObjectEmbedded(111).DataElement;
+
+            element.NumberOfInputDebounceConfigurationGroups = 5;
+
+            Assert.Equal(4, element.InputDebounces.Count);
+            Assert.Equal(element.InputDebounces.Count, element.GetInputGroupsCount(1));
+        }
     }
 }
