@@ -465,9 +465,8 @@ namespace JALROTIX.PVcPrjOrgPackage
                         if (result == DialogResult.Yes)
                         {
                             // User chose Yes; save the current application
-                            svcPrjOrg.SaveApplication();
-                            // Proceed to close
-                            bResult = true;
+                            // Proceed to close only if the save succeeded
+                            bResult = svcPrjOrg.SaveApplication();
                         }
                         else if (result == DialogResult.No)
                         {   // User chose No, do not save, close

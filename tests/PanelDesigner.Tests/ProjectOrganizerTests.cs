@@ -108,6 +108,21 @@ namespace PanelDesigner.Tests
             AnsweringErrorBoxes(() => Assert.False(organizer.SaveApplication(gone)));
         }
 
+        // Closing a changed application whose save (answered Yes) fails keeps it open: the close is refused.
+        [Fact]
+        public void ClosingAChangedApplicationWhoseSaveFailsKeepsItOpen()
+        {
+            IPVcSecurityManager security;
+            IPVcPrjOrgService organizer = EmbeddedOrganizer(out security);
+            organizer.SetPVcShellEnvironment(PVcShellEnvironment.Standalone);
+            var applications = (IPVcApplicationManager)security;
+            Assert.True(applications.SaveApplication(string.Empty)); // saved once, so the next save packs into its folder, which is unknown
+            Assert.True(applications.SetApplicationModified(true));
+
+            AnsweringErrorBoxes(() => Assert.False(organizer.CloseApplication()), DialogResult.Yes);
+            Assert.True(organizer.IsApplicationOpen());
+        }
+
         // A catalog change turns a secured application's design security off while it saves, and back on when the save fails.
         [Fact]
         public void ACatalogChangeWhoseSaveFailsTurnsDesignSecurityBackOn()
@@ -168,13 +183,13 @@ namespace PanelDesigner.Tests
             return package;
         }
 
-        /// <summary>Runs a step with its error boxes answered, then clears the embedded flag that the organizer sets process-wide.</summary>
-        static void AnsweringErrorBoxes(Action step)
+        /// <summary>Runs a step with its message boxes answered (OK unless told), then clears the embedded flag that the organizer sets process-wide.</summary>
+        static void AnsweringErrorBoxes(Action step, DialogResult reply = DialogResult.OK)
         {
             EventHandler answer = (s, e) =>
             {
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                    box.DialogResult = DialogResult.OK;
+                    box.DialogResult = reply;
             };
             Application.Idle += answer;
             try
