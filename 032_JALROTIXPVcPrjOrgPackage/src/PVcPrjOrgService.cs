@@ -1777,8 +1777,8 @@ namespace JALROTIX.PVcPrjOrgPackage
             maxSupportedVersion = string.Empty;
             ApplicationInfo applicationInfo;
             IPVcPrjOrgService svcPrjOrg = this;
-            // While an application is open, this returns true with a null info unless the same
-            // file is asked for. The version read below would then throw.
+            // While an application is open, only the same file is read; another file gives false,
+            // so it is not reported as supported.
             bResult = svcPrjOrg.GetCHAFileProperties(applicationName, projectPath, out applicationInfo);
             if (bResult == true)
             {
@@ -2332,7 +2332,7 @@ namespace JALROTIX.PVcPrjOrgPackage
             appInfo = null;
 
             // While an application is open, no other file is unpacked. Info is only returned when
-            // the same file is asked for, yet true is returned either way.
+            // the same file is asked for; another file gives false with no info.
             if(m_IsAppOpen == true)
             {
                 string currentCHA = Path.Combine(m_Application.Path, m_Application.Name);
@@ -2343,7 +2343,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                     appInfo = new ApplicationInfo(m_Application);
                 }
 
-                return true;
+                return (appInfo != null);
             }
      
             IPVcApplicationManager svcAppManager = Package.GetGlobalService(typeof(SPVcBridgeServices)) as IPVcApplicationManager;

@@ -123,6 +123,16 @@ namespace PanelDesigner.Tests
             Assert.True(organizer.IsApplicationOpen());
         }
 
+        // While an application is open, another file's properties are not read: it is not reported as one that can be opened.
+        [Fact]
+        public void AnotherFileIsNotReportedOpenableWhileAnApplicationIsOpen()
+        {
+            IPVcSecurityManager security;
+            IPVcPrjOrgService organizer = EmbeddedOrganizer(out security);
+            string maxSupportedVersion;
+            AnsweringErrorBoxes(() => Assert.False(organizer.CanOpenApplication("Other", Path.GetTempPath(), out maxSupportedVersion)));
+        }
+
         // A catalog change turns a secured application's design security off while it saves, and back on when the save fails.
         [Fact]
         public void ACatalogChangeWhoseSaveFailsTurnsDesignSecurityBackOn()
