@@ -1765,8 +1765,8 @@ namespace JALROTIX.PVcPrjOrgPackage
         }
 
         /// <summary>
-        /// True only if the installed version is strictly newer than the file's major.minor. A file
-        /// with the same major.minor returns false here, while OpenApplication would still open it.
+        /// True unless the file's major.minor is newer than the installed version, the rule
+        /// OpenApplication applies; a file with the same major.minor can be opened.
         /// </summary>
         bool IPVcPrjOrgService.CanOpenApplication(string applicationName, string projectPath, out string maxSupportedVersion)
         {
@@ -1786,7 +1786,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                 if (svcSystemInfo != null)
                 {
                     maxSupportedVersion = svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION);
-                    if (CompareVersions(svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION), applicationInfo.Version))
+                    if (!CompareVersions(applicationInfo.Version, svcSystemInfo.GetPlatformVersion((int)AppVersionEnum.DETECT_PVCDSPREVERSION)))
                     {
                         // We support this version of the application
                         bIsAppSupported = true;

@@ -133,6 +133,18 @@ namespace PanelDesigner.Tests
             AnsweringErrorBoxes(() => Assert.False(organizer.CanOpenApplication("Other", Path.GetTempPath(), out maxSupportedVersion)));
         }
 
+        // A file made with the installed major.minor version (here the open application itself) can be opened.
+        [Fact]
+        public void AFileOfTheInstalledVersionCanBeOpened()
+        {
+            IPVcSecurityManager security;
+            IPVcPrjOrgService organizer = EmbeddedOrganizer(out security);
+            ApplicationInfo application;
+            Assert.True(organizer.GetCurrentApplicationInfo(out application));
+            string maxSupportedVersion;
+            AnsweringErrorBoxes(() => Assert.True(organizer.CanOpenApplication(application.Name, application.Path, out maxSupportedVersion)));
+        }
+
         // A catalog change turns a secured application's design security off while it saves, and back on when the save fails.
         [Fact]
         public void ACatalogChangeWhoseSaveFailsTurnsDesignSecurityBackOn()
