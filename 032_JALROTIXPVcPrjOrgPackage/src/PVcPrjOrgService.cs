@@ -698,6 +698,7 @@ namespace JALROTIX.PVcPrjOrgPackage
                                         if (bStatusResult == false)
                                         {
                                             // cannot lock the app and accessed by someone else
+                                            bResult = false;
                                             goto EXIT;
                                         }
 
