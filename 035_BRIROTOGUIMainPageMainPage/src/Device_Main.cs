@@ -691,10 +691,10 @@ namespace BRIROTO.GUI.MainPage.MainPage
 
 		protected override void Dispose(bool disposing)
 		{
-			if (m_udcHost != null)
+			if (disposing && m_udcHost != null)
 			{
-				// Action views of this group are closed before the base dispose, and also when
-				// Dispose runs from the finalizer path.
+				// Action views of this group are closed before the base dispose, on an explicit
+				// Dispose only: the finalizer path leaves the host alone.
 				m_udcHost.CloseAllActionViews(ViewGroupID, true);
 			}
 			if (disposing && (components != null))
