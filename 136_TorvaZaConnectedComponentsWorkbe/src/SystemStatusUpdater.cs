@@ -22,8 +22,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// </summary>
         public SystemStatusUpdater()
             : base() {
-            // Only the parameterless constructor subscribes and reads the memory module; the other
-            // constructor does neither, and CleanUp still unsubscribes safely.
+            // Both constructors subscribe and read the memory module; CleanUp unsubscribes.
             ConnectedControllerInstance.SystemStatusChanged += new EventHandler(ControllerSystemStatusChanged);
             RefreshMemoryModule();
         }
@@ -34,6 +33,14 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         /// <param name="deviceInfo"> The instance of device info.</param>
         public SystemStatusUpdater(IDeviceInfo deviceInfo, ConnectedController connectedController)
             : base(deviceInfo, connectedController) {
+            // Without a controller nothing is subscribed, as in the base; without a device info no
+            // memory module is read.
+            if (ConnectedControllerInstance != null) {
+                ConnectedControllerInstance.SystemStatusChanged += new EventHandler(ControllerSystemStatusChanged);
+            }
+            if (DeviceInfoInstance != null) {
+                RefreshMemoryModule();
+            }
         }
         public event EventHandler IsMemoryModuleObjectChanged;
 
