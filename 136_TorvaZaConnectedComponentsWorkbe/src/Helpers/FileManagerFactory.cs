@@ -133,6 +133,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
             // A null newPath after ChangeDirectory means the date folder could not be entered, so
             // that date adds no files.
             FileManager.ChangeDirectory(FileManagerConstants.sessionID, parentFolderPath, out newPath);
+            FileManagerConstants.DirectoryServicePath = newPath;
             if (newPath != null)
             {
                 string[] SubFolder = null;
@@ -184,6 +185,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private void SearchFiles(string SubFolder, string defaultPath, string fileExtension, DateTime dt)
         {
             FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, out newPath);
+            FileManagerConstants.DirectoryServicePath = newPath;
             if (newPath != null)
             {
                 uint Result = FileManager.FindFirst(fileExtension, out FileManagerConstants.pot, out flags, out timestamp_create,
@@ -230,8 +232,9 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         private void CheckforChangeDirectoryService(FileParameters param)
         {
             string Path = System.IO.Path.GetDirectoryName(param.FileName);
-            // The controller's working directory is cached in a static field; ChangeDirectory is
-            // called only when the file's folder differs from that cache.
+            // The controller's working directory is cached in a static field, which every change of
+            // directory in this class updates; ChangeDirectory is called only when the file's folder
+            // differs from that cache.
             if (FileManagerConstants.DirectoryServicePath == string.Empty || FileManagerConstants.DirectoryServicePath != Path)
             {
                 FileManager.ChangeDirectory(FileManagerConstants.sessionID, Path, out newPath);
@@ -247,6 +250,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             // Returns null when the folder cannot be entered.
             FileManager.ChangeDirectory(FileManagerConstants.sessionID, defaultPath, out newPath);
+            FileManagerConstants.DirectoryServicePath = newPath;
             return newPath;
         }
         #region old find file methods
@@ -525,6 +529,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
         {
             uint Result = 0;
             Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, folderPath, out newPath);
+            FileManagerConstants.DirectoryServicePath = newPath;
             // A folder is created only when the change fails and creation was requested, and the
             // created folder is always RecipeProjectPath, whatever folderPath was given.
             if (newPath == null)
@@ -571,6 +576,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.DeviceConfigurationPresenterInter
                 Result = FileManager.DirCreate(path);
                 Result = FileManager.ChangeDirectory(FileManagerConstants.sessionID, path, out newPath);
             }
+            FileManagerConstants.DirectoryServicePath = newPath;
             if (newPath != null)
             {
                 Result = FileManager.CreateFile(Path.GetFileName(param.FileName), OpenMode, Reserved, Flag, FileAttribute, FileMask, CreateTimestamp, out pFileHandle);
