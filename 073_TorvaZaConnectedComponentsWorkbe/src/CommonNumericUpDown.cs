@@ -374,9 +374,12 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
 
         private void CommonNumericUpDown_ValueChanged(object sender, EventArgs e)
         {
-            // Resets the stored border color so the paint pass starts from the parent background;
-            // Parent is read here without a null check.
-            this.currentBorderColor = this.Parent.BackColor;
+            // Resets the stored border color so the paint pass starts from the parent background,
+            // when there is a parent yet.
+            if (this.Parent != null)
+            {
+                this.currentBorderColor = this.Parent.BackColor;
+            }
             // Marks the next text change as coming from this value change so the text handler
             // skips its typed-input check.
             this.IsValueChangedEventHappened = true;

@@ -1,12 +1,14 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using SELDALOR.Expansion.IFx;
 using SELDALOR.Expansion.IQx;
 using SELDALOR.Expansion.IRT4;
 using SELDALOR.Expansion.OF4;
 using SELDALOR.IOFramework;
+using TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider;
 using Xunit;
 
 namespace IOFramework.Tests
@@ -108,6 +110,27 @@ namespace IOFramework.Tests
             var written = (byte[])module.DataAccessor.GetConfigItemValue(Definitions.IOConfigDataName);
             Assert.Equal(0x4, written[0] >> 4);
             Assert.True(mgr.IsDirty);
+        }
+
+        /// <summary>
+        /// The IF4/OF4 pages' numeric box takes a value before it is added to a page.
+        /// </summary>
+        [Fact]
+        public void CommonNumericUpDown_TakesAValueBeforeItHasAParent()
+        {
+            UIAutomation.UIAutomationHost.Install();
+            using (NumericUpDown box = NewCommonNumericUpDown())
+            {
+                box.Value = 5;
+                Assert.Equal(5, box.Value);
+            }
+        }
+
+        // Made outside the test methods: the box's type loads only once the stand-in answers for UI Automation.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static NumericUpDown NewCommonNumericUpDown()
+        {
+            return new CommonNumericUpDown();
         }
 
         /// <summary>
