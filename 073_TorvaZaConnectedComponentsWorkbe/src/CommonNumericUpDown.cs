@@ -400,7 +400,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
             // only text typed by the user is checked here.
             if (!this.IsValueChangedEventHappened)
             {
-                this.currentBorderColor = this.Parent.BackColor;
+                if (this.Parent != null)
+                {
+                    this.currentBorderColor = this.Parent.BackColor;
+                }
 
                 decimal inputValue = 0;
                 bool isValid = decimal.TryParse(this.InnerTextBox.Text, out inputValue);

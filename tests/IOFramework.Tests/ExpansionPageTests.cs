@@ -126,6 +126,20 @@ namespace IOFramework.Tests
             }
         }
 
+        /// <summary>
+        /// The IF4/OF4 pages' numeric box takes a text before it is added to a page.
+        /// </summary>
+        [Fact]
+        public void CommonNumericUpDown_TakesATextBeforeItHasAParent()
+        {
+            UIAutomation.UIAutomationHost.Install();
+            using (NumericUpDown box = NewCommonNumericUpDown())
+            {
+                box.Text = "7";
+                Assert.Equal("7", box.Text);
+            }
+        }
+
         // Made outside the test methods: the box's type loads only once the stand-in answers for UI Automation.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static NumericUpDown NewCommonNumericUpDown()
