@@ -491,10 +491,10 @@ namespace TorvaZa.ConnectedComponentsWorkbench.CCWUIAutoProvider
         private void CommonNumericUpDown_LostFocus(object sender, EventArgs e)
         {
             // An emptied box is turned into zero when focus is lost, so the text never stays
-            // blank; setting Value to 0 assumes 0 lies within Minimum and Maximum.
+            // blank; zero is held within Minimum and Maximum, so with Minimum 1 it becomes 1.
             if (this.Text == String.Empty)
             {
-                this.Value = 0;
+                this.Value = Math.Min(Math.Max(0, this.Minimum), this.Maximum);
 
                 this.Text = this.Value.ToString();
             }

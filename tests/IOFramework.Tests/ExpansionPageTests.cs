@@ -140,6 +140,32 @@ namespace IOFramework.Tests
             }
         }
 
+        /// <summary>
+        /// An emptied numeric box whose Minimum lies above zero takes its Minimum, the allowed value
+        /// nearest zero, when it loses focus.
+        /// </summary>
+        [Fact]
+        public void CommonNumericUpDown_EmptiedBoxTakesItsMinimumAboveZeroOnLeaving()
+        {
+            UIAutomation.UIAutomationHost.Install();
+            using (var form = new Form())
+            {
+                NumericUpDown box = NewCommonNumericUpDown();
+                var next = new TextBox { Top = 40 };
+                form.Controls.Add(box);
+                form.Controls.Add(next);
+                box.Minimum = 1;
+                box.Value = 5;
+                form.Show();
+                Application.DoEvents();
+                box.Focus();
+                box.Text = "";
+                next.Focus();
+                Application.DoEvents();
+                Assert.Equal(1, box.Value);
+            }
+        }
+
         // Made outside the test methods: the box's type loads only once the stand-in answers for UI Automation.
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static NumericUpDown NewCommonNumericUpDown()
