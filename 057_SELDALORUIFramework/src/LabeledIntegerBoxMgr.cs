@@ -72,7 +72,7 @@ namespace SELDALOR.UI.Framework {
         }
 
         // Handlers, including the parent's Paint, are moved from the old box to the new one. The
-        // parent is read at swap time, so a box given a parent later never gets the Paint handler.
+        // parent at swap time is hooked here, one given later in IntegerBox_ParentChanged.
         if (this.IntegerBox != null && !this.DesignMode) {
           this.IntegerBox.ValueChanged -= this.IntegerBox_ValueChanged;
           this.IntegerBox.TextChanged -= this.IntegerBox_TextChanged;
@@ -81,6 +81,7 @@ namespace SELDALOR.UI.Framework {
           this.IntegerBox.GotFocus -= this.IntegerBox_GotFocus;
           this.IntegerBox.LostFocus -= this.IntegerBox_LostFocus;
           this.IntegerBox.MouseClick -= this.IntegerBox_MouseClick;
+          this.IntegerBox.ParentChanged -= this.IntegerBox_ParentChanged;
           if (this.IntegerBox.Parent != null) {
             this.IntegerBox.Parent.Paint -= this.Parent_Paint;
           }
@@ -94,6 +95,7 @@ namespace SELDALOR.UI.Framework {
           this.IntegerBox.GotFocus += this.IntegerBox_GotFocus;
           this.IntegerBox.LostFocus += this.IntegerBox_LostFocus;
           this.IntegerBox.MouseClick += this.IntegerBox_MouseClick;
+          this.IntegerBox.ParentChanged += this.IntegerBox_ParentChanged;
           if (this.IntegerBox.Parent != null) {
             this.IntegerBox.Parent.Paint += this.Parent_Paint;
           }
@@ -266,6 +268,13 @@ namespace SELDALOR.UI.Framework {
         // The error border is remembered on focus because GetBorderColor reuses the last color
         // while the box is focused.
         this.av = this.InvalidBackColor;
+      }
+    }
+
+    //integerbox parentchanged handler
+    private void IntegerBox_ParentChanged(object sender, EventArgs e) {
+      if (this.IntegerBox.Parent != null) {
+        this.IntegerBox.Parent.Paint += this.Parent_Paint;
       }
     }
 

@@ -101,6 +101,7 @@ namespace SELDALOR.UI.Framework
                     this.NumericUpDown.Leave -= new EventHandler(this.NumericUpDown_Leave);
                     this.NumericUpDown.LostFocus -= new EventHandler(this.NumericUpDown_LostFocus);
                     this.NumericUpDown.MouseClick -= new System.Windows.Forms.MouseEventHandler(this.NumericUpDown_MouseClick);
+                    this.NumericUpDown.ParentChanged -= new EventHandler(this.NumericUpDown_ParentChanged);
                     if (this.NumericUpDown.Parent != null)
                     {
                         this.NumericUpDown.Parent.Paint -= new PaintEventHandler(this.Parent_Paint);
@@ -119,11 +120,12 @@ namespace SELDALOR.UI.Framework
                     this.NumericUpDown.Leave += new EventHandler(this.NumericUpDown_Leave);
                     this.NumericUpDown.LostFocus += new EventHandler(this.NumericUpDown_LostFocus);
                     this.NumericUpDown.MouseClick += new System.Windows.Forms.MouseEventHandler(this.NumericUpDown_MouseClick);
+                    this.NumericUpDown.ParentChanged += new EventHandler(this.NumericUpDown_ParentChanged);
                     if (this.NumericUpDown.Parent != null)
                     {
-                        // Only the parent present at assignment time gets the Paint handler. The
-                        // handler repaints the control so its border survives when the parent
-                        // redraws.
+                        // The parent present at assignment time gets the Paint handler here, one
+                        // given later in NumericUpDown_ParentChanged. The handler repaints the
+                        // control so its border survives when the parent redraws.
                         this.NumericUpDown.Parent.Paint += new PaintEventHandler(Parent_Paint);
                     }
                 }
@@ -383,6 +385,14 @@ namespace SELDALOR.UI.Framework
                 false == this.NumericUpDown.Parent.ContainsFocus)
             {
                 this.NumericUpDown.Invalidate();
+            }
+        }
+
+        private void NumericUpDown_ParentChanged(object sender, EventArgs e)
+        {
+            if (this.NumericUpDown.Parent != null)
+            {
+                this.NumericUpDown.Parent.Paint += new PaintEventHandler(Parent_Paint);
             }
         }
 

@@ -62,9 +62,9 @@ namespace SELDALOR.UI.Framework
                TextBox.KeyPress -= new KeyPressEventHandler(this.TextBox_KeyPress);
                TextBox.LostFocus -= new EventHandler(this.TextBox_LostFocus);
                TextBox.MouseClick -= new MouseEventHandler(this.TextBox_MouseClick);
-               // The border is painted from the Parent's Paint event, so this needs a parent at
-               // assignment time. A box that is given a parent later never gets its border hooked
-               // up.
+               TextBox.ParentChanged -= new EventHandler(this.TextBox_ParentChanged);
+               // The border is painted from the Parent's Paint event: the parent at assignment
+               // time is hooked here, one given later in TextBox_ParentChanged.
                if(TextBox.Parent != null)
                {
                   TextBox.Parent.Paint -= new PaintEventHandler(this.Parent_Paint);
@@ -79,6 +79,7 @@ namespace SELDALOR.UI.Framework
                TextBox.LostFocus += new EventHandler(this.TextBox_LostFocus);
                TextBox.KeyPress += new KeyPressEventHandler(this.TextBox_KeyPress);
                TextBox.MouseClick += new MouseEventHandler(this.TextBox_MouseClick);
+               TextBox.ParentChanged += new EventHandler(this.TextBox_ParentChanged);
                if(TextBox.Parent != null)
                {
                   TextBox.Parent.Paint += new PaintEventHandler(this.Parent_Paint);
@@ -343,6 +344,17 @@ namespace SELDALOR.UI.Framework
          // Saved before the key is applied, so TextChanged can roll back to it if the new text
          // fails RegexForInput.
          previousText = TextBox.Text;
+      }
+
+      /// <summary>
+      /// Handles the ParentChanged event of the TextBox control.
+      /// </summary>
+      private void TextBox_ParentChanged(object sender, EventArgs e)
+      {
+         if(TextBox.Parent != null)
+         {
+            TextBox.Parent.Paint += new PaintEventHandler(this.Parent_Paint);
+         }
       }
 
       /// <summary>

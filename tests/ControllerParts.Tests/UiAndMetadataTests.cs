@@ -1,5 +1,6 @@
 extern alias UIAutomationStub;
 using System;
+using System.Drawing;
 using System.Windows.Automation.Provider;
 using System.Windows.Forms;
 using SELDALOR.UI.Framework;
@@ -52,6 +53,34 @@ namespace ControllerParts.Tests
                 address.Focus();
                 Application.DoEvents();
                 Assert.True(box.IsExpanded);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void TextBoxManagerDrawsTheInvalidBorderOfABoxGivenItsParentAfterwards()
+        {
+            // The box is handed to its manager first, then added to the form, as designer code may do.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            using (var form = new Form { BackColor = Color.White })
+            {
+                var box = new TextBox { Left = 40, Top = 40, TabIndex = 1 };
+                var manager = new LabeledTextBoxMgr { TextBox = box, InvalidBackColor = Color.Red, ExternalVerifyValue = false };
+                // Focus goes to the button: a focused box shows no invalid border.
+                form.Controls.Add(new Button { TabIndex = 0 });
+                form.Controls.Add(box);
+                form.Show();
+                form.Refresh();
+                Application.DoEvents();
+
+                using (var pixel = new Bitmap(1, 1))
+                {
+                    using (Graphics g = Graphics.FromImage(pixel))
+                    {
+                        g.CopyFromScreen(form.PointToScreen(new Point(box.Left - 1, box.Top + 5)), Point.Empty, pixel.Size);
+                    }
+                    Assert.Equal(Color.Red.ToArgb(), pixel.GetPixel(0, 0).ToArgb());
+                }
                 form.Close();
             }
         }
