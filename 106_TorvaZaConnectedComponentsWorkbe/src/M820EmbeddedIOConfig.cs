@@ -56,7 +56,7 @@ namespace TorvaZa.ConnectedComponentsWorkbench.ControllerChange
                     bool warningAdded = false;
 
                     // 820's value may not supported by 830, we do a check here.
-                    byte srcFilterDebounceVal = DebounceToFilter(srcInputDebounceConfigElement.InputDebounce);
+                    ushort srcFilterDebounceVal = DebounceToFilter(srcInputDebounceConfigElement.InputDebounce);
                     // Called only for its warning flag; the converted value comes from
                     // DebounceToFilter above.
                     GetValidInputFilter(srcInputDebounceConfigElement.InputDebounce, out warningAdded);
